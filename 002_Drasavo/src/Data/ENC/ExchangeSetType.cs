@@ -1,0 +1,10 @@
+namespace Drasavo.Data.ENC
+{
+    /// <summary>
+    /// Base is the default value of this enum.
+    /// </summary>
+    public enum ExchangeSetType
+    {
+        Base, Update
+    }
+}

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Drasavo.IO.Spatial;
+using Drasavo.Data.ARCVEC;
+using Drasavo.IO.SHP;
+using Drasavo.IO;
+
+namespace Drasavo.Data.ENC.SQLDB
+{
+    /// <summary>
+    /// In-memory lookup of ENCs by ID, permits by cell name, and latest cells by ENC ID.
+    /// </summary>
+    public class ENCSubset : IENCPermitFinder, IENCFileFinder
+    {
+        Dictionary<string, ENCPermit> permits = new Dictionary<string, ENCPermit>();
+        Dictionary<long, IS57ENC> encs = new Dictionary<long, IS57ENC>();
+        Dictionary<long, S57Cell> cells = new Dictionary<long, S57Cell>();
+
+        public int MinUsage { get; set; }
+        public int MaxUsage { get; set; }
+
+        public ENCSubset()
+        {
+            MinUsage = 6;
+            MaxUsage = 1;
+        }
+        public ENCSubset(IEnumerable<IS57ENC> encs, IEnumerable<ENCPermit> permits, IEnumerable<S57Cell> cells)
+        {
+            MinUsage = 6;
+            MaxUsage = 1;
+            LoadSubset(encs, permits, cells);
+        }
+
+        /// <summary>
+        /// Each map is cleared before refilling, and a repeated key keeps the last entry. ENCs
+        /// without a usage band are dropped, so lookups and FindByBounds never see them.
+        /// </summary>
+        public void LoadSubset(IEnumerable<IS57ENC> encs, IEnumerable<ENCPermit> permits, IEnumerable<S57Cell> cells)
+        {
+            this.encs.Clear();
+            foreach (var enc in encs)
+                if (enc.UsageBand.HasValue)
+                    this.encs[enc.ID] = enc;
+            this.permits.Clear();
+            foreach (var permit in permits)
+                this.permits[permit.Cell] = permit;
+            this.cells.Clear();
+            foreach (var cell in cells)
+                this.cells[(long)cell.ENC.ID] = cell;
+        }
+
+        #region IENCPermitFinder Members
+
+        /// <summary>
+        /// Throws KeyNotFoundException for an unknown cell, unlike LookUpENCEntity, which returns
+        /// null.
+        /// </summary>
+        public ENCPermit FindPermit(string cellName)
+        {
+            return permits[cellName];
+        }
+
+        public ICollection<Drasavo.Data.ENC.ENCPermit> ENC
+        {
+            get
+            {
+                return permits.Values;
+            }
+        }
+
+        public IS57ENC LookUpENCEntity(long cellID)
+        {
+       
+
+            IS57ENC enc = null;
+            encs.TryGetValue(cellID, out enc);
+            return enc;
+        }
+
+        #endregion
+
+        #region IENCFileFinder Members
+
+        /// <summary>
+        /// Throws KeyNotFoundException when no cell is loaded for the ID.
+        /// </summary>
+        public S57Cell FindLatest(long id)
+        {
+            return cells[id];
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Includes an ENC when its usage band lies in MinUsage..MaxUsage inclusive and its bounds
+        /// intersect the given area.
+        /// </summary>
+        public List<long> FindByBounds(GBounds bounds)
+        {
+            List<long> ids = new List<long>();
+            foreach (var x in encs)
+            {
+                IS57ENC enc = x.Value;
+                if (enc.UsageBand >= MinUsage && enc.UsageBand <= MaxUsage && enc.Bounds.Intersects(bounds))
+                    ids.Add(enc.ID);
+            }
+            return ids;
+        }
+    }
+}

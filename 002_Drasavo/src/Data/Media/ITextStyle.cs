@@ -1,0 +1,19 @@
+using Drasavo.Data.Utils;
+using Drasavo.IO.S57;
+using Drasavo.IO.Spatial;
+using Drasavo.Logging;
+using Drasavo.MathHelpers;
+
+namespace Drasavo.Data.Media
+{
+    /// <summary>
+    /// Weight and colour are returned as strings, size as an int.
+    /// </summary>
+    public interface ITextStyle
+    {
+        string GetFontFamily();
+        int GetFontSize();
+        string GetFontWeight();
+        string GetFontColor();
+    }
+}

@@ -1,0 +1,5 @@
+namespace Drasavo.Data.Navigation
+{
+    #region Passage Namespace
+    #endregion
+}

@@ -1,0 +1,15 @@
+using Drasavo.Data.Utils;
+
+namespace Drasavo.Data.Navigation
+{
+    /// <summary>
+    /// The member spelt ConfindedWater is the one shown as "Confined Water".
+    /// </summary>
+    public enum UKCCalculationType
+    {
+        [EnumDisplayString(DisplayString = "Open Water")]
+        OpenWater,
+        [EnumDisplayString(DisplayString = "Confined Water")]
+        ConfindedWater
+    }
+}

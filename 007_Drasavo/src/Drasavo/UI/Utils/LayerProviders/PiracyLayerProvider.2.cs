@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Drasavo.Data;
+using Drasavo.Data.General;
+using Drasavo.Data.Navigation;
+using Drasavo.Data.S52;
+using Drasavo.Data.VoyagePlan;
+using Drasavo.IO.Spatial;
+using Drasavo.OEM.DataModel;
+using Drasavo.RoutingDB;
+using Quamero.GlobeViewer.GlobeObjKit;
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.Media;
+using Quamero.SkiaUI.GlobeViewer;
+using Quamero.SkiaUI.S57ENCProvider;
+using Quamero.SkiaUI.Utils.LayerProviders;
+using Quamero.SkiaUI.Utils.S100;
+using Quamero.SkiaUI.WPF;
+using SkiaSharp;
+
+namespace Drasavo.UI.Utils.LayerProviders
+{
+	public class PiracyLayerProvider : LayerProviderBase, System.ComponentModel.INotifyPropertyChanged
+	{
+		private static PiracyLayerProvider provider;
+
+		private GlobeObjectPresenter highRiskZonePresenter;
+
+		public static PiracyLayerProvider Provider => provider;
+
+		public GlobeData GlobeData { get; private set; }
+
+		public GlobeData.Layer HighRiskZoneLayer { get; private set; }
+
+		private float safetyDistance = 100f;
+
+		public float SafetyDistance
+		{
+			get
+			{
+				return safetyDistance;
+			}
+			set
+			{
+				safetyDistance = value;
+				foreach (GlobeData.PointCollection point in base.Layer.Points)
+				{
+					PiracyLayerPresenter piracyLayerPresenter = (PiracyLayerPresenter)point.Presenter;
+					if (piracyLayerPresenter != null)
+					{
+						piracyLayerPresenter.Radius = value;
+					}
+				}
+				// Only existing presenters get the new radius; each collection still holds the
+				// radius it was built with, so GetVisible keeps culling with the old value until
+				// the file is reloaded.
+				NotifyPropertyChanged("DisplayRadius");
+			}
+		}
+
+		public bool IsVisible
+		{
+			get
+			{
+				return base.Layer.Visible;
+			}
+			set
+			{
+				// Both layers follow the same switch, so the high-risk zones are never shown
+				// without the attacks.
+				base.Layer.Visible = value;
+				HighRiskZoneLayer.Visible = value;
+				if (value)
+				{
+					string fileName = Path.Combine(AppConfig.Current.RootDataFolder, PiracyConstants.csPiracyFolderName, PiracyConstants.csPiracyFileName);
+					// Showing the layer reads the file from disk again each time, and rebuilds the
+					// points and zones.
+					LoadFromFile(fileName);
+				}
+                else
+                {
+					base.Layer.Reset();
+					HighRiskZoneLayer.Reset();
+				}
+                NotifyPropertyChanged("IsVisible");
+			}
+		}
+
+		protected int minViewScale;
+
+		protected int maxViewScale = 1000000000;
+
+		public PiracyAttackCollection PiracyAttacks { get; set; }
+
+		public PiracyLayerProvider(GlobeViewer globeViewer)
+			: base(globeViewer)
+		{
+			base.GlobeViewer = globeViewer;
+			GlobeData = ((IGlobeViewer)base.GlobeViewer).GlobeController.TheGlobe;
+			provider = this;
+			AddLayers();
+		}
+
+		public void MapViewTheme_ActiveThemeChanged(string newTheme)
+		{
+		}
+
+		public Dictionary<int, HashSet<PiracyAttack>> RouteCheck()
+		{
+			Dictionary<int, HashSet<PiracyAttack>> dictionary = new Dictionary<int, HashSet<PiracyAttack>>();
+			if (PiracyAttacks != null)
+			{
+                bool flag = true;
+                GPoint gPoint = default(GPoint);
+				GPoint gPoint2 = default(GPoint);
+				// Leg keys are taken to start at 1; the result is keyed by key minus one, so the
+				// first leg appears under 0.
+				Dictionary<int, List<GPoint>> dictionary2 = VoyagePlan.CurrentPlan.AllRoutes.MainRoute.AsLegGPPoints();
+				foreach (int key in dictionary2.Keys)
+				{
+					int num = key - 1;
+					List<GPoint> list = dictionary2[key];
+					dictionary[num] = new HashSet<PiracyAttack>();
+					if (list.Count > 1)
+					{
+						// The flag is set again only for legs with two or more points. A
+						// single-point leg is then paired with the last point of the previous leg.
+						flag = true;
+					}
+					foreach (GPoint item in list)
+					{
+						if (flag)
+						{
+							// On the first point the segment collapses to that point twice, so the
+							// check runs against a zero-length segment before real segments begin.
+							gPoint2 = item;
+							flag = false;
+						}
+						gPoint = gPoint2;
+						gPoint2 = item;
+						GPoint[] points = new GPoint[2]
+						{
+							gPoint,
+							gPoint2
+						};
+						foreach (PiracyAttack item2 in PiracyAttacks)
+						{
+							// An attack that lies near several segments of one leg is stored once,
+							// because the set drops duplicates.
+							if (new GeogPosition(item2.Latitude, item2.Longitude, true).ProximityCheck(points, SafetyDistance))
+							{
+								dictionary[num].Add(item2);
+							}
+						}
+					}
+				}
+			}
+			return dictionary;
+		}
+
+		public override void AddLayers()
+		{
+			HighRiskZoneLayer = new GlobeData.Layer("HighRiskLayer")
+			{
+				ViewScaleMin = minViewScale,
+				ViewScaleMax = maxViewScale,
+				Visible = false
+			};
+			GlobeData.AddLayer((ILayer)HighRiskZoneLayer);
+			base.Layer = new GlobeData.Layer("PiracyLayer")
+			{
+				ViewScaleMin = minViewScale,
+				ViewScaleMax = maxViewScale,
+				Visible = false
+			};
+			GlobeData.AddLayer((ILayer)base.Layer);
+		}
+
+		/// <summary>
+		/// The checks run in a fixed order, so a type that holds more than one keyword gets the
+		/// first match. An unknown type falls back to red.
+		/// </summary>
+		private string GetImageFileName(string attackType)
+		{
+			if (attackType.Contains("Boarded"))
+			{
+				return PiracyIcon.RED;
+			}
+			if (attackType.Contains("Attempted"))
+			{
+				return PiracyIcon.ORANGE;
+			}
+			if (attackType.Contains("Approached"))
+			{
+				return PiracyIcon.YELLOW;
+			}
+			if (attackType.Contains("Suspicious"))
+			{
+				return PiracyIcon.PURPLE;
+			}
+			if (attackType.Contains("Miscellaneous"))
+			{
+				return PiracyIcon.GREEN;
+			}
+			return PiracyIcon.RED;
+		}
+
+		private SKPaint GetBrush(string attackType)
+		{
+			SKPaint sKPaint;
+			if (attackType.Contains("Boarded"))
+			{
+				sKPaint = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
+			}
+			else if (attackType.Contains("Attempted"))
+			{
+				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+			}
+			else if (attackType.Contains("Approached"))
+			{
+				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+			}
+			else if (attackType.Contains("Suspicious"))
+			{
+				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+			}
+			else if (attackType.Contains("Miscellaneous"))
+			{
+				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+			}
+            else
+            {
+				sKPaint = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
+			}
+			// The fill is made almost fully transparent so the chart stays readable under the
+			// safety circles.
+			sKPaint.Color = MediaConverter.AddAlphaTo(sKPaint.Color, 20);
+			sKPaint.IsStroke = false;
+			return sKPaint;
+		}
+
+		public void FreeMemory()
+		{
+			base.Layer.Reset();
+			HighRiskZoneLayer.Reset();
+		}
+
+		public void LoadFromFile(string fileName)
+		{
+			if (File.Exists(fileName))
+			{
+				try
+				{
+					// The collection is replaced before loading. If loading fails, RouteCheck sees
+					// an empty or partly filled set and not the earlier one.
+					PiracyAttacks = new PiracyAttackCollection();
+					PiracyAttacks.LoadFromFile(fileName);
+					Dictionary<string, SKBitmap> icons = LoadPiracyIcons();
+					PiracyPointCollection piracyPointCollection = null;
+					// Only the attack layer is cleared here. The high-risk layer is not cleared,
+					// so each call adds its polygons again on top of the existing ones.
+					base.Layer.Reset();
+					foreach (IPiracyattack piracyAttack in PiracyAttacks)
+					{
+						List<GlobeData.TextPoint> list = new List<GlobeData.TextPoint>();
+						GlobeData.TextPoint textPoint = new GlobeData.TextPoint((float)piracyAttack.Latitude, (float)piracyAttack.Longitude)
+						{
+							DataContext = piracyAttack
+						};
+						list.Add(textPoint);
+						// An attack without a number or a type is skipped, and it gets no icon and
+						// no circle.
+						if (piracyAttack.AttackNumber != null && piracyAttack.AttackType != null)
+						{
+							textPoint.Text = piracyAttack.AttackNumber;
+							piracyPointCollection = new PiracyPointCollection(piracyAttack.AttackNumber, list, SafetyDistance);
+							PiracyLayerPresenter piracyLayerPresenter = new PiracyLayerPresenter(SafetyDistance);
+							piracyLayerPresenter.SKPaint = GetBrush(piracyAttack.AttackType);
+							piracyPointCollection.Presenter = piracyLayerPresenter;
+							piracyPointCollection.ProcessIndividually = true;
+							base.Layer.AddPoints(piracyPointCollection);
+							string imageFileName = GetImageFileName(piracyAttack.AttackType);
+							// This lookup throws if the icon name is missing from the loaded set;
+							// the catch below then ends the whole load.
+							SKBitmap image = icons[imageFileName];
+							GlobeData.Image theImage = new GlobeData.Image(new ImageInfo(imageFileName, textPoint.Projected))
+							{
+								DataContext = piracyAttack,
+								TextPoint = textPoint
+							};
+							base.Layer.AddImage(theImage, new SkiaGlobeImagePresenter(image));
+						}
+					}
+				}
+				catch (Exception ex)
+				{
+					ExceptionHandler exceptionHandler = new ExceptionHandler(ex);
+				}
+			}
+			// This runs even when the file is missing or loading failed, so the zones still
+			// appear.
+			LoadHighRiskPolygons();
+		}
+
+		private Dictionary<string, SKBitmap> LoadPiracyIcons()
+		{
+			Assembly assembly = GetType().GetTypeInfo().Assembly;
+			Dictionary<string, SKBitmap> dictionary = new Dictionary<string, SKBitmap>();
+			foreach (string iconName in PiracyIcon.LIST)
+			{
+				SKBitmap value;
+				// Single throws unless exactly one embedded resource ends with the icon name.
+				string manifestResourceName = assembly.GetManifestResourceNames().Single((string str) => str.EndsWith(iconName));
+				using (Stream manifestResourceStream = assembly.GetManifestResourceStream(manifestResourceName))
+				{
+					value = SKBitmap.Decode(manifestResourceStream);
+				}
+				dictionary.Add(iconName, value);
+			}
+			return dictionary;
+		}
+
+		private void LoadHighRiskPolygons()
+		{
+			SKPaint sKPaint = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
+			SKPaint sKPaint2 = new SKPaint
+			{
+				Color = sKPaint.Color,
+				IsStroke = true,
+				StrokeWidth = 2f
+			};
+			highRiskZonePresenter = new SkiaGlobeObjectPresenter(sKPaint, sKPaint2);
+			MercatorProjection mercatorProjection = new MercatorProjection();
+            foreach (List<IO.Spatial.GPoint> highRiskTester in RouteHelper.HighRiskTesters)
+			{
+				LineBuilder lineBuilder = new LineBuilder();
+				foreach (IO.Spatial.GPoint item in highRiskTester)
+				{
+					IO.Spatial.GPoint gPoint = mercatorProjection.Deproject(item);
+					// Deproject gives x as longitude and y as latitude. AddPoint takes latitude
+					// first, so the order is swapped here.
+					lineBuilder.AddPoint(gPoint.y, gPoint.x);
+				}
+				lineBuilder.ComputeBounds();
+				GlobeData.Polygon polygon = new GlobeData.Polygon(new GlobeData.Line(lineBuilder));
+				polygon.Presenter = highRiskZonePresenter;
+				HighRiskZoneLayer.AddPolygon(polygon);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using Drasavo.Data.Utils;
+
+namespace Drasavo.UI.Utils
+{
+    /// <summary>
+    /// North is zero, so a default or unset hemisphere value reads as North.
+    /// </summary>
+    public enum NorthSouth
+    {
+        [EnumDisplayString(DisplayString = "North")]
+        North = 0,
+        [EnumDisplayString(DisplayString = "South")]
+        South = 1,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Drasavo.ADPSDK.ADSD.Common.Models
+{
+    /// <summary>
+    /// Enum members have implicit values, so reordering them changes the numbers.
+    /// </summary>
+    public enum ActivationStatus
+    {
+        Active,
+        Inactive,
+        Invalid,
+        Unknown
+    }
+}

@@ -1,0 +1,9 @@
+namespace Drasavo.ADPSDK.ADSD.Common.Models.Responses
+{
+    /// <summary>
+    /// Carries only the shared success flag and error message.
+    /// </summary>
+    public class PositionChartResponse : ViewerApiResponse
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using Quamero.Data.Utils;
+
+namespace Quamero.Data.IHO {
+    /// <summary>
+    /// Radar conspicuousness. Code 3 differs from 1 in that the object carries a radar reflector.
+    /// </summary>
+    public enum CONRAD {
+        [EnumDisplayString (DisplayString = "Unset")]
+        Unset = -1,
+        [EnumDisplayString (DisplayString = "Radar conspicuous")]
+        RadarConspicuous = 1,
+        [EnumDisplayString (DisplayString = "Not radar conspicuous")]
+        NotRadarConspicuous = 2,
+        [EnumDisplayString (DisplayString = "Radar conspicuous (has radar reflector)")]
+        RadarConspicuousHasRadarReflector = 3
+    }
+}

@@ -1,0 +1,8 @@
+namespace Quamero.Data.IHO {
+    /// <summary>
+    /// Data structure codes start at 0, so LinearStructure is 1 and MultiDimensionalStructure is 2.
+    /// </summary>
+    public enum DDRDataStructureCode {
+        SingleDataItem = 0, LinearStructure, MultiDimensionalStructure
+    }
+}

@@ -1,0 +1,12 @@
+namespace Quamero.Data.IHO {
+    /// <summary>
+    /// Data type codes skip 3 and 4. BinaryForm is set to 5, so MixedDataTypes becomes 6.
+    /// </summary>
+    public enum DDRDataTypeCode {
+        CharacterString = 0,
+        ImplicitIntegerPoint,
+        ExplicitRealPoint,
+        BinaryForm = 5,
+        MixedDataTypes
+    }
+}

@@ -1,0 +1,14 @@
+namespace Quamero.Data.IHO.Model
+{
+    /// <summary>
+    /// Kind of spatial record, stored as a coded integer.
+    /// </summary>
+    public enum IHOSpatialType
+    {
+        Spatial = 0,
+        Node = 1,
+        ConnectedNode = 2,
+        Edge = 3
+
+    }
+}

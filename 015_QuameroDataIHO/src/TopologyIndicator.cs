@@ -1,0 +1,16 @@
+namespace Quamero.Data.IHO
+{
+ 
+    /// <summary>
+    /// Topology relation of a pointer; 255 is the null value, which fits in one byte.
+    /// </summary>
+    public enum TopologyIndicator
+    {
+        BeginningNode = 1,
+        EndNode = 2,
+        LeftFace = 3,
+        RightFace = 4,
+        ContainingFace = 5,
+        Null = 255
+    }
+}

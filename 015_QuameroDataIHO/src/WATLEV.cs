@@ -1,0 +1,5 @@
+namespace Quamero.Data.IHO
+{
+ 
+
+}

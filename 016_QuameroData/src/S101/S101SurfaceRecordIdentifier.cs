@@ -1,0 +1,44 @@
+using System;
+using System.Diagnostics;
+
+namespace Quamero.Data.S101
+{
+	/// <summary>
+	/// Surface Record Identifier Field
+	/// </summary>
+	[DebuggerDisplay("RecordIdentifier={RecordIdentifier},RVER={RecordVersion},RUIN={RecordUpdateInstruction}")]
+	public class S101SurfaceRecordIdentifier : S101BaseRecordIdentificationField
+	{
+		private int rver;
+		private RecordUpdateInstruction ruin;
+
+        /// <summary>
+        /// The base consumes the record identifier, and rver and ruin follow in that order.
+        /// </summary>
+        public S101SurfaceRecordIdentifier(S101FieldArea fieldArea) : base(new S101BinaryRecordIdentifier(fieldArea))
+		{
+			// The record version is read before the update instruction, as laid out in the field.
+			rver = fieldArea.GetB12(ref offset);
+			ruin = (RecordUpdateInstruction)fieldArea.GetB11(ref offset);
+		}
+
+		/// <summary>
+		/// record version
+		/// </summary>
+		public int RecordVersion { get { return rver; } }
+
+		/// <summary>
+		/// (record) update instruction
+		/// </summary>
+		public RecordUpdateInstruction RecordUpdateInstruction { get { return ruin; } }
+		/// <summary>
+		/// Record Version
+		/// </summary>
+		public int RVER { get { return RecordVersion; } }
+		/// <summary>
+		/// update instruction
+		/// </summary>
+		public RecordUpdateInstruction RUIN { get { return RecordUpdateInstruction; } }
+
+	}
+}

@@ -1,0 +1,21 @@
+using System.Configuration;
+
+namespace Drasavo.ECDIS.Properties {
+    
+    
+    public sealed class Settings {
+        
+        public Settings() {
+        }
+        
+        /// <summary>
+        /// The body is empty, so changes pass through unaltered and nothing cancels or adjusts them
+        /// here.
+        /// </summary>
+        private void SettingChangingEventHandler(object sender, System.Configuration.SettingChangingEventArgs e) {
+        }
+        
+        private void SettingsSavingEventHandler(object sender, System.ComponentModel.CancelEventArgs e) {
+        }
+    }
+}

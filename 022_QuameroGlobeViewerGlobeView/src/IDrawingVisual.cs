@@ -1,0 +1,12 @@
+namespace Quamero.GlobeViewer.GlobeView
+{
+    /// <summary>
+    /// A visual bound to the shape it draws.
+    /// </summary>
+    public interface IDrawingVisual
+    {
+        GlobeData.Shape Shape {
+            get;
+        }
+    }
+}

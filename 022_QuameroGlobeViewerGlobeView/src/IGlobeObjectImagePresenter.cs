@@ -1,0 +1,10 @@
+namespace Quamero.GlobeViewer.GlobeView
+{
+    /// <summary>
+    /// Draws an image object onto a visual.
+    /// </summary>
+    public interface IGlobeObjectImagePresenter
+    {
+        void Render(GlobeData.Image image, IDrawingVisual visual, RenderingResult result);
+    }
+}

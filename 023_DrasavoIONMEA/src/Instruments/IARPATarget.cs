@@ -1,0 +1,18 @@
+using Quamero.Data.IHO.OpenGL;
+using Quamero.Data.IHO.OpenGL.Spatial;
+using System;
+using Drasavo.IO.NMEA.IEC61162.Sentence;
+using Drasavo.Data.Query;
+
+
+namespace Drasavo.IO.NMEA.Instruments
+{
+    /// <summary>
+    /// Adds radar acquisition state to the common tracked-target contract.
+    /// </summary>
+    public interface IARPATarget : ITrackedTarget
+    {
+        bool IsAcquisition { get; set; }
+        String AcquisitionType { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using Drasavo.Data.Query;
+using Drasavo.Data.Utils;
+using Drasavo.IO.NMEA.Exec.RRT;
+using Drasavo.IO.NMEA.IEC61162.Sentence;
+using System;
+using System.Collections.Concurrent;
+
+namespace Drasavo.IO.NMEA.Instruments
+{
+    /// <summary>
+    /// Supplies the current time on request.
+    /// </summary>
+    public delegate DateTime OnGetTime();
+    /// <summary>
+    /// Ordered from worst to best.
+    /// </summary>
+    public enum ReadingQuality
+    {
+        Bad,
+        Warning,
+        Good
+    }
+}

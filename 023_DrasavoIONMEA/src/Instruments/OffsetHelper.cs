@@ -1,0 +1,34 @@
+using Drasavo.Data.Navigation;
+
+namespace Drasavo.IO.NMEA.Instruments
+{
+    public class OffsetHelper
+    {
+        //offset in metres Calculate in small angle
+        public static GeogPosition ApplyOffset(GeogPosition geog, double OffsetCentre, double OffsetFwdAft)
+        {
+            GeogPosition ret = new GeogPosition(geog.Latitude, geog.Longitude);
+            if (InstrumentPanel.IsHeadingAvailable)
+            {
+                double head = InstrumentPanel.TheInstrumentPanel.HeadingReceiver.Heading.Reading;
+                // Without heading, or with a heading outside 0 to 359, the position is returned
+                // unchanged.
+                if (head >= 0.0 && head <= 359.0)
+                {
+                    // Metres are converted to nautical miles, e.g. 926 m gives 0.5 NM.
+                    double M1 = (double)OffsetCentre / 1852.0;
+                    double M2 = (double)OffsetFwdAft / 1852.0;
+                    if (M1 != 0 || M2 != 0)
+                    {
+                        // Starboard is heading plus 90, wrapped into 0 to 360, e.g. 300 gives 30.
+                        double KiwiBearing = head + 90.0;
+                        KiwiBearing = KiwiBearing > 360.0 ? KiwiBearing - 360.0 : KiwiBearing;
+                        ret = geog.RLDestination(KiwiBearing, M1).RLDestination(head, M2);
+                    }
+                }
+            }
+
+            return ret;
+        }
+    }
+}

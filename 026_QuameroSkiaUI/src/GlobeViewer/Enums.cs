@@ -1,0 +1,29 @@
+using Quamero.GlobeViewer.GlobeView;
+
+namespace Quamero.SkiaUI.GlobeViewer
+{
+	/// <summary>
+	/// Values are explicit, so stored or compared numbers stay fixed if members are reordered.
+	/// </summary>
+	public enum CanvasPaintState
+	{
+        ReadyForOverlay=0,
+        RefreshByLayers=1,
+        RefreshByLayersComplete=2,
+        SaveToBackground= 3,
+        CancelRenderCycle=4
+	}
+
+	/// <summary>
+	/// WorldView is 0; the remaining regions follow in declaration order.
+	/// </summary>
+	public enum ViewPortArea
+	{
+        WorldView=0,
+        UK,
+        NorthAtlantic,
+        SouthAtlantic,
+        Pacific,
+        Indian
+    }
+}

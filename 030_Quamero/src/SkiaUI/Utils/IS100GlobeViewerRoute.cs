@@ -1,0 +1,10 @@
+namespace Quamero.SkiaUI.Utils
+{
+    /// <summary>
+    /// Combines the route adorner with both globe viewer contracts.
+    /// </summary>
+    public interface IS100GlobeViewerRoute : S100.IS100GlobeViewer, GlobeViewer.IGlobeViewer
+	{
+		public Utils.Adorners.RouteAdorner RouteAdorner { get; }
+	}
+}
