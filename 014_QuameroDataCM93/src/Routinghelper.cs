@@ -9,8 +9,6 @@ using Quamero.Data.CM93.Data;
 using Quamero.Data.CM93.Decoders;
 using Quamero.Data.CM93.Dictionary;
 using Quamero.Data.IHO;
-using IHOPoint2 = Drasavo.IO.Spatial.GPoint;
-using IHOPoint3 = Drasavo.IO.Spatial.GPoint3;
 
 namespace Quamero.Data.CM93
 {

@@ -586,7 +586,7 @@ namespace Drasavo.Data.ENC
                 // Degrees are scaled by the original cell's COMF and truncated toward zero, e.g.
                 // 4.123456789 with a factor of 10000000 gives 41234567. dspm is only set by
                 // BuildDataset, so this must run after it.
-                var coords = new S57CoordinateField2D(spatial.CoordinateList2D.Select(pt => new Quamero.Data.IHO.Data.IHOPoint2(
+                var coords = new S57CoordinateField2D(spatial.CoordinateList2D.Select(pt => new IHOPoint2(
                     (int)(pt.x * dspm.CoordinateMultiplicationFactor), 
                     (int)(pt.y * dspm.CoordinateMultiplicationFactor))));                
 
@@ -596,7 +596,7 @@ namespace Drasavo.Data.ENC
             {
                 // Depths use the sounding factor SOMF, not COMF, e.g. 12.34 m with a factor of 10
                 // gives 123.
-                var coords = new S57CoordinateField3D(spatial.CoordinateList3D.Select(pt => new Quamero.Data.IHO.Data.IHOPoint3(
+                var coords = new S57CoordinateField3D(spatial.CoordinateList3D.Select(pt => new IHOPoint3(
                     (int)(pt.x * dspm.CoordinateMultiplicationFactor), 
                     (int)(pt.y * dspm.CoordinateMultiplicationFactor), 
                     (int)(pt.z * dspm.SoundingMultiplicationFactor3D))));
