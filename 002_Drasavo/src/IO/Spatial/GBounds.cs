@@ -10,7 +10,7 @@ namespace Drasavo.IO.Spatial
     /// handed to the native spatial library. The empty box holds NaN on every side, so the first
     /// Extend takes the point as it is.
     /// </summary>
-    public struct GBounds
+    public partial struct GBounds
     {
         public double left;
         public double top;
