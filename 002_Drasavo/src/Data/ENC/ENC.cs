@@ -3,6 +3,7 @@ using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.S57;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 using Drasavo.IO.S52;
 using Drasavo.IO.S57;
 using Drasavo.IO.Spatial;
@@ -247,21 +248,21 @@ namespace Drasavo.Data.ENC
     /// </summary>
     public enum UsageBand
     {
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="NonENC")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="NonENC")]
         NonENC=0,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Overview")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Overview")]
         Overview=1,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="General")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="General")]
         General=2,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Coastal")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Coastal")]
         Coastal=3,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Approach")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Approach")]
         Approach=4,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Harbour")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Harbour")]
         Harbour=5,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Berthing")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Berthing")]
         Berthing=6,
-        [Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="AIO")]
+        [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="AIO")]
         AIO=8
     }
 

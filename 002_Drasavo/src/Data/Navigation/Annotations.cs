@@ -4,6 +4,7 @@ using System.Collections;
 using System.Linq;
 using System.Linq.Expressions;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 
 namespace Drasavo.Data.Navigation
 {

@@ -1,5 +1,6 @@
 using Drasavo.Data;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 
 namespace Drasavo.Data.Navigation
 {

@@ -1,4 +1,5 @@
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 
 namespace Drasavo.Data.Navigation
 {

@@ -3,6 +3,7 @@ using Drasavo.IO.Spatial;
 using Drasavo.MathHelpers;
 using Drasavo.Logging;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 using Drasavo.Data.ENC;
 
 namespace Drasavo.Data.Navigation

@@ -4,6 +4,7 @@ using Drasavo.IO.Spatial;
 using Drasavo.MathHelpers;
 using Drasavo.Logging;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 using Drasavo.Data.ENC;
 using Drasavo.Data.IHO;
 

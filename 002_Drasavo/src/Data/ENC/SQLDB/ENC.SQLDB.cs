@@ -4,6 +4,7 @@ using Drasavo.Data.IHO;
 using Drasavo.Data.Media;
 using Drasavo.Data.S57;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 using Drasavo.IO.S57;
 using Drasavo.IO.Spatial;
 using Drasavo.IO.SQLite;

@@ -1,5 +1,6 @@
 using Drasavo.Quamero.WebApi;
 using Drasavo.Data.Utils;
+using Quamero.Data.Utils;
 
 namespace Drasavo.UI.Utils
 {
