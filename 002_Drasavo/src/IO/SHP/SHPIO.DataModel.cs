@@ -21,6 +21,14 @@ namespace Drasavo.IO.SHP
         PolyLineM = 23,
         PolygonM = 25,
         MultipointM = 28,
-        MulitPatch = 31
+        MulitPatch = 31,
+
+        /// <summary>
+        /// Other names callers use: Arc is the older name of PolyLine; the others differ in case.
+        /// </summary>
+        Arc = PolyLine,
+        Polyline = PolyLine,
+        polygon = Polygon,
+        Multipoint = MultiPoint
     }
 }
