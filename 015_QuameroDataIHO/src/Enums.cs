@@ -294,6 +294,12 @@ namespace Quamero.Data.IHO {
         CoverageAvailable = 1,
         [EnumDisplayString(DisplayString = "No coverage available")]
         NoCoverageAvailable = 2,
+
+        // --- other names the parts use
+        [EnumDisplayString(DisplayString = "Unset")]
+        Undefined = Unset,
+        [EnumDisplayString(DisplayString = "No coverage available")]
+        NoCoverage = NoCoverageAvailable,
     }
 
     public enum CATCRN {

@@ -33,6 +33,14 @@ namespace Quamero.Data.IHO
         /// 4)	Provides for the comprehensive detailing of the source of data.
         /// 5)	The intent of these changes is to improve the efficiency of the data maintenance process and make the maintenance instructions more specific.
         /// </summary>
-        CM93_10 = 10
+        CM93_10 = 10,
+
+        // --- other names the parts use
+        L0 = ASCII,
+        L1 = ISO8859,
+        L2 = UCS2,
+        Lex0 = ASCII,
+        Lex1 = ISO8859,
+        Lex10 = CM93_10
     }
 }

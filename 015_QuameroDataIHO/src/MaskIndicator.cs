@@ -18,6 +18,12 @@ namespace Quamero.Data.IHO
         /// <summary>
         /// Null value enumeration
         /// </summary>
-        Null = 255
+        Null = 255,
+
+        // --- other names the parts use
+        Masked = Mask,
+        NotMasked = Show,
+        NoMask = Show,
+        NotApplicable = Null
     }
 }

@@ -77,5 +77,27 @@ namespace Quamero.Data.IHO
         /// Vector Face (polygon).
         /// </summary>
         VectorFace = 140,
+
+        // --- the S-57 two-letter record names (RCNM) and other names the parts use for the same codes
+        DS = DataSetGeneralInformation,
+        DP = DataSetGeographicReference,
+        DH = DataSetHistory,
+        DA = DataSetAccuracy,
+        CD = CatalogueDirectory,
+        CR = CatalogueCrossReference,
+        ID = DataDictionaryDefinition,
+        IO = DataDictionaryDomain,
+        IS = DataDictionarySchema,
+        FE = Feature,
+        VI = VectorIsolatedNode,
+        VC = VectorConnectedNode,
+        VE = VectorEdge,
+        VF = VectorFace,
+        FE_Feature = Feature,
+        IsolatedNode = VectorIsolatedNode,
+        ConnectedNode = VectorConnectedNode,
+        // CM93 arcs are edges; CM93 node and 3-D records start as isolated nodes.
+        Vector = VectorEdge,
+        Pointers = VectorIsolatedNode,
     }
 }

@@ -11,6 +11,14 @@ namespace Quamero.Data.IHO
         LeftFace = 3,
         RightFace = 4,
         ContainingFace = 5,
-        Null = 255
+        Null = 255,
+
+        // --- other names the parts use for the two ends of an edge
+        BeginningNodeOfArc = BeginningNode,
+        EndNodeOfArc = EndNode,
+        First = BeginningNode,
+        Last = EndNode,
+        From = BeginningNode,
+        To = EndNode
     }
 }

@@ -9,6 +9,10 @@ namespace Quamero.Data.IHO
         NoChange = 0,
         Insert = 1,
         Delete = 2,
-        Modify = 3
+        Modify = 3,
+
+        // --- other names the parts use
+        NoChanges = NoChange,
+        INSERT = Insert
     }
 }

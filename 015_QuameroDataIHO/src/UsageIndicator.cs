@@ -10,6 +10,11 @@ namespace Quamero.Data.IHO
         Exterior = 1,
         Interior = 2,
         ExteriorBoundary = 3,
-        Null = 255
+        Null = 255,
+
+        // --- other names the parts use: a link of a point or line feature has no usage (null)
+        NotApplicable = Null,
+        Geo = Null,
+        Geographic = Null
     }
 }

@@ -280,7 +280,7 @@ namespace Quamero.Data.IHO.Tools
 		/// <summary>
 		/// Lookup is exact and case-sensitive; a null input throws ArgumentNullException.
 		/// </summary>
-		public static bool TryParse(string input, out IHOAttribute value)
+		public static bool TryParse(string input, ref IHOAttribute value)
 		{
 			return fromStringMap.TryGetValue(input, out value);
 		}
@@ -290,7 +290,7 @@ namespace Quamero.Data.IHO.Tools
 		/// </summary>
 		/// <param name="attribute"></param>
 		/// <returns></returns>
-		public static Type MetaType(IHOAttribute attribute)
+		public static Type MetaType(this IHOAttribute attribute)
 		{
 			// Attributes absent from the table are treated as plain strings rather than an error.
 			if (!types.TryGetValue(attribute, out var result))
