@@ -99,10 +99,10 @@ namespace Drasavo.Web.Client
         /// <summary>
         /// Reads the agent metadata held for the given id.
         /// </summary>
-        Quamero.CreditService.Datamodel.AgentMeta GetAgentMeta(string id);
+        global::Quamero.CreditService.Datamodel.AgentMeta GetAgentMeta(string id);
         /// <summary>
         /// Returns the metadata as stored after the update.
         /// </summary>
-        Quamero.CreditService.Datamodel.AgentMeta UpdateAgentMeta(Quamero.CreditService.Datamodel.AgentMeta metadata);
+        global::Quamero.CreditService.Datamodel.AgentMeta UpdateAgentMeta(global::Quamero.CreditService.Datamodel.AgentMeta metadata);
     }
 }

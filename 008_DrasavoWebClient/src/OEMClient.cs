@@ -519,7 +519,7 @@ namespace Drasavo.Web.Client
             return null;
         }
 
-        public async Task<HttpResponseMessage> PostAgentMeta(Quamero.CreditService.Datamodel.AgentMeta metadata)
+        public async Task<HttpResponseMessage> PostAgentMeta(global::Quamero.CreditService.Datamodel.AgentMeta metadata)
         {
             try
             {

@@ -88,17 +88,17 @@ namespace Drasavo.IO.NMEA.AlarmHandling
         #region Security relevant
         public virtual IAlert SetAlarm(AlertType alertType)
         {
-            return SetAlert(alertType, Quamero.Data.IHO.AlertPriority.Alarm);
+            return SetAlert(alertType, global::Quamero.Data.IHO.AlertPriority.Alarm);
         }
 
         public virtual IAlert SetWarning(AlertType alertType)
         {
-            return SetAlert(alertType, Quamero.Data.IHO.AlertPriority.Warning);
+            return SetAlert(alertType, global::Quamero.Data.IHO.AlertPriority.Warning);
         }
 
         public virtual IAlert SetCaution(AlertType alertType)
         {
-            return SetAlert(alertType, Quamero.Data.IHO.AlertPriority.Caution);
+            return SetAlert(alertType, global::Quamero.Data.IHO.AlertPriority.Caution);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
         /// Key is the alert type name alone, so there is one such alert per handler regardless of
         /// object.
         /// </summary>
-        public IAlert SetAlert(AlertType alertType, Quamero.Data.IHO.AlertPriority priority)
+        public IAlert SetAlert(AlertType alertType, global::Quamero.Data.IHO.AlertPriority priority)
         {
             Alert alert = null;
             try
@@ -211,12 +211,12 @@ namespace Drasavo.IO.NMEA.AlarmHandling
         /// Throws InvalidCastException if the IAlert is not an Alert; a null argument or an
         /// unchanged priority does nothing.
         /// </summary>
-        public void ChangeAlertPriority(IAlert iAlert, Quamero.Data.IHO.AlertPriority priority)
+        public void ChangeAlertPriority(IAlert iAlert, global::Quamero.Data.IHO.AlertPriority priority)
         {
             Alert alert = (Alert)iAlert;
             if (alert != null && alert.Priority != priority)
             {
-                Quamero.Data.IHO.AlertPriority oldPriority = alert.Priority;
+                global::Quamero.Data.IHO.AlertPriority oldPriority = alert.Priority;
                 alert.Priority = priority;
                 if (Monitor != null)
                 {
@@ -336,7 +336,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
             bool bReturn = false;
             try
             {
-                if (alert.Priority == Quamero.Data.IHO.AlertPriority.Caution || alert.Priority == Quamero.Data.IHO.AlertPriority.None)
+                if (alert.Priority == global::Quamero.Data.IHO.AlertPriority.Caution || alert.Priority == global::Quamero.Data.IHO.AlertPriority.None)
                     bReturn = alert.Status == AlertStatus.Rectified;
                 else if (alertType == AlertType.TargetLost)
                     bReturn = true;
@@ -351,20 +351,20 @@ namespace Drasavo.IO.NMEA.AlarmHandling
 
         public virtual IAlert SetAlarm(AlertType alertType, string objectID, string message = null, bool isCategoryA = false)
         {
-            return SetAlert(alertType, Quamero.Data.IHO.AlertPriority.Alarm, objectID, message, isCatigeoryA: isCategoryA);
+            return SetAlert(alertType, global::Quamero.Data.IHO.AlertPriority.Alarm, objectID, message, isCatigeoryA: isCategoryA);
         }
 
         public virtual IAlert SetWarning(AlertType alertType, string objectID, string message = null)
         {
-            return SetAlert(alertType, Quamero.Data.IHO.AlertPriority.Warning, objectID, message, isCatigeoryA: false);
+            return SetAlert(alertType, global::Quamero.Data.IHO.AlertPriority.Warning, objectID, message, isCatigeoryA: false);
         }
 
         public virtual IAlert SetCaution(AlertType alertType, string objectID, string message = null)
         {
-            return SetAlert(alertType, Quamero.Data.IHO.AlertPriority.Caution, objectID, message, isCatigeoryA: false);
+            return SetAlert(alertType, global::Quamero.Data.IHO.AlertPriority.Caution, objectID, message, isCatigeoryA: false);
         }
 
-        private IAlert SetAlert(AlertType alertType, Quamero.Data.IHO.AlertPriority priority, string objectID, string message = null, bool isCatigeoryA = false)
+        private IAlert SetAlert(AlertType alertType, global::Quamero.Data.IHO.AlertPriority priority, string objectID, string message = null, bool isCatigeoryA = false)
         {
             // Key combines type and object, e.g. type TargetLost with object "42" gives
             // "TargetLost: 42", so each object keeps its own alert.

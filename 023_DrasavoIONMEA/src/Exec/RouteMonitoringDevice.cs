@@ -175,7 +175,7 @@ namespace Drasavo.IO.NMEA.Exec
             var result = AlertPriority.Low;
             switch (f.GeometricPrimitive)
             {
-                case Quamero.Data.IHO.GeometricPrimitive.GM_Surface:
+                case global::Quamero.Data.IHO.GeometricPrimitive.GM_Surface:
                     if (ENCValidator.DangerAreas.Contains(f.GeoObjectLabel))
                         result = AlertPriority.Alarm;
                     else
@@ -187,11 +187,11 @@ namespace Drasavo.IO.NMEA.Exec
                             result = AlertPriority.Low;
                     }
                     break;
-                case Quamero.Data.IHO.GeometricPrimitive.GM_Curve:
+                case global::Quamero.Data.IHO.GeometricPrimitive.GM_Curve:
                     if (ENCValidator.DangerLines.Contains(f.GeoObjectLabel))
                         result = AlertPriority.Alarm;
                     break;
-                case Quamero.Data.IHO.GeometricPrimitive.GM_Point:
+                case global::Quamero.Data.IHO.GeometricPrimitive.GM_Point:
                     if (ENCValidator.DangerPoints.Contains(f.GeoObjectLabel))
                         result = AlertPriority.Alarm;
                     break;
@@ -649,7 +649,7 @@ namespace Drasavo.IO.NMEA.Exec
             var result = AlertType.CrossingNavigationHazard;
             switch (f.GeometricPrimitive)
             {
-                case Quamero.Data.IHO.GeometricPrimitive.GM_Surface:
+                case global::Quamero.Data.IHO.GeometricPrimitive.GM_Surface:
                     if (ENCValidator.DangerAreas.Contains(f.GeoObjectLabel))
                         result = AlertType.UnderKeel;
                     else
@@ -658,11 +658,11 @@ namespace Drasavo.IO.NMEA.Exec
                     else
                         result = AlertType.CrossingNavigationHazard;
                     break;
-                case Quamero.Data.IHO.GeometricPrimitive.GM_Curve:
+                case global::Quamero.Data.IHO.GeometricPrimitive.GM_Curve:
                     if (ENCValidator.DangerLines.Contains(f.GeoObjectLabel))
                         result = AlertType.UnderKeel;
                     break;
-                case Quamero.Data.IHO.GeometricPrimitive.GM_Point:
+                case global::Quamero.Data.IHO.GeometricPrimitive.GM_Point:
                     if (ENCValidator.DangerPoints.Contains(f.GeoObjectLabel))
                         result = AlertType.UnderKeel;
                     break;

@@ -1008,7 +1008,7 @@ namespace Drasavo.IO.NMEA.Instruments
             this.ShutDownGPS();
             this.GPSReceiver = new GPSReceiver(1, "GNSS", this.RouterConfig.GNSSSignalTimeout, this.RouterConfig.GNSSIgnoreList, IsWecdisEnabled);
             // The configured priority value is cast directly to the alert priority enum.
-            this.GPSReceiver.AlertPriority = (Quamero.Data.IHO.AlertPriority)this.RouterConfig.GNSSAlarmPriority;
+            this.GPSReceiver.AlertPriority = (global::Quamero.Data.IHO.AlertPriority)this.RouterConfig.GNSSAlarmPriority;
             if (OnGPSEnabled != null) OnGPSEnabled();
         }
 
@@ -1016,7 +1016,7 @@ namespace Drasavo.IO.NMEA.Instruments
         {
             this.ShutDownGPS2();
             GPSReceiver2 = new GPSReceiver(2, "GNSS 2", this.RouterConfig.GNSS2SignalTimeout, this.RouterConfig.GNSS2IgnoreList, IsWecdisEnabled);
-            GPSReceiver2.AlertPriority = (Quamero.Data.IHO.AlertPriority)this.RouterConfig.GNSS2AlarmPriority;
+            GPSReceiver2.AlertPriority = (global::Quamero.Data.IHO.AlertPriority)this.RouterConfig.GNSS2AlarmPriority;
             if (OnGPS2Enabled != null) OnGPS2Enabled();
         }
 

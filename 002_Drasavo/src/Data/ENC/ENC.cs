@@ -240,7 +240,7 @@ namespace Drasavo.Data.ENC
     /// Gets the hits for one cell as pairs of points per feature, together with the route point
     /// where the leg starts.
     /// </summary>
-    public delegate void OnWriteResults(Quamero.Data.IHO.Model.IDataSetDiscovery cell, Dictionary<Quamero.Data.IHO.Model.ICellFeature, HashSet<Drasavo.Data.Query.PointPair>> results, Drasavo.Data.Navigation.RoutePoint startOfLeg);
+    public delegate void OnWriteResults(global::Quamero.Data.IHO.Model.IDataSetDiscovery cell, Dictionary<global::Quamero.Data.IHO.Model.ICellFeature, HashSet<Drasavo.Data.Query.PointPair>> results, Drasavo.Data.Navigation.RoutePoint startOfLeg);
 
     /// <summary>
     /// Number 7 is skipped, so AIO is 8. Casting the stored int UsageBand to this enum can yield an

@@ -96,8 +96,8 @@ namespace Drasavo.Data.ENC
         public Feature CreateForMoving(Feature original)
         {
             ushort primitive = (ushort)(cSubdivision + (ushort)original.GeometricPrimitive);
-            var keyObject = new Quamero.Data.IHO.Data.ObjectID(cUpdatingAgency, NextObjectID(), primitive);
-            var keyRecord = new Quamero.Data.IHO.Data.FeatureRecordID(original.RecordIdentifier);
+            var keyObject = new global::Quamero.Data.IHO.Data.ObjectID(cUpdatingAgency, NextObjectID(), primitive);
+            var keyRecord = new global::Quamero.Data.IHO.Data.FeatureRecordID(original.RecordIdentifier);
             var copy = original.Clone(keyObject, keyRecord);
 
             copy.IsLocatedBy.Clear();
@@ -113,8 +113,8 @@ namespace Drasavo.Data.ENC
         public Feature CreateForModification(Feature original)
         {
             ushort primitive = (ushort)(cSubdivision + (ushort)original.GeometricPrimitive);
-            var keyObject = new Quamero.Data.IHO.Data.ObjectID(cUpdatingAgency, NextObjectID(), primitive);
-            var keyRecord = new Quamero.Data.IHO.Data.FeatureRecordID(original.RecordIdentifier);
+            var keyObject = new global::Quamero.Data.IHO.Data.ObjectID(cUpdatingAgency, NextObjectID(), primitive);
+            var keyRecord = new global::Quamero.Data.IHO.Data.FeatureRecordID(original.RecordIdentifier);
             var copy = original.Clone(keyObject, keyRecord);
 
             AddFeature(copy);
@@ -480,12 +480,12 @@ namespace Drasavo.Data.ENC
             record.ObjectIdentifierField = keyObject;
 
             // Attributes
-            var attributes = new List<Quamero.Data.IHO.Data.IHOAttrValue>();
-            var nationals = new List<Quamero.Data.IHO.Data.IHOAttrValue>();
+            var attributes = new List<global::Quamero.Data.IHO.Data.IHOAttrValue>();
+            var nationals = new List<global::Quamero.Data.IHO.Data.IHOAttrValue>();
 
             foreach (var attrKey in feature.AttributeKeys)
             {
-                var avp = new Quamero.Data.IHO.Data.IHOAttrValue((int)attrKey, feature.GetStringAttribute(attrKey));
+                var avp = new global::Quamero.Data.IHO.Data.IHOAttrValue((int)attrKey, feature.GetStringAttribute(attrKey));
                 if (feature.IsNationalAttribute(attrKey))
                     nationals.Add(avp);
                 else
@@ -506,11 +506,11 @@ namespace Drasavo.Data.ENC
             // Count equals the number of spatial links, one pointer is written per link.
             record.SpatialPointerControlField.Count = feature.IsLocatedBy.Count;
 
-            var spatialPointers = new List<Quamero.Data.IHO.Data.SpatialPointer>();
+            var spatialPointers = new List<global::Quamero.Data.IHO.Data.SpatialPointer>();
 
             foreach (var spatialLink in feature.IsLocatedBy)
             {
-                var spointer = new Quamero.Data.IHO.Data.SpatialPointer(spatialLink.spatial.Identifier,
+                var spointer = new global::Quamero.Data.IHO.Data.SpatialPointer(spatialLink.spatial.Identifier,
                     spatialLink.isForward ? Orientation.Forward : Orientation.Reverse,
                     spatialLink.usage,
                     spatialLink.isMasked ? MaskIndicator.Masked : MaskIndicator.NotMasked);
@@ -539,7 +539,7 @@ namespace Drasavo.Data.ENC
 
             if (spatial is Edge)
             {
-                var vectorPointers = new List<Quamero.Data.IHO.Data.VectorPointer>();
+                var vectorPointers = new List<global::Quamero.Data.IHO.Data.VectorPointer>();
                 var edge = (Edge)spatial;
 
                 if (edge.StartNode != null)
@@ -547,7 +547,7 @@ namespace Drasavo.Data.ENC
                     // The pointer count grows only for nodes that are present, so an edge with no
                     // nodes gets a count of zero.
                     record.VectorPointerControlField.Count++;
-                    vectorPointers.Add(new Quamero.Data.IHO.Data.VectorPointer(
+                    vectorPointers.Add(new global::Quamero.Data.IHO.Data.VectorPointer(
                         edge.StartNode.Identifier,
                         TopologyIndicator.BeginningNodeOfArc,
                         Orientation.NotApplicable,
@@ -558,7 +558,7 @@ namespace Drasavo.Data.ENC
                 if (edge.EndNode != null)
                 {
                     record.VectorPointerControlField.Count++;
-                    vectorPointers.Add(new Quamero.Data.IHO.Data.VectorPointer(
+                    vectorPointers.Add(new global::Quamero.Data.IHO.Data.VectorPointer(
                         edge.EndNode.Identifier,
                         TopologyIndicator.EndNodeOfArc,
                         Orientation.NotApplicable,

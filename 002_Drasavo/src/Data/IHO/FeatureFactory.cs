@@ -76,8 +76,8 @@ namespace Drasavo.Data.IHO {
             foreach (var spatialPointer in record.SpatialPointers) {
                 // A spatial pointer whose name is not in the dictionary is skipped without error.
                 if (spatials.TryGetValue(spatialPointer.Name, out var spatial)) {
-                    var orientation = spatialPointer.Orientation == Quamero.Data.IHO.Orientation.REVERSE;
-                    var maskIndicator = spatialPointer.MaskIndicator == Quamero.Data.IHO.MaskIndicator.MASK;
+                    var orientation = spatialPointer.Orientation == global::Quamero.Data.IHO.Orientation.REVERSE;
+                    var maskIndicator = spatialPointer.MaskIndicator == global::Quamero.Data.IHO.MaskIndicator.MASK;
                     feature.AddSpatialReference(spatial, orientation, maskIndicator, spatialPointer.UsageIndicator);
                 }
             }

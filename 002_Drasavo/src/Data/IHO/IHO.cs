@@ -20,7 +20,7 @@ namespace Drasavo.Data.IHO
     /// <summary>
     /// Adds an unsigned 64-bit identifier on top of the base cell feature.
     /// </summary>
-    public interface IFeature : Quamero.Data.IHO.Model.ICellFeature 
+    public interface IFeature : global::Quamero.Data.IHO.Model.ICellFeature 
     {
         ulong Identifier { get; }
     }

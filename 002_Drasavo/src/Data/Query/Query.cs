@@ -132,7 +132,7 @@ namespace Drasavo.Data.Query {
         /// </summary>
         public bool AcceptEdgePoints { get; set; }
 
-        public HashSet<PointPair> ResultsForFeature(Quamero.Data.IHO.Model.ICellFeature cf) {
+        public HashSet<PointPair> ResultsForFeature(global::Quamero.Data.IHO.Model.ICellFeature cf) {
             HashSet<PointPair> pts = null;
             if (cf is IFeature f) {
                 this.featureResults.TryGetValue(f.Identifier, out pts);
@@ -285,7 +285,7 @@ namespace Drasavo.Data.Query {
                         continue;
                     }
                     switch (testFeature.GeometricPrimitive) {
-                        case Quamero.Data.IHO.GeometricPrimitive.Area:
+                        case global::Quamero.Data.IHO.GeometricPrimitive.Area:
                             Shape outer = this.ProjectedShape(testFeature);
                             PolygonTester polygon = new PolygonTester(outer.AllParts(), outer.Bounds, false, Query.cCoincidence) {
                                 DetectOnly = DetectOnly,
@@ -296,7 +296,7 @@ namespace Drasavo.Data.Query {
                                 queryResults.Add(testFeature);
                             }
                             break;
-                        case Quamero.Data.IHO.GeometricPrimitive.Line:
+                        case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                             foreach (SpatialLink outerLink in testFeature.IsLocatedBy) {
                                 Shape shape = this.ProjectedShape(outerLink);
                                 if (shape != null) {
@@ -312,7 +312,7 @@ namespace Drasavo.Data.Query {
                                 }
                             }
                             break;
-                        case Quamero.Data.IHO.GeometricPrimitive.Point:
+                        case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                             Shape outerShape = this.ProjectedShape(testFeature);
                             if (outerShape.Type == ShapeType.MultiPoint) {
                                 foreach (GPoint p in outerShape.Points) {
@@ -383,7 +383,7 @@ namespace Drasavo.Data.Query {
                         continue;
                     }
                     switch (testFeature.GeometricPrimitive) {
-                        case Quamero.Data.IHO.GeometricPrimitive.Area:
+                        case global::Quamero.Data.IHO.GeometricPrimitive.Area:
                             Shape outer = this.ProjectedShape(testFeature);
                             PolygonTester polygon = new PolygonTester(outer.AllParts(), outer.Bounds, false, linearDistance) {
                                 DetectOnly = DetectOnly,
@@ -393,7 +393,7 @@ namespace Drasavo.Data.Query {
                                 queryResults.Add(testFeature);
                             }
                             break;
-                        case Quamero.Data.IHO.GeometricPrimitive.Line:
+                        case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                             foreach (SpatialLink outerLink in testFeature.IsLocatedBy) {
                                 Shape shape = this.ProjectedShape(outerLink);
                                 if (shape != null) {
@@ -409,7 +409,7 @@ namespace Drasavo.Data.Query {
                                 }
                             }
                             break;
-                        case Quamero.Data.IHO.GeometricPrimitive.Point:
+                        case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                             Shape outerShape = this.ProjectedShape(testFeature);
                             if (outerShape.Type == ShapeType.MultiPoint) {
                                 foreach (GPoint p in outerShape.Points) {
@@ -465,13 +465,13 @@ namespace Drasavo.Data.Query {
             PolygonTester test = new PolygonTester(polygon, myBounds, false, Query.cCoincidence);
             foreach (Feature f in this.FeaturesInBounds(bounds)) {
                 switch (f.GeometricPrimitive) {
-                    case Quamero.Data.IHO.GeometricPrimitive.Area:
+                    case global::Quamero.Data.IHO.GeometricPrimitive.Area:
                         Shape extShape = this.ProjectedShape(f);
                         if (test.PolygonIntersects(extShape.Part(0), extShape.Bounds)) {
                             cross.Add(f);
                         }
                         break;
-                    case Quamero.Data.IHO.GeometricPrimitive.Line:
+                    case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                         foreach (SpatialLink link in f.IsLocatedBy) {
                             Shape shape = this.ProjectedShape(link);
                             if (shape != null) {
@@ -482,7 +482,7 @@ namespace Drasavo.Data.Query {
                             }
                         }
                         break;
-                    case Quamero.Data.IHO.GeometricPrimitive.Point:
+                    case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                         Shape s = this.ProjectedShape(f);
                         if (s.Type == ShapeType.MultiPoint) {
                             foreach (GPoint p in s.Points) {
@@ -605,7 +605,7 @@ namespace Drasavo.Data.Query {
                             continue;
                         }
                         switch (testFeature.GeometricPrimitive) {
-                            case Quamero.Data.IHO.GeometricPrimitive.Area:
+                            case global::Quamero.Data.IHO.GeometricPrimitive.Area:
                                 Shape outer = this.ProjectedShape(testFeature);
                                 PolygonTester polygon = new PolygonTester(outer.AllParts(), outer.Bounds, false, Query.cCoincidence) {
                                     DetectOnly = DetectOnly,
@@ -637,7 +637,7 @@ namespace Drasavo.Data.Query {
                                     }
                                 }
                                 break;
-                            case Quamero.Data.IHO.GeometricPrimitive.Line:
+                            case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                                 bool colliding = false;
                                 foreach (SpatialLink outerLink in testFeature.IsLocatedBy) {
                                     Shape shape = this.ProjectedShape(outerLink);
@@ -659,7 +659,7 @@ namespace Drasavo.Data.Query {
                                     tester.NearestPoints.Clear();
                                 }
                                 break;
-                            case Quamero.Data.IHO.GeometricPrimitive.Point:
+                            case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                                 Shape inner = this.ProjectedShape(testFeature);
                                 bool thecrew = false;
                                 if (inner.Type == ShapeType.MultiPoint) {
@@ -735,7 +735,7 @@ namespace Drasavo.Data.Query {
                                     continue;
                                 }
                                 switch (testFeature.GeometricPrimitive) {
-                                    case Quamero.Data.IHO.GeometricPrimitive.Area:
+                                    case global::Quamero.Data.IHO.GeometricPrimitive.Area:
                                         Shape outer = query.ProjectedShape(testFeature);
                                         PolygonTester polygon = new PolygonTester(outer.PartPoints(0), outer.Bounds, false, linearProximity) {
                                             DetectOnly = query.DetectOnly,
@@ -760,7 +760,7 @@ namespace Drasavo.Data.Query {
                                             tester.NearestPoints.Clear();
                                         }
                                         break;
-                                    case Quamero.Data.IHO.GeometricPrimitive.Line:
+                                    case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                                         bool colliding = false;
                                         foreach (SpatialLink outerLink in testFeature.IsLocatedBy) {
                                             // Only links whose spatial is an Edge are measured for
@@ -783,7 +783,7 @@ namespace Drasavo.Data.Query {
                                             tester.NearestPoints.Clear();
                                         }
                                         break;
-                                    case Quamero.Data.IHO.GeometricPrimitive.Point:
+                                    case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                                         Shape inner = query.ProjectedShape(testFeature);
                                         bool thecrew = false;
                                         if (inner.Type == ShapeType.MultiPoint) {
@@ -888,11 +888,11 @@ namespace Drasavo.Data.Query {
         /// </summary>
         internal bool IntersectsProjectedBounds(Feature testFeature, GBounds bounds) {
             switch (testFeature.GeometricPrimitive) {
-                case Quamero.Data.IHO.GeometricPrimitive.Area:
-                case Quamero.Data.IHO.GeometricPrimitive.Point:
+                case global::Quamero.Data.IHO.GeometricPrimitive.Area:
+                case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                     Shape shape = this.ProjectedShape(testFeature);
                     return bounds.Intersects(shape.Bounds);
-                case Quamero.Data.IHO.GeometricPrimitive.Line:
+                case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                     foreach (SpatialLink linkRec in testFeature.IsLocatedBy) {
                         Shape lineShape = this.ProjectedShape(linkRec);
                         if (lineShape != null) {
@@ -973,8 +973,8 @@ namespace Drasavo.Data.Query {
                         }
                         if (this.PreFilter(testFeature) && PostFilter(testFeature)) {
                             switch (testFeature.GeometricPrimitive) {
-                                case Quamero.Data.IHO.GeometricPrimitive.Point:
-                                case Quamero.Data.IHO.GeometricPrimitive.Line:
+                                case global::Quamero.Data.IHO.GeometricPrimitive.Point:
+                                case global::Quamero.Data.IHO.GeometricPrimitive.Line:
                                     // Points and lines count as touching only on the link's own
                                     // spatial, while areas count on any connected spatial; these
                                     // are the same while GetConnected returns just that spatial.
@@ -983,7 +983,7 @@ namespace Drasavo.Data.Query {
                                         touching.Add(testFeature);
                                     }
                                     break;
-                                case Quamero.Data.IHO.GeometricPrimitive.Area:
+                                case global::Quamero.Data.IHO.GeometricPrimitive.Area:
                                     skips.Add(testFeature);
                                     touching.Add(testFeature);
                                     break;

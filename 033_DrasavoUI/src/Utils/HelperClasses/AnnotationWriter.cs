@@ -330,9 +330,9 @@ namespace Drasavo.UI.Utils.HelperClasses
     /// Adds one warning annotation per point of every placemark in the folder, all sharing the
     /// folder's name and description.
     /// </summary>
-    public void AddAnnotation ( Quamero.GlobeViewer.GlobeView.Folder folder, int sortIndex = 0 )
+    public void AddAnnotation ( global::Quamero.GlobeViewer.GlobeView.Folder folder, int sortIndex = 0 )
     {
-      foreach ( Quamero.GlobeViewer.GlobeView.PlaceMark placemark in folder.PlaceMarkDictionary.Values )
+      foreach ( global::Quamero.GlobeViewer.GlobeView.PlaceMark placemark in folder.PlaceMarkDictionary.Values )
       {
         if ( placemark.Points != null )
         {
@@ -356,7 +356,7 @@ namespace Drasavo.UI.Utils.HelperClasses
       }
     }
 
-    public void AddAnnotation ( Quamero.GlobeViewer.GlobeView.PlaceMark placemark, int sortIndex = 0 )
+    public void AddAnnotation ( global::Quamero.GlobeViewer.GlobeView.PlaceMark placemark, int sortIndex = 0 )
     {
       if ( placemark.Points != null )
       {

@@ -946,7 +946,7 @@ namespace Drasavo.UI.Utils.Reporting
             return (System.Windows.Documents.FlowDocument)System.Windows.Markup.XamlReader.Parse(HTMLConverter.HtmlToXamlConverter.ConvertHtmlToXaml(stringBuilder.ToString(), true));
         }
 
-        private static string GenerateFeatureReportHTML(Quamero.Data.S101.S101Feature feature)
+        private static string GenerateFeatureReportHTML(global::Quamero.Data.S101.S101Feature feature)
         {
             string reportString = string.Empty;
 
@@ -976,7 +976,7 @@ namespace Drasavo.UI.Utils.Reporting
             return reportString;
         }
 
-        private static void AddAttribute(System.Text.StringBuilder report, Quamero.Data.S101.S101Attribute attrib)
+        private static void AddAttribute(System.Text.StringBuilder report, global::Quamero.Data.S101.S101Attribute attrib)
         {
             if (attrib != null)
             {
@@ -1020,7 +1020,7 @@ namespace Drasavo.UI.Utils.Reporting
 
 			var value = feature.GetStringAttribute(key);
 
-			var formatted = Quamero.Data.IHO.Data.IHOStrings.FormatAttributeString(key, value);
+			var formatted = global::Quamero.Data.IHO.Data.IHOStrings.FormatAttributeString(key, value);
 			if (formatted == null)
 			{
 				formatted = "<not defined>";
@@ -1082,7 +1082,7 @@ namespace Drasavo.UI.Utils.Reporting
 					else
 					{
 						var value = feature.GetStringAttribute(key);
-						var formatted = Quamero.Data.IHO.Data.IHOStrings.FormatAttributeString(key, value);
+						var formatted = global::Quamero.Data.IHO.Data.IHOStrings.FormatAttributeString(key, value);
 						if (formatted == null)
 						{
 							formatted = "<not defined>";

@@ -136,7 +136,7 @@ namespace Drasavo.Data.ENC.SQLDB
     /// A catalogued cell. Edition and issue date describe the catalogue entry, while the OnBoard
     /// fields describe what is installed; compare the two to judge whether a cell is up to date.
     /// </summary>
-    public interface IS57ENC : Quamero.Data.IHO.Model.IDataSetDiscovery
+    public interface IS57ENC : global::Quamero.Data.IHO.Model.IDataSetDiscovery
     {
         IENCProduct Product
         {

@@ -30,7 +30,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             {
                 // Only reached when the Feature cast failed, so a Feature is never handled as S101
                 // as well.
-                Quamero.Data.S101.S101Feature s101feature = f as Quamero.Data.S101.S101Feature;
+                global::Quamero.Data.S101.S101Feature s101feature = f as global::Quamero.Data.S101.S101Feature;
                 if (s101feature != null)
                 {
                     this.GeometricPrimitive = enumconv.Convert(s101feature.GeometricPrimitive, typeof(string), null, null).ToString();

@@ -61,7 +61,7 @@ namespace Drasavo.UI.Utils.Adorners
                     // below applies only to the local paint and not to the cached brush.
                     line.BrushCache = line.IsDangerHighlight ? AdornerHelper.BrushProvider(S52Brush.LITRD.ToString(), 0) : paint;
 
-                    var effects = new Quamero.SkiaUI.S101ENCProvider.SKPathEffects((float)line.Thickness);
+                    var effects = new global::Quamero.SkiaUI.S101ENCProvider.SKPathEffects((float)line.Thickness);
 
                     switch (line.LineStyle)
                     {

@@ -77,7 +77,7 @@ namespace Drasavo.UI.Utils.Adorners
     /// </summary>
     public static MonitoringAdorner TheAdorner { get; private set; }
 
-    public MonitoringAdorner(Quamero.SkiaUI.GlobeViewer.GlobePresenter presenter, Drasavo.IO.NMEA.Instruments.InstrumentPanel instrumentPanel) : base(presenter)
+    public MonitoringAdorner(global::Quamero.SkiaUI.GlobeViewer.GlobePresenter presenter, Drasavo.IO.NMEA.Instruments.InstrumentPanel instrumentPanel) : base(presenter)
     {
       globePresenter = presenter;
       instruments = instrumentPanel;
@@ -142,7 +142,7 @@ namespace Drasavo.UI.Utils.Adorners
       }
     }
 
-    public Quamero.SkiaUI.S57ENCProvider.ENCManager ENCManager { get; set; }
+    public global::Quamero.SkiaUI.S57ENCProvider.ENCManager ENCManager { get; set; }
 
     public Drasavo.IO.NMEA.Exec.RouteMonitoringDevice Monitor
     {
@@ -496,7 +496,7 @@ namespace Drasavo.UI.Utils.Adorners
       }
     }
 
-    private void HighlightArea(SKCanvas drawingContext, Quamero.Data.IHO.AlertPriority priority, SKPath geom)
+    private void HighlightArea(SKCanvas drawingContext, global::Quamero.Data.IHO.AlertPriority priority, SKPath geom)
     {
       // The caller's path is disposed here, so it must not be reused after this call.
       using (geom)
@@ -518,9 +518,9 @@ namespace Drasavo.UI.Utils.Adorners
       }
     }
 
-    private void HighlightLine(SKCanvas drawingContext, Quamero.Data.IHO.AlertPriority priority, Drasavo.Data.IHO.Feature feature, HashSet<PointPair> errors, double longOffset)
+    private void HighlightLine(SKCanvas drawingContext, global::Quamero.Data.IHO.AlertPriority priority, Drasavo.Data.IHO.Feature feature, HashSet<PointPair> errors, double longOffset)
     {
-      bool isTssd = feature.GeoObjectLabel == Quamero.Data.IHO.GeoObjectLabel.TSSBND;
+      bool isTssd = feature.GeoObjectLabel == global::Quamero.Data.IHO.GeoObjectLabel.TSSBND;
       foreach (var l in ENCShapeBuilder.BuildLine(feature.IsLocatedBy))
       {
         if (l != null)
@@ -547,7 +547,7 @@ namespace Drasavo.UI.Utils.Adorners
       }
     }
 
-    private void HighlightPoint(SKCanvas drawingContext, Quamero.Data.IHO.AlertPriority priority, Drasavo.Data.IHO.Feature feature, HashSet<PointPair> errors, double longOffset)
+    private void HighlightPoint(SKCanvas drawingContext, global::Quamero.Data.IHO.AlertPriority priority, Drasavo.Data.IHO.Feature feature, HashSet<PointPair> errors, double longOffset)
     {
       // Hazards with this label are not drawn. The shape lookup runs, but its result is discarded.
       if (feature.GeoObjectLabel == GeoObjectLabel.DGIHAZ_)
@@ -604,7 +604,7 @@ namespace Drasavo.UI.Utils.Adorners
       return count;
     }
 
-    private List<Quamero.GlobeViewer.GlobeView.GlobeData.Line> HighlightOutSideOperationalAreaNorth()
+    private List<global::Quamero.GlobeViewer.GlobeView.GlobeData.Line> HighlightOutSideOperationalAreaNorth()
     {
       List<IntPoint> polyline = new List<IntPoint>();
       foreach (var point in globePresenter.GetOutsideOperationalAreaNorth())
@@ -616,7 +616,7 @@ namespace Drasavo.UI.Utils.Adorners
       return this.GetClippedPermiterLines(polyline);
     }
 
-    private List<Quamero.GlobeViewer.GlobeView.GlobeData.Line> HighlightMarinerLines()
+    private List<global::Quamero.GlobeViewer.GlobeView.GlobeData.Line> HighlightMarinerLines()
     {
       List<List<IntPoint>> linesSegments = new List<List<IntPoint>>();
       foreach (var lineData in Monitor.MarinerLinesDetected)
@@ -633,7 +633,7 @@ namespace Drasavo.UI.Utils.Adorners
       return this.GetClippedLines(linesSegments);
     }
 
-    private int PlotHighlightLine(SKCanvas drawingContext, double longOffset, List<Quamero.GlobeViewer.GlobeView.GlobeData.Line> lines)
+    private int PlotHighlightLine(SKCanvas drawingContext, double longOffset, List<global::Quamero.GlobeViewer.GlobeView.GlobeData.Line> lines)
     {
       int count = 0;
       foreach (var line in lines)
@@ -700,7 +700,7 @@ namespace Drasavo.UI.Utils.Adorners
         clipper.Execute(ClipType.ctIntersection, solution);
         foreach (List<IntPoint> pp in solution)
         {
-          Quamero.GlobeViewer.GlobeView.LineBuilder builder = new Quamero.GlobeViewer.GlobeView.LineBuilder();
+          global::Quamero.GlobeViewer.GlobeView.LineBuilder builder = new global::Quamero.GlobeViewer.GlobeView.LineBuilder();
           foreach (IntPoint p in pp)
           {
             Vector2 pPoint = GISView.GetProjectedPoint(new Vector2(p.X, p.Y));
@@ -708,7 +708,7 @@ namespace Drasavo.UI.Utils.Adorners
             GPoint dp = projection.Deproject(gPoint);
             builder.AddPoint(dp.y, dp.x);
           }
-          Quamero.GlobeViewer.GlobeView.GlobeData.Line tpLine = builder.ToPolyline();
+          global::Quamero.GlobeViewer.GlobeView.GlobeData.Line tpLine = builder.ToPolyline();
           outPolys.Add(tpLine.CloneReverse());
         }
       }
@@ -735,7 +735,7 @@ namespace Drasavo.UI.Utils.Adorners
       // Only the top-level nodes of the tree are read, which is valid for open-path results.
       foreach (PolyNode node in solution.Childs)
       {
-        Quamero.GlobeViewer.GlobeView.LineBuilder builder = new Quamero.GlobeViewer.GlobeView.LineBuilder();
+        global::Quamero.GlobeViewer.GlobeView.LineBuilder builder = new global::Quamero.GlobeViewer.GlobeView.LineBuilder();
         foreach (IntPoint p in node.Contour)
         {
           Vector2 pPoint = GISView.GetProjectedPoint(new Vector2(p.X, p.Y));

@@ -25,7 +25,7 @@ namespace Drasavo.UI.Utils.LayerProviders
     {
         protected int minViewScale;
 
-        public AbstractLayerProvider(GlobeViewer globeViewer) :base(globeViewer as Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
+        public AbstractLayerProvider(GlobeViewer globeViewer) :base(globeViewer as global::Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
 
         }
 
@@ -125,7 +125,7 @@ namespace Drasavo.UI.Utils.LayerProviders
         /// <summary>
         /// Every layer created so far, keyed by name, so each name is added to the globe only once.
         /// </summary>
-        protected Dictionary<string, ILayer> Layers = new Dictionary<string, Quamero.GlobeViewer.GlobeView.ILayer>();
+        protected Dictionary<string, ILayer> Layers = new Dictionary<string, global::Quamero.GlobeViewer.GlobeView.ILayer>();
 
         protected Dictionary<string, GlobeObjectPresenter> PresenterDictionary = new Dictionary<string, GlobeObjectPresenter>();
 

@@ -484,7 +484,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                             // symbol can be placed geographically.
                             var geogPt = (GPoint)GISView.GetGeographicPoint(pixelPoint);
                             ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("POSITN02"))
-                                         .RenderToScreen(drawingContext, new Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint(geogPt.y, geogPt.x));
+                                         .RenderToScreen(drawingContext, new global::Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint(geogPt.y, geogPt.x));
 
                             SKTextBlob formattedText;
                             // Two or more lines meeting at one rounded pixel are labelled a fix. A
@@ -634,7 +634,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             if (AdornerHelper.OnGetWayPointPresenter != null)
             {
                 ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("EBLVRM11"))
-                             .RenderToScreen(drawingContext, new Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint((float)geogPt.Latitude, (float)geogPt.Longitude));
+                             .RenderToScreen(drawingContext, new global::Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint((float)geogPt.Latitude, (float)geogPt.Longitude));
                 return;
             }
 
@@ -648,7 +648,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             if (AdornerHelper.OnGetWayPointPresenter != null)
             {
                 ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("EBLVRM11"))
-                             .RenderToScreen(drawingContext, new Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint((float)gPoint.y, (float)gPoint.x));
+                             .RenderToScreen(drawingContext, new global::Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint((float)gPoint.y, (float)gPoint.x));
                 return;
             }
 

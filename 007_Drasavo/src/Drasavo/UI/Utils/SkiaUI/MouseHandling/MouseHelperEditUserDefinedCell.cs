@@ -15,7 +15,7 @@ namespace Drasavo.UI.Utils.SkiaUI.MouseHandling
     /// </summary>
     public class MouseHelperEditUserDefinedCell : AbstractUserDefinedCellEditor
     {
-        public MouseHelperEditUserDefinedCell(GlobePresenter presenter, Quamero.SkiaUI.Utils.Adorners.UserDefinedCellAdorner userDefinedCellAdorner)
+        public MouseHelperEditUserDefinedCell(GlobePresenter presenter, global::Quamero.SkiaUI.Utils.Adorners.UserDefinedCellAdorner userDefinedCellAdorner)
             : base(presenter, userDefinedCellAdorner)
         {
             GlobeViewer.MouseDown += GlobeViewer_MouseDown;
