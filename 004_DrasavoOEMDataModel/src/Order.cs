@@ -8,6 +8,23 @@ using System.Text;
 namespace Drasavo.OEM.DataModel
 {
     /// <summary>
+    /// An order of chart products sent by one system for one vessel.
+    /// </summary>
+    public interface IOrder
+    {
+        string GUID { get; set; }
+        string SystemID { get; set; }
+        string IMONumber { get; set; }
+        string VesselName { get; set; }
+        DateTime Sent { get; set; }
+        DateTime Received { get; set; }
+        List<OrderItem> Items { get; set; }
+        int VoyagePlanID { get; set; }
+        int BasketSize { get; }
+        int ActiveStatus { get; set; }
+    }
+
+    /// <summary>
     /// Basket for one vessel's order. Items are kept unique by ProductID when added through Add.
     /// </summary>
     public class Order : IOrder, INotifyPropertyChanged
@@ -20,7 +37,11 @@ namespace Drasavo.OEM.DataModel
 
         public Order()
         {
+            // LastUpdate defaults to the creation time in UTC.
+            LastUpdate = DateTime.UtcNow;
         }
+
+        public DateTime LastUpdate { get; set; }
 
         public string GUID
         { 
@@ -116,6 +137,17 @@ namespace Drasavo.OEM.DataModel
                 itemList.Add(item);
                 NotifyPropertyChanged("BasketSize");
             }
+        }
+
+        public void Add(string productID, string description, string productType, int qty)
+        {
+            OrderItem item = new OrderItem();
+            item.ProductDescription = description;
+            item.ProductID = productID;
+            item.ProductQuantity = qty;
+            item.ProductType = productType;
+
+            Add(item);
         }
 
         public void Remove(OrderItem item)

@@ -1,5 +1,4 @@
 using Drasavo.Data.ENC.OEMProcesses;
-using Drasavo.Data.OEM.State;
 using System;
 using System.Collections.Generic;
 using System.Linq;
