@@ -57,7 +57,7 @@ namespace Quamero.Data.IHO.Data {
 
                 // A date is only built when year, month and day are all positive, so CCYY or
                 // CCYYMM input leaves start and end at their unset values.
-                if (year > 0 && month > 0 && day > 0) {
+                if (year > 0 && month > 0 && day > 0 || year == -1 && month > 0) {
                     start = MakeDate(year, month, day, true);
                 }
             }
@@ -72,7 +72,7 @@ namespace Quamero.Data.IHO.Data {
                 if (!Parse(endString, out year, out month, out day)) {
                     throw new FormatException(dateFormatError);
                 }
-                if (year > 0 && month > 0 && day > 0) {
+                if (year > 0 && month > 0 && day > 0 || year == -1 && month > 0) {
                     end = MakeDate(year, month, day, false);
                 }
             }
