@@ -1,8 +1,6 @@
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using Drasavo.Data;
-using HN.Common;
-using Drasavo.MathHelpers;
 
 namespace Drasavo.Data.General
 {

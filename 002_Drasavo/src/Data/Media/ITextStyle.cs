@@ -1,8 +1,5 @@
 using Drasavo.Data.Utils;
-using Drasavo.IO.S57;
 using Drasavo.IO.Spatial;
-using Drasavo.Logging;
-using Drasavo.MathHelpers;
 
 namespace Drasavo.Data.Media
 {

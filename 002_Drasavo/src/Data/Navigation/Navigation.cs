@@ -1,7 +1,5 @@
 using System;
 using Drasavo.IO.Spatial;
-using Drasavo.MathHelpers;
-using Drasavo.Logging;
 using Drasavo.Data.Utils;
 using Quamero.Data.Utils;
 using Drasavo.Data.ENC;

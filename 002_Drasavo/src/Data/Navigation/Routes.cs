@@ -3,10 +3,7 @@ using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.IHO;
 using Drasavo.Data.Media;
 using Drasavo.Data.Utils;
-using Drasavo.IO.S52;
 using Drasavo.IO.Spatial;
-using Drasavo.Logging;
-using Drasavo.MathHelpers;
 using System;
 
 namespace Drasavo.Data.Navigation

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Drasavo.IO.Spatial;
-using Drasavo.MathHelpers;
-using Drasavo.Logging;
 using Drasavo.Data.Utils;
 using Quamero.Data.Utils;
 using Drasavo.Data.ENC;

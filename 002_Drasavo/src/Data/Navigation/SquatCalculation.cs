@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Drasavo.IO.Spatial;
-using Drasavo.MathHelpers;
-using Drasavo.Logging;
 using Drasavo.Data.Utils;
 using Drasavo.Data.ENC;
 using Drasavo.Data.S57;

@@ -1,6 +1,4 @@
 using Drasavo.IO.Spatial;
-using Drasavo.MathHelpers;
-using Drasavo.Logging;
 using Drasavo.Data.Utils;
 using Drasavo.Data.ENC;
 

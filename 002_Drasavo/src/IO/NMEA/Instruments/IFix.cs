@@ -1,6 +1,5 @@
 using System;
 
-using Drasavo.Data.Instruments;
 using Drasavo.Data.Navigation;
 using Drasavo.Data;
 
