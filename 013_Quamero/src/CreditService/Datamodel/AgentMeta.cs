@@ -1,4 +1,3 @@
-using Quamero.CreditService.Datamodel.Types;
 using System.Text.Json.Serialization;
 
 namespace Quamero.CreditService.Datamodel

@@ -1,0 +1,6 @@
+namespace Drasavo.ADPSDK.ADSD.Common.Models.Responses
+{
+    public class ActivateResponse : ViewerApiResponse
+    {
+    }
+}
