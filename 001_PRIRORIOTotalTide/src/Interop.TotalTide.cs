@@ -55,7 +55,7 @@ namespace PRIRORIO.TotalTide
 	/// wire ScrollToPosition and OnDataChanged to .NET events.
 	/// </summary>
 	[ComImport, ClassInterface (ClassInterfaceType.None), TypeLibType ((short) 2), System.Runtime.InteropServices.ComSourceInterfaces ("PRIRORIO.TotalTide._IApplication2Events\0\0"), Guid ("C7CE24A7-2344-4761-9ED4-343AAC6CF8D7")] 
-	public class Application2Class : object, PRIRORIO.TotalTide.IApplication2, PRIRORIO.TotalTide.Application2, PRIRORIO.TotalTide._IApplication2Events_Event, PRIRORIO.TotalTide.IAppBase
+	public partial class Application2Class : object, PRIRORIO.TotalTide.IApplication2, PRIRORIO.TotalTide.Application2, PRIRORIO.TotalTide._IApplication2Events_Event, PRIRORIO.TotalTide.IAppBase
 	{
 		/// <summary>
 		/// Each DispId must match the member number in the type library; renumbering or reordering

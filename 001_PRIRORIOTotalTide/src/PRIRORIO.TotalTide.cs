@@ -138,7 +138,7 @@ namespace PRIRORIO.TotalTide
     [ComImport]
     [Guid("86B0E0B6-799E-4195-A0AF-39133CCCE87F")]
     [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
-    public interface IApplication2
+    public interface IApplication2 : IAppBase
     {
         /// <summary>
         /// hWnd is a 32-bit int. This matches the type library signature, and a window handle wider
