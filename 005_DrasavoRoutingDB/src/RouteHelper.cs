@@ -1282,7 +1282,7 @@ namespace Drasavo.RoutingDB {
     /// .zip file holds a bare GZip stream, not a zip archive, matching what LoadInfo decompresses.
     /// If the temp folder is missing, the exception is handled and nothing is written.
     /// </summary>
-    public void SaveInfo()
+    public void SaveInfo(string folder)
     {
       try {
         LandTesterPolygons = LandTesters;
@@ -1290,13 +1290,13 @@ namespace Drasavo.RoutingDB {
         TSSZonesPolygons = TSSZones;
         HighRiskPolygons = HighRiskTesters;
         InternationalWatersPolygons = InternationalWaterTesters;
-        string infoFile = @"c:\temp\RouteHelper.txt";
+        string infoFile = Path.Combine(folder, "RouteHelper.txt");
         if (!(File.Exists(infoFile))) {
           using (StreamWriter writer = File.CreateText(infoFile)) {
             writer.WriteLine(AsString());
           }
 
-          string zipFileName = "c:\\temp\\RouteHelper.zip";
+          string zipFileName = Path.Combine(folder, "RouteHelper.zip");
           using (FileStream originalFileStream = File.Open(infoFile, FileMode.Open))
           using (FileStream compressedFileStream = File.Create(zipFileName))
           using (var compressor = new GZipStream(compressedFileStream, CompressionMode.Compress))
