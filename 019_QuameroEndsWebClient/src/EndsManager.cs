@@ -22,6 +22,7 @@ using Drasavo.Data.Utils;
 using Drasavo.Data.Extentions;
 using Drasavo.Data.General;
 using Quamero.Ends.WebClient.Model;
+using Quamero.Data.DataModel;
 using Drasavo.Data.ENC;
 using Drasavo.Data.Navigation;
 
@@ -37,6 +38,8 @@ namespace Quamero.Ends.WebClient
         public string VesselDataUri = "https://data.vessel-updates.example/vesseldata";
         Drasavo.Data.ENC.SQLDB.IENCSQLDBManager dbManger;
         IFixHandler onfix;      
+        // ENDS keeps the tracked positions this long (013's TrackLog defaults to 180 days).
+        const int TrackTimeToLiveDays = 60;
         public EndsManager(IENCSQLDBManager dbManger)
         {
             this.dbManger = dbManger;
@@ -44,8 +47,6 @@ namespace Quamero.Ends.WebClient
             this.onfix = onfix;
 
             InitialiseTracking();
-
-            Quamero.Ends.WebClient.Model.TrackLog.TimeToLiveDays = 60;
         }
 
         public ENCDownLoadManager CreateQuameroDownloadManager()
@@ -174,9 +175,9 @@ namespace Quamero.Ends.WebClient
                                         cog = (float)vessel.Course;
                                         speed = (float)vessel.Speed;
                                     }
-                                    var tracked = new List<Quamero.Ends.WebClient.Model.TrackLog>();
+                                    var tracked = new List<Quamero.Data.DataModel.TrackLog>();
 
-                                    var log = new Quamero.Ends.WebClient.Model.TrackLog(MachineID, (float)currentFix.GeogPosition.Latitude, (float)currentFix.GeogPosition.Longitude, cog, speed, "Quamero Vessel Tracking");
+                                    var log = new Quamero.Data.DataModel.TrackLog(MachineID, (float)currentFix.GeogPosition.Latitude, (float)currentFix.GeogPosition.Longitude, cog, speed, "Quamero Vessel Tracking", (long)TimeSpan.FromDays(TrackTimeToLiveDays).TotalMinutes);
 
                                     tracked.Add(log);
 
@@ -186,7 +187,7 @@ namespace Quamero.Ends.WebClient
                                     {
                                         foreach (IAISTarget target in InstrumentPanel.TheInstrumentPanel.AISReceiver.AISTracker.DisplayList)
                                         {
-                                            var shiplog = new Quamero.Ends.WebClient.Model.TrackLog()
+                                            var shiplog = new Quamero.Data.DataModel.TrackLog()
                                             {
                                                 Key = target.MMSI.ToString(),
                                                 TimeStamp = target.Fix.TimeStamp,

@@ -6,6 +6,7 @@ using Drasavo.IO.Spatial;
 using Drasavo.RoutingDB;
 using Newtonsoft.Json;
 using Quamero.Ends.WebClient.Model;
+using Quamero.Data.DataModel;
 using Quamero.GFS;
 using Quamero.SkiaUI.Weather.Animations.Common;
 using System;
