@@ -1,0 +1,60 @@
+using Microsoft.Extensions.Logging;
+using Quamero.Core.FileLogger;
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part012
+{
+    public class FileLoggerTests
+    {
+        private static ILoggerFactory Factory(string folder, LogLevel level = LogLevel.Information)
+        {
+            return LoggerFactory.Create(builder => builder.AddFileLogger(o =>
+            {
+                o.Folder = folder;
+                o.FileName = "ecdis.log";
+                o.MaxFileSizeInMB = 1;
+                o.LogLevel = level;
+            }));
+        }
+
+        [Fact]
+        public void Logger_WritesItsLinesToTheFile_FromTheSetLevelUp()
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            using (var factory = Factory(folder, LogLevel.Warning))
+            {
+                var logger = factory.CreateLogger("Route");
+                logger.LogInformation("not written");
+                logger.LogWarning("XTE limit exceeded on leg {Leg}", 3);
+            }
+
+            var text = File.ReadAllText(Path.Combine(folder, "ecdis.log"));
+            Assert.Contains("[Warning] Route: XTE limit exceeded on leg 3", text);
+            Assert.DoesNotContain("not written", text);
+        }
+
+        [Fact]
+        public void Logger_RollsTheFileAtTheSizeLimit_AndKeepsWriting()
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var line = new string('x', 1000);
+            using (var factory = Factory(folder))
+            {
+                var logger = factory.CreateLogger("Track");
+                for (int i = 0; i < 1100; i++)
+                    logger.LogInformation(line);
+                logger.LogInformation("after the roll");
+            }
+
+            var rolled = Directory.GetFiles(folder, "ecdis_*.log");
+            Assert.Single(rolled);
+            Assert.True(new FileInfo(rolled[0]).Length >= 1024 * 1024);
+            var current = File.ReadAllText(Path.Combine(folder, "ecdis.log"));
+            Assert.Contains("after the roll", current);
+            Assert.True(current.Length < 1024 * 1024);
+        }
+    }
+}
