@@ -93,7 +93,7 @@ namespace Drasavo.OEM.DataModel
         WaitForDailyCollection,
         DailyCollectionComplete,
         EMailManagerRefreshed,
-
+        Unknown,
     }
 
     /// <summary>

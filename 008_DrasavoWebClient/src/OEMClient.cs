@@ -9,7 +9,6 @@ using Drasavo.OEM.DataModel;
 using Newtonsoft.Json;
 using Quamero.CreditService.Datamodel;
 using Quamero.Data.DataModel;
-using Quamero.Data.DataModel.Mapping.AirMap;
 using System;
 using System.Collections.Generic;
 using System.IO;
