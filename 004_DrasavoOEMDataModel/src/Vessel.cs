@@ -92,7 +92,7 @@ namespace Drasavo.OEM.DataModel
         WaitForDailyCollection,
         DailyCollectionComplete,
         EMailManagerRefreshed,
-
+        Unknown,
     }
 
     /// <summary>
