@@ -1,11 +1,8 @@
-using DataExProtos;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Drasavo.Data.Components;
 using Drasavo.Data.DownLoad;
 using Drasavo.Data.General;
-using Drasavo.Data.JSON;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Newtonsoft.Json;

@@ -165,7 +165,7 @@ namespace Drasavo.GFS
                         #endregion
                         break;
                     // Experimenting with the resolution of GRIB file (0.25) versus 0.50
-                    case WeatherFile.Global:
+                    case WeatherFile.WorldHighRes:
                         #region Gribs
                         // match this to the file extent to get the right downloade files and currents files
                         if (hiDev)
@@ -209,7 +209,7 @@ namespace Drasavo.GFS
                         AddIfValidFile(fileList, targName);
                         #endregion
                         break;
-                    case WeatherFile.AtlanticSouth:
+                    case WeatherFile.SouthAtlantic:
                         #region Gribs
                         // match this to the file extent to get the right downloade files and currents files
                         if (hiDev)
@@ -245,7 +245,7 @@ namespace Drasavo.GFS
                         AddIfValidFile(fileList, targName);
                         #endregion
                         break;
-                    case WeatherFile.IndianSubcontinent:
+                    case WeatherFile.Indian:
                         #region Gribs
                         // match this to the file extent to get the right downloade files and currents files
                         if (hiDev)
@@ -277,7 +277,7 @@ namespace Drasavo.GFS
                         AddIfValidFile(fileList, targName);
                         #endregion
                         break;
-                    case WeatherFile.PacificSubcontinentEast:
+                    case WeatherFile.EastPacific:
                         #region Gribs
                         // match this to the file extent to get the right downloade files and currents files
                         if (hiDev)
@@ -309,7 +309,7 @@ namespace Drasavo.GFS
                         AddIfValidFile(fileList, targName);
                         #endregion
                         break;
-                    case WeatherFile.PacificSubcontinentWest:
+                    case WeatherFile.WestPacific:
                         #region Gribs
                         // match this to the file extent to get the right downloade files and currents files
                         if (hiDev)
@@ -341,7 +341,7 @@ namespace Drasavo.GFS
                         AddIfValidFile(fileList, targName);
                         #endregion
                         break;
-                    case WeatherFile.EuropenUK:
+                    case WeatherFile.Europe:
                         #region Gribs
                         // match this to the file extent to get the right downloade files and currents files
                         if (hiDev)

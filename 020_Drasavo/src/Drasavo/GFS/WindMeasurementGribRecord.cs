@@ -1,5 +1,6 @@
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
+using Quamero.GFS.SkiaUI;
 using System;
 
 namespace Drasavo.GFS

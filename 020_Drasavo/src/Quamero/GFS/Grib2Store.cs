@@ -2,7 +2,6 @@ using Drasavo.GFS;
 using Drasavo.Data.General;
 using Newtonsoft.Json;
 using Tortedex.GribCS.Grib2;
-using Quamero.Store;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

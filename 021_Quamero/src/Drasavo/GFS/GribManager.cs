@@ -3,6 +3,7 @@ using Drasavo.Data.Navigation;
 using Drasavo.Hycom;
 using Quamero.SkiaUI.GlobeViewer;
 using Tortedex.GribCS;
+using Grib2 = Tortedex.GribCS.Grib2;
 using SkiaSharp;
 using System;
 using System.Collections;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using Drasavo.Data.Navigation;
 using Tortedex.GribCS.Grib2;

@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Numerics;
 using System.Runtime.InteropServices;
 using Drasavo.Data.Navigation;
 using Quamero.GlobeViewer;
-using Quamero.GlobeViewer.Helpers;
+using Quamero.SkiaUI.Utils;
 using SkiaSharp;
 
 namespace Drasavo.GFS;

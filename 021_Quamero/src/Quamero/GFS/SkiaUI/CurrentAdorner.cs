@@ -11,7 +11,6 @@ using Drasavo.Hycom;
 using Drasavo.GFS;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
-using Drasavo.Diagnostics;
 
 namespace Quamero.GFS.SkiaUI
 {

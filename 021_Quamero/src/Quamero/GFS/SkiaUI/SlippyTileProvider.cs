@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.IO;
 using Drasavo.Data.Navigation;
-using Drasavo.Interchange.GFS;
 using Drasavo.IO.Spatial;
 using Drasavo.GFS;
 using SkiaSharp;
