@@ -12,6 +12,11 @@ namespace Drasavo.GFS
             RootFolder = rootFolder;
         }
 
+        /// <summary>
+        /// Scheme and host of the OpenDAP service that GetFile queries.
+        /// </summary>
+        public string BaseAddress { get; set; } = "https://nomads.ncep.noaa.gov";
+
         public string GetFile(string attributeName, double leftLong, double rightLong, double topLat, double bottomLat)
         {
             var time1 = 0;
@@ -26,7 +31,7 @@ namespace Drasavo.GFS
             var dayFilter = GetDayFilter();
             // Always requests the 00z analysis for today's UTC date, so it fails if that run has
             // not yet been published.
-            var url = string.Format("https://nomads.ncep.noaa.gov/dods/gfs_0p25/gfs{0}/gfs_0p25_00z_anl.ascii?{1}[{2}:{3}][{4}:{5}][{6}:{7}]", dayFilter, attributeName, time1, time2, lat1, lat2, long1, long2);
+            var url = string.Format(BaseAddress + "/dods/gfs_0p25/gfs{0}/gfs_0p25_00z_anl.ascii?{1}[{2}:{3}][{4}:{5}][{6}:{7}]", dayFilter, attributeName, time1, time2, lat1, lat2, long1, long2);
 
             var localFile = string.Empty;
             try

@@ -33,6 +33,11 @@ namespace Drasavo.GFS
         public WeatherFile DownloadFile { get; set; }
         
         public string RootFolder { get; private set; }
+
+        /// <summary>
+        /// Scheme and host of the GRIB filter service that GetGrib queries.
+        /// </summary>
+        public string BaseAddress { get; set; } = "http://nomads.ncep.noaa.gov";
         #endregion
 
         public void Initialise(string rootFolder)
@@ -618,31 +623,31 @@ namespace Drasavo.GFS
                 case GribModel.GEFS025:
                     // The step number goes into the file name as three digits, for example f006
                     // for hr 6.
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gefs_atmos_0p25s.pl?file=gec00.t00z.pgrb2s.0p25.f{0:000}", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gefs_atmos_0p25s.pl?file=gec00.t00z.pgrb2s.0p25.f{0:000}", hr);
                     modelString = string.Format(@"&dir=%2Fgefs.{0}%2F00%2Fatmos%2Fpgrb2sp25", runtTime);
                     break;
                 case GribModel.GEFS050:
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gefs_atmos_0p50b.pl?file=gec00.t00z.pgrb2b.0p50.f{0:000}", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gefs_atmos_0p50b.pl?file=gec00.t00z.pgrb2b.0p50.f{0:000}", hr);
                     modelString = string.Format(@"&dir=%2Fgefs.{0}%2F00%2Fatmos%2Fpgrb2bp5", runtTime);
                     break;
                 case GribModel.GFS025Hrly:
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gfs_0p25_1hr.pl?file=gfs.t00z.pgrb2.0p25.f{0:000}", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gfs_0p25_1hr.pl?file=gfs.t00z.pgrb2.0p25.f{0:000}", hr);
                     modelString = string.Format(@"&dir=%2Fgfs.{0}%2F00%2Fatmos", runtTime);
                     break;
                 case GribModel.GFS025:
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gfs_0p25.pl?file=gfs.t00z.pgrb2.0p25.f{0:000}", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gfs_0p25.pl?file=gfs.t00z.pgrb2.0p25.f{0:000}", hr);
                     modelString = string.Format(@"&dir=%2Fgfs.{0}%2F00%2Fatmos", runtTime);
                     break;
                 case GribModel.GFS050:
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gfs_0p50.pl?file=gfs.t00z.pgrb2full.0p50.f{0:000}", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gfs_0p50.pl?file=gfs.t00z.pgrb2full.0p50.f{0:000}", hr);
                     modelString = string.Format(@"&dir=%2Fgfs.{0}%2F00%2Fatmos", runtTime);
                     break;
                 case GribModel.GFS100:
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gfs_1p00.pl?file=gfs.t00z.pgrb2.1p00.f{0:000}", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gfs_1p00.pl?file=gfs.t00z.pgrb2.1p00.f{0:000}", hr);
                     modelString = string.Format(@"&dir=%2Fgfs.{0}%2F00%2Fatmos", runtTime);
                     break;
                 case GribModel.GFS_Grid_Wave:
-                    link = string.Format(@"http://nomads.ncep.noaa.gov/cgi-bin/filter_gfswave.pl?file=gfswave.t00z.global.0p25.f{0:000}.grib2", hr);
+                    link = string.Format(BaseAddress + @"/cgi-bin/filter_gfswave.pl?file=gfswave.t00z.global.0p25.f{0:000}.grib2", hr);
                     modelString = string.Format(@"&dir=%2Fgfs.{0}%2F00%2Fwave%2Fgridded", runtTime);
                     break;
                 // An unlisted model leaves the link empty, and the request is built from the query
@@ -676,7 +681,7 @@ namespace Drasavo.GFS
             resultFile = Path.Combine(folder, "Weather.Grb");
             FileStream writeFile = null;
 
-            string testLink = "http://nomads.ncep.noaa.gov/cgi-bin/filter_gens.pl?file=gec00.t00z.pgrb2f00&lev_10_m_above_ground=on&lev_mean_sea_level=on&lev_surface=on&var_CPRAT=on&var_PRATE=on&var_PRMSL=on&var_UGRD=on&var_VGRD=on&subregion=&leftlon=-80&rightlon=10&toplat=67&bottomlat=0&dir=%2Fgefs.20141018%2F00%2Fpgrb2";
+            string testLink = BaseAddress + "/cgi-bin/filter_gens.pl?file=gec00.t00z.pgrb2f00&lev_10_m_above_ground=on&lev_mean_sea_level=on&lev_surface=on&var_CPRAT=on&var_PRATE=on&var_PRMSL=on&var_UGRD=on&var_VGRD=on&subregion=&leftlon=-80&rightlon=10&toplat=67&bottomlat=0&dir=%2Fgefs.20141018%2F00%2Fpgrb2";
             string data = string.Empty;
             PutData(testLink, data, out respStream);
 

@@ -23,6 +23,11 @@ namespace Drasavo.Hycom
 
         public string RootFolder { get; set; }
 
+        /// <summary>
+        /// Scheme and host of the THREDDS service that the downloads query.
+        /// </summary>
+        public string BaseAddress { get; set; } = "https://tds.hycom.org";
+
         #endregion
 
         #region Methods
@@ -31,7 +36,7 @@ namespace Drasavo.Hycom
         {
             var name = "World";
 
-            var cdfUrl = "https://tds.hycom.org/thredds/dodsC/ESPC-D-V02/u3z/2024.ascii?water_u%5B0:2:32%5D%5B0:1:0%5D%5B0:25:4000%5D%5B0:25:4499%5D,water_v%5B0:2:32%5D%5B0:1:0%5D%5B0:25:4000%5D%5B0:25:4499%5D";
+            var cdfUrl = BaseAddress + "/thredds/dodsC/ESPC-D-V02/u3z/2024.ascii?water_u%5B0:2:32%5D%5B0:1:0%5D%5B0:25:4000%5D%5B0:25:4499%5D,water_v%5B0:2:32%5D%5B0:1:0%5D%5B0:25:4000%5D%5B0:25:4499%5D";
 
             var fileName = string.Empty;
             try
@@ -86,7 +91,7 @@ namespace Drasavo.Hycom
             int rowEnd = rightLong < 0 ? 360 + rightLong : rightLong;
             rowEnd = rowEnd / 2 * 25;
 
-            var sMaxLat = string.Format("https://tds.hycom.org/thredds/dodsC/FMRC_ESPC-D-V02_u3z/FMRC_ESPC-D-V02_u3z_best.ncd.ascii?water_u%5B0:{5}:{6}%5D%5B0:1:0%5D%5B{0}:{4}:{1}%5D%5B{2}:{4}:{3}%5D", columnStart, columnEnd, rowStart, rowEnd, columnIncrement, timeRange, depthRange);
+            var sMaxLat = string.Format(BaseAddress + "/thredds/dodsC/FMRC_ESPC-D-V02_u3z/FMRC_ESPC-D-V02_u3z_best.ncd.ascii?water_u%5B0:{5}:{6}%5D%5B0:1:0%5D%5B{0}:{4}:{1}%5D%5B{2}:{4}:{3}%5D", columnStart, columnEnd, rowStart, rowEnd, columnIncrement, timeRange, depthRange);
 
             var tempfile = string.Empty;
 
@@ -116,7 +121,7 @@ namespace Drasavo.Hycom
             int rowEnd = rightLong < 0 ? 360 + rightLong : rightLong;
             rowEnd = rowEnd / 2 * 25;
 
-            var sMaxLat = string.Format("https://tds.hycom.org/thredds/dodsC/FMRC_ESPC-D-V02_v3z/FMRC_ESPC-D-V02_v3z_best.ncd.ascii?water_v%5B0:{5}:{6}%5D%5B0:1:0%5D%5B{0}:{4}:{1}%5D%5B{2}:{4}:{3}%5D", columnStart, columnEnd, rowStart, rowEnd, columnIncrement, timeRange, depthRange);
+            var sMaxLat = string.Format(BaseAddress + "/thredds/dodsC/FMRC_ESPC-D-V02_v3z/FMRC_ESPC-D-V02_v3z_best.ncd.ascii?water_v%5B0:{5}:{6}%5D%5B0:1:0%5D%5B{0}:{4}:{1}%5D%5B{2}:{4}:{3}%5D", columnStart, columnEnd, rowStart, rowEnd, columnIncrement, timeRange, depthRange);
 
             var tempfile = string.Empty;
 
