@@ -1,4 +1,4 @@
-using GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Drasavo.IO.Spatial;
 using Drasavo.IO.SHP;
 using Drasavo.Data;

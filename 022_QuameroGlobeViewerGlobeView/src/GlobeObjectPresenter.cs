@@ -1,4 +1,4 @@
-using GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Media;
 
 namespace Quamero.GlobeViewer.GlobeView

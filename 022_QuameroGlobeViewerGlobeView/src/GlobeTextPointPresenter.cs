@@ -1,4 +1,4 @@
-using GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Drasavo.Data;
 using Quamero.Media;
 

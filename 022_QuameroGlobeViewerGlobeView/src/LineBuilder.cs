@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System;
-using GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using System.Numerics;
 
 namespace Quamero.GlobeViewer.GlobeView

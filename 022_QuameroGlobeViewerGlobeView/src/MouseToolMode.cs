@@ -58,7 +58,13 @@ namespace Quamero.GlobeViewer.GlobeView
 		PixelMap, /* 1 */
 		Line, /* 2*/
 		Point, /* 3 */
-		Text /* 4 */
+		Text, /* 4 */
+		Vector,
+		Raster,
+		Coverage,
+		ScreenSpace,
+		Special,
+		Highlightabe
 	}
 	#endregion
 }

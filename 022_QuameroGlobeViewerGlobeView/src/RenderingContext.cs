@@ -1,5 +1,5 @@
 using System.Reflection.Emit;
-using GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Drasavo.IO.Spatial;
 using System.Numerics;
 
@@ -17,7 +17,14 @@ namespace Quamero.GlobeViewer.GlobeView
             ZoomIn,
             ZoomOut,
             FullRefresh,
-            FullRefreshRedrawOnly
+            FullRefreshRedrawOnly,
+            Threaded,
+            Panning,
+            Stretched,
+            Ecdis,
+            Playback,
+            ShipDynamics,
+            AltProjection
         }
 
         public Mode mode;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Drasavo.Data.Utils;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView.Gusto;
 using Quamero.SkiaUI.GlobeViewer;
 

@@ -11,7 +11,7 @@ using Quamero.Data.CM93.Records.VectorRecords;
 using Quamero.Data.IHO;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView.Gusto;
 using Quamero.SkiaUI.CM93CellProvider.Providers;
 using Quamero.SkiaUI.GlobeViewer;

@@ -4,7 +4,7 @@ using Quamero.Data.S100;
 using Quamero.Data.S100.Common;
 using Quamero.Data.S100.ProtectionScheme;
 using Quamero.Data.S101;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Lua;
 using Quamero.Data.IHO.Model;
 using System;

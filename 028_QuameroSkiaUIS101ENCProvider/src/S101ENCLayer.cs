@@ -1,7 +1,7 @@
 using Quamero.Data.S100;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using Quamero.SkiaUI.PresenterLibrary;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.Compiler;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Lua;
 using Quamero.Data;
 using Quamero.SkiaUI.GlobeViewer;

@@ -1,6 +1,6 @@
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;
 using System;

@@ -5,7 +5,7 @@ using System.Linq;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Drasavo.Data.ENC;
 using Drasavo.Data.Utils;

@@ -1,6 +1,6 @@
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
 namespace Quamero.SkiaUI.S101ENCProvider
 {

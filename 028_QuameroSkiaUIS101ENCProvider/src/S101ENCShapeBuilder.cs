@@ -5,7 +5,7 @@ using Quamero.Data.S100;
 using Quamero.Data.S100.S101;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Drasavo.IO.Spatial;
 

@@ -4,7 +4,7 @@ using Quamero.Data.S57;
 using Quamero.Data.S57.Maya;
 using Quamero.GlobeViewer.Core.Serialization;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.Support;
 using Quamero.Lua;
 using Quamero.Media.Colors;

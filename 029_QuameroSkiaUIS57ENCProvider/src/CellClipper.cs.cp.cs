@@ -7,7 +7,7 @@ using Drasavo.Data.IO;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using Drasavo.Data.IHO;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -4,7 +4,7 @@ using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 using Quamero.Data.IHO.Data;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView.OGL;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.RasterViewer;

@@ -3,7 +3,7 @@ using Quamero.Channels;
 using Quamero.Data.IHO;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.GlobeViewer.SkiaRender;
 using System;

@@ -9,7 +9,7 @@ using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
 
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 
 namespace Quamero.SkiaUI.S57ENCProvider

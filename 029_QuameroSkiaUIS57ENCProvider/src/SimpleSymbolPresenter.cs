@@ -1,6 +1,6 @@
 using SkiaSharp;
 using System.Collections.Generic;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Drasavo.IO.Spatial;
 using Drasavo.Data.S52;
 using Drasavo.Data.General;

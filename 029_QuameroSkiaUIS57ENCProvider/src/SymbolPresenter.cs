@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Drasavo.Data.General;
 using Drasavo.Data.S52;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using static Quamero.GlobeViewer.GlobeView.PresenterBase;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using static Quamero.GlobeViewer.GlobeView.PresenterBase;
 using Quamero.SkiaUI.GlobeViewer;
 

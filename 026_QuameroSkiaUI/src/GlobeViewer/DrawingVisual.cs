@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using SkiaSharp;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView;
 using Drasavo.IO.Spatial;
 using Drasavo.Data.General;

@@ -3,7 +3,7 @@ using Drasavo.Chart.UI;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,9 @@ namespace Quamero.SkiaUI.GlobeViewer
         RefreshByLayers=1,
         RefreshByLayersComplete=2,
         SaveToBackground= 3,
-        CancelRenderCycle=4
+        CancelRenderCycle=4,
+        // The idle state: nothing queued, overlays drawn over the saved picture.
+        ReadyToPaint=ReadyForOverlay
 	}
 
 	/// <summary>

@@ -5,7 +5,7 @@ using System.Text;
 using SkiaSharp;
 using Quamero.GlobeViewer.GlobeView;
 using ClipperLib;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
 namespace Quamero.SkiaUI.GlobeViewer
 {

@@ -3,7 +3,7 @@ using SkiaSharp;
 
 namespace Quamero.SkiaUI.GlobeViewer
 {
-    public interface ISkiaRendering : IRenderingBase
+    public partial interface ISkiaRendering : IRenderingBase
     {
         void Render(SKCanvas canvas);
     }

@@ -7,9 +7,8 @@ namespace Quamero.SkiaUI.GlobeViewer
     /// Items the view renders: each one is first moved into pixel space by ApplyTransform and then
     /// drawn by Render.
     /// </summary>
-    public interface ISkiaRendering:IRenderingBase
+    public partial interface ISkiaRendering:IRenderingBase
     {
         void ApplyTransform(Quamero.GlobeViewer.GlobeView.Transforms t);
-        void Render(SKCanvas canvas);
     }
 }

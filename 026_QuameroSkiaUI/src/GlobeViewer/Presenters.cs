@@ -4,7 +4,7 @@ using Drasavo.IO.Spatial;
 using SkiaSharp;
 using Quamero.Media;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
 namespace Quamero.SkiaUI.GlobeViewer
 {

@@ -1,7 +1,7 @@
 using Quamero.GlobeViewer.GlobeView;
 using Drasavo.Data;
 using SkiaSharp;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
 namespace Quamero.SkiaUI.GlobeViewer
 {

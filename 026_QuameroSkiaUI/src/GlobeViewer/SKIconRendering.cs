@@ -2,7 +2,7 @@ using Quamero.GlobeViewer.GlobeView;
 using Drasavo.Data;
 using SkiaSharp;
 using GlobeData = Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
 namespace Quamero.SkiaUI.GlobeViewer
 {

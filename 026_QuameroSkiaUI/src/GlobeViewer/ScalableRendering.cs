@@ -1,6 +1,6 @@
 using Drasavo.Data;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.S101ENCProvider;
 using SkiaSharp;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView.Objects;
 using Quamero.SkiaUI.GlobeViewer;
 using Drasavo.Data.General;

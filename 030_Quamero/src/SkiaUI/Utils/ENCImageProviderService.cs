@@ -1,7 +1,7 @@
 using Drasavo.Data.ENC.OEMProcesses;
 using Drasavo.Data.ValueConverters;
 using Drasavo.IO;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.Utils;
 using SkiaSharp;

@@ -24,7 +24,7 @@ using Quamero.Data.S100.Common;
 using Quamero.Ends.WebClient;
 
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
 using Quamero.IO.NMEA.AgentData;
 

@@ -6,7 +6,7 @@ using SkiaSharp;
 using System.IO;
 using Quamero.GFS.SkiaUI;
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Drasavo.Hycom;
 using Drasavo.GFS;
 using Drasavo.Data.General;

@@ -1,4 +1,5 @@
 using Drasavo.Data;
+using PointCollection = Quamero.GlobeViewer.GlobeView.KMLPointCollection;
 
 
 namespace Quamero.GlobeViewer.GlobeView

@@ -3,6 +3,7 @@ using System.Xml.Linq;
 using System.Linq;
 using System.Collections.Generic;
 using Drasavo.Data;
+using PointCollection = Quamero.GlobeViewer.GlobeView.KMLPointCollection;
 
 
 namespace Quamero.GlobeViewer.GlobeView

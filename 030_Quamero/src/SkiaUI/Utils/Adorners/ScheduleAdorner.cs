@@ -1,4 +1,4 @@
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.SkiaUI.S57ENCProvider;

@@ -1,6 +1,6 @@
 namespace Quamero.SkiaUI.Utils.LayerProviders
 {
-    using Quamero.GlobeViewer.GlobeView.GlobeData;
+    using static Quamero.GlobeViewer.GlobeView.GlobeData;
     using Quamero.GlobeViewer.GlobeView;
     using Quamero.SkiaUI.GlobeViewer;
     using Quamero.SkiaUI.Utils.S100;

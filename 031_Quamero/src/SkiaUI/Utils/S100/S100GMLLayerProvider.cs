@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml;
 using Quamero.Data.S100;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.Data.S100.S124;

@@ -1,7 +1,7 @@
 using Drasavo.IO.Spatial;
 using Quamero.Data.S100;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using System.Collections.Concurrent;

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using Quamero.Data.S100;
 using Quamero.Data.S102;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;

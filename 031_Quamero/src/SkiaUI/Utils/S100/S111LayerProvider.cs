@@ -9,7 +9,7 @@ using Quamero.Data.S101;
 using Quamero.Data.S111;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.Utils;
 using Quamero.IO.NMEA;
 using Quamero.SkiaUI.GlobeViewer;

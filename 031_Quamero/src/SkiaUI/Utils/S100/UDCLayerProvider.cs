@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using Quamero.GlobeViewer.GlobeView;
 using System.Collections.Concurrent;
 using System.Linq;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using System.IO;
 using System.Windows;
 using System;

@@ -2,7 +2,7 @@ using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.Utils;
 using Quamero.SkiaUI.S101ENCProvider;
 using System.Collections.Generic;

@@ -19,7 +19,7 @@ using Quamero.Data.IHO;
 using Quamero.Data.IHO.SQLDB;
 using Quamero.Framework;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.Utils.S100;

@@ -4,7 +4,7 @@ using Drasavo.Data.General;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.LayerProviders;

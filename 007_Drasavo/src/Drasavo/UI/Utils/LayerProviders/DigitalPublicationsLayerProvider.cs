@@ -6,7 +6,7 @@ using Quamero.GlobeViewer.GlobeView;
 using Quamero.GlobeViewer.GlobeView.Attributes;
 using Quamero.GlobeViewer.GlobeView.Entities;
 using Quamero.GlobeViewer.GlobeView.Extensions;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView.Metadata;
 
 using Quamero.Media;

@@ -5,7 +5,7 @@ using Drasavo.Data.ENC.SQLDB;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.WPF;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ using Drasavo.IO.NMEA;
 using Drasavo.IO.NMEA.DataModel;
 using Drasavo.IO.NMEA.Instruments;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.LayerProviders;
 using Quamero.SkiaUI.Utils.S100;

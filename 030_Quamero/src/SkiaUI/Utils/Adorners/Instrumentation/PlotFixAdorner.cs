@@ -6,7 +6,7 @@ using Quamero.GlobeViewer.GlobeView.GlobeLayers;
 using Quamero.GlobeViewer.GlobeView.GlobeObjects;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.GlobeViewer;

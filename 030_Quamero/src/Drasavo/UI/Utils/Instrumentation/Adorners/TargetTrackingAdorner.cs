@@ -8,7 +8,7 @@ using Drasavo.IO.NMEA.AlarmHandling;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
 using SkiaSharp;
