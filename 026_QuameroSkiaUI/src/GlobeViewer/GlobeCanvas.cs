@@ -211,11 +211,11 @@ namespace Quamero.SkiaUI.GlobeViewer
 
                                                     }
                                                     else if (rendering is S57SymbolRendering)
-                                                        (rendering as S57SymbolRendering).Render(surfaceCanvas);
+                                                        ((S57SymbolRendering)rendering).Render(surfaceCanvas);
                                                     else if (rendering is SKBitmapRendering bitmapRendering)
                                                         bitmapRendering.Render(surfaceCanvas);
                                                     else if (rendering is TextRendering)
-                                                        (rendering as TextRendering).Render(surfaceCanvas);
+                                                        ((TextRendering)rendering).Render(surfaceCanvas);
                                                     else if (rendering is ISkiaRendering rendering1)
                                                     {
                                                         if (UsePerspectiveView)

@@ -71,13 +71,13 @@ namespace Quamero.SkiaUI.GlobeViewer
                 // finds them already created.
                 foreach (ThemeSettings settings in globeViewTheme.ThemeSettings.Values)
                 {
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.IceColour, BrushType.Solid));
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.LandColour, BrushType.Solid));
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.MapPenColour, BrushType.Solid));
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.RouteColour, BrushType.Solid));
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.SeaColour, BrushType.Solid));
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.HighlightedColour, BrushType.Solid));
-                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.TextColour, BrushType.Solid));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.IceColour, BrushType.SolidColourBrush));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.LandColour, BrushType.SolidColourBrush));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.MapPenColour, BrushType.SolidColourBrush));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.RouteColour, BrushType.SolidColourBrush));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.SeaColour, BrushType.SolidColourBrush));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.HighlightedColour, BrushType.SolidColourBrush));
+                    globeViewer.ResourceCache.CreateSolidColourBrush(new BrushInfo(settings.TextColour, BrushType.SolidColourBrush));
                 }
 
                 PenInfo penInfo; BrushInfo brushInfo;
@@ -120,14 +120,14 @@ namespace Quamero.SkiaUI.GlobeViewer
                 pName = "DarkWater";
                 // This colour and the dark land one are fixed. They do not follow the active
                 // theme.
-                brushInfo = new BrushInfo("#1c2c5f", BrushType.Solid);
+                brushInfo = new BrushInfo("#1c2c5f", BrushType.SolidColourBrush);
                 penInfo = new PenInfo(brushInfo, 1.0f);
                 presenter = new SkiaGlobeObjectPresenter(globeViewer.ResourceCache, brushInfo, penInfo);
                 gshhLayerProvider.PresenterDictionary[pName] = presenter;
 
                 // Dark Land
                 pName = "DarkLand";
-                brushInfo = new BrushInfo("#454d41", BrushType.Solid);
+                brushInfo = new BrushInfo("#454d41", BrushType.SolidColourBrush);
                 penInfo = new PenInfo(brushInfo, 1.0f);
                 presenter = new SkiaGlobeObjectPresenter(globeViewer.ResourceCache, brushInfo, penInfo);
                 gshhLayerProvider.PresenterDictionary[pName] = presenter;

@@ -1,4 +1,3 @@
-using S100ENCPresenter;
 using SkiaSharp;
 namespace Quamero.SkiaUI.S101ENCProvider
 {

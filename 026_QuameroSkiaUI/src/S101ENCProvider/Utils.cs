@@ -430,7 +430,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
         }
 
         public string HexadecimalString = "#FF070000";
-        public LineStyle LineStyle = LineStyle.Dashed;
+        public LineStyle LineStyle = LineStyle.Dash;
         public int Thickness = 3;
         public int Opacity = 50;
 
@@ -491,13 +491,13 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 // A style not listed here gives a solid line.
                 switch (LineStyle)
                 {
-                    case LineStyle.Dashed:
+                    case LineStyle.Dash:
                         paint.PathEffect = effects.Dash;
                         break;
-                    case LineStyle.Dotted:
+                    case LineStyle.Dot:
                         paint.PathEffect = effects.Dot;
                         break;
-                    case LineStyle.DashDotted:
+                    case LineStyle.DashDot:
                         paint.PathEffect = effects.DashDot;
                         break;
                 }

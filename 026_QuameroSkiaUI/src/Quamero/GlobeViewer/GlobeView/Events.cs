@@ -5,6 +5,7 @@ using Drasavo.Data.S52;
 using Drasavo.Data.S57;
 using Drasavo.Data.Media;
 using Drasavo.IO.Spatial;
+using PointCollection = Quamero.GlobeViewer.GlobeView.KMLPointCollection;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.Media;
 using SkiaSharp;

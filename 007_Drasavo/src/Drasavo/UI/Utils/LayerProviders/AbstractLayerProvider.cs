@@ -251,7 +251,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 
             try
             {
-                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.Solid);
+                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
 
                 CBrush.Opacity = 1.0f;
 
@@ -277,12 +277,12 @@ namespace Drasavo.UI.Utils.LayerProviders
 
             try
             {
-                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.Solid);
+                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
 
                 // Fill uses the configurable Opacity while the outline stays fully opaque.
                 CBrush.Opacity = Opacity;
 
-                PenInfo CPen = new PenInfo(new BrushInfo(colourKey, BrushType.Solid) { Opacity = 1.0f }, penthickness);
+                PenInfo CPen = new PenInfo(new BrushInfo(colourKey, BrushType.SolidColourBrush) { Opacity = 1.0f }, penthickness);
 
                 SkiaGlobeObjectPresenter presenter = new SkiaGlobeObjectPresenter(this.GlobeViewer.ResourceCache, CBrush, CPen);
 

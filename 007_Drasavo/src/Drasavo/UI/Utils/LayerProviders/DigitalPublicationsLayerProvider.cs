@@ -269,12 +269,12 @@ namespace Drasavo.UI.Utils.LayerProviders
 
         private void AddPresenter(String key, String colourKey, int penthickness)
         {
-            BrushInfo brush = new BrushInfo(colourKey, BrushType.Solid);
+            BrushInfo brush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
             // Fill is 10% opaque while the outline is fully opaque, so the areas under the
             // coverage stay visible.
             brush.Opacity = 0.1f;
 
-            PenInfo pen = new PenInfo(new BrushInfo(colourKey, BrushType.Solid) { Opacity = 1f }, (float)penthickness);
+            PenInfo pen = new PenInfo(new BrushInfo(colourKey, BrushType.SolidColourBrush) { Opacity = 1f }, (float)penthickness);
             GlobeObjectPresenter presenter = new SkiaGlobeObjectPresenter(this.GlobeViewer.ResourceCache, brush, pen);
             this.PresenterDictionary.Add(key, presenter);
         }
