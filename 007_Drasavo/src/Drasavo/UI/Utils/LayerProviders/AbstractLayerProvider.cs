@@ -4,7 +4,7 @@ using Drasavo.Data.General;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.LayerProviders;
@@ -251,7 +251,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 
             try
             {
-                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.Solid);
+                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
 
                 CBrush.Opacity = 1.0f;
 
@@ -277,12 +277,12 @@ namespace Drasavo.UI.Utils.LayerProviders
 
             try
             {
-                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.Solid);
+                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
 
                 // Fill uses the configurable Opacity while the outline stays fully opaque.
                 CBrush.Opacity = Opacity;
 
-                PenInfo CPen = new PenInfo(new BrushInfo(colourKey, BrushType.Solid) { Opacity = 1.0f }, penthickness);
+                PenInfo CPen = new PenInfo(new BrushInfo(colourKey, BrushType.SolidColourBrush) { Opacity = 1.0f }, penthickness);
 
                 SkiaGlobeObjectPresenter presenter = new SkiaGlobeObjectPresenter(this.GlobeViewer.ResourceCache, CBrush, CPen);
 
