@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using Drasavo.Data.General;
 using Drasavo.IO.NMEA.AlarmHandling;
+using Drasavo.IO.NMEA.Instruments;
 using NMEA;
 
 namespace Drasavo.IO.NMEA

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Drasavo.Data.General;
+using Drasavo.IO.NMEA.Instruments;
 using NMEA;
 
 namespace Drasavo.IO.NMEA

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Drasavo.Data.General;
 using Drasavo.IO.NMEA.AlarmHandling;
+using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.NMEA.DataModel;
 using NMEA;
 

@@ -11,7 +11,7 @@ namespace Drasavo.IO.NMEA.IEC61162
         /// <param name="command">Command signature.</param>
         /// <param name="payload">Payload of message.</param>
         public Ack(string command, params byte[] payload)
-            : base(ATTN.Ack, Address.All, command, payload)
+            : base(ATTN.Ack, Address.AllUnits, command, payload)
         {
         }
 

@@ -11,7 +11,7 @@ namespace Drasavo.IO.NMEA.IEC61162
         /// <param name="command">Command signature.</param>
         /// <param name="payload">Payload of message.</param>
         public Nack(string command, params byte[] payload)
-            : base(ATTN.Nack, Address.All, command, payload)
+            : base(ATTN.Nack, Address.AllUnits, command, payload)
         {
         }
 
