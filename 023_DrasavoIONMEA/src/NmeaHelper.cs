@@ -15,7 +15,6 @@ using NMEA;
 #endregion
 using Drasavo.Data;
 using Drasavo.Data.General;
-using Drasavo.Data.Interface;
 using Newtonsoft.Json;                              
 
 #endregion

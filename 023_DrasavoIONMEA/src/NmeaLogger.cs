@@ -2,7 +2,6 @@ using Drasavo.Data.General;
 using Drasavo.IO.NMEA.DataModel;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.Quamero;
-using Drasavo.Quamero.Media;
 using NMEA;
 using System;
 using System.Collections.Concurrent;

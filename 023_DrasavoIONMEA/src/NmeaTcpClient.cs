@@ -1,4 +1,3 @@
-using Drasavo.IO.NMEA.Helpers;
 using System;
 using System.Threading;
 using System.Net;

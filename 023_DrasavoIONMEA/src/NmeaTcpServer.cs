@@ -1,5 +1,4 @@
 using Drasavo.Data.General;
-using Drasavo.IO.NMEA.Helpers;
 using System;
 using System.Collections.Concurrent;
 using System.Net;

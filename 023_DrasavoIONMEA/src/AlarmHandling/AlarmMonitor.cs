@@ -3,11 +3,7 @@ using Drasavo.IO.NMEA.DataModel;
 using Drasavo.IO.NMEA.Exec;
 using Drasavo.IO.NMEA.IEC61162;
 using Quamero.Data.IHO;
-using Quamero.Data.IHO.IO;
 using Quamero.Data.IHO.Model;
-using Quamero.Media.Columns;
-using Quamero.Media.Media;
-using Quamero.Media.Utils;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,8 +16,6 @@ using System.Timers;
 using Drasavo.Data.ENC.SQLDB;
 using Newtonsoft.Json;
 using Drasavo.IO.Spatial;
-using Drasavo.IO.NMEA.Exec.RRT;
-using Drasavo.Data.Extensions;
 
 namespace Drasavo.IO.NMEA.AlarmHandling
 {

@@ -1,13 +1,10 @@
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Query;
 using Drasavo.Data.Utils;
-using Drasavo.IO.NMEA.Exec.RRT;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
 using Newtonsoft.Json;
-using Quamero.Data.IHO.IO;
 using Quamero.Data.IHO.Model;
-using Quamero.Media.Utils;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 

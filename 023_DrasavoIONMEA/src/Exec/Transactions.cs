@@ -1,6 +1,4 @@
-using Drasavo.Data.Extensions;
 using Drasavo.Data.Utils;
-using Drasavo.IO.NMEA.Exec.RRT;
 
 namespace Drasavo.IO.NMEA.Exec
 {

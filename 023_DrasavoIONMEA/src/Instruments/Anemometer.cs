@@ -1,5 +1,3 @@
-using Quamero.Media.Columns;
-using Quamero.Media.Utils;
 
 namespace Drasavo.IO.NMEA.Instruments
 {

@@ -4,7 +4,6 @@ namespace Drasavo.IO.NMEA.Instruments
     using Drasavo.Data.General;
     using System.Diagnostics;
     using System.Threading;
-    using Drasavo.Media;
 
     /// <summary>
     /// </summary>

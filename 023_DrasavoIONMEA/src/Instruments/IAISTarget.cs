@@ -1,4 +1,3 @@
-using Quamero.Data.IHO.OpenGL;
 using System;
 using System.Collections.Concurrent;
 

@@ -1,7 +1,5 @@
-using Quamero.Data.IHO.OpenGL;
 using Quamero.Data.IHO.OpenGL.Spatial;
 using System;
-using Drasavo.IO.NMEA.IEC61162.Sentence;
 using Drasavo.Data.Query;
 
 

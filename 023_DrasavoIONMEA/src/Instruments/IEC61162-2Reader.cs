@@ -1,7 +1,5 @@
 using Drasavo.Data.Query;
 using Drasavo.Data.Utils;
-using Drasavo.IO.NMEA.Exec.RRT;
-using Drasavo.IO.NMEA.IEC61162.Sentence;
 using System;
 using System.Collections.Concurrent;
 

@@ -1,4 +1,3 @@
-using Drasavo.Data.Extensions;
 using Drasavo.Data.Query;
 using Drasavo.Data.Utils;
 using Drasavo.IO.NMEA.Instruments;

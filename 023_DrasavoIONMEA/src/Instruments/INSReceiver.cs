@@ -1,4 +1,3 @@
-using Drasavo.IO.NMEA.NmeaMessages;
 using NMEA;
 using Quamero.Data.IHO;
 using System;

@@ -1,6 +1,3 @@
-using Quamero.Media.Utils;
-using Quamero.Media.Columns;
-using Drasavo.IO.NMEA.IEC61162.Sentence;
 using Drasavo.Data.Query;
 
 namespace Drasavo.IO.NMEA.Instruments

@@ -1,5 +1,4 @@
 using Quamero.Data.IHO;
-using StronglyTypedInstructions;
 using System;
 using System.Collections.Generic;
 using System.IO;
