@@ -201,7 +201,7 @@ namespace Drasavo.IO.NMEA
                 }
             }
             //clear all searches 
-            Helpers.NmeaHelper.ClearSearch();
+            NmeaHelper.ClearSearch();
             //start up detection
             foreach (NmeaSerialPortServer server in SerialPortServers)
             {

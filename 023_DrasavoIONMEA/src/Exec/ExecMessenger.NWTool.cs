@@ -4,7 +4,6 @@ using Drasavo.IO.NMEA.AlarmHandling;
 using Drasavo.IO.NMEA.DataModel;
 using Drasavo.IO.NMEA.IEC61162;
 using Drasavo.IO.NMEA.Instruments;
-using Drasavo.IO.NMEA.Instruments.NMEA;
 using Drasavo.IO.Spatial;
 using Microsoft.Win32;
 using Quamero.Data.IHO;

@@ -1,8 +1,6 @@
 using Drasavo.Data.Query;
 using Drasavo.Data.Utils;
 using Drasavo.IO.NMEA.Exec;
-using Drasavo.IO.SNF.TranspDHandler;
-using Drasavo.IO.SNF.TranspRHandler;
 using Newtonsoft.Json;
 using System;
 

@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Drasavo.Data.General;
-using static Drasavo.Data.General.MathHelper;
 using Drasavo.Quamero;
 using Quamero.Data.IHO;
 using Drasavo.IO.NMEA.AlarmHandling;

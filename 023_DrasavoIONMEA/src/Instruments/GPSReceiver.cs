@@ -3,7 +3,6 @@ using Drasavo.Data.Navigation;
 using Drasavo.IO.NMEA;
 using Drasavo.IO.NMEA.AlarmHandling;
 using Drasavo.IO.NMEA.Exec;
-using Drasavo.IO.NMEA.Instruments.Statics;
 using NMEA;
 using Quamero.Data.IHO;
 using System;

@@ -1,4 +1,3 @@
-using Quamero.Data.IHO.OpenGL.Spatial;
 using System;
 using Drasavo.Data.Query;
 
