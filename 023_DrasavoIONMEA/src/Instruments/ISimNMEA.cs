@@ -1,4 +1,13 @@
 using Drasavo.Data.Query;
+using Drasavo.IO.NMEA.AIS;
+// The AIS message kinds that have a decoder under another name.
+using AISPosition = Drasavo.IO.NMEA.AIS.CommonNavigationalBlock;
+using AISStaticVoy = Drasavo.IO.NMEA.AIS.VoyagerReport;
+using AISAidToNav = Drasavo.IO.NMEA.AIS.AidToNavigatonReport;
+using AISSafetyRelated = Drasavo.IO.NMEA.AIS.SafetyRelatedMessage;
+using AISStaticData = Drasavo.IO.NMEA.AIS.StaticDataReport;
+using AISClsBPositionReport = Drasavo.IO.NMEA.AIS.PositionReportClassB;
+using AISClsBStaticData = Drasavo.IO.NMEA.AIS.PositionReportClassBExtended;
 
 namespace Drasavo.IO.NMEA.Instruments
 {
