@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace Drasavo.Data.S57
+{
+    /// <summary>
+    /// Builds the bytes of one field in the order the Add methods are called, the reverse of the
+    /// FieldArea readers, and closes it with a field terminator in ToField.
+    /// </summary>
+    public class FieldAreaEncoder : IDisposable
+    {
+        #region Class Fields
+        MemoryStream stream = new MemoryStream();
+
+        /// <summary>
+        /// Longer FieldTag names used by the encoders, mapped to the four-character tags that the
+        /// directory holds.
+        /// </summary>
+        static readonly Dictionary<string, string> tagNames = new Dictionary<string, string>()
+        {
+            { "SpatialPointerControlField", "FSPC" },
+            { "VectorPointerControlField", "VRPC" },
+            { "CoordinateControlField", "SGCC" },
+            { "FeaturePointerControlField", "FFPC" }
+        };
+        #endregion
+
+        #region Class Methods
+        // --- binary subfields (little-endian, as FieldArea reads them)
+        public void AddB11(byte value)
+        {
+            stream.WriteByte(value);
+        }
+
+        public void AddB12(ushort value)
+        {
+            AddBytes(BitConverter.GetBytes(value));
+        }
+
+        public void AddB14(uint value)
+        {
+            AddBytes(BitConverter.GetBytes(value));
+        }
+
+        public void AddB24(int value)
+        {
+            AddBytes(BitConverter.GetBytes(value));
+        }
+
+        /// <summary>
+        /// Writes the low bytes of the identifier big-endian, the order GetObjectIdentifier reads.
+        /// </summary>
+        public void AddObjectIdentifier(ulong value, int length)
+        {
+            if (length > 8 || length < 0)
+            {
+                throw new ArgumentOutOfRangeException("length", "length must be in range 0 to 8");
+            }
+            for (int i = length - 1; i >= 0; i--)
+            {
+                stream.WriteByte((byte)(value >> (8 * i)));
+            }
+        }
+
+        public void AddBytes(byte[] bytes)
+        {
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        // --- character subfields
+        /// <summary>
+        /// One ASCII digit, e.g. 1 becomes '1'.
+        /// </summary>
+        public void AddI1(int value)
+        {
+            AddIn(value, 1);
+        }
+
+        /// <summary>
+        /// ASCII digits zero-padded to the width, e.g. 42 with width 5 becomes "00042".
+        /// </summary>
+        public void AddIn(int value, int width)
+        {
+            AddISO8859String(value.ToString("d" + width.ToString(), CultureInfo.InvariantCulture));
+        }
+
+        public void AddISO8859String(string value)
+        {
+            AddBytes(FieldArea.ISO8859.GetBytes(value ?? string.Empty));
+        }
+
+        /// <summary>
+        /// A variable-length text subfield: the text followed by a unit terminator, two bytes wide
+        /// for UCS-2 text.
+        /// </summary>
+        public void AddVariableString(string value, bool ucs2)
+        {
+            if (ucs2)
+            {
+                AddBytes(Encoding.Unicode.GetBytes(value ?? string.Empty));
+                AddBytes(FieldArea.UCS2UnitTerminator);
+            }
+            else
+            {
+                AddISO8859String(value);
+                AddB11(FieldArea.UnitTerminator);
+            }
+        }
+
+        /// <summary>
+        /// Closes the field with a field terminator (two bytes for UCS-2) and returns it under the
+        /// tag, whose directory length is the length of the data.
+        /// </summary>
+        public FieldArea ToField(string tag, bool ucs2 = false)
+        {
+            AddBytes(ucs2 ? FieldArea.UCS2FieldTerminator : new[] { FieldArea.FieldTerminator });
+            var field = new FieldArea(stream.ToArray());
+            field.DirectoryEntry.Tag = ToTag(tag);
+            return field;
+        }
+
+        /// <summary>
+        /// FieldTag names such as "FRID_FieldTag" become "FRID".
+        /// </summary>
+        static string ToTag(string tag)
+        {
+            string mapped;
+            if (tagNames.TryGetValue(tag, out mapped))
+            {
+                return mapped;
+            }
+            int index = tag.IndexOf("_FieldTag", StringComparison.Ordinal);
+            return index > 0 ? tag.Substring(0, index) : tag;
+        }
+
+        public void Dispose()
+        {
+            stream.Dispose();
+        }
+        #endregion
+    }
+}
