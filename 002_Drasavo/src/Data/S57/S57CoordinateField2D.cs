@@ -46,8 +46,8 @@ namespace Drasavo.Data.S57
             {
                 foreach (var point in points)
                 {
-                    fieldEncoder.AddB24(point.y);
-                    fieldEncoder.AddB24(point.x);
+                    fieldEncoder.AddB24((int)point.y);
+                    fieldEncoder.AddB24((int)point.x);
                 }
                 return fieldEncoder.ToField(FieldTag.SG2D.ToString());
             }

@@ -47,9 +47,9 @@ namespace Drasavo.Data.S57
             {
                 foreach (var point in points)
                 {
-                    fieldEncoder.AddB24(point.y);
-                    fieldEncoder.AddB24(point.x);
-                    fieldEncoder.AddB24(point.z);
+                    fieldEncoder.AddB24((int)point.y);
+                    fieldEncoder.AddB24((int)point.x);
+                    fieldEncoder.AddB24((int)point.z);
                 }
                 return fieldEncoder.ToField(FieldTag.SG3D.ToString());
             }
