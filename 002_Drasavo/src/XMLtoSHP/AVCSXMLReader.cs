@@ -1,4 +1,3 @@
-using Drasavo.IO.IFF;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Linq;
-using Drasavo.IO.IFF;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 using System.Globalization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Linq;
-using Drasavo.IO.IFF;
 using System.Text;
 using Drasavo.IO.DBF;
 using Drasavo.IO.SHP;

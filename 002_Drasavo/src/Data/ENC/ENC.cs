@@ -4,12 +4,7 @@ using Drasavo.Data.Navigation;
 using Drasavo.Data.S57;
 using Drasavo.Data.Utils;
 using Quamero.Data.Utils;
-using Drasavo.IO.S52;
-using Drasavo.IO.S57;
 using Drasavo.IO.Spatial;
-using Drasavo.IO.SQLite;
-using Drasavo.Logging;
-using Drasavo.MathHelpers;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -240,7 +235,7 @@ namespace Drasavo.Data.ENC
     /// Gets the hits for one cell as pairs of points per feature, together with the route point
     /// where the leg starts.
     /// </summary>
-    public delegate void OnWriteResults(Quamero.Data.IHO.Model.IDataSetDiscovery cell, Dictionary<Quamero.Data.IHO.Model.ICellFeature, HashSet<Drasavo.Data.Query.PointPair>> results, Drasavo.Data.Navigation.RoutePoint startOfLeg);
+    public delegate void OnWriteResults(global::Quamero.Data.IHO.Model.IDataSetDiscovery cell, Dictionary<global::Quamero.Data.IHO.Model.ICellFeature, HashSet<Drasavo.Data.Query.PointPair>> results, Drasavo.Data.Navigation.RoutePoint startOfLeg);
 
     /// <summary>
     /// Number 7 is skipped, so AIO is 8. Casting the stored int UsageBand to this enum can yield an

@@ -14,7 +14,6 @@ using System.Collections.Concurrent;
 using Drasavo.IO.Spatial;
 using Drasavo.Data.Query;
 using Drasavo.Data.S52;
-using Drasavo.Data.IHO.Geometry;
 
 namespace Drasavo.Data.ENC
 {

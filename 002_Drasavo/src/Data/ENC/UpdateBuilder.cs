@@ -1,6 +1,5 @@
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.IHO;
-using Drasavo.Data.IHO.Model.IHOValues;
 using Drasavo.Data.S57;
 using Drasavo.IO.Spatial;
 using Quamero.Data.IHO;

@@ -11,7 +11,6 @@ using Drasavo.Data.DownLoad;
 using Drasavo.Data.Encryption;
 using Drasavo.Data.S57;
 using Drasavo.Data.ENC;
-using Drasavo.Data.ENC.Service;
 using Drasavo.Data.ENC.SQLDB;
 
 using System.Management;

@@ -7,7 +7,7 @@ namespace Drasavo.Data.IHO
     {
         private CollectionLabel collectionLabel;
 
-        public Collection(Quamero.Data.IHO.Model.IObjectIdentification objectID, Quamero.Data.IHO.Model.IFeatureRecordId recordID) : base(objectID, recordID)
+        public Collection(global::Quamero.Data.IHO.Model.IObjectIdentification objectID, global::Quamero.Data.IHO.Model.IFeatureRecordId recordID) : base(objectID, recordID)
         {
 
         }

@@ -1,12 +1,7 @@
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.S57;
 using Drasavo.Data.Utils;
-using Drasavo.IO.Entities.IdentificationInformation;
-using Drasavo.IO.S57;
-using Drasavo.IO.S63;
 using Drasavo.IO.Spatial;
-using Drasavo.Logging;
-using Drasavo.MathHelpers;
 using System.Runtime.CompilerServices;
 
 namespace Drasavo.Data.IHO
@@ -20,7 +15,7 @@ namespace Drasavo.Data.IHO
     /// <summary>
     /// Adds an unsigned 64-bit identifier on top of the base cell feature.
     /// </summary>
-    public interface IFeature : Quamero.Data.IHO.Model.ICellFeature 
+    public interface IFeature : global::Quamero.Data.IHO.Model.ICellFeature 
     {
         ulong Identifier { get; }
     }

@@ -6,7 +6,7 @@ namespace Drasavo.Data.IHO
     /// <summary>
     /// Connects the IHODataModel to itself.  All updates should be applied before this linker is instaniated. 
     /// </summary>
-    public class IHOModelLinker : Quamero.Data.IHO.Model.IHOModelVisitor
+    public class IHOModelLinker : global::Quamero.Data.IHO.Model.IHOModelVisitor
     {
         /// <summary>
         /// The cell whose features and spatial records are being connected; the linker keeps no
@@ -59,7 +59,7 @@ namespace Drasavo.Data.IHO
         /// <summary>
         /// Only Feature objects are linked. Every other IHOObject passes through unchanged.
         /// </summary>
-        public void Visit(Quamero.Data.IHO.Data.IHOObject o)
+        public void Visit(global::Quamero.Data.IHO.Data.IHOObject o)
         {
             Feature element;
             if (o is Feature)

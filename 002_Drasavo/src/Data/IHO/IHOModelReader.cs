@@ -15,7 +15,7 @@ namespace Drasavo.Data.IHO
     /// <summary>
     /// Reads an ENC data model
     /// </summary>
-    public class IHOModelReader : Quamero.Data.IHO.Model.IHOModelVisitor
+    public class IHOModelReader : global::Quamero.Data.IHO.Model.IHOModelVisitor
     {
         /// <summary>
         /// The base folder. All cache files live in its "SENC" subfolder (see WorkingFolder).
@@ -329,7 +329,7 @@ namespace Drasavo.Data.IHO
         /// Reads one record from the current stream. Valid only while Read or ReadFileVersion has
         /// the reader open.
         /// </summary>
-        public void Visit(Quamero.Data.IHO.Data.IHOObject o)
+        public void Visit(global::Quamero.Data.IHO.Data.IHOObject o)
         {
             o.Read(BinaryReader);
         }

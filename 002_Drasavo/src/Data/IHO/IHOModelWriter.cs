@@ -1,14 +1,14 @@
 namespace Drasavo.Data.IHO
 {
     using Drasavo.Data.General;
-    using Quamero.Data.IHO.Model;
+    using global::Quamero.Data.IHO.Model;
     using System;
     using System.IO;
 
     /// <summary>
     /// Saves the updated ENCS into a file for faster reading
     /// </summary>
-    public class IHOModelWriter : Quamero.Data.IHO.Model.IHOModelVisitor
+    public class IHOModelWriter : global::Quamero.Data.IHO.Model.IHOModelVisitor
     {
         /// <summary>
         /// The base folder. Files are written to its "SENC" subfolder.
@@ -225,7 +225,7 @@ namespace Drasavo.Data.IHO
         /// <summary>
         /// Writes one record to the stream that is currently open.
         /// </summary>
-        public void Visit(Quamero.Data.IHO.Data.IHOObject o)
+        public void Visit(global::Quamero.Data.IHO.Data.IHOObject o)
         {
             o.Write(BinaryWriter);
         }

@@ -1,6 +1,6 @@
 namespace Drasavo.Data.IHO
 {
-    using Quamero.Data.IHO.Model;
+    using global::Quamero.Data.IHO.Model;
 
     /// <summary>
     /// Base definition of a bounding node that represents a spot

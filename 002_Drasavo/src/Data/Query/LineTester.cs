@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Drasavo.Data.Utils;
-using Drasavo.IO.Json;
 using Drasavo.IO.Spatial;
 using static Drasavo.Data.Navigation.Distance;
 using static Drasavo.Data.Query.PointTester;

@@ -132,7 +132,7 @@ namespace Drasavo.Data.Query {
         /// </summary>
         public bool AcceptEdgePoints { get; set; }
 
-        public HashSet<PointPair> ResultsForFeature(Quamero.Data.IHO.Model.ICellFeature cf) {
+        public HashSet<PointPair> ResultsForFeature(global::Quamero.Data.IHO.Model.ICellFeature cf) {
             HashSet<PointPair> pts = null;
             if (cf is IFeature f) {
                 this.featureResults.TryGetValue(f.Identifier, out pts);

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using ENCPermit = Drasavo.Data.ENC.ENCPermit;
 
 namespace Drasavo.Data.S57
 {

@@ -190,7 +190,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
         /// </summary>
         /// <param name="bounds"></param>
         /// <returns></returns>
-        public List<string> FindByBounds(GBounds bounds)
+        public List<long> FindByBounds(GBounds bounds)
         {
             if (index == null)
             {
@@ -213,7 +213,35 @@ namespace Drasavo.Data.ENC.FileOnlyDB
                 }
             }
 
-            return result;
+            // The index holds cell names; callers take the ids of the cell records.
+            return ENCs.AsEnumerable().Where(e => result.Contains(e.CellName)).Select(e => e.ID).ToList();
+        }
+
+        /// <summary>
+        /// The cells whose index bounds one of the line's legs crosses, cells of the preferred
+        /// product type first.
+        /// </summary>
+        public List<long> IntersectsLine(IEnumerable<GPoint> points, int preferred)
+        {
+            var line = points.ToList();
+            var names = new HashSet<string>();
+            if (index != null)
+            {
+                foreach (IndexEntry entry in index.Entries)
+                {
+                    for (int i = 0; i + 1 < line.Count; i++)
+                    {
+                        if (entry.bounds.Intersects(line[i], line[i + 1]))
+                        {
+                            names.Add(entry.AsciiID);
+                            break;
+                        }
+                    }
+                }
+            }
+            return ENCs.AsEnumerable().Where(e => names.Contains(e.CellName))
+                .OrderBy(e => e.Product != null && e.Product.ID == preferred ? 0 : 1)
+                .Select(e => e.ID).ToList();
         }
 
         public GBounds BoundsOfCell(string cellName)

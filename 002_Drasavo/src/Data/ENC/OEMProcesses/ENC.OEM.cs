@@ -1,5 +1,4 @@
 using Drasavo.Data.S57;
-using Drasavo.Logging;
 
 namespace Drasavo.Data.ENC.OEMProcesses
 {

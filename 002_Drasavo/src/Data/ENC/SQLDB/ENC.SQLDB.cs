@@ -5,11 +5,7 @@ using Drasavo.Data.Media;
 using Drasavo.Data.S57;
 using Drasavo.Data.Utils;
 using Quamero.Data.Utils;
-using Drasavo.IO.S57;
 using Drasavo.IO.Spatial;
-using Drasavo.IO.SQLite;
-using Drasavo.Logging;
-using Drasavo.MathHelpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -136,7 +132,7 @@ namespace Drasavo.Data.ENC.SQLDB
     /// A catalogued cell. Edition and issue date describe the catalogue entry, while the OnBoard
     /// fields describe what is installed; compare the two to judge whether a cell is up to date.
     /// </summary>
-    public interface IS57ENC : Quamero.Data.IHO.Model.IDataSetDiscovery
+    public interface IS57ENC : global::Quamero.Data.IHO.Model.IDataSetDiscovery
     {
         IENCProduct Product
         {

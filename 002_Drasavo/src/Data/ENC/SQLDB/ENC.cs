@@ -5,7 +5,6 @@ using Drasavo.Data.DB;
 using Drasavo.IO.Spatial;
 using Drasavo.Data.ENC;
 using Drasavo.IO.SHP;
-using Drasavo.Data.ARCVEC;
 
 
 namespace Drasavo.Data.ENC.SQLDB
@@ -14,7 +13,7 @@ namespace Drasavo.Data.ENC.SQLDB
     /// Chart cell record holding the catalogue edition and update state, the state of the on-board
     /// copy, corner bounds and the permit. Permit-related members forward to Permit.
     /// </summary>
-    public class ENC : ChangeTrackingRecord, IS57ENC, Quamero.Data.IHO.Model.IDataSetDiscovery, IENCPermit
+    public class ENC : ChangeTrackingRecord, IS57ENC, global::Quamero.Data.IHO.Model.IDataSetDiscovery, IENCPermit
     {
         // P O C O ---------------------------------------------------
         string sencFolder;

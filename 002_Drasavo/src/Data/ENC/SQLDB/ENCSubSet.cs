@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Drasavo.IO.Spatial;
-using Drasavo.Data.ARCVEC;
 using Drasavo.IO.SHP;
 using Drasavo.IO;
 
@@ -11,7 +10,7 @@ namespace Drasavo.Data.ENC.SQLDB
     /// </summary>
     public class ENCSubset : IENCPermitFinder, IENCFileFinder
     {
-        Dictionary<string, ENCPermit> permits = new Dictionary<string, ENCPermit>();
+        Dictionary<string, Drasavo.Data.ENC.ENCPermit> permits = new Dictionary<string, Drasavo.Data.ENC.ENCPermit>();
         Dictionary<long, IS57ENC> encs = new Dictionary<long, IS57ENC>();
         Dictionary<long, S57Cell> cells = new Dictionary<long, S57Cell>();
 
@@ -23,7 +22,7 @@ namespace Drasavo.Data.ENC.SQLDB
             MinUsage = 6;
             MaxUsage = 1;
         }
-        public ENCSubset(IEnumerable<IS57ENC> encs, IEnumerable<ENCPermit> permits, IEnumerable<S57Cell> cells)
+        public ENCSubset(IEnumerable<IS57ENC> encs, IEnumerable<Drasavo.Data.ENC.ENCPermit> permits, IEnumerable<S57Cell> cells)
         {
             MinUsage = 6;
             MaxUsage = 1;
@@ -34,7 +33,7 @@ namespace Drasavo.Data.ENC.SQLDB
         /// Each map is cleared before refilling, and a repeated key keeps the last entry. ENCs
         /// without a usage band are dropped, so lookups and FindByBounds never see them.
         /// </summary>
-        public void LoadSubset(IEnumerable<IS57ENC> encs, IEnumerable<ENCPermit> permits, IEnumerable<S57Cell> cells)
+        public void LoadSubset(IEnumerable<IS57ENC> encs, IEnumerable<Drasavo.Data.ENC.ENCPermit> permits, IEnumerable<S57Cell> cells)
         {
             this.encs.Clear();
             foreach (var enc in encs)
@@ -54,7 +53,7 @@ namespace Drasavo.Data.ENC.SQLDB
         /// Throws KeyNotFoundException for an unknown cell, unlike LookUpENCEntity, which returns
         /// null.
         /// </summary>
-        public ENCPermit FindPermit(string cellName)
+        public Drasavo.Data.ENC.ENCPermit FindPermit(string cellName)
         {
             return permits[cellName];
         }
@@ -104,6 +103,36 @@ namespace Drasavo.Data.ENC.SQLDB
                     ids.Add(enc.ID);
             }
             return ids;
+        }
+
+        /// <summary>
+        /// The cells in the usage range whose bounds one of the line's legs crosses, the preferred
+        /// product type first.
+        /// </summary>
+        public List<long> IntersectsLine(IEnumerable<GPoint> points, int preferred)
+        {
+            var line = new List<GPoint>(points);
+            var found = new List<IS57ENC>();
+            foreach (var enc in encs.Values)
+            {
+                if (enc.UsageBand < MinUsage || enc.UsageBand > MaxUsage)
+                    continue;
+                for (int i = 0; i + 1 < line.Count; i++)
+                {
+                    if (enc.Bounds.Intersects(line[i], line[i + 1]))
+                    {
+                        found.Add(enc);
+                        break;
+                    }
+                }
+            }
+            found.Sort((a, b) => IsProduct(b, preferred).CompareTo(IsProduct(a, preferred)));
+            return found.ConvertAll(e => e.ID);
+        }
+
+        static bool IsProduct(IS57ENC enc, int productType)
+        {
+            return enc.Product != null && enc.Product.ID == productType;
         }
     }
 }

@@ -5,9 +5,6 @@ using System.Linq;
 using System.ComponentModel;
 using Drasavo.Data.General;
 using Drasavo.Data.S57;
-using Drasavo.Data.S57.Presentation;
-using Drasavo.Data.Configurations;
-using Drasavo.Data.Enums;
 using Drasavo.Data.ENC.OEMProcesses;
 
 namespace Drasavo.Data.ENC.SQLDB

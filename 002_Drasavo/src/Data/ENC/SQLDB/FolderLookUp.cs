@@ -1,4 +1,3 @@
-using Drasavo.Data.Enums;
 using Drasavo.Data.ENC.OEMProcesses;
 
 using System.IO;

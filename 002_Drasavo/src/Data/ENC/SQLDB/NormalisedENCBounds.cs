@@ -1,9 +1,6 @@
 using Drasavo.Data.Navigation;
 using Drasavo.Data.S57;
-using Drasavo.Data.S57.Presentation;
 using Drasavo.IO.Spatial;
-using Drasavo.Maths;
-using Drasavo.Maths.Geometries;
 
 namespace Drasavo.Data.ENC.SQLDB
 {

@@ -1,5 +1,4 @@
 using Drasavo.Data.ENC;
-using Drasavo.Data.ENC.Compiler;
 using Drasavo.Data.ENC.OEMProcesses;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.ENC.SQLite;
