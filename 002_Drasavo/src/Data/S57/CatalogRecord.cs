@@ -150,16 +150,16 @@ namespace Drasavo.Data.S57
             {
                 fieldEncoder.AddISO8859String("CD");
                 fieldEncoder.AddIn(RecordID, 10);
-                fieldEncoder.AddVariableString(FilePath, false);
-                fieldEncoder.AddVariableString(LongFileName, false);
-                fieldEncoder.AddVariableString(Volume, false);
+                fieldEncoder.AddVariableISO8859String(FilePath);
+                fieldEncoder.AddVariableISO8859String(LongFileName);
+                fieldEncoder.AddVariableISO8859String(Volume);
                 fieldEncoder.AddISO8859String((Implementation ?? "BIN").PadRight(3).Substring(0, 3));
-                fieldEncoder.AddVariableString(FormatReal(Slat), false);
-                fieldEncoder.AddVariableString(FormatReal(Wlon), false);
-                fieldEncoder.AddVariableString(FormatReal(Nlat), false);
-                fieldEncoder.AddVariableString(FormatReal(Elon), false);
-                fieldEncoder.AddVariableString(CRC, false);
-                fieldEncoder.AddVariableString(Comment, false);
+                fieldEncoder.AddVariableISO8859String(FormatReal(Slat));
+                fieldEncoder.AddVariableISO8859String(FormatReal(Wlon));
+                fieldEncoder.AddVariableISO8859String(FormatReal(Nlat));
+                fieldEncoder.AddVariableISO8859String(FormatReal(Elon));
+                fieldEncoder.AddVariableISO8859String(CRC);
+                fieldEncoder.AddVariableISO8859String(Comment);
                 return fieldEncoder.ToField(FieldTag.CATD.ToString());
             }
         }

@@ -93,21 +93,21 @@ namespace Drasavo.Data.S57
         }
 
         /// <summary>
-        /// A variable-length text subfield: the text followed by a unit terminator, two bytes wide
-        /// for UCS-2 text.
+        /// A variable-length text subfield: the text followed by a unit terminator.
         /// </summary>
-        public void AddVariableString(string value, bool ucs2)
+        public void AddVariableISO8859String(string value)
         {
-            if (ucs2)
-            {
-                AddBytes(Encoding.Unicode.GetBytes(value ?? string.Empty));
-                AddBytes(FieldArea.UCS2UnitTerminator);
-            }
-            else
-            {
-                AddISO8859String(value);
-                AddB11(FieldArea.UnitTerminator);
-            }
+            AddISO8859String(value);
+            AddB11(FieldArea.UnitTerminator);
+        }
+
+        /// <summary>
+        /// UCS-2 (lexical level 2) text followed by the two-byte unit terminator.
+        /// </summary>
+        public void AddVariableUCS2String(string value)
+        {
+            AddBytes(Encoding.Unicode.GetBytes(value ?? string.Empty));
+            AddBytes(FieldArea.UCS2UnitTerminator);
         }
 
         /// <summary>

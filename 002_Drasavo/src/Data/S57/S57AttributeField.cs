@@ -67,7 +67,14 @@ namespace Drasavo.Data.S57
                 foreach (var attribute in attributes)
                 {
                     fieldEncoder.AddB12((ushort)attribute.Label);
-                    fieldEncoder.AddVariableString(attribute.Value, ucs2);
+                    if (ucs2)
+                    {
+                        fieldEncoder.AddVariableUCS2String(attribute.Value);
+                    }
+                    else
+                    {
+                        fieldEncoder.AddVariableISO8859String(attribute.Value);
+                    }
                 }
                 return fieldEncoder.ToField(tag.ToString(), ucs2);
             }

@@ -39,8 +39,8 @@ namespace Drasavo.Data.S57
             using (var fieldEncoder = new FieldAreaEncoder())
             {
                 fieldControls.EncodeToField(fieldEncoder);
-                fieldEncoder.AddVariableString(name, false);
-                fieldEncoder.AddVariableString(labels, false);
+                fieldEncoder.AddVariableISO8859String(name);
+                fieldEncoder.AddVariableISO8859String(labels);
                 fieldEncoder.AddISO8859String(formats);
                 return fieldEncoder.ToField(tag, false);
             }

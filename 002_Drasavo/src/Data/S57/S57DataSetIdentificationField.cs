@@ -94,18 +94,18 @@ namespace Drasavo.Data.S57
                 fieldEncoder.AddB14(RecordIdentificationNumber);
                 fieldEncoder.AddB11((byte)ExchangePurpose);
                 fieldEncoder.AddB11((byte)IntendedUsage);
-                fieldEncoder.AddVariableString(DataSetName, false);
-                fieldEncoder.AddVariableString(EditionNumber, false);
-                fieldEncoder.AddVariableString(UpdateNumber, false);
+                fieldEncoder.AddVariableISO8859String(DataSetName);
+                fieldEncoder.AddVariableISO8859String(EditionNumber);
+                fieldEncoder.AddVariableISO8859String(UpdateNumber);
                 fieldEncoder.AddISO8859String(Fixed(UpdateApplicationDate, 8));
                 fieldEncoder.AddISO8859String(Fixed(IssueDate, 8));
                 fieldEncoder.AddISO8859String(Fixed(EditionNumberOfS57, 4));
                 fieldEncoder.AddB11((byte)ProductSpecification);
-                fieldEncoder.AddVariableString(ProductSpecificationDescription, false);
-                fieldEncoder.AddVariableString(ProductSpecificationEditionNumber, false);
+                fieldEncoder.AddVariableISO8859String(ProductSpecificationDescription);
+                fieldEncoder.AddVariableISO8859String(ProductSpecificationEditionNumber);
                 fieldEncoder.AddB11((byte)ApplicationProfileIdentification);
                 fieldEncoder.AddB12((ushort)ProducingAgency);
-                fieldEncoder.AddVariableString(Comment, false);
+                fieldEncoder.AddVariableISO8859String(Comment);
                 return fieldEncoder.ToField(FieldTag.DSID.ToString());
             }
         }

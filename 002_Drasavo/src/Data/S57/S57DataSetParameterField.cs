@@ -79,7 +79,7 @@ namespace Drasavo.Data.S57
                 fieldEncoder.AddB11((byte)CoordinateUnits);
                 fieldEncoder.AddB14((uint)CoordinateMultiplicationFactor);
                 fieldEncoder.AddB14((uint)SoundingMultiplicationFactor3D);
-                fieldEncoder.AddVariableString(Comment, false);
+                fieldEncoder.AddVariableISO8859String(Comment);
                 return fieldEncoder.ToField(FieldTag.DSPM.ToString());
             }
         }

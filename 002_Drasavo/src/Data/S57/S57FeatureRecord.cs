@@ -113,7 +113,7 @@ namespace Drasavo.Data.S57
             iec8211.FieldAreas.Add(foidField.EncodeField());
             if (attributes.Count > 0)
             {
-                var s57Attrs = new S57AttributeField(Quamero.Data.IHO.FieldTag.ATTF_FieldTag, attributes, attfCharset);
+                var s57Attrs = new S57AttributeField(global::Quamero.Data.IHO.FieldTag.ATTF_FieldTag, attributes, attfCharset);
                 iec8211.FieldAreas.Add(s57Attrs.EncodeField());
             }
 
