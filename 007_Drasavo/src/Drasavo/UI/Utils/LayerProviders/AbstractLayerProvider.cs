@@ -4,7 +4,7 @@ using Drasavo.Data.General;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.GlobeData;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.LayerProviders;
@@ -25,7 +25,7 @@ namespace Drasavo.UI.Utils.LayerProviders
     {
         protected int minViewScale;
 
-        public AbstractLayerProvider(GlobeViewer globeViewer) :base(globeViewer as Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
+        public AbstractLayerProvider(GlobeViewer globeViewer) :base(globeViewer as global::Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
 
         }
 
@@ -125,7 +125,7 @@ namespace Drasavo.UI.Utils.LayerProviders
         /// <summary>
         /// Every layer created so far, keyed by name, so each name is added to the globe only once.
         /// </summary>
-        protected Dictionary<string, ILayer> Layers = new Dictionary<string, Quamero.GlobeViewer.GlobeView.ILayer>();
+        protected Dictionary<string, ILayer> Layers = new Dictionary<string, global::Quamero.GlobeViewer.GlobeView.ILayer>();
 
         protected Dictionary<string, GlobeObjectPresenter> PresenterDictionary = new Dictionary<string, GlobeObjectPresenter>();
 
@@ -251,7 +251,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 
             try
             {
-                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.Solid);
+                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
 
                 CBrush.Opacity = 1.0f;
 
@@ -277,12 +277,12 @@ namespace Drasavo.UI.Utils.LayerProviders
 
             try
             {
-                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.Solid);
+                BrushInfo CBrush = new BrushInfo(colourKey, BrushType.SolidColourBrush);
 
                 // Fill uses the configurable Opacity while the outline stays fully opaque.
                 CBrush.Opacity = Opacity;
 
-                PenInfo CPen = new PenInfo(new BrushInfo(colourKey, BrushType.Solid) { Opacity = 1.0f }, penthickness);
+                PenInfo CPen = new PenInfo(new BrushInfo(colourKey, BrushType.SolidColourBrush) { Opacity = 1.0f }, penthickness);
 
                 SkiaGlobeObjectPresenter presenter = new SkiaGlobeObjectPresenter(this.GlobeViewer.ResourceCache, CBrush, CPen);
 
