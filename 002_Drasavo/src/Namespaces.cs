@@ -4,3 +4,5 @@ namespace Drasavo.MathHelpers { }
 namespace Drasavo.Logging { }
 namespace Drasavo.IO.S52 { }
 namespace Drasavo.IO.S57 { }
+namespace Drasavo.IO.Nautical.Gouda { }
+namespace Quamero.IO.OCTree { }
