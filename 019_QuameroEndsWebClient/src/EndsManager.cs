@@ -19,7 +19,6 @@ using Drasavo.Quamero;
 using Drasavo.Data.DownLoad;
 using Quamero.ADDS.Connector;
 using Drasavo.Data.Utils;
-using Drasavo.Data.Extentions;
 using Drasavo.Data.General;
 using Quamero.Ends.WebClient.Model;
 using Quamero.Data.DataModel;
