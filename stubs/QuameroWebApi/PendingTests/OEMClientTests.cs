@@ -1,0 +1,53 @@
+// Waits for 008's OEMClient.cs to build (VoyagePlan, OtherEventHistory, GeogPosition and 004's
+// Vessel.cs/Order.cs keep it pending); then it moves to tests/Drasavo.Data.Tests/008/ and the
+// tests project compiles ..\..\stubs\QuameroWebApi\*.cs.
+using Drasavo.OEM.DataModel;
+using Drasavo.Web.Client;
+using Quamero.WebApi.Stubs;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part008
+{
+    public class OEMClientTests
+    {
+        [Fact]
+        public async Task SendOrder_ReachesTheServer_AndTheOrderArrives()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                var client = new OEMClient(server.BaseAddress, "master", "secret", server.DataFolder);
+                var order = new Order();
+                order.SystemID = "SYS-1";
+                order.Add("GB800001", "Dover Strait", "AVCS", 1);
+
+                var response = await client.SendOrder(order);
+
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                var arrived = new Order();
+                arrived.SetJSON(server.Orders[order.GUID]);
+                Assert.Equal(order.GUID, arrived.GUID);
+                Assert.Equal("SYS-1", arrived.SystemID);
+                Assert.Equal(1, arrived.Items.Count);
+            }
+        }
+
+        [Fact]
+        public void Authorise_RefusedBySignIn_LeavesNoToken_AndFallsBackToBasic()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                var client = new OEMClient(server.BaseAddress, "master", "secret", server.DataFolder);
+
+                client.Authorise();
+
+                Assert.Equal(new[] { "master" }, server.RefusedSignIns.ToArray());
+                Assert.Null(client.BearerToken);
+                Assert.True(client.UseBasicAuthentication);
+                Assert.Equal("Basic", client.HttpClient.DefaultRequestHeaders.Authorization.Scheme);
+            }
+        }
+    }
+}
