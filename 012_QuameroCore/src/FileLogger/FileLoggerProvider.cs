@@ -11,8 +11,8 @@ namespace Quamero.Core.FileLogger
 {
     /// <summary>
     /// Writes every log line to Folder/FileName.log. Once that file reaches MaxFileSizeInMB it is
-    /// renamed to FileName_<FileNameFormat time>.log, handed to OnUpload (by default an upload to
-    /// Bucket, when one is set) and only the newest RetainPolicyFileCount rolled files are kept.
+    /// renamed to FileName_<FileNameFormat time>.log and handed to OnUpload (by default an upload to
+    /// Bucket, when one is set); only the newest RetainPolicyFileCount rolled files are kept.
     /// </summary>
     [ProviderAlias("File")]
     public class FileLoggerProvider : ILoggerProvider
@@ -23,6 +23,10 @@ namespace Quamero.Core.FileLogger
         private FileLoggerOptions options;
         private StreamWriter writer;
         private string currentPath;
+        private Task uploads = Task.CompletedTask;
+        private readonly ConcurrentDictionary<string, bool> waitingUploads = new ConcurrentDictionary<string, bool>();
+        private string lastStamp;
+        private int rollsInStamp;
 
         /// <summary>
         /// Called with each rolled file; set to null to keep rolled files local only.
@@ -101,16 +105,51 @@ namespace Quamero.Core.FileLogger
         {
             CloseFile();
 
+            // Several rolls within one time stamp get _1, _2...: a name once used is not used again
+            // even after the retain policy deleted that file, so an upload never replaces another.
             var stamp = DateTime.Now.ToString(options.FileNameFormat);
-            var rolled = Path.Combine(options.Folder, BaseName + "_" + stamp + ".log");
-            for (int i = 1; File.Exists(rolled); i++)
-                rolled = Path.Combine(options.Folder, BaseName + "_" + stamp + "_" + i + ".log");
+            rollsInStamp = stamp == lastStamp ? rollsInStamp + 1 : 0;
+            lastStamp = stamp;
+            var rolled = Path.Combine(options.Folder, BaseName + "_" + stamp + (rollsInStamp == 0 ? "" : "_" + rollsInStamp) + ".log");
+            while (File.Exists(rolled))
+                rolled = Path.Combine(options.Folder, BaseName + "_" + stamp + "_" + ++rollsInStamp + ".log");
             File.Move(currentPath, rolled);
 
-            // Oldest first by write time; everything past the retain count goes.
-            var old = new DirectoryInfo(options.Folder).GetFiles(BaseName + "_*.log")
+            // Uploads run one after another in the background; the retain policy runs after each
+            // and spares the files still waiting, so none is deleted before it has been handed on.
+            var upload = OnUpload;
+            if (upload == null)
+            {
+                DeleteOldFiles(options);
+                return;
+            }
+            var current = options;
+            waitingUploads[rolled] = true;
+            uploads = uploads.ContinueWith(async t =>
+            {
+                try
+                {
+                    await upload(rolled);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("File logger upload: " + ex.Message);
+                }
+                waitingUploads.TryRemove(rolled, out _);
+                DeleteOldFiles(current);
+            }).Unwrap();
+        }
+
+        /// <summary>
+        /// Keeps the newest RetainPolicyFileCount rolled files (by write time) and deletes the rest.
+        /// </summary>
+        private void DeleteOldFiles(FileLoggerOptions options)
+        {
+            var baseName = string.IsNullOrEmpty(options.FileName) ? "log" : options.FileName;
+            var old = new DirectoryInfo(options.Folder).GetFiles(baseName + "_*.log")
                 .OrderByDescending(f => f.LastWriteTimeUtc).ThenByDescending(f => f.Name)
-                .Skip(options.RetainPolicyFileCount);
+                .Skip(options.RetainPolicyFileCount)
+                .Where(f => !waitingUploads.ContainsKey(f.FullName));
             foreach (var file in old)
             {
                 try
@@ -120,22 +159,6 @@ namespace Quamero.Core.FileLogger
                 catch (IOException)
                 {
                 }
-            }
-
-            var upload = OnUpload;
-            if (upload != null)
-            {
-                _ = Task.Run(async () =>
-                {
-                    try
-                    {
-                        await upload(rolled);
-                    }
-                    catch (Exception ex)
-                    {
-                        Console.WriteLine("File logger upload: " + ex.Message);
-                    }
-                });
             }
         }
 
@@ -153,6 +176,8 @@ namespace Quamero.Core.FileLogger
             {
                 CloseFile();
             }
+            // Rolled files still being handed on get a short while to finish.
+            uploads.Wait(TimeSpan.FromSeconds(10));
         }
 
         // --- the logger handed out per category

@@ -64,5 +64,24 @@ namespace Drasavo.Data.Tests.Part012
             Assert.False(await topic.ExistsAsync());
             Assert.False(await topic.PublishAsync("subject", "message"));
         }
+
+        [Fact]
+        public async Task SubscribeEmail_Twice_MakesOneSubscription_AndRemoveDeletesTheTopic()
+        {
+            var name = "voyage-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            await client.CreateTopicAsync(name);
+            var topic = new SNSTopic(client, name);
+
+            Assert.NotNull(await topic.SubscribeEmailAsync("master@vessel.example"));
+            Assert.Null(await topic.SubscribeEmailAsync("master@vessel.example"));
+            Assert.Single(await topic.GetSubscriptionsAsync());
+            Assert.True(await topic.HasActiveEmailSubscription());
+
+            await topic.UnsubscribeEmailAsync();
+            Assert.False(await topic.HasActiveEmailSubscription());
+
+            Assert.True(await topic.RemoveAsync());
+            Assert.False(await topic.ExistsAsync());
+        }
     }
 }
