@@ -21,7 +21,7 @@ namespace Drasavo.Data.Tests.Part012
         {
             var port = FreePort();
             Endpoint = "http://127.0.0.1:" + port;
-            var start = new ProcessStartInfo("moto_server", "-H 127.0.0.1 -p " + port)
+            var start = new ProcessStartInfo(Executable(), "-H 127.0.0.1 -p " + port)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -51,6 +51,20 @@ namespace Drasavo.Data.Tests.Part012
                     Thread.Sleep(200);
                 }
             }
+        }
+
+        /// <summary>
+        /// moto_server from PATH, else from the pyenv shims (a shell without the profile's PATH).
+        /// </summary>
+        private static string Executable()
+        {
+            foreach (var dir in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(System.IO.Path.PathSeparator))
+            {
+                if (dir.Length > 0 && System.IO.File.Exists(System.IO.Path.Combine(dir, "moto_server")))
+                    return System.IO.Path.Combine(dir, "moto_server");
+            }
+            var shim = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".pyenv", "shims", "moto_server");
+            return System.IO.File.Exists(shim) ? shim : "moto_server";
         }
 
         public static int FreePort()
