@@ -9,8 +9,11 @@
 //   - data: orders (PUT/GET api/order?ID=, GET api/order/inventory/{systemID}), track logs
 //     (PUT api/tracklog?key=, GET api/tracklog?key=&daysInPast= as one list per day), files below
 //     DataFolder (api/File?url=, and /vesseldata/... as the vessel data site with its
-//     /vesseldata/Permits/{machine} listing page). It answers from what it was sent and what the
-//     folder holds.
+//     /vesseldata/Permits/{machine} listing page), weather overlays held as
+//     DataFolder/weather/<overlay>/<yyyyMMddHH>.<ext> (the newest one not after the asked time;
+//     api/overlays/weather[?overlayType=], .../pressure-contours, .../wind, .../swell, and
+//     api/ends/public/weather/animation, sent gzipped). It answers from what it was sent and what
+//     the folder holds.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -153,6 +156,15 @@ namespace Quamero.WebApi.Stubs
                 {
                     Reply(response, HttpStatusCode.OK, TrackLogDays(query["key"] ?? "", int.TryParse(query["daysInPast"], out var days) ? days : 3));
                 }
+                else if (path.StartsWith("/api/overlays/weather") && method == "GET")
+                {
+                    var overlay = path == "/api/overlays/weather" ? query["overlayType"] ?? "" : path.Substring("/api/overlays/weather/".Length);
+                    ServeWeather(response, overlay, query["datetime"], false);
+                }
+                else if (path == "/api/ends/public/weather/animation" && method == "GET")
+                {
+                    ServeWeather(response, Path.Combine("animation", query["overlayType"] ?? ""), query["datetime"], true);
+                }
                 else if (path == "/api/file" && method == "GET")
                 {
                     ServeFile(response, query["url"] ?? "", method);
@@ -227,6 +239,47 @@ namespace Quamero.WebApi.Stubs
             response.ContentLength64 = bytes.Length;
             if (method != "HEAD")
                 response.OutputStream.Write(bytes, 0, bytes.Length);
+            response.Close();
+        }
+
+        /// <summary>
+        /// The newest file of DataFolder/weather/overlay named yyyyMMddHH that is not after the time
+        /// asked for (the newest of all when no time is given); gzipped when asked.
+        /// </summary>
+        private void ServeWeather(HttpListenerResponse response, string overlay, string datetime, bool gzip)
+        {
+            var folder = MapFile(Path.Combine("weather", overlay));
+            DateTime at = DateTime.MaxValue;
+            if (!string.IsNullOrEmpty(datetime) && !DateTime.TryParse(datetime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out at))
+            {
+                Reply(response, HttpStatusCode.BadRequest, null);
+                return;
+            }
+            var file = folder == null || !Directory.Exists(folder) ? null : Directory.GetFiles(folder)
+                .Select(f => new { File = f, Ok = DateTime.TryParseExact(Path.GetFileNameWithoutExtension(f), "yyyyMMddHH", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out var time), Time = time })
+                .Where(f => f.Ok && f.Time <= at)
+                .OrderByDescending(f => f.Time)
+                .Select(f => f.File)
+                .FirstOrDefault();
+            if (file == null)
+            {
+                Reply(response, HttpStatusCode.NotFound, null);
+                return;
+            }
+            var bytes = File.ReadAllBytes(file);
+            if (gzip)
+            {
+                using (var packed = new MemoryStream())
+                {
+                    using (var zip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionLevel.Optimal))
+                        zip.Write(bytes, 0, bytes.Length);
+                    bytes = packed.ToArray();
+                }
+            }
+            response.StatusCode = (int)HttpStatusCode.OK;
+            response.ContentType = gzip ? "application/gzip" : Path.GetExtension(file) == ".json" ? "application/json" : "application/octet-stream";
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes, 0, bytes.Length);
             response.Close();
         }
 
