@@ -57,10 +57,11 @@ namespace Drasavo.Data.Tests.Part012
         public async Task ListObjects_TreatsTheKeyAsAFolder_AndDeleteObjectsTakesThePrefixAsGiven()
         {
             var bucket = await NewBucket();
-            foreach (var key in new[] { "logs/a.txt", "logs/b.txt", "logs2/c.txt" })
+            foreach (var key in new[] { "logs/a.txt", "logs2/c.txt" })
                 Assert.True(await bucket.UploadObjectAsync(new MemoryStream(new byte[] { 1, 2, 3 }), key));
+            Assert.True(await bucket.CopyObjectAsync("logs/a.txt", "logs/b.txt"));
 
-            Assert.Equal(2, (await bucket.ListObjectsAsync("logs")).Count);
+            Assert.Equal(new[] { "logs/a.txt", "logs/b.txt" }, (await bucket.ListObjectsAsync("logs")).Select(o => o.Key).OrderBy(k => k));
             Assert.Equal(3, (await bucket.ListObjectsAsync()).Count);
 
             Assert.True(await bucket.DeleteObjectsAsync("logs"));
