@@ -16,6 +16,18 @@ namespace Quamero.Data.IHO {
         [EnumDisplayString (DisplayString = "Wreck showing mast/masts")]
         WreckShowingMasts = 4,
         [EnumDisplayString (DisplayString = "Wreck showing any portion of hull or superstructure")]
-        WreckShowingAnyPortionOfHullOrSuperstructure = 5
+        WreckShowingAnyPortionOfHullOrSuperstructure = 5,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Dangerous wreck")]
+        DANGEROUS = DangerousWreck,
+        [EnumDisplayString(DisplayString = "Non-dangerous wreck")]
+        NON_DANGEROUS = NonDangerousWreck,
+        [EnumDisplayString(DisplayString = "Wreck showing mast/masts")]
+        MAST_SHOWING = WreckShowingMasts,
+        [EnumDisplayString(DisplayString = "Wreck showing any portion of hull or superstructure")]
+        HULL_SHOWING = WreckShowingAnyPortionOfHullOrSuperstructure,
+        [EnumDisplayString(DisplayString = "Unset")]
+        Unknown = Unset,
     }
 }

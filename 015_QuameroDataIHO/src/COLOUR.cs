@@ -34,6 +34,22 @@ namespace Quamero.Data.IHO {
         [EnumDisplayString (DisplayString = "Magenta")]
         Magenta = 12,
         [EnumDisplayString (DisplayString = "Pink")]
-        Pink = 13
+        Pink = 13,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Blue")]
+        BLUE = Blue,
+        [EnumDisplayString(DisplayString = "Green")]
+        GREEN = Green,
+        [EnumDisplayString(DisplayString = "Magenta")]
+        MAGENTA = Magenta,
+        [EnumDisplayString(DisplayString = "Orange")]
+        ORANGE = Orange,
+        [EnumDisplayString(DisplayString = "Red")]
+        RED = Red,
+        [EnumDisplayString(DisplayString = "White")]
+        WHITE = White,
+        [EnumDisplayString(DisplayString = "Yellow")]
+        YELLOW = Yellow,
     }
 }

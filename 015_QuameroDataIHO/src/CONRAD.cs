@@ -12,6 +12,10 @@ namespace Quamero.Data.IHO {
         [EnumDisplayString (DisplayString = "Not radar conspicuous")]
         NotRadarConspicuous = 2,
         [EnumDisplayString (DisplayString = "Radar conspicuous (has radar reflector)")]
-        RadarConspicuousHasRadarReflector = 3
+        RadarConspicuousHasRadarReflector = 3,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Radar conspicuous")]
+        RADAR_CONSPICUOUS = RadarConspicuous,
     }
 }

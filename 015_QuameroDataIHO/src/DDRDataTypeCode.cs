@@ -7,6 +7,12 @@ namespace Quamero.Data.IHO {
         ImplicitIntegerPoint,
         ExplicitRealPoint,
         BinaryForm = 5,
-        MixedDataTypes
+        MixedDataTypes,
+
+        // --- other names the parts use for these codes
+        Char = CharacterString,
+        Int = ImplicitIntegerPoint,
+        Binary = BinaryForm,
+        Mixed = MixedDataTypes,
     }
 }

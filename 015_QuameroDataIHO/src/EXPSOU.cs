@@ -13,6 +13,16 @@ namespace Quamero.Data.IHO {
         [EnumDisplayString (DisplayString = "Shallower than the range of depth of the surrounding depth area")]
         Shoaler = 2,
         [EnumDisplayString (DisplayString = "Deeper than the range of depth of the surrounding depth area")]
-        Deeper = 3
+        Deeper = 3,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Deeper than the range of depth of the surrounding depth area")]
+        DEEPER_THAN_THE_RANGE_OF_DEPTH_OF_THE_SURROUNDING_DEPTH_AREA = Deeper,
+        [EnumDisplayString(DisplayString = "Within the range of depth of the surrounding depth area")]
+        WITHIN_THE_RANGE_OF_DEPTH_OF_THE_SURROUNDING_DEPTH_AREA = WithinRange,
+        [EnumDisplayString(DisplayString = "Shallower than the range of depth of the surrounding depth area")]
+        SHOALER_THAN_THE_RANGE_OF_DEPTH_OF_THE_SURROUNDING_DEPTH_AREA = Shoaler,
+        [EnumDisplayString(DisplayString = "Unset")]
+        UNKNOWN = Unset,
     }
 }

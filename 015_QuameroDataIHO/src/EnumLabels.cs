@@ -721,5 +721,12 @@ namespace Quamero.Data.IHO {
         Curve = Line,
         Volume = 4,
         Unknown = Null,
+
+        // --- other names the parts use for these codes
+        GM_Point = Point,
+        GM_Curve = Line,
+        GM_Surface = Area,
+        Node = 5,
+        Meta = 6,
     }
 }

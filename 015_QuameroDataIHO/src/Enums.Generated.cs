@@ -115,7 +115,47 @@ namespace Quamero.Data.IHO
         [EnumDisplayString(DisplayString = "Environmentally Sensitive Sea Area (ESSA)")]
         EnvironmentallySensitiveSeaArea = 27, 
         [EnumDisplayString(DisplayString = "Particularly Sensitive Sea Area (PSSA)")]
-        ParticularlySensitiveSeaArea = 28, 
+        ParticularlySensitiveSeaArea = 28,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Bird sanctuary")]
+        BIRD_SANCTUARY = BirdSanctuary,
+        [EnumDisplayString(DisplayString = "Degaussing range")]
+        DEGAUSSING_RANGE = DegaussingRange,
+        [EnumDisplayString(DisplayString = "Dredging area")]
+        DREDGING_AREA = DredgingArea,
+        [EnumDisplayString(DisplayString = "Ecological reserve")]
+        ECOLOGICAL_RESERVE = EcologicalReserve,
+        [EnumDisplayString(DisplayString = "Fish sanctuary")]
+        FISH_SANCTUARY = FishSanctuary,
+        [EnumDisplayString(DisplayString = "Game reserve")]
+        GAME_RESERVE = GameReserve,
+        [EnumDisplayString(DisplayString = "Historic wreck area")]
+        HISTORIC_WRECK_AREA = HistoricWreckArea,
+        [EnumDisplayString(DisplayString = "Military area")]
+        MILITARY_AREA = MilitaryArea,
+        [EnumDisplayString(DisplayString = "Minefield")]
+        MINEFIELD = Minefield,
+        [EnumDisplayString(DisplayString = "Nature reserve")]
+        NATURE_RESERVE = NatureReserve,
+        [EnumDisplayString(DisplayString = "No wake area")]
+        NO_WAKE_AREA = NoWakeArea,
+        [EnumDisplayString(DisplayString = "Offshore safety zone")]
+        OFFSHORE_SAFETY_ZONE = OffshoreSafetyZone,
+        [EnumDisplayString(DisplayString = "Research area")]
+        RESEARCH_AREA = ResearchArea,
+        [EnumDisplayString(DisplayString = "Seal sanctuary")]
+        SEAL_SANCTUARY = SealSanctuary,
+        [EnumDisplayString(DisplayString = "Swimming area")]
+        SWIMMING_AREA = SwimmingArea,
+        [EnumDisplayString(DisplayString = "Swinging area")]
+        SWINGING_AREA = SwingingArea,
+        [EnumDisplayString(DisplayString = "Waiting area")]
+        WAITING_AREA = WaitingArea,
+        [EnumDisplayString(DisplayString = "Water skiing area")]
+        WATER_SKIING_AREA = WaterSkiingArea,
+        [EnumDisplayString(DisplayString = "Navigation aid safety zone")]
+        NAVAID_SAFETY_ZONE = NavigationalAidSafetyZone,
 
     }
     /// <summary>

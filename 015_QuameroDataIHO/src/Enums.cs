@@ -19,6 +19,9 @@ namespace Quamero.Data.IHO {
         ENCNew = 1,
         ENCRevision = 2,
         IHODataDictionary = 3,
+
+        // --- other names the parts use for these codes
+        EncRevision = ENCRevision,
     }
 
     /// <summary>

@@ -40,6 +40,20 @@ namespace Quamero.Data.IHO {
         ARCC = 32,
         AR2D = 33,
         EL2D = 34,
-        CT2D = 35
+        CT2D = 35,
+
+        // --- other names the parts use for these codes
+        FRID_FieldTag = FRID,
+        FOID_FieldTag = FOID,
+        ATTF_FieldTag = ATTF,
+        NATF_FieldTag = NATF,
+        FFPC_FieldTag = FFPC,
+        FFPT_FieldTag = FFPT,
+        FSPC_FieldTag = FSPC,
+        FSPT_FieldTag = FSPT,
+        FeaturePointerControlField = FFPC,
+        SpatialPointerControlField = FSPC,
+        VectorPointerControlField = VRPC,
+        CoordinateControlField = SGCC,
     };
 }

@@ -188,6 +188,74 @@ namespace Quamero.Data.IHO
         /// </summary>
         [EnumDisplayString(DisplayString = "Other shape (see INFORM)")]
         OtherShape = 33,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Besom, point up (broom or perch)")]
+        BESOM_POINT_UP = BesomPointUp,
+        [EnumDisplayString(DisplayString = "Board")]
+        BOARD = Board,
+        [EnumDisplayString(DisplayString = "Circle")]
+        CIRCLE = Circle,
+        [EnumDisplayString(DisplayString = "Cone, point down")]
+        CONE_POINT_DOWN = ConePointDown,
+        [EnumDisplayString(DisplayString = "Cone, point up")]
+        CONE_POINT_UP = ConePointUp,
+        [EnumDisplayString(DisplayString = "Cube, point up")]
+        CUBE_POINT_UP = CubePointUp,
+        [EnumDisplayString(DisplayString = "Flag")]
+        FLAG = Flag,
+        [EnumDisplayString(DisplayString = "Rectangle, horizontal")]
+        RECTANGLE_HORIZONTAL = RectangleHorizontal,
+        [EnumDisplayString(DisplayString = "Rectangle, vertical")]
+        RECTANGLE_VERTICAL = RectangleVertical,
+        [EnumDisplayString(DisplayString = "Sphere")]
+        SPHERE = Sphere,
+        [EnumDisplayString(DisplayString = "Sphere over rhombus")]
+        SPHERE_OVER_RHOMBUS = SphereOverRhombus,
+        [EnumDisplayString(DisplayString = "Square")]
+        SQUARE = Square,
+        [EnumDisplayString(DisplayString = "Trapezium, down")]
+        TRAPEZIUM_DOWN = TrapeziumDown,
+        [EnumDisplayString(DisplayString = "Trapezium, up")]
+        TRAPEZIUM_UP = TrapeziumUp,
+        [EnumDisplayString(DisplayString = "Triangle, point down")]
+        TRIANGLE_POINT_DOWN = TrianglePointDown,
+        [EnumDisplayString(DisplayString = "Triangle, point up")]
+        TRIANGLE_POINT_UP = TrianglePointUp,
+        [EnumDisplayString(DisplayString = "2 cones, base to base")]
+        TWO_CONES_BASE_TO_BASE = TwoConesBaseToBase,
+        [EnumDisplayString(DisplayString = "2 cones, point to point")]
+        TWO_CONES_POINT_TO_POINT = TwoConesPointToPoint,
+        [EnumDisplayString(DisplayString = "2 spheres")]
+        TWO_SPHERES = TwoSpheres,
+        [EnumDisplayString(DisplayString = "two upright crosses (one over the other)")]
+        TWO_UPRIGHT_CROSSES = TwoUprightCrosses,
+        [EnumDisplayString(DisplayString = "T-shape")]
+        T_SHAPE = TShape,
+        [EnumDisplayString(DisplayString = "Upright cross (St Georges cross)")]
+        UPRIGHT_CROSS = UprightCross,
+        [EnumDisplayString(DisplayString = "X-shape (St. Andrews cross)")]
+        X_SHAPE = XShape,
+        [EnumDisplayString(DisplayString = "Besom, point down (broom or perch)")]
+        BESOM_POINT_DOWN = BesomPointDownBroomOrPerch,
+        [EnumDisplayString(DisplayString = "Circle over a triangle pointing up")]
+        CIRCLE_OVER_TRIANGLE_UP = CircleOverATrianglePointingUp,
+        [EnumDisplayString(DisplayString = "Cylinder (can)")]
+        CYLINDER = CylinderCan,
+        [EnumDisplayString(DisplayString = "Other shape (see INFORM)")]
+        OTHER = OtherShape,
+        [EnumDisplayString(DisplayString = "Rhombus (diamond)")]
+        RHOMBUS = RhombusDiamond,
+        [EnumDisplayString(DisplayString = "Rhombus over a circle")]
+        RHOMBUS_OVER_CIRCLE = RhombusOverACircle,
+        [EnumDisplayString(DisplayString = "Triangle pointing up over a circle")]
+        TRIANGLE_UP_OVER_CIRCLE = TrianglePointingUpOverACircle,
+        [EnumDisplayString(DisplayString = "2 cones (points downward)")]
+        TWO_CONES_POINTS_DOWN = TwoConesPointsDownward,
+        [EnumDisplayString(DisplayString = "2 cones (points upward)")]
+        TWO_CONES_POINTS_UP = TwoConesPointsUpward,
+        [EnumDisplayString(DisplayString = "Upright cross over a circle")]
+        UPRIGHT_CROSS_OVER_CIRCLE = UprightCrossOverACircle,
     }
 
     /// <summary>
@@ -355,6 +423,10 @@ namespace Quamero.Data.IHO
         NearlyHighestHighWater = 29,
         [EnumDisplayString(DisplayString = "Highest astronomical tide (HAT)")]
         HighestAstronomicalTideHat = 30,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Unset")]
+        NA = Unset,
     }
 
     /// <summary>
@@ -392,6 +464,20 @@ namespace Quamero.Data.IHO
         SubjectToInundationOrFlooding = 6,
         [EnumDisplayString(DisplayString = "Floating")]
         Floating = 7,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Always dry")]
+        ALWAYS_DRY = AlwaysDry,
+        [EnumDisplayString(DisplayString = "Always under water/submerged")]
+        ALWAYS_SUBMERGED = AlwaysSubmerged,
+        [EnumDisplayString(DisplayString = "Awash")]
+        AWASH = Awash,
+        [EnumDisplayString(DisplayString = "Always under water/submerged")]
+        AlwaysUnderWaterSubmerged = AlwaysSubmerged,
+        [EnumDisplayString(DisplayString = "Covers and uncovers")]
+        COVERS = CoversAndUncovers,
+        [EnumDisplayString(DisplayString = "Partly submerged at high water")]
+        PARTLY_SUBMERGED = PartlySubmergedAtHighWater,
     }
 
     /// <summary>

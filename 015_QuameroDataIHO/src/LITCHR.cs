@@ -186,6 +186,68 @@ namespace Quamero.Data.IHO
         /// Fixed and alternating flashing.
         /// </summary>
         [EnumDisplayString(DisplayString = "Fixed and alternating flashing")]
-        FixedAndAlternatingFlashing = 29
+        FixedAndAlternatingFlashing = 29,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Alternating")]
+        ALTERNATING = Alternating,
+        [EnumDisplayString(DisplayString = "Fixed")]
+        FIXED = Fixed,
+        [EnumDisplayString(DisplayString = "Fixed/flash")]
+        FIXED_FLASH = FixedFlash,
+        [EnumDisplayString(DisplayString = "Fixed/long-flash")]
+        FIXED_LONG_FLASH = FixedLongFlash,
+        [EnumDisplayString(DisplayString = "Flashing")]
+        FLASHING = Flashing,
+        [EnumDisplayString(DisplayString = "Flash/long-flash")]
+        FLASH_LONG_FLASH = FlashLongFlash,
+        [EnumDisplayString(DisplayString = "Isophased")]
+        ISOPHASED = Isophased,
+        [EnumDisplayString(DisplayString = "Long-flashing")]
+        LONG_FLASHING = LongFlashing,
+        [EnumDisplayString(DisplayString = "Morse")]
+        MORSE = Morse,
+        [EnumDisplayString(DisplayString = "Occulting")]
+        OCCULTING = Occulting,
+        [EnumDisplayString(DisplayString = "Occulting/flash")]
+        OCCULTING_FLASH = OccultingFlash,
+        [EnumDisplayString(DisplayString = "Three fixed (horizontal)")]
+        THREE_FIXED_HORIZONTAL = ThreeFixedHorizontal,
+        [EnumDisplayString(DisplayString = "Three fixed (vertical)")]
+        THREE_FIXED_VERTICAL = ThreeFixedVertical,
+        [EnumDisplayString(DisplayString = "Two fixed (horizontal)")]
+        TWO_FIXED_HORIZONTAL = TwoFixedHorizontal,
+        [EnumDisplayString(DisplayString = "Two fixed (vertical)")]
+        TWO_FIXED_VERTICAL = TwoFixedVertical,
+        [EnumDisplayString(DisplayString = "Flash alternating")]
+        ALTERNATING_FLASH = FlashAlternating,
+        [EnumDisplayString(DisplayString = "Group alternating")]
+        ALTERNATING_GROUP = GroupAlternating,
+        [EnumDisplayString(DisplayString = "Long-flash alternating")]
+        ALTERNATING_LONG_FLASH = LongFlashAlternating,
+        [EnumDisplayString(DisplayString = "Occulting alternating")]
+        ALTERNATING_OCCULTING = OccultingAlternating,
+        [EnumDisplayString(DisplayString = "Fixed and alternating flashing")]
+        FIXED_ALTERNATING_FLASH = FixedAndAlternatingFlashing,
+        [EnumDisplayString(DisplayString = "Quick-flashing")]
+        QUICK = QuickFlashing,
+        [EnumDisplayString(DisplayString = "Very quick-flashing")]
+        VERY_QUICK = VeryQuickFlashing,
+        [EnumDisplayString(DisplayString = "Ultra quick-flashing")]
+        ULTRA_QUICK = UltraQuickFlashing,
+        [EnumDisplayString(DisplayString = "Interrupted quick-flashing")]
+        INTERRUPTED_QUICK = InterruptedQuickFlashing,
+        [EnumDisplayString(DisplayString = "Interrupted very quick-flashing")]
+        INTERRUPTED_VERY_QUICK = InterruptedVeryQuickFlashing,
+        [EnumDisplayString(DisplayString = "Interrupted ultra quick-flashing")]
+        INTERRUPTED_ULTRA_QUICK = InterruptedUltraQuickFlashing,
+        [EnumDisplayString(DisplayString = "Quick-flash plus long-flash")]
+        QUICK_LONG_FLASH = QuickFlashPlusLongFlash,
+        [EnumDisplayString(DisplayString = "Very-quick-flash plus long-flash")]
+        VERY_QUICK_LONG_FLASH = VeryQuickFlashPlusLongFlash,
+        [EnumDisplayString(DisplayString = "Ultra-quick-flash plus long-flash")]
+        ULTRA_QUICK_LONG_FLASH = UltraQuickFlashPlusLongFlash,
+        [EnumDisplayString(DisplayString = "Unset")]
+        NONE = Unset,
     }
 }

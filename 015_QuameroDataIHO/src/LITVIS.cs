@@ -51,6 +51,14 @@ namespace Quamero.Data.IHO
         /// Partially obscured. 
         /// </summary>
         [EnumDisplayString(DisplayString = "Partially obscured")]
-        PartiallyObscured = 8
+        PartiallyObscured = 8,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Faint")]
+        FAINT = Faint,
+        [EnumDisplayString(DisplayString = "Obscured")]
+        OBSC = Obscured,
+        [EnumDisplayString(DisplayString = "Partially obscured")]
+        PART = PartiallyObscured,
     }
 }

@@ -24,6 +24,9 @@ namespace Quamero.Data.IHO
         Masked = Mask,
         NotMasked = Show,
         NoMask = Show,
-        NotApplicable = Null
+        NotApplicable = Null,
+
+        // --- other names the parts use for these codes
+        MASK = Mask,
     }
 }

@@ -18,6 +18,10 @@ namespace Quamero.Data.IHO
         /// <summary>
         /// Null value enumeration.
         /// </summary>
-        Null = 255
+        Null = 255,
+
+        // --- other names the parts use for these codes
+        REVERSE = Reverse,
+        NotApplicable = Null,
     }
 }

@@ -66,6 +66,16 @@ namespace Quamero.Data.IHO
         /// Not regularly maintained. 
         /// </summary>
         [EnumDisplayString(DisplayString = "Not regularly maintained")]
-        NotRegularlyMaintained = 11
+        NotRegularlyMaintained = 11,
+
+        // --- other names the parts use for these codes (codes above 1000: no S-57 code is known for the name)
+        [EnumDisplayString(DisplayString = "Depth unknown")]
+        DEPTH_UNKNOWN = DepthUnknown,
+        [EnumDisplayString(DisplayString = "Doubtful sounding")]
+        DOUBTFUL_SOUNDING = DoubtfulSounding,
+        [EnumDisplayString(DisplayString = "No bottom found at value shown")]
+        GT_NO_DPTH = NoBottomFound,
+        LT_NO_DPTH = 1001,
+        LE_NO_DPTH = 1002,
     }
 }

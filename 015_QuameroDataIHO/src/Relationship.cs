@@ -18,6 +18,10 @@ namespace Quamero.Data.IHO
         /// <summary>
         /// Peer - RELAT – Relationship between objects.
         /// </summary>
-        Peer = 3
+        Peer = 3,
+
+        // --- other names the parts use for these codes
+        MasterTo = Master,
+        SlaveTo = Slave,
     }
 }

@@ -101,6 +101,16 @@ namespace Quamero.Data.IHO
         /// Existence doubtful.
         /// </summary>
         [EnumDisplayString(DisplayString = "Existence doubtful")]
-        ExistenceDoubtful =18
+        ExistenceDoubtful =18,
+
+        // --- other names the parts use for these codes (codes above 1000: no S-57 code is known for the name)
+        [EnumDisplayString(DisplayString = "Occasional")]
+        OCCAS = Occasional,
+        [EnumDisplayString(DisplayString = "Private")]
+        PRIV = Private,
+        [EnumDisplayString(DisplayString = "Temporary")]
+        TEMP = Temporary,
+        RADAR = 1001,
+        RETRIEVED = 1002,
     }
 }

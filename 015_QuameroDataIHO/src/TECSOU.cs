@@ -81,6 +81,12 @@ namespace Quamero.Data.IHO
         /// Computer generated. 
         /// </summary>
         [EnumDisplayString(DisplayString = "Computer generated")]
-        ComputerGenerated = 14
+        ComputerGenerated = 14,
+
+        // --- other names the parts use for these codes
+        [EnumDisplayString(DisplayString = "Found by echo-sounder")]
+        ECHO_SOUNDER = EchoSounder,
+        [EnumDisplayString(DisplayString = "Swept by wire-drag")]
+        SWEEP = SweptByWireDrag,
     }
 }

@@ -8,7 +8,10 @@ namespace Quamero.Data.IHO.Model
         Feature = 0,
         Geo = 1,
         Meta = 2,
-        Collection = 3
+        Collection = 3,
+
+        // --- other names the parts use for these codes
+        None = Feature,
 
     }
 }

@@ -8,7 +8,10 @@ namespace Quamero.Data.IHO.Model
         Spatial = 0,
         Node = 1,
         ConnectedNode = 2,
-        Edge = 3
+        Edge = 3,
+
+        // --- other names the parts use for these codes
+        None = Spatial,
 
     }
 }
