@@ -10,6 +10,17 @@ namespace Quamero.Data.IHO {
         Warning = 2,
         Caution = 1,
         None = 0,
+
+        // --- other names the parts use for these priorities
+        Unassigned = None,
+        Low = Caution,
+        Alert = Warning,
+        CAUTION = Caution,
+        ALERT_APPROACHING = Warning,
+        Precaution = Caution,
+        Danger = Alarm,
+        eLowestPriority = Caution,
+        eHighPriority = Alarm,
     }
 
     /// <summary>
