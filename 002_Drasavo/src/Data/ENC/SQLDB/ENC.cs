@@ -5,7 +5,6 @@ using Drasavo.Data.DB;
 using Drasavo.IO.Spatial;
 using Drasavo.Data.ENC;
 using Drasavo.IO.SHP;
-using Drasavo.Data.ARCVEC;
 
 
 namespace Drasavo.Data.ENC.SQLDB
