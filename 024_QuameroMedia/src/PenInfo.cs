@@ -24,9 +24,9 @@ namespace Quamero.Media {
         /// </summary>
         public string Key {
             get {
-                // Joins the brush key with the enum names. For example,
-                // "SolidColourBrush_Red_1_Flat_Flat_Bevel_Flat_Custom".
-                return string.Format("{0}_{1}_{2}_{3}_{4}_{5}", BrushInfo.Key, StartCap, DashCap, LineJoin, EndLineCap, DashStyle);
+                // Joins the brush key with the enum names and the thickness (the paint cache is
+                // keyed on it). For example, "SolidColourBrush_Red_1_Flat_Flat_Bevel_Flat_Custom_2".
+                return string.Format("{0}_{1}_{2}_{3}_{4}_{5}_{6}", BrushInfo.Key, StartCap, DashCap, LineJoin, EndLineCap, DashStyle, Thickness);
             }
         }
 
