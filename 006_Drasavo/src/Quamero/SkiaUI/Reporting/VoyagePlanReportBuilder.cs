@@ -364,7 +364,7 @@ namespace Quamero.SkiaUI.Reporting
                 FormattedRow newRow = null;
                 // Every enum value gets a tolerance string. Any value not listed here, including
                 // unassessed ones, gets the widest tolerance of 4.0 + 20%.
-                foreach (var cat in (CATZOC[])Enum.GetValues(typeof(CATZOC)))
+                foreach (var cat in ((CATZOC[])Enum.GetValues(typeof(CATZOC))).Distinct())
                 {
                     switch (cat)
                     {
