@@ -11,7 +11,7 @@ namespace Quamero.Core.FileLogger
 {
     /// <summary>
     /// Writes every log line to Folder/FileName.log. Once that file reaches MaxFileSizeInMB it is
-    /// renamed to FileName_<FileNameFormat time>.log and handed to OnUpload (by default an upload to
+    /// renamed to FileName_{time in FileNameFormat}.log and handed to OnUpload (by default an upload to
     /// Bucket, when one is set); only the newest RetainPolicyFileCount rolled files are kept.
     /// </summary>
     [ProviderAlias("File")]
