@@ -334,10 +334,10 @@ namespace Drasavo.Data.ENC
                                 if (label == GeoObjectLabel.DEPARE || label == GeoObjectLabel.DRGARE)
                                 {                                  
                                     double depth = 0.0;
-                                    feature.GetDoubleAttribute(IHOAttribute.deepest_depth_of_the_range_of_depths, ref depth);
+                                    feature.GetDoubleAttribute(IHOAttribute.DRVAL2, ref depth);
                                     // Only the least depth is used. Example: areas with least
                                     // depths of 12 and 5 at the point give 5.
-                                    if (feature.GetDoubleAttribute(IHOAttribute.least_depth_of_the_range_of_depths, ref depth))
+                                    if (feature.GetDoubleAttribute(IHOAttribute.DRVAL1, ref depth))
                                     {
                                         minUKC = depth < minUKC ? depth : minUKC;
                                         routePoint.MinimumChartedDepth = minUKC;
@@ -497,7 +497,7 @@ namespace Drasavo.Data.ENC
                     if (label == GeoObjectLabel.RESARE)
                     {
                         double category_of_restricted_area = 0;
-                        f.GetDoubleAttribute(IHOAttribute.category_of_restricted_area, ref category_of_restricted_area);
+                        f.GetDoubleAttribute(IHOAttribute.CATREA, ref category_of_restricted_area);
                         if (category_of_restricted_area == 28)
                             return true;
                     }
@@ -513,7 +513,7 @@ namespace Drasavo.Data.ENC
                         double restriction = 0;
                         f.GetDoubleAttribute(IHOAttribute.RESTRN_restriction, ref restriction);
                         double cat = 0;
-                        f.GetDoubleAttribute(IHOAttribute.category_of_restricted_area, ref cat);
+                        f.GetDoubleAttribute(IHOAttribute.CATREA, ref cat);
                         return restriction != 14 && cat != 28;
                     }
                     if (label == GeoObjectLabel.TSEZNE)
@@ -549,7 +549,7 @@ namespace Drasavo.Data.ENC
             if (this.blacklist.Contains(f))
                 return false;
             if (f.GeoObjectLabel == GeoObjectLabel.NEWOBJ)
-                return f.GetStringAttribute(IHOAttribute.class_name, string.Empty).ToLower().Contains("Virtual AtoN".ToLower());
+                return f.GetStringAttribute(IHOAttribute.CLSNAM, string.Empty).ToLower().Contains("Virtual AtoN".ToLower());
             else if (checkForIsolatedHazard.Contains(f.GeoObjectLabel))
                 return CheckForIsolatedHazard(f);
             else if (aio.Contains(f.GeoObjectLabel))
@@ -575,7 +575,7 @@ namespace Drasavo.Data.ENC
                     if (dlabel == GeoObjectLabel.DEPCNT) //SafetyContour line at given safety contour, dependent on model
                     {
                         double val = 0;
-                        f.GetDoubleAttribute(IHOAttribute.depth, ref val);
+                        f.GetDoubleAttribute(IHOAttribute.VALDCO, ref val);
                         // The DEPCNT line is accepted within 0.1 of the model's safety contour.
                         // Example: a contour of 10 accepts depths from 9.9 to 10.1, but neither
                         // bound itself.
@@ -593,7 +593,7 @@ namespace Drasavo.Data.ENC
                     if (this.IncludePSSA && slabel == GeoObjectLabel.RESARE)
                     {
                         double category_of_restricted_area = 0;
-                        f.GetDoubleAttribute(IHOAttribute.category_of_restricted_area, ref category_of_restricted_area);
+                        f.GetDoubleAttribute(IHOAttribute.CATREA, ref category_of_restricted_area);
                         if (category_of_restricted_area == 28)
                             return true;
                     }
@@ -611,7 +611,7 @@ namespace Drasavo.Data.ENC
                         double restriction = 0;
                         f.GetDoubleAttribute(IHOAttribute.RESTRN_restriction, ref restriction);
                         double cat = 0;
-                        f.GetDoubleAttribute(IHOAttribute.category_of_restricted_area, ref cat);
+                        f.GetDoubleAttribute(IHOAttribute.CATREA, ref cat);
                         return restriction != 14 && cat != 28;
                     }
                     if (this.IncludeTrafficSeperationZone && slabel == GeoObjectLabel.TSEZNE) //TrafficSeperationZone
@@ -636,7 +636,7 @@ namespace Drasavo.Data.ENC
                     if (( slabel == GeoObjectLabel.DEPARE|| slabel == GeoObjectLabel.DRGARE)) //Depth area or dredged area
                     {
                         double drval1 = 0;
-                        if (f.GetDoubleAttribute(IHOAttribute.least_depth_of_the_range_of_depths, ref drval1))
+                        if (f.GetDoubleAttribute(IHOAttribute.DRVAL1, ref drval1))
                         {
                             // A least depth below the mariner's contour is flagged. Example: a
                             // contour of 30 flags 25 but not 30. An area with no least depth is
@@ -687,7 +687,7 @@ namespace Drasavo.Data.ENC
             {
                 case GeoObjectLabel.SOUNDG:
                     int conDepth = 0;
-                    if (f.GetIntegerAttribute(IHOAttribute.exposition_of_sounding, ref conDepth) && conDepth == 2)
+                    if (f.GetIntegerAttribute(IHOAttribute.EXPSOU, ref conDepth) && conDepth == 2)
                         foreach(GPoint3 point in f.IsLocatedBy[0].spatial.CoordinateList3D)
                             if (point.z <= this.MarinersSafetyContour)
                                 return true;

@@ -533,7 +533,7 @@ namespace Drasavo.Data.IHO
 				// A scale region without a compilation scale attribute keeps int.MaxValue as its
 				// scale.
 				int scale = int.MaxValue;
-				if (!feature.GetIntegerAttribute(IHOAttribute.compilationScale, ref scale) && errorLog != null)
+				if (!feature.GetIntegerAttribute(IHOAttribute.CSCALE, ref scale) && errorLog != null)
 				{
 					var dbPath = string.Format("{0} {1}", this.ProducingAgency, this.DataSetName);
 					var isManual = manualFeatures.Contains(feature);
@@ -878,8 +878,8 @@ namespace Drasavo.Data.IHO
 		{
 			try
 			{
-				string dateStart = feature.GetStringAttribute(IHOAttribute.dateStart);
-				string dateEnd = feature.GetStringAttribute(IHOAttribute.dateEnd);
+				string dateStart = feature.GetStringAttribute(IHOAttribute.DATSTA);
+				string dateEnd = feature.GetStringAttribute(IHOAttribute.DATEND);
 				// A single date bound is enough for a fixed interval. A periodic interval needs
 				// both times, and having only one of them is reported as invalid.
 				if (dateStart != null || dateEnd != null)
@@ -888,8 +888,8 @@ namespace Drasavo.Data.IHO
 					feature.SetTag("FIXEDTIMEDEPENDENT", fti);
 				}
 
-				string timeStart = feature.GetStringAttribute(IHOAttribute.timeStart);
-				string timeEnd = feature.GetStringAttribute(IHOAttribute.timeEnd);
+				string timeStart = feature.GetStringAttribute(IHOAttribute.TIMSTA);
+				string timeEnd = feature.GetStringAttribute(IHOAttribute.TIMEND);
 				if (timeStart != null && timeEnd != null)
 				{
 					var pti = new PeriodicInterval(timeStart, timeEnd);
@@ -952,9 +952,9 @@ namespace Drasavo.Data.IHO
 			{
 				double doubleValue = 0.00;
 
-				if (f.GetDoubleAttribute(IHOAttribute.depthRangeValue1, ref doubleValue))
+				if (f.GetDoubleAttribute(IHOAttribute.DRVAL1, ref doubleValue))
 					this.ContourValues.Add(doubleValue);
-				if (f.GetDoubleAttribute(IHOAttribute.depthRangeValue2, ref doubleValue))
+				if (f.GetDoubleAttribute(IHOAttribute.DRVAL2, ref doubleValue))
 					this.ContourValues.Add(doubleValue);
 			}
 		}
