@@ -10,6 +10,17 @@ namespace Quamero.Data.IHO {
         Warning = 2,
         Caution = 1,
         None = 0,
+
+        // --- other names the parts use for these priorities
+        Unassigned = None,
+        Low = Caution,
+        Alert = Warning,
+        CAUTION = Caution,
+        ALERT_APPROACHING = Warning,
+        Precaution = Caution,
+        Danger = Alarm,
+        eLowestPriority = Caution,
+        eHighPriority = Alarm,
     }
 
     /// <summary>
@@ -19,6 +30,9 @@ namespace Quamero.Data.IHO {
         ENCNew = 1,
         ENCRevision = 2,
         IHODataDictionary = 3,
+
+        // --- other names the parts use for these codes
+        EncRevision = ENCRevision,
     }
 
     /// <summary>
