@@ -499,7 +499,7 @@ namespace Drasavo.Data.ENC
             // No reference to other features
 
             //Spatial pointer
-            record.SpatialPointerControlField = new S57RecordControlField(FieldTag.SpatialPointerControlField, UpdateInstruction.Insert, 0, 0);
+            record.SpatialPointerControlField = new S57RecordControlField(FieldTag.FSPC, UpdateInstruction.Insert, 0, 0);
             record.SpatialPointerControlField.UpdateInstruction = UpdateInstruction.Insert;
             record.SpatialPointerControlField.Index = 0;
             // Count equals the number of spatial links, one pointer is written per link.
@@ -531,7 +531,7 @@ namespace Drasavo.Data.ENC
             #region Pointers
 
             // Vector pointer: Edge only
-            record.VectorPointerControlField = new S57RecordControlField(FieldTag.VectorPointerControlField, UpdateInstruction.Insert, 0, 0);
+            record.VectorPointerControlField = new S57RecordControlField(FieldTag.VRPC, UpdateInstruction.Insert, 0, 0);
             record.VectorPointerControlField.UpdateInstruction = UpdateInstruction.Insert;
             record.VectorPointerControlField.Index = 0;
             record.VectorPointerControlField.Count = 0;
@@ -573,7 +573,7 @@ namespace Drasavo.Data.ENC
             #region Positions
 
             // Coordinates
-            record.CoordinateControlField = new S57RecordControlField(FieldTag.CoordinateControlField, UpdateInstruction.Insert, 0, 0);
+            record.CoordinateControlField = new S57RecordControlField(FieldTag.SGCC, UpdateInstruction.Insert, 0, 0);
             record.CoordinateControlField.UpdateInstruction = UpdateInstruction.Insert;
             record.CoordinateControlField.Index = 0;
             record.CoordinateControlField.Count = spatial.CoordinateList2D.Count + spatial.CoordinateList3D.Count;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -15,17 +14,6 @@ namespace Drasavo.Data.S57
         #region Class Fields
         MemoryStream stream = new MemoryStream();
 
-        /// <summary>
-        /// Longer FieldTag names used by the encoders, mapped to the four-character tags that the
-        /// directory holds.
-        /// </summary>
-        static readonly Dictionary<string, string> tagNames = new Dictionary<string, string>()
-        {
-            { "SpatialPointerControlField", "FSPC" },
-            { "VectorPointerControlField", "VRPC" },
-            { "CoordinateControlField", "SGCC" },
-            { "FeaturePointerControlField", "FFPC" }
-        };
         #endregion
 
         #region Class Methods
@@ -118,22 +106,8 @@ namespace Drasavo.Data.S57
         {
             AddBytes(ucs2 ? FieldArea.UCS2FieldTerminator : new[] { FieldArea.FieldTerminator });
             var field = new FieldArea(stream.ToArray());
-            field.DirectoryEntry.Tag = ToTag(tag);
+            field.DirectoryEntry.Tag = tag;
             return field;
-        }
-
-        /// <summary>
-        /// FieldTag names such as "FRID_FieldTag" become "FRID".
-        /// </summary>
-        static string ToTag(string tag)
-        {
-            string mapped;
-            if (tagNames.TryGetValue(tag, out mapped))
-            {
-                return mapped;
-            }
-            int index = tag.IndexOf("_FieldTag", StringComparison.Ordinal);
-            return index > 0 ? tag.Substring(0, index) : tag;
         }
 
         public void Dispose()

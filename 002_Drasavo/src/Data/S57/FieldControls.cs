@@ -21,22 +21,22 @@ namespace Drasavo.Data.S57
 
         #region Class Fields
         public static readonly FieldControls FieldControlField
-            = new FieldControls(DDRDataStructureCode.SingleField, DDRDataTypeCode.Char, LexicalLevel.L0);
+            = new FieldControls(DDRDataStructureCode.SingleDataItem, DDRDataTypeCode.CharacterString, LexicalLevel.L0);
 
         public static readonly FieldControls ISO8211ID =
-            new FieldControls(DDRDataStructureCode.SingleField, DDRDataTypeCode.Int, LexicalLevel.L0);
+            new FieldControls(DDRDataStructureCode.SingleDataItem, DDRDataTypeCode.ImplicitIntegerPoint, LexicalLevel.L0);
 
         public static readonly FieldControls LinearMixed =
-            new FieldControls(DDRDataStructureCode.Vector, DDRDataTypeCode.Mixed, LexicalLevel.L0);
+            new FieldControls(DDRDataStructureCode.LinearStructure, DDRDataTypeCode.MixedDataTypes, LexicalLevel.L0);
 
         public static readonly FieldControls MultiMixed =
-            new FieldControls(DDRDataStructureCode.Array, DDRDataTypeCode.Mixed, LexicalLevel.L0);
+            new FieldControls(DDRDataStructureCode.MultiDimensionalStructure, DDRDataTypeCode.MixedDataTypes, LexicalLevel.L0);
 
         public static readonly FieldControls MultiMixed8859
-            = new FieldControls(DDRDataStructureCode.Array, DDRDataTypeCode.Mixed, LexicalLevel.L1);
+            = new FieldControls(DDRDataStructureCode.MultiDimensionalStructure, DDRDataTypeCode.MixedDataTypes, LexicalLevel.L1);
 
         public static readonly FieldControls MultiBinary =
-            new FieldControls(DDRDataStructureCode.Array, DDRDataTypeCode.Binary, LexicalLevel.L0);
+            new FieldControls(DDRDataStructureCode.MultiDimensionalStructure, DDRDataTypeCode.BinaryForm, LexicalLevel.L0);
 
         /// <summary>
         /// Each escape sequence is exactly three characters, so the encoded field controls always

@@ -113,13 +113,13 @@ namespace Drasavo.Data.S57
             iec8211.FieldAreas.Add(foidField.EncodeField());
             if (attributes.Count > 0)
             {
-                var s57Attrs = new S57AttributeField(global::Quamero.Data.IHO.FieldTag.ATTF_FieldTag, attributes, attfCharset);
+                var s57Attrs = new S57AttributeField(global::Quamero.Data.IHO.FieldTag.ATTF, attributes, attfCharset);
                 iec8211.FieldAreas.Add(s57Attrs.EncodeField());
             }
 
             if (natfAttributes.Count > 0)
             {
-                var nAttrs = new S57AttributeField(FieldTag.NATF_FieldTag, natfAttributes, natfCharset);
+                var nAttrs = new S57AttributeField(FieldTag.NATF, natfAttributes, natfCharset);
                 iec8211.FieldAreas.Add(nAttrs.EncodeField());
             }
 
@@ -169,7 +169,7 @@ namespace Drasavo.Data.S57
         public void UpdateFeaturePointers(IPointerRecordControl recordControl, IEnumerable<FeaturePointer> pointers)
         {
             if (featurePointerControl == null)
-                featurePointerControl = new S57RecordControlField(FieldTag.FFPC_FieldTag, UpdateInstruction.INSERT, 0, 0);
+                featurePointerControl = new S57RecordControlField(FieldTag.FFPC, UpdateInstruction.INSERT, 0, 0);
             featurePointerControl.UpdateFrom(recordControl);
             featurePointers.UpdatePointers(featurePointerControl, pointers);
         }
@@ -177,7 +177,7 @@ namespace Drasavo.Data.S57
         public void UpdateSpatialPointers(IPointerRecordControl recordControl, IEnumerable<SpatialPointer> pointers)
         {
             if (spatialPointerControl == null)
-                spatialPointerControl = new S57RecordControlField(FieldTag.FSPC_FieldTag, UpdateInstruction.INSERT, 0, 0);
+                spatialPointerControl = new S57RecordControlField(FieldTag.FSPC, UpdateInstruction.INSERT, 0, 0);
             spatialPointerControl.UpdateFrom(recordControl);
             spatialPointers.UpdatePointers(recordControl, pointers);
         }

@@ -55,7 +55,7 @@ namespace Drasavo.Data.S57
                     fieldEncoder.AddB11((byte)pointer.RelationshipIndicator);
                     fieldEncoder.AddVariableISO8859String(pointer.Comment);
                 }
-                return fieldEncoder.ToField(FieldTag.FFPT_FieldTag.ToString());
+                return fieldEncoder.ToField(FieldTag.FFPT.ToString());
             }
         }
 

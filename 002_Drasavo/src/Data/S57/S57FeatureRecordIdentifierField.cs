@@ -117,7 +117,7 @@ namespace Drasavo.Data.S57
                 fieldEncoder.AddB12((ushort)iOBJL);
                 fieldEncoder.AddB12((ushort)iRVER);
                 fieldEncoder.AddB11((byte)iRUIN);
-                return fieldEncoder.ToField(FieldTag.FRID_FieldTag.ToString());
+                return fieldEncoder.ToField(FieldTag.FRID.ToString());
             }
         }
 

@@ -80,7 +80,7 @@ namespace Drasavo.Data.S57
                 fieldEncoder.AddB14(iFIDN);
                 fieldEncoder.AddB12(iFIDS);
                 // Written without a field terminator, so the field is exactly the 8 data bytes.
-                return fieldEncoder.ToField(FieldTag.FOID_FieldTag.ToString(), false);
+                return fieldEncoder.ToField(FieldTag.FOID.ToString(), false);
             }
         }
 

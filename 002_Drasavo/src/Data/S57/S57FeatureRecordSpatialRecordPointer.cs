@@ -52,7 +52,7 @@ namespace Drasavo.Data.S57
                     fieldEncoder.AddB11((byte)pointer.UsageIndicator);
                     fieldEncoder.AddB11((byte)pointer.MaskIndicator);
                 }
-                return fieldEncoder.ToField(FieldTag.FSPT_FieldTag.ToString());
+                return fieldEncoder.ToField(FieldTag.FSPT.ToString());
             }
         }
 
