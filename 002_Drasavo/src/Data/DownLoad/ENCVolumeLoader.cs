@@ -47,7 +47,11 @@ namespace Drasavo.Data.DownLoad
         public SerialENC SerialENC { get; private set; }
 
         public string HWID => folders.HWID;
-        public string RootFolder => folders.RootFolder;
+        public string RootFolder
+        {
+            get => folders.RootFolder;
+            set => folders.RootFolder = value;
+        }
         public string AVCSFolder => folders.AVCSFolder;
         public string NOAAFolder => folders.NOAAFolder;
         public string ARCSFolder => folders.ARCSFolder;

@@ -258,7 +258,12 @@ namespace Drasavo.Data.ENC
         [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="Berthing")]
         Berthing=6,
         [global::Quamero.Data.Utils.EnumDisplayStringAttribute(DisplayString="AIO")]
-        AIO=8
+        AIO=8,
+        // Names UsageBandInfo reads: the US spelling, and the two bands beyond the navigational
+        // purposes (7 is the free value below AIO).
+        Harbor=Harbour,
+        RESERVED4=7,
+        RADAR=9
     }
 
     /// <summary>

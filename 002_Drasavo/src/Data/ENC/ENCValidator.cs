@@ -699,7 +699,8 @@ namespace Drasavo.Data.ENC
                     // processing a cell. OBSTRN, UWTROC and WRECKS are dropped when classified as
                     // Shallow.
                     var result = this.symbolisationHelper.QueryDepth(f);
-                    return symbolisationHelper.UnderwaterHazardType(f, this.MarinersSafetyContour, result) != SymbolisationHelper.UnderwaterHazard.Shallow;
+                    var hazard = symbolisationHelper.UnderwaterHazardType(f, this.MarinersSafetyContour, result);
+                    return hazard != UnderwaterHazard.AboveWaterInShallowWater && hazard != UnderwaterHazard.BelowWaterInShallowWater;
                 default:
                     break;
             }

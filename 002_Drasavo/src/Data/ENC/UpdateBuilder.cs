@@ -482,7 +482,7 @@ namespace Drasavo.Data.ENC
             var attributes = new List<global::Quamero.Data.IHO.Data.IHOAttrValue>();
             var nationals = new List<global::Quamero.Data.IHO.Data.IHOAttrValue>();
 
-            foreach (var attrKey in feature.AttributeKeys)
+            foreach (IHOAttribute attrKey in feature.AttributeKeys)
             {
                 var avp = new global::Quamero.Data.IHO.Data.IHOAttrValue((int)attrKey, feature.GetStringAttribute(attrKey));
                 if (feature.IsNationalAttribute(attrKey))

@@ -173,7 +173,7 @@ namespace Drasavo.Data.ENC
                         {
                             if (UpdateLogger != null)
                             {
-                                UpdateLogger.Log(updateName, string.Format("Update {0} out of sequence", uid), isManual, isSuccess: false);
+                                UpdateLogger.Log(updateName, string.Format("Update {0} out of sequence", uid), isManual, updateAccepted: false);
                             }
                             if (results != null)
                             {

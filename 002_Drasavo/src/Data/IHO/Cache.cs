@@ -1058,7 +1058,7 @@ namespace Drasavo.Data.IHO
                         // CRC is computed, both values stay 0, so the check below passes.
                         if (results != null && !isManualUpdate && !string.IsNullOrEmpty(expectedCRC))
                         {
-                            var x = expectedCRC.StringToByteArray();
+                            var x = ByteArrayConverter.StringToByteArray(expectedCRC);
                             var y = new byte[4];
                             // The hex string is big-endian, and reversing the bytes gives the
                             // order BitConverter reads on little-endian machines. For example,

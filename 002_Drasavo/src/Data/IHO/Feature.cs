@@ -191,8 +191,8 @@ namespace Drasavo.Data.IHO
         /// </summary>
         public Feature (ulong identifier) : base(identifier) {
 
-            ObjectIdentifier = new ObjectID();
-            RecordIdentifier = new FeatureRecordID();
+            ObjectIdentifier = new ObjectID(0, 0, 0);
+            RecordIdentifier = new FeatureRecordID(RecordName.Feature, 0);
 
             spatials = new List<SpatialLink>();
             childFeatures = new List<Feature>();

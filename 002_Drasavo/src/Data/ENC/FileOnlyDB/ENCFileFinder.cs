@@ -110,7 +110,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
             //Load entry bounds
             var productsFile = new ProductsFile();
 
-            if (productsFile.Load(this.productsPath) != ProductsFile.ParseResult.Success)
+            if (productsFile.Load(this.productsPath) != S63ErrorCode.NoError)
             {
                 throw new InvalidDataException("Products file could not be loaded");
             }

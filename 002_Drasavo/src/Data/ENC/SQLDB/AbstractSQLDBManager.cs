@@ -102,6 +102,16 @@ namespace Drasavo.Data.ENC.SQLDB
         #region Class Properties
         public IFolderLookup VolumeLoader { get; set; }
 
+        /// <summary>
+        /// The data folders, under the name the update exchange code uses.
+        /// </summary>
+        public IFolderLookup FolderLookup => VolumeLoader;
+
+        /// <summary>
+        /// The cells this system holds.
+        /// </summary>
+        public List<IS57ENC> MyENCs => ENCs.ToList();
+
         public virtual string SENCFolder => Path.Combine(VolumeLoader.RootFolder, "SENC");
 
         public IQueryable<IENCProduct> ProductTypes => GetProductTypes();
@@ -441,6 +451,20 @@ namespace Drasavo.Data.ENC.SQLDB
                 results?.Add(new S63ImportResult(string.Format("SENC index for {0}", enc.CellName), S63ErrorCode.Unknown));
             }
         }
+        /// <summary>
+        /// Records in the SENC index every cell marked compiled whose SENC file exists.
+        /// </summary>
+        public void UpdateALLJeix()
+        {
+            foreach (var enc in ENCs.ToList())
+            {
+                if (enc.CompiledToSENC == 1 && File.Exists(Path.Combine(SENCFolder, enc.CellName + ".senc")))
+                {
+                    UpdateSENCIndex(enc);
+                }
+            }
+            SaveChanges();
+        }
         #endregion
 
         #region Geometry
@@ -482,7 +506,7 @@ namespace Drasavo.Data.ENC.SQLDB
         static bool ShapeContains(Shape shape, GPoint point)
         {
             bool inside = false;
-            foreach (var ring in shape.AllParts)
+            foreach (var ring in shape.AllParts())
             {
                 for (int i = 0, j = ring.Length - 1; i < ring.Length; j = i++)
                 {

@@ -723,7 +723,7 @@ namespace Drasavo.Data.ENC.SQLDB
             get
             {
 
-                if (!this.IsOnBoard) return (int)ENCOnBoardStatus.NotOnBoard;
+                if (!this.IsOnBoard) return (int)ENCOnBoardStatus.UnKnown;
                 DateTime referenceDate_;
                 if (this.ReferenceDate == null)
                 {

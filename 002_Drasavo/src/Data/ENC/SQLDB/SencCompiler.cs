@@ -350,7 +350,7 @@ namespace Drasavo.Data.ENC.SQLDB
                         // only need to process permits which were actually updated from server
                         if (results != null)
                         {
-                            var permit = new ENCPermit(nextEnc.Permit.PermitString);
+                            var permit = new Drasavo.Data.ENC.ENCPermit(nextEnc.Permit.PermitString);
                             // The permit is validated against this machine's hardware ID and then
                             // checked for expiry against the manager's timestamp.
                             permit.Validate(new S63Value(S63ProtectionScheme.HWID));

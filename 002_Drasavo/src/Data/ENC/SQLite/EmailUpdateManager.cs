@@ -504,7 +504,7 @@ namespace Drasavo.Data.ENC.SQLite
                 var theEnc = encList.FirstOrDefault();
                 // If no reference has an ENC, a fallback product with id 0 and the name "AVCS" is
                 // used.
-                ProductType productId = theEnc != null ? theEnc.Product : new ProductType(0, "AVCS");
+                IENCProduct productId = theEnc != null ? theEnc.Product : new SQLDB.ProductType(0, "AVCS");
 
                 string encLocsPath = fileHelper.GetSerialENCPath();
                 if (!string.IsNullOrWhiteSpace(encLocsPath))
