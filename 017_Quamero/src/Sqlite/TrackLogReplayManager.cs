@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Drasavo.IO.NMEA.DataModel;
-using Drasavo.Data.Impl;
 using System.Runtime.Serialization.Json;
 using Drasavo.IO.Spatial;
 using System.Threading;

@@ -84,11 +84,12 @@ namespace Drasavo.Data.ENC
             var parts = permitEntry.Trim().Split(',');
             string permit = parts[0].Trim();
             PermitString = permit;
+            // A malformed entry keeps its cell name when it has one, so it can be reported.
+            Cell = permit.Length >= 8 ? permit.Substring(0, 8) : null;
             if (permit.Length != cPermitLength || !IsHex(permit.Substring(16)))
             {
                 return;
             }
-            Cell = permit.Substring(0, 8);
             DateTime expiry;
             if (!DateTime.TryParseExact(permit.Substring(8, 8), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out expiry))
             {

@@ -19,7 +19,7 @@ namespace Quamero.Data.ENC.Sqlite
         {
             Drasavo.Data.ENC.SQLDB.FolderLookUp lookup = new Drasavo.Data.ENC.SQLDB.FolderLookUp(Folder);
             // The database is always the file enc.db inside the folder resolved by FolderLookUp.
-            string connectionString = string.Format(@"data source={0}\enc.db", lookup.DatabaseFolder);
+            string connectionString = string.Format(@"data source={0}", Path.Combine(lookup.DatabaseFolder, "enc.db"));
             return new SqliteConnection(connectionString);
 
         }
