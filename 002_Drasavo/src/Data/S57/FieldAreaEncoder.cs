@@ -3,6 +3,8 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 
+using Quamero.Data.IHO;
+
 namespace Drasavo.Data.S57
 {
     /// <summary>
@@ -106,8 +108,28 @@ namespace Drasavo.Data.S57
         {
             AddBytes(ucs2 ? FieldArea.UCS2FieldTerminator : new[] { FieldArea.FieldTerminator });
             var field = new FieldArea(stream.ToArray());
-            field.DirectoryEntry.Tag = tag;
+            field.DirectoryEntry.Tag = ToTag(tag);
             return field;
+        }
+
+        /// <summary>
+        /// The four-character tag of a FieldTag name: FieldTag values have several names (for
+        /// example FRID_FieldTag), and ToString may give any of them.
+        /// </summary>
+        static string ToTag(string tag)
+        {
+            FieldTag value;
+            if (tag.Length != 4 && Enum.TryParse(tag, out value))
+            {
+                foreach (var name in Enum.GetNames(typeof(FieldTag)))
+                {
+                    if (name.Length == 4 && (FieldTag)Enum.Parse(typeof(FieldTag), name) == value)
+                    {
+                        return name;
+                    }
+                }
+            }
+            return tag;
         }
 
         public void Dispose()
