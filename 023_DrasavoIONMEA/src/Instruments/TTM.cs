@@ -92,7 +92,7 @@ namespace Drasavo.IO.NMEA.Instruments
                DistanceUnits = System.Convert.ToString(sentence.parameters[9]);
                // The match is case-sensitive for "Knots" but not for "S"; anything else, including
                // an empty field, counts as metric.
-               if (DistanceUnits.StartsWith("Knots"))
+               if (DistanceUnits.StartsWith("Knots") || DistanceUnits == "N")
                   this.UnitType = UnitType.Nautical;
                else
                if (DistanceUnits.ToUpper().StartsWith("S"))
@@ -102,7 +102,7 @@ namespace Drasavo.IO.NMEA.Instruments
 
                TargetName = System.Convert.ToString(sentence.parameters[10]);
 
-               TargetStatus = System.Convert.ToString(sentence.parameters[11]);
+               TargetStatus = System.Convert.ToString(sentence.parameters[11]) switch { "L" => "Lost", "Q" => "Query", "T" => "Tracking", var status => status };
 
                // Fields 12 and 13 are skipped; field 14 needs a sentence of at least 15 fields,
                // otherwise the catch leaves AcquisitionType unset.
