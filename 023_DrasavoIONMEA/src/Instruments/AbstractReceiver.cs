@@ -1,5 +1,4 @@
 using Drasavo.Data.General;
-using Drasavo.Data.Instruments;
 using Drasavo.IO.NMEA.AlarmHandling;
 using System;
 using System.Threading;

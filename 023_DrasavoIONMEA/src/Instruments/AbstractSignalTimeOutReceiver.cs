@@ -1,5 +1,4 @@
 using Drasavo.Data.General;
-using Drasavo.Data.Instruments;
 using Drasavo.Data.Utils;
 using Drasavo.Data.ValueConverters;
 using Drasavo.IO.NMEA.AlarmHandling;

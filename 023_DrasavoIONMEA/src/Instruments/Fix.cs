@@ -1,5 +1,4 @@
 using System;
-using Drasavo.Data.Instruments;
 using Drasavo.Data.Navigation;
 
 namespace Drasavo.IO.NMEA.Instruments

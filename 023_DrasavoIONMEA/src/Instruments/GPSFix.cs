@@ -1,4 +1,3 @@
-using Drasavo.Data.Instruments;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.NMEA.Exec;
 using System;

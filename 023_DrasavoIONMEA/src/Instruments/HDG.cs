@@ -1,5 +1,4 @@
 using System;
-using Drasavo.Data.Instruments;
 using NMEA;
 using System.Globalization;
 

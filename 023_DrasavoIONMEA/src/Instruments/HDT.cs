@@ -1,6 +1,5 @@
 using System;
 using NMEA;
-using Drasavo.Data.Instruments;
 using System.Globalization;
 
 namespace Drasavo.IO.NMEA.Instruments

@@ -1,4 +1,3 @@
-using Drasavo.Data.Instruments;
 using Drasavo.IO.NMEA.AlarmHandling;
 using NMEA;
 using System;

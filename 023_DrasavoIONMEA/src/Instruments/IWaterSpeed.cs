@@ -1,4 +1,3 @@
-using Drasavo.Data.Instruments;
 
 namespace Drasavo.IO.NMEA.Instruments
 {

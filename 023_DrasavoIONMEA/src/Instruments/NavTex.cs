@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Drasavo.Data.Instruments;
 using Drasavo.Data.API;
 using System.Xml.Serialization;
 using Drasavo.Data.Navigation;

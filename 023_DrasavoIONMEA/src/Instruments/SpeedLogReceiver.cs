@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Drasavo.IO.NMEA.AlarmHandling;
 using global::NMEA;
-using Drasavo.Data.Instruments;
 
 namespace Drasavo.IO.NMEA.Instruments
 {

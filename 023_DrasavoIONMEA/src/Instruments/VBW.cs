@@ -1,7 +1,6 @@
 using System;
 using global::NMEA;
 using System.Globalization;
-using Drasavo.Data.Instruments;
 
 namespace Drasavo.IO.NMEA.Instruments
 {

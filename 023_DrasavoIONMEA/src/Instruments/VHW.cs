@@ -1,6 +1,5 @@
 using System;
 
-using Drasavo.Data.Instruments;
 using Drasavo.Data.General;
 
 using System.Globalization;

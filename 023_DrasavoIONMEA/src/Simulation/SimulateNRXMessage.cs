@@ -1,7 +1,6 @@
 namespace Drasavo.IO.NMEA.Simulation
 {
     using Drasavo.Data.General;
-    using Drasavo.Data.Instruments;
     using Drasavo.IO.NMEA.Instruments;
     using System;
     using System.Collections.Generic;

@@ -1,6 +1,5 @@
 namespace Drasavo.IO.NMEA.Simulation
 {
-    using Drasavo.Data.Instruments;
     using Drasavo.Data.Navigation;
     using Drasavo.IO.NMEA.Instruments;
     using Drasavo.IO.Spatial;

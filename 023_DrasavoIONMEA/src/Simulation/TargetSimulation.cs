@@ -1,5 +1,4 @@
 using Drasavo.Data.Navigation;
-using Drasavo.Data.Instruments;
 using Drasavo.IO.NMEA.AIS;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
