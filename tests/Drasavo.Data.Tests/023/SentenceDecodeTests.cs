@@ -1,0 +1,62 @@
+using Drasavo.IO.NMEA.Instruments;
+using NMEA;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part023
+{
+    /// <summary>
+    /// Sentences through the parser into the reading classes the receivers build.
+    /// </summary>
+    public class SentenceDecodeTests
+    {
+        private static NMEAStandardSentence Parse(string text)
+        {
+            return (NMEAStandardSentence)NMEAParser.Parse(text);
+        }
+
+        [Fact]
+        public void HDT_GivesTrueHeading()
+        {
+            var hdt = new HDT(Parse("$HEHDT,123.4,T*2B"));
+
+            Assert.Equal(123.4, hdt.Reading);
+            Assert.Equal("T", hdt.ReadingType);
+        }
+
+        [Fact]
+        public void DPT_AddsANegativeOffset_AndTheProprietaryDptReadsTheSame()
+        {
+            Assert.Equal(12.0, new Dpt(Parse("$SDDPT,12.5,-0.5*00")).Meters, 6);
+            Assert.Equal(12.5, new Dpt(Parse("$SDDPT,12.5,0.5*00")).Meters, 6);
+
+            var proprietary = (NMEAProprietarySentence)NMEAParser.Parse("$PSKPDPT,8.2,-0.2,,1*00");
+            Assert.Equal(8.0, new Dpt(proprietary.ConvertToNmeaStandardSentence()).Meters, 6);
+        }
+
+        [Fact]
+        public void MWV_GivesAngleSpeedUnitsAndReference()
+        {
+            var wind = new Wnd(Parse("$IIMWV,045.0,R,12.5,N,A*00"));
+
+            Assert.Equal(45.0, wind.Angle);
+            Assert.Equal(12.5, wind.Speed);
+            Assert.Equal("kn", wind.Units);
+            Assert.Equal(DirectionReference.Relative, wind.Reference);
+            Assert.Equal(DirectionReference.True, new Wnd(Parse("$IIMWV,270,T,7,M,A*00")).Reference);
+        }
+
+        [Fact]
+        public void TTM_ReadsTheStatusAndUnitLetters()
+        {
+            var ttm = new TTM(Parse("$RATTM,01,1.5,045.0,T,10.0,090.0,T,0.5,6.0,N,TGT1,L,,120000.00,A*00"));
+
+            Assert.Equal(1, ttm.TargetNumber);
+            Assert.Equal(1.5, ttm.TargetDistance);
+            Assert.Equal(0.5, ttm.CPA);
+            Assert.Equal(6.0, ttm.TCPA);
+            Assert.Equal("Lost", ttm.TargetStatus);
+            Assert.Equal(UnitType.Nautical, ttm.UnitType);
+            Assert.Equal(UnitType.Metric, new TTM(Parse("$RATTM,02,1.5,045.0,T,10.0,090.0,T,0.5,6.0,K,TGT2,T,,120000.00,A*00")).UnitType);
+        }
+    }
+}
