@@ -44,11 +44,11 @@ namespace Drasavo.IO.NMEA.Instruments
                         // An unreadable time falls back to the current UTC time.
                         st = DateTime.UtcNow;
                     }
-                    RecieverStatus = Convert.ToString(sentence.parameters[5]);
+                    RecieverStatus = Convert.ToString(sentence.parameters[5]) == "A" ? "Valid" : Convert.ToString(sentence.parameters[5]);
                     Mode = Convert.ToString(sentence.parameters[6]);
                     // A mode starting with "Valid" counts as GPS and one starting with "D" as
                     // DGPS; any other mode leaves FixQuality null.
-                    if (Mode.StartsWith("Valid"))
+                    if (Mode.StartsWith("Valid") || Mode == "A")
                     {
                         FixQuality = "GPS";
                     }
