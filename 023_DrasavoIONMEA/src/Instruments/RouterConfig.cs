@@ -82,8 +82,10 @@ namespace Drasavo.IO.NMEA.Instruments
         // --- IEC 61162-450 identity
 
         /// <summary>
-        /// Talker of our own sentences: "EI" (ECDIS) or "EC".
+        /// Talker of our own sentences: "EI" (ECDIS) or "EC"; set from the mode at every start,
+        /// so it is not saved.
         /// </summary>
+        [XmlIgnore]
         public string Src { get; set; } = "EC";
 
         /// <summary>
@@ -91,6 +93,7 @@ namespace Drasavo.IO.NMEA.Instruments
         /// </summary>
         public string DesignationID { get; set; } = "0001";
 
+        [XmlIgnore]
         public bool IsPrimaryDesignation
         {
             get { return DesignationID == "0001"; }

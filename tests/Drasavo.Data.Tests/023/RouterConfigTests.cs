@@ -17,13 +17,13 @@ namespace Drasavo.Data.Tests.Part023
         public void SaveToFile_ThenLoadFromFile_GivesTheSavedSettings()
         {
             string folder = NewFolder();
-            var config = new RouterConfig() { ConfigFolder = folder, Src = "EI", AisEnabled = true, GNSSSignalTimeout = 25, AisActivateRange = 3.5, MulticastAddress = "239.1.2.3" };
+            var config = new RouterConfig() { ConfigFolder = folder, Src = "EC", DesignationID = "0002", AisEnabled = true, GNSSSignalTimeout = 25, AisActivateRange = 3.5, MulticastAddress = "239.1.2.3" };
             config.NmeaSerialPortConfigList.Add(new NmeaSerialPortConfig() { Name = "COM3", BaudeRate = 38400, SensorMapping = NmeaSensor.AIS });
             int saved = 0;
             config.OnSave += () => saved++;
 
             config.SaveToFile();
-            var loaded = new RouterConfig() { ConfigFolder = folder };
+            var loaded = new RouterConfig() { ConfigFolder = folder, Src = "EI" };
             loaded.LoadFromFile();
 
             Assert.Equal(1, saved);
@@ -32,7 +32,8 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(25, loaded.GNSSSignalTimeout);
             Assert.Equal(3.5, loaded.AisActivateRange);
             Assert.Equal("239.1.2.3", loaded.MulticastAddress);
-            Assert.Equal("EI0001", loaded.GetSrcID());
+            // The talker comes from the mode of this start, the designation from the file.
+            Assert.Equal("EI0002", loaded.GetSrcID());
             Assert.Equal(38400, loaded.LookUpNmeaSerailPortConfig("COM3").BaudeRate);
             Assert.Equal(new[] { NmeaSensor.AIS }, loaded.AvailableSensors);
             Assert.Equal(folder, loaded.ConfigFolder);
