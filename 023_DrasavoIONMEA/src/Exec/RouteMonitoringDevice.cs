@@ -10,7 +10,6 @@ using Drasavo.Data.ValueConverters;
 using Drasavo.IO.NMEA.AlarmHandling;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
-using Drasavo.IO.msg;
 using Newtonsoft.Json;
 using Quamero.Data.IHO;
 using Quamero.Data.IHO.Model;
