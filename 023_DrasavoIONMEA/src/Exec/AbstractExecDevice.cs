@@ -49,10 +49,18 @@ namespace Drasavo.IO.NMEA.Exec
         {
         }
 
+        /// <summary>
+        /// Stops the timer and drops it; devices that restart the timer check it for null.
+        /// </summary>
         public virtual void ShutDown()
         {
-            ExecTimer.Stop();
-            ExecTimer.Dispose();
+            Timer timer = ExecTimer;
+            ExecTimer = null;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
         }
     }
 }
