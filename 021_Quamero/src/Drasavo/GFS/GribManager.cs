@@ -422,9 +422,9 @@ namespace Drasavo.GFS
                 {
                     readingsInterpolatorU = GetReadingsInterpolator(uWindRecord);
                     readingsInterpolatorV = GetReadingsInterpolator(vWindRecord);
-                    // This dictionary is filled but never stored in WindMeasureMentDic, so
-                    // GetWindMeasureMentDic only finds entries that were added elsewhere.
+                    // Stored under the U record, where GetWindMeasureMentDic looks it up.
                     ConcurrentDictionary<GeogPosition, WindMeasurementGribRecord> windMeasureMents = new ConcurrentDictionary<GeogPosition, WindMeasurementGribRecord>();
+                    WindMeasureMentDic[uWindRecord] = windMeasureMents;
                     for (int i = 0; i < readingsInterpolatorU.Nx; i++)
                     {
                         for (int j = 0; j < readingsInterpolatorU.Ny; j++)

@@ -248,7 +248,7 @@ public class ReadingsInterpolator
                     else
                     {
                         var index1 = jy * nX + ix;
-                        value = data[index1];
+                        value = this.data[index1];
                     }
 
                     var wr = new WeatherReading(l.Y, l.X) { Value = value };
