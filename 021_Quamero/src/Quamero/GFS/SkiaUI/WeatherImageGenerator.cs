@@ -22,7 +22,7 @@ namespace Quamero.GFS.SkiaUI
     public class WeatherImageGenerator
     {
         public WeatherGeneratorAdorner ImageGenerator { get; set; }
-        public GlobeViewer GlobeViewer { get; private set; }
+        public Quamero.SkiaUI.Utils.GlobeViewer GlobeViewer { get; private set; }
         public GlobeController GlobeController { get; private set; }
 
         public GribManager GribManager { get; private set; }
@@ -40,7 +40,7 @@ namespace Quamero.GFS.SkiaUI
             // the working folder.
             WorkingFolder = workingFolder;
             WeatherImageFolder = Path.Combine(WorkingFolder, "Images");
-            GlobeViewer = new GlobeViewer { Width = width, Height = height };
+            GlobeViewer = new Quamero.SkiaUI.Utils.GlobeViewer { Width = width, Height = height };
             // The GRIB manager converts between pixels and coordinates through these callbacks,
             // which all read the globe presenter; they are cleared once generation ends.
             GribManager = new GribManager()
