@@ -97,5 +97,23 @@ namespace Drasavo.Data.Tests.Part035
             Assert.Equal(FromSouth(FileValues, 4, 3), data.getData(records[0]), (a, b) => System.Math.Abs(a - b) < 1e-4);
             Assert.Equal(FromSouth(second, 4, 3), data.getData(records[1]), (a, b) => System.Math.Abs(a - b) < 1e-3);
         }
+
+        [Fact]
+        public void MixedEditions_EachInputListsOnlyItsOwnMessages()
+        {
+            string path = GribTestFiles.Write("mixed.grb",
+                GribTestFiles.Grib1(33, 0, 4, 3, 52, 10, 1, 0, FileValues),
+                System.Text.Encoding.ASCII.GetBytes("HTUS41 KWBC 050600\r\n"),
+                GribTestFiles.Grib2(2, 2, 6, 4, 3, 52, 10, 1, 0, FileValues, packing: 0));
+
+            using var fs = File.OpenRead(path);
+            var grib1 = new Grib1Input(fs);
+            grib1.scan(false, false);
+            var grib2 = new Grib2Input(fs);
+            grib2.scan(false, false);
+
+            Assert.Equal(33, Assert.Single(grib1.Records.Cast<Grib1Record>()).PDS.ParameterNumber);
+            Assert.Equal("HTUS41 KWBC 050600", Assert.Single(grib2.Records.Cast<Grib2Record>()).Header);
+        }
     }
 }
