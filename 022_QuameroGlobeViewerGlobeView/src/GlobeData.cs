@@ -208,16 +208,13 @@ namespace Quamero.GlobeViewer.GlobeView
             }
 
             /// <summary>
-            /// Eastward longitude difference from 'from' to 'to', in 0..360.
+            /// The shorter longitude difference between the two, in 0..180 (e.g. 170 and -170
+            /// give 20).
             /// </summary>
             public float DLong(float from, float to)
             {
-                float d = to - from;
-                while (d < 0)
-                    d += 360;
-                while (d >= 360)
-                    d -= 360;
-                return d;
+                float d = Math.Abs(to - from) % 360;
+                return d > 180 ? 360 - d : d;
             }
 
             public bool Contains(double latitude, double longitude)

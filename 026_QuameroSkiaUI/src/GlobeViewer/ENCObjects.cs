@@ -1,9 +1,8 @@
-using Drasavo.Chart;
-using Drasavo.Chart.UI;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
+using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;

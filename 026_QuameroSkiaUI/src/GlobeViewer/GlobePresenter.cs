@@ -800,8 +800,6 @@ namespace Quamero.SkiaUI.GlobeViewer
                 if (pointSet?.Presenter == null)
                     continue;
                 Prepare(pointSet.Presenter);
-                if (pointSet.Presenter is GlobeTextPointPresenter textPresenter && pointSet.Name != "Ports")
-                    textPresenter.SetFontSizeFromZoomLevel(context.zoomLevel);
                 AddResult(visualsFactory.RenderPoints(pointSet, pointSet.Presenter, context), index, frame);
             }
 

@@ -1,4 +1,4 @@
-using Drasavo.Data.Query.ClipperLib;
+using ClipperLib;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.General;
