@@ -9,7 +9,6 @@ using Drasavo.OEM.DataModel;
 using Newtonsoft.Json;
 using Quamero.CreditService.Datamodel;
 using Quamero.Data.DataModel;
-using Quamero.Data.DataModel.Mapping.AirMap;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -519,7 +518,7 @@ namespace Drasavo.Web.Client
             return null;
         }
 
-        public async Task<HttpResponseMessage> PostAgentMeta(Quamero.CreditService.Datamodel.AgentMeta metadata)
+        public async Task<HttpResponseMessage> PostAgentMeta(global::Quamero.CreditService.Datamodel.AgentMeta metadata)
         {
             try
             {
