@@ -1,5 +1,5 @@
 using Drasavo.Data.Navigation;
-using ClipperLib;
+using Drasavo.Data.Query.ClipperLib;
 using Quamero.Data.S100;
 using System;
 using System.Collections.Generic;
