@@ -93,6 +93,10 @@ namespace Quamero.SkiaUI.GlobeViewer
         public Action<double> OnBeginZoom { get; set; }
         public Action OnEndZoom { get; set; }
         public Func<GeogPosition> GetOwnShipPosition { get; set; }
+        /// <summary>
+        /// For the host to show the properties of items picked on the chart.
+        /// </summary>
+        public event DisplayGISItemProperties DisplayGISItemProperties;
 
         // ---------------------------------------------------------------------------------------
         // --- properties
@@ -184,6 +188,11 @@ namespace Quamero.SkiaUI.GlobeViewer
         public RenderingContext RenderingContext { get; private set; }
 
         public GPoint TopLeft => GetGeographicPoint(0, 0);
+
+        /// <summary>
+        /// The middle pixel of the view.
+        /// </summary>
+        public Vector2 ScreenCentre => new Vector2((float)(ViewWidth / 2.0), (float)(ViewHeight / 2.0));
 
         public GPoint GeographicCentrePoint => GlobeData.Projection.Deproject(centreProjected);
 
@@ -422,6 +431,18 @@ namespace Quamero.SkiaUI.GlobeViewer
             ScaleChanged(oldScale);
             if (refresh)
                 RefreshLayers();
+        }
+
+        /// <summary>
+        /// Fits the view to the pixel box between the two corners (in either order).
+        /// </summary>
+        public void FitView(Vector2 corner1, Vector2 corner2)
+        {
+            if (Math.Abs(corner1.X - corner2.X) < 1 || Math.Abs(corner1.Y - corner2.Y) < 1)
+                return;
+            GPoint a = GetGeographicPoint(Math.Min(corner1.X, corner2.X), Math.Min(corner1.Y, corner2.Y));
+            GPoint b = GetGeographicPoint(Math.Max(corner1.X, corner2.X), Math.Max(corner1.Y, corner2.Y));
+            SetView(new GPoint(Math.Min(a.x, b.x), Math.Max(a.y, b.y)), new GPoint(Math.Max(a.x, b.x), Math.Min(a.y, b.y)), true, true);
         }
 
         public void SetView(ViewPortArea area, bool refresh)
