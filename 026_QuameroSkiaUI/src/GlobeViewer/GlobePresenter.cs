@@ -786,7 +786,7 @@ namespace Quamero.SkiaUI.GlobeViewer
                 layer.OnLoadData?.Invoke(context);
                 AsyncLoad asyncLoad = layer.OnAsyncLoad;
                 if (asyncLoad != null)
-                    asyncLoad(context).Wait();
+                    Task.Run(() => asyncLoad(context)).Wait();
             }
             catch (Exception ex)
             {
