@@ -612,6 +612,11 @@ namespace Quamero.GlobeViewer.GlobeView
 
             public TextPoint FirstPoint => points.Length > 0 ? points[0] : null;
 
+            /// <summary>
+            /// Asks for the points to be drawn one by one rather than as one collection.
+            /// </summary>
+            public bool ProcessIndividually { get; set; }
+
             public virtual PointCollection Clone()
             {
                 return new PointCollection(Name, points)

@@ -821,7 +821,9 @@ namespace Quamero.SkiaUI.GlobeViewer
                 if (pointSet?.Presenter == null)
                     continue;
                 Prepare(pointSet.Presenter);
-                AddResult(visualsFactory.RenderPoints(pointSet, pointSet.Presenter, context), index, frame);
+                GlobeData.PointCollection visible = VisiblePoints(pointSet, view);
+                if (visible != null)
+                    AddResult(visualsFactory.RenderPoints(visible, pointSet.Presenter, context), index, frame);
             }
 
             IEnumerable<GlobeData.Image> images = query != null ? query.ImagesInContext(context) : layer.Images;
@@ -832,6 +834,30 @@ namespace Quamero.SkiaUI.GlobeViewer
                 Prepare(imagePresenter);
                 AddResult(visualsFactory.RenderImage(image, imagePresenter, context), index, frame);
             }
+        }
+
+        /// <summary>
+        /// The points of a collection to draw in this view, from its GetVisible: the collection
+        /// itself when all its points show, otherwise a collection of what GetVisible returned
+        /// (a subset, or points it works out, such as an area's label point). Null when none
+        /// shows.
+        /// </summary>
+        private static GlobeData.PointCollection VisiblePoints(GlobeData.PointCollection pointSet, GlobeData.Bounds view)
+        {
+            bool visibilityChanged = false;
+            ICollection<GlobeData.TextPoint> visible = pointSet.GetVisible(view, ref visibilityChanged);
+            if (visible == null || visible.Count == 0)
+                return null;
+            if (visible.Count == pointSet.PointCount && pointSet.Points.All(p => p != null && visible.Contains(p)))
+                return pointSet;
+            var subset = new GlobeData.PointCollection(pointSet.Name, visible.Where(p => p != null).ToList())
+            {
+                DataContext = pointSet.DataContext,
+                Presenter = pointSet.Presenter,
+                DisplayPriority = pointSet.DisplayPriority,
+                ProcessIndividually = pointSet.ProcessIndividually
+            };
+            return subset.PointCount > 0 ? subset : null;
         }
 
         private void Prepare(PresenterBase presenter)
