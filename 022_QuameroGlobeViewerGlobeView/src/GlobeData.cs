@@ -191,8 +191,6 @@ namespace Quamero.GlobeViewer.GlobeView
                 CrossesDateLine = false;
             }
 
-            public bool IsEmpty => TopLatitude < BottomLatitude;
-
             public void Add(TextPoint point)
             {
                 if (point == null)
@@ -269,11 +267,6 @@ namespace Quamero.GlobeViewer.GlobeView
             public static explicit operator GBounds(Bounds bounds)
             {
                 return new GBounds(bounds.LeftLongitude, bounds.BottomLatitude, bounds.RightLongitude, bounds.TopLatitude);
-            }
-
-            public override string ToString()
-            {
-                return string.Format("L {0} T {1} R {2} B {3}", LeftLongitude, TopLatitude, RightLongitude, BottomLatitude);
             }
         }
 
@@ -359,11 +352,6 @@ namespace Quamero.GlobeViewer.GlobeView
                 }
                 return degrees.ToString(new string('0', degreeDigits)) + "°" + minutes.ToString("00.000", System.Globalization.CultureInfo.InvariantCulture)
                     + "'" + (angle < 0 ? negative : positive);
-            }
-
-            public override string ToString()
-            {
-                return LatLongString();
             }
         }
 
@@ -653,13 +641,6 @@ namespace Quamero.GlobeViewer.GlobeView
                 Name = imageInfo?.FileName;
             }
 
-            public Image(ImageInfo imageInfo, TextPoint textPoint, bool stretchToFit)
-                : this(imageInfo)
-            {
-                TextPoint = textPoint;
-                StretchToFit = stretchToFit;
-            }
-
             public ImageInfo ImageInfo { get; private set; }
             public bool StretchToFit { get; set; }
             /// <summary>
@@ -725,7 +706,6 @@ namespace Quamero.GlobeViewer.GlobeView
             public int PointCount { get { lock (shapeLock) { return points.Count; } } }
             public int LineCount { get { lock (shapeLock) { return lines.Count; } } }
             public int PolygonCount { get { lock (shapeLock) { return polygons.Count; } } }
-            public int ImageCount { get { lock (shapeLock) { return images.Count; } } }
 
             public void AddPoints(PointCollection pointCollection)
             {
@@ -881,11 +861,6 @@ namespace Quamero.GlobeViewer.GlobeView
                     layer?.ReactivateModify();
                     layer = null;
                 }
-            }
-
-            public override string ToString()
-            {
-                return Name;
             }
         }
     }
