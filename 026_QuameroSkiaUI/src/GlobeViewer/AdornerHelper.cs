@@ -4,7 +4,6 @@ using System.Numerics;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.Query;
 using Drasavo.Data.S52;
-using Drasavo.Data.S52.Presentations;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
