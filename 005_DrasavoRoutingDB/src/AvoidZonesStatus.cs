@@ -7,6 +7,7 @@ namespace Drasavo.RoutingDB
     {
         Intialsing = 0,
         ProcessingOpenWater=1,
-        Complete =2
+        Complete =2,
+        Calulating = 3
     }
 }

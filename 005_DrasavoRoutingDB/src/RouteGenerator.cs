@@ -90,7 +90,7 @@ namespace Drasavo.RoutingDB
                 {
                     var r = new Route();
                     r.ImportRTZ(f.FullName);
-                    routepoints.Add(r.RoutePoints.ToList());
+                    routepoints.Add(r.RoutePoints.ToList<GeogPosition>());
                 }
             }
             catch (Exception ex)

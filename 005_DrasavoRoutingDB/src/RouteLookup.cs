@@ -45,6 +45,7 @@ namespace Drasavo.RoutingDB
 			// When this matches the constant, SecurityByPass makes IsA2BEnabled true whatever
 			// S63ProtectionScheme reports.
 			this.SecurityByPass = securityNumber == ciSecurityNumber;
+			TheRouteingOptions = new RouteingOptions();
 			LoadFromResources();
 			this.RouteHelper = routeHelper;
 			this.RouteHelper.LoadInfo();
@@ -85,7 +86,7 @@ namespace Drasavo.RoutingDB
 			get
 			{
 				// AStar returns an empty path whenever this is false.
-				return SecurityByPass || S63ProtectionScheme.GetOptionIsEnabled(Option.OwnshipRoutensMultiRoute);
+				return SecurityByPass || S63ProtectionScheme.GetOptionIsEnabled(Option.IsA2BEnabled);
 			}
 		}
 
@@ -441,7 +442,7 @@ namespace Drasavo.RoutingDB
 				HashSet<IRouteGraphLeg> vertexEdges = null;
 
 				GeogPosition gpp = gp.NearestNeighbour(this.Graph.Keys);
-				if (gp.RLDistTo(gpp) < .1)
+				if (gpp != null && gp.RLDistTo(gpp) < .1)
 				{
 					((GeogPosition)gp).Latitude = gpp.Latitude;
 					((GeogPosition)gp).Longitude = gpp.Longitude;
