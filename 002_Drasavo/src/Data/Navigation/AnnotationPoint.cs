@@ -151,7 +151,7 @@ namespace Drasavo.Data.Navigation
 			this.IsAutomatic = false;
 		}
 
-		public AnnotationPoint(double latitude, double longitude) : base(latitude, longitude, adjustBounds: true)
+		public AnnotationPoint(double latitude, double longitude) : base(latitude, longitude, normalize: true)
 		{
 			this.IsAutomatic = false;
 		}
@@ -159,7 +159,7 @@ namespace Drasavo.Data.Navigation
 		/// <summary>
 		/// Only this constructor sets WarningType to Manual; the others leave the enum default.
 		/// </summary>
-		public AnnotationPoint(double latitude, double longitude, Annotations annotations) : base(latitude, longitude, adjustBounds: true)
+		public AnnotationPoint(double latitude, double longitude, Annotations annotations) : base(latitude, longitude, normalize: true)
 		{
 			this.annotations = annotations;
 			this.IsAutomatic = false;

@@ -1,8 +1,6 @@
-using Drasavo.IO.Nautical.Gouda;
 using Drasavo.IO.Spatial;
 using Drasavo.Data.Query;
 using Quamero.Data.IHO.Model;
-using Quamero.IO.OCTree;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
