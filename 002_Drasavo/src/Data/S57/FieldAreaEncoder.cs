@@ -1,8 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+
+using Quamero.Data.IHO;
 
 namespace Drasavo.Data.S57
 {
@@ -15,17 +16,6 @@ namespace Drasavo.Data.S57
         #region Class Fields
         MemoryStream stream = new MemoryStream();
 
-        /// <summary>
-        /// Longer FieldTag names used by the encoders, mapped to the four-character tags that the
-        /// directory holds.
-        /// </summary>
-        static readonly Dictionary<string, string> tagNames = new Dictionary<string, string>()
-        {
-            { "SpatialPointerControlField", "FSPC" },
-            { "VectorPointerControlField", "VRPC" },
-            { "CoordinateControlField", "SGCC" },
-            { "FeaturePointerControlField", "FFPC" }
-        };
         #endregion
 
         #region Class Methods
@@ -123,17 +113,23 @@ namespace Drasavo.Data.S57
         }
 
         /// <summary>
-        /// FieldTag names such as "FRID_FieldTag" become "FRID".
+        /// The four-character tag of a FieldTag name: FieldTag values have several names (for
+        /// example FRID_FieldTag), and ToString may give any of them.
         /// </summary>
         static string ToTag(string tag)
         {
-            string mapped;
-            if (tagNames.TryGetValue(tag, out mapped))
+            FieldTag value;
+            if (tag.Length != 4 && Enum.TryParse(tag, out value))
             {
-                return mapped;
+                foreach (var name in Enum.GetNames(typeof(FieldTag)))
+                {
+                    if (name.Length == 4 && (FieldTag)Enum.Parse(typeof(FieldTag), name) == value)
+                    {
+                        return name;
+                    }
+                }
             }
-            int index = tag.IndexOf("_FieldTag", StringComparison.Ordinal);
-            return index > 0 ? tag.Substring(0, index) : tag;
+            return tag;
         }
 
         public void Dispose()
