@@ -9,7 +9,6 @@ using System.Reflection;
 
 using Drasavo.Data.ENC;
 using Drasavo.Data.ENC.SQLDB;
-using Drasavo.Data.ENC.S57;
 
 namespace Quamero.GlobeViewer.GlobeView
 {
