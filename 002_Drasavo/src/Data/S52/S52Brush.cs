@@ -82,6 +82,11 @@ namespace Drasavo.Data.S52
 
         /* Additional patterns added by us */
         JGHIGHLIGHTED,
-        JGSELECTED
+        JGSELECTED,
+
+        /* Used by the globe adorners (026 AdornerHelper) */
+        CURST_g,
+        NODTA_g,
+        CHBRD
     }
 }
