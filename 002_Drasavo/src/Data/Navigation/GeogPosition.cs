@@ -1163,7 +1163,7 @@ namespace Drasavo.Data.Navigation
 			var lon2 = end.Longitude * GeogPosition.DEGREEStoRADIANS;
 			var lat2 = end.Latitude * GeogPosition.DEGREEStoRADIANS;
 
-			var y = Math.Sin(lon1 - lon2) * Math.Cos(lat2);
+			var y = Math.Sin(lon2 - lon1) * Math.Cos(lat2);
 			var x = Math.Cos(lat1) * Math.Sin(lat2) - Math.Sin(lat1) * Math.Cos(lat2) * Math.Cos(lon1 - lon2);
 			var θ = Math.Atan2(y, x);
 			// Atan2 gives (-180°, 180°]; normalising returns a course in [0, 360).

@@ -1,0 +1,52 @@
+using Drasavo.Data.Navigation;
+using Drasavo.IO.Spatial;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part002
+{
+    public class NavigationMathsTests
+    {
+        // --- Rhumb line: course and distance, also the short way across the date line
+        [Fact]
+        public void RhumbLineCourseAndDistance()
+        {
+            var from = new GeogPosition(0, 0);
+            var to = new GeogPosition(1, 1);
+            Assert.Equal(45, from.RLCourseTo(to), 0);
+            Assert.Equal(84.85, from.RLDistTo(to), 0.01);
+
+            var west = new GeogPosition(0, 179);
+            var east = new GeogPosition(0, -179);
+            Assert.Equal(90, west.RLCourseTo(east), 6);
+            Assert.Equal(270, east.RLCourseTo(west), 6);
+            Assert.Equal(120, west.RLDistTo(east), 6);
+        }
+
+        // --- Great circle: distance in nautical miles, initial course, destination
+        [Fact]
+        public void GreatCircleCourseAndDistance()
+        {
+            var start = new GeogPosition(0, 0);
+            Assert.Equal(5400, start.GCDistTo(new GeogPosition(0, 90)), 6);
+            Assert.Equal(90, GeogPosition.GCInitialCourse(start, new GeogPosition(0, 10)), 6);
+            Assert.Equal(45, GeogPosition.GCInitialCourse(start, new GeogPosition(1, 1)), 1);
+
+            var dest = GeogPosition.GCDestination(new GeogPosition(50, -5), 90, 60);
+            Assert.Equal(60, new GeogPosition(50, -5).GCDistTo(dest), 6);
+            Assert.True(dest.Longitude > -5);
+        }
+
+        // --- Mercator: project and back gives the position; y grows northward
+        [Fact]
+        public void MercatorRoundTrip()
+        {
+            var m = new MercatorProjection();
+            GPoint p = m.Project(new GPoint(-3.5, 50.25));
+            GPoint back = m.Deproject(p);
+
+            Assert.Equal(-3.5, back.x, 9);
+            Assert.Equal(50.25, back.y, 9);
+            Assert.True(m.Project(-3.5, 60).y > p.y);
+        }
+    }
+}
