@@ -143,6 +143,28 @@ namespace Drasavo.Data.Tests.Part026
         }
 
         [Fact]
+        public void ThreadedRefreshTellsLayerHostsTheViewThenAsksForARepaint()
+        {
+            var viewer = Chart();
+            var presenter = viewer.GlobeController.GlobePresenter;
+            viewer.GlobeController.TheGlobe.StartIndexENC = 3;
+            RenderingContext seen = null;
+            int seenIndex = -1;
+            presenter.PreRender += (s, e) => { seen = e.FrameContext; seenIndex = e.EncLayerIndex; };
+            using var repainted = new System.Threading.ManualResetEventSlim();
+            presenter.OnUpdateUI += (s, e) => repainted.Set();
+
+            presenter.UseThreadedRefresh = true;
+            presenter.RefreshLayers();
+
+            Assert.True(repainted.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(3, seenIndex);
+            Assert.True(seen.viewBounds.Contains(9.5, -9.5) && !seen.viewBounds.Contains(12, 0));
+            Assert.Equal(RenderingContext.Mode.Threaded, presenter.LastRender);
+            Assert.True(((GlobeCanvas)viewer.Canvas).ToRenderCount >= 3);
+        }
+
+        [Fact]
         public void PixelToGeographicRoundTripHoldsWithRotation()
         {
             var viewer = Chart();
