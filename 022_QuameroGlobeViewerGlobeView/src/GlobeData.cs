@@ -372,6 +372,10 @@ namespace Quamero.GlobeViewer.GlobeView
             public object Contours { get; set; }
             public int DisplayPriority { get; set; }
             public virtual string Name { get; set; }
+            /// <summary>
+            /// The key of the shape's rendering in a render cache (IRenderCache).
+            /// </summary>
+            public uint FeatureID { get; set; }
 
             public virtual Bounds Bounds
             {
@@ -411,6 +415,11 @@ namespace Quamero.GlobeViewer.GlobeView
             }
 
             public TextPoint[] Points => points;
+
+            /// <summary>
+            /// The points as geographic points (x longitude, y latitude).
+            /// </summary>
+            public IEnumerable<GPoint> GPoints => points.Select(p => new GPoint(p.Longitude, p.Latitude));
 
             public TextPoint this[int index]
             {
@@ -483,16 +492,19 @@ namespace Quamero.GlobeViewer.GlobeView
             /// <summary>
             /// Shoelace sum over longitude/latitude: negative area means clockwise.
             /// </summary>
-            public virtual bool IsClockwise()
+            public virtual bool IsClockwise
             {
-                double sum = 0;
-                for (int i = 0; i < PointCount; i++)
+                get
                 {
-                    var a = points[i];
-                    var b = points[(i + 1) % PointCount];
-                    sum += ((double)b.Longitude - a.Longitude) * ((double)b.Latitude + a.Latitude);
+                    double sum = 0;
+                    for (int i = 0; i < PointCount; i++)
+                    {
+                        var a = points[i];
+                        var b = points[(i + 1) % PointCount];
+                        sum += ((double)b.Longitude - a.Longitude) * ((double)b.Latitude + a.Latitude);
+                    }
+                    return sum > 0;
                 }
-                return sum > 0;
             }
         }
 
@@ -678,7 +690,7 @@ namespace Quamero.GlobeViewer.GlobeView
             public event EventHandler Modified;
             public event EventHandler LayerReset;
 
-            public string Name { get; private set; }
+            public string Name { get; set; }
 
             public virtual bool Visible
             {

@@ -65,7 +65,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 permit.Validate(cellCache.HW_ID);
                 // Only permits that validate with no error and name the data server "GB" are
                 // accepted.
-                if (permit != null && permit.Validity == S63ErrorCode.None && permit.DataServer == "GB")
+                if (permit != null && permit.Validity == S63ErrorCode.NoError && permit.DataServer == "GB")
                 {
                     validENCs.Add(cell.Name);
                 }
@@ -103,7 +103,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
             for (int i = 0; i < 6; i++)
             {
                 string name = $"AIO to cover nav. purpose {i + 1}";
-                ENCLayer layer = new ENCLayer(name, Options.CategoryVisibility[DisplayCategory.Base].Visible, this);
+                ENCLayer layer = new ENCLayer(name, Options.CategoryVisibility[DisplayCategory.DisplayBase].Visible, this);
                 layers[i] = layer;
             }
         }

@@ -5,15 +5,12 @@ using Drasavo.IO.Spatial;
 using Quamero.Data.IHO.Data;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.GlobeView.OGL;
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.SkiaUI.RasterViewer;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
-using static Drasavo.Data.IHO.Symbol;
 
 namespace Quamero.SkiaUI.S57ENCProvider
 {

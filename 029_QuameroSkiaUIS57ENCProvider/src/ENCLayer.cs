@@ -1,11 +1,9 @@
 using Drasavo.Data.IHO;
-using Quamero.Channels;
 using Quamero.Data.IHO;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.SkiaUI.GlobeViewer.SkiaRender;
 using System;
 using System.Collections.Generic;
 using System.Linq;

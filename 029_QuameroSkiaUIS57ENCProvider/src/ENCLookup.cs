@@ -1981,41 +1981,41 @@ namespace Quamero.SkiaUI.S57ENCProvider
             SymbolInstruction result = null;
             Drasavo.Data.S52.UnderwaterHazard threat = helper.UnderwaterHazardType(callingFeature, selectedSafetyContour, depthQuery);
             switch (threat) {
-                case Drasavo.Data.S52.UnderwaterHazard.DANGER:
-                    symbolisation.Category = Drasavo.Data.S52.DisplayCategory.DISPLAYBASE;
+                case Drasavo.Data.S52.UnderwaterHazard.AboveWaterInOwnShipSafeWater:
+                    symbolisation.Category = Drasavo.Data.S52.DisplayCategory.DisplayBase;
                     symbolisation.ViewingGroup = "14050";
                     break;
-                case Drasavo.Data.S52.UnderwaterHazard.DANGER_WITH_SYMBOL:
-                    symbolisation.Category = Drasavo.Data.S52.DisplayCategory.DISPLAYBASE;
+                case Drasavo.Data.S52.UnderwaterHazard.BelowWaterInOwnShipSafeWater:
+                    symbolisation.Category = Drasavo.Data.S52.DisplayCategory.DisplayBase;
                     symbolisation.ViewingGroup = "14010";
                     symbolisation.SCAMINOverride = int.MaxValue;
                     symbolisation.Priority = 8;
                     symbolisation.OverRadar = true;
                     result = SymbolInstruction.Direct("ISODGR01");
                     break;
-                case Drasavo.Data.S52.UnderwaterHazard.INSHALLOWS:
+                case Drasavo.Data.S52.UnderwaterHazard.AboveWaterInShallowWater:
                     symbolisation.VisibilityOptions.Add(encOptions.CategoryVisibility.IsolatedDangerInShallowWater);
                     if (encOptions.CategoryVisibility.IsolatedDangerInShallowWater.IsVisible) {
-                        symbolisation.Category = Drasavo.Data.S52.DisplayCategory.STANDARD;
+                        symbolisation.Category = Drasavo.Data.S52.DisplayCategory.Standard;
                         symbolisation.ViewingGroup = "24050";
                     }
                     break;
-                case Drasavo.Data.S52.UnderwaterHazard.INSHALLOWS_WITH_SYMBOL:
+                case Drasavo.Data.S52.UnderwaterHazard.BelowWaterInShallowWater:
                     symbolisation.VisibilityOptions.Add(encOptions.CategoryVisibility.IsolatedDangerInShallowWater);
                     if (encOptions.CategoryVisibility.IsolatedDangerInShallowWater.IsVisible) {
-                        symbolisation.Category = Drasavo.Data.S52.DisplayCategory.STANDARD;
+                        symbolisation.Category = Drasavo.Data.S52.DisplayCategory.Standard;
                         symbolisation.Priority = 8;
                         symbolisation.OverRadar = true;
                         symbolisation.ViewingGroup = "24020";
                         result = SymbolInstruction.Direct("ISODGR01");
                     }
                     break;
-                case Drasavo.Data.S52.UnderwaterHazard.NONE:
+                case Drasavo.Data.S52.UnderwaterHazard.NoHazard:
                         break;
                 default:
                     break;
             }
-            if (threat != Drasavo.Data.S52.UnderwaterHazard.NONE){
+            if (threat != Drasavo.Data.S52.UnderwaterHazard.NoHazard){
                 callingFeature.SetTag("ISOHAZARD", true);
             }
             return result;
@@ -2118,7 +2118,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                         otherSymbolisation.OverRadar = true;
                         otherSymbolisation.ViewingGroup = encOptions.CategoryVisibility.SafetyContourFromConditional.Name;
                         otherSymbolisation.Priority = 8;
-                        otherSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DISPLAYBASE;
+                        otherSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DisplayBase;
                         int quapos = -1;
                         spatial.GetIntegerAttribute(IHOAttribute.QUAPOS, ref quapos);
 						// Safety-contour edges with low accuracy are dashed.
@@ -2917,19 +2917,19 @@ namespace Quamero.SkiaUI.S57ENCProvider
             }
             slconsTable = LoadTable("SLCONS03");
 
-            infoSymbolSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DISPLAYBASE;
+            infoSymbolSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DisplayBase;
             infoSymbolSymbolisation.Priority = 8;
             infoSymbolSymbolisation.OverRadar = true;
             infoSymbolSymbolisation.ViewingGroup = "31030";
             infoSymbolSymbolisation.Symbols.Add(SymbolInstruction.Direct("INFORM01"));
 
-            documentSymbolSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DISPLAYBASE;
+            documentSymbolSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DisplayBase;
             documentSymbolSymbolisation.Priority = 8;
             documentSymbolSymbolisation.OverRadar = true;
             documentSymbolSymbolisation.ViewingGroup = "31031";
             documentSymbolSymbolisation.Symbols.Add(SymbolInstruction.Direct("INFORM01"));
 
-            DateDependentSymbolSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DISPLAYBASE;
+            DateDependentSymbolSymbolisation.Category = Drasavo.Data.S52.DisplayCategory.DisplayBase;
             DateDependentSymbolSymbolisation.Priority = 8;
             DateDependentSymbolSymbolisation.OverRadar = true;
             DateDependentSymbolSymbolisation.ViewingGroup = "31032";

@@ -19,6 +19,7 @@ using Quamero.Data.IHO.Data;
 using Quamero.Data.IHO.Model;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
+using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

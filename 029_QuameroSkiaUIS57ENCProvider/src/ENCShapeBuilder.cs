@@ -10,6 +10,7 @@ using Quamero.Data.IHO.Data;
 
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
+using Shape = Drasavo.IO.SHP.Shape;
 using Quamero.SkiaUI.GlobeViewer;
 
 namespace Quamero.SkiaUI.S57ENCProvider

@@ -1,5 +1,4 @@
 using Drasavo.Data.IHO;
-using Quamero.GlobeViewer.IHO;
 using Quamero.SkiaUI.GlobeViewer;
 
 namespace Quamero.SkiaUI.S57ENCProvider

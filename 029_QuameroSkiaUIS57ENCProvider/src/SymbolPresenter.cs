@@ -163,7 +163,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (symbol.symbolName.Contains("ISODGR01") && pathIndex == 1)
                                         {
-                                            brush = ENCTheme.Brush(S52Brush.ISODNG, 0)();
+                                            brush = ENCTheme.Brush(S52Brush.ISDNG, 0)();
                                         }
                                     
                                         // For PILB and POSGEN, only the third drawn path is
@@ -181,7 +181,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                         {
                                             if (pathIndex == 1 || pathIndex == 2)
                                             {
-                                                brush = ENCTheme.Brush(S52Brush.ISODNG, 0)();
+                                                brush = ENCTheme.Brush(S52Brush.ISDNG, 0)();
                                             }
                                         }
 

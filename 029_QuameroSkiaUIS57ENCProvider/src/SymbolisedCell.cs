@@ -1,6 +1,5 @@
 using Drasavo.Data.ENC;
 using Drasavo.Data.IHO;
-using Quamero.GlobeViewer.IHO;
 using Quamero.SkiaUI.GlobeViewer;
 
 namespace Quamero.SkiaUI.S57ENCProvider

@@ -21,6 +21,12 @@ namespace Quamero.SkiaUI.GlobeViewer
         private IResourceCache resourceCache;
 
         /// <summary>
+        /// For subclasses that supply their paints themselves (029's themed presenters).
+        /// </summary>
+        public SkiaGlobeObjectPresenter()
+        {
+        }
+        /// <summary>
         /// The brush must not be null here, since its colour is read at once to build BrushInfo.
         /// </summary>
         public SkiaGlobeObjectPresenter(SKPaint brush)

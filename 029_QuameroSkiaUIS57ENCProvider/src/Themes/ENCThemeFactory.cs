@@ -1,5 +1,4 @@
 using Drasavo.Data.General;
-using Quamero.GlobeViewer.IHO;
 using SkiaSharp;
 using System.Collections.Generic;
 using System.IO;

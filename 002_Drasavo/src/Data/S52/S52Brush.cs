@@ -87,6 +87,16 @@ namespace Drasavo.Data.S52
         /* Used by the globe adorners (026 AdornerHelper) */
         CURST_g,
         NODTA_g,
-        CHBRD
+        CHBRD,
+
+        /* Used by 029's conditional procedures, highlights and light presenters */
+        RED_2,
+        GREEN_2,
+        DEEP_YELLOW,
+        BROWN,
+        YELLOW,
+        ORANGE,
+        HLIGHT,
+        SECTR1
     }
 }
