@@ -10,6 +10,15 @@ using Xunit;
 
 namespace Drasavo.Data.Tests.Part011
 {
+    /// <summary>
+    /// The client gives the viewer 10 ms to accept, so this runs apart from the other tests.
+    /// </summary>
+    [CollectionDefinition("Viewer pipe", DisableParallelization = true)]
+    public class ViewerPipeCollection
+    {
+    }
+
+    [Collection("Viewer pipe")]
     public class ViewerApiClientTests
     {
         [Fact]
