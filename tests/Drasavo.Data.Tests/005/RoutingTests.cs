@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Drasavo.Data.Navigation;
+using Drasavo.IO.Spatial;
+using Drasavo.RoutingDB;
+using RouteHelper = Drasavo.RoutingDB.RouteHelper;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part005
+{
+    /// <summary>
+    /// The routing graph is built from RTZ routes the tests write; the land and zone polygons are
+    /// set on RouteHelper's static sets (they are static in the code, so these tests run in one
+    /// collection).
+    /// </summary>
+    [Collection("RouteHelper statics")]
+    public class RoutingTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "routing-" + Guid.NewGuid().ToString("N"));
+
+        public RoutingTests()
+        {
+            Directory.CreateDirectory(folder);
+            RouteHelper.LandTesters = new HashSet<List<GPoint>>();
+            RouteHelper.ECAZoneTesters = new HashSet<List<GPoint>>();
+            RouteHelper.HighRiskTesters = null;
+            RouteHelper.InternationalWaterTesters = null;
+            RouteHelper.TSSZones = new HashSet<TSSZone>();
+        }
+
+        public void Dispose()
+        {
+            RouteHelper.LandTesters = null;
+            RouteHelper.ECAZoneTesters = null;
+            Directory.Delete(folder, true);
+        }
+
+        // --- helpers
+        private static List<GPoint> Square(double south, double west, double north, double east)
+        {
+            var projection = new MercatorProjection();
+            return new List<GPoint>
+            {
+                projection.Project(new GPoint(west, south)), projection.Project(new GPoint(west, north)),
+                projection.Project(new GPoint(east, north)), projection.Project(new GPoint(east, south)),
+                projection.Project(new GPoint(west, south))
+            };
+        }
+
+        private string WriteRtz(string folder, string name, params (double lat, double lon)[] waypoints)
+        {
+            string points = string.Join("", waypoints.Select((w, i) =>
+                $"<waypoint id=\"{i + 1}\"><position lat=\"{w.lat.ToString(System.Globalization.CultureInfo.InvariantCulture)}\" lon=\"{w.lon.ToString(System.Globalization.CultureInfo.InvariantCulture)}\"/></waypoint>"));
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, name + ".rtz");
+            File.WriteAllText(file, $"<route xmlns=\"http://www.cirm.org/RTZ/1/0\" version=\"1.0\"><routeInfo routeName=\"{name}\"/><waypoints>{points}</waypoints></route>");
+            return file;
+        }
+
+        /// <summary>
+        /// The graph starts from the first RTZ route (AddRoute); the others are read through the
+        /// update folder (ReadRtzFromUpdateFolder). No graph resource ships, so nothing else is in it.
+        /// </summary>
+        private RouteLookup LookupFromRtz(int securityNumber, string firstRoute)
+        {
+            var lookup = new RouteLookup(securityNumber, new RouteHelper());
+            var route = new Route();
+            route.ImportRTZ(firstRoute);
+            lookup.AddRoute(route);
+            string updates = Path.Combine(folder, "updates");
+            lookup.OnUpdateRoutingDB = () => RouteGenerator.RouteHashSetFromRtzFolder(updates);
+            lookup.ReadRtzFromUpdateFolder();
+            return lookup;
+        }
+
+        private static (double, double) LatLon(GeogPosition p)
+        {
+            return (Math.Round(p.Latitude, 3), Math.Round(p.Longitude, 3));
+        }
+
+        // --- jobs
+        [Fact]
+        public void FindsAToBOverTheRtzGraphTrimmedRoundLand()
+        {
+            // An island on the equator between A (0,0) and B (0,2); the two routes meet north of it.
+            RouteHelper.LandTesters.Add(Square(-0.3, 0.8, 0.3, 1.2));
+            string west = WriteRtz(folder, "west", (0, 0), (0.1, 0.2), (0.5, 0.5), (0.5, 1.0));
+            WriteRtz(Path.Combine(folder, "updates"), "east", (0.5, 1.0), (0.5, 1.5), (0, 2));
+            // The code's own A→B gate: the security-number constructor.
+            var lookup = LookupFromRtz(1989, west);
+
+            // A and B lie just off the graph's ends and are joined to them.
+            var path = lookup.FindPath(new GeogPosition(0, -0.05), new GeogPosition(0, 2.05), new RouteQuery { ProcessingOption = RouteQueryProcessingOption.Trim });
+
+            // Waypoints with clear water beyond them are trimmed from the start; the corner
+            // north of the island stays, so no leg crosses the land.
+            Assert.Equal(new[] { (0.0, -0.05), (0.5, 1.0), (0.5, 1.5), (0.0, 2.0), (0.0, 2.05) }, path.Select(LatLon).ToArray());
+            var projection = new MercatorProjection();
+            for (int i = 1; i < path.Count; i++)
+            {
+                Assert.False(lookup.RouteHelper.TestLineIntersectsLand(projection.Project(path[i - 1].Point), projection.Project(path[i].Point)));
+            }
+        }
+
+        [Fact]
+        public void WithoutTheGateNoPathIsFoundAndClosedPointsAreAvoided()
+        {
+            string north = WriteRtz(folder, "north", (0, 0), (0.5, 1.0), (0, 2));
+            WriteRtz(Path.Combine(folder, "updates"), "south", (0, 0), (-0.5, 1.0), (0, 2));
+
+            // Any other number leaves the licence check in force: no licence here, so no path.
+            var locked = LookupFromRtz(1, north);
+            Assert.False(locked.IsA2BEnabled);
+            Assert.Empty(locked.AStar(new GeogPosition(0, 0), new GeogPosition(0, 2), new RouteQuery()));
+
+            // Behind the gate, closing the northern waypoint sends the route south.
+            var lookup = LookupFromRtz(1989, north);
+            var query = new RouteQuery { ClosedPoints = new List<ClosedPoint> { new ClosedPoint { Latitude = 0.5, Longitude = 1.0, EffectiveRangeNm = 5 } } };
+            var path = lookup.FindPath(new GeogPosition(0, 0), new GeogPosition(0, 2), query);
+            Assert.Contains((-0.5, 1.0), path.Select(LatLon));
+            Assert.DoesNotContain((0.5, 1.0), path.Select(LatLon));
+        }
+
+        [Fact]
+        public void TheGraphIsSavedEncryptedAndReadBack()
+        {
+            string db = Path.Combine(folder, "db");
+            var lookup = new RouteLookup(db, new RouteHelper());
+            var route = new Route();
+            route.ImportRTZ(WriteRtz(folder, "one", (50, -5), (50.5, -4), (51, -2)));
+            lookup.AddRoute(route);
+
+            lookup.ConsumeRtzFilesIntoMainGraph();
+
+            // Only the encrypted copy stays on disk, and a new lookup reads the graph from it.
+            Assert.False(File.Exists(lookup.RoutingDatFileName));
+            Assert.True(File.Exists(lookup.RoutingDatEncryptedFileName));
+            var reloaded = new RouteLookup(db, new RouteHelper());
+            Assert.Equal(3, reloaded.Graph.Count);
+            Assert.Equal(2, reloaded.LinkCount);
+            Assert.Contains(new GeogPosition(50.5, -4), reloaded.Graph.Keys);
+        }
+
+        [Fact]
+        public void ZoneSetsSavedToTheCallersFolderReadBack()
+        {
+            RouteHelper.LandTesters.Add(Square(-0.3, 0.8, 0.3, 1.2));
+            RouteHelper.ECAZoneTesters.Add(Square(-1, 0.5, 1, 3));
+            new RouteHelper().SaveInfo(folder);
+
+            // The .zip is a bare GZip stream of the XML text, the form LoadInfo reads.
+            RouteHelper.LandTesters = null;
+            RouteHelper.ECAZoneTesters = null;
+            using (var zip = new System.IO.Compression.GZipStream(File.OpenRead(Path.Combine(folder, "RouteHelper.zip")), System.IO.Compression.CompressionMode.Decompress))
+            {
+                new RouteHelper().ReadFromStream(zip);
+            }
+            Assert.Equal(Square(-0.3, 0.8, 0.3, 1.2), Assert.Single(RouteHelper.LandTesters));
+            Assert.Single(RouteHelper.ECAZoneTesters);
+            Assert.True(File.Exists(Path.Combine(folder, "RouteHelper.txt")));
+        }
+
+        [Fact]
+        public void DistanceAndEtaWithTheLegInsideAnEca()
+        {
+            // The zone's western edge slants across the equator at 0.5° E.
+            var projection = new MercatorProjection();
+            RouteHelper.ECAZoneTesters.Add(new[] { (-1, 0.4), (1, 0.6), (1, 3.0), (-1, 3.0), (-1, 0.4) }
+                .Select(p => projection.Project(new GPoint(p.Item2, p.Item1))).ToList());
+            var helper = new RouteHelper();
+            var calculator = new DistanceCalculator(helper);
+            var departure = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+            // Along the equator: 60 nm to (0,1) then 60 nm more to (0,2).
+            calculator.CalculateRouteETA(new List<GPoint> { new GPoint(0, 0), new GPoint(1, 0), new GPoint(2, 0) }, departure, 12);
+
+            Assert.Equal(120.0, calculator.TotalRLDistance, 0);
+            Assert.Equal(calculator.TotalRLDistance, calculator.TotalGCDistance, 1);
+            Assert.Equal(departure.AddHours(calculator.TotalRLDistance / 12), calculator.ETARhumbLine);
+            // Half the first leg (from the zone edge at 0.5° E) and all of the second.
+            Assert.Equal(90.0, calculator.TotalRLDistanceInsideECA, 0);
+        }
+    }
+}
