@@ -1351,8 +1351,8 @@ namespace Drasavo.RoutingDB {
             newZones.Add(polyAsPoints);
           }
         }
-        ECAZoneTestersPolygons.Clear();
-        ECAZoneTestersPolygons = newZones;
+        ECAZoneTestersPolygons?.Clear();
+        ECAZoneTesters = ECAZoneTestersPolygons = newZones;
       }
       catch (Exception ex) {
         Console.WriteLine(ex.Message);

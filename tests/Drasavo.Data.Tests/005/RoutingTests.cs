@@ -163,6 +163,27 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
+        public void SecaUpdateFileBecomesTheEcaZones()
+        {
+            // <parent of the working folder>/Marpol/SECA_areas.geojson, as the update arrives.
+            string work = Path.Combine(folder, "work");
+            Directory.CreateDirectory(work);
+            Directory.CreateDirectory(Path.Combine(folder, "Marpol"));
+            File.WriteAllText(Path.Combine(folder, "Marpol", "SECA_areas.geojson"),
+                "{\"type\":\"FeatureCollection\",\"features\":[{\"type\":\"Feature\",\"properties\":{\"name\":\"North Sea\"},"
+                + "\"geometry\":{\"type\":\"Polygon\",\"coordinates\":[[[0,50],[0,52],[3,52],[3,50],[0,50]]]}},"
+                + "{\"type\":\"Feature\",\"geometry\":{\"type\":\"Point\",\"coordinates\":[1,1]}}]}");
+            var helper = new RouteHelper(work);
+
+            helper.ConsumeEcaZoneUpdates().Wait();
+            helper.InitialiseBounds();
+
+            Assert.Single(helper.ECAZoneTestersPolygons);
+            Assert.True(helper.PointInsideZone(new GPoint(1.5, 51)));
+            Assert.False(helper.PointInsideZone(new GPoint(5, 51)));
+        }
+
+        [Fact]
         public void DistanceAndEtaWithTheLegInsideAnEca()
         {
             // The zone's western edge slants across the equator at 0.5° E.
