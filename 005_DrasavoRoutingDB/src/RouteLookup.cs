@@ -1323,7 +1323,7 @@ namespace Drasavo.RoutingDB
 
 						GeogPosition existingGPpt = pt.NearestNeighbour(this.Graph.Keys);
 
-						if (pt.RLDistTo(existingGPpt) < isSameDist)
+						if (existingGPpt != null && pt.RLDistTo(existingGPpt) < isSameDist)
 						{
 							pt.Latitude = existingGPpt.Latitude;
 							pt.Longitude = existingGPpt.Longitude;
@@ -1336,8 +1336,8 @@ namespace Drasavo.RoutingDB
 							this.Graph.TryAdd(pt, ptLinks);
 
 							GPoint one = mercator.Project(pt.Point);
-							GPoint two = mercator.Project(existingGPpt.Point);
-							if (isFan)
+							GPoint two = mercator.Project((existingGPpt ?? pt).Point);
+							if (isFan && existingGPpt != null)
 							{
 								if (!this.RouteHelper.TestLineIntersectsLand(one, two))
 								{

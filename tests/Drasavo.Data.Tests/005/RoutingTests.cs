@@ -124,6 +124,24 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
+        public void StartupBuildsTheGraphFromTheUpdateFolderAndKeepsTheLicenceGate()
+        {
+            string db = Path.Combine(folder, "db");
+            WriteRtz(Path.Combine(db, "RoutingDBUpdate"), "lane", (0, 0), (0.5, 1.0), (0, 2));
+
+            RouteGenerator.Initialise(db);
+
+            Assert.Equal(3, RouteGenerator.RouteLookup.Graph.Count);
+            // No licence on this machine: the generator finds no way through the graph.
+            Assert.False(RouteGenerator.IsA2BEnabled);
+            var route = new Route();
+            route.AddRoutePoint(0, 0);
+            route.AddRoutePoint(0, 2);
+            RouteGenerator.GenerateRoute(route, new RouteQuery());
+            Assert.DoesNotContain((0.5, 1.0), route.RoutePoints.Select(LatLon));
+        }
+
+        [Fact]
         public void TheGraphIsSavedEncryptedAndReadBack()
         {
             string db = Path.Combine(folder, "db");
