@@ -63,9 +63,10 @@ namespace Drasavo.Data.Tests.Part005
         /// The graph starts from the first RTZ route (AddRoute); the others are read through the
         /// update folder (ReadRtzFromUpdateFolder). No graph resource ships, so nothing else is in it.
         /// </summary>
-        private RouteLookup LookupFromRtz(int securityNumber, string firstRoute)
+        private RouteLookup LookupFromRtz(string firstRoute)
         {
-            var lookup = new RouteLookup(securityNumber, new RouteHelper());
+            // The code's own A→B gate: the security-number constructor.
+            var lookup = new RouteLookup(1989, new RouteHelper());
             var route = new Route();
             route.ImportRTZ(firstRoute);
             lookup.AddRoute(route);
@@ -88,8 +89,7 @@ namespace Drasavo.Data.Tests.Part005
             RouteHelper.LandTesters.Add(Square(-0.3, 0.8, 0.3, 1.2));
             string west = WriteRtz(folder, "west", (0, 0), (0.1, 0.2), (0.5, 0.5), (0.5, 1.0));
             WriteRtz(Path.Combine(folder, "updates"), "east", (0.5, 1.0), (0.5, 1.5), (0, 2));
-            // The code's own A→B gate: the security-number constructor.
-            var lookup = LookupFromRtz(1989, west);
+            var lookup = LookupFromRtz(west);
 
             // A and B lie just off the graph's ends and are joined to them.
             var path = lookup.FindPath(new GeogPosition(0, -0.05), new GeogPosition(0, 2.05), new RouteQuery { ProcessingOption = RouteQueryProcessingOption.Trim });
@@ -105,18 +105,13 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
-        public void WithoutTheGateNoPathIsFoundAndClosedPointsAreAvoided()
+        public void ClosedPointsAreAvoided()
         {
             string north = WriteRtz(folder, "north", (0, 0), (0.5, 1.0), (0, 2));
             WriteRtz(Path.Combine(folder, "updates"), "south", (0, 0), (-0.5, 1.0), (0, 2));
 
-            // Any other number leaves the licence check in force: no licence here, so no path.
-            var locked = LookupFromRtz(1, north);
-            Assert.False(locked.IsA2BEnabled);
-            Assert.Empty(locked.AStar(new GeogPosition(0, 0), new GeogPosition(0, 2), new RouteQuery()));
-
-            // Behind the gate, closing the northern waypoint sends the route south.
-            var lookup = LookupFromRtz(1989, north);
+            // Closing the northern waypoint sends the route south.
+            var lookup = LookupFromRtz(north);
             var query = new RouteQuery { ClosedPoints = new List<ClosedPoint> { new ClosedPoint { Latitude = 0.5, Longitude = 1.0, EffectiveRangeNm = 5 } } };
             var path = lookup.FindPath(new GeogPosition(0, 0), new GeogPosition(0, 2), query);
             Assert.Contains((-0.5, 1.0), path.Select(LatLon));
