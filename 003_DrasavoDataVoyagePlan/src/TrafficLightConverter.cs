@@ -12,7 +12,7 @@ namespace Drasavo.Data.VoyagePlan
         {
             TrafficLight trafficLight = TrafficLight.None;
 
-            if (enc.IsOnBoard && enc.OnBoardStatus == OnBoardStatus.Ok)
+            if (enc.IsOnBoard && (OnBoardStatus)enc.OnBoardStatus == OnBoardStatus.Ok)
                 trafficLight = TrafficLight.Green;
 
             // expiring within 30 days

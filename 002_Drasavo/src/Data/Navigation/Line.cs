@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
@@ -12,7 +11,7 @@ namespace Drasavo.Data.Navigation
     /// Each point knows its line, and a change to the line is reported through OnUpdate.
     /// </summary>
     [Serializable]
-    public class Line : IEnumerable<LinePoint>
+    public class Line
     {
         // --- points
 
@@ -28,16 +27,6 @@ namespace Drasavo.Data.Navigation
                 Add(point);
         }
 
-        public IEnumerator<LinePoint> GetEnumerator()
-        {
-            return linePoints.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return linePoints.GetEnumerator();
-        }
-
         public List<LinePoint> LinePoints
         {
             get { return linePoints; }
@@ -50,8 +39,6 @@ namespace Drasavo.Data.Navigation
         }
 
         public int Count => linePoints.Count;
-
-        public LinePoint this[int i] => linePoints[i];
 
         public int IndexOf(LinePoint point)
         {

@@ -26,7 +26,9 @@ namespace Drasavo.Data.ENC.SQLDB
     {
         Amber,
         Yellow,
-        Green
+        Green,
+        None,
+        Red
     }
     /// <summary>
     /// Numbers are set explicitly because the values pick the product folders and may be stored.
@@ -335,6 +337,10 @@ namespace Drasavo.Data.ENC.SQLDB
         {
             get;
         }
+        /// <summary>
+        /// The voyage-plan checklist entry of this cell, when a plan lists it.
+        /// </summary>
+        object CheckListItem { get; set; }
     }
 
     /// <summary>
