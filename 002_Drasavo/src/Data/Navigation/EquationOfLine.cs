@@ -14,7 +14,10 @@ namespace Drasavo.Navigation
 
         public static double GetGradient(GPoint p1, GPoint p2)
         {
-            return (p2.y - p1.y) / (p2.x - p1.x);
+            double dx = p2.x - p1.x;
+            if (dx == 0)
+                return double.PositiveInfinity;
+            return (p2.y - p1.y) / dx;
         }
 
         public static double GetPerpendicularGradient(GPoint p1, GPoint p2)
@@ -22,8 +25,13 @@ namespace Drasavo.Navigation
             return -1.0 / GetGradient(p1, p2);
         }
 
+        /// <summary>
+        /// For a vertical line (infinite gradient) c is the x the line stands at.
+        /// </summary>
         public static double GetC(GPoint p, double gradient)
         {
+            if (double.IsInfinity(gradient))
+                return p.x;
             return p.y - gradient * p.x;
         }
 
@@ -37,13 +45,24 @@ namespace Drasavo.Navigation
         // --- intersections
 
         /// <summary>
-        /// Point where y = m1 x + c1 meets y = m2 x + c2; parallel lines give infinite or NaN values.
+        /// Point where y = m1 x + c1 meets y = m2 x + c2; parallel lines give a point of NaN
+        /// coordinates.
         /// </summary>
         public static GPoint GetInterSection(double m1, double c1, double m2, double c2)
         {
+            bool vertical1 = double.IsInfinity(m1);
+            bool vertical2 = double.IsInfinity(m2);
+            if (vertical1 && vertical2)
+                return new GPoint(double.NaN, double.NaN);
+            if (vertical1)
+                return new GPoint(c1, m2 * c1 + c2);
+            if (vertical2)
+                return new GPoint(c2, m1 * c2 + c1);
+            if (m1 == m2)
+                return new GPoint(double.NaN, double.NaN);
+
             var x = (c2 - c1) / (m1 - m2);
-            var y = m1 * x + c1;
-            return new GPoint(x, y);
+            return new GPoint(x, m1 * x + c1);
         }
 
         /// <summary>
@@ -52,8 +71,9 @@ namespace Drasavo.Navigation
         public static List<GPoint> GetInterSections(double m1, double c1, double m2, double c2)
         {
             var result = new List<GPoint>();
-            if (m1 != m2)
-                result.Add(GetInterSection(m1, c1, m2, c2));
+            var point = GetInterSection(m1, c1, m2, c2);
+            if (!double.IsNaN(point.x))
+                result.Add(point);
             return result;
         }
 

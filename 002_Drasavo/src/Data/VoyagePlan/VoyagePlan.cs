@@ -23,7 +23,7 @@ namespace Drasavo.Data.VoyagePlan
     /// stations as XML (GetData / ReadFromStream).
     /// </summary>
     [Serializable]
-    public partial class VoyagePlan : AbstractXMLSerialisable, IMarinerObjectValidation
+    public partial class VoyagePlan : AbstractXMLSerialisable, IMarinerObjectValidation, IRouteTransferHeader
     {
         // --- settings shared by all plans
 
@@ -149,6 +149,59 @@ namespace Drasavo.Data.VoyagePlan
             RevisionControl.ApprovalFlag = false;
             RevisionControl.CurrentPhase = PlanPhase.Review;
             RevisionControl.ModifiedDateTime = DateTime.Now;
+        }
+
+        // --- route transfer header
+
+        [XmlIgnore]
+        public string Author => RevisionControl.ModifiedBy;
+
+        /// <summary>
+        /// "Approved" once the planning phase is approved, else the name of the plan phase.
+        /// </summary>
+        [XmlIgnore]
+        public string Status => RevisionControl.ApprovalFlag ? "Approved" : RevisionControl.CurrentPhase.ToString();
+
+        [XmlIgnore]
+        public string VesselName => DefaultVesselName;
+
+        /// <summary>
+        /// The main route's cross-track limit, metres; 0 without a route.
+        /// </summary>
+        [XmlIgnore]
+        public double CrossTrackLimit => AllRoutes?.MainRoute?.CrossTrackLimit ?? 0;
+
+        // --- hooks for the instruments (InstrumentPanel)
+
+        public static IRouteTransferHeader GetRouteTransferHeader()
+        {
+            return CurrentPlan;
+        }
+
+        public static IMarinerObjectValidation GetMarinerObjects()
+        {
+            return CurrentPlan;
+        }
+
+        public static Route GetSelectedRoute()
+        {
+            return CurrentPlan?.AllRoutes?.SelectedRoute;
+        }
+
+        /// <summary>
+        /// The latest entry of the current plan's log book, by its time.
+        /// </summary>
+        public static ILogbookItem GetLastLogBookEntry()
+        {
+            return CurrentPlan?.LogBook?.OrderBy(l => l.DateTime).LastOrDefault();
+        }
+
+        /// <summary>
+        /// The cross-track corridor of the current main route (as GetRouteZone).
+        /// </summary>
+        public static List<GPoint> GetCrossTrackZone()
+        {
+            return GetRouteZone();
         }
 
         // --- routes
