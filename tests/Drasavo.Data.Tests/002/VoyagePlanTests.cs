@@ -59,6 +59,12 @@ namespace Drasavo.Data.Tests.Part002
             plan.AllRoutes.AddRoute(MakeRoute("Spare", true, (51.1, 1.3), (50.9, 1.5)));
             plan.Annotations.AddAnnotationPoint(51.05, 1.45).Description = "Ferry lane";
             plan.DangerLines.Add(new DangerLine(new GeogPosition(51.0, 1.4), new GeogPosition(51.0, 1.5), DangerLineType.NotMoreThan));
+            var line = new Line() { ObjectName = "Clearing line", IsDangerHighlight = true };
+            line.Add(new LinePoint(51.0, 1.2));
+            line.Add(new LinePoint(51.1, 1.4));
+            plan.Lines.AddLine(line);
+            plan.PositionLines.AddLine(new PositionLine() { From = new GeogPosition(51.0, 1.3), To = new GeogPosition(51.02, 1.35) });
+            plan.LogBook.Add(new LogbookItem("Pilot away") { DateTime = new DateTime(2026, 1, 2, 3, 4, 5), Position = new GeogPosition(51.1, 1.3) });
             plan.PlanOverview.Draft = 7.5;
             plan.AppraisalPhaseChecklist.Add(new PhaseChecklistItem("Charts corrected") { IsComplete = true });
 
@@ -73,6 +79,14 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal("Ferry lane", read.Annotations.Single().Description);
             Assert.Equal(plan.DangerLines[0].Bearing, read.DangerLines.Single().Bearing, 9);
             Assert.Equal(DangerLineType.NotMoreThan, read.DangerLines[0].LineType);
+            var readLine = read.Lines.Single();
+            Assert.Equal("Clearing line", readLine.ObjectName);
+            Assert.True(readLine.IsDangerHighlight);
+            Assert.Equal(line.AsGPPoints().ToList(), readLine.AsGPPoints().ToList());
+            Assert.Same(readLine, readLine.LinePoints[1].Line);
+            Assert.Equal(1, readLine.Number);
+            Assert.Equal(1.35, read.PositionLines.Single().To.Longitude, 9);
+            Assert.Equal("Pilot away", read.LogBook.Single().Note);
             Assert.Equal(7.5, read.PlanOverview.Draft);
             Assert.True(read.AppraisalPhaseChecklist.Single().IsComplete);
             Assert.Equal(plan.ID, DBManager.Manager.PassagePlans.Single().ID);
