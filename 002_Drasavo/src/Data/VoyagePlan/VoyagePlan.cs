@@ -50,6 +50,12 @@ namespace Drasavo.Data.VoyagePlan
         /// </summary>
         public static Func<bool> ImportVoyagePlan { get; set; } = () => false;
 
+        /// <summary>
+        /// Set by the display to show a stored plan; called with the plan's header when a plan
+        /// received from another station has been stored (true) and loaded.
+        /// </summary>
+        public static Action<IPassagePlan, bool, int, object> OnShowPlan { get; set; }
+
         // --- plan content
 
         private readonly List<string> deletedRoutes = new List<string>();
