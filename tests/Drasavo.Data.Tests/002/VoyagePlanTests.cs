@@ -65,6 +65,7 @@ namespace Drasavo.Data.Tests.Part002
             plan.Lines.AddLine(line);
             plan.PositionLines.AddLine(new PositionLine() { From = new GeogPosition(51.0, 1.3), To = new GeogPosition(51.02, 1.35) });
             plan.LogBook.Add(new LogbookItem("Pilot away") { DateTime = new DateTime(2026, 1, 2, 3, 4, 5), Position = new GeogPosition(51.1, 1.3) });
+            plan.ProductCheckList.Add(new ProductCheckListItem() { ShortName = "NP28", Leg = 2, OnBoardStatus = OnBoardStatus.OnBoard });
             plan.PlanOverview.Draft = 7.5;
             plan.AppraisalPhaseChecklist.Add(new PhaseChecklistItem("Charts corrected") { IsComplete = true });
 
@@ -87,6 +88,7 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(1, readLine.Number);
             Assert.Equal(1.35, read.PositionLines.Single().To.Longitude, 9);
             Assert.Equal("Pilot away", read.LogBook.Single().Note);
+            Assert.Equal(OnBoardStatus.OnBoard, Assert.Single(read.ProductCheckList.LegCheckList[2]).OnBoardStatus);
             Assert.Equal(7.5, read.PlanOverview.Draft);
             Assert.True(read.AppraisalPhaseChecklist.Single().IsComplete);
             Assert.Equal(plan.ID, DBManager.Manager.PassagePlans.Single().ID);
