@@ -248,6 +248,14 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(0.8, plan.CalcSquat(10, UKCCalculationType.OpenWater), 9);
             Assert.Equal(1.6, plan.CalcSquat(10, UKCCalculationType.ConfindedWater), 9);
 
+            // A route given the plan's defaults works out each waypoint's squat the same way and
+            // fills in the waypoint's draft from the plan.
+            var route = MakeRoute("R", false, (50.0, 1.0), (50.1, 1.0));
+            plan.SetDefaults(route);
+            route[0].ExpectedSpeed = 10;
+            Assert.Equal(0.8, route[0].Squat, 9);
+            Assert.Equal(5, route[0].ExpectedDraft);
+
             plan.PlanOverview.Draft = 0;
             VoyagePlan.VoyagePlan.DefaultDraft = 0;
             Assert.Equal(0, plan.CalcSquat(10, UKCCalculationType.OpenWater));
