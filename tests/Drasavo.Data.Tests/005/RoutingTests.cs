@@ -176,7 +176,7 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
-        public void SecaUpdateFileBecomesTheEcaZones()
+        public async System.Threading.Tasks.Task SecaUpdateFileBecomesTheEcaZones()
         {
             // <parent of the working folder>/Marpol/SECA_areas.geojson, as the update arrives.
             string work = Path.Combine(folder, "work");
@@ -188,7 +188,7 @@ namespace Drasavo.Data.Tests.Part005
                 + "{\"type\":\"Feature\",\"geometry\":{\"type\":\"Point\",\"coordinates\":[1,1]}}]}");
             var helper = new RouteHelper(work);
 
-            helper.ConsumeEcaZoneUpdates().Wait();
+            await helper.ConsumeEcaZoneUpdates();
             helper.InitialiseBounds();
 
             Assert.Single(helper.ECAZoneTestersPolygons);

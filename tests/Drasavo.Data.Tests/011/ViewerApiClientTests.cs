@@ -22,7 +22,7 @@ namespace Drasavo.Data.Tests.Part011
     public class ViewerApiClientTests
     {
         [Fact]
-        public void AsksTheViewerOverItsPipeAndReportsFailures()
+        public async Task AsksTheViewerOverItsPipeAndReportsFailures()
         {
             var client = new ViewerApiClient();
 
@@ -51,10 +51,10 @@ namespace Drasavo.Data.Tests.Part011
                     writer.Write("{\"Success\":false,\"ErrorMessage\":\"no such cell\"}");
                     writer.Flush();
                 });
-                System.Threading.Thread.Sleep(200);
+                await Task.Delay(200);
 
                 var failure = Assert.Throws<ViewerApiException>(() => client.IngestFile("/data/GB123456.000"));
-                serve.Wait(5000);
+                await serve.WaitAsync(TimeSpan.FromSeconds(5));
 
                 Assert.Equal(new[] { "IngestFile", "/data/GB123456.000" }, request);
                 Assert.Equal("no such cell", failure.Message);
