@@ -372,6 +372,10 @@ namespace Quamero.GlobeViewer.GlobeView
             public object Contours { get; set; }
             public int DisplayPriority { get; set; }
             public virtual string Name { get; set; }
+            /// <summary>
+            /// Key of the shape's feature in a render cache.
+            /// </summary>
+            public uint FeatureID { get; set; }
 
             public virtual Bounds Bounds
             {

@@ -142,6 +142,11 @@ namespace Quamero.SkiaUI.GlobeViewer
         /// </summary>
         public Vector2 HitTestPoint { get; set; }
 
+        /// <summary>
+        /// Width in pixels of a popup panel the host shows over the right edge of the view.
+        /// </summary>
+        public double PopupWidth { get; set; }
+
         public double ViewWidth => globeViewer != null && globeViewer.Width > 0 ? globeViewer.Width : 1;
         public double ViewHeight => globeViewer != null && globeViewer.Height > 0 ? globeViewer.Height : 1;
 
