@@ -36,7 +36,7 @@ namespace Drasavo.Data.Query {
       DistanceCalc = new Distance(new NullProjection());
     }
 
-    public PolygonTester(IEnumerable<GPoint> polygon, bool coordsAreAngular, double linearProximity = 1E-7)
+    public PolygonTester(IEnumerable<GPoint> polygon, bool coordsAreAngular = false, double linearProximity = 1E-7)
     : this(polygon, Calcbounds(polygon.ToList()), coordsAreAngular, linearProximity) {
     }
 
