@@ -468,17 +468,47 @@ namespace Drasavo.Data.ENC.SQLDB
         #endregion
 
         #region Geometry
+        /// <summary>
+        /// Sets the cell's coverage outlines; Geom keeps them as shapefile polygon records, so they
+        /// are stored with the cell at the next save.
+        /// </summary>
         public void UpdateGeomNoSave(IS57ENC enc, IEnumerable<Shape> shapes)
         {
             enc.Shapes = shapes?.ToList();
+            if (enc.Shapes == null || enc.Shapes.Count == 0)
+            {
+                enc.Geom = null;
+                return;
+            }
+            using (var stream = new MemoryStream())
+            {
+                new ShapeFileWriter(stream, enc.Shapes, ShapeType.Polygon);
+                enc.Geom = stream.ToArray();
+            }
         }
 
         /// <summary>
-        /// The outlines of the cell's coverage, empty when none are known.
+        /// The outlines of the cell's coverage, read from Geom the first time; empty when none
+        /// are known.
         /// </summary>
         public static List<Shape> GetShapes(IS57ENC enc)
         {
-            return enc?.Shapes ?? new List<Shape>();
+            if (enc == null)
+            {
+                return new List<Shape>();
+            }
+            if (enc.Shapes == null && enc.Geom != null && enc.Geom.Length > 0)
+            {
+                try
+                {
+                    enc.Shapes = new ShapeFileReader(new MemoryStream(enc.Geom)).Shapes;
+                }
+                catch (Exception ex)
+                {
+                    new ExceptionHandler(ex, "Reading the coverage of " + enc.CellName);
+                }
+            }
+            return enc.Shapes ?? new List<Shape>();
         }
 
         /// <summary>
