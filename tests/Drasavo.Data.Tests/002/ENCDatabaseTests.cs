@@ -1,0 +1,226 @@
+using System;
+using System.IO;
+using System.Linq;
+using Drasavo.Data.DownLoad;
+using Drasavo.Data.ENC;
+using Drasavo.Data.ENC.SQLDB;
+using Drasavo.Data.S57;
+using Microsoft.Data.Sqlite;
+using Quamero.Data.ENC.Sqlite;
+using Quamero.Data.IHO;
+using Quamero.Data.IHO.Data;
+using Xunit;
+using ENCPermit = Drasavo.Data.ENC.ENCPermit;
+
+namespace Drasavo.Data.Tests.Part002
+{
+    public class ENCDatabaseTests
+    {
+        // The data folders with a fixed HW_ID (the licence behind the real one is not asked).
+        class TestFolders : IFolderLookup
+        {
+            readonly FolderLookUp folders;
+            public TestFolders(string root) { folders = new FolderLookUp(root); }
+            public string HWID => "12345";
+            public string RootFolder { get => folders.RootFolder; set => folders.RootFolder = value; }
+            public string AVCSFolder => folders.AVCSFolder;
+            public string NOAAFolder => folders.NOAAFolder;
+            public string ARCSFolder => folders.ARCSFolder;
+            public string PRIMARFolder => folders.PRIMARFolder;
+            public string AUSFolder => folders.AUSFolder;
+            public string NZFolder => folders.NZFolder;
+            public string DatabaseFolder => folders.DatabaseFolder;
+            public string UndefinedFolder => folders.UndefinedFolder;
+            public string GetProductFolder(ProductTypeEnum productType) => folders.GetProductFolder(productType);
+        }
+
+        // An exchange set: INFO/PRODUCTS.TXT and ENC_ROOT/CATALOG.031 listing a base cell and one update.
+        static string WriteExchangeSet(string folder)
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "INFO"));
+            File.WriteAllLines(Path.Combine(folder, "INFO", "PRODUCTS.TXT"), new[]
+            {
+                ":DATE 20240105 12:00", ":VERSION 1", ":ENC",
+                "GB5X01NE.000,20240102,3,20240105,1,,50.1,-1.5,50.3,-1.2,"
+            });
+            string encRoot = Path.Combine(folder, "ENC_ROOT");
+            Directory.CreateDirectory(encRoot);
+            using (var stream = File.Create(Path.Combine(encRoot, "CATALOG.031")))
+                new S57CatalogWriter().WriteCatalogFile(stream, new[]
+                {
+                    new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\0\\GB5X01NE.000", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, CRC = "0A1B2C3D", Comment = "EDTN=3,UPDN=0,UADT=20240102,ISDT=20240102" },
+                    new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\1\\GB5X01NE.001", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, CRC = "11223344", Comment = "EDTN=3,UPDN=1" },
+                    new CatalogRecord { FilePath = "README.TXT", Implementation = "TXT" }
+                }.ToList());
+            return folder;
+        }
+
+        [Fact]
+        public void ImportsAnExchangeSetIntoTheDatabase()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new TestFolders(root);
+            string volume = WriteExchangeSet(Path.Combine(root, "volume"));
+
+            var loader = new ENCVolumeLoader(folders, new S57DBManager(folders));
+            Assert.Equal(S63ErrorCode.NoError, loader.ImportDiskVolume(volume, 0, null));
+
+            var db = new S57DBManager(folders);
+            var enc = db.GetENC("GB5X01NE", db.GetENCProduct(ProductTypeEnum.AVCS));
+            Assert.NotNull(enc);
+            Assert.Equal(3, enc.Edition);
+            Assert.Equal(1, enc.LastUpdateNumber);
+            Assert.Equal(5, enc.UsageBand);
+            Assert.Equal(50.3, enc.Bounds.top, 4);
+            Assert.Equal(new[] { "GB5X01NE.000", "GB5X01NE.001" }, enc.FileReferences.Select(r => r.FileName).OrderBy(n => n));
+            Assert.Equal(Path.Combine(folders.AVCSFolder, "ENC_ROOT", "GB", "GB5X01NE", "3", "0", "GB5X01NE.000"), db.GetBaseCellPath(enc));
+            Assert.Contains(enc.ID, db.FindByBounds(new Drasavo.IO.Spatial.GBounds(-1.4, 50.2, -1.3, 50.25)));
+            Assert.Empty(db.FindByBounds(new Drasavo.IO.Spatial.GBounds(10, 10, 11, 11)));
+        }
+
+        static byte[] Encode(S57ENCDataSet dataSet, bool update)
+        {
+            var stream = new MemoryStream();
+            if (update) new CellUpdateEncoder(dataSet).Encode(new BinaryWriter(stream));
+            else new BaseCellEncoder(dataSet).Encode(new BinaryWriter(stream));
+            return stream.ToArray();
+        }
+
+        // A cell (or update) holding one buoy on an isolated node.
+        static byte[] BuoyCell(string update, uint nodeId, uint featureId, string name)
+        {
+            var dataSet = new S57ENCDataSet();
+            dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
+            var id = dataSet.DataSetGeneralInformationRecord.DataSetIdentification;
+            id.DataSetName = "GB5X01NE.000";
+            id.EditionNumber = "3";
+            id.UpdateNumber = update;
+            id.IssueDate = "20240102";
+            if (update == "0")
+                dataSet.DataSetGeographicReferenceRecord = new S57DataSetGeographicReferenceRecord(new S57DataSetParameterField(2) { CompilationScale = 22000 });
+            var node = new S57VectorRecord(RecordName.VectorIsolatedNode, nodeId);
+            node.AddCoordinates2D(new S57CoordinateField2D(new[] { new Drasavo.IO.Spatial.GPoint(-13000000, 502000000) }));
+            dataSet.AddVector(node);
+            var feature = new S57FeatureRecord(new S57FeatureRecordIdentifierField(featureId, GeometricPrimitive.Point, 2, 17));
+            feature.ObjectIdentifierField = new S57FeatureRecordObjectIdentifierField(540, featureId, 1);
+            feature.AddAttributes(new[] { new IHOAttrValue(116, name) });
+            feature.AddSpatialPointers(new[] { new SpatialPointer(node.RecordId.RecordIdentifier) });
+            dataSet.AddFeature(feature);
+            return Encode(dataSet, update != "0");
+        }
+
+        [Fact]
+        public void LoadsTheImportedCellWithItsUpdateThroughTheCache()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new TestFolders(root);
+            string volume = WriteExchangeSet(Path.Combine(root, "volume"));
+            var cellBytes = new[] { BuoyCell("0", 7, 9, "Buoy A"), BuoyCell("1", 11, 10, "Buoy B") };
+            var catalog = new System.Collections.Generic.List<CatalogRecord>();
+            for (int i = 0; i < 2; i++)
+            {
+                string folder = Path.Combine(volume, "ENC_ROOT", "GB", "GB5X01NE", "3", i.ToString());
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(Path.Combine(folder, "GB5X01NE.00" + i), cellBytes[i]);
+                catalog.Add(new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\" + i + "\\GB5X01NE.00" + i, Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2,
+                    CRC = System.IO.Hashing.Crc32.HashToUInt32(cellBytes[i]).ToString("X8"), Comment = "EDTN=3,UPDN=" + i });
+            }
+            using (var stream = File.Create(Path.Combine(volume, "ENC_ROOT", "CATALOG.031")))
+                new S57CatalogWriter().WriteCatalogFile(stream, catalog);
+            var db = new S57DBManager(folders);
+            new ENCVolumeLoader(folders, db).ImportDiskVolume(volume, 0, null);
+
+            var cell = db.CreateS57Cell(db.GetAVCSByName("GB5X01NE"));
+            var results = new System.Collections.Generic.List<S63ImportResult>();
+            var model = new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), root, false).GetModel(cell, results);
+
+            Assert.All(results, r => Assert.Equal(S63ErrorCode.NoError, r.S63ErrorCode));
+            Assert.Equal(2, model.Features.Count);
+            Assert.Equal(1, cell.ENC.LastUpdateNumberApplied);
+        }
+
+        [Fact]
+        public void KeepsPermitsAndTheAccessLogAcrossReopening()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new TestFolders(root);
+            var db = new S57DBManager(folders);
+            var avcs = db.GetENCProduct(ProductTypeEnum.AVCS);
+            var enc = db.AddedENCFromCatalogueRecord(new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\0\\GB5X01NE.000", Comment = "EDTN=3" }, avcs);
+            db.AddPermit(new ENCPermit("GB5X01NE20991231" + new string('A', 48) + ",0,3,GB,"), avcs);
+            db.LogENCAccess(enc, ENCAccessType.Read);
+            db.LogENCAccess(enc, ENCAccessType.Read);
+            db.SaveChanges();
+
+            var reopened = new S57DBManager(folders);
+            var stored = reopened.GetAVCSByName("GB5X01NE");
+            Assert.True(stored.HasPermit);
+            Assert.Equal(new DateTime(2099, 12, 31), stored.Permit.ExpiryDate);
+            Assert.Equal("GB5X01NE", reopened.FindPermit("GB5X01NE").Cell);
+            Assert.Equal(2, reopened.ENCAccesLogs.Single().AccessCount);
+            Assert.Single(reopened.PermittedENCs);
+
+            reopened.Delete(stored, true);
+            Assert.Empty(new S57DBManager(folders).ENCs);
+        }
+
+        [Fact]
+        public void CoverageOutlineIsStoredAndLimitsThePointTest()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new TestFolders(root);
+            var db = new S57DBManager(folders);
+            var enc = db.AddedENCFromCatalogueRecord(new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\0\\GB5X01NE.000", Slat = 50, Wlon = -2, Nlat = 51, Elon = -1 }, db.GetENCProduct(ProductTypeEnum.AVCS));
+            // A triangle covering the south-west half of the cell.
+            var triangle = new[] { new Drasavo.IO.Spatial.GPoint(-2, 50), new Drasavo.IO.Spatial.GPoint(-2, 51), new Drasavo.IO.Spatial.GPoint(-1, 50), new Drasavo.IO.Spatial.GPoint(-2, 50) };
+            db.UpdateGeomNoSave(enc, new[] { new Drasavo.IO.SHP.Shape(Drasavo.IO.SHP.ShapeType.Polygon, new[] { triangle }) });
+            db.SaveChanges();
+
+            var reopened = new S57DBManager(folders);
+            var stored = reopened.GetAVCSByName("GB5X01NE");
+            Assert.Equal(4, AbstractSQLDBManager.GetShapes(stored).Single().Points.Length);
+            Assert.True(reopened.TestCellContains(stored, new Drasavo.IO.Spatial.GPoint(-1.8, 50.2)));
+            Assert.False(reopened.TestCellContains(stored, new Drasavo.IO.Spatial.GPoint(-1.2, 50.8)));
+            Assert.Single(reopened.FindUnPermittedCellByPoint(new Drasavo.IO.Spatial.GPoint(-1.8, 50.2)));
+        }
+
+        [Fact]
+        public void UpgradeAddsTheMissingColumnsToAnOldDatabase()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new FolderLookUp(root);
+            Directory.CreateDirectory(folders.DatabaseFolder);
+            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(folders.DatabaseFolder, "enc.db") + ";Pooling=False"))
+            {
+                connection.Open();
+                foreach (var sql in new[]
+                {
+                    "CREATE TABLE ENC (ID integer PRIMARY KEY, ProductTypeID integer, CellName nvarchar(255))",
+                    "CREATE TABLE ENCFileReference (ID integer PRIMARY KEY, FileName nvarchar(255))",
+                    "CREATE TABLE ImportHistory (ID integer PRIMARY KEY, FileReference nvarchar(255))",
+                    "CREATE TABLE ProductType (ID integer PRIMARY KEY, Name nvarchar(255))",
+                    "CREATE TABLE SchemaChanges (ID integer PRIMARY KEY, SchemaVersion int, SchemaTag nvarchar(255), Description nvarchar(255), SQLScript text, LastUpdate DateTime)",
+                    "CREATE TABLE SENC (CellName nvarchar(255) PRIMARY KEY, ID integer)",
+                    "INSERT INTO ENC (ID, ProductTypeID, CellName) VALUES (1, 0, 'GB5X01NE'), (2, 4, 'CHART1')"
+                })
+                    new SqliteCommand(sql, connection).ExecuteNonQuery();
+            }
+
+            new DBUpgradeManager(root).AssertUpgrade01();
+
+            using (var connection = new SqliteConnection("Data Source=" + Path.Combine(folders.DatabaseFolder, "enc.db") + ";Pooling=False"))
+            {
+                connection.Open();
+                var columns = new System.Collections.Generic.List<string>();
+                using (var reader = new SqliteCommand("pragma table_info(ENC)", connection).ExecuteReader())
+                    while (reader.Read()) columns.Add(reader.GetString(1));
+                Assert.Contains("S63Code", columns);
+                Assert.Contains("BaseCellLocation", columns);
+                Assert.Contains("OnBoardEdition", columns);
+                Assert.Contains("ReferenceDate", columns);
+                Assert.Equal(1L, new SqliteCommand("SELECT COUNT(*) FROM ENC", connection).ExecuteScalar());
+                Assert.Equal(1L, new SqliteCommand("SELECT COUNT(*) FROM pragma_table_info('ImportHistory') WHERE name = 'Comment'", connection).ExecuteScalar());
+            }
+        }
+    }
+}

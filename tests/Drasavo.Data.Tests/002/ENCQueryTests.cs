@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using Drasavo.Data.ENC;
+using Drasavo.Data.IHO;
+using Drasavo.Data.S57;
+using Drasavo.IO.Spatial;
+using Quamero.Data.IHO;
+using Quamero.Data.IHO.Data;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part002
+{
+    public class ENCQueryTests
+    {
+        // A model of a cell with one wreck (OBJL 159) at 50.2N 1.3W on an isolated node.
+        static IHOENCDataModel WreckModel()
+        {
+            var dataSet = new S57ENCDataSet();
+            dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
+            dataSet.DataSetGeneralInformationRecord.DataSetIdentification.DataSetName = "GB5X01NE.000";
+            dataSet.DataSetGeneralInformationRecord.DataSetIdentification.EditionNumber = "1";
+            dataSet.DataSetGeographicReferenceRecord = new S57DataSetGeographicReferenceRecord(new S57DataSetParameterField(2));
+            var node = new S57VectorRecord(RecordName.VectorIsolatedNode, 7);
+            node.AddCoordinates2D(new S57CoordinateField2D(new[] { new GPoint(-13000000, 502000000) }));
+            dataSet.AddVector(node);
+            var wreck = new S57FeatureRecord(new S57FeatureRecordIdentifierField(9, GeometricPrimitive.Point, 2, 159));
+            wreck.ObjectIdentifierField = new S57FeatureRecordObjectIdentifierField(540, 9, 1);
+            wreck.AddSpatialPointers(new[] { new SpatialPointer(node.RecordId.RecordIdentifier) });
+            dataSet.AddFeature(wreck);
+
+            var stream = new MemoryStream();
+            new BaseCellEncoder(dataSet).Encode(new BinaryWriter(stream));
+            stream.Position = 0;
+            var model = new IHOENCDataModel();
+            model.CreateModel(new S57Decoder().Decode(stream));
+            return model;
+        }
+
+        [Fact]
+        public void FindsTheHazardNearARouteLegButNotFarFromIt()
+        {
+            var query = new Drasavo.Data.Query.Query() { AngularCoordinates = true };
+            query.AddModel(WreckModel());
+
+            var near = query.FeaturesNearLine(new[] { new GPoint(-1.4, 50.2005), new GPoint(-1.2, 50.2005) }, 200);
+            var far = query.FeaturesNearLine(new[] { new GPoint(-1.4, 50.3), new GPoint(-1.2, 50.3) }, 200);
+
+            Assert.Equal(159, (int)near.Single().GeoObjectLabel);
+            Assert.Empty(far);
+            Assert.Single(query.FeaturesInBounds(new GBounds(-1.31, 50.19, -1.29, 50.21)));
+        }
+    }
+}
