@@ -15,33 +15,9 @@ namespace Drasavo.Data.Tests.Part002
 {
     public class S63PermitTests
     {
-        const string HwId = "12345";
-        static readonly byte[] CK1 = { 0xC1, 0xCB, 0x51, 0x8E, 0x9C };
-        static readonly byte[] CK2 = { 0x42, 0x15, 0x71, 0xCC, 0x66 };
+        const string HwId = S63TestData.HwId;
+        static readonly byte[] CK2 = S63TestData.CK2;
         static readonly byte[] Cell = Encoding.ASCII.GetBytes("not a real cell, just its bytes");
-
-        static byte[] Blowfish(byte[] key, byte[] data, bool encrypt)
-        {
-            var engine = new BlowfishEngine();
-            engine.Init(encrypt, new KeyParameter(key));
-            var result = new byte[data.Length];
-            for (int i = 0; i < data.Length; i += 8) engine.ProcessBlock(data, i, result, i);
-            return result;
-        }
-
-        static byte[] Pad(byte[] value, byte pad, int length = 8) => value.Concat(Enumerable.Repeat(pad, length - value.Length)).ToArray();
-
-        // S-63 cell permit: cell name, expiry, ECK1, ECK2 (keys padded with 0x03, encrypted with
-        // HW_ID6 = HW_ID plus its first byte), ECS (CRC-32 of the first 48 characters, big-endian,
-        // padded with 0x04, encrypted with HW_ID6).
-        static string MakePermit(string cell, string expiry, string hwId = HwId)
-        {
-            byte[] hw6 = Encoding.ASCII.GetBytes(hwId + hwId[0]);
-            string text = cell + expiry + Convert.ToHexString(Blowfish(hw6, Pad(CK1, 3), true)) + Convert.ToHexString(Blowfish(hw6, Pad(CK2, 3), true));
-            uint crc = System.IO.Hashing.Crc32.HashToUInt32(Encoding.ASCII.GetBytes(text));
-            byte[] crcBytes = { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc };
-            return text + Convert.ToHexString(Blowfish(hw6, Pad(crcBytes, 4), true));
-        }
 
         // An S-63 encrypted cell: the cell zipped, then Blowfish-encrypted with CK2 in 8-byte blocks.
         static byte[] EncryptCell()
@@ -51,7 +27,7 @@ namespace Drasavo.Data.Tests.Part002
             using (var entry = archive.CreateEntry("GB5X01NE.000").Open())
                 entry.Write(Cell, 0, Cell.Length);
             var plain = zip.ToArray();
-            return Blowfish(CK2, Pad(plain, 0, (plain.Length + 7) / 8 * 8), true);
+            return S63TestData.Blowfish(CK2, S63TestData.Pad(plain, 0, (plain.Length + 7) / 8 * 8), true);
         }
 
         static S57File Reader(DateTime now) => new S57File(new S63Value(HwId), null, () => now);
@@ -60,7 +36,7 @@ namespace Drasavo.Data.Tests.Part002
         public void DecryptsACellWithItsPermit()
         {
             var file = Reader(new DateTime(2030, 1, 1));
-            var stream = file.Decode(EncryptCell(), new ENCPermit(MakePermit("GB5X01NE", "20991231") + ",0,3,GB,"));
+            var stream = file.Decode(EncryptCell(), new ENCPermit(S63TestData.MakePermit("GB5X01NE", "20991231") + ",0,3,GB,"));
             Assert.Equal(S63ErrorCode.NoError, file.FileLoadStatus);
             Assert.Equal(Cell, ((MemoryStream)stream).ToArray());
         }
@@ -69,7 +45,7 @@ namespace Drasavo.Data.Tests.Part002
         public void RefusesAPermitForAnotherSystem()
         {
             var file = Reader(new DateTime(2030, 1, 1));
-            var permit = new ENCPermit(MakePermit("GB5X01NE", "20991231", "54321"));
+            var permit = new ENCPermit(S63TestData.MakePermit("GB5X01NE", "20991231", "54321"));
             Assert.Null(file.Decode(EncryptCell(), permit));
             Assert.Equal(S63ErrorCode.SSE21, file.FileLoadStatus);
             Assert.Equal(S63ErrorCode.SSE13, permit.Validate(new S63Value(HwId)));
@@ -79,7 +55,7 @@ namespace Drasavo.Data.Tests.Part002
         public void DecryptsButReportsAnExpiredPermit()
         {
             var file = Reader(new DateTime(2030, 1, 1));
-            var permit = new ENCPermit(MakePermit("GB5X01NE", "20291231"));
+            var permit = new ENCPermit(S63TestData.MakePermit("GB5X01NE", "20291231"));
             Assert.NotNull(file.Decode(EncryptCell(), permit));
             Assert.Equal(S63ErrorCode.SSE25, file.FileLoadStatus);
             Assert.Equal(S63ErrorCode.SSE20, permit.ValidateExpiry(new DateTime(2029, 12, 20)));
@@ -101,8 +77,8 @@ namespace Drasavo.Data.Tests.Part002
             File.WriteAllLines(Path.Combine(folder, "PERMIT.TXT"), new[]
             {
                 ":DATE 20240101 12:00", ":VERSION 2", ":ENC",
-                MakePermit("GB5X01NE", "20991231") + ",0,3,GB,",
-                MakePermit("GB5X01SW", "20991231", "99999") + ",0,1,GB,",
+                S63TestData.MakePermit("GB5X01NE", "20991231") + ",0,3,GB,",
+                S63TestData.MakePermit("GB5X01SW", "20991231", "99999") + ",0,1,GB,",
                 "GB5X01XX2099", ":ECS"
             });
             var permits = new ENCPermitFile();
