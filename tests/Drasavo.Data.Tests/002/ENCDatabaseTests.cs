@@ -109,12 +109,10 @@ namespace Drasavo.Data.Tests.Part002
             return Encode(dataSet, update != "0");
         }
 
-        [Fact]
-        public void LoadsTheImportedCellWithItsUpdateThroughTheCache()
+        // Imports an exchange set holding a base cell and one update (with their real CRCs).
+        static S57DBManager ImportCellWithUpdate(TestFolders folders)
         {
-            string root = Directory.CreateTempSubdirectory().FullName;
-            var folders = new TestFolders(root);
-            string volume = WriteExchangeSet(Path.Combine(root, "volume"));
+            string volume = WriteExchangeSet(Path.Combine(folders.RootFolder, "volume"));
             var cellBytes = new[] { BuoyCell("0", 7, 9, "Buoy A"), BuoyCell("1", 11, 10, "Buoy B") };
             var catalog = new System.Collections.Generic.List<CatalogRecord>();
             for (int i = 0; i < 2; i++)
@@ -129,14 +127,48 @@ namespace Drasavo.Data.Tests.Part002
                 new S57CatalogWriter().WriteCatalogFile(stream, catalog);
             var db = new S57DBManager(folders);
             new ENCVolumeLoader(folders, db).ImportDiskVolume(volume, 0, null);
+            return db;
+        }
+
+        [Fact]
+        public void LoadsTheImportedCellWithItsUpdateThroughTheCache()
+        {
+            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
+            var db = ImportCellWithUpdate(folders);
 
             var cell = db.CreateS57Cell(db.GetAVCSByName("GB5X01NE"));
             var results = new System.Collections.Generic.List<S63ImportResult>();
-            var model = new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), root, false).GetModel(cell, results);
+            var model = new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), folders.RootFolder, false).GetModel(cell, results);
 
             Assert.All(results, r => Assert.Equal(S63ErrorCode.NoError, r.S63ErrorCode));
             Assert.Equal(2, model.Features.Count);
             Assert.Equal(1, cell.ENC.LastUpdateNumberApplied);
+        }
+
+        [Fact]
+        public void WritesAManualUpdateThatReadsBack()
+        {
+            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
+            var db = ImportCellWithUpdate(folders);
+            var cell = db.CreateS57Cell(db.GetAVCSByName("GB5X01NE"));
+            var builder = new UpdateBuilder(db, new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), folders.RootFolder, false), cell);
+
+            var node = builder.CreatePoint(new Drasavo.IO.Spatial.GPoint(-1.25, 50.25));
+            var wreck = builder.CreateFeature(GeometricPrimitive.Point);
+            wreck.GeoObjectLabel = GeoObjectLabel.WRECKS;
+            wreck.AddSpatialReference(node);
+            builder.BuildDataset();
+            string path = builder.EncodeDataset();
+
+            S57ENCDataSet update;
+            using (var stream = File.OpenRead(path))
+                update = new S57Decoder().Decode(stream);
+            Assert.Equal("1", update.Identifier.UpdateNumber);
+            Assert.Equal((int)GeoObjectLabel.WRECKS, update.FeatureRecords.Single().RecordId.ObjectLabel);
+            var point = update.VectorRecords.Single().Coordinates2D.Single();
+            Assert.Equal(-12500000, point.x);
+            Assert.Equal(502500000, point.y);
+            Assert.Equal(update.VectorRecords.Single().RecordId.RecordIdentifier, update.FeatureRecords.Single().SpatialPointers.Single().Name);
         }
 
         [Fact]

@@ -469,7 +469,7 @@ namespace Drasavo.Data.ENC
             // A fresh record ID is drawn at build time, so the record ID written to the file is
             // not the one the Feature was created with, and calling BuildDataset twice consumes
             // new IDs each time.
-            var keyrecord = new S57FeatureRecordIdentifierField(NextRecordID(), feature.GeometricPrimitive, 1, 1, 1, UpdateInstruction.Insert);
+            var keyrecord = new S57FeatureRecordIdentifierField(NextRecordID(), feature.GeometricPrimitive, 1, (int)feature.GeoObjectLabel, 1, UpdateInstruction.Insert);
             var keyObject = new S57FeatureRecordObjectIdentifierField(
                 (int)feature.ObjectIdentifier.ProducingAgency,
                 feature.ObjectIdentifier.FeatureIdentificationNumber,
@@ -509,7 +509,7 @@ namespace Drasavo.Data.ENC
 
             foreach (var spatialLink in feature.IsLocatedBy)
             {
-                var spointer = new global::Quamero.Data.IHO.Data.SpatialPointer(spatialLink.spatial.Identifier,
+                var spointer = new global::Quamero.Data.IHO.Data.SpatialPointer(FileKey(spatialLink.spatial),
                     spatialLink.isForward ? Orientation.Forward : Orientation.Reverse,
                     spatialLink.usage,
                     spatialLink.isMasked ? MaskIndicator.Masked : MaskIndicator.NotMasked);
@@ -520,6 +520,18 @@ namespace Drasavo.Data.ENC
             record.AddSpatialPointers(spatialPointers);
 
             return record;
+        }
+
+        /// <summary>
+        /// Pointers name a vector record by its key in the file (RCNM and RCID), the key
+        /// ToVectorRecord writes, not by the model identifier.
+        /// </summary>
+        private static ulong FileKey(Spatial spatial)
+        {
+            var encodingID = spatial.EncodingID;
+            return encodingID != null
+                ? new S57BinaryIdentifier(encodingID.RecordName, encodingID.RecordIdentificationNumber).RecordIdentifier
+                : spatial.Identifier;
         }
 
         public S57VectorRecord ToVectorRecord(Spatial spatial)
@@ -547,7 +559,7 @@ namespace Drasavo.Data.ENC
                     // nodes gets a count of zero.
                     record.VectorPointerControlField.Count++;
                     vectorPointers.Add(new global::Quamero.Data.IHO.Data.VectorPointer(
-                        edge.StartNode.Identifier,
+                        FileKey(edge.StartNode),
                         TopologyIndicator.BeginningNodeOfArc,
                         Orientation.NotApplicable,
                         UsageIndicator.NotApplicable,
@@ -558,7 +570,7 @@ namespace Drasavo.Data.ENC
                 {
                     record.VectorPointerControlField.Count++;
                     vectorPointers.Add(new global::Quamero.Data.IHO.Data.VectorPointer(
-                        edge.EndNode.Identifier,
+                        FileKey(edge.EndNode),
                         TopologyIndicator.EndNodeOfArc,
                         Orientation.NotApplicable,
                         UsageIndicator.NotApplicable,

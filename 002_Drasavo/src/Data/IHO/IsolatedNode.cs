@@ -1,3 +1,5 @@
+using Quamero.Data.IHO;
+using Quamero.Data.IHO.Data;
 using Quamero.Data.IHO.Model;
 
 namespace Drasavo.Data.IHO
@@ -14,6 +16,14 @@ namespace Drasavo.Data.IHO
 
         public IsolatedNode(IVectorRecordId encodingID) :
             base(encodingID)
+        {
+        }
+
+        /// <summary>
+        /// A new node for a manual update, numbered like the connected nodes and edges.
+        /// </summary>
+        public IsolatedNode(uint encodingID) :
+            base(new VectorRecordID(RecordName.VectorIsolatedNode, encodingID))
         {
         }
     }
