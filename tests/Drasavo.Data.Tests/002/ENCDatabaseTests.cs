@@ -170,6 +170,28 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         [Fact]
+        public void CancelledCellIsRemovedByTheNextProductsFile()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new TestFolders(root);
+            string volume = WriteExchangeSet(Path.Combine(root, "volume"));
+            var db = new S57DBManager(folders);
+            new ENCVolumeLoader(folders, db).ImportDiskVolume(volume, 0, null);
+            Assert.Single(db.ENCs);
+
+            File.WriteAllLines(Path.Combine(volume, "INFO", "PRODUCTS.TXT"), new[]
+            {
+                ":DATE 20240112 12:00", ":VERSION 1", ":ENC",
+                "GB5X01NE.000,20240112,0,20240112,0,,50.1,-1.5,50.3,-1.2,"
+            });
+            var loader = new Drasavo.Data.DownLoad.ENCDBLoader(db) { ProductType = ProductTypeEnum.AVCS };
+            loader.ImportProducts(Path.Combine(volume, "INFO", "PRODUCTS.TXT"));
+
+            Assert.Empty(new S57DBManager(folders).ENCs);
+            Assert.Contains("GB5X01NE", File.ReadAllText(Path.Combine(folders.DatabaseFolder, "Cancel.log")));
+        }
+
+        [Fact]
         public void KeepsPermitsAndTheAccessLogAcrossReopening()
         {
             string root = Directory.CreateTempSubdirectory().FullName;

@@ -410,23 +410,27 @@ namespace Drasavo.Data.ENC.SQLDB
 
         #region SQL
         /// <summary>
-        /// Runs a statement on the database; the number of rows it changed, -1 on failure.
+        /// Runs a statement on the database; the number of rows it changed, -1 on failure. The
+        /// records in memory are saved first and read again afterwards, so they show its effect.
         /// </summary>
         public override int RunSQL(string sql)
         {
+            int result = -1;
+            SaveChanges();
             try
             {
                 using (var connection = Open())
                 using (var command = new SqliteCommand(sql, connection))
                 {
-                    return command.ExecuteNonQuery();
+                    result = command.ExecuteNonQuery();
                 }
             }
             catch (Exception ex)
             {
                 new ExceptionHandler(ex, sql);
-                return -1;
             }
+            Load();
+            return result;
         }
 
         /// <summary>
