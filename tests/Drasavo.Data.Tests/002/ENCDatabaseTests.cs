@@ -108,10 +108,15 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         // Imports an exchange set holding a base cell and one update (with their real CRCs).
-        static S57DBManager ImportCellWithUpdate(TestFolders folders)
+        static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false)
         {
             string volume = WriteExchangeSet(Path.Combine(folders.RootFolder, "volume"));
             var cellBytes = new[] { BuoyCell("0", 7, 9, "Buoy A"), BuoyCell("1", 11, 10, "Buoy B") };
+            if (encrypted)
+            {
+                cellBytes = new[] { S63TestData.EncryptCell(cellBytes[0], S63TestData.CK1), S63TestData.EncryptCell(cellBytes[1], S63TestData.CK1, "GB5X01NE.001") };
+                File.WriteAllLines(Path.Combine(volume, "PERMIT.TXT"), new[] { ":DATE 20240101 12:00", ":VERSION 2", ":ENC", S63TestData.MakePermit("GB5X01NE", "20991231") + ",0,3,GB," });
+            }
             var catalog = new System.Collections.Generic.List<CatalogRecord>();
             for (int i = 0; i < 2; i++)
             {
@@ -141,6 +146,20 @@ namespace Drasavo.Data.Tests.Part002
             Assert.All(results, r => Assert.Equal(S63ErrorCode.NoError, r.S63ErrorCode));
             Assert.Equal(2, model.Features.Count);
             Assert.Equal(1, cell.ENC.LastUpdateNumberApplied);
+        }
+
+        [Fact]
+        public void DecryptsAnImportedS63CellWithItsPermit()
+        {
+            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
+            var db = ImportCellWithUpdate(folders, encrypted: true);
+            var enc = db.GetAVCSByName("GB5X01NE");
+            Assert.True(enc.HasPermit);
+
+            var model = new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), folders.RootFolder, false).GetModel(db.CreateS57Cell(enc));
+
+            Assert.Equal(2, model.Features.Count);
+            Assert.Equal((int)S63ErrorCode.NoError, enc.S63Code);
         }
 
         [Fact]

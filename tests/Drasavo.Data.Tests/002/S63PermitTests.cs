@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Drasavo.Data.ENC;
@@ -19,16 +18,7 @@ namespace Drasavo.Data.Tests.Part002
         static readonly byte[] CK2 = S63TestData.CK2;
         static readonly byte[] Cell = Encoding.ASCII.GetBytes("not a real cell, just its bytes");
 
-        // An S-63 encrypted cell: the cell zipped, then Blowfish-encrypted with CK2 in 8-byte blocks.
-        static byte[] EncryptCell()
-        {
-            var zip = new MemoryStream();
-            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-            using (var entry = archive.CreateEntry("GB5X01NE.000").Open())
-                entry.Write(Cell, 0, Cell.Length);
-            var plain = zip.ToArray();
-            return S63TestData.Blowfish(CK2, S63TestData.Pad(plain, 0, (plain.Length + 7) / 8 * 8), true);
-        }
+        static byte[] EncryptCell() => S63TestData.EncryptCell(Cell, CK2);
 
         static S57File Reader(DateTime now) => new S57File(new S63Value(HwId), null, () => now);
 

@@ -24,6 +24,20 @@ namespace Drasavo.Data.Tests.Part002
             return result;
         }
 
+        /// <summary>
+        /// An S-63 encrypted file: the data zipped as one entry, then Blowfish-encrypted with the
+        /// key in 8-byte blocks.
+        /// </summary>
+        public static byte[] EncryptCell(byte[] cell, byte[] key, string entryName = "GB5X01NE.000")
+        {
+            var zip = new System.IO.MemoryStream();
+            using (var archive = new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true))
+            using (var entry = archive.CreateEntry(entryName).Open())
+                entry.Write(cell, 0, cell.Length);
+            var plain = zip.ToArray();
+            return Blowfish(key, Pad(plain, 0, (plain.Length + 7) / 8 * 8), true);
+        }
+
         public static byte[] Pad(byte[] value, byte pad, int length = 8) => value.Concat(Enumerable.Repeat(pad, length - value.Length)).ToArray();
 
         // S-63 cell permit: cell name, expiry, ECK1, ECK2 (keys padded with 0x03, encrypted with
