@@ -258,6 +258,7 @@ namespace Drasavo.Data.ENC.SQLDB
             history.IssueDate = dateTime;
             history.LastUpdate = TimeStamp;
             history.Comment = comments;
+            Write((connection, transaction) => SaveImportHistory(connection, transaction, history));
         }
 
         public override void Delete(IImportHistory historyItem)
@@ -279,6 +280,11 @@ namespace Drasavo.Data.ENC.SQLDB
                 enc.ReferenceDate = dateTime;
                 count++;
             }
+            Write((connection, transaction) =>
+            {
+                Execute(connection, transaction, "UPDATE ProductType SET ReferenceDate = @date WHERE ID = @id", P("@date", dateTime), P("@id", pt.ID));
+                Execute(connection, transaction, "UPDATE ENC SET ReferenceDate = @date WHERE ProductTypeID = @id", P("@date", dateTime), P("@id", pt.ID));
+            });
             return count;
         }
 
@@ -293,6 +299,7 @@ namespace Drasavo.Data.ENC.SQLDB
             log.AccessCount++;
             log.AccessDate = TimeStamp;
             log.LastUpdate = TimeStamp;
+            Write((connection, transaction) => SaveAccessLog(connection, transaction, log));
         }
 
         public override void Delete(IS57ENC enc, bool forceSave = false)
@@ -469,17 +476,11 @@ namespace Drasavo.Data.ENC.SQLDB
                     }
                     foreach (var history in imports)
                     {
-                        Execute(connection, transaction,
-                            "INSERT OR REPLACE INTO ImportHistory (ID, ProductTypeID, IssueDate, LastUpdate, FileReference, Comment) VALUES (@id, @pt, @issue, @update, @ref, @comment)",
-                            P("@id", history.ID), P("@pt", history.ProductType?.ID), P("@issue", history.IssueDate),
-                            P("@update", history.LastUpdate), P("@ref", history.FileReference), P("@comment", history.Comment));
+                        SaveImportHistory(connection, transaction, history);
                     }
                     foreach (var log in accessLogs)
                     {
-                        Execute(connection, transaction,
-                            "INSERT OR REPLACE INTO ENCAccessLog (ID, ENCID, AccessCount, AccessType, AccessDate, LastUpdate) VALUES (@id, @enc, @count, @type, @date, @update)",
-                            P("@id", log.ID), P("@enc", log.ENCID), P("@count", log.AccessCount), P("@type", log.AccessType),
-                            P("@date", log.AccessDate), P("@update", log.LastUpdate));
+                        SaveAccessLog(connection, transaction, log);
                     }
                     foreach (var entry in sencIndex)
                     {
@@ -530,6 +531,43 @@ namespace Drasavo.Data.ENC.SQLDB
             string sql = string.Format("INSERT OR REPLACE INTO ENC ({0}) VALUES ({1})",
                 string.Join(", ", encColumns), string.Join(", ", encColumns.Select(c => "@" + c)));
             Execute(connection, transaction, sql, encColumns.Select((c, i) => P("@" + c, values[i])).ToArray());
+        }
+
+        static void SaveImportHistory(SqliteConnection connection, SqliteTransaction transaction, ImportHistory history)
+        {
+            Execute(connection, transaction,
+                "INSERT OR REPLACE INTO ImportHistory (ID, ProductTypeID, IssueDate, LastUpdate, FileReference, Comment) VALUES (@id, @pt, @issue, @update, @ref, @comment)",
+                P("@id", history.ID), P("@pt", history.ProductType?.ID), P("@issue", history.IssueDate),
+                P("@update", history.LastUpdate), P("@ref", history.FileReference), P("@comment", history.Comment));
+        }
+
+        static void SaveAccessLog(SqliteConnection connection, SqliteTransaction transaction, ENCAccessLog log)
+        {
+            Execute(connection, transaction,
+                "INSERT OR REPLACE INTO ENCAccessLog (ID, ENCID, AccessCount, AccessType, AccessDate, LastUpdate) VALUES (@id, @enc, @count, @type, @date, @update)",
+                P("@id", log.ID), P("@enc", log.ENCID), P("@count", log.AccessCount), P("@type", log.AccessType),
+                P("@date", log.AccessDate), P("@update", log.LastUpdate));
+        }
+
+        /// <summary>
+        /// Writes the rows of a single change at once (import history, access log, reference
+        /// dates), which callers do not follow with SaveChanges.
+        /// </summary>
+        void Write(Action<SqliteConnection, SqliteTransaction> write)
+        {
+            try
+            {
+                using (var connection = Open())
+                using (var transaction = connection.BeginTransaction())
+                {
+                    write(connection, transaction);
+                    transaction.Commit();
+                }
+            }
+            catch (Exception ex)
+            {
+                new ExceptionHandler(ex, "Writing to the ENC database");
+            }
         }
 
         void SaveFileReference(SqliteConnection connection, SqliteTransaction transaction, ENCFileReference r)
