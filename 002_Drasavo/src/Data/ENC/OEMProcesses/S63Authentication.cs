@@ -100,7 +100,7 @@ namespace Drasavo.Data.ENC.OEMProcesses
                 byte[] signatureBytes = encSignature.SASignature;
                 byte[] publicKeyElementStringbytes = Encoding.ASCII.GetBytes(encSignature.PublicKey);
                 byte[] hashedData = Hash(publicKeyElementStringbytes);
-                DSACryptoServiceProvider dsa = SADigitalCertificate.PublicKey.Key as DSACryptoServiceProvider;
+                DSA dsa = SADigitalCertificate.GetDSAPublicKey();
                 if (dsa.VerifySignature(hashedData, signatureBytes))
                 {
                     // Certificate verified! Set message to "Verified Certificate!"
@@ -152,8 +152,8 @@ namespace Drasavo.Data.ENC.OEMProcesses
                     dsaparms.Q = encSignature.BigQBytes;
                     dsaparms.Y = encSignature.BigYBytes;
 
-                    DSACryptoServiceProvider encDSA
-                        = new DSACryptoServiceProvider();
+                    DSA encDSA
+                        = DSA.Create();
 
                     encDSA.ImportParameters(dsaparms);
 
