@@ -274,7 +274,7 @@ namespace Drasavo.Data.ENC.SQLDB
         public List<IENCFileReference> GetAllENCReferences(IENCProduct pt, IS57ENC enc)
         {
             return ENCFileReferences.AsEnumerable()
-                .Where(r => (r.ENCID.HasValue && r.ENCID.Value == enc.ID) || string.Equals(r.CellName, enc.CellName)
+                .Where(r => ((r.ENCID.HasValue && r.ENCID.Value == enc.ID) || string.Equals(r.CellName, enc.CellName))
                             && (pt == null || r.ProductType == null || r.ProductType.ID == pt.ID))
                 .ToList();
         }
