@@ -373,7 +373,7 @@ namespace Quamero.GlobeViewer.GlobeView
             public int DisplayPriority { get; set; }
             public virtual string Name { get; set; }
             /// <summary>
-            /// The key of the shape's rendering in a render cache (IRenderCache).
+            /// Key of the shape's feature in a render cache.
             /// </summary>
             public uint FeatureID { get; set; }
 
