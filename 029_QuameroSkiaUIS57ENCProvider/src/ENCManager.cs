@@ -1589,7 +1589,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[0]))
                                         {
-                                            topLeftInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[0]);
+                                            topLeftInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[0]);
                                         }
                                     }
 
@@ -1597,7 +1597,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[1]))
                                         {
-                                            topRightInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[1]);
+                                            topRightInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[1]);
                                         }
                                     }
 
@@ -1605,7 +1605,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[2]))
                                         {
-                                            bottomRightInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[2]);
+                                            bottomRightInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[2]);
                                         }
                                     }
 
@@ -1613,7 +1613,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[3]))
                                         {
-                                            bottomLeftInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[3]);
+                                            bottomLeftInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[3]);
                                         }
                                     }
                                 }
@@ -2139,7 +2139,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
         void UpdateCellBoundary(IS57ENC enc, Summary summary)
         {
-            this.cellFinder.SetShapeNoSave(enc, summary.ScaleRegionShapes);
+            this.cellFinder.UpdateGeomNoSave(enc, summary.ScaleRegionShapes);
         }
 
         /// <summary>

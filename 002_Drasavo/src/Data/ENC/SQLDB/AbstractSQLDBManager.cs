@@ -97,61 +97,6 @@ namespace Drasavo.Data.ENC.SQLDB
             }
             return points.Count == 1 && enc.Bounds.Contains(points[0]);
         }
-
-        /// <summary>
-        /// Cell outlines (scale-region shapes) set for this session, by cell name; not saved.
-        /// </summary>
-        private readonly Dictionary<string, Shape[]> cellOutlines = new Dictionary<string, Shape[]>();
-
-        /// <summary>
-        /// Keeps the cell's outline shapes for the point queries without saving them.
-        /// </summary>
-        public virtual void SetShapeNoSave(IS57ENC enc, Shape[] shapes)
-        {
-            lock (cellOutlines)
-            {
-                cellOutlines[enc.CellName] = shapes;
-            }
-        }
-
-        /// <summary>
-        /// True when the point lies in the cell: inside one of its outlines when they are known,
-        /// else inside its bounds.
-        /// </summary>
-        public virtual bool VerifyPointQuery(IS57ENC enc, GPoint point)
-        {
-            Shape[] shapes;
-            lock (cellOutlines)
-            {
-                cellOutlines.TryGetValue(enc.CellName, out shapes);
-            }
-            if (shapes == null || shapes.Length == 0)
-            {
-                return enc.Bounds.Contains(point);
-            }
-            foreach (Shape shape in shapes)
-            {
-                if (shape != null && shape.NumParts > 0 && InsideRing(shape.Part(0), point))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static bool InsideRing(GPoint[] ring, GPoint p)
-        {
-            bool inside = false;
-            for (int i = 0, j = ring.Length - 1; i < ring.Length; j = i++)
-            {
-                if ((ring[i].y > p.y) != (ring[j].y > p.y) &&
-                    p.x < (ring[j].x - ring[i].x) * (p.y - ring[i].y) / (ring[j].y - ring[i].y) + ring[i].x)
-                {
-                    inside = !inside;
-                }
-            }
-            return inside;
-        }
         #endregion
 
         #region Class Properties
