@@ -793,7 +793,8 @@ namespace Quamero.GlobeViewer.GlobeView
 
             public bool IsVisibleAtScale(double currentScale)
             {
-                return currentScale >= ViewScaleMin && currentScale <= ViewScaleMax;
+                // A ViewScaleMax of 0 turns the upper limit off (the providers set it so).
+                return currentScale >= ViewScaleMin && (ViewScaleMax <= 0 || currentScale <= ViewScaleMax);
             }
 
             /// <summary>

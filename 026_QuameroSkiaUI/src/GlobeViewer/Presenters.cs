@@ -21,10 +21,13 @@ namespace Quamero.SkiaUI.GlobeViewer
         private IResourceCache resourceCache;
 
         /// <summary>
-        /// For subclasses that supply their paints themselves (029's themed presenters).
+        /// For subclasses that supply their paints themselves (029's themed presenters); until
+        /// then both paints are null, which counts as simple.
         /// </summary>
         public SkiaGlobeObjectPresenter()
         {
+            this.Brush = null;
+            this.Pen = null;
         }
         /// <summary>
         /// The brush must not be null here, since its colour is read at once to build BrushInfo.

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Numerics;
+using Drasavo.Data.DownLoad;
+using Drasavo.Data.ENC;
+using Drasavo.Data.ENC.SQLDB;
+using Drasavo.Data.S52;
+using Drasavo.Data.S57;
+using Drasavo.Data.Tests.Part026;
+using Drasavo.IO.Spatial;
+using Quamero.Data.IHO;
+using Quamero.Data.IHO.Data;
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.GlobeViewer;
+using Quamero.SkiaUI.S57ENCProvider;
+using SkiaSharp;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part029
+{
+    public class ENCDisplayTests
+    {
+        // --- Test data folders with a fixed HW_ID
+        class TestFolders : IFolderLookup
+        {
+            readonly FolderLookUp folders;
+            public TestFolders(string root) { folders = new FolderLookUp(root); }
+            public string HWID => "12345";
+            public string RootFolder { get => folders.RootFolder; set => folders.RootFolder = value; }
+            public string AVCSFolder => folders.AVCSFolder;
+            public string NOAAFolder => folders.NOAAFolder;
+            public string ARCSFolder => folders.ARCSFolder;
+            public string PRIMARFolder => folders.PRIMARFolder;
+            public string AUSFolder => folders.AUSFolder;
+            public string NZFolder => folders.NZFolder;
+            public string DatabaseFolder => folders.DatabaseFolder;
+            public string UndefinedFolder => folders.UndefinedFolder;
+            public string GetProductFolder(ProductTypeEnum productType) => folders.GetProductFolder(productType);
+        }
+
+        const string Cell = "GB5X01NE";
+        static readonly GPoint Buoy = new GPoint(-1.325, 50.27);
+
+        static GPoint S57(double lon, double lat) => new GPoint(Math.Round(lon * 1e7), Math.Round(lat * 1e7));
+
+        // A closed box: one connected node at its south-west corner and one edge round it (clockwise).
+        static ulong Box(S57ENCDataSet dataSet, uint id, double west, double south, double east, double north)
+        {
+            var node = new S57VectorRecord(RecordName.VectorConnectedNode, id);
+            node.AddCoordinates2D(new S57CoordinateField2D(new[] { S57(west, south) }));
+            dataSet.AddVector(node);
+            var edge = new S57VectorRecord(RecordName.VectorEdge, id + 1);
+            edge.AddVectorPointers(new[]
+            {
+                new VectorPointer(node.RecordId.RecordIdentifier, TopologyIndicator.BeginningNode),
+                new VectorPointer(node.RecordId.RecordIdentifier, TopologyIndicator.EndNode)
+            });
+            edge.AddCoordinates2D(new S57CoordinateField2D(new[] { S57(west, north), S57(east, north), S57(east, south) }));
+            dataSet.AddVector(edge);
+            return edge.RecordId.RecordIdentifier;
+        }
+
+        static void AddFeature(S57ENCDataSet dataSet, uint id, GeometricPrimitive prim, byte group, ushort objl, ulong spatial, params IHOAttrValue[] attributes)
+        {
+            var feature = new S57FeatureRecord(new S57FeatureRecordIdentifierField(id, prim, group, objl));
+            feature.ObjectIdentifierField = new S57FeatureRecordObjectIdentifierField(540, id, 1);
+            if (attributes.Length > 0) feature.AddAttributes(attributes);
+            feature.AddSpatialPointers(new[] { new SpatialPointer(spatial) });
+            dataSet.AddFeature(feature);
+        }
+
+        // A cell with land (west box), a shallow depth area (east box) and a cardinal buoy.
+        static byte[] ChartCell()
+        {
+            var dataSet = new S57ENCDataSet();
+            dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
+            var id = dataSet.DataSetGeneralInformationRecord.DataSetIdentification;
+            id.DataSetName = Cell + ".000";
+            id.EditionNumber = "1";
+            id.UpdateNumber = "0";
+            id.IssueDate = "20240102";
+            dataSet.DataSetGeographicReferenceRecord = new S57DataSetGeographicReferenceRecord(new S57DataSetParameterField(2) { CompilationScale = 22000 });
+            AddFeature(dataSet, 20, GeometricPrimitive.Area, 1, (ushort)GeoObjectLabel.LNDARE, Box(dataSet, 1, -1.45, 50.15, -1.35, 50.25));
+            AddFeature(dataSet, 21, GeometricPrimitive.Area, 1, (ushort)GeoObjectLabel.DEPARE, Box(dataSet, 3, -1.30, 50.15, -1.20, 50.25),
+                new IHOAttrValue(87, "0"), new IHOAttrValue(88, "5"));
+            var node = new S57VectorRecord(RecordName.VectorIsolatedNode, 9);
+            node.AddCoordinates2D(new S57CoordinateField2D(new[] { S57(Buoy.x, Buoy.y) }));
+            dataSet.AddVector(node);
+            AddFeature(dataSet, 22, GeometricPrimitive.Point, 2, (ushort)GeoObjectLabel.BOYCAR, node.RecordId.RecordIdentifier);
+            var stream = new MemoryStream();
+            new BaseCellEncoder(dataSet).Encode(new BinaryWriter(stream));
+            return stream.ToArray();
+        }
+
+        // Imports the cell as an exchange set into a new database.
+        static S57DBManager ImportChart(TestFolders folders)
+        {
+            string volume = Path.Combine(folders.RootFolder, "volume");
+            Directory.CreateDirectory(Path.Combine(volume, "INFO"));
+            File.WriteAllLines(Path.Combine(volume, "INFO", "PRODUCTS.TXT"), new[]
+            {
+                ":DATE 20240105 12:00", ":VERSION 1", ":ENC", Cell + ".000,20240102,1,20240105,0,,50.1,-1.5,50.3,-1.2,"
+            });
+            byte[] cell = ChartCell();
+            string folder = Path.Combine(volume, "ENC_ROOT", "GB", Cell, "1", "0");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, Cell + ".000"), cell);
+            using (var stream = File.Create(Path.Combine(volume, "ENC_ROOT", "CATALOG.031")))
+                new S57CatalogWriter().WriteCatalogFile(stream, new List<CatalogRecord>
+                {
+                    new CatalogRecord { FilePath = "GB\\" + Cell + "\\1\\0\\" + Cell + ".000", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2,
+                        CRC = System.IO.Hashing.Crc32.HashToUInt32(cell).ToString("X8"), Comment = "EDTN=1,UPDN=0" }
+                });
+            var db = new S57DBManager(folders);
+            Assert.Equal(S63ErrorCode.NoError, new ENCVolumeLoader(folders, db).ImportDiskVolume(volume, 0, null));
+            return new S57DBManager(folders);
+        }
+
+        static (TestGlobeViewer viewer, ENCManager manager, S57DBManager db) LoadChart()
+        {
+            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo029");
+            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
+            var db = ImportChart(folders);
+            var viewer = new TestGlobeViewer(400, 400);
+            var manager = new ENCManager(viewer.GlobeController, db, new S63Value(folders.HWID), false);
+            manager.SetQueryPresenter(viewer.GlobeController.GlobePresenter);
+            manager.AddLayers();
+            manager.AutoLoad = false;
+            manager.AddCell(db.GetAVCSByName(Cell));
+            viewer.GlobeController.SetView(new GlobeData.Bounds(-1.5f, 50.3f, -1.2f, 50.1f));
+            return (viewer, manager, db);
+        }
+
+        static SKBitmap Draw(TestGlobeViewer viewer, string name)
+        {
+            var presenter = viewer.GlobeController.GlobePresenter;
+            presenter.RefreshLayers();
+            var info = new SKImageInfo((int)presenter.ViewWidth, (int)presenter.ViewHeight, SKColorType.Rgba8888, SKAlphaType.Premul);
+            using var surface = SKSurface.Create(info);
+            viewer.Canvas.Render(surface, info).Wait();
+            using var image = surface.Snapshot();
+            using var png = image.Encode(SKEncodedImageFormat.Png, 100);
+            File.WriteAllBytes(Path.Combine(Path.GetTempPath(), name), png.ToArray());
+            return SKBitmap.Decode(png.ToArray());
+        }
+
+        static SKColor At(SKBitmap bitmap, TestGlobeViewer viewer, double lon, double lat)
+        {
+            Vector2 p = viewer.GlobeController.GlobePresenter.GetPixelPoint(new GPoint(lon, lat));
+            return bitmap.GetPixel((int)Math.Round(p.X), (int)Math.Round(p.Y));
+        }
+
+        static bool Near(SKBitmap bitmap, TestGlobeViewer viewer, GPoint at, SKColor colour, int radius = 20)
+        {
+            Vector2 p = viewer.GlobeController.GlobePresenter.GetPixelPoint(at);
+            for (int x = (int)p.X - radius; x <= p.X + radius; x++)
+                for (int y = (int)p.Y - radius; y <= p.Y + radius; y++)
+                    if (x >= 0 && y >= 0 && x < bitmap.Width && y < bitmap.Height && bitmap.GetPixel(x, y) == colour)
+                        return true;
+            return false;
+        }
+
+        static SKColor Themed(S52Brush brush) => ENCTheme.Brush(brush)().Color;
+
+        [Fact]
+        public void CellFromTheDatabaseIsDrawnWithLandDepthAreaAndSymbolInThemeColours()
+        {
+            lock (ThemeLock.Gate)
+            {
+                ENCTheme.ActiveTheme = "DayBrightTheme";
+                var (viewer, manager, _) = LoadChart();
+                SKColor land = Themed(S52Brush.LANDA), shallow = Themed(S52Brush.DEPVS), buoy = Themed(S52Brush.CHYLW);
+                using (var day = Draw(viewer, "drasavo029-day.png"))
+                {
+                    Assert.Single(manager.GetLoadedModels());
+                    Assert.Equal(land, At(day, viewer, -1.40, 50.2));
+                    Assert.Equal(shallow, At(day, viewer, -1.25, 50.2));
+                    Assert.True(Near(day, viewer, Buoy, buoy));
+                }
+
+                ENCTheme.ActiveTheme = "NightTheme";
+                try
+                {
+                    using var night = Draw(viewer, "drasavo029-night.png");
+                    Assert.Equal(Themed(S52Brush.LANDA), At(night, viewer, -1.40, 50.2));
+                    Assert.NotEqual(land, At(night, viewer, -1.40, 50.2));
+                    Assert.NotEqual(shallow, At(night, viewer, -1.25, 50.2));
+                    Assert.True(Near(night, viewer, Buoy, Themed(S52Brush.CHYLW)));
+                }
+                finally
+                {
+                    ENCTheme.ActiveTheme = "DayBrightTheme";
+                }
+            }
+        }
+    }
+}
