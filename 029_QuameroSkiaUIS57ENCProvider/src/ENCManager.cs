@@ -2049,12 +2049,14 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
                 numOfCells = 0;
                 sb = new StringBuilder();
+                List<S57Cell> expiredCells = new List<S57Cell>();
                 foreach (var s57Cell in LoadedCells)
                 {
                     if (s57Cell.ENC.Permit != null && s57Cell.ENC.Permit.IsExpired)
                     {
                         sb.Append(string.Format(" {0} ", s57Cell.Name));
                         numOfCells++;
+                        expiredCells.Add(s57Cell);
                     }
                 }
 
@@ -2062,11 +2064,13 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 {
                     warningMsg = string.Format("SSE25- The permit for ENC {0} has expired. This cell may be out of date and MUST NOT be used for Primary NAVIGATION.", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiredCells, warningMsg);
                 }
                 else if (numOfCells > 1)
                 {
                     warningMsg = string.Format("SSE25-The permit for ENC {0} have expired. This cell may be out of date and MUST NOT be used for Primary NAVIGATION.", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiredCells, warningMsg);
                 }
 
                 numOfCells = 0;
@@ -2236,6 +2240,22 @@ namespace Quamero.SkiaUI.S57ENCProvider
         /// When DisplayWarnings is false, warnings are dropped rather than queued. PropertyChanged
         /// fires once for each warning added.
         /// </summary>
+        /// <summary>
+        /// Hands the caution for each cell to SetCaution, when a holder is set.
+        /// </summary>
+        void SetCautions(IEnumerable<S57Cell> cells, string msg)
+        {
+            OnSetCaution setCaution = SetCaution;
+            if (setCaution == null)
+            {
+                return;
+            }
+            foreach (S57Cell cell in cells)
+            {
+                setCaution(cell, msg);
+            }
+        }
+
         void AddWarning(string warning)
         {
             if (DisplayWarnings)

@@ -9,6 +9,7 @@ using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.S52;
 using Drasavo.Data.S57;
 using Drasavo.Data.Tests.Part026;
+using Feature = Drasavo.Data.IHO.Feature;
 using Drasavo.IO.Spatial;
 using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
@@ -42,6 +43,7 @@ namespace Drasavo.Data.Tests.Part029
 
         const string Cell = "GB5X01NE";
         static readonly GPoint Buoy = new GPoint(-1.325, 50.27);
+        static readonly GPoint Rock = new GPoint(-1.225, 50.28);
 
         static GPoint S57(double lon, double lat) => new GPoint(Math.Round(lon * 1e7), Math.Round(lat * 1e7));
 
@@ -89,13 +91,17 @@ namespace Drasavo.Data.Tests.Part029
             node.AddCoordinates2D(new S57CoordinateField2D(new[] { S57(Buoy.x, Buoy.y) }));
             dataSet.AddVector(node);
             AddFeature(dataSet, 22, GeometricPrimitive.Point, 2, (ushort)GeoObjectLabel.BOYCAR, node.RecordId.RecordIdentifier);
+            var rock = new S57VectorRecord(RecordName.VectorIsolatedNode, 10);
+            rock.AddCoordinates2D(new S57CoordinateField2D(new[] { S57(Rock.x, Rock.y) }));
+            dataSet.AddVector(rock);
+            AddFeature(dataSet, 23, GeometricPrimitive.Point, 2, (ushort)GeoObjectLabel.UWTROC, rock.RecordId.RecordIdentifier, new IHOAttrValue(187, "3"));
             var stream = new MemoryStream();
             new BaseCellEncoder(dataSet).Encode(new BinaryWriter(stream));
             return stream.ToArray();
         }
 
         // Imports the cell as an exchange set into a new database.
-        static S57DBManager ImportChart(TestFolders folders)
+        static S57DBManager ImportChart(TestFolders folders, string permitExpiry = null)
         {
             string volume = Path.Combine(folders.RootFolder, "volume");
             Directory.CreateDirectory(Path.Combine(volume, "INFO"));
@@ -104,6 +110,12 @@ namespace Drasavo.Data.Tests.Part029
                 ":DATE 20240105 12:00", ":VERSION 1", ":ENC", Cell + ".000,20240102,1,20240105,0,,50.1,-1.5,50.3,-1.2,"
             });
             byte[] cell = ChartCell();
+            if (permitExpiry != null)
+            {
+                // An S-63 cell with its permit for this HW_ID.
+                cell = Part002.S63TestData.EncryptCell(cell, Part002.S63TestData.CK1, Cell + ".000");
+                File.WriteAllLines(Path.Combine(volume, "PERMIT.TXT"), new[] { ":DATE 20240101 12:00", ":VERSION 2", ":ENC", Part002.S63TestData.MakePermit(Cell, permitExpiry) + ",0,1,GB," });
+            }
             string folder = Path.Combine(volume, "ENC_ROOT", "GB", Cell, "1", "0");
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(Path.Combine(folder, Cell + ".000"), cell);
@@ -118,11 +130,11 @@ namespace Drasavo.Data.Tests.Part029
             return new S57DBManager(folders);
         }
 
-        static (TestGlobeViewer viewer, ENCManager manager, S57DBManager db) LoadChart()
+        static (TestGlobeViewer viewer, ENCManager manager, S57DBManager db) LoadChart(string permitExpiry = null)
         {
             GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo029");
             var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
-            var db = ImportChart(folders);
+            var db = ImportChart(folders, permitExpiry);
             var viewer = new TestGlobeViewer(400, 400);
             var manager = new ENCManager(viewer.GlobeController, db, new S63Value(folders.HWID), false);
             manager.SetQueryPresenter(viewer.GlobeController.GlobePresenter);
@@ -193,6 +205,75 @@ namespace Drasavo.Data.Tests.Part029
                 {
                     ENCTheme.ActiveTheme = "DayBrightTheme";
                 }
+            }
+        }
+
+        [Fact]
+        public void RouteValidationHighlightsTheHazardNearTheRoute()
+        {
+            lock (ThemeLock.Gate)
+            {
+                ENCTheme.ActiveTheme = "DayBrightTheme";
+                var (viewer, manager, _) = LoadChart();
+                SKColor highlight = Themed(S52Brush.CHYLW);
+                using (var before = Draw(viewer, "drasavo029-route0.png"))
+                {
+                    Assert.False(Near(before, viewer, Rock, highlight));
+                }
+
+                Feature rock = manager.GetLoadedModels().Single().Features.Single(f => f.GeoObjectLabel == GeoObjectLabel.UWTROC);
+                manager.DisplayNavigationHazard = () => true;
+                manager.RouteValidationHighlight(rock, new GPoint(-1.226, 50.279));
+                manager.UpdateRouteValidation();
+
+                var mark = Assert.Single(manager.RouteValidationLayer.Points);
+                Assert.Equal(Rock.y, mark[0].Latitude, 4);
+                using var after = Draw(viewer, "drasavo029-route1.png");
+                Assert.True(Near(after, viewer, Rock, highlight));
+
+                // Cleared, the highlight goes.
+                manager.ClearRouteValidation();
+                Assert.Empty(manager.RouteValidationLayer.Points);
+            }
+        }
+
+        [Fact]
+        public void ExpiredPermitRaisesTheSSE25CautionForItsCell()
+        {
+            lock (ThemeLock.Gate)
+            {
+                ENCTheme.ActiveTheme = "DayBrightTheme";
+                var (viewer, manager, db) = LoadChart(permitExpiry: "20200101");
+                Assert.True(db.GetAVCSByName(Cell).Permit.IsExpired);
+                var cautions = new List<(string cell, string msg)>();
+                manager.SetCaution = (cell, msg) => cautions.Add((cell.Name, msg));
+                manager.DisplayWarnings = true;
+
+                using (Draw(viewer, "drasavo029-expired.png"))
+                {
+                }
+
+                var caution = cautions.First();
+                Assert.Equal(Cell, caution.cell);
+                Assert.StartsWith("SSE25", caution.msg);
+                Assert.Contains(caution.msg, manager.LiveWarnings);
+            }
+        }
+
+        [Fact]
+        public void ValidPermitRaisesNoCaution()
+        {
+            lock (ThemeLock.Gate)
+            {
+                ENCTheme.ActiveTheme = "DayBrightTheme";
+                var (viewer, manager, _) = LoadChart(permitExpiry: "20991231");
+                var cautions = new List<string>();
+                manager.SetCaution = (cell, msg) => cautions.Add(msg);
+                using (var bitmap = Draw(viewer, "drasavo029-permitted.png"))
+                {
+                    Assert.Equal(Themed(S52Brush.LANDA), At(bitmap, viewer, -1.40, 50.2));
+                }
+                Assert.Empty(cautions);
             }
         }
     }
