@@ -43,6 +43,10 @@ namespace Drasavo.IO.NMEA.AIS
         /// </summary>
         Type06 = 6,
 
+        Type07 = 7,
+
+        Type08 = 8,
+
         Type09 = 9,
 
         Type12 = 12,
@@ -52,6 +56,8 @@ namespace Drasavo.IO.NMEA.AIS
         Type18 = 18,
 
         Type19 = 19,
+
+        Type20 = 20,
 
         Type21 = 21,
 

@@ -213,7 +213,7 @@ namespace Drasavo.IO.NMEA.Exec
                 {
                     // A rhumb-line leg is straight on Mercator. A great-circle leg is curved
                     // there, so it is split into waypoints and projected as a polyline.
-                    if (selectedRoutePoint.CalculationType == CalculationType.RL)
+                    if (selectedRoutePoint.CalculationType == CalculationType.RhumbLine)
                     {
                         tester = new ClosestApproach(
                             selectedRoutePoint.GetNextLegSegmentPoints(projection),
@@ -622,7 +622,7 @@ namespace Drasavo.IO.NMEA.Exec
 
                             RangeToWaypoint = fix.GeogPosition.RLDistTo(selectedRoutePoint.NextRoutePoint);
 
-                            if (SelectedRoutePoint.CalculationType == CalculationType.GC)
+                            if (SelectedRoutePoint.CalculationType == CalculationType.GreatCircle)
                             {
                                 // GCDistToKM returns kilometres, so multiplying by 1000 gives
                                 // metres.
@@ -712,7 +712,7 @@ namespace Drasavo.IO.NMEA.Exec
 
                     // Fallback places the wheel-over point alertThreshold metres back from the
                     // next point along the incoming leg. Example: 500 m becomes 0.5 km.
-                    if (selectedRoutePoint.CalculationType == CalculationType.GC)
+                    if (selectedRoutePoint.CalculationType == CalculationType.GreatCircle)
                     {
                         // pts[1] is the first split point from nextPt toward the selected point,
                         // so the bearing follows the start of the great circle back.

@@ -9,9 +9,10 @@ namespace Drasavo.IO.NMEA.Exec
 {
     /// <summary>
     /// Writes a route as an IEC 61174 RTZ 1.0 file, in the form Route.ImportRTZ reads back:
-    /// routeInfo with the route name, then one waypoint per route point with its position, turn
-    /// radius and the leg towards it (cross-track limits in nautical miles, loxodrome or
-    /// orthodrome). Waypoint ids count from startWayPointIndex + 1.
+    /// routeInfo with the route name (and the vessel name and author of the transfer header),
+    /// then one waypoint per route point with its position, turn radius and the leg towards it
+    /// (cross-track limits in nautical miles, loxodrome or orthodrome). Waypoint ids count from
+    /// startWayPointIndex + 1.
     /// </summary>
     public class RTZWriter
     {
@@ -25,14 +26,13 @@ namespace Drasavo.IO.NMEA.Exec
         }
 
         /// <summary>
-        /// Only the route itself is written; the voyage plan and the schedule indices are not
-        /// part of the file.
+        /// The schedule indices are not part of the file: only the route is written.
         /// </summary>
-        public void ConvertToXML(string fileName, VoyagePlan voyagePlan, Route route, int scheduleIndex, int alternativeIndex)
+        public void ConvertToXML(string fileName, IRouteTransferHeader header, Route route, int scheduleIndex, int alternativeIndex)
         {
             try
             {
-                ToXml(route).Save(fileName);
+                ToXml(header, route).Save(fileName);
             }
             catch (Exception ex)
             {
@@ -40,7 +40,7 @@ namespace Drasavo.IO.NMEA.Exec
             }
         }
 
-        public XDocument ToXml(Route route)
+        public XDocument ToXml(IRouteTransferHeader header, Route route)
         {
             XElement waypoints = new XElement(RTZ + "waypoints");
             RoutePoint previous = null;
@@ -72,8 +72,22 @@ namespace Drasavo.IO.NMEA.Exec
             return new XDocument(new XDeclaration("1.0", "UTF-8", null),
                 new XElement(RTZ + "route",
                     new XAttribute("version", "1.0"),
-                    new XElement(RTZ + "routeInfo", new XAttribute("routeName", route.Description ?? string.Empty)),
+                    RouteInfo(header, route),
                     waypoints));
+        }
+
+        private static XElement RouteInfo(IRouteTransferHeader header, Route route)
+        {
+            XElement info = new XElement(RTZ + "routeInfo", new XAttribute("routeName", route.Description ?? string.Empty));
+            if (header != null && !string.IsNullOrEmpty(header.VesselName))
+            {
+                info.Add(new XAttribute("vesselName", header.VesselName));
+            }
+            if (header != null && !string.IsNullOrEmpty(header.Author))
+            {
+                info.Add(new XAttribute("routeAuthor", header.Author));
+            }
+            return info;
         }
 
         private static string Number(double value)

@@ -197,7 +197,7 @@ namespace Drasavo.IO.NMEA.Simulation
                     return 0;
                 }
 
-                IFix ownShipFix = InstrumentPanel.TheInstrumentPanel.GetOwnLatest();
+                ITarget ownShipFix = InstrumentPanel.TheInstrumentPanel.GetOwnLatest();
                 return GetCPA(ownShipFix);
             }
         }
