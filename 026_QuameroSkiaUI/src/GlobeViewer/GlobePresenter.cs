@@ -93,6 +93,10 @@ namespace Quamero.SkiaUI.GlobeViewer
         public Action<double> OnBeginZoom { get; set; }
         public Action OnEndZoom { get; set; }
         public Func<GeogPosition> GetOwnShipPosition { get; set; }
+        /// <summary>
+        /// For the host to show the properties of items picked on the chart.
+        /// </summary>
+        public event DisplayGISItemProperties DisplayGISItemProperties;
 
         // ---------------------------------------------------------------------------------------
         // --- properties
@@ -184,6 +188,11 @@ namespace Quamero.SkiaUI.GlobeViewer
         public RenderingContext RenderingContext { get; private set; }
 
         public GPoint TopLeft => GetGeographicPoint(0, 0);
+
+        /// <summary>
+        /// The middle pixel of the view.
+        /// </summary>
+        public Vector2 ScreenCentre => new Vector2((float)(ViewWidth / 2.0), (float)(ViewHeight / 2.0));
 
         public GPoint GeographicCentrePoint => GlobeData.Projection.Deproject(centreProjected);
 
@@ -422,6 +431,18 @@ namespace Quamero.SkiaUI.GlobeViewer
             ScaleChanged(oldScale);
             if (refresh)
                 RefreshLayers();
+        }
+
+        /// <summary>
+        /// Fits the view to the pixel box between the two corners (in either order).
+        /// </summary>
+        public void FitView(Vector2 corner1, Vector2 corner2)
+        {
+            if (Math.Abs(corner1.X - corner2.X) < 1 || Math.Abs(corner1.Y - corner2.Y) < 1)
+                return;
+            GPoint a = GetGeographicPoint(Math.Min(corner1.X, corner2.X), Math.Min(corner1.Y, corner2.Y));
+            GPoint b = GetGeographicPoint(Math.Max(corner1.X, corner2.X), Math.Max(corner1.Y, corner2.Y));
+            SetView(new GPoint(Math.Min(a.x, b.x), Math.Max(a.y, b.y)), new GPoint(Math.Max(a.x, b.x), Math.Min(a.y, b.y)), true, true);
         }
 
         public void SetView(ViewPortArea area, bool refresh)
@@ -765,7 +786,7 @@ namespace Quamero.SkiaUI.GlobeViewer
                 layer.OnLoadData?.Invoke(context);
                 AsyncLoad asyncLoad = layer.OnAsyncLoad;
                 if (asyncLoad != null)
-                    asyncLoad(context).Wait();
+                    Task.Run(() => asyncLoad(context)).Wait();
             }
             catch (Exception ex)
             {
@@ -800,9 +821,9 @@ namespace Quamero.SkiaUI.GlobeViewer
                 if (pointSet?.Presenter == null)
                     continue;
                 Prepare(pointSet.Presenter);
-                if (pointSet.Presenter is GlobeTextPointPresenter textPresenter && pointSet.Name != "Ports")
-                    textPresenter.SetFontSizeFromZoomLevel(context.zoomLevel);
-                AddResult(visualsFactory.RenderPoints(pointSet, pointSet.Presenter, context), index, frame);
+                GlobeData.PointCollection visible = VisiblePoints(pointSet, view);
+                if (visible != null)
+                    AddResult(visualsFactory.RenderPoints(visible, pointSet.Presenter, context), index, frame);
             }
 
             IEnumerable<GlobeData.Image> images = query != null ? query.ImagesInContext(context) : layer.Images;
@@ -813,6 +834,30 @@ namespace Quamero.SkiaUI.GlobeViewer
                 Prepare(imagePresenter);
                 AddResult(visualsFactory.RenderImage(image, imagePresenter, context), index, frame);
             }
+        }
+
+        /// <summary>
+        /// The points of a collection to draw in this view, from its GetVisible: the collection
+        /// itself when all its points show, otherwise a collection of what GetVisible returned
+        /// (a subset, or points it works out, such as an area's label point). Null when none
+        /// shows.
+        /// </summary>
+        private static GlobeData.PointCollection VisiblePoints(GlobeData.PointCollection pointSet, GlobeData.Bounds view)
+        {
+            bool visibilityChanged = false;
+            ICollection<GlobeData.TextPoint> visible = pointSet.GetVisible(view, ref visibilityChanged);
+            if (visible == null || visible.Count == 0)
+                return null;
+            if (visible.Count == pointSet.PointCount && pointSet.Points.All(p => p != null && visible.Contains(p)))
+                return pointSet;
+            var subset = new GlobeData.PointCollection(pointSet.Name, visible.Where(p => p != null).ToList())
+            {
+                DataContext = pointSet.DataContext,
+                Presenter = pointSet.Presenter,
+                DisplayPriority = pointSet.DisplayPriority,
+                ProcessIndividually = pointSet.ProcessIndividually
+            };
+            return subset.PointCount > 0 ? subset : null;
         }
 
         private void Prepare(PresenterBase presenter)
