@@ -544,7 +544,7 @@ namespace Drasavo.IO.NMEA.Instruments
                         FixSource = "DR",
                         TimeStamp = time,
                         GeogPosition = geog,
-                        TrafficLight = TrafficLight.AMBER
+                        TrafficLight = TrafficLight.Amber
                     };
                 }
                 return null;
