@@ -694,13 +694,13 @@ namespace Drasavo.IO.NMEA.Exec
 
             switch (result)
             {
-                case WheelOverResult.PointsAreClose:
+                case WheelOverResult.ArcTooLarge:
                     // When the points are too close for a wheel-over point, the limit becomes the
                     // last index of the reference line. The warning then fires only at the end of
                     // the leg.
                     steeringAlertLimit = tester.ReferenceLine.Count() - 1;
                     break;
-                case WheelOverResult.NoError:
+                case WheelOverResult.Valid:
 
                     // the ClosestApproach result.parameter is the distance along the reference line (straightLine) from the 1st wp 
                     // to the perpendicular intersection of the steerpoint.  
