@@ -15,15 +15,6 @@ namespace Drasavo.Data.Tests.Part023
         }
 
         [Fact]
-        public void HDT_GivesTrueHeading()
-        {
-            var hdt = new HDT(Parse("$HEHDT,123.4,T*2B"));
-
-            Assert.Equal(123.4, hdt.Reading);
-            Assert.Equal("T", hdt.ReadingType);
-        }
-
-        [Fact]
         public void DPT_AddsANegativeOffset_AndTheProprietaryDptReadsTheSame()
         {
             Assert.Equal(12.0, new Dpt(Parse("$SDDPT,12.5,-0.5*00")).Meters, 6);

@@ -263,7 +263,8 @@ namespace Drasavo.Data.ENC
         // purposes (7 is the free value below AIO).
         Harbor=Harbour,
         RESERVED4=7,
-        RADAR=9
+        RADAR=9,
+        Paper=10
     }
 
     /// <summary>

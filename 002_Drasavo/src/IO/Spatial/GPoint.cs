@@ -96,6 +96,9 @@ namespace Drasavo.IO.Spatial
 
         public static bool operator ==(GPoint a, GPoint b) { return a.Equals(b); }
         public static bool operator !=(GPoint a, GPoint b) { return !a.Equals(b); }
+        public static GPoint operator +(GPoint a, GPoint b) { return new GPoint(a.x + b.x, a.y + b.y); }
+        public static GPoint operator -(GPoint a, GPoint b) { return new GPoint(a.x - b.x, a.y - b.y); }
+        public static GPoint operator *(GPoint a, double f) { return new GPoint(a.x * f, a.y * f); }
 
         public override string ToString()
         {

@@ -97,6 +97,14 @@ namespace Drasavo.Data.ENC.SQLDB
             }
             return points.Count == 1 && enc.Bounds.Contains(points[0]);
         }
+
+        /// <summary>
+        /// True when the leg from-to may cross the cell.
+        /// </summary>
+        public bool TestCellCrossing(IS57ENC enc, GPoint from, GPoint to)
+        {
+            return VerifyLineQuery(enc, new[] { from, to });
+        }
         #endregion
 
         #region Class Properties

@@ -70,7 +70,9 @@ namespace Drasavo.Data.ENC.SQLDB
     {
         UnDefined = 0,
         PAYS = 1,
-        Read = 2
+        Read = 2,
+        Legal = 3,
+        Illegal = 4
     }
 
     /// <summary>

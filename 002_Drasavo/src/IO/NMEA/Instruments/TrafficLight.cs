@@ -23,6 +23,15 @@ namespace Drasavo.IO.NMEA.Instruments
         /// <summary>
         /// Green
         /// </summary>
-        Green
+        Green,
+
+        // States the exec devices report beyond the four colours.
+        White,
+        Full,
+        Empty,
+        Unknown,
+        OkNMEA,
+        OkNMEARead,
+        Magenta
     }
 }
