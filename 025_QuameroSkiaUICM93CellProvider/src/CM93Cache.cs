@@ -1,4 +1,3 @@
-using Drasavo.Data.Compression;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.General;
 using Drasavo.Data.IHO;
@@ -417,7 +416,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
                     var product = GetProduct(set.ProductPath).Base;
                     if (!product.IsEncryptedDataset)
                     {
-                        return encryptedContent;
+                        return new MemoryStream(((MemoryStream)encryptedContent).ToArray());
                     }
 
                     (var cnumStr, var area) = Licences.LicenceString(product.ExchangeSetName, cell.CellName);

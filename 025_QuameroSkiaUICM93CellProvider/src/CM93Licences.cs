@@ -2,7 +2,6 @@ using System.IO;
 using Drasavo.Data.Utils;
 using Quamero.Data.CM93.Decoders;
 using Quamero.Data.CM93.Encryption;
-using Quamero.Data.CM93.Records.VectorRecords;
 
 namespace Quamero.SkiaUI.CM93CellProvider
 {

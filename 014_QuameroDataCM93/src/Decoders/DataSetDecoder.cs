@@ -6,7 +6,6 @@ using System.Text;
 using Quamero.Data.CM93.Data;
 using Quamero.Data.CM93.Decoding;
 using Quamero.Data.CM93.Dictionary;
-using Quamero.Data.CM93.Dictionary.Attributes;
 using Quamero.Data.CM93.Fields;
 using Quamero.Data.CM93.Records;
 using Quamero.Data.IHO;

@@ -33,6 +33,7 @@ namespace Quamero.Data.CM93.Decoding
 
             var outputStream = new MemoryStream();
             Extract(offset, length, outputStream);
+            outputStream.Position = 0;
             return outputStream;
         }
 

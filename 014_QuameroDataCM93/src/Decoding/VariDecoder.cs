@@ -12,7 +12,7 @@ namespace Quamero.Data.CM93.Decoding
         public static readonly VariDecoder S16 = new VariDecoder { ByteCount = 2, MaxRecords = 65536, Read = ReadS16, };
         public static readonly VariDecoder S32 = new VariDecoder { ByteCount = 4, MaxRecords = 1, Read = ReadS32, };
 
-        public static VariDecoder FromIndicator(uint indicator, bool isSigned)
+        public static VariDecoder FromIndicator(uint indicator, bool isSigned = false)
         {
             switch (indicator)
             {
@@ -27,7 +27,7 @@ namespace Quamero.Data.CM93.Decoding
             }
         }
 
-        public static VariDecoder FromBytes(int byteSize, bool isSigned)
+        public static VariDecoder FromBytes(int byteSize, bool isSigned = false)
         {
             switch (byteSize)
             {

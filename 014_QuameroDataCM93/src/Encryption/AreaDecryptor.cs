@@ -16,8 +16,8 @@ namespace Quamero.Data.CM93.Encryption
         private readonly byte[] _exchangeSetPath;
         private readonly uint _areaId;
 
-        [DllImport("CMGBaseEx.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        static extern Int32 DecryptDatasetCollection(
+        // CMGBaseEx.dll cannot be had: stubs/CMGBaseEx stands in (refuses).
+        static Int32 DecryptDatasetCollection(
             byte[] systemid, 
             Int32 systemLength, 
             byte[] collectionLicense, 
@@ -26,7 +26,7 @@ namespace Quamero.Data.CM93.Encryption
             byte[] database, 
             Int64 databaseLen, 
             byte[] datasetBuffer, 
-            Int64 datasetBufferLen);
+            Int64 datasetBufferLen) => global::CMGBaseEx.NativeMethods.DecryptDatasetCollection(systemid, systemLength, collectionLicense, cellName, collectionCode, database, databaseLen, datasetBuffer, datasetBufferLen);
         
         public AreaDecryptor(OEMProcesses.CM93SystemId systemId, string exchangeSetPath, string cellName, string permit, uint areaId)
         {

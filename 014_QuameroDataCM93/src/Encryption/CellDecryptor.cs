@@ -15,8 +15,8 @@ namespace Quamero.Data.CM93.Encryption
         private readonly byte[] _cell;
         private readonly byte[] _exchangeSetPath;
 
-        [DllImport("CMGBaseEx.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        static extern Int32 DecryptDataset(
+        // CMGBaseEx.dll cannot be had: stubs/CMGBaseEx stands in (refuses).
+        static Int32 DecryptDataset(
             byte[] systemid, 
             Int32 systemLength, 
             byte[] cellLicense, 
@@ -24,7 +24,7 @@ namespace Quamero.Data.CM93.Encryption
             byte[] database, 
             Int64 databaseLen,
             byte[] datasetBuffer, 
-            Int64 datasetBufferLen);
+            Int64 datasetBufferLen) => global::CMGBaseEx.NativeMethods.DecryptDataset(systemid, systemLength, cellLicense, cellName, database, databaseLen, datasetBuffer, datasetBufferLen);
         
         public CellDecryptor(OEMProcesses.CM93SystemId systemId, string exchangeSetPath, string cellName, string permit)
         {

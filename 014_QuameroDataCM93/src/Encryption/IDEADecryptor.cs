@@ -8,8 +8,8 @@ namespace Quamero.Data.CM93.Encryption
     /// </summary>
     public class IDEADecryptor : IDecryptor
     {
-        [DllImport("CMGBaseEx.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        extern static int IDEADecrypt(byte[] buffer, long bufferSize);
+        // CMGBaseEx.dll cannot be had: stubs/CMGBaseEx stands in (refuses).
+        static int IDEADecrypt(byte[] buffer, long bufferSize) => global::CMGBaseEx.NativeMethods.IDEADecrypt(buffer, bufferSize);
         
         public Stream Decrypt(Stream input)
         {

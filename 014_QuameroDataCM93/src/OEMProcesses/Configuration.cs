@@ -81,12 +81,12 @@ namespace Quamero.Data.CM93.OEMProcesses
 
     public class UserKey
     {
-        [DllImport("CMGBaseEx.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        static extern Int32 ExportUserKey(
+        // CMGBaseEx.dll cannot be had: stubs/CMGBaseEx stands in (refuses).
+        static Int32 ExportUserKey(
             byte[] systemid,
             Int32 systemLength,
             byte[] userKeyFileData,
-            out Int32 userKeyFileDataLen);
+            out Int32 userKeyFileDataLen) => global::CMGBaseEx.NativeMethods.ExportUserKey(systemid, systemLength, userKeyFileData, out userKeyFileDataLen);
 
         /// <summary>
         /// Round-trips the native key bytes through the INI reader so a created key and a read key
