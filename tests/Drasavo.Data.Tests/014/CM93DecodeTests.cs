@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using Quamero.Data.CM93.Decoders;
+using Quamero.Data.CM93.Dictionary;
+using Quamero.Data.CM93.Records;
+using Quamero.Data.IHO;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part014
+{
+    public class CM93DecodeTests
+    {
+        const ushort Landmark = 74; // LNDMRK
+
+        // --- test data: a dictionary naming HEIGHT as U16, and an unencrypted, uncompressed cell
+
+        internal static byte[] MakeDictionary()
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write((byte)3); w.Write((byte)0); w.Write((ushort)2);
+            w.Write(new byte[128]); w.Write(new byte[128]);
+
+            // object article LNDMRK with a long-name paragraph
+            w.Write((byte)0); w.Write(Landmark); w.Write(Fixed("LNDMRK", 6)); w.Write((ushort)1);
+            var longName = Encoding.ASCII.GetBytes("Landmark\0");
+            w.Write((ushort)(ms.Position + 3 + longName.Length)); w.Write((byte)ParagraphType.ObjectClassOrAttributeLongName); w.Write(longName);
+
+            // attribute article HEIGHT of type U16 (0x23)
+            w.Write((byte)1); w.Write((ushort)IHOAttribute.HEIGHT); w.Write(Fixed("HEIGHT", 6)); w.Write((ushort)1);
+            w.Write((ushort)(ms.Position + 5)); w.Write((byte)ParagraphType.AttributeType); w.Write((ushort)0x23);
+            return ms.ToArray();
+        }
+
+        internal static byte[] MakeCell(int x, int y, ushort height)
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write((ushort)0);                                    // header length, set below
+            w.Write((byte)3); w.Write((byte)0); w.Write(0u);       // version, sub-version, stamp
+            w.Write(new byte[7]);                                  // all pointer sizes one byte
+            w.Write((byte)0);                                      // codes, not a lookup table
+            w.Write(new byte[13 * 4]);                             // byte counts and name bytes (no names)
+            w.Write(new byte[] { 0, 1, 0, 0, 0, 1, 1 });           // one node, one base, one feature
+            w.Write(0u); w.Write(0u);
+            w.Write(new byte[] { 1, 0, 0, 0, 0, 0 });              // one point feature
+            w.Write(new byte[11 * 4]);
+            w.Write((byte)1); w.Write((byte)4); w.Write(Fixed("TEST0001", 12));
+            w.Write((ushort)1); w.Write((ushort)0); w.Write(20240115); w.Write(20240110);
+            w.Write(Fixed("03.1", 4)); w.Write((byte)1); w.Write(Fixed("2.0", 4)); w.Write((byte)1);
+            w.Write((byte)0); w.Write((ushort)540); w.Write((ushort)540); w.Write(new byte[20]);
+            w.Write((byte)1); w.Write((byte)1); w.Write((byte)1); w.Write((byte)0);
+            w.Write((byte)0); w.Write((sbyte)0); w.Write((byte)1); w.Write(new byte[8]); w.Write(0);
+            w.Write((ushort)0); w.Write((byte)0); w.Write((byte)0); w.Write((byte)0);
+            w.Write((ushort)0); w.Write((ushort)0); w.Write((ushort)0); w.Write(0); w.Write(0); w.Write(0);
+            w.Write((ushort)0); w.Write(new byte[8]); w.Write(new byte[8]);
+            w.Write(Encoding.ASCII.GetBytes("Test cell\0"));
+            var headerLength = (ushort)ms.Position;
+
+            // geographic reference
+            w.Write((ushort)0); w.Write((ushort)2); w.Write((ushort)2); w.Write(0); w.Write(0);
+            w.Write((byte)3); w.Write((byte)3); w.Write(22000u); w.Write((byte)1); w.Write((byte)1); w.Write((byte)1);
+            w.Write(10000000u); w.Write((ushort)10);
+            w.Write(0); w.Write(0); w.Write(1u); w.Write(1u); w.Write(1u); w.Write(1u);
+            w.Write(500000000); w.Write(0); w.Write(510000000); w.Write(10000000); w.Write((byte)1);
+            w.Write((byte)0);
+
+            w.Write((byte)0); w.Write(x); w.Write(y);                              // isolated node in ACU
+            w.Write(Landmark); w.Write((byte)1); w.Write((ushort)IHOAttribute.HEIGHT); w.Write(height);
+            w.Write((byte)0); w.Write((byte)(1 << 1)); w.Write((byte)0);          // point feature on node 0
+
+            ms.Position = 0;
+            w.Write(headerLength);
+            return ms.ToArray();
+        }
+
+        static byte[] Fixed(string s, int length)
+        {
+            var bytes = new byte[length];
+            Encoding.ASCII.GetBytes(s).CopyTo(bytes, 0);
+            return bytes;
+        }
+
+        internal static AttributeInfo DecodeDictionary()
+        {
+            var decoder = new DataDictionaryDecoder();
+            Assert.True(decoder.Decode(new MemoryStream(MakeDictionary())));
+            return decoder.AttributeInfo;
+        }
+
+        // --- decode
+
+        [Fact]
+        public void DictionaryNamesArticlesAndAttributeTypes()
+        {
+            var decoder = new DataDictionaryDecoder();
+
+            Assert.True(decoder.Decode(new MemoryStream(MakeDictionary())));
+
+            Assert.Equal("LNDMRK", decoder.Dictionary.ObjectArticles[Landmark].Acronym);
+            Assert.Equal("HEIGHT", decoder.Dictionary.AttributeArticles[(ushort)IHOAttribute.HEIGHT].Acronym);
+            Assert.Equal(AttributeInfo.Numeric, decoder.AttributeInfo.MetaType(IHOAttribute.HEIGHT));
+        }
+
+        [Fact]
+        public void CellDecodesToFeatureOnItsNode()
+        {
+            var cell = new MemoryStream(MakeCell(5050000, 1230000, 123));
+            Assert.True(DataSetDecoder.IsDataSet(cell));
+            var decoder = new DataSetDecoder(DecodeDictionary());
+
+            Assert.True(decoder.Decode(cell), string.Join("; ", decoder.DecodeErrors));
+
+            var node = Assert.IsType<NodeRecord>(Assert.Single(decoder.DataSet.Vectors));
+            Assert.Equal(5050000, node.Point.x);
+            Assert.Equal(1230000, node.Point.y);
+            var feature = Assert.Single(decoder.DataSet.Features);
+            Assert.Equal(Landmark, feature.RecordId.ObjectLabel);
+            Assert.Equal("123", Assert.Single(feature.Attributes).Value);
+            Assert.Equal(node.RecordId.RecordIdentifier, Assert.Single(feature.SpatialPointers).Name);
+            Assert.Equal("TEST0001", decoder.DataSet.DataSetGeneralInformationRecord.DataSetIdentification.DataSetName);
+        }
+
+        [Fact]
+        public void CellNamingAMissingNodeIsRejected()
+        {
+            var bytes = MakeCell(0, 0, 1);
+            bytes[^1] = 7; // the point feature's node pointer
+
+            Assert.Throws<InvalidDataException>(() => new DataSetDecoder(DecodeDictionary()).Decode(new MemoryStream(bytes)));
+        }
+
+        [Fact]
+        public void FileThatIsNotACellIsNotADataSet()
+        {
+            Assert.False(DataSetDecoder.IsDataSet(new MemoryStream(MakeDictionary())));
+        }
+    }
+}
