@@ -1,10 +1,9 @@
 using Quamero.Data.CM93.Data;
 using Quamero.Data.CM93.Decoding;
-using Quamero.Data.CM93.Tools;
 using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
 using System;
-using Quamero.Data.CM93.Decoding.Control;
+using static Quamero.Data.CM93.Decoding.Control;
 using Quamero.Data.CM93.Dictionary;
 using Quamero.Data.CM93.Records;
 using Quamero.Data.IHO.Tools;

@@ -10,18 +10,21 @@ namespace Quamero.Data.CM93.Records
         public SpatialLinkage(SpatialRecord record, SpatialPointer pointer)
         {
             Record = record;
-            Pointer = pointer;
+            this.pointer = pointer;
         }
 
         public SpatialRecord Record { get; }
 
-        public SpatialPointer Pointer { get; }
+        /// <summary>
+        /// A field, so UpdateDecoder can set the orientation and mask in place.
+        /// </summary>
+        public SpatialPointer pointer;
 
         public SpatialPointer GetPointer()
         {
-            var pointer = Pointer;
-            pointer.Name = Record.RecordDetails.RecordIdentifier;
-            return pointer;
+            var result = pointer;
+            result.Name = Record.RecordDetails.RecordIdentifier;
+            return result;
         }
     }
 }
