@@ -1,15 +1,8 @@
-using Drasavo.Data.CloudDB;
 using Drasavo.Data.ENC;
-using Drasavo.Data.ENC.Model;
-using Drasavo.Data.ENC.Model.Optimiser;
-using Drasavo.Data.ENC.Mutator;
-using Drasavo.Data.ENC.S52;
 using Drasavo.Data.ENC.SQLDB;
-using Drasavo.Data.ENC.UpdateProcessor;
 using Drasavo.Data.General;
 using Drasavo.Data.IHO;
 using Drasavo.Data.S52;
-using Drasavo.Data.S63.Permit;
 using Drasavo.Data.Utils;
 using Drasavo.IO.Spatial;
 using Quamero.Data.CM93.Data;

@@ -1,16 +1,11 @@
-using Drasavo.Data.S57.Primitives;
-using Drasavo.Data.S57.Records;
 using Drasavo.Data.Utils;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
-using Quamero.Data.CM93.Common;
 using Quamero.Data.CM93.Data;
 using Quamero.Data.CM93.Decoders;
 using Quamero.Data.CM93.Encryption;
 using Quamero.Data.CM93.OEMProcesses;
-using Quamero.Data.CM93.Primitives;
 using Quamero.Data.S100;
-using Quamero.Data.S100.Catalogs;
 using Quamero.Data.S100.Common;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Linq;
 using Drasavo.Data.Utils;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.GlobeView.Gusto;
 using Quamero.SkiaUI.GlobeViewer;
 
 namespace Quamero.SkiaUI.CM93CellProvider

@@ -7,18 +7,14 @@ using Drasavo.IO.Spatial;
 using Quamero.Data.CM93.Decoders;
 using Quamero.Data.CM93.Encryption;
 using Quamero.Data.CM93.Import;
-using Quamero.Data.CM93.Records.VectorRecords;
 using Quamero.Data.IHO;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.GlobeView.Gusto;
 using Quamero.SkiaUI.CM93CellProvider.Providers;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
-using HoleBounds = Quamero.Data.CM93.Encryption.HoleBounds;
 using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
-using Point = Quamero.GlobeViewer.GlobeView.Point;
 using Double4 = System.ValueTuple<double, double, double, double>;
 using ENCProvider = Quamero.SkiaUI.CM93CellProvider.Providers.ENCProvider;
 

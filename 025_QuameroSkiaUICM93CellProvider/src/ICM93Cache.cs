@@ -1,6 +1,5 @@
 using Drasavo.Data.IHO;
 using Quamero.Data.IHO.Model;
-using Quamero.GlobeViewer.Model;
 
 namespace Quamero.SkiaUI.CM93CellProvider
 {
