@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Quamero.Data.CM93.Decoders;
+using Quamero.Data.CM93.Decoding;
 using Quamero.Data.CM93.Dictionary;
 using Quamero.Data.CM93.Records;
 using Quamero.Data.IHO;
@@ -120,6 +121,37 @@ namespace Drasavo.Data.Tests.Part014
             Assert.Equal("123", Assert.Single(feature.Attributes).Value);
             Assert.Equal(node.RecordId.RecordIdentifier, Assert.Single(feature.SpatialPointers).Name);
             Assert.Equal("TEST0001", decoder.DataSet.DataSetGeneralInformationRecord.DataSetIdentification.DataSetName);
+        }
+
+        [Fact]
+        public void CellCutFromTheBlobDecodes()
+        {
+            var cell = MakeCell(1, 2, 3);
+            var blob = new byte[100 + cell.Length + 50];
+            cell.CopyTo(blob, 100);
+
+            using (var extractor = new BlobExtractor(new MemoryStream(blob)))
+            {
+                var section = extractor.GetSection(100, cell.Length);
+
+                Assert.True(new DataSetDecoder(DecodeDictionary()).Decode(section));
+            }
+        }
+
+        [Fact]
+        public void ProductFileGivesBaseAndSupplementaries()
+        {
+            var ini = "[ID]\nBaseName=CM93ES\nIssueNumber=12\nVersion=3.1\n[ProductID 5]\nIssueNumber=2\nVersion=1.0\nDataFormat=X\n";
+            var decoder = new ProductDecoder();
+
+            Assert.True(decoder.Decode(new MemoryStream(Encoding.ASCII.GetBytes(ini))));
+
+            var product = decoder.Product;
+            Assert.Equal(("CM93ES", 1, 12, 3, 1, true), (product.Base.ExchangeSetName, product.Base.ProductSpecification,
+                product.Base.IssueNumber, product.Base.Version, product.Base.SubVersion, product.Base.IsCM93));
+            var supplementary = product.Supplementaries[5];
+            Assert.Equal("CM93ES", supplementary.ExchangeSetName);
+            Assert.False(supplementary.IsCM93);
         }
 
         [Fact]
