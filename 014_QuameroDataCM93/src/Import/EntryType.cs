@@ -1,13 +1,18 @@
 namespace Quamero.Data.CM93.Import
 {
     /// <summary>
-    /// Kind of a catalogue directory entry (CatalogueDecoder, CM93DatasetDiscovery).
+    /// Kind of a catalogue directory entry (CatalogueDecoder, CM93DatasetDiscovery). The callers name
+    /// one kind of entry, the base product's data set (a chart cell), four ways: the catalogue reads
+    /// its usage and scale for DataSet, the importer takes InformationCell entries with a usage band,
+    /// the discovery record keeps usage and scale for ProductBase and the layer provider draws
+    /// S57Cell. The four names are therefore one value; any other type byte is another kind of entry.
+    /// The byte value itself is not described in the tree.
     /// </summary>
     public enum EntryType : byte
     {
-        ProductBase = 0,
-        S57Cell = 1,
-        InformationCell = 2,
-        DataSet = 3
+        DataSet = 1,
+        ProductBase = DataSet,
+        InformationCell = DataSet,
+        S57Cell = DataSet
     }
 }
