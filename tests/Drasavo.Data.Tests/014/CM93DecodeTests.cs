@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Quamero.Data.CM93.Decoders;
 using Quamero.Data.CM93.Decoding;
+using Quamero.Data.CM93.Import;
 using Quamero.Data.CM93.Dictionary;
 using Quamero.Data.CM93.Records;
 using Quamero.Data.IHO;
@@ -152,6 +153,33 @@ namespace Drasavo.Data.Tests.Part014
             var supplementary = product.Supplementaries[5];
             Assert.Equal("CM93ES", supplementary.ExchangeSetName);
             Assert.False(supplementary.IsCM93);
+        }
+
+        [Fact]
+        public void CatalogueListsCellWithBlobSectionAndBounds()
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write(Fixed("CM93ES", 24)); w.Write((ushort)2024); w.Write((byte)1); w.Write((byte)15);
+            w.Write(0u); w.Write((ushort)0);
+            var lengthAt = ms.Position; w.Write(0u);
+            w.Write(new byte[14]); w.Write(1u); w.Write(new byte[] { 1, 1, 1, 1, 1 });
+            w.Write(1u); w.Write(0u); w.Write(0u); w.Write(0u); w.Write((byte)1);
+            w.Write((byte)EntryType.DataSet); w.Write((byte)12); w.Write(Fixed("TEST0001.C00", 12)); w.Write(Fixed("V01", 6));
+            w.Write(9u); w.Write(4096u); w.Write(512u);
+            w.Write((byte)4); w.Write(22000u); w.Write(500000000); w.Write(-10000000); w.Write(510000000); w.Write(10000000);
+            w.Write(0u); w.Write((short)3); w.Write((ushort)2);
+            w.Write((ushort)2024); w.Write((byte)1); w.Write((byte)10); w.Write((ushort)2024); w.Write((byte)1); w.Write((byte)5);
+            w.Write((byte)0); w.Write((ushort)540); w.Write((ushort)540); w.Write(new byte[20]);
+            var length = (uint)ms.Position;
+            ms.Position = lengthAt; w.Write(length); ms.Position = 0;
+            var decoder = new CatalogueDecoder();
+
+            Assert.True(decoder.Decode(ms), string.Join("; ", decoder.DecodeErrors));
+
+            var entry = Assert.Single(decoder.Catalogue.Base.Entries);
+            Assert.Equal(("TEST0001.C00", 4096u, 512u, 4, 22000u), (entry.FileName, entry.BlobAddress, entry.BlobFileLength, entry.IntendedUsage.Value, entry.CompilationScale.Value));
+            Assert.Equal((50.0, -1.0, 51.0, 1.0), (entry.Slat.Value, entry.Wlon.Value, entry.Nlat.Value, entry.Elon.Value));
         }
 
         [Fact]
