@@ -125,6 +125,21 @@ namespace Drasavo.Data.Tests.Part014
         }
 
         [Fact]
+        public void DecodedCellBuildsChartModel()
+        {
+            var decoder = new DataSetDecoder(DecodeDictionary());
+            Assert.True(decoder.Decode(new MemoryStream(MakeCell(5050000, 1230000, 123))));
+            var model = new Drasavo.Data.IHO.IHOENCDataModel();
+
+            model.CreateModel(decoder.DataSet);
+
+            var feature = Assert.Single(model.Features);
+            Assert.Equal(GeoObjectLabel.LNDMRK, feature.GeoObjectLabel);
+            Assert.Equal(GeometricPrimitive.Point, feature.GeometricPrimitive);
+            Assert.Single(feature.Spatials);
+        }
+
+        [Fact]
         public void CellCutFromTheBlobDecodes()
         {
             var cell = MakeCell(1, 2, 3);
