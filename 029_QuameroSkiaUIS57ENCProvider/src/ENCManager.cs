@@ -2025,6 +2025,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 StringBuilder sb = new StringBuilder();
                 string warningMsg;
                 int numOfCells = 0;
+                List<S57Cell> expiringCells = new List<S57Cell>();
 
                 foreach (var s57Cell in LoadedCells)
                 {
@@ -2033,6 +2034,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     {
                         sb.Append(string.Format(" {0} ", s57Cell.Name));
                         numOfCells++;
+                        expiringCells.Add(s57Cell);
                     }
                 }
 
@@ -2040,11 +2042,13 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 {
                     warningMsg = string.Format("SSE20- Permit for cell {0} expiring within 30 days", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiringCells, warningMsg);
                 }
                 else if (numOfCells > 1)
                 {
                     warningMsg = string.Format("SSE20- Permits for cells {0} expiring within 30 days", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiringCells, warningMsg);
                 }
 
                 numOfCells = 0;
