@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Drasavo.Data.Implementation;
 using Drasavo.IO.SHP;
 using Quamero.Data.IHO.Model;
-using Quamero.Data.S100.DCEG;
 using Quamero.Data.S101;
 
 namespace Quamero.Data.S100

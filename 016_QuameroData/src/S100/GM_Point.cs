@@ -4,7 +4,6 @@ using System.IO;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Drasavo.IO.SHP;
-using Drasavo.General;
 
 namespace Quamero.Data.S100
 {

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// A named source of definitions, stored as two length-prefixed strings in the order ID then
 /// Source.
 /// </summary>
-public class FC_DefinitionSource : Drasavo.Data.IDBItem
+public class FC_DefinitionSource : IDBItem
 {
     public string ID;
     public string Source;
@@ -36,7 +36,7 @@ public class FC_DefinitionSource : Drasavo.Data.IDBItem
     }
 }
 
-public class FC_DefinitionReference : Drasavo.Data.IDBItem
+public class FC_DefinitionReference : IDBItem
 {
     public string SourceIdentifier;
     public string DefinitionSource;
@@ -63,7 +63,7 @@ public class FC_DefinitionReference : Drasavo.Data.IDBItem
     }
 }
 
-public class FC_Item : Drasavo.Data.IDBItem
+public class FC_Item : IDBItem
 {
     public string Code { get; set; }
 

@@ -1,6 +1,4 @@
 using Drasavo.IO.SHP;
-using Drasavo.IO.XML;
-using Drasavo.IO.XML.Specific;
 using Quamero.Data.IHO.Model;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Quamero.Data.S100.S100;
 using Drasavo.Data.ENC;
 using PureHDF;
 using Quamero.Data.S100.Common;
-using Drasavo.IO.General;
 using Quamero.Data.S101;
 using Drasavo.Data.Query;
 using Quamero.Data.IHO.Model;

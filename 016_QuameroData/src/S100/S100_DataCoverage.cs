@@ -7,7 +7,6 @@ using Quamero.Data.S100.S100;
 using Drasavo.Data.ENC;
 using PureHDF;
 using Quamero.Data.S100.Common;
-using Drasavo.Data.Event;
 using Drasavo.Data.Query;
 using Drasavo.IO.Spatial;
 

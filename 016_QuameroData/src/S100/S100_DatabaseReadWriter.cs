@@ -6,7 +6,6 @@ using Quamero.Data.S100.S100;
 using Drasavo.Data.ENC;
 using PureHDF;
 using Quamero.Data.S100.Common;
-using Drasavo.IO.General;
 using Quamero.Data.S101;
 using Drasavo.Data.Query;
 using Drasavo.Data.Utils;
@@ -219,7 +218,7 @@ namespace Quamero.Data.S100
         /// Returns null if the file is missing or opening fails; a read error after construction
         /// still returns the partly read model.
         /// </summary>
-        public S101ENCDataModel Load(string filePath,  S101FeatureCatalogue fc)
+        public S101ENCDataModel Load(string filePath,  S100FeatureCatalogue fc)
         {
             S101ENCDataModel model = null;
             if (File.Exists(filePath))

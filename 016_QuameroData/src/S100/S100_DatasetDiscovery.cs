@@ -12,7 +12,6 @@ using System.Data.Common;
 using Drasavo.Data.Query;
 using System.Globalization;
 using Drasavo.Data.Utils;
-using Drasavo.IO.NavCalcs;
 using Drasavo.IO.Spatial;
 using Quamero.Data.IHO.Model;
 using Quamero.Data.S100.S128;

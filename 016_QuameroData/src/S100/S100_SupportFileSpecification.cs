@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Drasavo.Data.Implementation;
-using Quamero.Data.S100.DCEG;
 
 namespace Quamero.Data.S100
 {

@@ -276,7 +276,7 @@ namespace Quamero.Data.S101
 		/// Simple attributes are checked before complex ones. The result is null, and a log entry
 		/// is written, when the code is in neither.
 		/// </summary>
-		public static FC_Attribute GetAttributeInfo(S101FeatureCatalogue catalogue, string catalogueCode)
+		public static FC_Attribute GetAttributeInfo(S100FeatureCatalogue catalogue, string catalogueCode)
 		{
 			FC_SimpleAttribute simple;
 			if (catalogue.SimpleAttributes.TryGetValue(catalogueCode, out simple))

@@ -18,7 +18,7 @@ namespace Quamero.Data.S101
     {
         private Dictionary<GM_Point, IFeature> buoys;
         private Dictionary<GM_Curve, IFeature> overheadFeatures;
-        private S101FeatureCatalogue s101FeatureCatalogue;
+        private S100FeatureCatalogue s101FeatureCatalogue;
 
         public ConcurrentDictionary<string, HashSet<string>> ObservedParameters = new ConcurrentDictionary<string, HashSet<string>>();
         public ConcurrentQueue<IFeature> WLAFeaturesToProcess = new ConcurrentQueue<IFeature>();
@@ -28,7 +28,7 @@ namespace Quamero.Data.S101
         public Dictionary<string, Dictionary<S101AttributeAssociation, S101InformationAssociation>> SpatialAttributeAssociations;
         public HashSet<string> FeaturesToExclude = new HashSet<string>();
 
-        public S101ENCDataModel(S101FeatureCatalogue s101FeatureCatalogue)
+        public S101ENCDataModel(S100FeatureCatalogue s101FeatureCatalogue)
         {
             this.s101FeatureCatalogue = s101FeatureCatalogue;
             this.Features = new Dictionary<string, S101Feature>();
@@ -43,7 +43,7 @@ namespace Quamero.Data.S101
 
 
 
-        public S101ENCDataModel(S101ENCDataSet dataset, S101FeatureCatalogue s101FeatureCatalogue)
+        public S101ENCDataModel(S101ENCDataSet dataset, S100FeatureCatalogue s101FeatureCatalogue)
         {
             this.s101FeatureCatalogue = s101FeatureCatalogue;
             this.S101ENCDataSet = dataset;
@@ -122,7 +122,7 @@ namespace Quamero.Data.S101
 
             return GBounds.Calcbounds(gpoints);
         }
-        public S101FeatureCatalogue S101FeatureCatalogue { get { return this.s101FeatureCatalogue; } }
+        public S100FeatureCatalogue S101FeatureCatalogue { get { return this.s101FeatureCatalogue; } }
         public S101CellInfo S101Cell { get; set; }
 
         public IEnumerable<IFeature> SoundingFeatures => this.Features.Values.Where(f => f.FeatureCatalogueCode == "Sounding");

@@ -1,4 +1,3 @@
-using Drasavo.Data.Extensions;
 using Quamero.Data.IHO.Model;
 using System.IO;
 using System.Xml.Serialization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Drasavo.Data.Extensions;
 using Drasavo.Data.Navigation;
 using Quamero.Data.S100;
 using Drasavo.IO.Spatial;

@@ -2,7 +2,6 @@ using Quamero.Data.S100;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Drasavo.Data.Extensions;
 using System.Text.RegularExpressions;
 using Drasavo.Data.Navigation;
 

@@ -65,7 +65,7 @@ namespace Quamero.Lua
             get { return s101CatalogueManager; }
         }
 
-        public S101FeatureCatalogue FC
+        public Quamero.Data.S100.S100FeatureCatalogue FC
         {
             get { return S101CatalogueManager.S101FeatureCatalouge; }
         }

@@ -16,9 +16,9 @@ namespace Quamero.Lua
         /// </summary>
         public Func<List<string>, object> OnGetLuaArray;
 
-        private Quamero.Data.S101.S101FeatureCatalogue S101FeatureCatalogue;
+        private Quamero.Data.S100.S100FeatureCatalogue S101FeatureCatalogue;
 
-        public S100FeatureCatalogueHelper(Quamero.Data.S101.S101FeatureCatalogue S101FeatureCatalogue, bool debug)
+        public S100FeatureCatalogueHelper(Quamero.Data.S100.S100FeatureCatalogue S101FeatureCatalogue, bool debug)
         {
             this.S101FeatureCatalogue = S101FeatureCatalogue;
             this.Debug = debug;
@@ -26,7 +26,7 @@ namespace Quamero.Lua
 
         public bool Debug { get; set; }
 
-        public Quamero.Data.S101.S101FeatureCatalogue FC
+        public Quamero.Data.S100.S100FeatureCatalogue FC
         {
             get { return S101FeatureCatalogue; }
         }

@@ -20,15 +20,15 @@ namespace Quamero.Lua51
 		/// Each Create* method calls the global Lua function of the same name in this state, so the
 		/// portrayal scripts must have defined those functions before any of these methods run.
 		/// </summary>
-		readonly S101FeatureCatalogue fc;
+		readonly S100FeatureCatalogue fc;
 		readonly Lua lua;
-		public LuaCallBack(Lua lua, S101FeatureCatalogue fc)
+		public LuaCallBack(Lua lua, S100FeatureCatalogue fc)
 		{
 			this.fc = fc;
 			this.lua = lua;
 		}
 		public bool Debug { get; set; }
-		public S101FeatureCatalogue FC { get {return fc; } }
+		public S100FeatureCatalogue FC { get {return fc; } }
 
 		public object CreateAttributeConstraints( int stringLength, string textPattern, string rangeLower, string rangeUpper, string rangeClosure, int precision)
 		{

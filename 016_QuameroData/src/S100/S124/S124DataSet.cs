@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
 using Quamero.Data.IHO.Model;
-using Quamero.Data.S100.GML;
 
 namespace Quamero.Data.S100.S124
 {
