@@ -191,8 +191,6 @@ namespace Quamero.GlobeViewer.GlobeView
                 CrossesDateLine = false;
             }
 
-            public bool IsEmpty => TopLatitude < BottomLatitude;
-
             public void Add(TextPoint point)
             {
                 if (point == null)
@@ -208,16 +206,13 @@ namespace Quamero.GlobeViewer.GlobeView
             }
 
             /// <summary>
-            /// Eastward longitude difference from 'from' to 'to', in 0..360.
+            /// The shorter longitude difference between the two, in 0..180 (e.g. 170 and -170
+            /// give 20).
             /// </summary>
             public float DLong(float from, float to)
             {
-                float d = to - from;
-                while (d < 0)
-                    d += 360;
-                while (d >= 360)
-                    d -= 360;
-                return d;
+                float d = Math.Abs(to - from) % 360;
+                return d > 180 ? 360 - d : d;
             }
 
             public bool Contains(double latitude, double longitude)
@@ -272,11 +267,6 @@ namespace Quamero.GlobeViewer.GlobeView
             public static explicit operator GBounds(Bounds bounds)
             {
                 return new GBounds(bounds.LeftLongitude, bounds.BottomLatitude, bounds.RightLongitude, bounds.TopLatitude);
-            }
-
-            public override string ToString()
-            {
-                return string.Format("L {0} T {1} R {2} B {3}", LeftLongitude, TopLatitude, RightLongitude, BottomLatitude);
             }
         }
 
@@ -362,11 +352,6 @@ namespace Quamero.GlobeViewer.GlobeView
                 }
                 return degrees.ToString(new string('0', degreeDigits)) + "°" + minutes.ToString("00.000", System.Globalization.CultureInfo.InvariantCulture)
                     + "'" + (angle < 0 ? negative : positive);
-            }
-
-            public override string ToString()
-            {
-                return LatLongString();
             }
         }
 
@@ -615,6 +600,11 @@ namespace Quamero.GlobeViewer.GlobeView
 
             public TextPoint FirstPoint => points.Length > 0 ? points[0] : null;
 
+            /// <summary>
+            /// Asks for the points to be drawn one by one rather than as one collection.
+            /// </summary>
+            public bool ProcessIndividually { get; set; }
+
             public virtual PointCollection Clone()
             {
                 return new PointCollection(Name, points)
@@ -649,13 +639,6 @@ namespace Quamero.GlobeViewer.GlobeView
             {
                 ImageInfo = imageInfo;
                 Name = imageInfo?.FileName;
-            }
-
-            public Image(ImageInfo imageInfo, TextPoint textPoint, bool stretchToFit)
-                : this(imageInfo)
-            {
-                TextPoint = textPoint;
-                StretchToFit = stretchToFit;
             }
 
             public ImageInfo ImageInfo { get; private set; }
@@ -723,7 +706,6 @@ namespace Quamero.GlobeViewer.GlobeView
             public int PointCount { get { lock (shapeLock) { return points.Count; } } }
             public int LineCount { get { lock (shapeLock) { return lines.Count; } } }
             public int PolygonCount { get { lock (shapeLock) { return polygons.Count; } } }
-            public int ImageCount { get { lock (shapeLock) { return images.Count; } } }
 
             public void AddPoints(PointCollection pointCollection)
             {
@@ -879,11 +861,6 @@ namespace Quamero.GlobeViewer.GlobeView
                     layer?.ReactivateModify();
                     layer = null;
                 }
-            }
-
-            public override string ToString()
-            {
-                return Name;
             }
         }
     }
