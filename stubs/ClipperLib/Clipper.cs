@@ -63,6 +63,28 @@ namespace ClipperLib
             }
         }
 
+        /// <summary>
+        /// The next node in depth-first order: the first child, else the next sibling of this
+        /// node or of the nearest parent that has one; null after the last node.
+        /// </summary>
+        public PolyNode GetNext()
+        {
+            if (children.Count > 0)
+            {
+                return children[0];
+            }
+            for (PolyNode node = this; node.Parent != null; node = node.Parent)
+            {
+                List<PolyNode> siblings = node.Parent.children;
+                int index = siblings.IndexOf(node);
+                if (index + 1 < siblings.Count)
+                {
+                    return siblings[index + 1];
+                }
+            }
+            return null;
+        }
+
         internal void Add(PolyNode child)
         {
             child.Parent = this;
@@ -72,6 +94,14 @@ namespace ClipperLib
 
     public class PolyTree : PolyNode
     {
+        /// <summary>
+        /// The first node below the root, or null for an empty tree.
+        /// </summary>
+        public PolyNode GetFirst()
+        {
+            return children.Count > 0 ? children[0] : null;
+        }
+
         public void Clear()
         {
             children.Clear();

@@ -91,5 +91,8 @@ namespace Drasavo.Quamero
 
         [EnumDisplayString(DisplayString = "Autonomous Control")]
         IsVesselControlEnabled,
+
+        [EnumDisplayString(DisplayString = "S-57 Migration")]
+        S57Migration,
     }
 }

@@ -354,7 +354,7 @@ namespace Quamero.Data.S100
                 foreach (var gm_point in this.Boundary)
                 {
                     var pos = gm_point.AsGeogPosition;
-                    line.AddLinePoint(pos.Latitude, pos.Longitude);
+                    line.Add(new Drasavo.Data.Navigation.LinePoint(pos.Latitude, pos.Longitude));
                 }
                 return line;
             }

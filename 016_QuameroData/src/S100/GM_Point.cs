@@ -48,7 +48,7 @@ namespace Quamero.Data.S100
 			get {
 				// Latitude comes first, so Y is the latitude and X the longitude. Validation is
 				// turned off, so stored values outside the usual ranges still give a position.
-				return new GeogPosition( Y, X, disableValidation: true );
+				return new GeogPosition( Y, X, normalize: false );
 			}
 			set {
 				X = (float)value.Point.x;

@@ -3,6 +3,7 @@ using Drasavo.Data.Navigation;
 using Drasavo.Data.Query;
 using Drasavo.IO;
 using Drasavo.IO.Spatial;
+using Drasavo.IO.SHP;
 using System.Collections.Generic;
 using System;
 

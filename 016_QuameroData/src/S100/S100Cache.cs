@@ -7,10 +7,10 @@ using System.IO;
 using System.Linq;
 using Common;
 using IHO.Model;
-using S101;
+using Quamero.Data.S101;
 using S102;
 using S104;
-using S111;
+using Quamero.Data.S111;
 
 /// <summary>
 /// Caches decoded cells by cell name; an entry survives Clean only if it was used since the

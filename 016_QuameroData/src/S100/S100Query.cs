@@ -585,7 +585,7 @@ namespace Quamero.Data.S100
                             Shape b = ((GM_Curve)geo).Shape.Project(Projection);
                             if (b == null)
                                 continue;
-                            if (so.LineIntersects(b))
+                            if (so.LineIntersects(b.Points))
                             {
                                 queryResults.Add(f);
                                 AddOrAppend(f, so.NearestPoints);
@@ -678,7 +678,7 @@ namespace Quamero.Data.S100
                     // and the start moves down by it. The other direction mirrors this. With a
                     // range of 360, start 179 and end -179 give the pairs (179, 181) and (-181,
                     // -179).
-                    if (dc == DatelineCrossing.Crossing_180_To_NegativePart)
+                    if (dc == DatelineCrossing.EastToWest)
                     {
                         start1.x -= dateline.Range;
                         end0.x += dateline.Range;

@@ -71,15 +71,15 @@ namespace Quamero.Data.S100
 
                     // Only loxodromic curves are added to the ring; curves with other
                     // interpolation are dropped.
-                    if (gC.Interpolation == S101.Interpolation.Loxodromic)
+                    if (gC.Interpolation == Quamero.Data.S101.Interpolation.Loxodromic)
                     {
 
-                        if (gC.Orientation == S101.Orientation.Reverse)
+                        if (gC.Orientation == Quamero.Data.S101.Orientation.Reverse)
                         {
                             gPoints = gPoints.Reverse().ToArray();
                         }
 
-                        if (gR.UsageIndicator == S101.UsageIndicator.Exterior)
+                        if (gR.UsageIndicator == Quamero.Data.S101.UsageIndicator.Exterior)
                         {
                             pts.AddRange(gPoints);
                         }
@@ -137,7 +137,7 @@ namespace Quamero.Data.S100
 
                 // Reversed curves are turned around so every part runs in the composite's
                 // direction. Each curve becomes its own part.
-                if (gC.Orientation == S101.Orientation.Reverse)
+                if (gC.Orientation == Quamero.Data.S101.Orientation.Reverse)
                 {
                     gPoints = gPoints.Reverse().ToArray();
                 }

@@ -572,7 +572,7 @@ namespace Quamero.Data.S100
             try
             {
                 // Add (secondary) file references - .001, .002 etc.
-                if (ienc is ENC z)
+                if (ienc is Drasavo.Data.ENC.SQLDB.ENC z)
                 {
                     var refs = eNCSQLDBManager.GetAllENCReferences(ienc.Product, ienc);
                     foreach (var r in refs)

@@ -87,6 +87,7 @@ namespace Quamero.Data.S100
 
         public override Shape GetShape()
         {
+            Shape shape = null;
             switch (GeometricPrimitive)
             {
                 case GeometricPrimitive.Surface:

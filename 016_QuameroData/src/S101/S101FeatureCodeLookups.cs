@@ -1,7 +1,6 @@
 using Drasavo.Data.IHO;
 using Quamero.Data.IHO;
 using System;
-using Quamero.Data.S100.S101.Presentation_Library;
 
 namespace Quamero.Data.S101
 {

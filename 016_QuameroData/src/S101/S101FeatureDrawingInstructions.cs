@@ -2,7 +2,6 @@ using Drasavo.Data.IHO;
 using Quamero.Data.S100;
 using Quamero.Data.S100.S101;
 using Quamero.Data.S100.S101.Portrayal_Catalogue;
-using Quamero.Data.S100.S101.Presentation_Library;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -809,7 +809,7 @@ namespace Quamero.Data.S101 {
                         Drasavo.IO.Spatial.GPoint startA = start;
                         Drasavo.IO.Spatial.GPoint startB = end;
 
-                        if (crossing == Drasavo.Data.Navigation.DatelineCrossing.NegativeToPositive) {
+                        if (crossing == Drasavo.Data.Navigation.DatelineCrossing.WestToEast) {
                             startA.x -= this.dateline.Range;
                             endB.x += this.dateline.Range;
                         }

@@ -1,12 +1,11 @@
 using Drasavo.Data.Navigation;
-using Drasavo.Data.Query.ClipperLib;
+using ClipperLib;
 using Quamero.Data.S100;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Collections.Concurrent;
 using System.Xml.Serialization;
-using static Drasavo.Data.Chart.DrawingMath;
 using Drasavo.IO.Spatial;
 
 namespace Quamero.Data.S102

@@ -3,7 +3,9 @@ using Drasavo.Data.Utils;
 using Quamero.Data.S100.Portrayal_Catalogue;
 using Quamero.Data.S101;
 using Quamero.Data.S101.Portrayal_Catalogue;
-using LuaInterface;
+using NLua;
+using NLua.Event;
+using LuaDebug = KeraLua.LuaDebug;
 using Quamero.Lua51;
 using System;
 using System.Collections.Concurrent;
@@ -15,6 +17,8 @@ using System.Text;
 
 namespace Quamero.Lua
 {
+    using Lua = NLua.Lua;
+
     /// <summary>
     /// Runs chart portrayal rule scripts in Lua over loaded cells, feeding them context parameters
     /// and feature ID lists, and re-renders only the features that observed a context parameter
@@ -638,7 +642,7 @@ namespace Quamero.Lua
             {
                 lua.DebugHook += Lua_DebugHook;
                 LuaDebug d = new LuaDebug();
-                lua.GetStack(0, out d);
+                lua.GetStack(0, ref d);
             }
         }
 

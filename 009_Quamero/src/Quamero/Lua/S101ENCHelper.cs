@@ -277,7 +277,7 @@ namespace Quamero.Lua
                     // A spatial association with no orientation (Orientation.Null) is reported to
                     // the script as Forward, so scripts always receive a concrete orientation
                     // string.
-                    var s = item.Orientation == Orientation.Null ? Orientation.Forward.ToString() : item.Orientation.ToString();
+                    var s = item.Orientation == Orientation.NULL ? Orientation.Forward.ToString() : item.Orientation.ToString();
                     // Scale bounds are cast to int before being passed on. A null returned by the
                     // callback is dropped, so the result can hold fewer entries than the feature
                     // has associations.
@@ -401,7 +401,7 @@ namespace Quamero.Lua
                         foreach (GM_Curve c in cc.Curves)
                         {
                             association = null;
-                            asso = RecordName.EdgeRecord.ToString();
+                            asso = RecordName.Curve.ToString();
                             // Members of a composite curve are passed as edge-record associations
                             // with no scale bounds. Each association keeps the orientation of its
                             // own curve.
@@ -417,7 +417,7 @@ namespace Quamero.Lua
                     GM_Surface s = geo as GM_Surface;
                     //外环
                     var exter = s.Exterior as GM_Ring;
-                    String asso = RecordName.FaceRecord.ToString();
+                    String asso = RecordName.Surface.ToString();
                     // The exterior ring is tagged as a face record, and its own identifier and
                     // orientation are passed. Scale bounds are null for ring and edge references.
                     var Exterior = OnCreateSpatialAssociation(asso, ((GM_Object)exter).Identifier.ToString(), exter.Orientation.ToString(), null, null);
@@ -427,7 +427,7 @@ namespace Quamero.Lua
                     foreach (var inter in interior)
                     {
                         var temp = (inter as GM_CompositeCurve).Curves;
-                        asso = RecordName.EdgeRecord.ToString();
+                        asso = RecordName.Curve.ToString();
                         foreach (var tempCurve in temp)
                         {
                             // Each interior edge takes the orientation of its enclosing ring, not
@@ -472,7 +472,7 @@ namespace Quamero.Lua
             // null.
             if (curve.Curve_Segment.ControlPoints.Count == 2)
             {
-                var startPoint = curve.Curve_Segment.ControlPoints[TopologyIndicator.Start];
+                var startPoint = curve.Curve_Segment.ControlPoints[TopologyIndicator.Begining];
                 var startP = OnCreatePoint(startPoint);
 
                 var endPoint = curve.Curve_Segment.ControlPoints[TopologyIndicator.End];
@@ -484,7 +484,7 @@ namespace Quamero.Lua
             {
                 // A single control point marks coincident start and end. The same script point is
                 // passed as both ends, giving a closed curve.
-                var onePoint = curve.Curve_Segment.ControlPoints[TopologyIndicator.AreCoincident];
+                var onePoint = curve.Curve_Segment.ControlPoints[TopologyIndicator.BeginingAndEnd];
                 var oneP = OnCreatePoint(onePoint);
                 spatial = OnCreateCurve(oneP, oneP, curveSegment);
             }

@@ -1,4 +1,4 @@
-using LuaInterface;
+using NLua;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using System;
@@ -11,6 +11,8 @@ using Drasavo.Data.Utils;
 
 namespace Quamero.Lua51
 {
+    using Lua = NLua.Lua;
+
     /// <summary>
     /// Class to provide lua callback functions
     /// </summary>

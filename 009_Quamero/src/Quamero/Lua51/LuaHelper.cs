@@ -17,8 +17,8 @@ namespace Quamero.Lua51
 		//  Create a lua-table of string
 		//
 		object myTable = null;
-		LuaInterface.Lua lua = null;
-		public LuaHelper(LuaInterface.Lua lua)
+		NLua.Lua lua = null;
+		public LuaHelper(NLua.Lua lua)
 		{
 			this.lua = lua;
 		}
@@ -137,7 +137,7 @@ namespace Quamero.Lua51
 			this.lua.DoString(createArray.ToString());
 			return GetFunction("CreateArray").Call(new object[] { items.ToList() })[0];
 		}
-		LuaInterface.LuaFunction GetFunction(string functionName)
+		NLua.LuaFunction GetFunction(string functionName)
 		{
 			return this.lua.GetFunction(functionName);
 		}
