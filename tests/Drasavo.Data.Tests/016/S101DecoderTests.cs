@@ -43,7 +43,7 @@ namespace Drasavo.Data.Tests.Part016
             return r;
         }
 
-        internal static byte[] EncodeCell(bool secondBuoy = false)
+        public static byte[] EncodeCell(bool secondBuoy = false)
         {
             var records = new List<IEC8211LogicalRecord>();
             records.Add(Record(
