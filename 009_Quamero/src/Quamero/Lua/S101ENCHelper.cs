@@ -343,6 +343,25 @@ namespace Quamero.Lua
             return OnGetLuaArray(ids);
         }
 
+        /// <summary>
+        /// The information types an information type is associated with, by association and role
+        /// code, as FeatureGetAssociatedInformationIDs does for a feature.
+        /// </summary>
+        public object InformationGetAssociatedInformationIDs(string informationID, string associationCode, string roleCode)
+        {
+            List<string> ids = new List<string>();
+            try
+            {
+                var infoes = S101ENC.Informations[informationID].AssociatedInformation.Where(i => string.Equals(i.FCInformationAssociation.Code, associationCode) && string.Equals(i.Role.Code, roleCode)).ToList();
+                foreach (var info in infoes)
+                {
+                    ids.Add(info.ObjectID);
+                }
+            }
+            catch { }
+            return OnGetLuaArray(ids);
+        }
+
         public object GetSpatialIDs()
         {
             List<string> spatialIDs = new List<string>();
