@@ -1,5 +1,4 @@
 using Drasavo.IO.Spatial;
-using Quamero.Data.S100.Entity;
 using Quamero.Data.S100.S101;
 using Quamero.Data.S101;
 using Quamero.Media;

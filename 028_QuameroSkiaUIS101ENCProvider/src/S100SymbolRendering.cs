@@ -1,4 +1,3 @@
-using Quamero.Data.S100.Entity;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;

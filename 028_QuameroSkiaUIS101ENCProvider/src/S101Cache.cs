@@ -2,7 +2,6 @@ using Drasavo.Data.General;
 using Drasavo.Data.IHO;
 using Quamero.Data.S100;
 using Quamero.Data.S100.Common;
-using Quamero.Data.S100.ProtectionScheme;
 using Quamero.Data.S101;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Lua;

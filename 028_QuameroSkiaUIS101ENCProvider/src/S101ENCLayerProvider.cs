@@ -1,10 +1,6 @@
 using SkiaSharp;
-using Quamero.GlobeViewer.Compiler.Animation;
-using Quamero.GlobeViewer.Data;
 using Drasavo.IO.Spatial;
-using Quamero.SkiaUI.PresenterLibrary;
 using Quamero.Data.S101;
-using Quamero.GlobeViewer.Compiler;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Lua;

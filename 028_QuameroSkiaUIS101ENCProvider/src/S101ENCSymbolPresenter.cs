@@ -1,14 +1,10 @@
+using Quamero.SkiaUI.S57ENCProvider;
 using Drasavo.IO.Spatial;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
-using Quamero.Data.S57;
-using Quamero.Data.S57.Maya;
-using Quamero.GlobeViewer.Core.Serialization;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.Support;
 using Quamero.Lua;
-using Quamero.Media.Colors;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;

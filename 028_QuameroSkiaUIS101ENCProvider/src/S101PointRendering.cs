@@ -1,6 +1,5 @@
 using Drasavo.Data.General;
 using Drasavo.IO.Spatial;
-using Quamero.Data.S100.Entity;
 using Quamero.Data.S100.S101;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;

@@ -9,7 +9,6 @@ using Drasavo.Data.Navigation;
 using Drasavo.Data.General;
 using Drasavo.Data.Query;
 using Quamero.Data.S101;
-using Quamero.Data.S100.Products.S102;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using SkiaSharp;

@@ -1,6 +1,5 @@
 using Quamero.GlobeViewer.GlobeView;
 using SkiaSharp;
-using Quamero.GlobeViewer.LODTree;
 using Quamero.SkiaUI.GlobeViewer;
 
 namespace Quamero.SkiaUI.Utils.Adorners

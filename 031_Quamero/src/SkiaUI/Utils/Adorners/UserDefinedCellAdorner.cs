@@ -4,7 +4,6 @@ using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.SkiaUI.Utils.S100;
-using Quamero.SkiaUI.Utils.S100.S101;
 using Quamero.SkiaUI.Utils.S100.S102;
 using SkiaSharp;
 using System.Numerics;

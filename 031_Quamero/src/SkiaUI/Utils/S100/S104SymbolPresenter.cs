@@ -1,3 +1,4 @@
+using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;

@@ -1,14 +1,13 @@
+using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.Data.S100.S111;
 using Quamero.Data.S101;
 using Quamero.Data.S111;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.Utils;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.SkiaUI.Utils;
-using Quamero.UI;
 using SkiaSharp;
 using System;
 using System.Collections.Concurrent;

@@ -2,8 +2,6 @@ using Quamero.Data.S100;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.SkiaUI.S57ENCProvider;
-using Quamero.SkiaUI.S57ENCProvider.Portrayal;
-using Quamero.SkiaUI.S57ENCProvider.Portrayal.ObjectModel;
 using SkiaSharp;
 using System.Collections.Generic;
 using System.Linq;

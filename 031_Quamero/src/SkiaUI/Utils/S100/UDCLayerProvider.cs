@@ -1,13 +1,6 @@
 using Quamero.Data.S100;
-using Quamero.Data.S103;
-using Quamero.Data.S122;
-using Quamero.Data.S123;
 using Quamero.Data.S111;
-using Quamero.Data.S124;
-using Quamero.UI;
-using S100Phase1_Catalog;
 using Drasavo.IO.Spatial;
-using Drasavo.ModelAdapter;
 using System.Collections.Generic;
 using Quamero.GlobeViewer.GlobeView;
 using System.Collections.Concurrent;

@@ -1,9 +1,9 @@
+using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.Utils;
 using Quamero.SkiaUI.S101ENCProvider;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Drasavo.IO.Spatial;
-using Quamero.Data.IHO.S102;
 using Quamero.Data.S100;
 using Quamero.Data.S102;
 using Quamero.Data.S104;
