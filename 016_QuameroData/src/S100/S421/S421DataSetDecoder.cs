@@ -48,6 +48,8 @@ namespace Quamero.Data.S100.S421
 
                 XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(xmlDocument.NameTable);
                 xmlnsManager.AddNamespace("S421", "http://www.iho.int/S421/gml/1.0");
+                // Waypoint geometry is read through the S100 GML prefix (DecodeGeometryNode).
+                xmlnsManager.AddNamespace("S100", xmlDocument.DocumentElement.GetNamespaceOfPrefix("S100") is string s100 && s100.Length > 0 ? s100 : "http://www.iho.int/s100gml/5.0");
 
                 // The order matters. Waypoints must be in the dictionary before legs are decoded,
                 // because each leg attaches itself to a waypoint looked up by id. The schedule

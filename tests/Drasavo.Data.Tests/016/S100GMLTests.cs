@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using Quamero.Data.S100;
+using Quamero.Data.S100.S124;
+using Quamero.Data.S100.S421;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part016
+{
+    /// <summary>
+    /// S-124 navigational warning and S-421 route from small GML files the tests write.
+    /// </summary>
+    public class S100GMLTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "s100gml-" + Guid.NewGuid().ToString("N"));
+
+        public S100GMLTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        string Write(string name, string text)
+        {
+            string path = Path.Combine(folder, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        const string Namespaces = "xmlns:gml='http://www.opengis.net/gml/3.2' xmlns:S100='http://www.iho.int/s100gml/5.0' xmlns:xlink='http://www.w3.org/1999/xlink'";
+
+        [Fact]
+        public void WarningDecodesPreamblePartAndGeometry()
+        {
+            string path = Write("124TEST.gml",
+                "<S124:Dataset xmlns:S124='http://www.iho.int/S124/gml/2.0' " + Namespaces + " gml:id='DS1'>" +
+                "<S100:DatasetIdentificationInformation><S100:datasetFileIdentifier>124TEST</S100:datasetFileIdentifier><S100:datasetTitle>Wreck</S100:datasetTitle></S100:DatasetIdentificationInformation>" +
+                "<S124:NAVWARNPreamble gml:id='PR1'><S124:messageSeriesIdentifier><S124:agencyResponsibleForProduction>UKHO</S124:agencyResponsibleForProduction>" +
+                "<S124:nameOfSeries>NAVAREA I</S124:nameOfSeries><S124:warningNumber>123</S124:warningNumber><S124:warningType code='1'/><S124:year>2026</S124:year></S124:messageSeriesIdentifier>" +
+                "<S124:generalArea><S124:locationName><S124:language>eng</S124:language><S124:text>English Channel</S124:text></S124:locationName></S124:generalArea></S124:NAVWARNPreamble>" +
+                "<S124:NAVWARNPart gml:id='P1'><S124:restriction code='7'>entry prohibited</S124:restriction>" +
+                "<S124:geometry><S100:pointProperty><S100:Point gml:id='G1'><gml:pos>50.5 -1.25</gml:pos></S100:Point></S100:pointProperty></S124:geometry></S124:NAVWARNPart>" +
+                "</S124:Dataset>");
+
+            S124NavigationWarning warning = new S124GMLDecoder().Decode(path);
+
+            Assert.Equal("Wreck", warning.S100_DatasetIdentificationInformation.DatasetTitle);
+            Assert.Equal(123, warning.NavWarningPreamble.MessageSeriesIdentifier.WarningNumber);
+            Assert.Equal("NAVAREA I", warning.NavWarningPreamble.MessageSeriesIdentifier.NameOfSeries);
+            var part = warning.NavWarningParts["P1"];
+            Assert.Equal(7, part.Restriction.Code);
+            GM_Point point = Assert.IsType<GM_Point>(part.Geometries["G1"]);
+            Assert.Equal(-1.25f, point.X);
+            Assert.Equal(50.5f, point.Y);
+            Assert.Null(new S124GMLDecoder().Decode(Path.Combine(folder, "absent.gml")));
+        }
+
+        [Fact]
+        public void RouteDecodesInfoWaypointsAndLegs()
+        {
+            string path = Write("421TEST.gml",
+                "<S421:Dataset xmlns:S421='http://www.iho.int/S421/gml/1.0' " + Namespaces + ">" +
+                "<S421:route gml:id='R1'><routeFormatVersion>1.0</routeFormatVersion><routeID>urn:mrn:test:route</routeID><routeEditionNo>2</routeEditionNo></S421:route>" +
+                "<S421:routeInfo gml:id='I1'><routeInfoName>Solent</routeInfoName><routeInfoVesselName>Test</routeInfoVesselName></S421:routeInfo>" +
+                "<S421:routeWaypoint gml:id='WP1'><routeWaypointID>1</routeWaypointID><routeWaypointTurnRadius>0.5</routeWaypointTurnRadius>" +
+                "<geometry><S100:pointProperty><S100:Point gml:id='PT1'><gml:pos>50.70 -1.30</gml:pos></S100:Point></S100:pointProperty></geometry></S421:routeWaypoint>" +
+                "<S421:routeWaypoint gml:id='WP2'><routeWaypointID>2</routeWaypointID>" +
+                "<geometry><S100:pointProperty><S100:Point gml:id='PT2'><gml:pos>50.80 -1.10</gml:pos></S100:Point></S100:pointProperty></geometry></S421:routeWaypoint>" +
+                "<S421:routeSchedule gml:id='S1'><routeScheduleID>1</routeScheduleID><routeScheduleName>plan</routeScheduleName></S421:routeSchedule>" +
+                "<S421:routeWaypointLeg gml:id='L1'><routeWaypointLegStarboardXTDL>100</routeWaypointLegStarboardXTDL><routeWaypointLegSafetyContour>10</routeWaypointLegSafetyContour></S421:routeWaypointLeg>" +
+                "</S421:Dataset>");
+
+            S421Route route = new S421DataSetDecoder().Decode(path);
+
+            Assert.Equal("urn:mrn:test:route", route.GMLID);
+            Assert.Equal("Solent", route.Info.Name);
+            Assert.Equal(new[] { "WP1", "WP2" }, route.WayPoints.Keys);
+            Assert.Equal(0.5, route.WayPoints["WP1"].TurnRadius);
+            GM_Point second = Assert.IsType<GM_Point>(route.WayPoints["WP2"].Geometry);
+            Assert.Equal(-1.1f, second.X, 4);
+            Assert.Equal(50.8f, second.Y, 4);
+        }
+    }
+}
