@@ -122,11 +122,10 @@ namespace Quamero.Data.S100
         {
             if (S100DataDictionary.ContainsKey(ds.ProductTypeString))
             {
-                if (s100DataDictionary[ds.ProductTypeString].ContainsKey(ds.CellName))
+                if (s100DataDictionary[ds.ProductTypeString].ContainsKey(ds.FileName))
                 {
-                    // Removal is keyed by CellName here, while inserts are keyed by FileName. The
-                    // entry is found only when the two names are the same.
-                    s100DataDictionary[ds.ProductTypeString].TryRemove(ds.CellName, out ds);
+                    // Keyed by FileName, as every insert is.
+                    s100DataDictionary[ds.ProductTypeString].TryRemove(ds.FileName, out ds);
                     Save();
                 }
             }
@@ -141,7 +140,7 @@ namespace Quamero.Data.S100
                 {
                     if (ds.FileName == fileName)
                     {
-                        s100DataDictionary[productType].TryRemove(ds.CellName, out _);
+                        s100DataDictionary[productType].TryRemove(ds.FileName, out _);
                         Save();
                         return;
                     }

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Drasavo.IO.Spatial;
+using Quamero.Data.S100;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part016
+{
+    /// <summary>
+    /// The S-100 dataset database: a catalogue imported through S100Importer, datasets found by
+    /// bounds (only those on board) and removed.
+    /// </summary>
+    public class S100DatabaseManagerTests : IDisposable
+    {
+        readonly string work = Path.Combine(Path.GetTempPath(), "s100db-" + Guid.NewGuid().ToString("N"));
+
+        public S100DatabaseManagerTests()
+        {
+            Directory.CreateDirectory(work);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(work, true);
+        }
+
+        [Fact]
+        public async Task ImportsAFeatureCatalogueIntoItsProductFolder()
+        {
+            var db = new S100_DatabaseManager(work);
+            db.AddImporter(new S100Importer(work, db));
+            string source = Path.Combine(work, "catalogue.xml");
+            File.WriteAllText(source, S101CatalogueTests.FeatureCatalogue.Replace(">S-101<", ">S-104<"));
+
+            Assert.True(await db.Import(source));
+
+            Assert.True(File.Exists(Path.Combine(work, "S100", "S-104", "FeatureCatalog.xml")));
+            Assert.False(await db.Import(Path.Combine(work, "absent.txt")));
+        }
+
+        [Fact]
+        public void FindsOnBoardDatasetsByBoundsAndRemovesThem()
+        {
+            var db = new S100_DatabaseManager(work);
+            S100_DatasetDiscovery ds = db.GetOrCreate("104TEST.h5", "S-104");
+            ds.DataCoverage = new S100_DataCoverage { Bounds = S100_Extent.Create(new GBounds(-1.0, 50.0, -0.7, 50.2)) };
+            var search = new GBounds(-0.9, 50.1, -0.8, 50.3);
+
+            // Not on board until its file is in the S100 folder.
+            Assert.Empty(db.FindByBounds(new[] { "S-104" }, search));
+            Directory.CreateDirectory(Path.GetDirectoryName(db.GetBaseFilePath(ds)));
+            File.WriteAllText(db.GetBaseFilePath(ds), "");
+
+            Assert.Contains(ds, db.FindByBounds(new[] { "S-104" }, search));
+            Assert.Empty(db.FindByBounds(new[] { "S-104" }, new GBounds(10, 10, 11, 11)));
+            Assert.Same(ds, db.FromCellName("S-104/104TEST.h5"));
+
+            db.Remove(ds);
+            Assert.Empty(db.FindByBounds(new[] { "S-104" }, search));
+            Assert.Null(db.FromCellName("S-104/104TEST.h5"));
+        }
+    }
+}
