@@ -1,0 +1,49 @@
+// Compiles once 023's instrument files are in the build (they wait for TrafficLight, UsageBand and
+// ENCAccessType members, GPoint operators and the SyslogNet stand-in): rename to .cs then.
+using Drasavo.IO.NMEA;
+using Drasavo.IO.NMEA.Instruments;
+using Quamero.Sqlite;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part023
+{
+    [Collection("InstrumentPanel")]
+    public class NavTexTests
+    {
+        [Fact]
+        public void TwoNRXParts_AreStoredAsOneNavtexMessage()
+        {
+            var panel = new InstrumentPanel(null);
+            string root = Path.Combine(Path.GetTempPath(), "nt023_" + Guid.NewGuid().ToString("N"));
+            panel.Initialise(root);
+            panel.RouterConfig.MulticastAddress = "239.255.23.1";
+            var db = new NMEA_DBManager(Path.Combine(root, "Database"));
+            var receiver = new NavTextReceiver("NAVTEX", db);
+            Thread.Sleep(300);
+            var helper = new NmeaHelper();
+            using (var udp = new UdpClient())
+            {
+                foreach (string s in new[] { "$CRNRX,002,001,07,IE69,1,135600,27,06,2001,241,3,A,NAVAREA I 123/01,GALE WARNING", "$CRNRX,002,002,07,IE69,1,135600,27,06,2001,241,3,A, SOLE 45N 012W" })
+                {
+                    byte[] data = Encoding.ASCII.GetBytes(helper.AddChecksum(s));
+                    udp.Send(data, data.Length, "127.0.0.1", (int)NmeaSensor.NavTex);
+                    Thread.Sleep(1500);
+                }
+            }
+            for (int i = 0; i < 30 && db.OtherEventHistory.Count == 0; i++) { Thread.Sleep(100); db.ClearCache(); }
+
+            NavTex navtex = db.NavTexList.Single();
+            Assert.Equal("IE69", navtex.MessageCode);
+            Assert.Contains("GALE WARNING SOLE 45N 012W", navtex.Message);
+            Assert.Equal(1, db.AvailableNavTexMessageCount);
+            receiver.ShutDown();
+            panel.ShutDown();
+        }
+    }
+}
