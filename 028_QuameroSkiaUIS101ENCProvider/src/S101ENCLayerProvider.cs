@@ -230,7 +230,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                             case GeometricPrimitive.Point:
                                 OutputPoints(feature);
                                 break;
-                            case GeometricPrimitive.MultiPoint:
+                            case GeometricPrimitive.PointSet:
                                 OutputPoints(feature);
                                 break;
                             case GeometricPrimitive.Curve:
@@ -378,7 +378,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 case GeometricPrimitive.Point:
                     layerIndex = 2; break;
-                case GeometricPrimitive.MultiPoint:
+                case GeometricPrimitive.PointSet:
                     layerIndex = 2; break;
                 case GeometricPrimitive.Curve:
                     layerIndex = 2; break;

@@ -74,7 +74,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                                 {
                                     switch (drawingCommand.CommandType)
                                     {
-                                        case DrawingCommandType.ColorFill:
+                                        case DrawingCommandType.ColourFill:
                                             // A null paint means the fill could not be built; it
                                             // is skipped instead of being added.
                                             SKPaint colorPaint = SkiaHelper.GetColourFill(((DrawingInstruction)drawingCommand).Parameters);
@@ -83,14 +83,14 @@ namespace Quamero.SkiaUI.S101ENCProvider
                                                 nativeDarwingVisual.Brushes.Add(colorPaint);
                                             break;
 
-                                        case DrawingCommandType.AreaFill:
+                                        case DrawingCommandType.AreaFillReference:
                                             SKPaint areaFillPaint = SkiaHelper.GetAreaFill(((DrawingInstruction)drawingCommand).Parameters);
 
                                             if (areaFillPaint != null)
                                                 nativeDarwingVisual.Brushes.Add(areaFillPaint);
                                             break;
 
-                                        case DrawingCommandType.LineInstruction:
+                                        case DrawingCommandType.LineInstruciton:
                                             // "_simple_" marks an LS() line, which needs a
                                             // preceding simple line style command; without one the
                                             // pen is set to null and no outline is drawn.
@@ -193,7 +193,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                             {
                                 // Only line instructions on curve features produce output here;
                                 // other drawing commands are ignored.
-                                if (drawingCommand.CommandType == Data.S101.DrawingCommandType.LineInstruction && encFeature.GeometricPrimitive == Data.S101.GeometricPrimitive.Curve)
+                                if (drawingCommand.CommandType == Data.S101.DrawingCommandType.LineInstruciton && encFeature.GeometricPrimitive == Data.S101.GeometricPrimitive.Curve)
                                 {
 
                                     if (((DrawingInstruction)drawingCommand).Parameters != "_simple_")

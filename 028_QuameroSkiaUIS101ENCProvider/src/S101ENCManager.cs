@@ -69,7 +69,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 switch (f.GeometricPrimitive)
                 {
-                    case GeometricPrimitive.Line:
+                    case GeometricPrimitive.Curve:
                         {
                             var featureHighlight = (shape as ENCLine).CloneLine() as ENCLine;
                             featureHighlight.Presenter = SkiaHelperExtension.FeatureHighlightPresenter;
@@ -77,7 +77,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                         }
 
                         break;
-                    case GeometricPrimitive.Area:
+                    case GeometricPrimitive.Surface:
                         {
                             var featureHighlight = (shape as ENCPolygon).Clone() as ENCPolygon;
                             featureHighlight.Presenter = SkiaHelperExtension.FeatureHighlightPresenter;

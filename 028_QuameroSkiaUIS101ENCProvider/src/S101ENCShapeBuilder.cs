@@ -109,7 +109,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 GM_Curve c = r.Curves[k];
                 var tpts = GetTextPoints(S100ShapeBuilder.GetCurveBoundary(c));
-                if (c.Interpolation == Quamero.Data.S101.Interpolation.LINEAR)
+                if (c.Interpolation == Quamero.Data.S101.Interpolation.Linear)
                 {
                     if (c.Orientation == Quamero.Data.S101.Orientation.Reverse)
                     {
@@ -177,7 +177,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 {
                     p = p.Reverse().ToArray();
                 }
-                if (c.Interpolation == Quamero.Data.S101.Interpolation.LINEAR)
+                if (c.Interpolation == Quamero.Data.S101.Interpolation.Linear)
                 {
                     for (int i = 0; i < p.Length; i++)
                     {

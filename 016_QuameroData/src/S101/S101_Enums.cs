@@ -263,7 +263,9 @@ namespace Quamero.Data.S101
         SymbolFill,
         HatchFill,
         TextInstruction,
-        CoverageFill
+        CoverageFill,
+        // Named by the S-101 sounding presenter (028); no instruction parses to it.
+        Sounding
     }
 
     /// <summary>
@@ -282,7 +284,9 @@ namespace Quamero.Data.S101
         Arc3Points,
         ArcByRadius,
         Annulus,
-        ClearGeometry
+        ClearGeometry,
+        // Named by the S-101 sounding presenter (028); no command parses to it.
+        Point
     }
 
     /// <summary>
@@ -344,7 +348,9 @@ namespace Quamero.Data.S101
     /// </summary>
     public enum LineStyleCommandType
     {
-        Dash,LineSymbol, LineStyle
+        Dash,LineSymbol, LineStyle,
+        // Named by the S-101 line presenter (028) for a plain line; no command parses to it.
+        Simple
     }
 
     /// <summary>
