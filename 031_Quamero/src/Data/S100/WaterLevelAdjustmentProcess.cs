@@ -227,7 +227,7 @@ namespace Quamero.Data.S100
             {
                 // Only surface (area) S-101 features carry a minimum depth here; point and curve
                 // features are ignored.
-                if (s101.GeometricPrimitive == GeometricPrimitive.surface)
+                if (s101.GeometricPrimitive == Quamero.Data.S101.GeometricPrimitive.Surface)
                 {
                     var result = S101FeatureCodeLookups.MinimumDepth(s101);
                     // Valid result
@@ -332,7 +332,7 @@ namespace Quamero.Data.S100
             {
                 // Only curve S-101 features, such as bridge spans or overhead cables, are queried
                 // for clearance.
-                if (s101.GeometricPrimitive == GeometricPrimitive.curve)
+                if (s101.GeometricPrimitive == Quamero.Data.S101.GeometricPrimitive.Curve)
                 {
                     var result = S101FeatureCodeLookups.VerticalClearance(s101);
                     if (result.Sucess)
