@@ -1,9 +1,9 @@
 using System.Configuration;
 
-namespace Drasavo.ECDIS.Properties {
+namespace Quamero.ECDIS.Properties {
     
     
-    public sealed class Settings {
+    public sealed partial class Settings : ApplicationSettingsBase {
         
         public Settings() {
         }
