@@ -1,0 +1,353 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+using Drasavo.Data.ENC.SQLDB;
+using Drasavo.Data.General;
+using Drasavo.IO;
+using Drasavo.IO.Spatial;
+using Drasavo.IO.NMEA.Instruments;
+using Drasavo.UI.Components;
+using Drasavo.UI.Components.Instrumentation.PropertiesPanels;
+using Drasavo.UI.Components.PropertiesPanel;
+using Drasavo.UI.Utils;
+using Drasavo.UI.Utils.LayerProviders;
+using Drasavo.UI.Utils.SkiaUI.LayerProviders;
+
+using Quamero.SkiaUI.GlobeViewer;
+using Quamero.SkiaUI.S101ENCProvider;
+using Quamero.SkiaUI.Utils;
+using Quamero.SkiaUI.Utils.Adorners;
+using Quamero.SkiaUI.Utils.S100;
+using Quamero.SkiaUI.WPF;
+
+namespace Quamero.UI.ECDISComponents
+{
+    using GlobeViewer = global::Quamero.SkiaUI.Utils.GlobeViewer;
+
+    /// <summary>
+    /// The chart area of the main window: on load it builds the globe viewer with its background,
+    /// S-57, CM93 and S-100 displays from AppConfig.Current.RootDataFolder, the mouse and touch
+    /// helpers, the layer providers and the side panels, and the instrument panel when the licence
+    /// enables instruments. InitialisationComplete is raised when all of that exists.
+    /// </summary>
+    public class MainControl : UserControl
+    {
+        // ------------------------------------------------------------------------
+        // Private Fields
+
+        private readonly Grid uiRoot = new Grid();
+        private readonly TabControl uiSidePanels = new TabControl();
+        private bool initialised;
+
+        private MouseHelperDefault mouseHelperDefault;
+        private MouseHelperPan mouseHelperPan;
+        private MouseHelperEditRoute mouseHelperEditRoute;
+        private MultiTouchHelperEditRoute multiTouchHelperEditRoute;
+
+        // ------------------------------------------------------------------------
+        // Constructor
+
+        public MainControl()
+        {
+            this.uiRoot.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
+            this.uiRoot.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
+            Grid.SetColumn(this.uiSidePanels, 1);
+            this.uiRoot.Children.Add(this.uiSidePanels);
+            this.Content = this.uiRoot;
+
+            this.Loaded += this.MainControl_Loaded;
+        }
+
+        // ------------------------------------------------------------------------
+        // Events and delegates the main window hooks
+
+        /// <summary>
+        /// Raised once, when the globe, its displays, the panels and the instruments exist.
+        /// </summary>
+        public event Action InitialisationComplete;
+
+        /// <summary>
+        /// Supplies a screen grab (PNG/JPEG bytes) to whoever asks for one.
+        /// </summary>
+        public Func<byte[]> RetreiveImage;
+
+        /// <summary>
+        /// Closes the title bar's popups, which would overlay a panel opened here.
+        /// </summary>
+        public Action HideTitleBarPanels;
+
+        // ------------------------------------------------------------------------
+        // Properties
+
+        public GlobeViewer GlobeViewer { get; private set; }
+
+        public GlobeController GlobeController => this.GlobeViewer?.GlobeController;
+
+        public AbstractSQLDBManager SQLiteDBManager => this.GlobeViewer?.DBManager;
+
+        public ENCBordersLayerProvider ENCBordersLayerProvider { get; private set; }
+
+        public PiracyLayerProvider PiracyLayerProvider { get; private set; }
+
+        public MSILayerProvider NavWarningsLayerProvider { get; private set; }
+
+        public PastTrackLayerProvider PastTrackLayerProvider { get; private set; }
+
+        public DigitalPublicationsLayerProvider DigitalPublicationsLayerProvider { get; private set; }
+
+        public HighlightAdorner HighlightAdorner { get; private set; }
+
+        public SearchResultsPanel SearchResultsPanel { get; private set; }
+
+        public PlanValidationPanel PlanValidationPanel { get; private set; }
+
+        public RoutePointPanel RoutePointPanel { get; private set; }
+
+        public OrderBasket OrderBasket { get; private set; }
+
+        public CrossTrackControl CrossTrackControl { get; private set; }
+
+        // ------------------------------------------------------------------------
+        // Start
+
+        private async void MainControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded is raised again whenever the control re-enters the visual tree.
+            if (this.initialised)
+            {
+                return;
+            }
+
+            this.initialised = true;
+
+            try
+            {
+                string rootDataFolder = AppConfig.Current.RootDataFolder;
+
+                // --- the globe and its displays
+                this.GlobeViewer = new GlobeViewer();
+                this.uiRoot.Children.Insert(0, this.GlobeViewer);
+
+                this.GlobeViewer.InitialiseBackGroundLayer();
+                this.GlobeViewer.InitialiseS57ENCDisplay(rootDataFolder);
+                await this.GlobeViewer.InitialiseCM93ENCDisplay(rootDataFolder);
+                this.GlobeViewer.InitialiseSupportS101(rootDataFolder);
+
+                this.GlobeViewer.S100AppSettings = new S100AppSettings(rootDataFolder);
+                AppConfig.Current.S100AppSettings = this.GlobeViewer.S100AppSettings;
+                this.GlobeViewer.SetTheme(AppConfig.Current.ApplicationTheme);
+
+                // --- mouse and touch (each helper hooks the viewer's events itself)
+                GlobePresenter presenter = this.GlobeController.GlobePresenter;
+                this.mouseHelperDefault = new MouseHelperDefault(presenter);
+                this.mouseHelperPan = new MouseHelperPan(presenter);
+                this.mouseHelperEditRoute = new MouseHelperEditRoute(presenter);
+                this.multiTouchHelperEditRoute = new MultiTouchHelperEditRoute(presenter);
+
+                // --- layers, adorners and panels
+                this.CreateLayerProviders();
+                this.CreatePanels();
+
+                // --- instruments
+                await this.StartUpInstrumentsAsync();
+            }
+            catch (Exception exc)
+            {
+                new ExceptionHandler(exc);
+            }
+
+            this.InitialisationComplete?.Invoke();
+        }
+
+        private void CreateLayerProviders()
+        {
+            this.ENCBordersLayerProvider = new ENCBordersLayerProvider(this.GlobeViewer);
+            this.PiracyLayerProvider = new PiracyLayerProvider(this.GlobeViewer);
+            this.NavWarningsLayerProvider = new MSILayerProvider(this.GlobeViewer);
+            this.PastTrackLayerProvider = new PastTrackLayerProvider(this.GlobeViewer);
+            this.DigitalPublicationsLayerProvider = new DigitalPublicationsLayerProvider(this.GlobeViewer);
+
+            this.ENCBordersLayerProvider.AddLayers();
+            this.PiracyLayerProvider.AddLayers();
+            this.NavWarningsLayerProvider.AddLayers();
+            this.PastTrackLayerProvider.AddLayers();
+            this.DigitalPublicationsLayerProvider.AddLayers();
+
+            SkiaHelperExtensions skiaHelper = new SkiaHelperExtensions(this.GlobeViewer.S100_DatabaseManager, this.GlobeController.GlobePresenter);
+            this.HighlightAdorner = new HighlightAdorner(this.GlobeController.GlobePresenter, skiaHelper);
+            this.GlobeViewer.Canvas.Add(this.HighlightAdorner);
+        }
+
+        /// <summary>
+        /// Each 006 panel gets the globe, database and layer objects it reads.
+        /// </summary>
+        private void CreatePanels()
+        {
+            this.SearchResultsPanel = new SearchResultsPanel()
+            {
+                GlobeController = this.GlobeController,
+                ENCManager = this.GlobeViewer.ENCManager,
+                CellDataModelLoader = this.GlobeViewer.CellDataModelLoader,
+                HighlightAdorner = this.HighlightAdorner,
+                PiracyLayerProvider = this.PiracyLayerProvider,
+                NavWarningsLayerProvider = this.NavWarningsLayerProvider,
+            };
+
+            this.PlanValidationPanel = new PlanValidationPanel(this.ActualHeight, AppConfig.Current.IsEcdisMode)
+            {
+                PlanValidator = new QuameroPlanValidator(this.GlobeViewer.CellDataModelLoader, this.GlobeViewer.ENCManager, this.SQLiteDBManager, AppConfig.Current, this.NavWarningsLayerProvider),
+                ENCBordersLayerProvider = this.ENCBordersLayerProvider,
+                SQLiteDBManager = this.SQLiteDBManager,
+                SQLDBManager = this.SQLiteDBManager,
+                MoveTo = position => this.GlobeController.GlobePresenter.RecentreGeographic(new GPoint(position.Longitude, position.Latitude), true),
+            };
+
+            this.RoutePointPanel = new RoutePointPanel() { GlobeController = this.GlobeController };
+
+            this.OrderBasket = new OrderBasket()
+            {
+                ENCBordersLayerProvider = this.ENCBordersLayerProvider,
+                SQLDBManager = this.SQLiteDBManager,
+            };
+
+            this.uiSidePanels.Items.Add(new TabItem() { Header = "Search", Content = this.SearchResultsPanel });
+            this.uiSidePanels.Items.Add(new TabItem() { Header = "Validation", Content = this.PlanValidationPanel });
+            this.uiSidePanels.Items.Add(new TabItem() { Header = "Route point", Content = this.RoutePointPanel });
+            this.uiSidePanels.Items.Add(new TabItem() { Header = "Basket", Content = this.OrderBasket });
+            this.uiSidePanels.SelectionChanged += (s, e) => this.HideTitleBarPanels?.Invoke();
+        }
+
+        // ------------------------------------------------------------------------
+        // Instruments
+
+        /// <summary>
+        /// Builds and starts the instrument panel when the licence enables instruments; otherwise
+        /// TheInstrumentPanel stays null, which every caller checks.
+        /// </summary>
+        public async Task StartUpInstrumentsAsync()
+        {
+            if (!AppConfig.Current.IsInstrumentsEnabled)
+            {
+                return;
+            }
+
+            InstrumentPanel instrumentPanel = new InstrumentPanel(this.SQLiteDBManager);
+            instrumentPanel.Initialise(AppConfig.Current.RootDataFolder, AppConfig.Current.IsEcdisMode, AppConfig.Current.IsInterMarine, AppConfig.Current.IsWecdisEnabled);
+
+            // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
+            await Task.Run(() => instrumentPanel.StartUP());
+
+            if (this.CrossTrackControl == null)
+            {
+                this.CrossTrackControl = new CrossTrackControl();
+                this.uiSidePanels.Items.Add(new TabItem() { Header = "Cross track", Content = this.CrossTrackControl });
+            }
+
+            this.CrossTrackControl.Bind();
+        }
+
+        public void ShutDownInstruments()
+        {
+            if (InstrumentPanel.TheInstrumentPanel != null)
+            {
+                InstrumentPanel.TheInstrumentPanel.ShutDown();
+                InstrumentPanel.TheInstrumentPanel = null;
+            }
+        }
+
+        /// <summary>
+        /// Lists the alarms the instrument panel holds in a window of its own.
+        /// </summary>
+        public void DisplayAlarmsPopup()
+        {
+            this.HideTitleBarPanels?.Invoke();
+
+            ListBox alarms = new ListBox();
+            if (InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel.TheInstrumentPanel.AlarmPanel != null)
+            {
+                alarms.ItemsSource = InstrumentPanel.TheInstrumentPanel.AlarmPanel.Alarms;
+            }
+
+            Window window = new Window() { Title = "Alerts", Content = alarms, Width = 480, Height = 360, Owner = Window.GetWindow(this) };
+            window.Show();
+        }
+
+        // ------------------------------------------------------------------------
+        // Licence
+
+        /// <summary>
+        /// Asks the licence service for the licence of this machine and reports the answer. The
+        /// stored licence is not changed here.
+        /// </summary>
+        public void CheckLicenceOnline()
+        {
+            try
+            {
+                string licence = this.GlobeViewer.GetLicence();
+                MessageBox.Show(string.IsNullOrEmpty(licence) ? "No licence found online." : "A licence is available online.", "Licence");
+            }
+            catch (Exception exc)
+            {
+                new ExceptionHandler(exc, "Licence check failed");
+            }
+        }
+
+        /// <summary>
+        /// Fetches the licence of this machine from the licence service and stores it; the
+        /// licence gates read it from AppConfig.
+        /// </summary>
+        public void GetLicenceOnline()
+        {
+            try
+            {
+                string licence = this.GlobeViewer.GetLicence();
+                if (!string.IsNullOrEmpty(licence))
+                {
+                    AppConfig.Current.S63Licence = ByteArrayConverter.StringToByteArray(licence);
+                }
+            }
+            catch (Exception exc)
+            {
+                new ExceptionHandler(exc, "Licence download failed");
+            }
+        }
+
+        // ------------------------------------------------------------------------
+        // Resets after a licence change
+
+        public void ResetENCManager()
+        {
+            this.GlobeViewer.InitialiseS57ENCDisplay(AppConfig.Current.RootDataFolder);
+            this.GlobeController.GlobePresenter.RefreshLayers();
+        }
+
+        /// <summary>
+        /// The digital publication (PRIRORIO) layers are built again for the new licence.
+        /// </summary>
+        public void RefreshPRIRORIO()
+        {
+            this.DigitalPublicationsLayerProvider.ClearLayer();
+            this.DigitalPublicationsLayerProvider.AddLayers();
+            this.GlobeController.GlobePresenter.RefreshLayers();
+        }
+
+        public void ResetUserInterface()
+        {
+            this.GlobeViewer.SetTheme(AppConfig.Current.ApplicationTheme);
+            this.CrossTrackControl?.Bind();
+            this.GlobeController.GlobePresenter.RefreshLayers();
+        }
+
+        /// <summary>
+        /// Event handler for GlobeViewer.MouseToolModeChanged: a new tool closes the title bar's
+        /// popups.
+        /// </summary>
+        public void MouseModeChanged(object sender, EventArgs e)
+        {
+            this.HideTitleBarPanels?.Invoke();
+        }
+    }
+}
