@@ -8,6 +8,7 @@ using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.General;
 using Drasavo.IO;
 using Drasavo.IO.Spatial;
+using Drasavo.IO.NMEA.Exec;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.UI.Components;
 using Drasavo.UI.Components.Instrumentation.PropertiesPanels;
@@ -22,6 +23,7 @@ using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
 using Quamero.SkiaUI.Utils.S100;
 using Quamero.SkiaUI.WPF;
+using Quamero.Sqlite;
 
 namespace Quamero.UI.ECDISComponents
 {
@@ -46,6 +48,12 @@ namespace Quamero.UI.ECDISComponents
         private MouseHelperPan mouseHelperPan;
         private MouseHelperEditRoute mouseHelperEditRoute;
         private MultiTouchHelperEditRoute multiTouchHelperEditRoute;
+        private VDRImageCapture vdrImageCapture;
+
+        /// <summary>
+        /// IEC 61996 asks for a chart image at least every 15 seconds.
+        /// </summary>
+        private const int VDRImageIntervalMs = 15000;
 
         // ------------------------------------------------------------------------
         // Constructor
@@ -109,6 +117,12 @@ namespace Quamero.UI.ECDISComponents
         public OrderBasket OrderBasket { get; private set; }
 
         public CrossTrackControl CrossTrackControl { get; private set; }
+
+        public Instruments InstrumentsPanel { get; private set; }
+
+        public AISGrid AISGrid { get; private set; }
+
+        public ARPAGrid ARPAGrid { get; private set; }
 
         // ------------------------------------------------------------------------
         // Start
@@ -234,8 +248,13 @@ namespace Quamero.UI.ECDISComponents
                 return;
             }
 
+            string rootDataFolder = AppConfig.Current.RootDataFolder;
+
+            // The event log (alarms, NMEA, own track) lives at <root>/Database/Eventlog.db.
+            InstrumentPanel.GetTargetPath = NMEA_DBManager.GetTargetPath;
             InstrumentPanel instrumentPanel = new InstrumentPanel(this.SQLiteDBManager);
-            instrumentPanel.Initialise(AppConfig.Current.RootDataFolder, AppConfig.Current.IsEcdisMode, AppConfig.Current.IsInterMarine, AppConfig.Current.IsWecdisEnabled);
+            instrumentPanel.NmeaDBManager = new NMEA_DBManager(Path.GetDirectoryName(NMEA_DBManager.GetTargetPath(rootDataFolder)));
+            instrumentPanel.Initialise(rootDataFolder, AppConfig.Current.IsEcdisMode, AppConfig.Current.IsInterMarine, AppConfig.Current.IsWecdisEnabled);
 
             // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
             await Task.Run(() => instrumentPanel.StartUP());
@@ -243,7 +262,20 @@ namespace Quamero.UI.ECDISComponents
             if (this.CrossTrackControl == null)
             {
                 this.CrossTrackControl = new CrossTrackControl();
+                this.InstrumentsPanel = new Instruments()
+                {
+                    StartupVDR = this.StartUpVDR,
+                    ShutdownVDR = this.ShutDownVDR,
+                    StartupRadar = () => InstrumentPanel.TheInstrumentPanel?.StartUpRadarVideoDisplay(),
+                    ShutdownRadar = () => InstrumentPanel.TheInstrumentPanel?.ShutDownRadarVideoDisplay(),
+                };
+                this.AISGrid = new AISGrid();
+                this.ARPAGrid = new ARPAGrid();
+
                 this.uiSidePanels.Items.Add(new TabItem() { Header = "Cross track", Content = this.CrossTrackControl });
+                this.uiSidePanels.Items.Add(new TabItem() { Header = "Instruments", Content = this.InstrumentsPanel });
+                this.uiSidePanels.Items.Add(new TabItem() { Header = "AIS", Content = this.AISGrid });
+                this.uiSidePanels.Items.Add(new TabItem() { Header = "ARPA", Content = this.ARPAGrid });
             }
 
             this.CrossTrackControl.Bind();
@@ -251,10 +283,37 @@ namespace Quamero.UI.ECDISComponents
 
         public void ShutDownInstruments()
         {
+            this.ShutDownVDR();
+
             if (InstrumentPanel.TheInstrumentPanel != null)
             {
                 InstrumentPanel.TheInstrumentPanel.ShutDown();
                 InstrumentPanel.TheInstrumentPanel = null;
+            }
+        }
+
+        /// <summary>
+        /// Sends the chart image (RetreiveImage, the main window's screen grab) to the VDR on the
+        /// first retransmit group the instruments panel offers.
+        /// </summary>
+        private void StartUpVDR()
+        {
+            this.ShutDownVDR();
+
+            this.vdrImageCapture = new VDRImageCapture(VDRImageIntervalMs, AppConfig.Current.RootDataFolder)
+            {
+                RetreiveImage = () => this.RetreiveImage?.Invoke(),
+            };
+            this.vdrImageCapture.InitialiseConnection(VDRImageCapture.VDRRetransmitIPAddressRange[0], VDRImageCapture.VDRRetransmitPortRange[0]);
+        }
+
+        private void ShutDownVDR()
+        {
+            if (this.vdrImageCapture != null)
+            {
+                this.vdrImageCapture.ShutDown();
+                this.vdrImageCapture.Dispose();
+                this.vdrImageCapture = null;
             }
         }
 
