@@ -150,7 +150,17 @@ namespace Quamero.UI.ECDISComponents
                 await this.GlobeViewer.InitialiseCM93ENCDisplay(rootDataFolder);
                 this.GlobeViewer.InitialiseSupportS101(rootDataFolder);
 
-                this.GlobeViewer.S100AppSettings = new S100AppSettings(rootDataFolder);
+                S100AppSettings s100AppSettings = new S100AppSettings(rootDataFolder);
+                s100AppSettings.Load();
+
+                // As on a licence change (MainWindow.LicenceUpdated): without the S-100 extensions
+                // nothing of S-1xx is loaded by itself.
+                if (!AppConfig.Current.IsS100ExtensionsEnabled)
+                {
+                    s100AppSettings.S101AutoLoad = s100AppSettings.S102AutoLoad = s100AppSettings.S104AutoLoad = s100AppSettings.S111AutoLoad = false;
+                }
+
+                this.GlobeViewer.S100AppSettings = s100AppSettings;
                 AppConfig.Current.S100AppSettings = this.GlobeViewer.S100AppSettings;
                 this.GlobeViewer.SetTheme(AppConfig.Current.ApplicationTheme);
 
