@@ -92,12 +92,10 @@ namespace Drasavo.Quamero
         [EnumDisplayString(DisplayString = "Autonomous Control")]
         IsVesselControlEnabled,
 
-<<<<<<< HEAD
         [EnumDisplayString(DisplayString = "Multithreaded Chart Loading")]
         Multithreaded,
-=======
+
         [EnumDisplayString(DisplayString = "S-57 Migration")]
         S57Migration,
->>>>>>> h-s100
     }
 }
