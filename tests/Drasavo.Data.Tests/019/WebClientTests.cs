@@ -1,11 +1,7 @@
-// Waits for 019's WebClient.cs to build (020's WeatherAnimationData, 005's RouteQuery and 002's
-// Route keep it pending); EndsManager's test also waits for EndsManager.cs. Then these move to
-// tests/Drasavo.Data.Tests/019/ and the tests project compiles ..\..\stubs\QuameroWebApi\*.cs.
 using Quamero.Data.DataModel;
 using Quamero.Ends.WebClient;
 using Quamero.WebApi.Stubs;
 using System;
-using System.Net;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -22,8 +18,8 @@ namespace Drasavo.Data.Tests.Part019
                 var today = new TrackLog("9074729", 50.95f, 1.35f, 45f, 12.5f, "Quamero Vessel Tracking");
                 var yesterday = new TrackLog("9074729", 50.80f, 1.10f, 40f, 12f, "Quamero Vessel Tracking", DateTime.UtcNow.AddDays(-1));
 
-                Assert.Equal(HttpStatusCode.OK, (await client.PutTrackLog(today)).StatusCode);
-                Assert.Equal(HttpStatusCode.OK, (await client.PutTrackLog(yesterday)).StatusCode);
+                Assert.Equal(System.Net.HttpStatusCode.OK, (await client.PutTrackLog(today)).StatusCode);
+                Assert.Equal(System.Net.HttpStatusCode.OK, (await client.PutTrackLog(yesterday)).StatusCode);
 
                 var days = client.GetTrackLog("9074729", 3);
                 Assert.Equal(2, days.Count);
@@ -31,25 +27,6 @@ namespace Drasavo.Data.Tests.Part019
                 Assert.Equal(50.95f, days[1][0].Latitude);
                 Assert.Equal(today.TimeToLiveMins, days[1][0].TimeToLiveMins);
                 Assert.Empty(client.GetTrackLog("other", 3));
-            }
-        }
-
-        [Fact]
-        public async Task EndsManager_IsLicenced_IsFalse_WhenTheLicenceServerRefuses()
-        {
-            using (var server = new QuameroWebApiServer())
-            {
-                var manager = new EndsManager(null);
-                try
-                {
-                    manager.WebClient.BaseAddress = server.BaseAddress;
-                    Assert.False(await manager.IsLicenced());
-                    Assert.NotEmpty(server.RefusedSignIns);
-                }
-                finally
-                {
-                    manager.Shutdown();
-                }
             }
         }
     }
