@@ -7,7 +7,7 @@ using System.IO;
 using Quamero.Data.S100;
 using Drasavo.Data.ENC;
 using Drasavo.Data.General;
-using Drasavo.UI.Utils.ValueConverters;
+using Drasavo.Data.ValueConverters;
 
 namespace Quamero.SkiaUI.Reporting
 {
@@ -43,7 +43,7 @@ namespace Quamero.SkiaUI.Reporting
 		{
 			// Any theme other than "Night" produces the day file, so each theme writes to its own
 			// file name.
-			var reportPath = Drasavo.UI.Utils.AppConfig.Current.ApplicationTheme == "Night" ? RunReport(true) : RunReport(false);
+			var reportPath = OnGetApplicationTheme?.Invoke() == "Night" ? RunReport(true) : RunReport(false);
 
 			LaunchReport(reportPath);
 		}

@@ -1,6 +1,6 @@
 using Drasavo.Data.Navigation;
 using Drasavo.Data.VoyagePlan;
-using Drasavo.UI.Utils.ValueConverters;
+using Drasavo.Data.ValueConverters;
 
 using SkiaSharp;
 using System;

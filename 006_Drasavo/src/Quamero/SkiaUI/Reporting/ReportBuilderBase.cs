@@ -1,14 +1,9 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Windows;
-using System.Windows.Threading;
 using ExpertPdf.MergePdf;
 using Drasavo.Data.General;
-using Drasavo.UI.Components;
-using Drasavo.UI.Utils.ValueConverters;
 using SkiaSharp;
-using Quamero.SkiaUI.Reporting.Reporting;
 
 
 namespace Quamero.SkiaUI.Reporting
@@ -29,6 +24,10 @@ namespace Quamero.SkiaUI.Reporting
 
         #region Private Members
         public static OnGetTime OnGetTime;
+
+        // The WPF side (Drasavo.UI.Components) shows a report in its FileViewerWindow and tells the theme.
+        public static Action<string> OnLaunchReport;
+        public static Func<string> OnGetApplicationTheme;
 
         private System.Diagnostics.Process pdfViewerProcess;
 
@@ -62,7 +61,7 @@ namespace Quamero.SkiaUI.Reporting
                 string.Format("DataImport{0}.pdf", GetTime().ToString("yyyyMMdd HHmmss")));
 
             PdfDocumentOptions documentOption = new PdfDocumentOptions();
-            documentOption.PdfPageOrientation = PDFPageOrientation.Portrait;
+            documentOption.PdfPageOrientation = ExpertPdf.MergePdf.PDFPageOrientation.Portrait;
             PDFMerge merger = new PDFMerge();
             merger.LicenseKey = "YOUR_PDF_MERGE_LICENSE_KEY";
             foreach (var fn in filenames)
@@ -141,8 +140,7 @@ namespace Quamero.SkiaUI.Reporting
 			{
 				// Runs on the UI dispatcher so it can be called from a worker thread; Invoke
 				// blocks until the window call returns.
-				Application.Current.Dispatcher.Invoke(new System.Action(() =>
-				{ FileViewerWindow.DisplayFile(filePath, "File Viewer"); }));
+				OnLaunchReport?.Invoke(filePath);
 			}
 			catch (Exception ex)
 			{

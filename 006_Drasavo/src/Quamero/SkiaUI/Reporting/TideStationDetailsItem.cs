@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Drasavo.ADPSDK;
 
 namespace Quamero.SkiaUI.Reporting

@@ -1,6 +1,6 @@
 using Drasavo.Data.Navigation;
 using Drasavo.Data.VoyagePlan;
-using Drasavo.UI.Utils.ValueConverters;
+using Drasavo.Data.ValueConverters;
 using SkiaSharp;
 
 namespace Quamero.SkiaUI.Reporting
@@ -35,9 +35,9 @@ namespace Quamero.SkiaUI.Reporting
 
             // With no current plan, block volume and Cb stay 0, so no cell is coloured and Cb
             // prints 0.00.
-            if (VoyagePlan.VoyagePlan.CurrentPlan != null)
+            if (Drasavo.Data.VoyagePlan.VoyagePlan.CurrentPlan != null)
             {
-                blockVolume = VoyagePlan.VoyagePlan.CurrentPlan.CalcBlockVolume(rpt.ExpectedDraft);
+                blockVolume = Drasavo.Data.VoyagePlan.VoyagePlan.CurrentPlan.CalcBlockVolume(rpt.ExpectedDraft);
                 // Cb is displacement over block volume; if block volume is 0 this gives infinity
                 // or NaN, not an exception.
                 cb = rpt.ExpectedDisplacement / blockVolume;
@@ -86,7 +86,7 @@ namespace Quamero.SkiaUI.Reporting
             var additional = string.Format(" ({0:0.0} {1})", tolerance, "m");
             Catzoc += additional;
 
-            var companyVal = rpt.CalculateCompanyUKCTolerance(VoyagePlan.VoyagePlan.CompanyUKCPolicy);
+            var companyVal = rpt.CalculateCompanyUKCTolerance(Drasavo.Data.VoyagePlan.VoyagePlan.CompanyUKCPolicy);
             additional = string.Format(" ({0:0.0} {1})", companyVal, "m");
             view = System.Convert.ToString(converter.Convert(rpt.UKCCompanyPolicyType, typeof(string), null, null));
             UKCPolicy = view + System.Environment.NewLine + additional;
@@ -95,7 +95,7 @@ namespace Quamero.SkiaUI.Reporting
             // The required margin is the CATZOC tolerance plus the company tolerance; for example
             // 0.5 + 1.0 = 1.5 m.
             var final = tolerance + companyVal;
-            var safedepth = rpt.CalcSafetyDepth(VoyagePlan.VoyagePlan.CompanyUKCPolicy);
+            var safedepth = rpt.CalcSafetyDepth(Drasavo.Data.VoyagePlan.VoyagePlan.CompanyUKCPolicy);
             SafeDepth = string.Format("{0:0.0} {1}", safedepth, "m");
 
             // "Yes" only when UKC strictly exceeds the margin; a UKC equal to the margin shows

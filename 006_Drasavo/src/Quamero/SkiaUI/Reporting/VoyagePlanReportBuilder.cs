@@ -12,9 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Drasavo.UI.Utils.ValueConverters;
-using Quamero.SkiaUI.Utils.Shapes;
-using Drasavo.Data.VoyagePlan.Extensions;
+using Drasavo.Data.ValueConverters;
 
 namespace Quamero.SkiaUI.Reporting
 {
@@ -560,7 +558,7 @@ namespace Quamero.SkiaUI.Reporting
 
                     var reportFormat = new ReportFormat();
 
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
 
                     reportFormat.LineHeight = 1;
                     reportFormat.FontSizeNormal = 8;
@@ -624,7 +622,7 @@ namespace Quamero.SkiaUI.Reporting
                 Exporter.ExportAsCSV(data);
 
                 var reportFormat = new ReportFormat();
-                reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                reportFormat.Orientation = PDFPageOrientation.Landscape;
                 reportFormat.AddField(1, 140, "Type");
                 reportFormat.AddField(2, 60, "Name");
                 reportFormat.AddField(3, 300, "Summary");
@@ -811,7 +809,7 @@ namespace Quamero.SkiaUI.Reporting
 
                     var reportFormat = new ReportFormat();
 
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
 
                     reportFormat.LineHeight = 6;
                     reportFormat.FontSizeNormal = 8;
@@ -879,7 +877,7 @@ namespace Quamero.SkiaUI.Reporting
 
 
                     var reportFormat = new ReportFormat();
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
                     reportFormat.AddField(1, 200, "Name");
                     reportFormat.AddField(2, 100, "Location");
                     reportFormat.AddField(3, 300, "Description");
@@ -905,7 +903,7 @@ namespace Quamero.SkiaUI.Reporting
                     var data = events;
 
                     var reportFormat = new ReportFormat();
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
                     reportFormat.AddField(1, 200, "Station Name");
                     reportFormat.AddField(2, 200, "EventName");
                     reportFormat.AddField(3, 200, "Time");
@@ -1163,7 +1161,7 @@ namespace Quamero.SkiaUI.Reporting
             AssertReportsFolder();
             var format = new ReportFormat();
 
-            format.Orientation = PDFPageOrientation.LANDSCAPE;
+            format.Orientation = PDFPageOrientation.Landscape;
 
             ReportHelper.AddPageBreak(format);
 
@@ -1244,7 +1242,7 @@ namespace Quamero.SkiaUI.Reporting
                 // A fresh format is made for each chunk, so a chunk's image never carries over
                 // onto the next page.
                 format = new ReportFormat();
-                format.Orientation = PDFPageOrientation.LANDSCAPE;
+                format.Orientation = PDFPageOrientation.Landscape;
                 ReportHelper.AddPageBreak(format);
             }
 

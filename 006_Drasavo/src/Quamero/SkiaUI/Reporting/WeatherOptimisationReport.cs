@@ -1,7 +1,7 @@
 using Drasavo.Data.Objects.RouteOptimisation;
 using Drasavo.Data.VoyagePlan;
 using Drasavo.Data.VoyagePlan.Objects;
-using Drasavo.UI.Utils.ValueConverters;
+using Drasavo.Data.ValueConverters;
 using Quamero.Media.Drawing;
 using System;
 using System.Collections.Generic;
