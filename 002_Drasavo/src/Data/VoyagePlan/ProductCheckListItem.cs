@@ -34,6 +34,7 @@ namespace Drasavo.Data.VoyagePlan
         /// Set for chart cells, clear for publications.
         /// </summary>
         public bool IsENC { get; set; }
+        public CorrectionStatus CorrectionStatus { get; set; }
 
         public OnBoardStatus OnBoardStatus
         {

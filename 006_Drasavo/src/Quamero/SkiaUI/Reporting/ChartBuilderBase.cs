@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
 using System.Windows;
-using Point = System.Windows.Point;
 
 using System.IO;
 using System.Security.Policy;

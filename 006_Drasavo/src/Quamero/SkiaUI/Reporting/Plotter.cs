@@ -218,9 +218,9 @@ namespace Quamero.SkiaUI.Reporting
 
         private void PlotXAxis()
         {
-            var start = System.Windows.Vector.Add(new System.Windows.Vector(0, Image.Height), new System.Windows.Vector(Margin, -Margin));
+            var start = System.Numerics.Vector2.Add(new System.Numerics.Vector2(0, Image.Height), new System.Numerics.Vector2(Margin, -Margin));
 
-            var end = System.Windows.Vector.Add(new System.Windows.Vector(Image.Width, Image.Height), new System.Windows.Vector(-Margin, -Margin));
+            var end = System.Numerics.Vector2.Add(new System.Numerics.Vector2(Image.Width, Image.Height), new System.Numerics.Vector2(-Margin, -Margin));
 
             DrawLine(new SKPoint((float)start.X, (float)start.Y), new SKPoint((float)end.X, (float)end.Y));
 
@@ -271,9 +271,9 @@ namespace Quamero.SkiaUI.Reporting
         private void PlotYAxis()
         {
 
-            var start = System.Windows.Vector.Add(new System.Windows.Vector(0, Image.Height), new System.Windows.Vector(Margin, -Margin));
+            var start = System.Numerics.Vector2.Add(new System.Numerics.Vector2(0, Image.Height), new System.Numerics.Vector2(Margin, -Margin));
 
-            var end = System.Windows.Vector.Add(new System.Windows.Vector(0, 0), new System.Windows.Vector(Margin, Margin));
+            var end = System.Numerics.Vector2.Add(new System.Numerics.Vector2(0, 0), new System.Numerics.Vector2(Margin, Margin));
 
             DrawLine(new SKPoint((float)start.X, (float)start.Y), new SKPoint((float)end.X, (float)end.Y));
 

@@ -167,7 +167,7 @@ namespace Quamero.SkiaUI.Reporting
         static void CreateRouteReportFormat()
         {
             var format = new ReportFormat();
-            format.Orientation = PDFPageOrientation.landscape;
+            format.Orientation = PDFPageOrientation.Landscape;
             format.FontSizeNormal = 8;
             format.FontSizeHeader = 10f;
             format.LineHeight = 10;

@@ -462,11 +462,11 @@ namespace Quamero.SkiaUI.Reporting
                     // which is 18 points per curve.
                     for (int i = 0; i < VoyagePlan.CurrentPlan.PlanOverview.ExpectedSpeed + 5.0; i++)
                     {
-                        var use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.OpenWaterBarras);
+                        var use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.OpenWater);
                         var point = new SKPoint((float)i, (float)use);
                         open.Add(point);
 
-                        use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.ConfinedWaterBarras);
+                        use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.ConfindedWater);
                         point = new SKPoint((float)i, (float)use);
                         confined.Add(point);
                     }
@@ -610,7 +610,7 @@ namespace Quamero.SkiaUI.Reporting
                     // report rows.
                     if (OnBoardElectronicPublications.Contains(item.ShortName))
                     {
-                        item.CorrectionStatus = CorrectionStatus.Yes;
+                        item.CorrectionStatus = CorrectionStatus.Corrected;
                         item.OnBoardStatus = OnBoardStatus.OnBoard;
                     }
 
