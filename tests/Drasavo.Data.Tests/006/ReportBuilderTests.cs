@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Drasavo.Data.Navigation;
+using Drasavo.Data.VoyagePlan;
+using Quamero.SkiaUI.Reporting;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part006
+{
+    // VoyagePlan.CurrentPlan is shared by the whole program, so these tests run with the other plan tests.
+    [Collection("VoyagePlan")]
+    public class ReportBuilderTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "report006-" + Guid.NewGuid().ToString("N"));
+        private readonly double loa = PlanOverview.VesselLOA;
+        private readonly double beam = PlanOverview.VesselBeam;
+
+        public void Dispose()
+        {
+            PlanOverview.VesselLOA = loa;
+            PlanOverview.VesselBeam = beam;
+            VoyagePlan.VoyagePlan.CurrentPlan = null;
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        private static int PageCount(string file)
+        {
+            string text = Encoding.Latin1.GetString(File.ReadAllBytes(file));
+            return Regex.Matches(text, @"/Type\s*/Page(?![s\w])").Count;
+        }
+
+        private static VoyagePlan.VoyagePlan MakePlan()
+        {
+            var plan = new VoyagePlan.VoyagePlan() { Name = "Dover - Calais" };
+            PlanOverview.VesselLOA = 120;
+            PlanOverview.VesselBeam = 20;
+            plan.PlanOverview.Draft = 7.5;
+            plan.PlanOverview.VolumeDisplacement = 12000;
+            plan.PlanOverview.ExpectedSpeed = 10;
+            var route = new Route() { Description = "Main" };
+            route.AddRoutePoint(51.1, 1.3);
+            route.AddRoutePoint(51.0, 1.6);
+            route.AddRoutePoint(50.97, 1.85);
+            plan.SetDefaults(route);
+            plan.AllRoutes.AddRoute(route);
+            plan.ProductCheckList.Add(new ProductCheckListItem() { ShortName = "NP28", Description = "Dover Strait pilot", Supplier = "UKHO", OnBoardStatus = OnBoardStatus.NotOnBoard });
+            plan.ProductCheckList.Add(new ProductCheckListItem() { ShortName = "NP74", Description = "Tide tables", Supplier = "UKHO", OnBoardStatus = OnBoardStatus.OnBoard });
+            return plan;
+        }
+
+        // --- voyage plan report
+
+        [Fact]
+        public void VoyagePlanReportPutsRouteSquatUKCAndChecklistSectionsInOnePdf()
+        {
+            VoyagePlan.VoyagePlan.CurrentPlan = MakePlan();
+            // The data folder's Images folder, where the squat chart is drawn.
+            Directory.CreateDirectory(Path.Combine(folder, "Images"));
+            var builder = new VoyagePlanReportBuilder(folder);
+            builder.OnBoardElectronicPublications.Add("NP28");
+
+            builder.BuildMainRouteReport();
+            builder.BuildMainRouteUKCReport();
+            builder.BuildProductChecklistReport();
+            string pdf = builder.Run();
+
+            Assert.StartsWith(Path.Combine(folder, "Reports", "PassagePlans", "PassagePlan_"), pdf);
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(pdf), 0, 4));
+            // Route table, squat overview, UKC table and product checklist each start a page.
+            Assert.Equal(4, PageCount(pdf));
+            Assert.True(File.Exists(Path.Combine(folder, "Images", "SquatCalc.png")));
+        }
+
+        [Fact]
+        public void ProductChecklistMarksOnBoardPublicationsCorrectedAndOrdersMissingProducts()
+        {
+            VoyagePlan.VoyagePlan.CurrentPlan = MakePlan();
+            var builder = new VoyagePlanReportBuilder(folder);
+            builder.OnBoardElectronicPublications.Add("NP28");
+
+            builder.BuildProductChecklistReport();
+
+            var np28 = VoyagePlan.VoyagePlan.CurrentPlan.ProductCheckList.First(p => p.ShortName == "NP28");
+            Assert.Equal(OnBoardStatus.OnBoard, np28.OnBoardStatus);
+            var row = new ProductChecklistReportItem(np28);
+            Assert.Equal("Yes", row.IsCorrected);
+            Assert.Equal("None", row.Action);
+            var np74 = new ProductChecklistReportItem(VoyagePlan.VoyagePlan.CurrentPlan.ProductCheckList.First(p => p.ShortName == "NP74"));
+            Assert.Equal("No", np74.IsCorrected);
+            Assert.Equal("Update", np74.Action);
+        }
+
+        // --- merging (ExpertPdf stand-in over PDFsharp)
+
+        [Fact]
+        public void MergeReportJoinsThePagesOfExistingFilesAndSkipsMissingOnes()
+        {
+            Directory.CreateDirectory(folder);
+            string a = Path.Combine(folder, "a.pdf");
+            string b = Path.Combine(folder, "b.pdf");
+            var rows = Enumerable.Range(1, 3).Select(i => new { Name = "Cell " + i }).ToArray();
+            new ReportHelper(a).CreateReport(rows, "First");
+            var helper = new ReportHelper(b);
+            helper.AppendReportSection(rows, "Second");
+            helper.AddPageBreak("Break");
+            helper.AppendReportSection(rows, "Third");
+            helper.Run();
+
+            ReportBuilderBase.OnGetTime = () => new DateTime(2026, 1, 2, 3, 4, 5);
+            try
+            {
+                var builder = new ReportBuilderBase() { ReportsFolder = Path.Combine(folder, "Reports") };
+                string merged = builder.MergeReport(new[] { a, "", Path.Combine(folder, "none.pdf"), b });
+
+                Assert.Equal(Path.Combine(folder, "Reports", "DataImport20260102 030405.pdf"), merged);
+                Assert.Equal(PageCount(a) + PageCount(b), PageCount(merged));
+            }
+            finally
+            {
+                ReportBuilderBase.OnGetTime = null;
+            }
+        }
+    }
+}
