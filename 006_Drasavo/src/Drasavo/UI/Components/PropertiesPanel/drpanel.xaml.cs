@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.VoyagePlan;
-using Drasavo.Data.Settings;
 using Drasavo.UI.Utils.Adorners;
 
 namespace Drasavo.UI.Components.PropertiesPanel

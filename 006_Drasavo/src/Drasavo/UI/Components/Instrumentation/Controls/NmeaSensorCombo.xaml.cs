@@ -38,7 +38,7 @@ namespace Drasavo.UI.Components.Instrumentation.Controls
                 if (uiNmeaSensor.SelectedItem != null)
                     return (NmeaSensor)uiNmeaSensor.SelectedItem;
                 
-                return NmeaSensor.UNKNOWN;
+                return NmeaSensor.unKnown;
             }
         }
     }
