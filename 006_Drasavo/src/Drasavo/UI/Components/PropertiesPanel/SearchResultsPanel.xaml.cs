@@ -973,6 +973,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         private void AIOSelected(object sender, RoutedEventArgs e)
         {
             TreeViewItem tvi = (TreeViewItem)e.OriginalSource;
+            this.uiAIOReport.DataContext = tvi.DataContext;
         }
         
         private void CreateChartLegend(List<Feature> features)
