@@ -13,8 +13,6 @@ using Quamero.SkiaUI.Widgets;
 using Quamero.SkiaUI.Widgets.Collection;
 using System.Windows.Input;
 using SkiaSharp.Views.WPF;
-using Drasavo.Data.Nautical;
-using Drasavo.UI.Utils.ViewModelCommands;
 
 namespace Drasavo.UI.Components
 {

@@ -2,9 +2,7 @@
 
 using Drasavo.UI.Components.PropertiesPanel;
 using Drasavo.Data.IHO;
-using Drasavo.Data.S101;
 using Quamero.SkiaUI;
-using Quamero.SkiaUI.Painter;
 using Quamero.SkiaUI.Utils.S100;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Drasavo.UI.Components.PropertiesPanel;
-using Drasavo.Data.S101;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.SkiaUI;

@@ -1,8 +1,5 @@
-using Drasavo.Data.Objects.RouteOptimisation;
 using Drasavo.Data.VoyagePlan;
-using Drasavo.Data.VoyagePlan.Objects;
 using Drasavo.Data.ValueConverters;
-using Quamero.Media.Drawing;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Drasavo.Data.IHO;
 using Drasavo.UI.Utils.ValueConverters;
 using Drasavo.UI.Utils.Popups;
-using Drasavo.Data.ORM;
 using Drasavo.Data.Navigation;
 using System.Xml.Serialization;
 using Drasavo.Data;

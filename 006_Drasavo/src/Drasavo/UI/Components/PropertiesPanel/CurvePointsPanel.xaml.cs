@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Drasavo.Data.Navigation;
-using Drasavo.UI.Controls.Navigation;
 
 namespace Drasavo.UI.Components.PropertiesPanel
 {

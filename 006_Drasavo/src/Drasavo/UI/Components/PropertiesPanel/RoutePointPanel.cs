@@ -1,19 +1,14 @@
 using Drasavo.Data.ENC;
-using Drasavo.Data.ENC.S101;
-using Drasavo.Data.ENC.S57;
-using Drasavo.Data.Geometries;
 using Drasavo.Data.Navigation;
 using Drasavo.UI.Controls;
 using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.ValueConverters;
-using S100Logic;
 using Quamero.GFS.UI;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
-using Quamero.UI.PlanValidation;
 using Drasavo.Data.VoyagePlan;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Core.Converters;
@@ -24,7 +19,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Drasavo.Data.Helper;
 
 namespace Drasavo.UI.Components.PropertiesPanel
 {

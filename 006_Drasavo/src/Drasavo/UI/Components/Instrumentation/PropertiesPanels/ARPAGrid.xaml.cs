@@ -1,6 +1,5 @@
 using Drasavo.Data.General;
 using Drasavo.IO.NMEA.Instruments;
-using Drasavo.UI.Components.Instrumentation.Popups;
 using Drasavo.UI.Components.PropertiesPanel;
 using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.Instrumentation.Adorners;

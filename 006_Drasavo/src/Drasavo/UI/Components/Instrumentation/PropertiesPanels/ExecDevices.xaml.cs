@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using Drasavo.IO.NMEA.Instruments.InstrumentPanel;
 
 namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 {

@@ -3,7 +3,6 @@ using Drasavo.IO.NMEA;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.UI.Utils.LayerProviders;
 using Drasavo.UI.Utils.Popups;
-using Drasavo.UI.Utils.ViewModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using Drasavo.Data.Utils;
-using Drasavo.Data.Utils.GeoMaths;
 using Drasavo.IO.NMEA.Instruments;
 using System;
 using System.ComponentModel;
