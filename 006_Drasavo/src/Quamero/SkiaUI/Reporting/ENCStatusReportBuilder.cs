@@ -116,7 +116,7 @@ namespace Quamero.SkiaUI.Reporting
 
 				var items = GetENCStatusResults(pt);
 
-				reportHelper.AppendReportSection(items, title, "", Quamero.SkiaUI.Reporting.Reporting.QuameroReportFormat.ReportFormats[Reporting.QuameroReportFormat.ReportFormatType.ENCStatus]);
+				reportHelper.AppendReportSection(items, title, "", QuameroReportFormat.ReportFormats[QuameroReportFormat.ReportFormatType.ENCStatus]);
 			}
 			catch (Exception ex)
 			{
@@ -131,7 +131,7 @@ namespace Quamero.SkiaUI.Reporting
 			var title = "S101";
 			var items = GetS101StatusResults();
 
-			reportHelper.AppendReportSection(items, title, "", Quamero.SkiaUI.Reporting.Reporting.QuameroReportFormat.ReportFormats[Reporting.QuameroReportFormat.ReportFormatType.ENCStatus]);
+			reportHelper.AppendReportSection(items, title, "", QuameroReportFormat.ReportFormats[QuameroReportFormat.ReportFormatType.ENCStatus]);
 		}
 
 		private List<StatusResult> GetENCStatusResults(IENCProduct pt)
