@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
 using Drasavo.Data.ENC.OEMProcesses;
 using Drasavo.Data.ENC.WebApiModel;
 using Drasavo.Data.General;
