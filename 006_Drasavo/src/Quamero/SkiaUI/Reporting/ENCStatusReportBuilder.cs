@@ -7,7 +7,7 @@ using System.IO;
 using Quamero.Data.S100;
 using Drasavo.Data.ENC;
 using Drasavo.Data.General;
-using Drasavo.UI.Utils.ValueConverters;
+using Drasavo.Data.ValueConverters;
 
 namespace Quamero.SkiaUI.Reporting
 {
@@ -43,7 +43,7 @@ namespace Quamero.SkiaUI.Reporting
 		{
 			// Any theme other than "Night" produces the day file, so each theme writes to its own
 			// file name.
-			var reportPath = Drasavo.UI.Utils.AppConfig.Current.ApplicationTheme == "Night" ? RunReport(true) : RunReport(false);
+			var reportPath = OnGetApplicationTheme?.Invoke() == "Night" ? RunReport(true) : RunReport(false);
 
 			LaunchReport(reportPath);
 		}
@@ -116,7 +116,7 @@ namespace Quamero.SkiaUI.Reporting
 
 				var items = GetENCStatusResults(pt);
 
-				reportHelper.AppendReportSection(items, title, "", Quamero.SkiaUI.Reporting.Reporting.QuameroReportFormat.ReportFormats[Reporting.QuameroReportFormat.ReportFormatType.ENCStatus]);
+				reportHelper.AppendReportSection(items, title, "", QuameroReportFormat.ReportFormats[QuameroReportFormat.ReportFormatType.ENCStatus]);
 			}
 			catch (Exception ex)
 			{
@@ -131,7 +131,7 @@ namespace Quamero.SkiaUI.Reporting
 			var title = "S101";
 			var items = GetS101StatusResults();
 
-			reportHelper.AppendReportSection(items, title, "", Quamero.SkiaUI.Reporting.Reporting.QuameroReportFormat.ReportFormats[Reporting.QuameroReportFormat.ReportFormatType.ENCStatus]);
+			reportHelper.AppendReportSection(items, title, "", QuameroReportFormat.ReportFormats[QuameroReportFormat.ReportFormatType.ENCStatus]);
 		}
 
 		private List<StatusResult> GetENCStatusResults(IENCProduct pt)

@@ -1,6 +1,6 @@
 using Drasavo.Data.Navigation;
 using Drasavo.Data.VoyagePlan;
-using Drasavo.UI.Utils.ValueConverters;
+using Drasavo.Data.ValueConverters;
 
 using SkiaSharp;
 using System;
@@ -167,7 +167,7 @@ namespace Quamero.SkiaUI.Reporting
         static void CreateRouteReportFormat()
         {
             var format = new ReportFormat();
-            format.Orientation = PDFPageOrientation.landscape;
+            format.Orientation = PDFPageOrientation.Landscape;
             format.FontSizeNormal = 8;
             format.FontSizeHeader = 10f;
             format.LineHeight = 10;
