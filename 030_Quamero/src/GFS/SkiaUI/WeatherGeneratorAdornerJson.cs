@@ -111,7 +111,7 @@ public class WeatherGeneratorAdornerJson : AdornerBase
     void DrawLayer(WeatherOverlay overlay, IGribJsonRecord forecastItem, IGribJsonRecord forecastItem2 = null)
     {
         ReadingsInterpolatorJson readingsInterpolator = null;
-        var readingsPresenter = new Quamero.SkiaUI.Utils.ReadingsPresenter();
+        var readingsPresenter = new Drasavo.GFS.ReadingsPresenter();
         switch (overlay)
         {
             case WeatherOverlay.Rain:

@@ -3,6 +3,7 @@ using Drasavo.Data;
 using Drasavo.Data.Documents;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
+using Line = Drasavo.Data.Navigation.Line;
 using Drasavo.Data.S52;
 using Drasavo.IO.Spatial;
 using Drasavo.Navigation;

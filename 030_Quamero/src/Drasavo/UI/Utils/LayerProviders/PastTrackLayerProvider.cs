@@ -12,6 +12,7 @@ using Drasavo.IO.NMEA.DataModel;
 using Drasavo.IO.NMEA.Instruments;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
+using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.LayerProviders;
 using Quamero.SkiaUI.Utils.S100;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Quamero.Ends.WebClient.Model;
+using Quamero.GFS;
 using Quamero.SkiaUI.Weather.Animations.Wind;
 using Quamero.SkiaUI.Weather.Animations.SwellAnimation;
 
