@@ -7,7 +7,6 @@ using Drasavo.Data.DownLoad;
 using Drasavo.Data.ENC;
 using Drasavo.Data.ENC.OEMProcesses;
 using Drasavo.Data.ENC.SQLDB;
-using Drasavo.Data.ENC.UpdateManager;
 using Drasavo.Data.General;
 using Drasavo.Data.S52;
 using Drasavo.Data.Utils;
@@ -15,10 +14,7 @@ using Drasavo.Data.Utils;
 using Quamero.Data.CM93.Encryption;
 using Quamero.Data.CM93.OEMProcesses;
 using Quamero.Data.ENC.Sqlite;
-using Quamero.Data.GSHHS_NetCDF;
-using Quamero.Data.IHO.IHODataProvider;
 using Quamero.Data.IHO.Model;
-using Quamero.Data.IHO.Utils;
 using Quamero.Data.S100;
 using Quamero.Data.S100.Common;
 using Quamero.Ends.WebClient;
@@ -26,15 +22,11 @@ using Quamero.Ends.WebClient;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 
-using Quamero.IO.NMEA.AgentData;
 
 using Quamero.Media;
-using Quamero.Media.ColorSpace;
 
 using Quamero.SkiaUI.CM93CellProvider;
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.SkiaUI.GlobeViewer.AGSH;
-using Quamero.SkiaUI.GlobeViewer.GSHHS_LayerProvider;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.SkiaUI.Utils.S100;
@@ -67,6 +59,7 @@ namespace Quamero.SkiaUI.Utils
 			{
 			globeCanvas = new GlobeCanvas();
 			GlobeController = new GlobeController(this);
+			InitialiseView();
 			}
 
 		public IGlobeCanvas Canvas => globeCanvas;
@@ -75,7 +68,11 @@ namespace Quamero.SkiaUI.Utils
 		public MouseToolMode MouseToolMode
 			{
 			get => mouseToolMode;
-			set => mouseToolMode = value;
+			set
+				{
+				mouseToolMode = value;
+				OnMouseToolModeChanged();
+				}
 			}
 
 		public double Height { get; set; }

@@ -14,7 +14,7 @@ namespace Quamero.SkiaUI.Widgets.Collection
     /// </summary>
     public class Perspective : BaseWidget, IWidget
     {
-        GlobeViewer globeViewer = new GlobeViewer();
+        Quamero.SkiaUI.Utils.GlobeViewer globeViewer = new Quamero.SkiaUI.Utils.GlobeViewer();
         IFix lastFix = null;
 
         public Perspective()

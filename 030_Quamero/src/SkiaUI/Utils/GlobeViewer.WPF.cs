@@ -1,0 +1,92 @@
+using System;
+using System.Windows;
+using System.Windows.Threading;
+
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.Utils.Adorners;
+
+using SkiaSharp.Views.Desktop;
+using SkiaSharp.Views.WPF;
+
+namespace Quamero.SkiaUI.Utils
+	{
+	/// <summary>
+	/// The WPF half of the globe viewer: a Skia element that draws the globe canvas on every
+	/// render, keeps the view size in step with the element's size, and repaints when the
+	/// presenter asks for it. Mouse events (MouseMove, MouseLeftButtonDown, ...) come from the
+	/// WPF element itself.
+	/// </summary>
+	public partial class GlobeViewer : SKElement
+		{
+		RouteAdorner routeAdorner;
+
+		// ---
+		/// <summary>
+		/// Raised whenever MouseToolMode is set.
+		/// </summary>
+		public event EventHandler MouseToolModeChanged;
+
+		/// <summary>
+		/// Created on first access over the presenter and added to the canvas, so routes drawn by
+		/// the panels and the input helpers all go to the one adorner.
+		/// </summary>
+		public RouteAdorner RouteAdorner
+			{
+			get
+				{
+				if (routeAdorner == null)
+					{
+					routeAdorner = new RouteAdorner(GlobeController.GlobePresenter);
+					Canvas.Add(routeAdorner);
+					}
+
+				return routeAdorner;
+				}
+			}
+
+		// ---
+		/// <summary>
+		/// Called by the constructor once the canvas and the controller exist.
+		/// </summary>
+		void InitialiseView()
+			{
+			PaintSurface += GlobeViewer_PaintSurface;
+			GlobeController.GlobePresenter.OnUpdateUI += GlobePresenter_OnUpdateUI;
+			}
+
+		void OnMouseToolModeChanged()
+			{
+			MouseToolModeChanged?.Invoke(this, EventArgs.Empty);
+			}
+
+		/// <summary>
+		/// The presenter may ask from a worker thread: the repaint is queued on the dispatcher.
+		/// </summary>
+		void GlobePresenter_OnUpdateUI(object sender, EventArgs e)
+			{
+			Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(InvalidateVisual));
+			}
+
+		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+			{
+			base.OnRenderSizeChanged(sizeInfo);
+			Width = sizeInfo.NewSize.Width;
+			Height = sizeInfo.NewSize.Height;
+			VisibleWidth = sizeInfo.NewSize.Width;
+			VisibleHeight = sizeInfo.NewSize.Height;
+			GlobeController.GlobePresenter.RefreshLayers();
+			}
+
+		void GlobeViewer_PaintSurface(object sender, SKPaintSurfaceEventArgs e)
+			{
+			try
+				{
+				Canvas.Render(e.Surface, e.Info);
+				}
+			catch (Exception ex)
+				{
+				new Drasavo.Data.General.ExceptionHandler(ex, "Error rendering the globe");
+				}
+			}
+		}
+	}
