@@ -1,6 +1,5 @@
 using Drasavo;
 using Drasavo.Data;
-using Drasavo.Data.Documents;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
 using Line = Drasavo.Data.Navigation.Line;

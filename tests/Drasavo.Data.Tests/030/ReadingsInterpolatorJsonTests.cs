@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Drasavo.Data.Tests.Part026;
+using Drasavo.GFS;
+using Quamero.GFS;
+using SkiaSharp;
+using Xunit;
+using static Quamero.GlobeViewer.GlobeView.GlobeData;
+
+namespace Drasavo.Data.Tests.Part030
+{
+    public class ReadingsInterpolatorJsonTests
+    {
+        // A 1° grid from 20° S 20° W to 20° N 20° E, shown 10° W to 10° E on a 400 px view.
+        private static ReadingsInterpolatorJson Grid(TestGlobeViewer viewer, Func<int, int, float> value)
+        {
+            var data = new float[41 * 41];
+            for (int y = 0; y < 41; y++)
+                for (int x = 0; x < 41; x++)
+                    data[y * 41 + x] = value(x, y);
+            viewer.GlobeController.SetView(new Bounds(-10f, 10f, 10f, -10f));
+            return new ReadingsInterpolatorJson(viewer.GlobeController.GlobePresenter, data, 41, 41, 1f, 1f)
+            {
+                BottomLeftLatitude = -20,
+                BottomLeftLongitude = -20,
+            };
+        }
+
+        [Fact]
+        public void WindRecordsMakeAnOverlayImageAndReadings()
+        {
+            var u = new GribJsonRecord { data = Enumerable.Repeat(3f, 41 * 41).ToArray() };
+            var v = new GribJsonRecord { data = Enumerable.Repeat(4f, 41 * 41).ToArray() };
+            float[] speed = ReadingsInterpolatorJson.GetWindSpeedData(u, v);
+            Assert.Equal(9.72, speed[0], 2);
+
+            var viewer = new TestGlobeViewer(400, 400);
+            var interpolator = Grid(viewer, (x, y) => speed[y * 41 + x]);
+            interpolator.GetColour = reading => reading > 9 ? new SKColor(200, 200, 200, 255) : SKColors.Transparent;
+
+            var readings = new HashSet<WeatherReading>();
+            using SKImage image = interpolator.GetImage(new SKRect(0, 0, 400, 400), readings);
+
+            Assert.NotNull(image);
+            Assert.NotEmpty(readings);
+            Assert.All(readings, r => Assert.Equal(9.72, r.Value, 2));
+            using var bitmap = SKBitmap.FromImage(image);
+            Assert.Equal(255, bitmap.GetPixel(200, 200).Alpha);
+        }
+
+        [Fact]
+        public void ReadingsAreInterpolatedBetweenGridPoints()
+        {
+            // The value rises by one per degree of longitude, so bilinear interpolation gives
+            // longitude + 30 at every sampled point.
+            var viewer = new TestGlobeViewer(400, 400);
+            var interpolator = Grid(viewer, (x, y) => x + 10);
+
+            var readings = interpolator.GetReadings(new SKRect(0, 0, 400, 400));
+
+            Assert.NotEmpty(readings);
+            Assert.All(readings, r => Assert.Equal(r.GeogPosition.Longitude + 30, r.Value, 1));
+        }
+
+        [Fact]
+        public void QueryCutsTheGridAtTheRequestedCorner()
+        {
+            var viewer = new TestGlobeViewer(400, 400);
+            var interpolator = Grid(viewer, (x, y) => y * 100 + x);
+
+            var part = interpolator.Query(0, 5, 10, 15);
+
+            Assert.Equal(10, part.Nx);
+            Assert.Equal(10, part.Ny);
+            Assert.Equal(0f, part.BottomLeftLatitude);
+            Assert.Equal(5f, part.BottomLeftLongitude);
+            Assert.Equal(20 * 100 + 25, part.GetReadingValue(0, 0));
+            Assert.True(float.IsNaN(part.GetReadingValue(10, 0)));
+        }
+    }
+}
