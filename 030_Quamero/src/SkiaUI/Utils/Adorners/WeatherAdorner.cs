@@ -1,5 +1,6 @@
 using Drasavo.IO.Spatial;
 using Quamero.Ends.WebClient.Model;
+using Quamero.Data.DataModel;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;

@@ -21,10 +21,10 @@ namespace Quamero.SkiaUI.Utils.UI.Components
             CalculateBounds();
         }
 
-        public Label(string value, double size, SKPaint paint)
+        public Label(string value, double fontSize, SKPaint paint)
         {
             Value = value;
-            Size = size;
+            Size = fontSize;
             Paint = paint;
 
             CalculateBounds();
