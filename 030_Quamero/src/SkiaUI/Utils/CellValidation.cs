@@ -1,13 +1,10 @@
 using Drasavo.Data.ENC;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.IHO;
-using Drasavo.Data.IHO.Model;
 using Drasavo.Data.Query;
 using Drasavo.Data.ValueConverters;
-using Drasavo.Data.ValueConverters.AppConverters;
 using Drasavo.IO.NMEA.AlarmHandling;
 using Drasavo.IO.NMEA.Exec;
-using Drasavo.RoutingDB.DataModel;
 using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
 using Quamero.Data.IHO.Model;

@@ -1,10 +1,8 @@
 using SkiaSharp;
-using Quamero.GlobeViewer.Logger;
 using Quamero.SkiaUI.GlobeViewer;
 using Drasavo.Data;
 using Drasavo.Data.S52;
 using static Quamero.SkiaUI.GlobeViewer.ObjectsProvider;
-using Quamero.SkiaUI.GlobeViewer.GLBase;
 using TVICO = Drasavo.Data.S57.TVICO;
 using DcrsEnums = Drasavo.Enavig.DcrsEnums;
 using Quamero.Data.S101;

@@ -9,10 +9,8 @@ using System.Xml.Serialization;
 using Drasavo.Data;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
-using Quamero.GlobeViewer.Data;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.SkiaUI.Utils.IndexPickers;
 using Quamero.SkiaUI.Utils.S100;
 using Drasavo.RoutingDB.RouteGenerator;
 

@@ -2,7 +2,6 @@ using SkiaSharp;
 using Quamero.GlobeViewer.GlobeView;
 using Drasavo.IO.NMEA.DataModel;
 using Quamero.SkiaUI.S57ENCProvider;
-using Quamero.GlobeViewer.GlobeProjections;
 namespace Drasavo.UI.Utils.LayerProviders
 {
 	/// <summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using System.Numerics;
-using Quamero.GlobeViewer.Projections;
-using Quamero.GlobeViewer.GlobeView.GlobeLayers;
-using Quamero.GlobeViewer.GlobeView.GlobeObjects;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
@@ -11,8 +8,6 @@ using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;
-using Quamero.GlobeViewer.GlobeView.GlobeCaches;
-using Quamero.Data.IHO.Models.Topology;
 using Quamero.GlobeViewer.GlobeView.GlobeData.PropertySettings;
 using Quamero.SkiaUI.Utils.Adorners.Instrumentation;
 using Drasavo.Data.General;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Drasavo.Data.Navigation;
-using Drasavo.IO.Geometries;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
 using SkiaSharp;
