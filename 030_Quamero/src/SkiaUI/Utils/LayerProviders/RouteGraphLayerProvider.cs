@@ -12,7 +12,7 @@ using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.S100;
-using Drasavo.RoutingDB.RouteGenerator;
+using static Drasavo.RoutingDB.RouteGenerator;
 
 namespace Quamero.SkiaUI.Utils.LayerProviders
 {

@@ -8,7 +8,6 @@ using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;
-using Quamero.GlobeViewer.GlobeView.GlobeData.PropertySettings;
 using Quamero.SkiaUI.Utils.Adorners.Instrumentation;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
