@@ -32,6 +32,10 @@ namespace Drasavo.IO.NMEA.Instruments
         Unknown,
         OkNMEA,
         OkNMEARead,
-        Magenta
+        Magenta,
+        // States the 030 widgets show.
+        Blink,
+        Ok,
+        Warn
     }
 }
