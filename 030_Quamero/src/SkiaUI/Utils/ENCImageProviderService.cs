@@ -15,8 +15,10 @@ namespace Quamero.SkiaUI.Utils
     {
         private readonly GlobeViewer globeViewer;
 
-        public ENCImageProviderService(string workingFolder = @"c:\Vesseldata", int width = 1024, int height = 768)
+        public ENCImageProviderService(string workingFolder = null, int width = 1024, int height = 768)
         {
+            // Without a folder from the caller, the configured root data folder is used.
+            workingFolder ??= Drasavo.UI.Utils.AppConfig.Current.RootDataFolder;
             this.globeViewer = new GlobeViewer();
             this.GlobeViewer.Width = width;
             this.GlobeViewer.Height = height;

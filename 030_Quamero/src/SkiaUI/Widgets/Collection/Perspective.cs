@@ -78,8 +78,8 @@ namespace Quamero.SkiaUI.Widgets.Collection
                 globeViewer.GlobeController.Canvas.UsePerspectiveView = true;
                 globeViewer.InitialiseBackGroundLayer(true);
                 ENCTheme.ActiveTheme = "DayWhiteTheme";
-                globeViewer.InitialiseS57ENCDisplay("c:\\Vesseldata");
-                globeViewer.InitialiseSupportS101("c:\\Vesseldata");
+                globeViewer.InitialiseS57ENCDisplay(Drasavo.UI.Utils.AppConfig.Current.RootDataFolder);
+                globeViewer.InitialiseSupportS101(Drasavo.UI.Utils.AppConfig.Current.RootDataFolder);
             }
             
             if (lastFix != null)
