@@ -19,6 +19,7 @@ using Quamero.Data.IHO.Data;
 using Quamero.Data.IHO.Model;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
+using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -1588,7 +1589,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[0]))
                                         {
-                                            topLeftInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[0]);
+                                            topLeftInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[0]);
                                         }
                                     }
 
@@ -1596,7 +1597,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[1]))
                                         {
-                                            topRightInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[1]);
+                                            topRightInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[1]);
                                         }
                                     }
 
@@ -1604,7 +1605,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[2]))
                                         {
-                                            bottomRightInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[2]);
+                                            bottomRightInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[2]);
                                         }
                                     }
 
@@ -1612,7 +1613,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                     {
                                         if (c.ENC.Bounds.Contains(bounds[3]))
                                         {
-                                            bottomLeftInAnyUsage = cellFinder.VerifyPointQuery(c.ENC, bounds[3]);
+                                            bottomLeftInAnyUsage = cellFinder.TestCellContains(c.ENC, bounds[3]);
                                         }
                                     }
                                 }
@@ -2024,6 +2025,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 StringBuilder sb = new StringBuilder();
                 string warningMsg;
                 int numOfCells = 0;
+                List<S57Cell> expiringCells = new List<S57Cell>();
 
                 foreach (var s57Cell in LoadedCells)
                 {
@@ -2032,6 +2034,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     {
                         sb.Append(string.Format(" {0} ", s57Cell.Name));
                         numOfCells++;
+                        expiringCells.Add(s57Cell);
                     }
                 }
 
@@ -2039,21 +2042,25 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 {
                     warningMsg = string.Format("SSE20- Permit for cell {0} expiring within 30 days", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiringCells, warningMsg);
                 }
                 else if (numOfCells > 1)
                 {
                     warningMsg = string.Format("SSE20- Permits for cells {0} expiring within 30 days", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiringCells, warningMsg);
                 }
 
                 numOfCells = 0;
                 sb = new StringBuilder();
+                List<S57Cell> expiredCells = new List<S57Cell>();
                 foreach (var s57Cell in LoadedCells)
                 {
                     if (s57Cell.ENC.Permit != null && s57Cell.ENC.Permit.IsExpired)
                     {
                         sb.Append(string.Format(" {0} ", s57Cell.Name));
                         numOfCells++;
+                        expiredCells.Add(s57Cell);
                     }
                 }
 
@@ -2061,11 +2068,13 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 {
                     warningMsg = string.Format("SSE25- The permit for ENC {0} has expired. This cell may be out of date and MUST NOT be used for Primary NAVIGATION.", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiredCells, warningMsg);
                 }
                 else if (numOfCells > 1)
                 {
                     warningMsg = string.Format("SSE25-The permit for ENC {0} have expired. This cell may be out of date and MUST NOT be used for Primary NAVIGATION.", sb.ToString());
                     AddWarning(warningMsg);
+                    SetCautions(expiredCells, warningMsg);
                 }
 
                 numOfCells = 0;
@@ -2138,7 +2147,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
         void UpdateCellBoundary(IS57ENC enc, Summary summary)
         {
-            this.cellFinder.SetShapeNoSave(enc, summary.ScaleRegionShapes);
+            this.cellFinder.UpdateGeomNoSave(enc, summary.ScaleRegionShapes);
         }
 
         /// <summary>
@@ -2235,6 +2244,22 @@ namespace Quamero.SkiaUI.S57ENCProvider
         /// When DisplayWarnings is false, warnings are dropped rather than queued. PropertyChanged
         /// fires once for each warning added.
         /// </summary>
+        /// <summary>
+        /// Hands the caution for each cell to SetCaution, when a holder is set.
+        /// </summary>
+        void SetCautions(IEnumerable<S57Cell> cells, string msg)
+        {
+            OnSetCaution setCaution = SetCaution;
+            if (setCaution == null)
+            {
+                return;
+            }
+            foreach (S57Cell cell in cells)
+            {
+                setCaution(cell, msg);
+            }
+        }
+
         void AddWarning(string warning)
         {
             if (DisplayWarnings)
