@@ -27,7 +27,9 @@ namespace Quamero.GlobeViewer.GlobeView
 		Search,
 		WeatherAtLocation,
 		WaterLevelAtLocation,
-        AutoCentreBox
+        AutoCentreBox,
+		// The 030 range and bearing adorner's mode.
+		RangeAndBearing
 	}
 
 	/// <summary>

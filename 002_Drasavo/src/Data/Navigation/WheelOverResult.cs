@@ -34,6 +34,11 @@ namespace Drasavo.Data.Navigation
         /// <summary>
         /// The next turn needs to be recalculated perhaps because the vessel position is awayt from the initial point of the turn
         /// </summary>
-        RecalculationNeeded
+        RecalculationNeeded,
+
+        // Results the 030 route zone builder and route adorner read.
+        Ok,
+        NoWheelOverNeeded,
+        WheelOverDetected
     }
 }

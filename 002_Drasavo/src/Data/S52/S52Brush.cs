@@ -97,6 +97,17 @@ namespace Drasavo.Data.S52
         YELLOW,
         ORANGE,
         HLIGHT,
-        SECTR1
+        SECTR1,
+
+        /* Used by the 030 adorners */
+        Black,
+        CHGBD,
+        DALIT,
+        FAIRWY,
+        GREYS,
+        HRBBL,
+        ROUTE4,
+        SAFEA,
+        SCITL
     }
 }
