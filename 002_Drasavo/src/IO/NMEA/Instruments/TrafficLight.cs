@@ -36,6 +36,8 @@ namespace Drasavo.IO.NMEA.Instruments
         // States the 030 widgets show.
         Blink,
         Ok,
-        Warn
+        Warn,
+        // The 030 conning panel's state while no heading is read.
+        Unworthy
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
+using Drasavo.GFS;
 using Drasavo.IO.NMEA.Instruments;
 using Quamero.GlobeViewer;
 using Quamero.SkiaUI.GlobeViewer;
@@ -427,7 +428,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                                     // relative to the bow and is added to the heading: heading 90
                                     // + 30 → 120. The sum is not wrapped, because rotation by 390°
                                     // and by 30° is the same.
-                                    if (wind.Reference == DirectionReference.T)
+                                    if (wind.Reference == DirectionReference.True)
                                         windAngle = (float)wind.Angle;
                                     else
                                         windAngle = (float)(headingText + wind.Angle);
