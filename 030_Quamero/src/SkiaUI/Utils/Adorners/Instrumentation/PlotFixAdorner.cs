@@ -416,8 +416,8 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
             // antimeridian is not drawn across the whole chart.
             var newToGPoint = AdornerHelper.DenormaliseForDisplay(fromPt.Point, toPt.Point, 0);
 
-            var fromGPoint = fromPt.Point.Clone(longOffset);
-            var toGPoint = newToGPoint.Clone(longOffset);
+            var fromGPoint = fromPt.Point.Clone(longOffset, 0);
+            var toGPoint = newToGPoint.Clone(longOffset, 0);
 
             if (GISView != null)
             {
@@ -516,8 +516,8 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                         var lastPt = InstrumentPanel.VesselTrackLogger.LastTrackPoint(vesselID);
                         if (lastPt != null)
                         {
-                            var fromGPoint = lastPt.GeogPosition.Point.Clone(longOffset);
-                            var toGPoint = toPt.Point.Clone(longOffset);
+                            var fromGPoint = lastPt.GeogPosition.Point.Clone(longOffset, 0);
+                            var toGPoint = toPt.Point.Clone(longOffset, 0);
 
                             if (GISView != null)
                             {
