@@ -1,6 +1,9 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
+
+using Drasavo.IO.Spatial;
 
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.Utils.Adorners;
@@ -43,6 +46,42 @@ namespace Quamero.SkiaUI.Utils
 				return routeAdorner;
 				}
 			}
+
+		// --- input helpers' members
+		/// <summary>
+		/// Set by the mouse and touch helpers while the pointer moves over the globe.
+		/// </summary>
+		public bool PointerIsMoving { get; set; }
+
+		/// <summary>
+		/// True when the mouse position of the event lies inside this element.
+		/// </summary>
+		public bool CheckIsMouseOver(MouseEventArgs e)
+			=> IsInside(e.GetPosition(this));
+
+		/// <summary>
+		/// True when the touch position of the event lies inside this element.
+		/// </summary>
+		public bool CheckIsTouchOver(TouchEventArgs e)
+			=> IsInside(e.GetTouchPoint(this).Position);
+
+		/// <summary>
+		/// The geographic point under a position in this element.
+		/// </summary>
+		public GPoint GetGeographicPoint(Point point)
+			=> GlobeController.GlobePresenter.GetGeographicPoint(point.X, point.Y);
+
+		/// <summary>
+		/// The position in this element of a geographic point.
+		/// </summary>
+		public Point GetPixelPoint(GPoint point)
+			{
+			var p = GlobeController.GlobePresenter.GetPixelPoint(point);
+			return new Point(p.X, p.Y);
+			}
+
+		bool IsInside(Point p)
+			=> p.X >= 0 && p.Y >= 0 && p.X <= ActualWidth && p.Y <= ActualHeight;
 
 		// ---
 		/// <summary>
