@@ -1,10 +1,6 @@
 using SkiaSharp;
-using Quamero.GlobeViewer.Compiler.Animation;
-using Quamero.GlobeViewer.Data;
 using Drasavo.IO.Spatial;
-using Quamero.SkiaUI.PresenterLibrary;
 using Quamero.Data.S101;
-using Quamero.GlobeViewer.Compiler;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.Lua;
@@ -234,7 +230,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                             case GeometricPrimitive.Point:
                                 OutputPoints(feature);
                                 break;
-                            case GeometricPrimitive.MultiPoint:
+                            case GeometricPrimitive.PointSet:
                                 OutputPoints(feature);
                                 break;
                             case GeometricPrimitive.Curve:
@@ -382,7 +378,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 case GeometricPrimitive.Point:
                     layerIndex = 2; break;
-                case GeometricPrimitive.MultiPoint:
+                case GeometricPrimitive.PointSet:
                     layerIndex = 2; break;
                 case GeometricPrimitive.Curve:
                     layerIndex = 2; break;

@@ -94,5 +94,8 @@ namespace Drasavo.Quamero
 
         [EnumDisplayString(DisplayString = "Multithreaded Chart Loading")]
         Multithreaded,
+
+        [EnumDisplayString(DisplayString = "S-57 Migration")]
+        S57Migration,
     }
 }
