@@ -18,7 +18,7 @@ namespace Quamero.Data.S101.Portrayal_Catalogue
         private Dictionary<string, LineStyle> lineStyles = new Dictionary<string, LineStyle>();
         private Dictionary<string, AreaFill> areaFills = new Dictionary<string, AreaFill>();
         private Dictionary<string, Rule> rules = new Dictionary<string, Rule>();
-        private Dictionary<string, Svg> svgs = new Dictionary<string, Svg>();
+        private Dictionary<string, Quamero.Data.S100.Portrayal_Catalogue.Svg> svgs = new Dictionary<string, Quamero.Data.S100.Portrayal_Catalogue.Svg>();
         private Dictionary<string, Parameter> context = new Dictionary<string, Parameter>();
         private Dictionary<string, DisplayPlanes> displayPlanes = new Dictionary<string, DisplayPlanes>();
         private Dictionary<string, ColourProfile> colourProfiles = new Dictionary<string, ColourProfile>();
