@@ -32,6 +32,12 @@ namespace Drasavo.IO.NMEA.Instruments
         Unknown,
         OkNMEA,
         OkNMEARead,
-        Magenta
+        Magenta,
+        // States the 030 widgets show.
+        Blink,
+        Ok,
+        Warn,
+        // The 030 conning panel's state while no heading is read.
+        Unworthy
     }
 }

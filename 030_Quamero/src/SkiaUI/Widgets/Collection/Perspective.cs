@@ -14,7 +14,7 @@ namespace Quamero.SkiaUI.Widgets.Collection
     /// </summary>
     public class Perspective : BaseWidget, IWidget
     {
-        GlobeViewer globeViewer = new GlobeViewer();
+        Quamero.SkiaUI.Utils.GlobeViewer globeViewer = new Quamero.SkiaUI.Utils.GlobeViewer();
         IFix lastFix = null;
 
         public Perspective()
@@ -78,8 +78,8 @@ namespace Quamero.SkiaUI.Widgets.Collection
                 globeViewer.GlobeController.Canvas.UsePerspectiveView = true;
                 globeViewer.InitialiseBackGroundLayer(true);
                 ENCTheme.ActiveTheme = "DayWhiteTheme";
-                globeViewer.InitialiseS57ENCDisplay("c:\\Vesseldata");
-                globeViewer.InitialiseSupportS101("c:\\Vesseldata");
+                globeViewer.InitialiseS57ENCDisplay(Drasavo.UI.Utils.AppConfig.Current.RootDataFolder);
+                globeViewer.InitialiseSupportS101(Drasavo.UI.Utils.AppConfig.Current.RootDataFolder);
             }
             
             if (lastFix != null)

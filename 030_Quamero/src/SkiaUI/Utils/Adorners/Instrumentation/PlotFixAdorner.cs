@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using System.Numerics;
-using Quamero.GlobeViewer.Projections;
-using Quamero.GlobeViewer.GlobeView.GlobeLayers;
-using Quamero.GlobeViewer.GlobeView.GlobeObjects;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
@@ -11,9 +8,6 @@ using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.GlobeViewer;
 using SkiaSharp;
-using Quamero.GlobeViewer.GlobeView.GlobeCaches;
-using Quamero.Data.IHO.Models.Topology;
-using Quamero.GlobeViewer.GlobeView.GlobeData.PropertySettings;
 using Quamero.SkiaUI.Utils.Adorners.Instrumentation;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
@@ -422,8 +416,8 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
             // antimeridian is not drawn across the whole chart.
             var newToGPoint = AdornerHelper.DenormaliseForDisplay(fromPt.Point, toPt.Point, 0);
 
-            var fromGPoint = fromPt.Point.Clone(longOffset);
-            var toGPoint = newToGPoint.Clone(longOffset);
+            var fromGPoint = fromPt.Point.Clone(longOffset, 0);
+            var toGPoint = newToGPoint.Clone(longOffset, 0);
 
             if (GISView != null)
             {
@@ -522,8 +516,8 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                         var lastPt = InstrumentPanel.VesselTrackLogger.LastTrackPoint(vesselID);
                         if (lastPt != null)
                         {
-                            var fromGPoint = lastPt.GeogPosition.Point.Clone(longOffset);
-                            var toGPoint = toPt.Point.Clone(longOffset);
+                            var fromGPoint = lastPt.GeogPosition.Point.Clone(longOffset, 0);
+                            var toGPoint = toPt.Point.Clone(longOffset, 0);
 
                             if (GISView != null)
                             {
