@@ -365,7 +365,7 @@ namespace Quamero.GFS {
                     Data = new GribJsonRecord[] { uRecordData, vRecordData }
                 };
                 var json = JsonConvert.SerializeObject(timestampedData);
-                WindAnimationDataDictionary[gribTimestamp] = json.ZipString();
+                WindAnimationDataDictionary[gribTimestamp] = Zip.ZipString(json);
             } catch (Exception ex) {
                 new ExceptionHandler(ex);
             }
@@ -419,7 +419,7 @@ namespace Quamero.GFS {
                     Data = new GribJsonRecord[] { uRecordData, vRecordData }
                 };
                 var json = JsonConvert.SerializeObject(timestampedData);
-                SwellAnimationDataDictionary[gribTimestamp] = json.ZipString();
+                SwellAnimationDataDictionary[gribTimestamp] = Zip.ZipString(json);
             } catch (Exception ex) {
                 new ExceptionHandler(ex);
             }

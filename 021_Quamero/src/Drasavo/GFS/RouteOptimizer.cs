@@ -85,7 +85,7 @@ namespace Drasavo.GFS
         {
             get
             {
-                return S63ProtectionScheme.GetOptionIsEnabled(Option.RouteOptimization);
+                return S63ProtectionScheme.GetOptionIsEnabled(Option.IsRouteOptimisationEnabled);
             }
         }
 
