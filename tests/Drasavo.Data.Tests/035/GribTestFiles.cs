@@ -106,7 +106,9 @@ namespace Drasavo.Data.Tests.Part035
             int[] widths = groups.Select((g, i) => BitsFor(g.Max() - refs[i])).ToArray();
             int nbits = BitsFor(refs.Max());
             int widthBits = BitsFor(widths.Max());
-            const int octets = 2;
+            long largest = new[] { ints[0], order == 2 ? ints[1] : 0, minsd }.Max(v => Math.Abs(v));
+            int octets = 1;
+            while (largest >= 1L << (8 * octets - 1)) octets++;
 
             var data = new List<byte>();
             data.AddRange(SignMagnitude(ints[0], octets));
@@ -121,7 +123,7 @@ namespace Drasavo.Data.Tests.Part035
             s.AddRange(U4(0)); s.AddRange(U2(0)); s.AddRange(U2(1)); s.Add((byte)nbits); s.Add(0);
             s.Add(1); s.Add(0); s.AddRange(U4(0)); s.AddRange(U4(0)); s.AddRange(U4(groups.Count));
             s.Add(0); s.Add((byte)widthBits); s.AddRange(U4(groupLength)); s.Add(1); s.AddRange(U4(groups.Last().Length)); s.Add(0);
-            s.Add((byte)order); s.Add(octets);
+            s.Add((byte)order); s.Add((byte)octets);
             var s7 = new List<byte>(); s7.AddRange(U4(5 + data.Count)); s7.Add(7); s7.AddRange(data);
             return (s, s7);
         }

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Drasavo.Data.Tests.Part035;
+using Drasavo.GFS;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part020
+{
+    public class GFSDownLoadTests
+    {
+        /// <summary>
+        /// Stands in for the GRIB filter service on 127.0.0.1: answers every request with the
+        /// bytes given and remembers the path and query asked for.
+        /// </summary>
+        private sealed class FilterServer : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+
+            public FilterServer(byte[] body)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                BaseAddress = $"http://127.0.0.1:{port}";
+                listener.Prefixes.Add(BaseAddress + "/");
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (listener.IsListening)
+                    {
+                        var context = await listener.GetContextAsync();
+                        LastRequest = context.Request.RawUrl;
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public string BaseAddress { get; }
+
+            public string LastRequest { get; private set; }
+
+            public void Dispose() => listener.Close();
+        }
+
+        [Fact]
+        public void GetGrib_SavesTheFilteredForecastStepFromTheService()
+        {
+            byte[] grib = GribTestFiles.Grib2(2, 2, 6, 3, 2, 50, 0, 1, 0x40, new float[] { 1, 2, 3, 4, 5, 6 }, 0);
+            using var server = new FilterServer(grib);
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var download = new GFSDownLoad { BaseAddress = server.BaseAddress };
+            download.Initialise(root);
+
+            string file = download.GetGrib("NorthAtlantic", 6, -80, 18, 67, 0, "20240305", GribModel.GFS050,
+                new[] { GribLevel.lev_10_m_above_ground }, new[] { GribFilter.var_UGRD });
+
+            Assert.Equal(Path.Combine(root, "Weather", "NorthAtlantic06.Grb"), file);
+            Assert.Equal(grib, File.ReadAllBytes(file));
+            Assert.Equal("/cgi-bin/filter_gfs_0p50.pl?file=gfs.t00z.pgrb2full.0p50.f006&lev_10_m_above_ground=on&var_UGRD=on"
+                + "&subregion=&leftlon=-80&rightlon=18&toplat=67&bottomlat=0&dir=%2Fgfs.20240305%2F00%2Fatmos", server.LastRequest);
+        }
+    }
+}
