@@ -1,5 +1,4 @@
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.GlobeView.Objects;
 using Quamero.SkiaUI.GlobeViewer;
 using Drasavo.Data.General;
 using Tortedex.GribCS.Grib1;
