@@ -288,11 +288,11 @@ namespace Quamero.GFS.SkiaUI
             var tl = new GeogPosition(
                 readingsInterpolator.TopRightLatitude,
                 readingsInterpolator.BottomLeftLongitude,
-                doRounding: true);
+                true);
             var br = new GeogPosition(
                 readingsInterpolator.BottomLeftLatitude,
                 readingsInterpolator.TopRightLongitude,
-                doRounding: true);
+                true);
 
             var ppTL = _gribManager.OnGetPixelPoint(tl.Point.ToVector2());
             var ppBR = _gribManager.OnGetPixelPoint(br.Point.ToVector2());
