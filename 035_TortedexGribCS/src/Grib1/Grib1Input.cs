@@ -65,9 +65,9 @@ namespace Tortedex.GribCS.Grib1
                 long msgStart = raf.Position;
                 string header = ReadHeader(pos, msgStart);
 
-                Grib1IndicatorSection is_Renamed = new Grib1IndicatorSection(raf);
-                long msgEnd = msgStart + Math.Max(is_Renamed.GribLength, is_Renamed.Length);
-                if (is_Renamed.GribEdition != 1)
+                Grib1IndicatorSection indicator = new Grib1IndicatorSection(raf);
+                long msgEnd = msgStart + Math.Max(indicator.GribLength, indicator.Length);
+                if (indicator.GribEdition != 1)
                 {
                     pos = msgEnd;
                     continue;
@@ -89,7 +89,7 @@ namespace Tortedex.GribCS.Grib1
                 }
                 else
                 {
-                    records.Add(new Grib1Record(header, is_Renamed, pds, gds, dataOffset, msgEnd));
+                    records.Add(new Grib1Record(header, indicator, pds, gds, dataOffset, msgEnd));
                 }
                 if (oneRecord)
                     return;

@@ -6,11 +6,11 @@ namespace Tortedex.GribCS.Grib1
     /// </summary>
     public class Grib1Record : IGrib1Record
     {
-        public Grib1Record(string header, Grib1IndicatorSection is_Renamed, Grib1ProductDefinitionSection pds,
+        public Grib1Record(string header, Grib1IndicatorSection indicator, Grib1ProductDefinitionSection pds,
             Grib1GridDefinitionSection gds, long dataOffset, long endRecordOffset)
         {
             Header = header;
-            Is = is_Renamed;
+            Is = indicator;
             PDS = pds;
             GDS = gds;
             DataOffset = dataOffset;

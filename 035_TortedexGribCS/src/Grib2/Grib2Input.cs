@@ -89,9 +89,9 @@ namespace Tortedex.GribCS.Grib2
                 long msgStart = raf.Position;
                 string header = ReadHeader(pos, msgStart);
 
-                Grib2IndicatorSection is_Renamed = new Grib2IndicatorSection(raf);
-                long msgEnd = msgStart + Math.Max(is_Renamed.GribLength, is_Renamed.Length);
-                if (is_Renamed.GribEdition != 2)
+                Grib2IndicatorSection indicator = new Grib2IndicatorSection(raf);
+                long msgEnd = msgStart + Math.Max(indicator.GribLength, indicator.Length);
+                if (indicator.GribEdition != 2)
                 {
                     pos = msgEnd;
                     continue;
@@ -140,11 +140,11 @@ namespace Tortedex.GribCS.Grib2
                             if (getProductsOnly)
                             {
                                 string gdsKey = $"{gds.Gdtn}_{gds.Nx}_{gds.Ny}_{gds.La1}_{gds.Lo1}_{gds.Dx}_{gds.Dy}";
-                                products.Add(new Grib2Product(header, is_Renamed, id, pds, gdsKey, gdsOffset, pdsOffset));
+                                products.Add(new Grib2Product(header, indicator, id, pds, gdsKey, gdsOffset, pdsOffset));
                             }
                             else
                             {
-                                records.Add(new Grib2Record(header, is_Renamed, id, gds, pds, drs, gdsOffset, pdsOffset));
+                                records.Add(new Grib2Record(header, indicator, id, gds, pds, drs, gdsOffset, pdsOffset));
                             }
                             if (oneRecord)
                                 return true;

@@ -9,11 +9,11 @@ namespace Tortedex.GribCS.Grib2
         private readonly long gdsOffset;
         private readonly long pdsOffset;
 
-        public Grib2Product(string header, Grib2IndicatorSection is_Renamed, Grib2IdentificationSection id,
+        public Grib2Product(string header, Grib2IndicatorSection indicator, Grib2IdentificationSection id,
             Grib2ProductDefinitionSection pds, string gdsKey, long gdsOffset, long pdsOffset)
         {
             Header = header;
-            Discipline = is_Renamed.Discipline;
+            Discipline = indicator.Discipline;
             ID = id;
             PDS = pds;
             Category = pds.ParameterCategory;

@@ -9,12 +9,12 @@ namespace Tortedex.GribCS.Grib2
         private readonly long gdsOffset;
         private readonly long pdsOffset;
 
-        public Grib2Record(string header, Grib2IndicatorSection is_Renamed, Grib2IdentificationSection id,
+        public Grib2Record(string header, Grib2IndicatorSection indicator, Grib2IdentificationSection id,
             Grib2GridDefinitionSection gds, Grib2ProductDefinitionSection pds, Grib2DataRepresentationSection drs,
             long gdsOffset, long pdsOffset)
         {
             Header = header;
-            Is = is_Renamed;
+            Is = indicator;
             ID = id;
             GDS = gds;
             PDS = pds;
