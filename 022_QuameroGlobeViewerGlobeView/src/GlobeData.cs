@@ -416,6 +416,11 @@ namespace Quamero.GlobeViewer.GlobeView
 
             public TextPoint[] Points => points;
 
+            /// <summary>
+            /// The points as geographic points (x longitude, y latitude).
+            /// </summary>
+            public IEnumerable<GPoint> GPoints => points.Select(p => new GPoint(p.Longitude, p.Latitude));
+
             public TextPoint this[int index]
             {
                 get { return points[index]; }
@@ -487,16 +492,19 @@ namespace Quamero.GlobeViewer.GlobeView
             /// <summary>
             /// Shoelace sum over longitude/latitude: negative area means clockwise.
             /// </summary>
-            public virtual bool IsClockwise()
+            public virtual bool IsClockwise
             {
-                double sum = 0;
-                for (int i = 0; i < PointCount; i++)
+                get
                 {
-                    var a = points[i];
-                    var b = points[(i + 1) % PointCount];
-                    sum += ((double)b.Longitude - a.Longitude) * ((double)b.Latitude + a.Latitude);
+                    double sum = 0;
+                    for (int i = 0; i < PointCount; i++)
+                    {
+                        var a = points[i];
+                        var b = points[(i + 1) % PointCount];
+                        sum += ((double)b.Longitude - a.Longitude) * ((double)b.Latitude + a.Latitude);
+                    }
+                    return sum > 0;
                 }
-                return sum > 0;
             }
         }
 
@@ -682,7 +690,7 @@ namespace Quamero.GlobeViewer.GlobeView
             public event EventHandler Modified;
             public event EventHandler LayerReset;
 
-            public string Name { get; private set; }
+            public string Name { get; set; }
 
             public virtual bool Visible
             {
@@ -785,7 +793,8 @@ namespace Quamero.GlobeViewer.GlobeView
 
             public bool IsVisibleAtScale(double currentScale)
             {
-                return currentScale >= ViewScaleMin && currentScale <= ViewScaleMax;
+                // A ViewScaleMax of 0 turns the upper limit off (the providers set it so).
+                return currentScale >= ViewScaleMin && (ViewScaleMax <= 0 || currentScale <= ViewScaleMax);
             }
 
             /// <summary>
