@@ -20,7 +20,7 @@ namespace Drasavo.Data.Tests.Part035
         /// given order. The grid runs from (la1, lo1) with step d, scanning as scanMode says.
         /// </summary>
         public static byte[] Grib2(int category, int number, int forecastHours, int nx, int ny, double la1, double lo1,
-            double d, int scanMode, float[] values, int packing, int order = 1, bool[] bitmap = null)
+            double d, int scanMode, float[] values, int packing, int order = 1, bool[] bitmap = null, int surface = 103)
         {
             var body = new List<byte>();
             // section 1
@@ -35,10 +35,10 @@ namespace Drasavo.Data.Tests.Part035
             body.AddRange(U4(nx)); body.AddRange(U4(ny)); body.AddRange(U4(0)); body.AddRange(U4(uint.MaxValue));
             body.AddRange(S4(Micro(la1))); body.AddRange(S4(Micro(lo1))); body.Add(48); body.AddRange(S4(Micro(la2))); body.AddRange(S4(Micro(lo2)));
             body.AddRange(U4(Micro(d))); body.AddRange(U4(Micro(d))); body.Add((byte)scanMode);
-            // section 4, template 4.0, 10 m above ground
+            // section 4, template 4.0, 10 m above ground unless another surface is given
             body.AddRange(U4(34)); body.Add(4); body.AddRange(U2(0)); body.AddRange(U2(0));
             body.Add((byte)category); body.Add((byte)number); body.Add(2); body.Add(0); body.Add(96); body.AddRange(U2(0)); body.Add(0);
-            body.Add(1); body.AddRange(U4(forecastHours)); body.Add(103); body.Add(0); body.AddRange(U4(10));
+            body.Add(1); body.AddRange(U4(forecastHours)); body.Add((byte)surface); body.Add(0); body.AddRange(U4(10));
             body.Add(255); body.Add(255); body.AddRange(U4(uint.MaxValue));
 
             float[] present = bitmap == null ? values : values.Where((v, i) => bitmap[i]).ToArray();
