@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Drasavo.Data.Implementation;
 using Drasavo.IO.SHP;
 using Quamero.Data.IHO.Model;
-using Quamero.Data.S100.DCEG;
 using Quamero.Data.S101;
 
 namespace Quamero.Data.S100
@@ -356,7 +354,7 @@ namespace Quamero.Data.S100
                 foreach (var gm_point in this.Boundary)
                 {
                     var pos = gm_point.AsGeogPosition;
-                    line.AddLinePoint(pos.Latitude, pos.Longitude);
+                    line.Add(new Drasavo.Data.Navigation.LinePoint(pos.Latitude, pos.Longitude));
                 }
                 return line;
             }
