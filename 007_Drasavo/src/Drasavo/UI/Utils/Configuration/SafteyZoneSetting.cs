@@ -1,5 +1,4 @@
 using Drasavo.UI.Utils.SQLite;
-using Drasavo.UI.Utils.ViewModel.Configuration;
 using Drasavo.Data.Utils;
 
 namespace Drasavo.UI.Utils.Configuration
