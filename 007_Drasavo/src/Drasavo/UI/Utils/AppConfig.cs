@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Drasavo.Data.ENC;
-using Drasavo.Data.ENC.Enumerations;
 using Drasavo.Data.ENC.OEMProcesses;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
@@ -15,7 +14,6 @@ using Drasavo.Quamero;
 using Drasavo.UI.Utils.Configuration;
 using Drasavo.UI.Utils.HelperClasses;
 using Drasavo.UI.Utils.ValueConverters;
-using Drasavo.UI.Utils.UIThread;
 using System.IO;
 using Drasavo.OEM.DataModel;
 
@@ -1052,36 +1050,36 @@ namespace Drasavo.UI.Utils
             }
         }
 
-        public bool IsInstrumentsEnabled => GetOptionIsEnabled(Option.InstrumentServices);
-        public bool IsWebAPIEnabled => GetOptionIsEnabled(Option.WebAPI);
-        public bool IsAddsUpdateService => GetOptionIsEnabled(Option.AddsUpdateService);
-        public bool IsADPSDKEnabled => GetOptionIsEnabled(Option.ADPSDK); // 2
-        public bool IsADPSDKShowPropertiesEnabled => GetOptionIsEnabled(Option.ADSDKShProperties); // 3
-        public bool IsOnlineUpdatesEnabled => GetOptionIsEnabled(Option.OnlineS57Updates); // 4
+        public bool IsInstrumentsEnabled => GetOptionIsEnabled(Option.IsInstrumentsEnabled);
+        public bool IsWebAPIEnabled => GetOptionIsEnabled(Option.IsWebAPIEnabled);
+        public bool IsAddsUpdateService => GetOptionIsEnabled(Option.IsAddsUpdateService);
+        public bool IsADPSDKEnabled => GetOptionIsEnabled(Option.IsADPSDKEnabled); // 2
+        public bool IsADPSDKShowPropertiesEnabled => GetOptionIsEnabled(Option.IsADPSDKShowPropertiesEnabled); // 3
+        public bool IsOnlineUpdatesEnabled => GetOptionIsEnabled(Option.IsOnlineUpdatesEnabled); // 4
         // DataServices
-        public bool IsQuameroDataServicesEnabled => GetOptionIsEnabled(Option.QuameroDataServices); // 5
+        public bool IsQuameroDataServicesEnabled => GetOptionIsEnabled(Option.IsQuameroDataServicesEnabled); // 5
 
-        public bool IsAISQueryEnabled => GetOptionIsEnabled(Option.AISQuery); // 6
-        public bool IsPassagePlanningQueryEnabled => GetOptionIsEnabled(Option.PassagePlanQuery); // 7
+        public bool IsAISQueryEnabled => GetOptionIsEnabled(Option.IsAISQueryEnabled); // 6
+        public bool IsPassagePlanningQueryEnabled => GetOptionIsEnabled(Option.IsPassagePlanningQueryEnabled); // 7
         /// <summary>
         /// The properties from here to IsOfficeUser call S63ProtectionScheme directly and so skip
         /// the Licenced check that GetOptionIsEnabled adds.
         /// </summary>
-        public bool IsPoweredByEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.PoweredBy); // 8 // Dont check licence for PoweredBy, this should happen all the time.
-        public bool IsEcdisMode => S63ProtectionScheme.GetOptionIsEnabled(Option.EcdisMode); // 9
-        public bool IsA2BEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.A2B); // 10
-        public bool IsAutomaticStatusReportsEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.ScheduleSatelliteUpdates); // 11
-        public bool IsEmailUpdatesEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.email);
-        public bool IsRouteOptimisationEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.OptRoute);
-        public bool IsVesselControlEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.MonitorDebugInterop);
-        public bool IsInterMarine => S63ProtectionScheme.GetOptionIsEnabled(Option.InterMarine);
-        public bool IsOfficeUser => S63ProtectionScheme.GetOptionIsEnabled(Option.OfficeUser);
+        public bool IsPoweredByEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.IsPoweredByDisabled); // 8 // Dont check licence for PoweredBy, this should happen all the time.
+        public bool IsEcdisMode => S63ProtectionScheme.GetOptionIsEnabled(Option.IsEcdisMode); // 9
+        public bool IsA2BEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.IsA2BEnabled); // 10
+        public bool IsAutomaticStatusReportsEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.IsAutomaticStatusReportsEnabled); // 11
+        public bool IsEmailUpdatesEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.IsEmailUpdatesEnabled);
+        public bool IsRouteOptimisationEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.IsRouteOptimisationEnabled);
+        public bool IsVesselControlEnabled => S63ProtectionScheme.GetOptionIsEnabled(Option.IsVesselControlEnabled);
+        public bool IsInterMarine => S63ProtectionScheme.GetOptionIsEnabled(Option.IsFendanex);
+        public bool IsOfficeUser => S63ProtectionScheme.GetOptionIsEnabled(Option.IsOfficeUser);
 
-        public bool IsS100ExtensionsEnabled => GetOptionIsEnabled(Option.S100Extensions);
+        public bool IsS100ExtensionsEnabled => GetOptionIsEnabled(Option.IsS100ExtensionsEnabled);
 
-        public bool IsAWSClientEnabled => GetOptionIsEnabled(Option.AWSClient);
+        public bool IsAWSClientEnabled => GetOptionIsEnabled(Option.IsAWSClientEnabled);
 
-        public bool IsWecdisEnabled => GetOptionIsEnabled(Option.FleetAnalytics);
+        public bool IsWecdisEnabled => GetOptionIsEnabled(Option.IsWecdisEnabled);
 
         /// <summary>
         /// Options checked through this helper need both Licenced and the option bit.
