@@ -1,0 +1,108 @@
+// Compiles once 023's instrument files are in the build (they wait for TrafficLight, UsageBand and
+// ENCAccessType members, GPoint operators and the SyslogNet stand-in): rename to .cs then.
+using Drasavo.IO.NMEA;
+using Drasavo.IO.NMEA.Instruments;
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part023
+{
+    [Collection("InstrumentPanel")]
+    public class ReceiverTests : IDisposable
+    {
+        private readonly InstrumentPanel panel;
+
+        public ReceiverTests()
+        {
+            panel = new InstrumentPanel(null);
+            panel.Initialise(Path.Combine(Path.GetTempPath(), "ip023_" + Guid.NewGuid().ToString("N")));
+            panel.RouterConfig.MulticastAddress = "239.255.23.1";
+        }
+
+        public void Dispose()
+        {
+            panel.ShutDown();
+        }
+
+        private static void Send(NmeaSensor sensor, string sentence)
+        {
+            using (var udp = new UdpClient())
+            {
+                byte[] data = Encoding.ASCII.GetBytes(sentence + "\r\n");
+                udp.Send(data, data.Length, "127.0.0.1", (int)sensor);
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 60 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void GGA_GivesTheFix_AndABadChecksumIsRejected()
+        {
+            panel.StartUpGPS();
+            Thread.Sleep(300);
+
+            Send(NmeaSensor.GNSS, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*48");
+            Thread.Sleep(2500);
+            Assert.Null(panel.GPSReceiver.LastFix);
+
+            Send(NmeaSensor.GNSS, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47");
+            Assert.True(WaitFor(() => panel.GPSReceiver.LastFix != null));
+            Assert.Equal(48.1173, panel.GPSReceiver.LastFix.GeogPosition.Latitude, 4);
+            Assert.Equal(11.516667, panel.GPSReceiver.LastFix.GeogPosition.Longitude, 5);
+        }
+
+        [Fact]
+        public void RMC_and_VTG_GiveCourseAndSpeed()
+        {
+            panel.StartUpGPS();
+            Thread.Sleep(300);
+            string rmc = new NmeaHelper().AddChecksum("$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W,A").TrimEnd();
+            Send(NmeaSensor.GNSS, rmc);
+            Assert.True(WaitFor(() => panel.GPSReceiver.LastFix != null));
+            Assert.Equal(22.4, panel.GPSReceiver.SOG, 1);
+            Assert.Equal(84.4, panel.GPSReceiver.COG, 1);
+        }
+
+        [Fact]
+        public void HDT_GivesHeading()
+        {
+            panel.StartUpGyro();
+            Thread.Sleep(300);
+            Send(NmeaSensor.Gyro, "$HEHDT,123.4,T*2B");
+            Assert.True(WaitFor(() => panel.HeadingReceiver.Heading != null && panel.HeadingReceiver.Heading.Reading > 0));
+            Assert.Equal(123.4, panel.HeadingReceiver.Heading.Reading, 1);
+        }
+
+        [Fact]
+        public void DPT_GivesDepth()
+        {
+            panel.StartUpEchoSounder();
+            Thread.Sleep(300);
+            Send(NmeaSensor.EchoSounder, new NmeaHelper().AddChecksum("$SDDPT,12.5,-0.5").TrimEnd());
+            Assert.True(WaitFor(() => panel.EchoSounderReceiver.Dpt != null));
+            Assert.Equal(12.0, panel.EchoSounderReceiver.Dpt.Meters, 3);
+        }
+
+        [Fact]
+        public void MWV_GivesWind()
+        {
+            panel.StartUpAnemometer();
+            Thread.Sleep(300);
+            Send(NmeaSensor.Anemometer, new NmeaHelper().AddChecksum("$IIMWV,045.0,R,12.5,N,A").TrimEnd());
+            Assert.True(WaitFor(() => panel.AnemometerReciever.Wnd != null));
+            Assert.Equal(45.0, panel.AnemometerReciever.Wnd.Angle);
+            Assert.Equal(12.5, panel.AnemometerReciever.Wnd.Speed);
+        }
+    }
+}
