@@ -17,6 +17,7 @@ using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
+using ENCAccessLog = Drasavo.Data.ENC.WebApiModel.ENCAccessLog;
 #endregion
 
 namespace Drasavo.Quamero.WebApi
