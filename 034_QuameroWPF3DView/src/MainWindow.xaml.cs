@@ -1,5 +1,4 @@
 using Drasavo.Data.ENC;
-using Quamero.Data.Layers;
 using Quamero.Data.View3D;
 using System;
 using System.Windows;
