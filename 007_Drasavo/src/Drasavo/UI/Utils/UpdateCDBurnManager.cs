@@ -10,7 +10,6 @@ using System.Windows;
 using Drasavo.Data.ENC;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.S57;
-using Drasavo.Data.AIO;
 using Drasavo.Data.General;
 
 namespace Drasavo.UI.Utils
@@ -831,7 +830,7 @@ namespace Drasavo.UI.Utils
                     {
                         if (gb8File == null)
                         {
-                            int week = file.DATE.GetWeek();
+                            int week = TimeFunctions.GetWeek(file.DATE);
                             int year = file.DATE.Year;
                             // The integrated file is looked up by the product file's own year and
                             // week, for example AIO\2024\10\PRODUCTS.TXT.
