@@ -1,5 +1,3 @@
-using Drasavo.IO.Time;
-using Drasavo.IO.Track;
 using Quamero.GlobeViewer.GlobeView;
 using SkiaSharp.Views.WPF;
 using System.Windows.Controls;

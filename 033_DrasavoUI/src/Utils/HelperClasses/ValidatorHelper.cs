@@ -9,7 +9,6 @@ using Drasavo.Data.IHO;
 using Drasavo.Data.ValueConverters;
 using Drasavo.Data.VoyagePlan;
 using Drasavo.UI.Utils.HelperClasses;
-using Drasavo.UI.Utils.I18N;
 using Drasavo.UI.Utils.Reporting;
 using Quamero.Data.IHO;
 

@@ -1,6 +1,5 @@
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Utils;
-using Drasavo.UI.Utils.SQLite.ViewModel;
 
 namespace Drasavo.UI.Utils.SQLite
 {

@@ -1,8 +1,6 @@
 using Drasavo.Data.Navigation;
-using Drasavo.Data.Navigation.WayPoints;
 using Drasavo.UI.Utils.Adorners;
 using Drasavo.UI.Utils.HelperClasses;
-using Drasavo.UI.Utils.SkiaUI.Adorners;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.WPF;
