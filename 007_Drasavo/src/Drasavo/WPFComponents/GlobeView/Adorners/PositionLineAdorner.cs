@@ -250,7 +250,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             List<GPoint> intersectionPoints;
             // A RangeBearing selection also marks its own From point, keyed to the selected line
             // itself.
-            if (positionLine.PlotType == ManualPlot.RangeBearing)
+            if (positionLine.PlotType == ManualPlot.RngBrg)
             {
                 intersectionPoints = GetIntersectionsRangeBearing(positionLine);
 
@@ -280,7 +280,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                                 intersectionPoints = GetIntersectionsRangeRange(pl1, pl2);
                                 AddIntersections(intersectionPoints, pl);
                                 break;
-                            case ManualPlot.RangeBearing:
+                            case ManualPlot.RngBrg:
                                 intersectionPoints = GetIntersectionsRangeBearing(pl1, pl2);
                                 AddIntersections(intersectionPoints, pl);
 
@@ -302,7 +302,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                                 intersectionPoints = GetIntersectionsRangeBearing(pl2, pl1);
                                 AddIntersections(intersectionPoints, pl);
                                 break;
-                            case ManualPlot.RangeBearing:
+                            case ManualPlot.RngBrg:
                                 intersectionPoints = GetIntersectionsBearingBearing(pl1, pl2);
                                 AddIntersections(intersectionPoints, pl);
 
@@ -311,7 +311,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                                 break;
                         }
                         break;
-                    case ManualPlot.RangeBearing:
+                    case ManualPlot.RngBrg:
                         switch (pl.PlotType)
                         {
                             case ManualPlot.Bearing:
@@ -328,7 +328,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                                 intersectionPoints = GetIntersectionsRangeRange(pl1, pl2);
                                 AddIntersections(intersectionPoints, pl);
                                 break;
-                            case ManualPlot.RangeBearing:
+                            case ManualPlot.RngBrg:
                                 // This adds only the From point of the other RangeBearing line; no
                                 // line or circle crossing is computed for this pair.
                                 intersectionPoints = GetIntersectionsRangeBearing(pl2);
@@ -381,7 +381,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
         {
             var intersectionPoints = new List<GPoint>();
 
-            if (pl1.PlotType == ManualPlot.RangeBearing)
+            if (pl1.PlotType == ManualPlot.RngBrg)
             {
                 if (pl1.From != (GeogPosition)null)
                 {
@@ -532,7 +532,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                         case ManualPlot.Bearing:
                             distanceText = string.Format("{0:0.0} {1}", courseTo, "°T");
                             break;
-                        case ManualPlot.RangeBearing:
+                        case ManualPlot.RngBrg:
                             if (distTo > 1)
                                 distanceText = string.Format("{0:0.0} {3} x {1:0.0} {2} ", courseTo, distTo, "NM", "°T");
                             else
@@ -604,12 +604,12 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                     }
                 }
                 if (line.PlotType == ManualPlot.Bearing ||
-                    line.PlotType == ManualPlot.RangeBearing)
+                    line.PlotType == ManualPlot.RngBrg)
                 {
                     AdornerHelper.PlotLine(drawingContext, Pen, PointAdapter.Convert(tempFromPoint), PointAdapter.Convert(tempToPoint));
                 }
                 if (line.PlotType == ManualPlot.Range ||
-                    line.PlotType == ManualPlot.RangeBearing)
+                    line.PlotType == ManualPlot.RngBrg)
                 {
                     // The circle radius is the pixel distance from To to From, so a 3 by 4 px
                     // offset gives a radius of 5.
