@@ -23,7 +23,7 @@ using Quamero.Data.S101;
 using XMLtoSHP;
 using Quamero.Media;
 using Drasavo.ADPSDK;
-using Quamero.ADPSDK;
+using Drasavo.ADPSDK;
 
 namespace Drasavo.UI.Utils.HelperClasses
 {

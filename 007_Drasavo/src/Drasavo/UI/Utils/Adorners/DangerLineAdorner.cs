@@ -17,7 +17,7 @@ namespace Drasavo.UI.Utils.Adorners
             // Points at the most recently constructed instance; a newer adorner replaces the old
             // one.
             TheAdorner = this;
-            SelectedLineType = DangerLineType.NLT;
+            SelectedLineType = DangerLineType.NotLessThan;
         }
 
         public DangerLineType SelectedLineType { get; set; }
@@ -83,7 +83,7 @@ namespace Drasavo.UI.Utils.Adorners
                         var text = string.Empty;
 
                         // Any type other than NLT is labelled NMT.
-                        if (dl.LineType == DangerLineType.NLT)
+                        if (dl.LineType == DangerLineType.NotLessThan)
                         {
                             // The label shows ReverseBearing, while the arrow uses Bearing.
                             text = $"NLT {dl.ReverseBearing:0} °T";
