@@ -12,9 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Drasavo.UI.Utils.ValueConverters;
-using Quamero.SkiaUI.Utils.Shapes;
-using Drasavo.Data.VoyagePlan.Extensions;
+using Drasavo.Data.ValueConverters;
 
 namespace Quamero.SkiaUI.Reporting
 {
@@ -464,11 +462,11 @@ namespace Quamero.SkiaUI.Reporting
                     // which is 18 points per curve.
                     for (int i = 0; i < VoyagePlan.CurrentPlan.PlanOverview.ExpectedSpeed + 5.0; i++)
                     {
-                        var use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.OpenWaterBarras);
+                        var use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.OpenWater);
                         var point = new SKPoint((float)i, (float)use);
                         open.Add(point);
 
-                        use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.ConfinedWaterBarras);
+                        use = VoyagePlan.CurrentPlan.CalcSquat((double)i, UKCCalculationType.ConfindedWater);
                         point = new SKPoint((float)i, (float)use);
                         confined.Add(point);
                     }
@@ -560,7 +558,7 @@ namespace Quamero.SkiaUI.Reporting
 
                     var reportFormat = new ReportFormat();
 
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
 
                     reportFormat.LineHeight = 1;
                     reportFormat.FontSizeNormal = 8;
@@ -612,7 +610,7 @@ namespace Quamero.SkiaUI.Reporting
                     // report rows.
                     if (OnBoardElectronicPublications.Contains(item.ShortName))
                     {
-                        item.CorrectionStatus = CorrectionStatus.Yes;
+                        item.CorrectionStatus = CorrectionStatus.Corrected;
                         item.OnBoardStatus = OnBoardStatus.OnBoard;
                     }
 
@@ -624,7 +622,7 @@ namespace Quamero.SkiaUI.Reporting
                 Exporter.ExportAsCSV(data);
 
                 var reportFormat = new ReportFormat();
-                reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                reportFormat.Orientation = PDFPageOrientation.Landscape;
                 reportFormat.AddField(1, 140, "Type");
                 reportFormat.AddField(2, 60, "Name");
                 reportFormat.AddField(3, 300, "Summary");
@@ -811,7 +809,7 @@ namespace Quamero.SkiaUI.Reporting
 
                     var reportFormat = new ReportFormat();
 
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
 
                     reportFormat.LineHeight = 6;
                     reportFormat.FontSizeNormal = 8;
@@ -879,7 +877,7 @@ namespace Quamero.SkiaUI.Reporting
 
 
                     var reportFormat = new ReportFormat();
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
                     reportFormat.AddField(1, 200, "Name");
                     reportFormat.AddField(2, 100, "Location");
                     reportFormat.AddField(3, 300, "Description");
@@ -905,7 +903,7 @@ namespace Quamero.SkiaUI.Reporting
                     var data = events;
 
                     var reportFormat = new ReportFormat();
-                    reportFormat.Orientation = PDFPageOrientation.LANDSCAPE;
+                    reportFormat.Orientation = PDFPageOrientation.Landscape;
                     reportFormat.AddField(1, 200, "Station Name");
                     reportFormat.AddField(2, 200, "EventName");
                     reportFormat.AddField(3, 200, "Time");
@@ -1163,7 +1161,7 @@ namespace Quamero.SkiaUI.Reporting
             AssertReportsFolder();
             var format = new ReportFormat();
 
-            format.Orientation = PDFPageOrientation.LANDSCAPE;
+            format.Orientation = PDFPageOrientation.Landscape;
 
             ReportHelper.AddPageBreak(format);
 
@@ -1244,7 +1242,7 @@ namespace Quamero.SkiaUI.Reporting
                 // A fresh format is made for each chunk, so a chunk's image never carries over
                 // onto the next page.
                 format = new ReportFormat();
-                format.Orientation = PDFPageOrientation.LANDSCAPE;
+                format.Orientation = PDFPageOrientation.Landscape;
                 ReportHelper.AddPageBreak(format);
             }
 

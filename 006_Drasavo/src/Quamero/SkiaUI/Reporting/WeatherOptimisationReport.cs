@@ -1,8 +1,5 @@
-using Drasavo.Data.Objects.RouteOptimisation;
 using Drasavo.Data.VoyagePlan;
-using Drasavo.Data.VoyagePlan.Objects;
-using Drasavo.UI.Utils.ValueConverters;
-using Quamero.Media.Drawing;
+using Drasavo.Data.ValueConverters;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -15,13 +15,11 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Drasavo.Data;
-using Drasavo.Data.Attributes;
 using Drasavo.Data.ENC;
 using Drasavo.Data.General;
 using Drasavo.Data.IHO;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.Query;
-using Drasavo.Data.Rationalise.ENC_Rationaliser.DatasetsD;
 using Drasavo.GFS;
 using Drasavo.IO.NMEA.Instruments;
 using Drasavo.IO.Spatial;
@@ -30,22 +28,18 @@ using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.Adorners;
 using Drasavo.UI.Utils.HelperClasses;
 using Drasavo.UI.Utils.LayerProviders;
-using Drasavo.UI.Utils.OEM;
 using Drasavo.UI.Utils.Reporting;
-using Drasavo.UI.Utils.S100_Features;
 using Drasavo.UI.Utils.SkiaUI.LayerProviders;
 using Drasavo.UI.Utils.ValueConverters;
 using Drasavo.Web.Client;
 using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
-using Quamero.Data.Navigation;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.GFS.SkiaUI;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.Sqlite;
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.SkiaUI.S100;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
@@ -973,6 +967,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         private void AIOSelected(object sender, RoutedEventArgs e)
         {
             TreeViewItem tvi = (TreeViewItem)e.OriginalSource;
+            this.uiAIOReport.DataContext = tvi.DataContext;
         }
         
         private void CreateChartLegend(List<Feature> features)
