@@ -287,7 +287,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 {
                     // Lets the pen take the globe's rotation into account when the view is a
                     // GlobePresenter; other views leave it unset.
-                    pen.OnGetWorldRotation = gp.GetWorldRotation;
+                    pen.OnGetWorldRotation = () => gp.WorldRotation;
                 }
                 visual.Pen = pen;
                 visual.RotationAngle = (float)pen.RotationForPen(startPoint, endPoint);

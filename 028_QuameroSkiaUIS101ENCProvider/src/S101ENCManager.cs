@@ -115,8 +115,8 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 switch (b)
                 {
-                    case UsageBand.None:
-                    case UsageBand.ApproachBerthingandHarbourUsageband:
+                    case UsageBand.NonENC:
+                    case UsageBand.RESERVED4:
                         continue;
                 }
                 S101ENCLayerProvider layerProvider = new S101ENCLayerProvider(b, GlobeController, cache, skiaHelperExtension, null);

@@ -45,10 +45,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 if (forcePoints)
                 {
                     TextPoint[] p = (shape as ENCPolygon).Perimeter.Points;
-                    ENCPoints points = new ENCPoints(feature.ID, p.Count())
-                    {
-                        Points = p
-                    };
+                    ENCPoints points = new ENCPoints(feature.ID, p);
                     shape = points;
                 }
             }
@@ -58,10 +55,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 if (forcePoints)
                 {
                     TextPoint[] p = (shape as ENCLine).Points;
-                    ENCPoints points = new ENCPoints(feature.ID, p.Count())
-                    {
-                        Points = p
-                    };
+                    ENCPoints points = new ENCPoints(feature.ID, p);
                     shape = points;
                 }
             }
@@ -71,10 +65,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 if (forcePoints)
                 {
                     TextPoint[] p = (shape as ENCLine).Points;
-                    ENCPoints points = new ENCPoints(feature.ID, p.Count())
-                    {
-                        Points = p
-                    };
+                    ENCPoints points = new ENCPoints(feature.ID, p);
                     shape = points;
                 }
             }

@@ -74,7 +74,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
                 text: Text,
                 x: 0,
                 y: 0,
-                align: TextAlign,
+                textAlign: TextAlign,
                 font: font,
                 paint: textPaint);
             canvas.Restore();
