@@ -388,7 +388,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
                 {
                     var swSummarise = new Stopwatch();
                     swSummarise.Start();
-                    summary = cellModel.Summarise();
+                    summary = cellModel.Summarise(null);
                     swSummarise.Stop();
                     summary.TargetEdition = cell.Discovery.EditionNumber;
                     summary.LastUpdate = cell.Discovery.UpdateNumber;

@@ -141,6 +141,10 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
         public uint DisplayScale { get; set; }
 
+        public string CatalogName { get; set; }
+
+        public string CatalogPath { get; set; }
+
         public override bool IsOnBoard { get; set; }
     }
 }

@@ -448,7 +448,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
                     if (product.IsEncryptedDataset)
                     {
                         // Is encrypted, but not licenced, so don't mark as on-board yet
-                        (string licence, string exception) = licenceManager.LicenceString(product.ExchangeSetName, discovery.CellName);
+                        (string licence, var exception) = licenceManager.LicenceString(product.ExchangeSetName, discovery.CellName);
                         if (licence == null)
                             continue;
                     }
@@ -633,7 +633,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
         /// </summary>
         private string DbPath(string exchangeSetDir)
         {
-            return PathHelper.GetRelativePath(cm93Root, exchangeSetDir).Replace('\\', '/');
+            return Path.GetRelativePath(cm93Root, exchangeSetDir).Replace('\\', '/');
         }
 
         /// <summary>
