@@ -63,8 +63,8 @@ namespace Quamero.SkiaUI.Utils.S100
                 foreach (UsageBand band in Enum.GetValues(typeof(UsageBand)))
                     switch (band)
                     {
-                        case UsageBand.US_Harbor: continue;
-                        case UsageBand.Other: continue;
+                        case UsageBand.NonENC: continue;
+                        case UsageBand.RESERVED4: case UsageBand.AIO: case UsageBand.RADAR: case UsageBand.Paper: continue;
                         default:
                             s57Manager.GetLayerProviderByUsageBand((int)band).RegisterManualUpdateRefresh += RegisterManualUpdateRefresh;
                             break;

@@ -281,9 +281,9 @@ namespace Quamero.SkiaUI.Utils.S100
                 // Coverage is read from the cell file on every call to place the image corners.
                 var coverage = decoder.GetBathymetryMetadata(cell.BaseFileName);
                 var topLeft = coverage.GBounds.TopLeft;
-                TextPoint textPoint_left = new TextPoint((float)topLeft.lat, (float)topLeft.lon);
+                TextPoint textPoint_left = new TextPoint((float)topLeft.y, (float)topLeft.x);
                 var bottomRight = coverage.GBounds.BottomRight;
-                TextPoint textPoint_right = new TextPoint((float)bottomRight.lat, (float)bottomRight.lon);
+                TextPoint textPoint_right = new TextPoint((float)bottomRight.y, (float)bottomRight.x);
 
                 Image image = new Image(new ImageInfo(cell.BasePath,
              textPoint_left.Projected, textPoint_right.Projected))
@@ -296,7 +296,7 @@ namespace Quamero.SkiaUI.Utils.S100
                 int usage = 0;
                 if (cell.S100_DatasetDiscovery != null)
                 {
-                    usage = cell.S100_DatasetDiscovery.DataCoverage.MinimumDisplayScale.GetUsageBandFromMinScale();
+                    usage = S100_DataLoadingAlgorithm.GetUsageBandFromMinScale(cell.S100_DatasetDiscovery.DataCoverage.MinimumDisplayScale);
                 }
                 int interopability = 1;
                 if (OnGetInterOperability != null)

@@ -228,8 +228,8 @@ namespace Quamero.SkiaUI.Utils.S100
 
                 string productCode = "S-111";
 
-                drawingIsntructionsLocation = Path.Combine(portrayalCacheFolder, productCode + "_" + nameof(DrawingInstructions) + ".xml");
-                dataSetLocation = Path.Combine(xmlFolder, productCode + "_" + nameof(DataSet) + ".xml");
+                drawingIsntructionsLocation = Path.Combine(portrayalCacheFolder, productCode + "_" + "DrawingInstructions" + ".xml");
+                dataSetLocation = Path.Combine(xmlFolder, productCode + "_" + "DataSet" + ".xml");
                 xmlDoc.Save(dataSetLocation);
 
                 S100XSLRulesProcessor.RunTransformation(xmlFolder, drawingIsntructionsLocation, dataSetLocation);

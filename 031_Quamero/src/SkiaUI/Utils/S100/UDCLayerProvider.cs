@@ -23,7 +23,7 @@ namespace Quamero.SkiaUI.Utils.S100
     /// <seealso cref="S100LayerProvider" />
     public class UDCLayerProvider : S100LayerProvider
     {
-        private GBounds currentViewBounds = null;
+        private GBounds currentViewBounds = default;
         private S100_DatabaseReadWriter dbReadWriter;
         private HashSet<S100_DatasetDiscovery> dataSets = new HashSet<S100_DatasetDiscovery>();
         /// <summary>
@@ -181,7 +181,7 @@ namespace Quamero.SkiaUI.Utils.S100
                 {
                     // Features with no primitive are drawn as points. GetShape still decides the
                     // actual shape, so a mismatched shape type is dropped by the casts below.
-                    case GeometricPrimitive.None:
+                    case GeometricPrimitive.PointSet:
                     case GeometricPrimitive.Point:
                         this.OutputPoints(feature);
                         break;

@@ -40,7 +40,7 @@ namespace Quamero.SkiaUI.Utils.S100.S102
             watchedCells = BuildWatchCells(gridStart, gridEnd);
             // DetectOnly with NearestPoints read below; the line is tested in grid units, not
             // geographic ones.
-            lineTester = new LineTester(new GPoint[] { gridStart, gridEnd }) {DetectOnly = true};
+            lineTester = new LineTester(new GPoint[] { gridStart, gridEnd }, false) {DetectOnly = true};
         }
 
         public List<S102ContourSegment> BuildSegments()
@@ -172,21 +172,21 @@ namespace Quamero.SkiaUI.Utils.S100.S102
             switch (edge)
             {
                 //x, y is left, top of cell - we know that edges left and top are interpolated to include contour value
-                case Edge.EDGE_LEFT:
+                case Edge.Left:
                     x = cell.x;
                     // Left and right edges interpolate along y, top and bottom along x; the result
                     // is a fraction of one cell.
                     y = cell.y + Interpolate(coverage.Values[cell.y, cell.x].depth, coverage.Values[cell.y + 1, cell.x].depth, contourValue);
                     break;
-                case Edge.EDGE_RIGHT:
+                case Edge.Right:
                     x = cell.x + 1;
                     y = cell.y + Interpolate(coverage.Values[cell.y, cell.x + 1].depth, coverage.Values[cell.y + 1, cell.x + 1].depth, contourValue);
                     break;
-                case Edge.EDGE_TOP:
+                case Edge.Top:
                     x = cell.x + Interpolate(coverage.Values[cell.y, cell.x].depth, coverage.Values[cell.y, cell.x + 1].depth, contourValue);
                     y = cell.y;
                     break;
-                case Edge.EDGE_BOTTOM:
+                case Edge.Bottom:
                     x = cell.x + Interpolate(coverage.Values[cell.y + 1, cell.x].depth, coverage.Values[cell.y + 1, cell.x + 1].depth, contourValue);
                     y = cell.y + 1;
                     break;
