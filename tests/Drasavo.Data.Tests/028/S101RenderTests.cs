@@ -1,0 +1,80 @@
+using System.IO;
+using Drasavo.Data.ENC;
+using Drasavo.Data.Tests.Part016;
+using Drasavo.Data.Tests.Part026;
+using Quamero.Data.S100;
+using Quamero.Data.S101;
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.S101ENCProvider;
+using SkiaSharp;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part028
+{
+    /// <summary>
+    /// An encoded S-101 cell goes through the Lua portrayal rule of its catalogue; the text
+    /// instruction it emits is drawn (on the empty, transparent view) at the buoy.
+    /// </summary>
+    public class S101RenderTests
+    {
+        [Fact]
+        public void LuaDrawingInstructionsOfACellAreDrawnToPng()
+        {
+            var setup = new S101CatalogueTests();
+            try
+            {
+                string folder = Path.Combine(setup.work, "S100", "S-101", "PortrayalCatalogue");
+                string catalogue = File.ReadAllText(Path.Combine(folder, "portrayal_catalogue.xml"));
+                File.WriteAllText(Path.Combine(folder, "portrayal_catalogue.xml"), catalogue.Replace("</portrayalCatalog>",
+                    "<rules><ruleFile id='main'><description><name>main</name></description><fileName>main.lua</fileName><ruleType>TopLevelTemplate</ruleType></ruleFile></rules></portrayalCatalog>"));
+                File.WriteAllText(Path.Combine(folder, "Rules", "main.lua"),
+                    "function GetUnknownAttributeString() return 'UNKNOWN' end\n" +
+                    "function PortrayalCreateContextParameter(name, type, value) return { Name = name, Type = type, Value = value } end\n" +
+                    "function PortrayalInitializeContextParameters(params) end\n" +
+                    "function PortrayalMain(featureIDs)\n" +
+                    "  for i, id in ipairs(featureIDs) do\n" +
+                    "    HostPortrayalEmit(id, 'ViewingGroup:27010;FontColor:CHBLK;TextInstruction:BUOY', '')\n" +
+                    "  end\n" +
+                    "end\n");
+                // The cache writes its SENC copy in the parent of the cell's folder.
+                string cellPath = Path.Combine(setup.work, "ENC", "101TEST0001.000");
+                Directory.CreateDirectory(Path.GetDirectoryName(cellPath));
+                File.WriteAllBytes(cellPath, S101DecoderTests.EncodeCell());
+
+                // The band provider is driven directly: S101ENCManager loads cells only in Ecdis
+                // frames, which GlobePresenter does not make yet.
+                var db = new S100_DatabaseManager(setup.work);
+                var viewer = new TestGlobeViewer(400, 400);
+                var controller = viewer.GlobeController;
+                var provider = new S101ENCLayerProvider(UsageBand.Coastal, controller, new S101Cache("", db),
+                    new SkiaHelperExtensions(db, controller.GlobePresenter), null);
+                provider.Cells.Add(new S101CellInfo(null, cellPath));
+                controller.SetView(new GlobeData.Bounds(-1.3f, 50.55f, -1.2f, 50.45f));
+                var presenter = controller.GlobePresenter;
+                presenter.RefreshLayers();
+                provider.RefreshCells(presenter.RenderingContext, true);
+                presenter.RefreshLayers();
+                Assert.Single(provider.RenderedCells);
+
+                var info = new SKImageInfo((int)presenter.ViewWidth, (int)presenter.ViewHeight, SKColorType.Rgba8888, SKAlphaType.Premul);
+                using var surface = SKSurface.Create(info);
+                viewer.Canvas.Render(surface, info).Wait();
+                using var png = surface.Snapshot().Encode(SKEncodedImageFormat.Png, 100);
+                File.WriteAllBytes(Path.Combine(Path.GetTempPath(), "drasavo028-s101.png"), png.ToArray());
+                using var bitmap = SKBitmap.Decode(png.ToArray());
+
+                var p = presenter.GetPixelPoint(new Drasavo.IO.Spatial.GPoint(-1.25, 50.5));
+                int drawn = 0;
+                for (int x = (int)p.X - 30; x < p.X + 30; x++)
+                    for (int y = (int)p.Y - 30; y < p.Y + 30; y++)
+                        if (x >= 0 && y >= 0 && x < bitmap.Width && y < bitmap.Height && bitmap.GetPixel(x, y).Alpha > 0)
+                            drawn++;
+                Assert.True(drawn > 0);
+            }
+            finally
+            {
+                setup.Dispose();
+            }
+        }
+    }
+}
