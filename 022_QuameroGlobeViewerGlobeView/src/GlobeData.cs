@@ -527,6 +527,8 @@ namespace Quamero.GlobeViewer.GlobeView
 
             public List<Line> InternalContours { get; private set; }
 
+            public bool CanCull { get; set; } = true;
+
             public override string Name
             {
                 get { return Perimeter?.Name; }
