@@ -21,7 +21,7 @@ namespace Quamero.SkiaUI.GlobeViewer
     /// Projected coordinates are those of GlobeData.Projection (metres, y to the north); pixels
     /// run from the top-left corner of the view.
     /// </summary>
-    public class GlobePresenter : IGISView, ILayerPresenter, IGlobeNavigation, ILayerQueryHost
+    public partial class GlobePresenter : IGISView, ILayerPresenter, IGlobeNavigation, ILayerQueryHost
     {
         // --- constants
         /// <summary>

@@ -2,7 +2,7 @@ using Drasavo;
 using Drasavo.Data;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
-using Line = Drasavo.Data.Navigation.Line;
+using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using Drasavo.Data.S52;
 using Drasavo.IO.Spatial;
 using Drasavo.Navigation;
