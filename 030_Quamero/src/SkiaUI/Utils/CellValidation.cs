@@ -11,6 +11,7 @@ using Quamero.Data.IHO.Model;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.Media;
+using GeometricPrimitive = Quamero.Data.S101.GeometricPrimitive;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -68,13 +69,13 @@ namespace Quamero.SkiaUI.Utils
                         IAlert alert;
                         switch (result)
                         {
-                            case AlertType.DangerLine2: 
+                            case AlertType.UnderKeel: 
                                 // Safety-contour crossings all share the one key "SafetyContour",
                                 // so there is at most one such alarm whatever the number of
                                 // crossings.
-                                alert = RouteMonitoringDevice.SetAlarm(AlertType.DangerLine2, "SafetyContour", "Crossing Safety Contour", true);
+                                alert = RouteMonitoringDevice.SetAlarm(AlertType.UnderKeel, "SafetyContour", "Crossing Safety Contour", true);
                                 break;
-                            case AlertType.WaterLineReaches40b2m2: // Crossing Area For Which Special Condition Exisit Alert
+                            case AlertType.SpecialCondition: // Crossing Area For Which Special Condition Exisit Alert
                                                                    //b)	The visual and arual CAUTION or WARNING alarms should not be more severe in the future.
                                                                    // WARNING->CAUTION
 
@@ -90,7 +91,7 @@ namespace Quamero.SkiaUI.Utils
                                 }
                                 break;
                             default:
-                                alert = RouteMonitoringDevice.SetCaution(AlertType.CommonInformation, key, text);
+                                alert = RouteMonitoringDevice.SetCaution(AlertType.CrossingNavigationHazard, key, text);
                                 break;
                         }
 
@@ -120,10 +121,10 @@ namespace Quamero.SkiaUI.Utils
                             IAlert alert;
                             switch (result)
                             {
-                                case AlertType.DangerLine2:
-                                    alert = RouteMonitoringDevice.SetAlarm(AlertType.DangerLine2, "SafetyContour", text, true);
+                                case AlertType.UnderKeel:
+                                    alert = RouteMonitoringDevice.SetAlarm(AlertType.UnderKeel, "SafetyContour", text, true);
                                     break;
-                                case AlertType.WaterLineReaches40b2m2: // Crossing Area For Which Special Condition Exisit Alert
+                                case AlertType.SpecialCondition: // Crossing Area For Which Special Condition Exisit Alert
                                                                        //b)	The visual and arual CAUTION or WARNING alarms should not be more severe in the future.
                                                                        // WARNING->CAUTION
                                     if (RouteMonitoringDevice.AreaForWhichSpecialConditionExisitIsWarnning)
@@ -136,7 +137,7 @@ namespace Quamero.SkiaUI.Utils
                                     }
                                     break;
                                 default:
-                                    alert = RouteMonitoringDevice.SetCaution(AlertType.CommonInformation, key, text);
+                                    alert = RouteMonitoringDevice.SetCaution(AlertType.CrossingNavigationHazard, key, text);
                                     break;
                             }
 
@@ -238,39 +239,39 @@ namespace Quamero.SkiaUI.Utils
         /// </summary>
         private AlertType GetAlertType(S101Feature f)
         {
-            var result = AlertType.CommonInformation;
+            var result = AlertType.CrossingNavigationHazard;
             switch (f.GeometricPrimitive)
             {
-                case GeometricPrimitive.Area:
+                case GeometricPrimitive.Surface:
                     // Custom test
                     if (CellValidator.DangerFeatures.Contains(f.FeatureCatalogueCode))
                     {
-                        result = AlertType.DangerLine2;
+                        result = AlertType.UnderKeel;
                     }
                     else if (CellValidator.AreaForWhichSpecialConditionExistIsWarning(f))
                     {
-                        result = AlertType.WaterLineReaches40b2m2;
+                        result = AlertType.SpecialCondition;
                     }
                     else
                     {
-                        result = AlertType.CommonInformation;
+                        result = AlertType.CrossingNavigationHazard;
                     }
                     break;
-                case GeometricPrimitive.Line:
+                case GeometricPrimitive.Curve:
                     // If Safety
                     if (CellValidator.DangerLines.Contains(f.FeatureCatalogueCode))
                     {
-                        result = AlertType.DangerLine2;
+                        result = AlertType.UnderKeel;
                     }
                     break;
                 case GeometricPrimitive.Point:
                     if (CellValidator.DangerPoints.Contains(f.FeatureCatalogueCode))
                     {
-                        result = AlertType.DangerLine2;
+                        result = AlertType.UnderKeel;
                     }
                     break;
                 default:
-                    result = AlertType.CommonInformation;
+                    result = AlertType.CrossingNavigationHazard;
                     break;
             }
             return result;
