@@ -97,5 +97,8 @@ namespace Drasavo.Quamero
 
         [EnumDisplayString(DisplayString = "S-57 Migration")]
         S57Migration,
+
+        [EnumDisplayString(DisplayString = "Vessel Tracking")]
+        TrackingOptionAllowed,
     }
 }

@@ -29,5 +29,27 @@ namespace Drasavo.Data.Tests.Part019
                 Assert.Empty(client.GetTrackLog("other", 3));
             }
         }
+
+        [Fact]
+        public async Task EndsManager_IsLicenced_IsFalse_WhenTheLicenceServerRefuses()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                var manager = new EndsManager(null);
+                try
+                {
+                    // No registry here: the machine id the client sends is given.
+                    Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = "test-machine";
+                    manager.WebClient.BaseAddress = server.BaseAddress;
+                    Assert.False(await manager.IsLicenced());
+                    Assert.NotEmpty(server.RefusedSignIns);
+                }
+                finally
+                {
+                    Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = null;
+                    manager.Shutdown();
+                }
+            }
+        }
     }
 }

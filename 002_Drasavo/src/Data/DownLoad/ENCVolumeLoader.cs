@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 
@@ -126,6 +127,14 @@ namespace Drasavo.Data.DownLoad
         /// Loads PERMIT.TXT (or another file when nonStandardName), validates the permits against
         /// this system's HW_ID when validate is set, and stores the permits that load.
         /// </summary>
+        /// <summary>
+        /// The results of an import that succeeded: the result itself when it is NoError, else none.
+        /// </summary>
+        public IEnumerable<S63ErrorCode> GetSuccessList(S63ErrorCode result)
+        {
+            return result == S63ErrorCode.NoError ? new[] { result } : new S63ErrorCode[0];
+        }
+
         public S63ErrorCode ImportPermits(string filePath, bool validate, bool nonStandardName)
         {
             var permitFile = new ENCPermitFile();

@@ -105,6 +105,14 @@ namespace Drasavo.Data.ENC.SQLDB
         {
             return VerifyLineQuery(enc, new[] { from, to });
         }
+
+        /// <summary>
+        /// The usable cells the leg from-to may cross.
+        /// </summary>
+        public List<IS57ENC> FindCellByLine(GPoint from, GPoint to)
+        {
+            return UsableENCs().Where(e => TestCellCrossing(e, from, to)).ToList();
+        }
         #endregion
 
         #region Class Properties
