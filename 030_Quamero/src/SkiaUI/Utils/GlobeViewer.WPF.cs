@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 
+using Drasavo.Data.ENC.SQLDB;
 using Drasavo.IO.Spatial;
 
 using Quamero.GlobeViewer.GlobeView;
@@ -92,6 +93,13 @@ namespace Quamero.SkiaUI.Utils
 			PaintSurface += GlobeViewer_PaintSurface;
 			GlobeController.GlobePresenter.OnUpdateUI += GlobePresenter_OnUpdateUI;
 			}
+
+		/// <summary>
+		/// The S-57 catalogue database of the working folder, its charts in the product folders
+		/// under it.
+		/// </summary>
+		S57DBManager InitialiseSQLDB(string workingFolder)
+			=> new S57DBManager(new FolderLookUp(workingFolder));
 
 		void OnMouseToolModeChanged()
 			{
