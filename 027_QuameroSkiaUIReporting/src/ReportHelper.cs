@@ -6,7 +6,7 @@ namespace Quamero.SkiaUI.Reporting
     using Drasavo.Data.General;
     using SkiaSharp;
 
-    public class ReportHelper
+    public partial class ReportHelper
     {
         private string fileName;
 

@@ -195,8 +195,8 @@ public partial class UserControl3D : UserControl
 
             GeometryModel3D markerCube = marker.Type switch
             {
-                MarkerType.Success => CreateCube(markerTransform3D, 0.25, Colors.Green),
-                MarkerType.Error   => CreateCube(markerTransform3D, 0.25, Colors.Red),
+                MarkerType.LateralGreen => CreateCube(markerTransform3D, 0.25, Colors.Green),
+                MarkerType.LateralRed => CreateCube(markerTransform3D, 0.25, Colors.Red),
                 _                  => CreateCube(markerTransform3D, 0.25, Colors.Yellow)
             };
 

@@ -11,6 +11,7 @@ using Drasavo.Data.ENC.WebApiModel;
 using Drasavo.Data.General;
 using Drasavo.UI.Utils.HelperClasses;
 using Drasavo.UI.Utils.SQLite;
+using Quamero.SkiaUI.Reporting;
 using System;
 using System.Collections.Generic;
 using System.IO;

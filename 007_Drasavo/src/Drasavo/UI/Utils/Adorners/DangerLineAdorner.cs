@@ -60,7 +60,7 @@ namespace Drasavo.UI.Utils.Adorners
                 {
                     var point = GISView.GetPixelPoint(dl.Position.Point);
                     var toPoint = GISView.GetPixelPoint(dl.ToPosition.Point);
-                    var distance = AdornerHelper.DistanceBetween(point.Convert(), toPoint.Convert());
+                    var distance = AdornerHelper.DistanceBetween(PointAdapter.Convert(point), PointAdapter.Convert(toPoint));
                     // Converts pixels to millimetres. If InchToMM is 25.4, then at 96 DPI a 10 px
                     // line is about 2.6 mm.
                     var dangerusDistance = distance / (SystemInfo.Primary.GetScreenDPI() / SystemInfo.Primary.InchToMM);
@@ -70,9 +70,9 @@ namespace Drasavo.UI.Utils.Adorners
                     {
                         var pen = AdornerHelper.DangerPen;
 
-                        AdornerHelper.PlotLine(drawingContext, pen, point.Convert(), toPoint.Convert());
+                        AdornerHelper.PlotLine(drawingContext, pen, PointAdapter.Convert(point), PointAdapter.Convert(toPoint));
 
-                        AdornerHelper.PlotPositionLineArrow(drawingContext, pen, point.Convert(), dl.Bearing);
+                        AdornerHelper.PlotPositionLineArrow(drawingContext, pen, PointAdapter.Convert(point), dl.Bearing);
 
                         // The label is anchored at the midpoint of the line.
                         var hAdd = (point.X - toPoint.X) / 2;
