@@ -11,7 +11,8 @@ namespace Drasavo.IO.NMEA.IEC61162
         /// </summary>
         RaUdP, //Request a Unit to UDP   !XX --- !QU
         RrUdP, //Request Replay UDP $XX (ADR) --- $RA,TTT,S,S,C
-        UdPbC  //UDP by Category TYPE $PGPR,CCC,
+        UdPbC, //UDP by Category TYPE $PGPR,CCC,
+        BIM    //Re-transmittable binary image message between Quamero Sync stations (QuameroSync)
     }
 
     /// <summary>

@@ -53,7 +53,12 @@ namespace Drasavo.Data.ENC.SQLDB
         [EnumDisplayString(DisplayString = "AIO")]
         AIO = 7,
         [EnumDisplayString(DisplayString = "None")]
-        None = 8
+        None = 8,
+        // Compiled chart folders synchronised between stations (QuameroSync.SetProductType)
+        [EnumDisplayString(DisplayString = "ENC SENC")]
+        ENCSENC = 9,
+        [EnumDisplayString(DisplayString = "ENC JENC")]
+        ENCJENC = 10
     }
 
     /// <summary>

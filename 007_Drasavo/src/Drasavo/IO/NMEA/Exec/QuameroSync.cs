@@ -2,6 +2,7 @@ namespace Drasavo.IO.NMEA.Exec
 {
 	using Instruments;
 	using IEC61162;
+	using Constants = IEC61162.Constants;
 	using System;
 	using System.Collections.Concurrent;
 	using System.Collections.Generic;
@@ -373,46 +374,46 @@ namespace Drasavo.IO.NMEA.Exec
 
 						}
 					}
-					else if (this.BinaryMessageBuilder.DataType[blockID].Contains(SyncType.VesselConfiguration.ToString()))
+					else if (this.BinaryMessageBuilder.DataType[blockID].Contains(SyncType.XMLConfig.ToString()))
 					{
 						if (ImportVesselConfig())
 						{
-							this.SyncFile(blockID, msgData, SyncType.VesselConfiguration);
+							this.SyncFile(blockID, msgData, SyncType.XMLConfig);
 						}
 					}
 					else if (AutomaticFileTransferEnabled)
 					{
-						if (this.BinaryMessageBuilder.DataType[blockID].Contains(SyncType.Catalog.ToString()))
+						if (this.BinaryMessageBuilder.DataType[blockID].Contains(SyncType.CatalogFile.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.Catalog);
+							this.SyncFile(blockID, msgData, SyncType.CatalogFile);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.Products.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.ProductsFile.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.Products);
+							this.SyncFile(blockID, msgData, SyncType.ProductsFile);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.Serial.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.SerialENC.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.Serial);
+							this.SyncFile(blockID, msgData, SyncType.SerialENC);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.DataPermits.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.Permits.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.DataPermits);
+							this.SyncFile(blockID, msgData, SyncType.Permits);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.JEIX.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.Jeix.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.JEIX);
+							this.SyncFile(blockID, msgData, SyncType.Jeix);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.JENC.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.Jenc.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.JENC);
+							this.SyncFile(blockID, msgData, SyncType.Jenc);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.FileRequest.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.General.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.FileRequest);
+							this.SyncFile(blockID, msgData, SyncType.General);
 						}
-						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.VesselConfiguration.ToString()))
+						else if (BinaryMessageBuilder.DataType[blockID].Contains(SyncType.XMLConfig.ToString()))
 						{
-							this.SyncFile(blockID, msgData, SyncType.VesselConfiguration);
+							this.SyncFile(blockID, msgData, SyncType.XMLConfig);
 						}
 					}
 				}
@@ -526,7 +527,7 @@ namespace Drasavo.IO.NMEA.Exec
 			}
 			else
 			{
-				InstrumentPanel.TheInstrumentPanel.SystemAlerts.SetCaution(AlertType.Quamero_Sync_Status, this.Name, null);
+				InstrumentPanel.TheInstrumentPanel.SystemAlerts.SetCaution(AlertType.ConnectionLost, this.Name, null);
 			}
 		}
 
@@ -551,7 +552,7 @@ namespace Drasavo.IO.NMEA.Exec
 
 				if (InstrumentPanel.TheInstrumentPanel != null)
 				{
-					InstrumentPanel.TheInstrumentPanel.SystemAlerts.ResetAlert(AlertType.Quamero_Sync_Status, this.Name);
+					InstrumentPanel.TheInstrumentPanel.SystemAlerts.ResetAlert(AlertType.ConnectionLost, this.Name);
 				}
 			}
 			catch (Exception ex)
@@ -610,34 +611,34 @@ namespace Drasavo.IO.NMEA.Exec
 					{
 						switch (syncFile.SyncType)
 						{
-							case SyncType.Products:
+							case SyncType.ProductsFile:
 								if (File.Exists(syncFile.FilePath))
 								{
 									SetProductType(syncFile.FilePath);
 									this.UsbVolumeLoader.ENCDBLoader.ImportProducts(syncFile.FilePath);
 								}
 								break;
-							case SyncType.Catalog:
+							case SyncType.CatalogFile:
 								if (File.Exists(syncFile.FilePath))
 								{
 									SetProductType(syncFile.FilePath);
 									this.UsbVolumeLoader.ENCDBLoader.ImportCatalog(syncFile.FilePath);
 								}
 								break;
-							case SyncType.DataPermits:
+							case SyncType.Permits:
 								if (File.Exists(syncFile.FilePath))
 								{
 									SetProductType(syncFile.FilePath);
 									this.UsbVolumeLoader.ImportPermits(syncFile.FilePath, true, true);
 								}
 								break;
-							case SyncType.Serial:
+							case SyncType.SerialENC:
 								if (File.Exists(syncFile.FilePath))
 								{
 									this.encDB.Refresh();
 								}
 								break;
-							case SyncType.JEIX:
+							case SyncType.Jeix:
 								if (File.Exists(syncFile.FilePath))
 								{
 									//Compile and match and sync. Note that we do not delete the .s57 file.
@@ -664,7 +665,7 @@ namespace Drasavo.IO.NMEA.Exec
 									}
 								}
 								break;
-							case SyncType.FileRequest:
+							case SyncType.General:
 								if (!File.Exists(syncFile.FilePath))
 								{
 									var filePath = syncFile.FilePath;
@@ -693,10 +694,10 @@ namespace Drasavo.IO.NMEA.Exec
 								}
 								break;
 
-							case SyncType.VesselConfiguration:
+							case SyncType.XMLConfig:
 								if (ReceivedData != null)
 								{
-									ReceivedData(this, new ProgressChangedEventArgs(0, SyncType.VesselConfiguration.ToString()));
+									ReceivedData(this, new ProgressChangedEventArgs(0, SyncType.XMLConfig.ToString()));
 								}
 								break;
 						}
@@ -812,42 +813,42 @@ namespace Drasavo.IO.NMEA.Exec
 			{
 				if (OutFileQueue.TryDequeue(out string fileName))
 				{
-					var syncType = SyncType.FileRequest;
+					var syncType = SyncType.General;
 					if (fileName.ToUpper().Contains("CATALOG.031"))
 					{
-						syncType = SyncType.Catalog;
+						syncType = SyncType.CatalogFile;
 					}
 					else if (fileName.ToUpper().Contains("PRODUCTS.TXT"))
 					{
-						syncType = SyncType.Products;
+						syncType = SyncType.ProductsFile;
 					}
 					else if (fileName.ToUpper().Contains("SERIAL.ENC"))
 					{
-						syncType = SyncType.Serial;
+						syncType = SyncType.SerialENC;
 					}
 					else if (fileName.ToUpper().Contains("PERMIT.TXT"))
 					{
-						syncType = SyncType.DataPermits;
+						syncType = SyncType.Permits;
 					}
 					else if (fileName.ToUpper().EndsWith("JEIX"))
 					{
-						syncType = SyncType.JEIX;
+						syncType = SyncType.Jeix;
 					}
 					else if (fileName.ToUpper().EndsWith("JENC"))
 					{
-						syncType = SyncType.JENC;
+						syncType = SyncType.Jenc;
 					}
 					else if (fileName.ToUpper().EndsWith("SENC"))
 					{
-						syncType = SyncType.JENC;
+						syncType = SyncType.Jenc;
 					}
 					else if (fileName.ToUpper().EndsWith("XML"))
 					{
-						syncType = SyncType.VesselConfiguration;
+						syncType = SyncType.XMLConfig;
 					}
 					else
 					{
-						syncType = SyncType.FileRequest;
+						syncType = SyncType.General;
 					}
 
 					if (File.Exists(fileName))
@@ -1026,7 +1027,7 @@ namespace Drasavo.IO.NMEA.Exec
 			int nRetriesForAcknowledge = 0; //number of times it has been told to resend the same thing 	
 			bool success = false;
 			ClearInputMessages();
-			TransmitStatus = ReTransmitStatus.Start;
+			TransmitStatus = ReTransmitStatus.Intialising;
 			if (msgToSend != null && msgToSend.DataGrams.Count > 1)
 			{
 				Stopwatch sw = new Stopwatch();
@@ -1035,7 +1036,7 @@ namespace Drasavo.IO.NMEA.Exec
 				bool retryTest = true;
 				var dataGram = msgToSend.DataGrams.FirstOrDefault();
 				int nRetriesForMessageHelper = 0;//numbr of iterations we have done so far waiting for a message *** max 3 ***
-				TransmitStatus = ReTransmitStatus.Sending;
+				TransmitStatus = ReTransmitStatus.SendingData;
 				while (TransmitStatus != ReTransmitStatus.Complete)
 				{
 					nRetriesForAcknowledge++;
@@ -1050,7 +1051,7 @@ namespace Drasavo.IO.NMEA.Exec
 						SendUDPDataGram(dataGram.DataGramPart);
 						lastProcessedSeqID = dataGram.SequenceId;
 						retryTest = false;
-						TransmitStatus = ReTransmitStatus.Retry;
+						TransmitStatus = ReTransmitStatus.WaitForAck;
 						Thread.Sleep(this.TransmissionTimer * 2);
 					}
 					else
