@@ -25,9 +25,13 @@ using Quamero.SkiaUI.Utils.S100;
 using Quamero.SkiaUI.WPF;
 using Quamero.Sqlite;
 
+using Quamero.GFS;
+using XMLtoSHP;
+
 namespace Quamero.UI.ECDISComponents
 {
     using GlobeViewer = global::Quamero.SkiaUI.Utils.GlobeViewer;
+    using WeatherAdorner = global::Quamero.GFS.SkiaUI.WeatherAdorner;
 
     /// <summary>
     /// The chart area of the main window: on load it builds the globe viewer with its background,
@@ -107,6 +111,10 @@ namespace Quamero.UI.ECDISComponents
         public DigitalPublicationsLayerProvider DigitalPublicationsLayerProvider { get; private set; }
 
         public HighlightAdorner HighlightAdorner { get; private set; }
+
+        public WeatherAdorner WeatherAdorner { get; private set; }
+
+        public BELRITIAProductCatalogueManager ProductCatalogueManager { get; private set; }
 
         public SearchResultsPanel SearchResultsPanel { get; private set; }
 
@@ -203,6 +211,15 @@ namespace Quamero.UI.ECDISComponents
             SkiaHelperExtensions skiaHelper = new SkiaHelperExtensions(this.GlobeViewer.S100_DatabaseManager, this.GlobeController.GlobePresenter);
             this.HighlightAdorner = new HighlightAdorner(this.GlobeController.GlobePresenter, skiaHelper);
             this.GlobeViewer.Canvas.Add(this.HighlightAdorner);
+
+            // Weather stores and overlay images live under <root>/Weather.
+            WorldWeather.WorkingFolder = Path.Combine(AppConfig.Current.RootDataFolder, "Weather");
+            this.WeatherAdorner = new WeatherAdorner(this.GlobeController.GlobePresenter) { WorkingFolder = WorldWeather.WorkingFolder };
+            this.GlobeViewer.Canvas.Add(this.WeatherAdorner);
+
+            // The publication catalogues (<root>/Catalogues) that the order basket and the plan
+            // validator read through TheBELRITIAProductCatalogueManager.
+            this.ProductCatalogueManager = new BELRITIAProductCatalogueManager(AppConfig.Current.RootDataFolder);
         }
 
         /// <summary>
@@ -223,13 +240,14 @@ namespace Quamero.UI.ECDISComponents
             this.PlanValidationPanel = new PlanValidationPanel(this.ActualHeight, AppConfig.Current.IsEcdisMode)
             {
                 PlanValidator = new QuameroPlanValidator(this.GlobeViewer.CellDataModelLoader, this.GlobeViewer.ENCManager, this.SQLiteDBManager, AppConfig.Current, this.NavWarningsLayerProvider),
+                ENCManager = this.GlobeViewer.ENCManager,
                 ENCBordersLayerProvider = this.ENCBordersLayerProvider,
                 SQLiteDBManager = this.SQLiteDBManager,
                 SQLDBManager = this.SQLiteDBManager,
                 MoveTo = position => this.GlobeController.GlobePresenter.RecentreGeographic(new GPoint(position.Longitude, position.Latitude), true),
             };
 
-            this.RoutePointPanel = new RoutePointPanel() { GlobeController = this.GlobeController };
+            this.RoutePointPanel = new RoutePointPanel() { GlobeController = this.GlobeController, ENCManager = this.GlobeViewer.ENCManager };
 
             this.OrderBasket = new OrderBasket()
             {
