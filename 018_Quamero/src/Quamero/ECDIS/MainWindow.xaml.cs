@@ -24,6 +24,7 @@ using Quamero.IO.NMEA;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.WPF;
 using Quamero.SkiaUI.Utils.S100;
+using GlobeView = Quamero.GlobeViewer.GlobeView;
 
 namespace Quamero.ECDIS {
     /// <summary>
