@@ -14,6 +14,7 @@ using Drasavo.UI.Components;
 using Drasavo.UI.Components.Instrumentation.PropertiesPanels;
 using Drasavo.UI.Components.PropertiesPanel;
 using Drasavo.UI.Utils;
+using Drasavo.UI.Utils.Instrumentation.Adorners;
 using Drasavo.UI.Utils.LayerProviders;
 using Drasavo.UI.Utils.SkiaUI.LayerProviders;
 
@@ -131,6 +132,8 @@ namespace Quamero.UI.ECDISComponents
         public AISGrid AISGrid { get; private set; }
 
         public ARPAGrid ARPAGrid { get; private set; }
+
+        public TargetTrackingAdorner TargetTrackingAdorner { get; private set; }
 
         // ------------------------------------------------------------------------
         // Start
@@ -287,6 +290,10 @@ namespace Quamero.UI.ECDISComponents
             // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
             await Task.Run(() => instrumentPanel.StartUP());
 
+            // AIS/ARPA targets on the chart; the AIS and ARPA grids redraw it through TheAdorner.
+            this.TargetTrackingAdorner = new TargetTrackingAdorner(this.GlobeController.GlobePresenter, instrumentPanel);
+            this.GlobeViewer.Canvas.Add(this.TargetTrackingAdorner);
+
             if (this.CrossTrackControl == null)
             {
                 this.CrossTrackControl = new CrossTrackControl();
@@ -312,6 +319,12 @@ namespace Quamero.UI.ECDISComponents
         public void ShutDownInstruments()
         {
             this.ShutDownVDR();
+
+            if (this.TargetTrackingAdorner != null)
+            {
+                this.GlobeViewer.Canvas.Remove(this.TargetTrackingAdorner);
+                this.TargetTrackingAdorner = null;
+            }
 
             if (InstrumentPanel.TheInstrumentPanel != null)
             {
