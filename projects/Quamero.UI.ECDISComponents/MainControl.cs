@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,6 +15,9 @@ using Drasavo.UI.Components;
 using Drasavo.UI.Components.Instrumentation.PropertiesPanels;
 using Drasavo.UI.Components.PropertiesPanel;
 using Drasavo.UI.Utils;
+using Drasavo.UI.Utils.Adorners;
+using Drasavo.UI.Utils.SkiaUI.MouseHandling;
+using Drasavo.UI.Utils.SkiaUI.MultiTouchHandling;
 using Drasavo.UI.Utils.Instrumentation.Adorners;
 using Drasavo.UI.Utils.LayerProviders;
 using Drasavo.UI.Utils.SkiaUI.LayerProviders;
@@ -24,6 +28,7 @@ using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
 using Quamero.SkiaUI.Utils.S100;
 using Quamero.SkiaUI.WPF;
+using Quamero.SkiaUI.WPF.Adorners;
 using Quamero.Sqlite;
 
 using Quamero.GFS;
@@ -33,6 +38,7 @@ namespace Quamero.UI.ECDISComponents
 {
     using GlobeViewer = global::Quamero.SkiaUI.Utils.GlobeViewer;
     using WeatherAdorner = global::Quamero.GFS.SkiaUI.WeatherAdorner;
+    using KMLLayerProvider = global::Quamero.GlobeViewer.GlobeView.KMLLayerProvider;
 
     /// <summary>
     /// The chart area of the main window: on load it builds the globe viewer with its background,
@@ -53,6 +59,12 @@ namespace Quamero.UI.ECDISComponents
         private MouseHelperPan mouseHelperPan;
         private MouseHelperEditRoute mouseHelperEditRoute;
         private MultiTouchHelperEditRoute multiTouchHelperEditRoute;
+        private MouseHelperRangeBrg mouseHelperRangeBrg;
+        private MouseHelperRangeBrgOwnShip mouseHelperRangeBrgOwnShip;
+        private MuiltiTouchHelperRangeBrgOwnShip multiTouchHelperRangeBrgOwnShip;
+        private MouseHelperZoomPanRightButton mouseHelperZoomPanRightButton;
+        private MouseHelperEditAnnotations mouseHelperEditAnnotations;
+        private MultiTouchHelperEditAnnotation multiTouchHelperEditAnnotation;
         private VDRImageCapture vdrImageCapture;
 
         /// <summary>
@@ -107,11 +119,15 @@ namespace Quamero.UI.ECDISComponents
 
         public MSILayerProvider NavWarningsLayerProvider { get; private set; }
 
+        public KMLLayerProvider ModuLayerProvider { get; private set; }
+
         public PastTrackLayerProvider PastTrackLayerProvider { get; private set; }
 
         public DigitalPublicationsLayerProvider DigitalPublicationsLayerProvider { get; private set; }
 
         public HighlightAdorner HighlightAdorner { get; private set; }
+
+        public AnnotationsAdorner AnnotationsAdorner { get; private set; }
 
         public WeatherAdorner WeatherAdorner { get; private set; }
 
@@ -181,6 +197,7 @@ namespace Quamero.UI.ECDISComponents
                 this.mouseHelperPan = new MouseHelperPan(presenter);
                 this.mouseHelperEditRoute = new MouseHelperEditRoute(presenter);
                 this.multiTouchHelperEditRoute = new MultiTouchHelperEditRoute(presenter);
+                this.CreateInputAdorners(presenter);
 
                 // --- layers, adorners and panels
                 this.CreateLayerProviders();
@@ -197,6 +214,30 @@ namespace Quamero.UI.ECDISComponents
             this.InitialisationComplete?.Invoke();
         }
 
+        /// <summary>
+        /// The adorners the range/bearing, zoom box and annotation tools draw on, each with its
+        /// mouse and touch helpers.
+        /// </summary>
+        private void CreateInputAdorners(GlobePresenter presenter)
+        {
+            RangeBearingAdorner rangeBearingAdorner = new RangeBearingAdorner(presenter);
+            RangeBearingFromOwnShipAdorner rangeBearingFromOwnShipAdorner = new RangeBearingFromOwnShipAdorner(presenter);
+            SelectionSquareAdorner selectionSquareAdorner = new SelectionSquareAdorner(presenter);
+            this.AnnotationsAdorner = new AnnotationsAdorner(presenter);
+
+            this.GlobeViewer.Canvas.Add(rangeBearingAdorner);
+            this.GlobeViewer.Canvas.Add(rangeBearingFromOwnShipAdorner);
+            this.GlobeViewer.Canvas.Add(selectionSquareAdorner);
+            this.GlobeViewer.Canvas.Add(this.AnnotationsAdorner);
+
+            this.mouseHelperRangeBrg = new MouseHelperRangeBrg(presenter, rangeBearingAdorner);
+            this.mouseHelperRangeBrgOwnShip = new MouseHelperRangeBrgOwnShip(presenter, rangeBearingFromOwnShipAdorner);
+            this.multiTouchHelperRangeBrgOwnShip = new MuiltiTouchHelperRangeBrgOwnShip(presenter, rangeBearingFromOwnShipAdorner);
+            this.mouseHelperZoomPanRightButton = new MouseHelperZoomPanRightButton(this.GlobeViewer, selectionSquareAdorner);
+            this.mouseHelperEditAnnotations = new MouseHelperEditAnnotations(presenter, this.AnnotationsAdorner);
+            this.multiTouchHelperEditAnnotation = new MultiTouchHelperEditAnnotation(presenter, this.AnnotationsAdorner);
+        }
+
         private void CreateLayerProviders()
         {
             this.ENCBordersLayerProvider = new ENCBordersLayerProvider(this.GlobeViewer);
@@ -205,11 +246,27 @@ namespace Quamero.UI.ECDISComponents
             this.PastTrackLayerProvider = new PastTrackLayerProvider(this.GlobeViewer);
             this.DigitalPublicationsLayerProvider = new DigitalPublicationsLayerProvider(this.GlobeViewer);
 
+            // The piracy and nav warnings providers add their layers in their constructors.
             this.ENCBordersLayerProvider.AddLayers();
-            this.PiracyLayerProvider.AddLayers();
-            this.NavWarningsLayerProvider.AddLayers();
             this.PastTrackLayerProvider.AddLayers();
             this.DigitalPublicationsLayerProvider.AddLayers();
+
+            // The data files these layers show: <root>/Piracy/Piracy.XML, the newest
+            // <root>/Navarea/NAVWARN_*.kml (read when the layer is made visible) and the drilling
+            // rigs in <root>/Navarea/MODU.KML.
+            string rootDataFolder = AppConfig.Current.RootDataFolder;
+            string navAreaFolder = Path.Combine(rootDataFolder, "Navarea");
+            this.PiracyLayerProvider.LoadFromFile(Path.Combine(rootDataFolder, "Piracy", "Piracy.XML"));
+            if (Directory.Exists(navAreaFolder))
+            {
+                this.NavWarningsLayerProvider.FilePath = Directory.GetFiles(navAreaFolder, "NAVWARN_*.kml").LastOrDefault() ?? string.Empty;
+            }
+
+            this.ModuLayerProvider = new KMLLayerProvider(this.GlobeController.TheGlobe);
+            if (File.Exists(Path.Combine(navAreaFolder, "MODU.KML")))
+            {
+                this.ModuLayerProvider.LoadFromFile(Path.Combine(navAreaFolder, "MODU.KML"));
+            }
 
             SkiaHelperExtensions skiaHelper = new SkiaHelperExtensions(this.GlobeViewer.S100_DatabaseManager, this.GlobeController.GlobePresenter);
             this.HighlightAdorner = new HighlightAdorner(this.GlobeController.GlobePresenter, skiaHelper);
@@ -238,6 +295,7 @@ namespace Quamero.UI.ECDISComponents
                 HighlightAdorner = this.HighlightAdorner,
                 PiracyLayerProvider = this.PiracyLayerProvider,
                 NavWarningsLayerProvider = this.NavWarningsLayerProvider,
+                ModuLayerProvider = this.ModuLayerProvider,
             };
 
             this.PlanValidationPanel = new PlanValidationPanel(this.ActualHeight, AppConfig.Current.IsEcdisMode)
