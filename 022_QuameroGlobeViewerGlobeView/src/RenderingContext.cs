@@ -21,10 +21,12 @@ namespace Quamero.GlobeViewer.GlobeView
             Threaded,
             Panning,
             Stretched,
-            Ecdis,
             Playback,
             ShipDynamics,
-            AltProjection
+            // The S-101 (Ecdis) and CM93 (AltProjection) managers empty their layers on every
+            // frame and refill them only in their mode: that is the ordinary full refresh.
+            Ecdis = FullRefresh,
+            AltProjection = FullRefresh
         }
 
         public Mode mode;

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Drasavo.Data.S52;
+using Drasavo.Data.Tests.Part014;
+using Drasavo.Data.Tests.Part026;
+using Quamero.Data.S100;
+using Quamero.Data.S100.Common;
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.CM93CellProvider;
+using SkiaSharp;
+using Xunit;
+
+namespace Drasavo.Data.Tests.Part025
+{
+    public class CM93RenderTests : IDisposable
+    {
+        readonly string work = Path.Combine(Path.GetTempPath(), "cm93render-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            Directory.Delete(work, true);
+        }
+
+        /// <summary>
+        /// The chart root as an import leaves it: the set's dictionary and .C00 cell, a licence
+        /// naming the cell (another system's id, as in the licence tests) and CM93.db listing it.
+        /// </summary>
+        string MakeChartRoot()
+        {
+            var cm93Root = Path.Combine(work, "CM93");
+            var setDir = Path.Combine(cm93Root, CM93Paths.ExchangeSetsDir, "CM93TEST");
+            Directory.CreateDirectory(setDir);
+            File.WriteAllBytes(Path.Combine(setDir, "CM93_3.DCT"), CM93DecodeTests.MakeDictionary());
+            var cellPath = Path.Combine(setDir, "TEST0001.C00");
+            File.WriteAllBytes(cellPath, CM93DecodeTests.MakeCell(5050000, 1230000, 123));
+            Directory.CreateDirectory(Path.Combine(cm93Root, CM93Paths.LicencesDir));
+            File.WriteAllText(Path.Combine(cm93Root, CM93Paths.LicencesDir, "CM93TEST.12.usr"),
+                "[OTHER-SYSTEM quamero0000 0001]\nCD-ROM ID=CM93TEST.12.3\nExpired=12.2099\nTEST0001=LICA\n");
+
+            var db = new S100_DatabaseManager(work);
+            db.AddSegment(new DatabaseSegment(new S100_DatabaseReadWriter(Path.Combine(cm93Root, CM93Paths.DbName)), null, "CM93"));
+            var coverage = new S100_Extent { westBoundLongitude = 0, eastBoundLongitude = 1, southBoundLatitude = 0, northBoundLatitude = 1 };
+            db.AddDiscoveryItem(new CM93DatasetDiscovery
+            {
+                ProductSpecification = new S100_ProductSpecification { Name = "CM93TEST", ProductIdentifier = "CM93", Version = "3" },
+                FileName = "TEST0001.C00",
+                FilePath = cellPath,
+                IntendedUsage = 3,
+                Purpose = "",
+                DataCoverage = new S100_DataCoverage { Bounds = coverage, LineString = coverage.GetLineString(), MinimumDisplayScale = 200000, MaximumDisplayScale = 90000 }
+            });
+            db.Save();
+            return cm93Root;
+        }
+
+        [Fact]
+        public async Task AutoLoadedCellIsDrawnToPng()
+        {
+            var cm93Root = MakeChartRoot();
+            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo029");
+            global::Quamero.SkiaUI.S57ENCProvider.ENCTheme.ActiveTheme = "DayBrightTheme";
+            var viewer = new TestGlobeViewer(400, 400);
+
+            // As GlobeViewer.InitialiseCM93ENCDisplay joins it (no OEM config: the cell is clear).
+            var licenceManager = CM93Licences.FindLicences(cm93Root);
+            var segment = new DatabaseSegment(new S100_DatabaseReadWriter(Path.Combine(cm93Root, CM93Paths.DbName)), new CM93DataItemFactory(licenceManager), "CM93");
+            var dbManager = new S100_DatabaseManager(work);
+            dbManager.AddSegment(segment);
+            await segment.Load(dbManager);
+            var cache = new CM93Cache(null, licenceManager, cm93Root);
+            var manager = new CM93CellManager(viewer.GlobeController, cache, dbManager, new S52Options());
+            manager.AutoLoad = true;
+
+            viewer.GlobeController.SetView(new GlobeData.Bounds(0.47f, 0.16f, 0.54f, 0.09f));
+            var presenter = viewer.GlobeController.GlobePresenter;
+            presenter.RefreshLayers();
+            var info = new SKImageInfo((int)presenter.ViewWidth, (int)presenter.ViewHeight, SKColorType.Rgba8888, SKAlphaType.Premul);
+            using var surface = SKSurface.Create(info);
+            await viewer.Canvas.Render(surface, info);
+            using var png = surface.Snapshot().Encode(SKEncodedImageFormat.Png, 100);
+            File.WriteAllBytes(Path.Combine(Path.GetTempPath(), "drasavo025-cm93.png"), png.ToArray());
+            using var bitmap = SKBitmap.Decode(png.ToArray());
+
+            Assert.Single(manager.LayerProviders[3].Cells);
+            // The landmark's symbol is drawn around its node (0.505° E, 0.123° N).
+            var p = presenter.GetPixelPoint(new Drasavo.IO.Spatial.GPoint(0.505, 0.123));
+            int drawn = 0;
+            for (int x = (int)p.X - 10; x < p.X + 10; x++)
+                for (int y = (int)p.Y - 10; y < p.Y + 10; y++)
+                    if (bitmap.GetPixel(x, y).Alpha > 0)
+                        drawn++;
+            Assert.True(drawn > 0);
+        }
+    }
+}
