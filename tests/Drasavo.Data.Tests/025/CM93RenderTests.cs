@@ -26,7 +26,7 @@ namespace Drasavo.Data.Tests.Part025
         /// The chart root as an import leaves it: the set's dictionary and .C00 cell, a licence
         /// naming the cell (another system's id, as in the licence tests) and CM93.db listing it.
         /// </summary>
-        string MakeChartRoot()
+        string MakeChartRoot(bool licensed)
         {
             var cm93Root = Path.Combine(work, "CM93");
             var setDir = Path.Combine(cm93Root, CM93Paths.ExchangeSetsDir, "CM93TEST");
@@ -36,7 +36,7 @@ namespace Drasavo.Data.Tests.Part025
             File.WriteAllBytes(cellPath, CM93DecodeTests.MakeCell(5050000, 1230000, 123));
             Directory.CreateDirectory(Path.Combine(cm93Root, CM93Paths.LicencesDir));
             File.WriteAllText(Path.Combine(cm93Root, CM93Paths.LicencesDir, "CM93TEST.12.usr"),
-                "[OTHER-SYSTEM quamero0000 0001]\nCD-ROM ID=CM93TEST.12.3\nExpired=12.2099\nTEST0001=LICA\n");
+                "[OTHER-SYSTEM quamero0000 0001]\nCD-ROM ID=CM93TEST.12.3\nExpired=12.2099\n" + (licensed ? "TEST0001=LICA\n" : ""));
 
             var db = new S100_DatabaseManager(work);
             db.AddSegment(new DatabaseSegment(new S100_DatabaseReadWriter(Path.Combine(cm93Root, CM93Paths.DbName)), null, "CM93"));
@@ -54,15 +54,12 @@ namespace Drasavo.Data.Tests.Part025
             return cm93Root;
         }
 
-        [Fact]
-        public async Task AutoLoadedCellIsDrawnToPng()
+        /// <summary>
+        /// Joins the display as GlobeViewer.InitialiseCM93ENCDisplay does (no OEM config: the cell
+        /// is clear) and refreshes one frame over the cell.
+        /// </summary>
+        async Task<CM93CellManager> Display(TestGlobeViewer viewer, string cm93Root)
         {
-            var cm93Root = MakeChartRoot();
-            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo029");
-            global::Quamero.SkiaUI.S57ENCProvider.ENCTheme.ActiveTheme = "DayBrightTheme";
-            var viewer = new TestGlobeViewer(400, 400);
-
-            // As GlobeViewer.InitialiseCM93ENCDisplay joins it (no OEM config: the cell is clear).
             var licenceManager = CM93Licences.FindLicences(cm93Root);
             var segment = new DatabaseSegment(new S100_DatabaseReadWriter(Path.Combine(cm93Root, CM93Paths.DbName)), new CM93DataItemFactory(licenceManager), "CM93");
             var dbManager = new S100_DatabaseManager(work);
@@ -73,8 +70,21 @@ namespace Drasavo.Data.Tests.Part025
             manager.AutoLoad = true;
 
             viewer.GlobeController.SetView(new GlobeData.Bounds(0.47f, 0.16f, 0.54f, 0.09f));
+            viewer.GlobeController.GlobePresenter.RefreshLayers();
+            return manager;
+        }
+
+        [Fact]
+        public async Task AutoLoadedCellIsDrawnToPng()
+        {
+            var cm93Root = MakeChartRoot(true);
+            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo029");
+            global::Quamero.SkiaUI.S57ENCProvider.ENCTheme.ActiveTheme = "DayBrightTheme";
+            var viewer = new TestGlobeViewer(400, 400);
+
+            var manager = await Display(viewer, cm93Root);
+
             var presenter = viewer.GlobeController.GlobePresenter;
-            presenter.RefreshLayers();
             var info = new SKImageInfo((int)presenter.ViewWidth, (int)presenter.ViewHeight, SKColorType.Rgba8888, SKAlphaType.Premul);
             using var surface = SKSurface.Create(info);
             await viewer.Canvas.Render(surface, info);
@@ -91,6 +101,14 @@ namespace Drasavo.Data.Tests.Part025
                     if (bitmap.GetPixel(x, y).Alpha > 0)
                         drawn++;
             Assert.True(drawn > 0);
+        }
+
+        [Fact]
+        public async Task CellWithoutLicenceIsNotLoaded()
+        {
+            var manager = await Display(new TestGlobeViewer(400, 400), MakeChartRoot(false));
+
+            Assert.All(manager.LayerProviders.Values, provider => Assert.Empty(provider.Cells));
         }
     }
 }
