@@ -22,9 +22,10 @@ namespace Quamero.GlobeViewer.GlobeView
             Panning,
             Stretched,
             Playback,
-            ShipDynamics,
             // The S-101 (Ecdis) and CM93 (AltProjection) managers empty their layers on every
-            // frame and refill them only in their mode: that is the ordinary full refresh.
+            // frame and refill them only in their mode, and the S-57 manager auto-loads only in
+            // ship-dynamics frames: that is the ordinary full refresh.
+            ShipDynamics = FullRefresh,
             Ecdis = FullRefresh,
             AltProjection = FullRefresh
         }
