@@ -29,7 +29,28 @@ namespace Quamero.GlobeViewer.GlobeView
 		WaterLevelAtLocation,
         AutoCentreBox,
 		// The 030 range and bearing adorner's mode.
-		RangeAndBearing
+		RangeAndBearing,
+		// The 032/007 input helpers' modes.
+		AddPoint,
+		AutoR2Me,
+		CreateRange,
+		MDIZoomIn,
+		RangeBearingEventRaise,
+		SelectItem,
+		Zoom,
+		ZoomBox,
+		// Names the helpers give to modes above: the route editors test RouteEdit under three
+		// names, the line editors LineEdit under two, and the range/bearing adorner draws the
+		// from-to pair that RangeBearingBoth sets in RangeAndBearing.
+		MoveRouteOrPoint = RouteEdit,
+		EditRoute = RouteEdit,
+		DistanceBearing = RouteEdit,
+		AutoPanningMouse = LineEdit,
+		DangerLine = PlotDangerLine,
+		PositionLine = PositionLineEdit,
+		RangeBrgOwnShipMode = OwnShipBrgDist,
+		ZoomPan = ZoomAndPan,
+		RangeBearingBoth = RangeAndBearing
 	}
 
 	/// <summary>
@@ -48,7 +69,47 @@ namespace Quamero.GlobeViewer.GlobeView
 		AddRoutePoint,
 		AddPoint,
 		AddAnnotation,
-		AddLinePoint
+		AddLinePoint,
+		// The 032/007 input helpers' states.
+		Pressed,
+		InsertPoint,
+		DragRouteMDIPoint,
+		MovedPoint,
+		PanningRoutePoint,
+		MightInsertPoint,
+		PossiblyAppendRoutePoint,
+		PanningScreen,
+		RubberBandElement,
+		PositionChange,
+		ElementComplete,
+		ObjectStart,
+		ObjectDrag,
+		AwaitMove,
+		AttemptMoveLine,
+		AutoPanningMouseDown,
+		MoveSelectedPoint,
+		InsertLinePointTouch,
+		InsertAnnotationPointTouch,
+		RangeBrgOwnShipAdorner1stClick,
+		RangeBrgOwnShipAdorner1stClickMove,
+		RangBrgOwnShip1stClickUp,
+		AddRouteMDIPoint1,
+		AddRouteMDIPoint9,
+		AddRouteMDIPoint10,
+		ZoomBoxZoomIn,
+		// Names the helpers give to states above. Each helper starts at the default (Idle) and
+		// returns to it under None, Nothing or MouseDown; the base editors set SelectPoint,
+		// InsertLinePoint, DragRouteMDIPoint and AddRouteMDIPoint2 where their subclasses test
+		// AddPoint, InsertPoint, MovingPoint/SelectingRoutePoint and InsertPoint/InsertingRoutePoint.
+		None = Idle,
+		Nothing = Idle,
+		MouseDown = Idle,
+		SelectPoint = AddPoint,
+		InsertLinePoint = InsertPoint,
+		AddRouteMDIPoint2 = InsertPoint,
+		InsertingRoutePoint = InsertPoint,
+		MovingPoint = DragRouteMDIPoint,
+		SelectingRoutePoint = DragRouteMDIPoint
 	}
 
 	/// <summary>

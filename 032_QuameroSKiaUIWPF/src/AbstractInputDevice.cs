@@ -40,11 +40,11 @@ namespace Quamero.SkiaUI.WPF
 			}
 		}
 
-		public GlobeViewer GlobeViewer
+		public Quamero.SkiaUI.Utils.GlobeViewer GlobeViewer
 		{
 			get
 			{
-				return (GlobeViewer)this.GlobePresenter.GlobeViewer;
+				return (Quamero.SkiaUI.Utils.GlobeViewer)this.GlobePresenter.GlobeViewer;
 			}
 		}
 
@@ -201,5 +201,18 @@ namespace Quamero.SkiaUI.WPF
 		public static AutoRouteMode AutoRouteMode { get; set; }
 
 		public static bool SelectItemFlag { get; set; }
+
+		// ---
+		/// <summary>
+		/// The WPF point conversion that Quamero.SkiaUI.GlobeViewer.PointAdapter (built without
+		/// WPF) lacks: the helpers' PointAdapter.ConvertToVector2(Point) calls resolve here.
+		/// </summary>
+		protected static class PointAdapter
+		{
+			public static System.Numerics.Vector2 ConvertToVector2(Point inPt)
+			{
+				return new System.Numerics.Vector2((float)inPt.X, (float)inPt.Y);
+			}
+		}
     }
 }

@@ -16,7 +16,7 @@ namespace Quamero.SkiaUI.WPF
         private SelectionSquareAdorner selectionSqaureAdorner;
         private GlobeView.MouseToolMode originalMouseMode;
 
-        public MouseHelperZoomPanRightButton(GlobeViewer globeViewer, SelectionSquareAdorner selectionSqaureAdorner)
+        public MouseHelperZoomPanRightButton(Quamero.SkiaUI.Utils.GlobeViewer globeViewer, SelectionSquareAdorner selectionSqaureAdorner)
              : base(globeViewer.Presenter)
         {
             this.selectionSqaureAdorner = selectionSqaureAdorner;

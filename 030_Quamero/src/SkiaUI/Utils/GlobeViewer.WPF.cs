@@ -7,6 +7,7 @@ using Drasavo.Data.ENC.SQLDB;
 using Drasavo.IO.Spatial;
 
 using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.Utils.Adorners;
 
 using SkiaSharp.Views.Desktop;
@@ -61,10 +62,39 @@ namespace Quamero.SkiaUI.Utils
 			=> IsInside(e.GetPosition(this));
 
 		/// <summary>
-		/// True when the touch position of the event lies inside this element.
+		/// True when the touch position of the event (from the application's JTouch source) lies
+		/// inside this element.
 		/// </summary>
-		public bool CheckIsTouchOver(TouchEventArgs e)
-			=> IsInside(e.GetTouchPoint(this).Position);
+		public bool CheckIsTouchOver(Quamero.SkiaUI.WPF.TouchEventArgs e)
+			=> IsInside(e.GetTouchPoint(this));
+
+		/// <summary>
+		/// The presenter of this viewer's globe.
+		/// </summary>
+		public GlobePresenter Presenter => GlobeController.GlobePresenter;
+
+		/// <summary>
+		/// The geographic point under the mouse, its longitude within -180..180. Reading it also
+		/// sets the shared Pointer position.
+		/// </summary>
+		public GPoint MousePointNormalised
+			{
+			get
+				{
+				GPoint point = GetGeographicPoint(Mouse.GetPosition(this));
+				var position = new Drasavo.Data.Navigation.GeogPosition(point.y, point.x, true);
+				Pointer.GeogPosition = position;
+				return new GPoint(position.Longitude, position.Latitude);
+				}
+			}
+
+		/// <summary>
+		/// The cursor of the current tool mode: an arrow for plain panning, a cross for the tools.
+		/// </summary>
+		public void SetCursor()
+			{
+			Cursor = MouseToolMode == MouseToolMode.None ? Cursors.Arrow : Cursors.Cross;
+			}
 
 		/// <summary>
 		/// The geographic point under a position in this element.

@@ -1,6 +1,7 @@
 using Drasavo.Data.Navigation;
 using Drasavo.UI.Utils.Adorners;
-using Quamero.GlobeViewer;
+using Quamero.GlobeViewer.GlobeView;
+using GlobeView = Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.WPF;
 using System;
@@ -120,8 +121,8 @@ namespace Drasavo.UI.Utils.SkiaUI
                 //Loop to find between which line poin to insert
                 for (int index = 0; index < lineAdorner.LinesCollection.SelectedLine.Count - 1; index++)
                 {
-                    LinePoint start = lineAdorner.LinesCollection.SelectedLine[index];
-                    LinePoint end = lineAdorner.LinesCollection.SelectedLine[index + 1];
+                    LinePoint start = lineAdorner.LinesCollection.SelectedLine.LinePoints[index];
+                    LinePoint end = lineAdorner.LinesCollection.SelectedLine.LinePoints[index + 1];
 
                     // Each segment is tested unshifted and shifted by -360 and +360 degrees, so a
                     // tap on a wrapped copy of the world still hits it.

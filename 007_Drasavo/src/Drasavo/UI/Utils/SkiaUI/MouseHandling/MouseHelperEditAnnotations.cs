@@ -1,6 +1,7 @@
 using Drasavo.Data.Navigation;
 using Drasavo.UI.Utils.Adorners;
-using Quamero.GlobeViewer;
+using Quamero.GlobeViewer.GlobeView;
+using GlobeView = Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.WPF;
 using System.Windows;

@@ -91,7 +91,7 @@ namespace Drasavo.UI.Utils.SkiaUI.MouseHandling
 
                 var point = new LinePoint(start.y, start.x);
 
-                lineAdorner.LinesCollection.SelectedLine.AddLinePoint(point);
+                lineAdorner.LinesCollection.SelectedLine.Add(point);
             }
 
             // Clearing the selection and operation on every handled release keeps later moves from

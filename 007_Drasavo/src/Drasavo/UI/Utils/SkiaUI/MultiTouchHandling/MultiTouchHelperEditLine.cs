@@ -1,7 +1,8 @@
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Drasavo.UI.Utils.Adorners;
-using Quamero.GlobeViewer;
+using Quamero.GlobeViewer.GlobeView;
+using GlobeView = Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.WPF;
 using System.Windows;
@@ -105,7 +106,7 @@ namespace Drasavo.UI.Utils.SkiaUI.MultiTouchHandling
                             GPoint point = GlobeViewer.GetGeographicPoint(StartPoint);
                             // LinePoint takes latitude first here, unlike GPoint's x = longitude.
                             var newLinePoint = new LinePoint(point.y, point.x);
-                            lineAdorner.LinesCollection.SelectedLine.AddLinePoint(newLinePoint);
+                            lineAdorner.LinesCollection.SelectedLine.Add(newLinePoint);
                         }
                     }
                 }
