@@ -81,7 +81,8 @@ namespace Quamero.SkiaUI.Utils
 			{
 			get
 				{
-				GPoint point = GetGeographicPoint(Mouse.GetPosition(this));
+				Point mouse = Mouse.GetPosition(this);
+				GPoint point = GetGeographicPoint(new Point(mouse.X * MediaConverter.ViewFactorWidth, mouse.Y * MediaConverter.ViewFactorHeight));
 				var position = new Drasavo.Data.Navigation.GeogPosition(point.y, point.x, true);
 				Pointer.GeogPosition = position;
 				return new GPoint(position.Longitude, position.Latitude);
@@ -147,8 +148,13 @@ namespace Quamero.SkiaUI.Utils
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
 			{
 			base.OnRenderSizeChanged(sizeInfo);
-			Width = sizeInfo.NewSize.Width;
-			Height = sizeInfo.NewSize.Height;
+			// The presenter works in view pixels, the surface the element paints; mouse positions
+			// come in WPF units and the input helpers scale them by the view factor.
+			var toDevice = PresentationSource.FromVisual(this)?.CompositionTarget?.TransformToDevice ?? System.Windows.Media.Matrix.Identity;
+			MediaConverter.ViewFactorWidth = (float)toDevice.M11;
+			MediaConverter.ViewFactorHeight = (float)toDevice.M22;
+			Width = sizeInfo.NewSize.Width * toDevice.M11;
+			Height = sizeInfo.NewSize.Height * toDevice.M22;
 			VisibleWidth = sizeInfo.NewSize.Width;
 			VisibleHeight = sizeInfo.NewSize.Height;
 			GlobeController.GlobePresenter.RefreshLayers();
