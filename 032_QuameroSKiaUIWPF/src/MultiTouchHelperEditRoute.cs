@@ -68,7 +68,7 @@ namespace Quamero.SkiaUI.WPF
 
             // Only every 10th move event is handled, which throttles point dragging; the counter
             // wraps below.
-            if (this.GlobeViewer.CheckIsTouchOver(e) && eventCount == 10 && this.IsPinching)
+            if (this.GlobeViewer.CheckIsTouchOver(e) && eventCount == 10 && !this.IsPinching)
             {
                 if (GlobeViewer.MouseToolMode == GlobeView.MouseToolMode.EditRoute)
                 {
