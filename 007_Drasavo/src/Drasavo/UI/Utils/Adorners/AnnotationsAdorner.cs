@@ -10,8 +10,8 @@ namespace Drasavo.UI.Utils.Adorners
 {
     /// <summary>
     /// Draws the visible points of the annotations collection (their S-57 symbol and display
-    /// text) and holds the collection that the annotation helpers and
-    /// panels edit. The most recently built adorner is TheAdorner.
+    /// text) and holds the collection that the annotation helpers and panels edit. The most
+    /// recently built adorner is TheAdorner.
     /// </summary>
     public class AnnotationsAdorner : AdornerBase
     {
