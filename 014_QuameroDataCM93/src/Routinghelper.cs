@@ -109,23 +109,23 @@ namespace Quamero.Data.CM93
                 if (link.isForward)
                 {
                     ptA = new GeogPosition(((Spatial)edge.StartNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.StartNode).CoordinateList2D[0].x, cm93Coord: true);
+                        ((Spatial)edge.StartNode).CoordinateList2D[0].x, normalize: true);
                     foreach (IHOPoint2 point in link.spatial.CoordinateList2D)
                     {
-                        ptB = new GeogPosition(point.y, point.x, cm93Coord: true);
+                        ptB = new GeogPosition(point.y, point.x, normalize: true);
                         AddLeg(graph, ptA, ptB);
                         ptA = ptB;
                     }
 
                     ptB = new GeogPosition(((Spatial)edge.EndNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.EndNode).CoordinateList2D[0].x, cm93Coord: true);
+                        ((Spatial)edge.EndNode).CoordinateList2D[0].x, normalize: true);
                 }
                 else
                 {
                     ptB = new GeogPosition(((Spatial)edge.StartNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.StartNode).CoordinateList2D[0].x, cm93Coord: true);
+                        ((Spatial)edge.StartNode).CoordinateList2D[0].x, normalize: true);
                     ptA = new GeogPosition(((Spatial)edge.EndNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.EndNode).CoordinateList2D[0].x, cm93Coord: true);
+                        ((Spatial)edge.EndNode).CoordinateList2D[0].x, normalize: true);
                 }
 
                 AddLeg(graph, ptA, ptB);

@@ -106,7 +106,7 @@ namespace Quamero.Data.CM93.Decoders
             // same zero-is-true rule applies to the coordinate flag.
             s57RecordIDs = reader.ReadByte() == 0;
             acuForXY = reader.ReadByte() == 0;
-            zDecoder = VariDecoder.FromIndicator(reader.ReadByte(), readUInt8AsSingleByte: true);
+            zDecoder = VariDecoder.FromIndicator(reader.ReadByte());
 
             ugi.DataSetIdentification.ExchangePurpose = ExchangePurpose.Update;
 
@@ -315,7 +315,7 @@ namespace Quamero.Data.CM93.Decoders
             var geomType = (featureControl >> 1) & 0b_111;
             rec.RecordDetails.ObjectGeometricPrimitive = (GeometricPrimitive) geomType;
 
-            if (fc.HasFlag(FeatureUpdate.Group1) || (rec.RecordDetails.ObjectLabel.IsGroup1() && rec.RecordId.ObjectGeometricPrimitive == GeometricPrimitive.Area))
+            if (fc.HasFlag(FeatureUpdate.Group1) || (FeatureMeta.IsGroup1(rec.RecordDetails.ObjectLabel) && rec.RecordId.ObjectGeometricPrimitive == GeometricPrimitive.Area))
             {
                 rec.RecordDetails.FeatureGroup = 1;
             }

@@ -107,7 +107,10 @@ namespace Quamero.Data.S101
         /// <summary>
         /// Zero-based, unlike most of the enums here, which start at 1.
         /// </summary>
-        Point, PointSet, Curve, Surface
+        Point, PointSet, Curve, Surface,
+
+        // --- the name 031's validation grouping uses for a feature with no geometry of its own
+        Meta
     }
 
     /// <summary>

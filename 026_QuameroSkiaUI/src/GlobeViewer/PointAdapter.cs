@@ -29,7 +29,7 @@ namespace Quamero.SkiaUI.GlobeViewer
         {
             return new SKPoint((float)inPt.x, (float)inPt.y);
         }
-        public static SKPoint Convert(Vector2 inPt)
+        public static SKPoint Convert(this Vector2 inPt)
         {
             return new SKPoint( inPt.X, inPt.Y);
         }
@@ -62,7 +62,7 @@ namespace Quamero.SkiaUI.GlobeViewer
         {
             return new Point((double)inPt.X,(double)inPt.Y);
         }
-        public static GPoint ConvertToGPoint(Vector2 inPt)
+        public static GPoint ConvertToGPoint(this Vector2 inPt)
         {
             return new GPoint((double)inPt.X,(double)inPt.Y);
         }

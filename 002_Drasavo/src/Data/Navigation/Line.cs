@@ -72,7 +72,7 @@ namespace Drasavo.Data.Navigation
 
         public IEnumerable<GPoint> AsGPPoints()
         {
-            return linePoints.Select(p => p.Point);
+            return linePoints.Select(p => p.Point).ToList();
         }
 
         // --- editing state

@@ -108,6 +108,8 @@ namespace Drasavo.Data.S52
         HRBBL,
         ROUTE4,
         SAFEA,
-        SCITL
+        SCITL,
+        GREEN,
+        SILVR
     }
 }

@@ -77,7 +77,7 @@ public class WeatherImageGeneratorJSON
                         ImageGenerator.DisplayWindLayer = true;
                     break;
             }
-            GlobeController.SetView(ViewPortArea.OverLay);
+            GlobeController.SetView(ViewPortArea.WorldView);
 
             int width = (int)GlobeController.GlobePresenter.ViewWidth;
             int height = (int)GlobeController.GlobePresenter.ViewHeight;

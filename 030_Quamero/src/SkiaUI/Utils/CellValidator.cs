@@ -1,4 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
+using Drasavo.Data.ENC;
+using Drasavo.Data.IHO;
+using Quamero.Data.IHO;
+using IHOGeometricPrimitive = Quamero.Data.IHO.GeometricPrimitive;
 
 namespace Quamero.Data.S101
 {
@@ -64,6 +69,63 @@ namespace Quamero.Data.S101
         public static bool AreaForWhichSpecialConditionExistIsWarning(S101Feature f)
         {
             return f != null && f.FeatureCatalogueCode != null && specialConditionAreas.Contains(f.FeatureCatalogueCode);
+        }
+
+        // --- alert priority of a feature found on a route
+
+        /// <summary>
+        /// The rule of RouteMonitoringDevice.GetAlertPriority for an S-57 feature: a danger area,
+        /// line or point is an alarm, an area for which special conditions exist a warning, any
+        /// other feature low.
+        /// </summary>
+        public static AlertPriority GetAlertPriority(Feature f)
+        {
+            var result = AlertPriority.Low;
+            switch (f.GeometricPrimitive)
+            {
+                case IHOGeometricPrimitive.GM_Surface:
+                    if (ENCValidator.DangerAreas.Contains(f.GeoObjectLabel))
+                        result = AlertPriority.Alarm;
+                    else if (ENCValidator.IsAreaForWhichSepecialConditionExists(f))
+                        result = AlertPriority.Warning;
+                    break;
+                case IHOGeometricPrimitive.GM_Curve:
+                    if (ENCValidator.DangerLines.Contains(f.GeoObjectLabel))
+                        result = AlertPriority.Alarm;
+                    break;
+                case IHOGeometricPrimitive.GM_Point:
+                    if (ENCValidator.DangerPoints.Contains(f.GeoObjectLabel))
+                        result = AlertPriority.Alarm;
+                    break;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The same rule for an S-101 feature, by its feature code: DangerFeatures, DangerLines
+        /// and DangerPoints are alarms, the areas for which special conditions exist warnings.
+        /// </summary>
+        public static AlertPriority GetAlertPriority(S101Feature f)
+        {
+            var result = AlertPriority.Low;
+            switch (f.GeometricPrimitive)
+            {
+                case GeometricPrimitive.Surface:
+                    if (DangerFeatures.Contains(f.FeatureCatalogueCode))
+                        result = AlertPriority.Alarm;
+                    else if (AreaForWhichSpecialConditionExistIsWarning(f))
+                        result = AlertPriority.Warning;
+                    break;
+                case GeometricPrimitive.Curve:
+                    if (DangerLines.Contains(f.FeatureCatalogueCode))
+                        result = AlertPriority.Alarm;
+                    break;
+                case GeometricPrimitive.Point:
+                    if (DangerPoints.Contains(f.FeatureCatalogueCode))
+                        result = AlertPriority.Alarm;
+                    break;
+            }
+            return result;
         }
     }
 }

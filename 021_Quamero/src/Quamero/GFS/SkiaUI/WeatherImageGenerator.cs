@@ -127,7 +127,7 @@ namespace Quamero.GFS.SkiaUI
                         break;
                 }
                 // Set the world view
-				GlobeController.SetView(ViewPortArea.CenterNorth);
+				GlobeController.SetView(ViewPortArea.WorldView);
                 // The image size follows the presenter's view size, not the width and height given
                 // to the constructor.
                 int width = (int)GlobeController.GlobePresenter.ViewWidth;

@@ -3,15 +3,12 @@ using Drasavo.Data.ENC;
 using Drasavo.IO.Spatial;
 
 using Quamero.Data.IHO;
-using Quamero.Data.Meta;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
-using Quamero.S100TypeAttributes;
 
 using Quamero.SkiaUI.CM93CellProvider;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
-using Quamero.SkiaUI.Utils.ViewModels;
 
 using SkiaSharp;
 
@@ -162,28 +159,28 @@ namespace Quamero.SkiaUI.Utils.Adorners
                                     // made in all three.
                                     switch (ci.UsageBand)
                                     {
-                                        case Drasavo.Data.ENC.UsageBand.CellCoastline:
+                                        case Drasavo.Data.ENC.UsageBand.Coastal:
                                             paint.Color = S101SkiaExtension.GetPaint("CHRED").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHRED").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellApproach:
+                                        case Drasavo.Data.ENC.UsageBand.Approach:
                                             paint.Color = S101SkiaExtension.GetPaint("CHGRN").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHGRN").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellHarbour:
+                                        case Drasavo.Data.ENC.UsageBand.Harbour:
                                             paint.Color = S101SkiaExtension.GetPaint("RESBL").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("RESBL").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellBerthing:
+                                        case Drasavo.Data.ENC.UsageBand.Berthing:
                                             paint.Color = S101SkiaExtension.GetPaint("CHBRN").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHBRN").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellGeneral:
+                                        case Drasavo.Data.ENC.UsageBand.General:
                                             paint.Color = S101SkiaExtension.GetPaint("CURSR").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CURSR").Color.WithAlpha(Alpah);
                                             break;
 
-                                        case Drasavo.Data.ENC.UsageBand.CellOverview:
+                                        case Drasavo.Data.ENC.UsageBand.Overview:
                                             paint.Color = S101SkiaExtension.GetPaint("CHMGF").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHMGF").Color.WithAlpha(Alpah);
                                             break;
@@ -243,23 +240,23 @@ namespace Quamero.SkiaUI.Utils.Adorners
                                         // match here.
                                         switch (ci.IntendedUsage)
                                         {
-                                            case (byte)Drasavo.Data.ENC.UsageBand.CellCoastline:
+                                            case (byte)Drasavo.Data.ENC.UsageBand.Coastal:
                                                 paint.Color = S101SkiaExtension.GetPaint("CHRED").Color;
                                                 break;
-                                            case (byte)Drasavo.Data.ENC.UsageBand.CellApproach:
+                                            case (byte)Drasavo.Data.ENC.UsageBand.Approach:
                                                 paint.Color = S101SkiaExtension.GetPaint("CHGRN").Color;
                                                 break;
-                                            case (byte)Drasavo.Data.ENC.UsageBand.CellHarbour:
+                                            case (byte)Drasavo.Data.ENC.UsageBand.Harbour:
                                                 paint.Color = S101SkiaExtension.GetPaint("RESBL").Color;
                                                 break;
-                                            case (byte)Drasavo.Data.ENC.UsageBand.CellBerthing:
+                                            case (byte)Drasavo.Data.ENC.UsageBand.Berthing:
                                                 paint.Color = S101SkiaExtension.GetPaint("CHBRN").Color;
                                                 break;
-                                            case (byte)Drasavo.Data.ENC.UsageBand.CellGeneral:
+                                            case (byte)Drasavo.Data.ENC.UsageBand.General:
                                                 paint.Color = S101SkiaExtension.GetPaint("CURSR").Color;
                                                 break;
 
-                                            case (byte)Drasavo.Data.ENC.UsageBand.CellOverview:
+                                            case (byte)Drasavo.Data.ENC.UsageBand.Overview:
                                                 paint.Color = S101SkiaExtension.GetPaint("CHMGF").Color;
                                                 break;
 
@@ -304,28 +301,28 @@ namespace Quamero.SkiaUI.Utils.Adorners
                                 {
                                     switch (ci.UsageBand)
                                     {
-                                      case Drasavo.Data.ENC.UsageBand.CellCoastline:
+                                      case Drasavo.Data.ENC.UsageBand.Coastal:
                                             paint.Color = S101SkiaExtension.GetPaint("CHRED").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHRED").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellApproach:
+                                        case Drasavo.Data.ENC.UsageBand.Approach:
                                             paint.Color = S101SkiaExtension.GetPaint("CHGRN").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHGRN").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellHarbour:
+                                        case Drasavo.Data.ENC.UsageBand.Harbour:
                                             paint.Color = S101SkiaExtension.GetPaint("RESBL").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("RESBL").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellBerthing:
+                                        case Drasavo.Data.ENC.UsageBand.Berthing:
                                             paint.Color = S101SkiaExtension.GetPaint("CHBRN").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHBRN").Color.WithAlpha(Alpah);
                                             break;
-                                        case Drasavo.Data.ENC.UsageBand.CellGeneral:
+                                        case Drasavo.Data.ENC.UsageBand.General:
                                             paint.Color = S101SkiaExtension.GetPaint("CURSR").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CURSR").Color.WithAlpha(Alpah);
                                             break;
 
-                                        case Drasavo.Data.ENC.UsageBand.CellOverview:
+                                        case Drasavo.Data.ENC.UsageBand.Overview:
                                             paint.Color = S101SkiaExtension.GetPaint("CHMGF").Color;
                                             disputedBoundeaPaint.Color = S101SkiaExtension.GetPaint("CHMGF").Color.WithAlpha(Alpah);
                                             break;

@@ -1,7 +1,6 @@
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Quamero.Data.IHO.Model;
-using Quamero.Data.S101.S101CatalogueExtended;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
@@ -45,7 +44,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
 
 						using (SKPaint greenLine = new SKPaint())
 						{
-							greenLine.Color = OnGetColourFromToken != null ? OnGetColourFromToken.Invoke("CURSR") : ENCTheme.Brush(Drasavo.Data.S52.S52Brush.CURSR1, 0).Invoke().Color;
+							greenLine.Color = OnGetColourFromToken != null ? OnGetColourFromToken.Invoke("CURSR") : ENCTheme.Brush(Drasavo.Data.S52.S52Brush.CURSR, 0).Invoke().Color;
 							greenLine.StrokeWidth = 4.0f;
 							greenLine.StrokeCap = SKStrokeCap.Round;
 
@@ -60,7 +59,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
 
 						using (SKPaint greenLine = new SKPaint())
 						{
-							greenLine.Color = greenLine.Color = OnGetColourFromToken != null ? OnGetColourFromToken.Invoke("CURSR") : ENCTheme.Brush(Drasavo.Data.S52.S52Brush.CURSR1, 0).Invoke().Color;
+							greenLine.Color = greenLine.Color = OnGetColourFromToken != null ? OnGetColourFromToken.Invoke("CURSR") : ENCTheme.Brush(Drasavo.Data.S52.S52Brush.CURSR, 0).Invoke().Color;
 							greenLine.IsStroke = true;
 							greenLine.StrokeWidth = 4.0f;
 

@@ -5,7 +5,6 @@ using Drasavo.IO.Spatial;
 using Quamero.Data.IHO;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
-using Quamero.Data.S52;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;

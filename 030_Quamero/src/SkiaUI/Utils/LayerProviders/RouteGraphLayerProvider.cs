@@ -8,6 +8,7 @@ using System.Collections.Concurrent;
 using System.Xml.Serialization;
 using Drasavo.Data;
 using Drasavo.Data.Navigation;
+using Drasavo.Data.Query;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;

@@ -89,7 +89,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
         /// so they never get an empty entry.
         /// </summary>
         public void AddValidationResults(Dictionary<IDataSetDiscovery, Dictionary<ICellFeature, HashSet<PointPair>>> results) {
-            if (ValidationMode == ValidationMode.WithoutSafety) {
+            if (ValidationMode == ValidationMode.Monitoring) {
                 Clear();
                 Results.Clear();
             }
@@ -119,7 +119,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
                 }
             }
 
-            if (ValidationMode == ValidationMode.WithoutSafety)
+            if (ValidationMode == ValidationMode.Monitoring)
                 CompletePlanValidation();
         }
         
@@ -129,7 +129,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
         /// </summary>
         public void CompletePlanValidation() {
             GatherResultsByAlertType();
-            if(ValidationMode != ValidationMode.WithSafety)
+            if(ValidationMode != ValidationMode.Planning)
                 InvalidateVisual();
         }
 
@@ -161,7 +161,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
                 // WithSafety rebuilds the corridor from all legs. Otherwise a corridor is built
                 // only while route monitoring is on. If it is off, the last monitorZonePath is
                 // reused.
-                if (ValidationMode == ValidationMode.WithSafety) {
+                if (ValidationMode == ValidationMode.Planning) {
                     GenerateSafetyZone();
                 }
                 else if (InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel.TheInstrumentPanel.RouteMonitoring.IsEnabled) {
@@ -238,7 +238,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
         /// Callers get the live path instance. Anything they do to it changes the corridor used for
         /// drawing and clipping.
         /// </summary>
-        public SKPath ClipPath { get { return validationMode != ValidationMode.WithSafety ? monitorZonePath : clipPath; } }
+        public SKPath ClipPath { get { return validationMode != ValidationMode.Planning ? monitorZonePath : clipPath; } }
 
         public List<RouteLeg> Legs { get { return legs; } }
 
@@ -448,20 +448,20 @@ namespace Quamero.SkiaUI.Utils.Adorners
             var shape = s101Feature.Shape;
             if (shape != null) {
                 switch (s101Feature.GeometricPrimitive) {
-                    case Quamero.Data.S101.GeometricPrimitive.Area:
+                    case Quamero.Data.S101.GeometricPrimitive.Surface:
                         if (priority == AlertPriority.Alarm)
                             dangerAreas[cell].Add(shape);
                         else
                             warningAreas[cell].Add(shape);
                         break;
-                    case Quamero.Data.S101.GeometricPrimitive.Line:
+                    case Quamero.Data.S101.GeometricPrimitive.Curve:
                         if (priority == AlertPriority.Alarm)
                             dangerLines[cell].Add(shape);
                         else
                             warningLines[cell].Add(shape);
                         break;
                     case Quamero.Data.S101.GeometricPrimitive.Point:
-                    case Quamero.Data.S101.GeometricPrimitive.Node:
+                    case Quamero.Data.S101.GeometricPrimitive.Meta:
                         if (priority == AlertPriority.Alarm)
                             dangerPoints[cell].Add(shape.Points[0]);
                         else

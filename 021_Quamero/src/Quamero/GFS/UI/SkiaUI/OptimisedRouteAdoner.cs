@@ -25,6 +25,15 @@ namespace Quamero.GFS.UI.SkiaUI
 		{
 		}
 
+		/// <summary>
+		/// The visited positions first, the recommended routes over them.
+		/// </summary>
+		public override void Render(SKCanvas skCanvas)
+		{
+			PlotCameFrom(skCanvas);
+			PlotRecommended(skCanvas);
+		}
+
 		void PlotRecommended(SKCanvas drawingContext)
 		{
 			if(Recommended != null)
@@ -35,7 +44,7 @@ namespace Quamero.GFS.UI.SkiaUI
 					Line line = new Line();
 					foreach(GeogPosition pos in suggested)
 					{
-						line.AddLinePoint(new LinePoint(pos.Point));	
+						line.Add(new LinePoint(pos.Point));	
 					}
 					AdornerHelper.PlotLine(GISView, drawingContext, pen, line);
 				}

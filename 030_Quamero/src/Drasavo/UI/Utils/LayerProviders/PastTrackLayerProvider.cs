@@ -300,9 +300,9 @@ namespace Drasavo.UI.Utils.LayerProviders
                         if (crossing != DatelineCrossing.None)
                         {
                             if (crossing == DatelineCrossing.WestToEast)
-                                longitude = longitude + dateline.Range;
+                                longitude = longitude + (float)dateline.Range;
                             else
-                                longitude = longitude - dateline.Range;
+                                longitude = longitude - (float)dateline.Range;
                         }
 
                         lb.AddPoint(latitude, longitude);

@@ -307,11 +307,11 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
                                             if (associatedAisTargetIds.Contains(target.ID))
                                             {
                                                 string description = string.Format("AIS target {0} has been associated with ARPA target using the same ID and filtered from display.", target.ID);
-                                                InstrumentPanel.TheInstrumentPanel.AISReceiver.SetCaution(AlertType.TargetIDAssociation, target.ID, description);
+                                                InstrumentPanel.TheInstrumentPanel.AISReceiver.SetCaution(AlertType.TargetAssociation, target.ID, description);
                                             }
                                             else
                                             {
-                                                InstrumentPanel.TheInstrumentPanel.AISReceiver.ResetAlert(AlertType.TargetIDAssociation, target.ID);
+                                                InstrumentPanel.TheInstrumentPanel.AISReceiver.ResetAlert(AlertType.TargetAssociation, target.ID);
 
                                                 PlotTarget(drawingContext, target, pixelBounds, 0f);
                                                 PlotTarget(drawingContext, target, pixelBounds, -360f);
@@ -497,11 +497,11 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
             if (aisTarget.Alarm != null)
             {
 
-                if ((aisTarget.Alarm.Status == AlertStatus.UNACKNOWLEDGED) && (Flash == true))
+                if ((aisTarget.Alarm.Status == AlertStatus.Set) && (Flash == true))
                 {
                     paintRed = true;
                 }
-                else if (aisTarget.Alarm.Status == AlertStatus.SHELVED)
+                else if (aisTarget.Alarm.Status == AlertStatus.Silence)
                 {
                     paintRed = true;
                 }
@@ -661,11 +661,11 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
                                     // lost, selected and safety marks below are still drawn.
                                     switch (aisTarget.AircraftType)
                                     {
-                                        case AircraftType.AircraftSAR:
+                                        case AircraftType.FixedWing:
 
                                             PlotSARTAIRCRAFT(drawingContext, textPoint, finalHDG);
                                             break;
-                                        case AircraftType.HelicopterSAR:
+                                        case AircraftType.Helicopter:
 
                                             PlotSARTHELICOPTER(drawingContext, textPoint, finalHDG);
                                             break;
@@ -817,70 +817,70 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
                                     break;
 
 
-                                case (int)NavAidTypes.EMERGENCY_WRECK_MARKING:
+                                case (int)NavAidTypes.Emergency:
 
                                     // Emergency virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATNV_EMERGENCY")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_N:
-                                case (int)NavAidTypes.CARDINALE_N:
+                                case (int)NavAidTypes.CardinalN:
+                                case (int)NavAidTypes.BeaconCardinalN:
 
                                     // cardinal N virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-CARDINAL-NORTH")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_E:
-                                case (int)NavAidTypes.CARDINALE_E:
+                                case (int)NavAidTypes.CardinalE:
+                                case (int)NavAidTypes.BeaconCardinalE:
 
                                     // cardinal E virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-CARDINAL-EAST")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_S:
-                                case (int)NavAidTypes.CARDINALE_S:
+                                case (int)NavAidTypes.CardinalS:
+                                case (int)NavAidTypes.BeaconCardinalS:
 
                                     // cardinal S virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-CARDINAL-SOUTH")).RenderToScreen(drawingContext, textPoint);
                                     break;                    
 
-                                case (int)NavAidTypes.CARDINAL_MARK_W:
-                                case (int)NavAidTypes.CARDINALE_W:
+                                case (int)NavAidTypes.CardinalW:
+                                case (int)NavAidTypes.BeaconCardinalW:
 
                                     // cardinal W virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-CARDINAL-WEST")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.SafetyMark:
-                                case (int)NavAidTypes.SafetyMark2:
+                                case (int)NavAidTypes.SafeWater:
+                                case (int)NavAidTypes.BeaconSafeWater:
 
                                     // safety virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-SAFE")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
                                 case (int)NavAidTypes.IsolatedDanger:
-                                case (int)NavAidTypes.IsolatedDanger2:
+                                case (int)NavAidTypes.BeaconIsolatedDanger:
 
                                     // isolated danger virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-ISOLATED-DANGER")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
                                 case (int)NavAidTypes.StarboardHandMark:
-                                case (int)NavAidTypes.StarboardHandMark2:
+                                case (int)NavAidTypes.BeaconStarboard:
 
                                     // starboard virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-STBD")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
                                 case (int)NavAidTypes.PortHandMark:
-                                case (int)NavAidTypes.PortHandMark2:
+                                case (int)NavAidTypes.BeaconPort:
 
                                     // port virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-PORT")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
                                 case (int)NavAidTypes.SpecialMark:
-                                case (int)NavAidTypes.SpecialMarka:
+                                case (int)NavAidTypes.BeaconSpecialMark:
 
                                     // special virtual image set yellow
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02V-SPECIAL")).RenderToScreen(drawingContext, textPoint);
@@ -897,20 +897,20 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
                             // moves the anchor up one line, though at most one case runs per aid.
                             switch (aisTarget.AtoNStatus)
                             {
-                                case AtoNStatus.AnRVA:
+                                case AtoNStatus.NoRacon:
                                     textpoint = DrawYellowWithBlackOutlineText("No racon", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnOMER:
+                                case AtoNStatus.NotMonitored:
                                     textpoint = DrawYellowWithBlackOutlineText("Not monitored", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnRRVC:
+                                case AtoNStatus.RaconError:
                                     textpoint = DrawYellowWithBlackOutlineText("Racon err", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnUL1:
-                                case AtoNStatus.AnUL3:
+                                case AtoNStatus.NoLight:
+                                case AtoNStatus.LightOFF:
                                     textpoint = DrawYellowWithBlackOutlineText("Unlit", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnHRF:
+                                case AtoNStatus.LightError:
                                     textpoint = DrawYellowWithBlackOutlineText("Error", textpoint, drawingContext);
                                     break;
                             }
@@ -955,61 +955,61 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-RACON")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.EMERGENCY_WRECK_MARKING:
+                                case (int)NavAidTypes.Emergency:
                                     // Emergency
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN_EMERGENCY")).RenderToScreen(drawingContext, textPoint); 
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_N:
-                                case (int)NavAidTypes.CARDINALE_N:
+                                case (int)NavAidTypes.CardinalN:
+                                case (int)NavAidTypes.BeaconCardinalN:
                                     // cardinal N
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-CARDINAL-NORTH")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_E:
-                                case (int)NavAidTypes.CARDINALE_E:
+                                case (int)NavAidTypes.CardinalE:
+                                case (int)NavAidTypes.BeaconCardinalE:
                                     // cardinal E
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-CARDINAL-EAST")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_S:
-                                case (int)NavAidTypes.CARDINALE_S:
+                                case (int)NavAidTypes.CardinalS:
+                                case (int)NavAidTypes.BeaconCardinalS:
                                     // cardinal S
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-CARDINAL-SOUTH")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.CARDINAL_MARK_W:
-                                case (int)NavAidTypes.CARDINALE_W:
+                                case (int)NavAidTypes.CardinalW:
+                                case (int)NavAidTypes.BeaconCardinalW:
                                     // cardinal W
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-CARDINAL-WEST")).RenderToScreen(drawingContext, textPoint);
                                     break;
 
-                                case (int)NavAidTypes.SafetyMark:
-                                case (int)NavAidTypes.SafetyMark2:
+                                case (int)NavAidTypes.SafeWater:
+                                case (int)NavAidTypes.BeaconSafeWater:
                                     // safety
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-SAFE")).RenderToScreen(drawingContext, textPoint); 
                                     break;
 
                                 case (int)NavAidTypes.IsolatedDanger:
-                                case (int)NavAidTypes.IsolatedDanger2:
+                                case (int)NavAidTypes.BeaconIsolatedDanger:
                                     // isolated danger
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-ISOLATED-DANGER")).RenderToScreen(drawingContext, textPoint); 
                                     break;
 
                                 case (int)NavAidTypes.StarboardHandMark:
-                                case (int)NavAidTypes.StarboardHandMark2:
+                                case (int)NavAidTypes.BeaconStarboard:
                                     // starboard
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-STBD")).RenderToScreen(drawingContext, textPoint); 
                                     break;
 
                                 case (int)NavAidTypes.PortHandMark:
-                                case (int)NavAidTypes.PortHandMark2:
+                                case (int)NavAidTypes.BeaconPort:
                                     // port
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-PORT")).RenderToScreen(drawingContext, textPoint); 
                                     break;
 
                                 case (int)NavAidTypes.SpecialMark:
-                                case (int)NavAidTypes.SpecialMarka:
+                                case (int)NavAidTypes.BeaconSpecialMark:
                                     // special
                                     ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("AISATN02-SPECIAL")).RenderToScreen(drawingContext, textPoint); 
                                     break;
@@ -1025,28 +1025,28 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
                             // physical aids.
                             switch(aisTarget.AtoNStatus)
                             {
-                                case AtoNStatus.AnRVA:
+                                case AtoNStatus.NoRacon:
                                     textpoint = DrawYellowWithBlackOutlineText("No racon", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnOMER:
+                                case AtoNStatus.NotMonitored:
                                     textpoint = DrawYellowWithBlackOutlineText("Not monitored", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnRRVC:
+                                case AtoNStatus.RaconError:
                                     textpoint = DrawYellowWithBlackOutlineText("Racon err", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnUL1:
-                                case AtoNStatus.AnUL3:
+                                case AtoNStatus.NoLight:
+                                case AtoNStatus.LightOFF:
                                     textpoint = DrawYellowWithBlackOutlineText("Unlit", textpoint, drawingContext);
                                     break;
-                                case AtoNStatus.AnHRF:
+                                case AtoNStatus.LightError:
                                     textpoint = DrawYellowWithBlackOutlineText("Error", textpoint, drawingContext);
                                     break;
                             }
 
                             // Only light floats get the dimension-based highlight, and it is drawn
                             // after the symbol and labels.
-                            if ((aidToNav.AidType == (int)NavAidTypes.LightFloat) ||
-                                (aidToNav.AidType == (int)NavAidTypes.LightFloat2))
+                            if ((aidToNav.AidType == (int)NavAidTypes.LightVessel) ||
+                                (aidToNav.AidType == (int)NavAidTypes.LightVessel))
                             {
                                 PlotAtoNHighlight(drawingContext, textPoint, aisTarget);
                             }
@@ -1325,7 +1325,7 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
 
             
             // Finally determine the render function
-            if (aisTarget.SafetyMessageStatus == SafetyMessageStatus.SAFETY_MESSAGE_UNREAD)
+            if (aisTarget.SafetyMessageStatus == SafetyMessageStatus.UnRead)
             {
                 SimpleSymbolPresenter symbol1 = new SimpleSymbolPresenter("SEALLAISSAFETYUNREAD".ToString(), a, GISView);
                 symbol1.RenderToScreen(drawingContext, textPoint);
