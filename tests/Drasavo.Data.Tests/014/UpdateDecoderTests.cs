@@ -44,7 +44,7 @@ namespace Drasavo.Data.Tests.Part014
             return ms.ToArray();
         }
 
-        static byte[] Fixed(string s, int length)
+        internal static byte[] Fixed(string s, int length)
         {
             var bytes = new byte[length];
             Encoding.ASCII.GetBytes(s).CopyTo(bytes, 0);
