@@ -11,13 +11,14 @@ namespace Drasavo.Data.Tests.Part007
     {
         // QuameroSync sends a file as a BIM BinaryImageMessage typed by its SyncType and carrying the
         // path relative to the data root; the receiving station rebuilds it with BinaryMessageBuilder
-        // and reads the type (DataType) and path (StatusInfo) in ProcessCompleteMessage.
+        // and reads the type (DataType) and path (StatusInfo) in ProcessCompleteMessage. The sender is
+        // not this station (an InstrumentPanel of another test makes this station EC0001).
         [Fact]
         public void SyncMessageIsEncodedIntoDatagramsAndDecodedBack()
         {
             byte[] data = Enumerable.Range(0, 5000).Select(i => (byte)(i * 7)).ToArray();
             var msg = new BinaryImageMessage(data, HeaderToken.BIM, SyncType.Jeix.ToString(),
-                60026, "\\ENC\\GB123456.jeix", "EC0001", Constants.NoIDentifier);
+                60026, "\\ENC\\GB123456.jeix", "EC0042", Constants.NoIDentifier);
             Assert.True(msg.DataGrams.Count > 1);
 
             var builder = new BinaryMessageBuilder();
