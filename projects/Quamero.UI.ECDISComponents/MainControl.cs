@@ -16,6 +16,7 @@ using Drasavo.UI.Components.Instrumentation.PropertiesPanels;
 using Drasavo.UI.Components.PropertiesPanel;
 using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.Adorners;
+using Drasavo.UI.Utils.HelperClasses;
 using Drasavo.UI.Utils.SkiaUI.MouseHandling;
 using Drasavo.UI.Utils.SkiaUI.MultiTouchHandling;
 using Drasavo.UI.Utils.Instrumentation.Adorners;
@@ -120,6 +121,12 @@ namespace Quamero.UI.ECDISComponents
         public MSILayerProvider NavWarningsLayerProvider { get; private set; }
 
         public KMLLayerProvider ModuLayerProvider { get; private set; }
+
+        /// <summary>
+        /// The nav warnings file read as KML folders for the plan validator's look-ups; it has no
+        /// layer on the globe (NavWarningsLayerProvider draws the warnings).
+        /// </summary>
+        public KMLLayerProvider NavWarningsKML { get; private set; }
 
         public PastTrackLayerProvider PastTrackLayerProvider { get; private set; }
 
@@ -262,6 +269,12 @@ namespace Quamero.UI.ECDISComponents
                 this.NavWarningsLayerProvider.FilePath = Directory.GetFiles(navAreaFolder, "NAVWARN_*.kml").LastOrDefault() ?? string.Empty;
             }
 
+            this.NavWarningsKML = new KMLLayerProvider(null);
+            if (File.Exists(this.NavWarningsLayerProvider.FilePath))
+            {
+                this.NavWarningsKML.LoadFromFile(this.NavWarningsLayerProvider.FilePath);
+            }
+
             this.ModuLayerProvider = new KMLLayerProvider(this.GlobeController.TheGlobe);
             if (File.Exists(Path.Combine(navAreaFolder, "MODU.KML")))
             {
@@ -300,7 +313,7 @@ namespace Quamero.UI.ECDISComponents
 
             this.PlanValidationPanel = new PlanValidationPanel(this.ActualHeight, AppConfig.Current.IsEcdisMode)
             {
-                PlanValidator = new QuameroPlanValidator(this.GlobeViewer.CellDataModelLoader, this.GlobeViewer.ENCManager, this.SQLiteDBManager, AppConfig.Current, this.NavWarningsLayerProvider),
+                PlanValidator = new QuameroPlanValidator(this.GlobeViewer.CellDataModelLoader, this.GlobeViewer.ENCManager, this.SQLiteDBManager, AppConfig.Current, this.NavWarningsKML, this.ModuLayerProvider),
                 ENCManager = this.GlobeViewer.ENCManager,
                 ENCBordersLayerProvider = this.ENCBordersLayerProvider,
                 SQLiteDBManager = this.SQLiteDBManager,
