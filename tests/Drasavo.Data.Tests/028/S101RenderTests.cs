@@ -15,6 +15,8 @@ namespace Drasavo.Data.Tests.Part028
     /// An encoded S-101 cell goes through the Lua portrayal rule of its catalogue; the text
     /// instruction it emits is drawn (on the empty, transparent view) at the buoy.
     /// </summary>
+    // S101SkiaExtension.OnGetColourFromToken is static: the last SkiaHelperExtensions built sets it.
+    [Collection("S101SkiaExtension colours")]
     public class S101RenderTests
     {
         [Fact]
