@@ -379,7 +379,7 @@ namespace Drasavo.IO.NMEA.Exec
 
                 if (sentence.Contains("RRT"))
                 {
-                    rrtIn = ParseRRT(eventData);
+                    rrtIn = ParseRRT(sentence);
                     //ecDIS shall reply '$AGRRT,A,route_name,version,current_waypoint_number,W,N*XX' after it has checked that the Route Exchange (RTZ) XML file has been acceptable and no transfer related error has been detected.
                     //Every other ECDIS should also check route acceptance on it's own, although, it should refrain from replying at this stage
                     if (rrtIn.TransferType == "Q")
