@@ -31,8 +31,6 @@ namespace Drasavo.Data.Tests.Part023
         public void Dispose()
         {
             InstrumentPanel.OnImportRTZFile = null;
-            BinaryMessageBuilder.LoopBackTesting = false;
-            BinaryMessageHeader.Version = 1;
             Directory.Delete(folder, true);
         }
 
@@ -68,12 +66,10 @@ namespace Drasavo.Data.Tests.Part023
                 return true;
             };
             // This station's ID and the binary header version, as InstrumentPanel sets them from
-            // RouterConfig at start-up; sender and receiver share the ID in one process, hence the
-            // builder's loop-back switch.
-            var config = new RouterConfig();
+            // RouterConfig at start-up (an ECDIS station: "EI"); the route comes from "EC0002".
+            var config = new RouterConfig() { Src = "EI" };
             Constants.SrcID = config.GetSrcID();
             BinaryMessageHeader.Version = (ushort)config.BinaryFileTransferHeaderVersion;
-            BinaryMessageBuilder.LoopBackTesting = true;
             int port = FreePort();
             var device = new RouteTransferDevice(Path.Combine(folder, "receive"), "224.0.0.1", port) { SimulateRRTResponse = SimulateRRTResponse.None };
             device.StartUp();
@@ -81,12 +77,12 @@ namespace Drasavo.Data.Tests.Part023
             {
                 using (var udp = new UdpClient())
                 {
-                    var message = new BinaryImageMessage(File.ReadAllBytes(zipFile), HeaderToken.RaUdP, "RTZP/1.0", (ushort)port, string.Empty, "EI0002", RouteTransferDevice.DestID);
+                    var message = new BinaryImageMessage(File.ReadAllBytes(zipFile), HeaderToken.RaUdP, "RTZP/1.0", (ushort)port, string.Empty, "EC0002", RouteTransferDevice.DestID);
                     foreach (DataGram dataGram in message.DataGrams)
                     {
                         udp.Send(dataGram.DataGramPart, dataGram.DataGramPart.Length, "127.0.0.1", port);
                     }
-                    byte[] rrt = Encoding.UTF8.GetBytes(new TagBlockHelper().Encode("$EIRRT,A,Solent to Le Havre,13-Dec-2026 12:00:00,,,", true));
+                    byte[] rrt = Encoding.UTF8.GetBytes(new TagBlockHelper().Encode("$ECRRT,A,Solent to Le Havre,13-Dec-2026 12:00:00,,,", true));
                     udp.Send(rrt, rrt.Length, "127.0.0.1", port);
                 }
                 for (int i = 0; i < 50 && received == null; i++)

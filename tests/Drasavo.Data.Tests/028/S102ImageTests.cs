@@ -41,11 +41,12 @@ namespace Drasavo.Data.Tests.Part028
                 Directory.CreateDirectory(Path.Combine(folder, "ColorProfiles"));
                 File.WriteAllText(Path.Combine(folder, "ColorProfiles", "colorProfile.xml"), "<colorProfile><palette name='Day'>" + items + "</palette></colorProfile>");
 
-                // One row of four depths, one in each band, south to north in a second row.
+                // Two rows of four depths, one in each band; the south-east cell holds no data.
                 var values = new Depth[2, 4];
                 float[] depths = { 3, 8, 20, 50 };
                 for (int x = 0; x < 4; x++)
                     values[0, x] = values[1, x] = new Depth { depth = depths[x], uncertainty = 1 };
+                values[0, 3].depth = 1000000;
                 string cellPath = Path.Combine(setup.work, "S102", "raw", "102TEST.h5");
                 Directory.CreateDirectory(Path.GetDirectoryName(cellPath));
                 new H5File
@@ -67,7 +68,7 @@ namespace Drasavo.Data.Tests.Part028
 
                 var controller = new TestGlobeViewer(400, 400).GlobeController;
                 var cells = new S100CellManager(controller, new S101ENCManager(controller, new S100_DatabaseManager(setup.work), null));
-                // What the viewer's S100AppSettings would hand on (see the report: nothing does yet).
+                // Nothing hands GlobeViewer.S100AppSettings on to the cell manager yet: set what it would.
                 cells.AppSettings = new S100AppSettings(setup.work);
                 cells.S102DisplaySettings = cells.AppSettings.S102DisplaySettings;
                 var cell = new S102CellInfo(cellPath);
@@ -76,12 +77,14 @@ namespace Drasavo.Data.Tests.Part028
                 var meta = new S102ImageMeta(cell.BasePath);
                 Assert.True(File.Exists(meta.GetFilePathForType("_base")));
                 using var bitmap = SKBitmap.FromImage(S102Cache.S102Images[meta.GetFilePathForType("_base")]);
+                // Image rows run north to south.
                 for (int x = 0; x < 4; x++)
                     Assert.Equal(new SKColor((byte)(10 * x + 10), (byte)(20 * x), 200), bitmap.GetPixel(x, 0));
-                // No-go (6 m and shallower) in the catalogue's red at the settings' alpha; deeper water clear.
+                Assert.Equal(0, bitmap.GetPixel(3, 1).Alpha);
+                // No-go (6 m and shallower) in the catalogue's red, part transparent; deep water clear.
                 using var noGo = SKBitmap.FromImage(S102Cache.S102Images[meta.GetFilePathForType("_nogo")]);
                 Assert.Equal(new SKColor(50, 80, 200), noGo.GetPixel(0, 1).WithAlpha(255));
-                Assert.Equal(0, noGo.GetPixel(3, 1).Alpha);
+                Assert.Equal(0, noGo.GetPixel(3, 0).Alpha);
             }
             finally
             {
