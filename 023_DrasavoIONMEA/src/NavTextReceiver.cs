@@ -82,8 +82,8 @@ namespace Drasavo.IO.NMEA
         {
             try
             {
-                // The trailing '*' is left for AddChecksum to follow with the checksum.
-                var queryMsg = "$EICRQ,NRM*";
+                // AddChecksum adds the '*' and the checksum itself.
+                var queryMsg = "$EICRQ,NRM";
                 queryMsg = NmeaHelper.AddChecksum(queryMsg);
                 Device.SendMessage(queryMsg);
             }

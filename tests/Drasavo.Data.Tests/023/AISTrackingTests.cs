@@ -23,7 +23,7 @@ namespace Drasavo.Data.Tests.Part023
         {
             panel = new InstrumentPanel(null);
             panel.Initialise(Path.Combine(Path.GetTempPath(), "ip023_" + Guid.NewGuid().ToString("N")));
-            panel.RouterConfig.MulticastAddress = "239.255.23.1";
+            panel.RouterConfig.MulticastAddress = "224.0.0.1";
             panel.StartUpGPS();
             panel.StartUpManualFixing();
             panel.StartUpAIS();

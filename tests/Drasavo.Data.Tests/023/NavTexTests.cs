@@ -22,7 +22,7 @@ namespace Drasavo.Data.Tests.Part023
             var panel = new InstrumentPanel(null);
             string root = Path.Combine(Path.GetTempPath(), "nt023_" + Guid.NewGuid().ToString("N"));
             panel.Initialise(root);
-            panel.RouterConfig.MulticastAddress = "239.255.23.1";
+            panel.RouterConfig.MulticastAddress = "224.0.0.1";
             var db = new NMEA_DBManager(Path.Combine(root, "Database"));
             var receiver = new NavTextReceiver("NAVTEX", db);
             Thread.Sleep(300);
