@@ -26,6 +26,8 @@ namespace Quamero.SkiaUI.GlobeViewer
         NorthAtlantic,
         SouthAtlantic,
         Pacific,
-        Indian
+        Indian,
+        // The whole world, for weather overlay images (WeatherImageGeneratorJSON); SetView's default extent
+        OverLay
     }
 }

@@ -108,6 +108,13 @@ namespace Drasavo.Data.S52
         HRBBL,
         ROUTE4,
         SAFEA,
-        SCITL
+        SCITL,
+        // Colour keys the 007 layers name (piracy attempts, MARPOL zones); a key the theme lacks draws no fill
+        DNGHL1,
+        SBDARE09,
+        KELPRES12,
+        CYANS65,
+        MAGNTAS10,
+        TRFCF90
     }
 }

@@ -18,6 +18,12 @@ namespace Drasavo.Data.VoyagePlan
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// Raised with the item when its on-board status changes (ENCBordersLayerProvider redraws the cell).
+        /// </summary>
+        [field: NonSerialized]
+        public event Action<object> UpdateObservers;
+
         public string ShortName { get; set; }
 
         public string Description { get; set; }
@@ -44,6 +50,7 @@ namespace Drasavo.Data.VoyagePlan
                 onBoardStatus = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(OnBoardStatus)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(OnBoardStatusStr)));
+                UpdateObservers?.Invoke(this);
             }
         }
 

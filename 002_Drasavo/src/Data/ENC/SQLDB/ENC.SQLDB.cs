@@ -58,7 +58,10 @@ namespace Drasavo.Data.ENC.SQLDB
         [EnumDisplayString(DisplayString = "ENC SENC")]
         ENCSENC = 9,
         [EnumDisplayString(DisplayString = "ENC JENC")]
-        ENCJENC = 10
+        ENCJENC = 10,
+        // Plain IHO S-57 cells, the product the plan validator prefers (PlanValidator.FindVoyageENC)
+        [EnumDisplayString(DisplayString = "IHO S-57")]
+        IHO_S57 = 11
     }
 
     /// <summary>

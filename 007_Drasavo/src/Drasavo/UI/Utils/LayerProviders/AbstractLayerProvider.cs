@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Polygon = Quamero.GlobeViewer.GlobeView.GlobeData.Polygon;
+using Shape = Drasavo.IO.SHP.Shape;
 
 namespace Drasavo.UI.Utils.LayerProviders
 {
@@ -25,7 +26,7 @@ namespace Drasavo.UI.Utils.LayerProviders
     {
         protected int minViewScale;
 
-        public AbstractLayerProvider(GlobeViewer globeViewer) :base(globeViewer as global::Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
+        public AbstractLayerProvider(global::Quamero.SkiaUI.Utils.GlobeViewer globeViewer) :base(globeViewer as global::Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
 
         }
 

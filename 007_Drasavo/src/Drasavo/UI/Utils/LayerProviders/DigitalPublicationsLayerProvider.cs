@@ -3,29 +3,23 @@ using XMLtoSHP;
 using Drasavo.IO.SHP;
 
 using Quamero.GlobeViewer.GlobeView;
-using Quamero.GlobeViewer.GlobeView.Attributes;
-using Quamero.GlobeViewer.GlobeView.Entities;
-using Quamero.GlobeViewer.GlobeView.Extensions;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.GlobeViewer.GlobeView.Metadata;
 
 using Quamero.Media;
 
 using Quamero.SkiaUI.GlobeViewer;
-using Quamero.SkiaUI.S100;
+using Quamero.SkiaUI.Utils.S100;
+using Shape = Drasavo.IO.SHP.Shape;
+using System;
 using Quamero.SkiaUI.Utils.LayerProviders;
-using Quamero.GlobeViewer.GlobeView.Presenters;
 
 using System.Collections.Generic;
 using System.Linq;
 
 using SkiaSharp;
 
-using Shared = Quamero.SkiaUI.Shared;
-using Quamero.SkiaUI.Utils.Schemes;
 using Drasavo.IO;
 using Drasavo.IO.Spatial;
-using Quamero.SkiaUI.S57;
 using Quamero.SkiaUI.WPF;
 
 namespace Drasavo.UI.Utils.LayerProviders
@@ -99,7 +93,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 
         private void Refresh()
         {
-            var viewer = this.GlobeViewer as global::Quamero.SkiaUI.WPF.GlobeViewer;
+            var viewer = this.GlobeViewer as global::Quamero.SkiaUI.Utils.GlobeViewer;
             if (viewer != null)
             {
                 viewer.ThreadSafeRefresh();

@@ -12,7 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Drasavo.Data.General;
-using Drasavo.Data.Route;
+using GlobeViewer = Quamero.SkiaUI.Utils.GlobeViewer;
+using Shape = Drasavo.IO.SHP.Shape;
 using Quamero.SkiaUI.S57ENCProvider;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.Data.IHO.Model;
@@ -315,7 +316,7 @@ namespace Drasavo.UI.Utils.LayerProviders
                     layer.AddPolygon(polygonAreaEnc, presenter, item);
                     // The label is anchored at the north-west corner of the coverage bounds.
                     var textPoint = new TextPoint(item.DataCoverage.Bounds.northBoundLatitude, item.DataCoverage.Bounds.westBoundLongitude) { Text = item.CellName };
-                    PointCollection pc = new PointCollection("", textPoint);
+                    PointCollection pc = new PointCollection("", new[] { textPoint });
 
 
                     // A label is added only for Skia presenters. It uses the outline brush colour

@@ -1,9 +1,7 @@
 using System.Numerics;
 using Drasavo.Data;
-using Drasavo.Data.AIS;
 using Drasavo.Data.General;
 using Drasavo.Data.Navigation;
-using Drasavo.Data.WMS;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;

@@ -1,4 +1,9 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Collections.Generic;
+using System.IO;
+using RouteHelper = Drasavo.RoutingDB.RouteHelper;
+using Shape = Drasavo.IO.SHP.Shape;
+using GlobeViewer = Quamero.SkiaUI.Utils.GlobeViewer;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;

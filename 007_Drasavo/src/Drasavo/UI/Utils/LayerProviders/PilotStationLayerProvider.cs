@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Reflection;
 
 using Quamero.SkiaUI.GlobeViewer;
@@ -8,9 +10,7 @@ using Drasavo.Data.Navigation;
 using Drasavo.Data.S52;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Drasavo.Data;
-using Drasavo.Data.AIS;
 using Drasavo.Data.General;
-using Drasavo.Data.WMS;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.Utils;
 

@@ -9,6 +9,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 	public class PiracyPointCollection : PointCollection
 	{
 		private double radius;
+		private PointCollection.PointVisibility[] pointVisibility;
 
 		public double ClipLatitude
 		{
@@ -28,6 +29,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 			: base(name, points)
 		{
 			this.radius = radius;
+			pointVisibility = new PointCollection.PointVisibility[base.PointCount];
 		}
 
 		public override ICollection<TextPoint> GetVisible(Bounds worldClipBox, ref bool visibilityChanged)

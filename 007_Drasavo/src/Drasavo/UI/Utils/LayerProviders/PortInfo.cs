@@ -1,6 +1,4 @@
-using Quamero.GlobeViewer.Globe;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
-using Quamero.Maths;
 using SkiaSharp;
 
 namespace Drasavo.UI.Utils.LayerProviders

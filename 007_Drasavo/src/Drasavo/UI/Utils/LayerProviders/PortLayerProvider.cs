@@ -21,6 +21,7 @@ using Drasavo.Data.Navigation;
 using Drasavo.Data.S52;
 using Drasavo.Data.VoyagePlan;
 using Path = System.IO.Path;
+using Size = Drasavo.Data.Size;
 
 namespace Drasavo.UI.Utils.LayerProviders
 {

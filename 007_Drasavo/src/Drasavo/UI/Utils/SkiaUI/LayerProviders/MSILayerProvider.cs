@@ -11,6 +11,7 @@ using Quamero.SkiaUI.WPF;
 using SkiaSharp;
 using System;
 using System.IO;
+using GlobeViewer = Quamero.SkiaUI.Utils.GlobeViewer;
 
 namespace Drasavo.UI.Utils.SkiaUI.LayerProviders
 {
