@@ -39,10 +39,17 @@ namespace Drasavo.Data.DownLoad
             using (var response = httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead).Result)
             {
                 response.EnsureSuccessStatusCode();
+                LastModified = response.Content.Headers.LastModified?.UtcDateTime ?? DateTime.MinValue;
                 WriteFile(response, fileName);
             }
             OnSyncFile?.Invoke(fileName);
         }
+
+        /// <summary>
+        /// The Last-Modified date the server sent with the last file (UTC); MinValue when it sent
+        /// none (PermitDownloader keeps it per permit file).
+        /// </summary>
+        public DateTime LastModified { get; private set; } = DateTime.MinValue;
 
         // --- shared helpers
 

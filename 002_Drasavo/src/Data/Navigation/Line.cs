@@ -115,6 +115,21 @@ namespace Drasavo.Data.Navigation
         public double Opacity { get; set; } = 1;
 
         /// <summary>
+        /// The paint the line adorner built for this line (an SKPaint), kept until the theme
+        /// changes.
+        /// </summary>
+        [XmlIgnore]
+        public object BrushCache { get; set; }
+
+        /// <summary>
+        /// Drops the cached paint, so the next draw builds it in the new theme's colours.
+        /// </summary>
+        public void ThemeChanged()
+        {
+            BrushCache = null;
+        }
+
+        /// <summary>
         /// A complete line is closed: it is drawn as a polygon.
         /// </summary>
         public bool IsComplete { get; set; }

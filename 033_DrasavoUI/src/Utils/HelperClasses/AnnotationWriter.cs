@@ -20,6 +20,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Drasavo.UI.Utils.Reporting;
 using Drasavo.IO.Spatial;
+using GeometricPrimitive = Quamero.Data.IHO.GeometricPrimitive;
 
 namespace Drasavo.UI.Utils.HelperClasses
 {
@@ -73,7 +74,7 @@ namespace Drasavo.UI.Utils.HelperClasses
       annotation.Description = string.Format ( "{0}  ({1}", line.ObjectName, line.Description );
       annotation.S57Symbol = string.Empty;
       annotation.SortingIndex = line.SortIndex;
-      annotation.WarningType = HazardType.eManual;
+      annotation.WarningType = HazardType.Manual;
 
       // When no plan is loaded, Annotations is null and the annotation is dropped.
       if ( Annotations != null )
@@ -121,8 +122,8 @@ namespace Drasavo.UI.Utils.HelperClasses
             isAIO = aio.Contains (currentFeature.GeoObjectLabel);
             // Point features get the highlight symbol, and danger points get the danger symbol
             // instead; lines and areas get no symbol.
-            annotation.S57Symbol = currentFeature.GeometricPrimitive == GeometricPrimitive.ePoint ? "INDHLT01" : string.Empty;
-            if ( currentFeature.GeometricPrimitive == GeometricPrimitive.ePoint && ENCValidator.DangerPoints.Contains ( currentFeature.GeoObjectLabel ) )
+            annotation.S57Symbol = currentFeature.GeometricPrimitive == GeometricPrimitive.Point ? "INDHLT01" : string.Empty;
+            if ( currentFeature.GeometricPrimitive == GeometricPrimitive.Point && ENCValidator.DangerPoints.Contains ( currentFeature.GeoObjectLabel ) )
             {
               annotation.S57Symbol = "DNGHILIT";
             }
@@ -134,7 +135,7 @@ namespace Drasavo.UI.Utils.HelperClasses
             // area-notice check, and restricted areas only when not an area notice.
             if ( currentFeature.GeoObjectLabel == GeoObjectLabel.eDEPARE )
             {
-              annotation.WarningType = HazardType.eDangerousArea;
+              annotation.WarningType = HazardType.KeelClearance;
               double depth = this.safetyContour;
               currentFeature.GetDoubleAttribute ( IHOAttribute.eAttributeValue, ref depth );
               content = content + " at " + depth.ToString() +"m";
@@ -148,12 +149,12 @@ namespace Drasavo.UI.Utils.HelperClasses
             }
             else if ( currentFeature.GeoObjectLabel == GeoObjectLabel.eUWTROC )
             {
-              annotation.WarningType = HazardType.eWreck;
+              annotation.WarningType = HazardType.KeelClearance;
               content = content + ", found in cell " + cell.CellName + ".";
             }
             else if ( isAIO )
             {
-              annotation.WarningType = HazardType.eAIO;
+              annotation.WarningType = HazardType.AIO;
               AIONotice notice = new AIONotice ( currentFeature, this.cellDataModelLoader.S57Cache, Settings.RootDataFolder);
               content += notice.ObjectName;
               content +=" Affected Cells:";
@@ -166,7 +167,7 @@ namespace Drasavo.UI.Utils.HelperClasses
             }
             else if ( currentFeature.GeoObjectLabel == GeoObjectLabel.eRESARE )
             {
-              annotation.WarningType = HazardType.eDangerousArea;
+              annotation.WarningType = HazardType.KeelClearance;
               content = content + ", found in cell " + cell.CellName + ".";
             }
             else if ( currentFeature.GeoObjectLabel == GeoObjectLabel.eOBSTRN )
@@ -175,21 +176,21 @@ namespace Drasavo.UI.Utils.HelperClasses
               // mention taking precedence over wrecks.
               if ( description.Contains ("PSSA") )
               {
-                annotation.WarningType = HazardType.ePSSA;
+                annotation.WarningType = HazardType.Environmental;
               }
               else if ( description.Contains ( "WRECKS" ) )
               {
-                annotation.WarningType = HazardType.eDangerousArea;
+                annotation.WarningType = HazardType.KeelClearance;
               }
               else
               {
-                annotation.WarningType = HazardType.eOther;
+                annotation.WarningType = HazardType.OtherAutomatic;
               }
               content = content + ", found in cell " + cell.CellName + ".";
             }
             else
             {
-              annotation.WarningType = HazardType.eOther;
+              annotation.WarningType = HazardType.OtherAutomatic;
               content = content + ", found in cell " + cell.CellName + ".";
             }
           }
@@ -202,17 +203,17 @@ namespace Drasavo.UI.Utils.HelperClasses
             string navMsg = S100_DatabaseManager.TheDataBase.S101CatalogueManager.S101PortrayalCatalogue.LookupAlertMsg(lookupKey);
             if ( s101Feature.FeatureCatalogueCode == "DepthContour" || s101Feature.FeatureCatalogueCode == "DepthArea" || s101Feature.FeatureCatalogueCode == "DredgedArea" || s101Feature.FeatureCatalogueCode == "Wreck")
             {
-              annotation.WarningType = HazardType.eDangerousArea;
+              annotation.WarningType = HazardType.KeelClearance;
               annotation.S57Symbol = "DNGHILIT";
             }
             else if ( s101Feature.FeatureCatalogueCode == "RestrictedArea")
             {
-              annotation.WarningType = HazardType.ePSSA;
+              annotation.WarningType = HazardType.Environmental;
               annotation.S57Symbol = "INDHLT01";
             }
             else
             {
-              annotation.WarningType = HazardType.eNavWarning;
+              annotation.WarningType = HazardType.S124;
               annotation.S57Symbol = "INDHLT01";
             }
             content += s101Feature.FeatureCatalogueCode;
@@ -230,7 +231,7 @@ namespace Drasavo.UI.Utils.HelperClasses
             // the dataset.
             annotation.CellName = feature.CellName;
             annotation.FeatureType = typeof(MinValueFeature).Name;
-            annotation.WarningType = HazardType.e102Analysis;
+            annotation.WarningType = HazardType.S102;
             annotation.S57Symbol = "INFORM01";
             annotation.Value = feature.Value;
             content = feature.DisplayText;
@@ -247,15 +248,15 @@ namespace Drasavo.UI.Utils.HelperClasses
             annotation.FeatureType = feature.GetType().Name;
             if (feature is WaterLevelAdjustmentS102Feature)
             {
-              annotation.WarningType = HazardType.e102VerticalOffsetGrid;
+              annotation.WarningType = HazardType.WLA;
             }
             else if (feature is WaterLevelAdjustmentS104Feature)
             {
-              annotation.WarningType = HazardType.e104TidalHeightGrid;
+              annotation.WarningType = HazardType.S104;
             }
             else if (feature is WaterCurrentSampleS111Feature)
             {
-              annotation.WarningType = HazardType.e111TidalCurrentGrid;
+              annotation.WarningType = HazardType.S111;
             }
             annotation.Value = feature.Value;
             content = feature.DisplayText;
@@ -268,7 +269,7 @@ namespace Drasavo.UI.Utils.HelperClasses
             annotation.CellName = feature.CellName;
             annotation.GMLID = feature.GMLID;
             annotation.FeatureType = feature.GetType().Name;
-            annotation.WarningType = HazardType.e104TidalStream;
+            annotation.WarningType = HazardType.S111;
           }
 
           if ( annotation != null )
@@ -313,7 +314,7 @@ namespace Drasavo.UI.Utils.HelperClasses
       annotation.Description = attack.Narrations;
       annotation.S57Symbol = "INDHLT01";
       annotation.SortingIndex = sortIndex;
-      annotation.WarningType = HazardType.ePiracy;
+      annotation.WarningType = HazardType.Piracy;
 
       if ( Annotations != null )
       {
@@ -340,7 +341,7 @@ namespace Drasavo.UI.Utils.HelperClasses
             annotation.Description = folder.Description;
             annotation.S57Symbol = "INDHLT01";
             annotation.SortingIndex = sortIndex;
-            annotation.WarningType = HazardType.eNavWarning;
+            annotation.WarningType = HazardType.S124;
 
             if ( Annotations != null )
             {
@@ -364,7 +365,7 @@ namespace Drasavo.UI.Utils.HelperClasses
           annotation.Description = ExtractHtmlInnerText(placemark.Description);
           annotation.S57Symbol = "INDHLT01";
           annotation.SortingIndex = sortIndex;
-          annotation.WarningType = HazardType.eDrillingPlatform;
+          annotation.WarningType = HazardType.Drilling;
 
           if ( Annotations != null )
           {

@@ -406,7 +406,7 @@ namespace Drasavo.UI.Utils.HelperClasses
 
 		protected void CheckRouteAgainstENC(RoutePoint startOfLeg, IEnumerable<IS57ENC> searchCells)
 		{
-			var validator = new ENCValidator(SQLiteDBManager, ENCManager.ModelCache, GlobeData.Projection, ENCValidator.ValidationMode.Full);
+			var validator = new ENCValidator(SQLiteDBManager, ENCManager.ModelCache, GlobeData.Projection, ENCValidator.ValidationMode.Planning);
 			validator.SetRouteZoneClipQuery(VoyagePlan.GetRouteZone);
 
 			List<IS57ENC> includedCells = new List<IS57ENC>();

@@ -534,9 +534,9 @@ namespace Drasavo.UI.Utils.Reporting
 
 				switch (annotation.WarningType)
 				{
-					case HazardType.Hazard:
-					case HazardType.Danger:
-					case HazardType.TideStream:
+					case HazardType.Navigation:
+					case HazardType.KeelClearance:
+					case HazardType.S111:
 						stringBuilder.AppendLine($"<b>Warning Type: </b>{ValueConverter.EnumToDisplayNameConverter(annotation.WarningType, typeof(HazardType))}  <br/>");
 						stringBuilder.AppendLine($"<b>Description: </b>{annotation.Description}  <br/>");
 						break;
@@ -785,7 +785,7 @@ namespace Drasavo.UI.Utils.Reporting
 				stringBuilder.AppendLine($"<p><b>{feature.GeoObjectLabel}: {description}</b> <br/>");
 				stringBuilder.AppendLine($"<b>Identifiers:</b> {feature.ObjectIdentifier}/{feature.Identifier}</b> <br/>");
 
-				foreach (var key in feature.AttributeKeys)
+				foreach (IHOAttribute key in feature.AttributeKeys)
 				{
 					try
 					{
@@ -1048,7 +1048,7 @@ namespace Drasavo.UI.Utils.Reporting
 				stringBuilder.AppendLine($"{feature.GeoObjectLabel}: {description}");
 				stringBuilder.AppendLine($"Identifiers: {feature.ObjectIdentifier}/{feature.Identifier}");
 
-				foreach (var key in feature.AttributeKeys)
+				foreach (IHOAttribute key in feature.AttributeKeys)
 				{
 					var keyDescription = ValueConverter.EnumToDisplayNameConverter(key, typeof(string));
 					if (key == IHOAttribute.TXTDSC)

@@ -88,15 +88,22 @@ namespace Drasavo.Data.ENC.SQLDB
         public virtual bool VerifyLineQuery(IS57ENC enc, IEnumerable<GPoint> line)
         {
             var points = line.ToList();
+            var bounds = ENCQueryProximity > 0 ? enc.Bounds.GetExpandedByNauticalMiles(ENCQueryProximity) : enc.Bounds;
             for (int i = 0; i + 1 < points.Count; i++)
             {
-                if (enc.Bounds.Intersects(points[i], points[i + 1]))
+                if (bounds.Intersects(points[i], points[i + 1]))
                 {
                     return true;
                 }
             }
-            return points.Count == 1 && enc.Bounds.Contains(points[0]);
+            return points.Count == 1 && bounds.Contains(points[0]);
         }
+
+        /// <summary>
+        /// Nautical miles around each cell within which a line query counts the cell as crossed
+        /// (PlanValidator sets it from the plan's route validation options for its cell search).
+        /// </summary>
+        public double ENCQueryProximity { get; set; }
 
         /// <summary>
         /// True when the leg from-to may cross the cell.

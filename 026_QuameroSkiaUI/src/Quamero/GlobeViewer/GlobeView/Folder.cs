@@ -10,6 +10,8 @@ namespace Quamero.GlobeViewer.GlobeView
     {
         public string Name { get; set; }
 
+        public string Description { get; set; }
+
         public Dictionary<string, PlaceMark> PlaceMarkDictionary { get; set; } = new Dictionary<string, PlaceMark>();
     }
 }

@@ -54,7 +54,7 @@ namespace Quamero.GlobeViewer.GlobeView
 
                 if (!FoldersDictionary.TryGetValue(folderName, out Folder folder))
                 {
-                    folder = new Folder() { Name = folderName };
+                    folder = new Folder() { Name = folderName, Description = ChildValue(folderElement, "description") };
                     FoldersDictionary[folderName] = folder;
                 }
 

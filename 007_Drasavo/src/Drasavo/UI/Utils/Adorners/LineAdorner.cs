@@ -18,6 +18,12 @@ namespace Drasavo.UI.Utils.Adorners
 
         private LineCollection linesCollection;
 
+        public LineAdorner(GlobePresenter presenter, LineCollection linesCollection) : base(presenter)
+        {
+            theAdorner = this;
+            this.linesCollection = linesCollection;
+        }
+
         #region public methods
 
         public static LineAdorner TheAdorner
@@ -142,7 +148,7 @@ namespace Drasavo.UI.Utils.Adorners
         {
             // Cloned so the fill's alpha and fill style never alter the cached stroke paint.
             var p = paint.Clone();
-            p.Color = MediaConverter.AddAlphaTo(p.Color, line.Opacity);
+            p.Color = MediaConverter.AddAlphaTo(p.Color, (int)line.Opacity);
             p.IsStroke = false;
             p.StrokeWidth = 0;
 
