@@ -510,12 +510,17 @@ namespace Quamero.GlobeViewer.GlobeView
 
         // ---------------------------------------------------------------------------------------
         // --- Polygon
-        public class Polygon : Shape
+        public class Polygon : Shape, ISelectable
         {
             public Polygon(Line perimeter)
                 : this(perimeter, null)
             {
             }
+
+            /// <summary>
+            /// Set when a route crosses the area (RouteHelper, through the polygons MarpolLayerProvider registers).
+            /// </summary>
+            public bool IsSelected { get; set; }
 
             public Polygon(Line perimeter, IEnumerable<Line> internalContours)
             {

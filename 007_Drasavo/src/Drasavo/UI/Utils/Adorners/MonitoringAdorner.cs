@@ -26,6 +26,7 @@ using System.Numerics;
 using System.Windows;
 using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using Polygon = Quamero.GlobeViewer.GlobeView.GlobeData.Polygon;
+using CellClipper = Quamero.SkiaUI.S57ENCProvider.CellClipper;
 
 namespace Drasavo.UI.Utils.Adorners
 {
@@ -760,7 +761,7 @@ namespace Drasavo.UI.Utils.Adorners
       allPoints.Add(perimeter);
       SKPath geom = new SKPath();
       geom.AddPoly(allPoints[0].ToArray());
-      polygon.Outline = geom;
+      polygon.Contours = geom;
       // Paths with empty bounds, such as those with all points collapsed in pixel space, are
       // dropped.
       if (!geom.Bounds.IsEmpty)
