@@ -21,10 +21,13 @@ namespace Quamero.GlobeViewer.GlobeView
             Threaded,
             Panning,
             Stretched,
-            Ecdis,
             Playback,
-            ShipDynamics,
-            AltProjection
+            // The S-101 (Ecdis) and CM93 (AltProjection) managers empty their layers on every
+            // frame and refill them only in their mode, and the S-57 manager auto-loads only in
+            // ship-dynamics frames: that is the ordinary full refresh.
+            ShipDynamics = FullRefresh,
+            Ecdis = FullRefresh,
+            AltProjection = FullRefresh
         }
 
         public Mode mode;

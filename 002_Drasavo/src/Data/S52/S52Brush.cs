@@ -109,6 +109,8 @@ namespace Drasavo.Data.S52
         ROUTE4,
         SAFEA,
         SCITL,
+        GREEN,
+        SILVR,
         // Colour keys the 007 layers name (piracy attempts, MARPOL zones); a key the theme lacks draws no fill
         DNGHL1,
         SBDARE09,
