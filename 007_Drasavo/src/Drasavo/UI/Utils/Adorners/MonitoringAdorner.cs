@@ -2,22 +2,14 @@ using ClipperLib;
 using Drasavo.Data;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Navigation;
-using Drasavo.Data.NavigationDB;
 using Drasavo.Data.Query;
 using Drasavo.IO.NMEA;
 using Drasavo.IO.NMEA.AlarmHandling;
-using Drasavo.IO.NMEA.Decode.Decoders;
 using Drasavo.IO.NMEA.Exec;
 using Drasavo.IO.NMEA.Instruments;
-using Drasavo.IO.NMEA.NMEAMessages;
 using Drasavo.IO.Spatial;
 using Drasavo.IO.SHP;
-using Drasavo.UI.Utils.Annotations;
-using Quamero.Conduct;
-using Quamero.Conduct.Planning;
 using Quamero.Data.IHO;
-using Quamero.Data.IHO.SQLDB;
-using Quamero.Framework;
 using Quamero.GlobeViewer.GlobeView;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
 using Quamero.SkiaUI.GlobeViewer;
@@ -34,6 +26,7 @@ using System.Numerics;
 using System.Windows;
 using Line = Quamero.GlobeViewer.GlobeView.GlobeData.Line;
 using Polygon = Quamero.GlobeViewer.GlobeView.GlobeData.Polygon;
+using CellClipper = Quamero.SkiaUI.S57ENCProvider.CellClipper;
 
 namespace Drasavo.UI.Utils.Adorners
 {
@@ -768,7 +761,7 @@ namespace Drasavo.UI.Utils.Adorners
       allPoints.Add(perimeter);
       SKPath geom = new SKPath();
       geom.AddPoly(allPoints[0].ToArray());
-      polygon.Outline = geom;
+      polygon.Contours = geom;
       // Paths with empty bounds, such as those with all points collapsed in pixel space, are
       // dropped.
       if (!geom.Bounds.IsEmpty)
