@@ -136,6 +136,10 @@ namespace Quamero.UI.ECDISComponents
 
         public AnnotationsAdorner AnnotationsAdorner { get; private set; }
 
+        public SearchAdorner SearchAdorner { get; private set; }
+
+        public AISAdorner AISAdorner { get; private set; }
+
         public WeatherAdorner WeatherAdorner { get; private set; }
 
         public BELRITIAProductCatalogueManager ProductCatalogueManager { get; private set; }
@@ -284,6 +288,12 @@ namespace Quamero.UI.ECDISComponents
             SkiaHelperExtensions skiaHelper = new SkiaHelperExtensions(this.GlobeViewer.S100_DatabaseManager, this.GlobeController.GlobePresenter);
             this.HighlightAdorner = new HighlightAdorner(this.GlobeController.GlobePresenter, skiaHelper);
             this.GlobeViewer.Canvas.Add(this.HighlightAdorner);
+
+            // The pick report's position ring and the AIS Hub vessels it found (SearchResultsPanel).
+            this.SearchAdorner = new SearchAdorner(this.GlobeController.GlobePresenter);
+            this.AISAdorner = new AISAdorner(this.GlobeController.GlobePresenter);
+            this.GlobeViewer.Canvas.Add(this.SearchAdorner);
+            this.GlobeViewer.Canvas.Add(this.AISAdorner);
 
             // Weather stores and overlay images live under <root>/Weather.
             WorldWeather.WorkingFolder = Path.Combine(AppConfig.Current.RootDataFolder, "Weather");
