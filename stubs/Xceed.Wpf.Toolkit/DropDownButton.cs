@@ -1,5 +1,5 @@
 // Stand-in for Xceed.Wpf.Toolkit.DropDownButton (Extended.Wpf.Toolkit is not served here): a button
-// that raises Click and opens its DropDownContent in a popup below itself.
+// that raises Click and opens its DropDownContent in a popup below itself; Closed when it shuts.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -14,6 +14,9 @@ namespace Xceed.Wpf.Toolkit
         public static readonly DependencyProperty IsOpenProperty =
             DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(DropDownButton), new PropertyMetadata(false, OnIsOpenChanged));
 
+        public static readonly RoutedEvent ClosedEvent =
+            EventManager.RegisterRoutedEvent(nameof(Closed), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(DropDownButton));
+
         private Popup popup;
 
         public object DropDownContent
@@ -26,6 +29,12 @@ namespace Xceed.Wpf.Toolkit
         {
             get { return (bool)GetValue(IsOpenProperty); }
             set { SetValue(IsOpenProperty, value); }
+        }
+
+        public event RoutedEventHandler Closed
+        {
+            add { AddHandler(ClosedEvent, value); }
+            remove { RemoveHandler(ClosedEvent, value); }
         }
 
         protected override void OnClick()
@@ -48,6 +57,10 @@ namespace Xceed.Wpf.Toolkit
 
             button.popup.Child = button.DropDownContent as UIElement ?? new ContentControl { Content = button.DropDownContent };
             button.popup.IsOpen = (bool)e.NewValue;
+            if (!(bool)e.NewValue)
+            {
+                button.RaiseEvent(new RoutedEventArgs(ClosedEvent, button));
+            }
         }
     }
 }

@@ -6,6 +6,7 @@ using Quamero.SkiaUI.Utils.Adorners;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Drasavo.UI.Utils;
 
 namespace Drasavo.UI.Components
 {

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Drasavo.Data.Navigation;
+using Drasavo.UI.Utils;
 
 namespace Drasavo.UI.Components.PropertiesPanel
 {

@@ -2,6 +2,7 @@ using Drasavo.Data.Navigation;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Drasavo.UI.Utils;
 
 namespace Drasavo.UI.Components.PropertiesPanel
 {	

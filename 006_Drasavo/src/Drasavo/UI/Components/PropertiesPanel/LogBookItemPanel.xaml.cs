@@ -8,6 +8,7 @@ using Drasavo.UI.Utils.Popups;
 using Drasavo.UI.Controls;
 using Drasavo.IO.NMEA.Instruments;
 using MessageBox = Drasavo.UI.Utils.Popups.MessageBox;
+using Drasavo.UI.Utils;
 
 namespace Drasavo.UI.Components.PropertiesPanel
 {

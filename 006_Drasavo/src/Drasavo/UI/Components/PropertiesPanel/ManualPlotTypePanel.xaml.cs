@@ -13,7 +13,6 @@ using SkiaSharp;
 using Drasavo.Web.Client;
 using Drasavo.Data.VoyagePlan;
 using Quamero.IO.NMEA;
-using Detail = Drasavo.Data.VoyagePlan.Detail;
 using Drasavo.RoutingDB;
 using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.Reporting;
