@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Navigation;
+using Drasavo.Data.S57;
 using Drasavo.Data.VoyagePlan;
 using Quamero.SkiaUI.Reporting;
 using Xunit;
@@ -122,6 +124,34 @@ namespace Drasavo.Data.Tests.Part006
             finally
             {
                 ReportBuilderBase.OnGetTime = null;
+            }
+        }
+
+        // --- ENC status report
+
+        [Fact]
+        public void ENCStatusReportWritesTheSummaryAndEveryProductSectionToOnePdf()
+        {
+            var db = new S57DBManager(new FolderLookUp(folder));
+            var avcs = db.GetENCProduct(ProductTypeEnum.AVCS);
+            db.AddedENCFromCatalogueRecord(new CatalogRecord { FilePath = "GB\\GB5X01NE\\2\\0\\GB5X01NE.000", Comment = "EDTN=2,UPDN=0" }, avcs);
+            db.AddPermit(new Drasavo.Data.ENC.ENCPermit("GB5X01NE20991231" + new string('A', 48)), avcs);
+            db.SaveChanges();
+            string launched = null;
+            ReportBuilderBase.OnLaunchReport = path => launched = path;
+            try
+            {
+                var builder = new ENCStatusReportBuilder(new S57DBManager(new FolderLookUp(folder)));
+                builder.RunReport();
+
+                Assert.Equal(string.Empty, builder.LastError);
+                Assert.Equal(Path.Combine(folder, "Reports", "ENC Update Status Report Day.pdf"), launched);
+                // Summary, NOAA, S-101, AVCS (S-63) and AIO sections each start a page.
+                Assert.Equal(5, PageCount(launched));
+            }
+            finally
+            {
+                ReportBuilderBase.OnLaunchReport = null;
             }
         }
     }

@@ -63,19 +63,19 @@ namespace Quamero.SkiaUI.Reporting
 				var reportHelper = new ReportHelper(reportPath);
 				BuildCoverPageReport(reportHelper);
 
-				var pt = dbmanager.GetENCProduct(ProductTypeEnum.S57ENC);
+				var pt = dbmanager.GetENCProduct(ProductTypeEnum.NOAA);
 				if (pt != null) BuildReportSection(pt, reportHelper);
 
 				BuildS101StatusReport(reportHelper);
-				// The S57S63ENC and S57INF sections are appended after Run, so the ordering here
-				// decides which sections reach the output.
+
+				pt = dbmanager.GetENCProduct(ProductTypeEnum.AVCS);
+				if (pt != null) BuildReportSection(pt, reportHelper);
+
+				pt = dbmanager.GetENCProduct(ProductTypeEnum.AIO);
+				if (pt != null) BuildReportSection(pt, reportHelper);
+
+				// Written once every section is queued, so the S-63 and AIO tables reach the file.
 				reportHelper.Run();
-
-				pt = dbmanager.GetENCProduct(ProductTypeEnum.S57S63ENC);
-				if (pt != null) BuildReportSection(pt, reportHelper);
-
-				pt = dbmanager.GetENCProduct(ProductTypeEnum.S57INF);
-				if (pt != null) BuildReportSection(pt, reportHelper);
 			}
 			catch (Exception ex)
 			{
@@ -109,7 +109,7 @@ namespace Quamero.SkiaUI.Reporting
 				if (pt != null && pt.ReferenceDate != null && pt.ReferenceDate != default)
 				{
 					// Title week tag, for example week 5 of a 2023 reference date gives "WK05-23".
-					string weekString = $"WK{pt.ReferenceDate.GetWeek().ToString().PadLeft(2, '0')}-{pt.ReferenceDate.ToString("yy")}";
+					string weekString = $"WK{TimeFunctions.GetWeek(pt.ReferenceDate, pt).ToString().PadLeft(2, '0')}-{pt.ReferenceDate.ToString("yy")}";
 					title = $"{pt.Name} {weekString}";
 				}
 				else title = $"{pt.Name} Reference date not found";
@@ -167,7 +167,7 @@ namespace Quamero.SkiaUI.Reporting
 					if (e.S63Code != null)
 						item.S63Result = ((S63ErrorCode)e.S63Code).ToString();
 					else
-						item.S63Result = S63ErrorCode.Success.ToString();
+						item.S63Result = S63ErrorCode.NoError.ToString();
 
 					if (e.IssueDate != null) item.IssueDate = e.IssueDate.Value.ToShortDateString();
 
@@ -245,7 +245,7 @@ namespace Quamero.SkiaUI.Reporting
 			// Each count is a separate query over all cells and is not limited to one product.
 			var onboardCount = dbmanager.ENCs.Where(e => e.IsOnBoard == true).Count();
 			var upToDateCount = dbmanager.ENCs.Where(e => e.OnBoardStatus == (int)ENCOnBoardStatus.UpToDate).Count();
-			var OutOfDateCount = dbmanager.ENCs.Where(e => e.OnBoardStatus == (int)ENCOnBoardStatus.OutOfDate).Count();
+			var OutOfDateCount = dbmanager.ENCs.Where(e => e.OnBoardStatus == (int)ENCOnBoardStatus.NotUpToDate).Count();
 			var permitCount = dbmanager.ENCs.Where(e => e.HasPermit == true).Count();
 
 			var summaryItem = new SummaryItem()

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using static Drasavo.Data.Objects.OEMData;
 using System.Drawing;
 
 namespace Quamero.SkiaUI.Reporting
