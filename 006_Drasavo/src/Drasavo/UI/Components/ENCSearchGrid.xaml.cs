@@ -143,7 +143,7 @@ namespace Drasavo.UI.Components
                             case UsageBand.Harbour:
                                 usageBandFilter.Add(new CheckedListItem<UsageBandItem>(new UsageBandItem { UsageBand = item, DisplayColour = (Color)ColorConverter.ConvertFromString("#FFFF7400") }, true));
                                 break;
-                            case UsageBand.BerthingOrMarina:
+                            case UsageBand.Berthing:
                                 usageBandFilter.Add(new CheckedListItem<UsageBandItem>(new UsageBandItem { UsageBand = item, DisplayColour = (Color)ColorConverter.ConvertFromString("#FFC532C5") }, true));
                                 break;
                         }

@@ -383,7 +383,7 @@ namespace Drasavo.UI.Components
             {
                 ExportPopup.IsOpen = false;
 
-                Utils.Popups.MessageBox.Show("Cannot detect any USB devices.  Please insert a USB device to export the order file.");
+                Utils.Popups.MessageBox.Show("Cannot detect any USB devices.  Please insert a USB device to export the order file.", "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
                 return;
             }
             
@@ -396,7 +396,7 @@ namespace Drasavo.UI.Components
             {
                 ExportPopup.IsOpen = false;
                 Close();
-                Utils.Popups.MessageBox.Show("No order items to export.");
+                Utils.Popups.MessageBox.Show("No order items to export.", "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
             }
         }
 
@@ -427,7 +427,7 @@ namespace Drasavo.UI.Components
                 Close();
                 
 
-                Utils.Popups.MessageBox.Show("Order exported successfully", "Order Export");
+                Utils.Popups.MessageBox.Show("Order exported successfully", "Order Export", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
             }
         }
 

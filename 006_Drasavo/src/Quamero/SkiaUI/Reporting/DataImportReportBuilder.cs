@@ -219,24 +219,24 @@ namespace Quamero.SkiaUI.Reporting
             string pdfTitle = "UNKNOWN";
             if (importSummary.SerialENC != null)
             {
-                // Known server IDs map to product names; "--" and null or empty IDs stay UNKNOWN,
+                // Known server IDs map to product names; "--" and null or empty IDs stay UNDEFINED,
                 // and any other ID is used as it stands.
-                string strProduct = ProductTypeEnum.UNKNOWN.ToString();
+                string strProduct = ProductTypeEnum.UNDEFINED.ToString();
                 if (string.Equals(importSummary.SerialENC.DataServerID, "GB"))
                 {
-                    strProduct = ProductTypeEnum.ENC_GB.ToString();
+                    strProduct = ProductTypeEnum.AVCS.ToString();
                 }
                 else if (string.Equals(importSummary.SerialENC.DataServerID, "PM"))
                 {
-                    strProduct = ProductTypeEnum.ENC_PRIMAR_DK.ToString();
+                    strProduct = ProductTypeEnum.PRIMAR.ToString();
                 }
                 else if (string.Equals(importSummary.SerialENC.DataServerID, "US"))
                 {
-                    strProduct = ProductTypeEnum.ENC_US.ToString();
+                    strProduct = ProductTypeEnum.NOAA.ToString();
                 }
                 else if (string.Equals(importSummary.SerialENC.DataServerID, "--"))
                 {
-                    strProduct = ProductTypeEnum.UNKNOWN.ToString();
+                    strProduct = ProductTypeEnum.UNDEFINED.ToString();
                 }
                 else if (!string.IsNullOrEmpty(importSummary.SerialENC.DataServerID))
                 {

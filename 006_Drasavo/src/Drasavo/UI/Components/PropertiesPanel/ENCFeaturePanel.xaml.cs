@@ -126,7 +126,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         {
             skiaLineView.PaintSurface -= skiaLineView_PaintSurface;
             skiaAreaView.PaintSurface -= skiaAreaView_PaintSurface;
-            this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.Default;
+            this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.None;
             // The exterior ring is closed when the panel goes away, so a surface whose points were
             // edited or added here ends as a closed ring.
             if (manualUpdate.Feature.Spatial is GM_Surface surface)
@@ -176,7 +176,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                     SetStyleTypeVisiblity(Visibility.Visible);
                     // Surfaces and curves allow rectangle, circle and sketch drawing on the globe;
                     // points use only the point tool.
-                    this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.Rectangle | MouseToolMode.Circle | MouseToolMode.CurveSketch;
+                    this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.EncCorrectionEdit;
                     if (manualUpdate.Feature.Spatial is GM_Surface surface)
                     {
                         // Only the first exterior curve is edited; any other curves of the surface
@@ -189,7 +189,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 case GeometricPrimitive.Curve:
                     uiLinePointsPanel.Visibility = Visibility.Visible;
                     SetStyleTypeVisiblity(Visibility.Visible);
-                    this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.Rectangle | MouseToolMode.Circle | MouseToolMode.CurveSketch;
+                    this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.EncCorrectionEdit;
                     if (manualUpdate.Feature.Spatial is GM_Curve curve)
                     {
                         nline = curve.AsLine;
@@ -201,7 +201,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
                     uiTypeCombo.ItemsSource = Symbols;
                     uiGeogPointPanel.Visibility = Visibility.Visible;
-                    this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.Point;
+                    this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.PointEdit;
                     if (manualUpdate.Feature.Spatial is GM_Point point)
                     {
                         // Arguments are passed Y first, then X, from the stored point.

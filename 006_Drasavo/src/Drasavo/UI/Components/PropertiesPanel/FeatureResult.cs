@@ -14,7 +14,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
         public FeatureResult(IFeature f)
         {
-            feature = f;
+            this.feature = f;
             EnumToDisplayNameConverter enumconv = new EnumToDisplayNameConverter();
 
             // This local hides the field set above, so the property still returns the feature as

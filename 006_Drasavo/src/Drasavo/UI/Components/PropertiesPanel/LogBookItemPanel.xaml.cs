@@ -111,7 +111,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         
         private void uiFixType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            LogbookItem.FixType = (FixType)this.uiFixType.SelectedItem;
+            LogbookItem.FixType = (Drasavo.Data.Navigation.FixType)this.uiFixType.SelectedItem;
         }
 
         private void uiFixQuality_SelectionChanged(object sender, SelectionChangedEventArgs e)

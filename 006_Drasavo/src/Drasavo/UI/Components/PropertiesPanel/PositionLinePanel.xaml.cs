@@ -64,9 +64,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
                     candidate.Lines = PositionLineAdorner.TheAdorner.Intersections[location];
 
                     if (candidate.Lines.Count() > 1)
-                        candidate.Quaility = FixQuality.Good;
+                        candidate.Quaility = FixQuality.Fix;
                     else
-                        candidate.Quaility = FixQuality.NotGood;
+                        candidate.Quaility = FixQuality.EP;
 
                     fixCandidates.Add(candidate);
                     index++;

@@ -59,7 +59,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             // answers No or Cancel.
             this.RaiseEvent(new RoutedEventArgs(RouteDeletingEvent));
       
-            if (Drasavo.UI.Utils.Popups.MessageBox.Show("This action will delete the route and cannot be reversed.  Are you sure? ", "", MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes)
+            if (Drasavo.UI.Utils.Popups.MessageBox.Show("This action will delete the route and cannot be reversed.  Are you sure? ", "", MessageBoxButton.YesNoCancel, MessageBoxImage.None, MessageBoxResult.None) == MessageBoxResult.Yes)
             {             
                 Route route = (sender as Button).DataContext as Route;
                 if (route.IsPrimary)
@@ -144,7 +144,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         {
             this.RaiseEvent(new RoutedEventArgs(RouteDeletingEvent));
 
-            if (Drasavo.UI.Utils.Popups.MessageBox.Show("This action will clear all the routes from the current plan.  Are you sure? ", "", MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes)
+            if (Drasavo.UI.Utils.Popups.MessageBox.Show("This action will clear all the routes from the current plan.  Are you sure? ", "", MessageBoxButton.YesNoCancel, MessageBoxImage.None, MessageBoxResult.None) == MessageBoxResult.Yes)
             {
                 if (OnRouteChanging != null)
                 {
@@ -332,7 +332,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 // Raises the same event as deletion and clear before showing the message.
                 this.RaiseEvent(new RoutedEventArgs(RouteDeletingEvent));
 
-                Drasavo.UI.Utils.Popups.MessageBox.Show("Cannot detect any USB devices.  Please insert a USB device to export the route RTZ file.");
+                Drasavo.UI.Utils.Popups.MessageBox.Show("Cannot detect any USB devices.  Please insert a USB device to export the route RTZ file.", "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
                 return;
             }
 
@@ -384,7 +384,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 zc.Zip(new List<string> { exportPath }, exportZipPath);
                 Drasavo.Data.VoyagePlan.VoyagePlan.ExportCSVfile(exportCSVPath, currentRoute);
                 this.SavePopup.IsOpen = false;
-                Drasavo.UI.Utils.Popups.MessageBox.Show(string.Format("Route file successfully saved to {0}", saveFolder));
+                Drasavo.UI.Utils.Popups.MessageBox.Show(string.Format("Route file successfully saved to {0}", saveFolder), "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
             }
         }
 
@@ -403,7 +403,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             if (!string.IsNullOrEmpty(path) && File.Exists(path))
             {
                 if (Drasavo.UI.Utils.Popups.MessageBox.Show("Importing this file will clear the existing route and replace it with the imported route.  Are you sure you want to continue?",
-                    "Import Route Confirmation", MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes)
+                    "Import Route Confirmation", MessageBoxButton.YesNoCancel, MessageBoxImage.None, MessageBoxResult.None) == MessageBoxResult.Yes)
                 {
                     // The selected grid row is the route that gets replaced by the imported one.
                     ImportRouteFile(path, this.uiRoutesGrid.SelectedItem as Route);

@@ -148,8 +148,8 @@ namespace Drasavo.UI.Components.PropertiesPanel
             RoutePoint.UKCCalculationType = (UKCCalculationType)uiUKCCalculationType.SelectedItem;
             RoutePoint.UKCCompanyPolicyType = (UKCCompanyPolicyType)uiUKCPolicyType.SelectedItem;
 
-            RoutePoint.FixType1 = (FixType)uiFixType1.SelectedItem;
-            RoutePoint.FixType2 = (FixType)uiFixType2.SelectedItem;
+            RoutePoint.FixType1 = (Drasavo.Data.Navigation.FixType)uiFixType1.SelectedItem;
+            RoutePoint.FixType2 = (Drasavo.Data.Navigation.FixType)uiFixType2.SelectedItem;
             RoutePoint.EngineState = (EngineState)uiEngineSate.SelectedItem;
             RoutePoint.EngineSpeed = (EngineSpeed)uiEngineSpeed.SelectedItem;
             RoutePoint.CalculationType = (CalculationType)uiCalculationType.SelectedItem;

@@ -44,7 +44,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             uitoggleEcaZone.DataContext = AppConfig.Current;
 
             this.uiRoutingMethod.ConfigureItemsSourceBinding(System.Enum.GetValues(typeof(RouteQueryProcessingOption)), System.Windows.Data.BindingMode.OneWay);
-            this.uiRoutingMethod.ComboBox.SelectedItem = RouteQueryProcessingOption.DEEP;
+            this.uiRoutingMethod.ComboBox.SelectedItem = RouteQueryProcessingOption.Auto;
             this.uiRoutingMethod.ComboBox.SelectionChanged += RouteMethodComboBox_SelectionChanged;
         }
         #endregion

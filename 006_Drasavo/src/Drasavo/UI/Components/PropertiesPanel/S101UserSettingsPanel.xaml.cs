@@ -39,7 +39,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
             if (MessageBox.Show("This action will delete the saved settings and cannot be reversed. Are you sure?",
                                 "",
-                                MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                MessageBoxButton.YesNo, MessageBoxImage.None, MessageBoxResult.None) == MessageBoxResult.Yes)
             {
                 AppConfig.Current.SavedS101UserSettings.Delete(current);
             }
@@ -51,7 +51,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
             if (MessageBox.Show("This action will change the chart display to take account of the saved settings.  Are you sure you want to continue?",
                                 "Change Chart Display",
-                                MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                MessageBoxButton.YesNo, MessageBoxImage.None, MessageBoxResult.None) == MessageBoxResult.Yes)
             {
                 AppConfig.Current.SavedS101UserSettings.Load(current);
 

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Drasavo.UI.Utils;
+using static Drasavo.IO.NMEA.Instruments.InstrumentPanel;
 
 namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 {

@@ -238,7 +238,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
         private void uiVDRImage_Closed(object sender, RoutedEventArgs e)
         {
             Drasavo.IO.NMEA.Exec.VDRImageCapture.SrcID = Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.RouterConfig.GetSrcID();
-            Drasavo.IO.NMEA.Exec.VDRImageCapture.ISrcID = Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.RouterConfig.DesignationID;
+            Drasavo.IO.NMEA.Exec.VDRImageCapture.ISrcID = int.Parse(Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.RouterConfig.DesignationID);
             Drasavo.IO.NMEA.Exec.VDRImageCapture.DestID = Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.RouterConfig.GetVDRImageDest();
         }
 
