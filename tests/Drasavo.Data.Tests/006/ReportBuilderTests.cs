@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -153,6 +154,24 @@ namespace Drasavo.Data.Tests.Part006
             {
                 ReportBuilderBase.OnLaunchReport = null;
             }
+        }
+
+        // --- weather optimisation report
+
+        [Fact]
+        public void WeatherOptimisationReportWritesTheSpeedReductionPageAndItsRadialPlot()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Images"));
+            var report = new WeatherOptimisationReport(folder);
+            var readings = new Dictionary<int, Dictionary<int, double>> { [4] = Enumerable.Range(0, 360).ToDictionary(a => a, a => 9.5) };
+            var info = new RouteOptimisationInfo() { GCDistance = 120, TotalCostUnOptimised = 12, OptimisedDistance = 125, TotalCostOptimised = 11 };
+
+            report.BuildSpeedReductionReport(12000, 120, 0.7, 12, false, info, readings);
+            string pdf = report.Run();
+
+            Assert.StartsWith(Path.Combine(folder, "Reports", "PassagePlans", "WeatherOptimisation_"), pdf);
+            Assert.Equal(1, PageCount(pdf));
+            Assert.True(File.Exists(Path.Combine(folder, "Images", "RouteOptimisation.png")));
         }
     }
 }
