@@ -271,7 +271,7 @@ namespace Drasavo.UI.Components
         /// <param name="e">Event data.</param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            uiBasketGrid.SelectionMode = DataGridSelectionMode.Multiple;
+            uiBasketGrid.SelectionMode = DataGridSelectionMode.Extended;
             BindOrderItems();
 
             uiBasketGrid.SelectionChanged += UiBasketGrid_SelectionChanged;
@@ -455,7 +455,7 @@ namespace Drasavo.UI.Components
             }
 
             // Clear items in basket
-            this.uiBasketGrid.SelectionMode = DataGridSelectionMode.Multiple;
+            this.uiBasketGrid.SelectionMode = DataGridSelectionMode.Extended;
             this.uiBasketGrid.SelectedItems.Clear();
 
             foreach (var item in uiBasketGrid.Items)

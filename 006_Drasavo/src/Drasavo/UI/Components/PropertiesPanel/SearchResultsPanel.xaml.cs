@@ -45,6 +45,8 @@ using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
 using Quamero.SkiaUI.Utils.S100;
 using Timer = System.Timers.Timer;
+using WeatherAdorner = Quamero.GFS.SkiaUI.WeatherAdorner;
+using GeometricPrimitive = Quamero.Data.IHO.GeometricPrimitive;
 
 #endregion
 
@@ -182,7 +184,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 
                 var s100Keys = this.CellDataModelLoader.ENCKeys;
                 
-                string[] S101_databaseNames = ((S100Cache)this.CellDataModelLoader.S101Cache).S100_DatabaseManager.FindByPoint(s100Keys, this.SearchPoint);
+                var S101_databaseNames = ((S100Cache)this.CellDataModelLoader.S101Cache).S100_DatabaseManager.FindByPoint(s100Keys, this.SearchPoint);
 
                 S101ENCDataModel s101ENCDataModel = null;
                 
