@@ -88,7 +88,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
             // Only Filter-type checklist items are listed as publications. The query runs again
             // whenever the grid enumerates it.
-            uiPubsGrid.ItemsSource = VoyagePlan.CurrentPlan.ProductCheckList.Where(x => x.ProductType == ProductType.Filter);
+            uiPubsGrid.ItemsSource = VoyagePlan.CurrentPlan.ProductCheckList.Where(x => !x.IsENC);
             PopulateHazardsTree();
         }
 
@@ -304,7 +304,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             AnnotationsAdorner.TheAdorner.Annotations = VoyagePlan.CurrentPlan.Annotations;
             //Rebind Product Checklist and refresh ENCMarkers
             if (SQLDBManager != null)
-                VoyagePlan.CurrentPlan.UpdateProductChecklist(SQLDBManager,ProductTypeEnum.All); 
+                VoyagePlan.CurrentPlan.UpdateProductChecklist(SQLDBManager,ProductTypeEnum.None); 
             // Detached here so a later Start does not leave two handlers reporting progress for
             // one run.
             PlanValidator.Progress -= PlanValidator_Progress;
@@ -358,13 +358,13 @@ namespace Drasavo.UI.Components.PropertiesPanel
         {
             // The row item comes back from the button's CommandParameter, which is bound to the
             // row's data.
-            var clickedProduct = (IProductCheckListItem)((Button)sender).CommandParameter;
+            var clickedProduct = (ProductCheckListItem)((Button)sender).CommandParameter;
             var orderItem = new OrderItem
             {
                 ProductType = clickedProduct.ProductType.ToString(),
                 ProductID = clickedProduct.ShortName,
                 ProductDescription = clickedProduct.Description,
-                ENCId= clickedProduct.ProductId, 
+                ENCId= clickedProduct.ProductID, 
                 ProductQuantity = 12
             };
             // The order is saved after every single add. The bulk add below saves once after
@@ -377,14 +377,14 @@ namespace Drasavo.UI.Components.PropertiesPanel
             // ToList takes a copy of the filtered checklist before any items are added to the
             // order. Items already in the basket are added again, and no quantity is set here,
             // unlike a single add, which sets it to 12.
-            foreach (var clickedProduct in VoyagePlan.CurrentPlan.ProductCheckList.Where(x => x.ProductType == ProductType.Filter).ToList())
+            foreach (var clickedProduct in VoyagePlan.CurrentPlan.ProductCheckList.Where(x => !x.IsENC).ToList())
             {
                 var orderItem = new OrderItem
                 {
                     ProductType = clickedProduct.ProductType.ToString(),
                     ProductID = clickedProduct.ShortName,
                     ProductDescription = clickedProduct.Description,
-                    ENCId = clickedProduct.ProductId
+                    ENCId = clickedProduct.ProductID
                 };
                 AppConfig.Current.Order.Add(orderItem);
             }
