@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Navigation;
+using Drasavo.Data.S57;
 using Drasavo.Data.VoyagePlan;
 using Quamero.SkiaUI.Reporting;
 using Xunit;
@@ -123,6 +126,52 @@ namespace Drasavo.Data.Tests.Part006
             {
                 ReportBuilderBase.OnGetTime = null;
             }
+        }
+
+        // --- ENC status report
+
+        [Fact]
+        public void ENCStatusReportWritesTheSummaryAndEveryProductSectionToOnePdf()
+        {
+            var db = new S57DBManager(new FolderLookUp(folder));
+            var avcs = db.GetENCProduct(ProductTypeEnum.AVCS);
+            db.AddedENCFromCatalogueRecord(new CatalogRecord { FilePath = "GB\\GB5X01NE\\2\\0\\GB5X01NE.000", Comment = "EDTN=2,UPDN=0" }, avcs);
+            db.AddPermit(new Drasavo.Data.ENC.ENCPermit("GB5X01NE20991231" + new string('A', 48)), avcs);
+            db.SaveChanges();
+            string launched = null;
+            ReportBuilderBase.OnLaunchReport = path => launched = path;
+            try
+            {
+                var builder = new ENCStatusReportBuilder(new S57DBManager(new FolderLookUp(folder)));
+                builder.RunReport();
+
+                Assert.Equal(string.Empty, builder.LastError);
+                Assert.Equal(Path.Combine(folder, "Reports", "ENC Update Status Report Day.pdf"), launched);
+                // Summary, NOAA, S-101, AVCS (S-63) and AIO sections each start a page.
+                Assert.Equal(5, PageCount(launched));
+            }
+            finally
+            {
+                ReportBuilderBase.OnLaunchReport = null;
+            }
+        }
+
+        // --- weather optimisation report
+
+        [Fact]
+        public void WeatherOptimisationReportWritesTheSpeedReductionPageAndItsRadialPlot()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Images"));
+            var report = new WeatherOptimisationReport(folder);
+            var readings = new Dictionary<int, Dictionary<int, double>> { [4] = Enumerable.Range(0, 360).ToDictionary(a => a, a => 9.5) };
+            var info = new RouteOptimisationInfo() { GCDistance = 120, TotalCostUnOptimised = 12, OptimisedDistance = 125, TotalCostOptimised = 11 };
+
+            report.BuildSpeedReductionReport(12000, 120, 0.7, 12, false, info, readings);
+            string pdf = report.Run();
+
+            Assert.StartsWith(Path.Combine(folder, "Reports", "PassagePlans", "WeatherOptimisation_"), pdf);
+            Assert.Equal(1, PageCount(pdf));
+            Assert.True(File.Exists(Path.Combine(folder, "Images", "RouteOptimisation.png")));
         }
     }
 }

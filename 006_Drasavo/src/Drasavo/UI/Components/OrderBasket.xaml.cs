@@ -271,7 +271,7 @@ namespace Drasavo.UI.Components
         /// <param name="e">Event data.</param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            uiBasketGrid.SelectionMode = DataGridSelectionMode.Multiple;
+            uiBasketGrid.SelectionMode = DataGridSelectionMode.Extended;
             BindOrderItems();
 
             uiBasketGrid.SelectionChanged += UiBasketGrid_SelectionChanged;
@@ -383,7 +383,7 @@ namespace Drasavo.UI.Components
             {
                 ExportPopup.IsOpen = false;
 
-                Utils.Popups.MessageBox.Show("Cannot detect any USB devices.  Please insert a USB device to export the order file.");
+                Utils.Popups.MessageBox.Show("Cannot detect any USB devices.  Please insert a USB device to export the order file.", "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
                 return;
             }
             
@@ -396,7 +396,7 @@ namespace Drasavo.UI.Components
             {
                 ExportPopup.IsOpen = false;
                 Close();
-                Utils.Popups.MessageBox.Show("No order items to export.");
+                Utils.Popups.MessageBox.Show("No order items to export.", "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
             }
         }
 
@@ -427,7 +427,7 @@ namespace Drasavo.UI.Components
                 Close();
                 
 
-                Utils.Popups.MessageBox.Show("Order exported successfully", "Order Export");
+                Utils.Popups.MessageBox.Show("Order exported successfully", "Order Export", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
             }
         }
 
@@ -455,7 +455,7 @@ namespace Drasavo.UI.Components
             }
 
             // Clear items in basket
-            this.uiBasketGrid.SelectionMode = DataGridSelectionMode.Multiple;
+            this.uiBasketGrid.SelectionMode = DataGridSelectionMode.Extended;
             this.uiBasketGrid.SelectedItems.Clear();
 
             foreach (var item in uiBasketGrid.Items)

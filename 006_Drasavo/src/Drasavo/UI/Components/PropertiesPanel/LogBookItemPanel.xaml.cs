@@ -8,6 +8,7 @@ using Drasavo.UI.Utils.Popups;
 using Drasavo.UI.Controls;
 using Drasavo.IO.NMEA.Instruments;
 using MessageBox = Drasavo.UI.Utils.Popups.MessageBox;
+using Drasavo.UI.Utils;
 
 namespace Drasavo.UI.Components.PropertiesPanel
 {
@@ -110,7 +111,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         
         private void uiFixType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            LogbookItem.FixType = (FixType)this.uiFixType.SelectedItem;
+            LogbookItem.FixType = (Drasavo.Data.Navigation.FixType)this.uiFixType.SelectedItem;
         }
 
         private void uiFixQuality_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -3,7 +3,6 @@ using Drasavo.Data.Navigation;
 using Drasavo.UI.Controls;
 using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.ValueConverters;
-using Quamero.GFS.UI;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
@@ -11,8 +10,6 @@ using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
 using Drasavo.Data.VoyagePlan;
 using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Core.Converters;
-using Xceed.Wpf.Toolkit.Primitives;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -151,8 +148,8 @@ namespace Drasavo.UI.Components.PropertiesPanel
             RoutePoint.UKCCalculationType = (UKCCalculationType)uiUKCCalculationType.SelectedItem;
             RoutePoint.UKCCompanyPolicyType = (UKCCompanyPolicyType)uiUKCPolicyType.SelectedItem;
 
-            RoutePoint.FixType1 = (FixType)uiFixType1.SelectedItem;
-            RoutePoint.FixType2 = (FixType)uiFixType2.SelectedItem;
+            RoutePoint.FixType1 = (Drasavo.Data.Navigation.FixType)uiFixType1.SelectedItem;
+            RoutePoint.FixType2 = (Drasavo.Data.Navigation.FixType)uiFixType2.SelectedItem;
             RoutePoint.EngineState = (EngineState)uiEngineSate.SelectedItem;
             RoutePoint.EngineSpeed = (EngineSpeed)uiEngineSpeed.SelectedItem;
             RoutePoint.CalculationType = (CalculationType)uiCalculationType.SelectedItem;

@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using Drasavo.UI.Utils;
+using static Drasavo.IO.NMEA.Instruments.InstrumentPanel;
 
 namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 {
