@@ -234,7 +234,7 @@ namespace Quamero.UI.ECDISComponents
             RangeBearingAdorner rangeBearingAdorner = new RangeBearingAdorner(presenter);
             RangeBearingFromOwnShipAdorner rangeBearingFromOwnShipAdorner = new RangeBearingFromOwnShipAdorner(presenter);
             SelectionSquareAdorner selectionSquareAdorner = new SelectionSquareAdorner(presenter);
-            this.AnnotationsAdorner = new AnnotationsAdorner(presenter);
+            this.AnnotationsAdorner = new AnnotationsAdorner(presenter) { DisplayAnnotationEditor = this.DisplayAnnotationEditor };
 
             this.GlobeViewer.Canvas.Add(rangeBearingAdorner);
             this.GlobeViewer.Canvas.Add(rangeBearingFromOwnShipAdorner);
@@ -247,6 +247,15 @@ namespace Quamero.UI.ECDISComponents
             this.mouseHelperZoomPanRightButton = new MouseHelperZoomPanRightButton(this.GlobeViewer, selectionSquareAdorner);
             this.mouseHelperEditAnnotations = new MouseHelperEditAnnotations(presenter, this.AnnotationsAdorner);
             this.multiTouchHelperEditAnnotation = new MultiTouchHelperEditAnnotation(presenter, this.AnnotationsAdorner);
+        }
+
+        /// <summary>
+        /// Opens the editor of the annotation point the annotation tool selected (right click).
+        /// </summary>
+        private void DisplayAnnotationEditor()
+        {
+            AnnotationPointPanel panel = new AnnotationPointPanel() { DataContext = this.AnnotationsAdorner.Annotations.SelectedAnnotationPoint };
+            QuameroPopup.CreateButtonPopup(this.GlobeViewer, panel, "Annotation").IsOpen = true;
         }
 
         private void CreateLayerProviders()
