@@ -40,6 +40,8 @@ namespace Quamero.UI.ECDISComponents
     using GlobeViewer = global::Quamero.SkiaUI.Utils.GlobeViewer;
     using WeatherAdorner = global::Quamero.GFS.SkiaUI.WeatherAdorner;
     using KMLLayerProvider = global::Quamero.GlobeViewer.GlobeView.KMLLayerProvider;
+    using ENCTheme = global::Quamero.SkiaUI.S57ENCProvider.ENCTheme;
+    using SimpleSymbolPresenter = global::Quamero.SkiaUI.S57ENCProvider.SimpleSymbolPresenter;
 
     /// <summary>
     /// The chart area of the main window: on load it builds the globe viewer with its background,
@@ -208,6 +210,13 @@ namespace Quamero.UI.ECDISComponents
                 this.mouseHelperPan = new MouseHelperPan(presenter);
                 this.mouseHelperEditRoute = new MouseHelperEditRoute(presenter);
                 this.multiTouchHelperEditRoute = new MultiTouchHelperEditRoute(presenter);
+
+                // --- the S-52 pens, brushes and symbols the adorners draw with
+                AdornerHelper.PenProvider = (symbol, brushID) => ENCTheme.ScaledPen(symbol, brushID)();
+                AdornerHelper.BrushProvider = (symbol, transparency) => ENCTheme.Brush(symbol, transparency)();
+                AdornerHelper.OnGetWayPointPresenter = symbol => new SimpleSymbolPresenter(symbol, presenter);
+                AdornerHelper.GetWayPointRotationPresenter = (symbol, rotationAngle) => new SimpleSymbolPresenter(symbol, rotationAngle, presenter);
+
                 this.CreateInputAdorners(presenter);
 
                 // --- layers, adorners and panels
@@ -260,9 +269,9 @@ namespace Quamero.UI.ECDISComponents
 
         private void CreateLayerProviders()
         {
-            this.ENCBordersLayerProvider = new ENCBordersLayerProvider(this.GlobeViewer);
+            this.ENCBordersLayerProvider = new ENCBordersLayerProvider(this.GlobeViewer) { SQLiteDBManager = this.SQLiteDBManager };
             this.PiracyLayerProvider = new PiracyLayerProvider(this.GlobeViewer);
-            this.NavWarningsLayerProvider = new MSILayerProvider(this.GlobeViewer);
+            this.NavWarningsLayerProvider = new MSILayerProvider(this.GlobeViewer) { PenProvider = AdornerHelper.PenProvider };
             this.PastTrackLayerProvider = new PastTrackLayerProvider(this.GlobeViewer);
             this.DigitalPublicationsLayerProvider = new DigitalPublicationsLayerProvider(this.GlobeViewer);
 
