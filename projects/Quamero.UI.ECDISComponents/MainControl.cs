@@ -277,6 +277,7 @@ namespace Quamero.UI.ECDISComponents
 
             // The piracy and nav warnings providers add their layers in their constructors.
             this.ENCBordersLayerProvider.AddLayers();
+            this.ENCBordersLayerProvider.ApplyConfig(AppConfig.Current);
             this.PastTrackLayerProvider.AddLayers();
             this.DigitalPublicationsLayerProvider.AddLayers();
 
