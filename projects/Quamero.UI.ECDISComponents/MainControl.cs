@@ -28,6 +28,7 @@ using Quamero.SkiaUI.S101ENCProvider;
 using Quamero.SkiaUI.Utils;
 using Quamero.SkiaUI.Utils.Adorners;
 using Quamero.SkiaUI.Utils.S100;
+using Quamero.SkiaUI.Utils.S100.S102;
 using Quamero.SkiaUI.WPF;
 using Quamero.SkiaUI.WPF.Adorners;
 using Quamero.Sqlite;
@@ -202,6 +203,10 @@ namespace Quamero.UI.ECDISComponents
 
                 this.GlobeViewer.S100AppSettings = s100AppSettings;
                 AppConfig.Current.S100AppSettings = this.GlobeViewer.S100AppSettings;
+                // The S-100 cell manager and the S-102 image cache read the same settings.
+                this.GlobeViewer.S100CellManager.AppSettings = s100AppSettings;
+                this.GlobeViewer.S100CellManager.S102DisplaySettings = s100AppSettings.S102DisplaySettings;
+                S102Cache.S100AppSettings = s100AppSettings;
                 this.GlobeViewer.SetTheme(AppConfig.Current.ApplicationTheme);
 
                 // --- mouse and touch (each helper hooks the viewer's events itself)
@@ -381,11 +386,13 @@ namespace Quamero.UI.ECDISComponents
 
             string rootDataFolder = AppConfig.Current.RootDataFolder;
 
-            // The event log (alarms, NMEA, own track) lives at <root>/Database/Eventlog.db.
-            InstrumentPanel.GetTargetPath = NMEA_DBManager.GetTargetPath;
+            // The voyage plan's hooks (log book, cross-track zone, anchor position, routes, RTZ
+            // import); then the event log at <root>/Database/Eventlog.db, the track replay and
+            // QuameroSync of the panel.
+            BindingHelper.BindVoyagePlanToInstrumentsPanel();
             InstrumentPanel instrumentPanel = new InstrumentPanel(this.SQLiteDBManager);
-            instrumentPanel.NmeaDBManager = new NMEA_DBManager(Path.GetDirectoryName(NMEA_DBManager.GetTargetPath(rootDataFolder)));
             instrumentPanel.Initialise(rootDataFolder, AppConfig.Current.IsEcdisMode, AppConfig.Current.IsInterMarine, AppConfig.Current.IsWecdisEnabled);
+            BindingHelper.BindInstrumentsPanel(instrumentPanel);
 
             // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
             await Task.Run(() => instrumentPanel.StartUP());

@@ -69,7 +69,8 @@ namespace Drasavo.Data.Tests.Part023
             Thread.Sleep(300);
             string rmc = new NmeaHelper().AddChecksum("$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W,A").TrimEnd();
             Send(NmeaSensor.GNSS, rmc);
-            Assert.True(WaitFor(() => panel.GPSReceiver.LastFix != null));
+            // The fix is taken before its course and speed are set.
+            Assert.True(WaitFor(() => panel.GPSReceiver.SOG > 0));
             Assert.Equal(22.4, panel.GPSReceiver.SOG, 1);
             Assert.Equal(84.4, panel.GPSReceiver.COG, 1);
         }

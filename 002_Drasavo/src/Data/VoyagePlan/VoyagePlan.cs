@@ -203,6 +203,15 @@ namespace Drasavo.Data.VoyagePlan
         }
 
         /// <summary>
+        /// The position of the latest log-book entry of the current plan (the fix logged on
+        /// anchoring), from which the anchor watch measures.
+        /// </summary>
+        public static GeogPosition GetAnchorPosition()
+        {
+            return GetLastLogBookEntry()?.Position;
+        }
+
+        /// <summary>
         /// The cross-track corridor of the current main route (as GetRouteZone).
         /// </summary>
         public static List<GPoint> GetCrossTrackZone()

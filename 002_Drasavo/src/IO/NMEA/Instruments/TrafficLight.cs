@@ -38,6 +38,8 @@ namespace Drasavo.IO.NMEA.Instruments
         Ok,
         Warn,
         // The 030 conning panel's state while no heading is read.
-        Unworthy
+        Unworthy,
+        // The cross-track light (006 CrossTrackControl) between amber and red.
+        DarkAmber
     }
 }

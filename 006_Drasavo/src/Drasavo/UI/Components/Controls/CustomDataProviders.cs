@@ -1,3 +1,4 @@
+using System;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.UI.Utils;
 using Drasavo.GFS;
@@ -32,8 +33,7 @@ namespace Drasavo.UI.Components.Controls
 
         public static int[] LoggerTrackingMinutes = new int[] { 0, 15, 30, 60, 90 };
 
-        public static ProductTypeEnum[] EncTypes = new ProductTypeEnum[] { ProductTypeEnum.BaseDisplay, ProductTypeEnum.StandardDisplay, 
-                ProductTypeEnum.EncPrint, ProductTypeEnum.SupplementaryData};
+        public static ProductTypeEnum[] EncTypes = Enum.GetValues<ProductTypeEnum>();
 
         /// <summary>
         /// These strings are display text; matching on them elsewhere would break if any wording
@@ -41,50 +41,32 @@ namespace Drasavo.UI.Components.Controls
         /// </summary>
         public static string[] VoyagePlanType = new string[] { "Voyage Plan Text Files", "Gpx Voyage File", "Drasavo V4 Route Project XML file", "Arinc424 Voyage Files" };
 
-        public static OnLineMapOptionEnum[] OnLineMapOption = new OnLineMapOptionEnum[] { OnLineMapOptionEnum.Card, OnLineMapOptionEnum.Region, OnLineMapOptionEnum.World };
+        public static OnLineMapOptionEnum[] OnLineMapOption = Enum.GetValues<OnLineMapOptionEnum>();
 
-        public static DownLoadOptionEnum[] DownloadOption = new DownLoadOptionEnum[] { DownLoadOptionEnum.Card, DownLoadOptionEnum.Region, DownLoadOptionEnum.World, DownLoadOptionEnum.WorldFlash };
+        public static DownLoadOptionEnum[] DownloadOption = Enum.GetValues<DownLoadOptionEnum>();
 
-        public static DownLoadProductEnum[] DownLoadProduct = new DownLoadProductEnum[] { DownLoadProductEnum.Tidal, DownLoadProductEnum.WhatsUp, DownLoadProductEnum.OtherReports };
+        public static DownLoadProductEnum[] DownLoadProduct = Enum.GetValues<DownLoadProductEnum>();
 
         /// <summary>
         /// Same as DownLoadProduct with ENC added first, so index positions differ between the two
         /// lists.
         /// </summary>
-        public static DownLoadProductEnum[] DownLoadProductECDIS = new DownLoadProductEnum[] { DownLoadProductEnum.ENC, DownLoadProductEnum.Tidal, DownLoadProductEnum.WhatsUp, DownLoadProductEnum.OtherReports };
+        public static DownLoadProductEnum[] DownLoadProductECDIS = Enum.GetValues<DownLoadProductEnum>();
 
-        public static DownLoadWeatherFileOption[] DownLoadWeatherFileOptions = new DownLoadWeatherFileOption[]
-                        { 
-                             DownLoadWeatherFileOption.Weather, 
-                             DownLoadWeatherFileOption.Currents
-                        };
+        public static DownLoadWeatherFileOption[] DownLoadWeatherFileOptions = Enum.GetValues<DownLoadWeatherFileOption>();
 
-        public static WeatherFile[] WeatherRegionFiles = new WeatherFile[]
-                { 
-                    WeatherFile.Pressure, 
-                    WeatherFile.WindCloudPrecip,
-                    WeatherFile.Cloud,
-                    WeatherFile.Precip,
-                    WeatherFile.Wind,
-                    WeatherFile.Wave,
-                    WeatherFile.Swell,
-                    WeatherFile.MaxWindleewards,
-                    WeatherFile.MaxWindclose,
-                    WeatherFile.Currents,
-                };
+        public static WeatherFile[] WeatherRegionFiles = Enum.GetValues<WeatherFile>();
 
 
-        public static WeatherDisplayType[] WeatherDisplayTypeOptions = new WeatherDisplayType[] { WeatherDisplayType.Off, WeatherDisplayType.Current_Day, WeatherDisplayType.Current_Forecast };
+        public static WeatherDisplayType[] WeatherDisplayTypeOptions = Enum.GetValues<WeatherDisplayType>();
 
-        public static InterOperablityLevel[] InterOperablityLevels = new InterOperablityLevel[] { InterOperablityLevel.None, InterOperablityLevel.Level_1, InterOperablityLevel.Level_2 };
+        public static InterOperablityLevel[] InterOperablityLevels = Enum.GetValues<InterOperablityLevel>();
 
         /// <summary>
         /// Same as DownLoadProduct with S100 added first.
         /// </summary>
-        public static DownLoadProductEnum[] DownLoadS100Product = new DownLoadProductEnum[] { DownLoadProductEnum.S100, DownLoadProductEnum.Tidal, 
-                DownLoadProductEnum.WhatsUp, DownLoadProductEnum.OtherReports };
+        public static DownLoadProductEnum[] DownLoadS100Product = Enum.GetValues<DownLoadProductEnum>();
 
-        public static DownLoadOptionEnum[] DownloadS100Option = new DownLoadOptionEnum[] { DownLoadOptionEnum.S100DataServer, DownLoadOptionEnum.S100DataServerCard, 
-                DownLoadOptionEnum.S100CatalogueXML, DownLoadOptionEnum.S100DataServerAvcs };
+        public static DownLoadOptionEnum[] DownloadS100Option = Enum.GetValues<DownLoadOptionEnum>();
     }
 }

@@ -38,7 +38,7 @@ namespace Drasavo.UI.Utils.HelperClasses
 
         public static void BindQuameroSync( InstrumentPanel instrumentPanel )
         {
-            QuameroSync quameroSync = new QuameroSync( instrumentPanel.NmeaDBManager, instrumentPanel.ENCDBManager, instrumentPanel.RouterConfig );
+            QuameroSync quameroSync = new QuameroSync( instrumentPanel.NmeaDBManager, (AbstractSQLDBManager)instrumentPanel.ENCDBManager, instrumentPanel.RouterConfig );
             quameroSync.AutomaticFileTransferEnabled = instrumentPanel.QuameroSyncEnabled;                 
             instrumentPanel.QuameroSync = quameroSync;
             // These last two steps go through the static InstrumentPanel.TheInstrumentPanel, not
