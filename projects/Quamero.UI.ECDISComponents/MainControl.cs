@@ -50,7 +50,7 @@ namespace Quamero.UI.ECDISComponents
     /// helpers, the layer providers and the side panels, and the instrument panel when the licence
     /// enables instruments. InitialisationComplete is raised when all of that exists.
     /// </summary>
-    public class MainControl : UserControl
+    public partial class MainControl : UserControl
     {
         // ------------------------------------------------------------------------
         // Private Fields
@@ -367,8 +367,19 @@ namespace Quamero.UI.ECDISComponents
             this.uiSidePanels.Items.Add(new TabItem() { Header = "Validation", Content = this.PlanValidationPanel });
             this.uiSidePanels.Items.Add(new TabItem() { Header = "Route point", Content = this.RoutePointPanel });
             this.uiSidePanels.Items.Add(new TabItem() { Header = "Basket", Content = this.OrderBasket });
+            this.AddChartPanels();
             this.uiSidePanels.SelectionChanged += (s, e) => this.HideTitleBarPanels?.Invoke();
         }
+
+        /// <summary>
+        /// The chart, route and settings panels of 006 (MainControl.ChartPanels.cs).
+        /// </summary>
+        partial void AddChartPanels();
+
+        /// <summary>
+        /// The instrument panels of 006 (MainControl.InstrumentPanels.cs), once the instruments run.
+        /// </summary>
+        partial void AddInstrumentPanels();
 
         // ------------------------------------------------------------------------
         // Instruments
@@ -418,6 +429,7 @@ namespace Quamero.UI.ECDISComponents
                 this.uiSidePanels.Items.Add(new TabItem() { Header = "Instruments", Content = this.InstrumentsPanel });
                 this.uiSidePanels.Items.Add(new TabItem() { Header = "AIS", Content = this.AISGrid });
                 this.uiSidePanels.Items.Add(new TabItem() { Header = "ARPA", Content = this.ARPAGrid });
+                this.AddInstrumentPanels();
             }
 
             this.CrossTrackControl.Bind();
