@@ -221,6 +221,8 @@ namespace Quamero.UI.ECDISComponents
                 AdornerHelper.BrushProvider = (symbol, transparency) => ENCTheme.Brush(symbol, transparency)();
                 AdornerHelper.OnGetWayPointPresenter = symbol => new SimpleSymbolPresenter(symbol, presenter);
                 AdornerHelper.GetWayPointRotationPresenter = (symbol, rotationAngle) => new SimpleSymbolPresenter(symbol, rotationAngle, presenter);
+                // Bearings drawn on the chart turn with it in head-up mode.
+                AdornerHelper.ApplyHeadUpRotation = rotationAngle => InstrumentPanel.ApplyHeadUpRotation(rotationAngle);
 
                 this.CreateInputAdorners(presenter);
 
@@ -401,7 +403,9 @@ namespace Quamero.UI.ECDISComponents
             // import); then the event log at <root>/Database/Eventlog.db, the track replay and
             // QuameroSync of the panel.
             BindingHelper.BindVoyagePlanToInstrumentsPanel();
-            InstrumentPanel instrumentPanel = new InstrumentPanel(this.SQLiteDBManager);
+            // The self-centring device recentres the chart on the own ship.
+            InstrumentPanel instrumentPanel = new InstrumentPanel(this.SQLiteDBManager,
+                point => this.Dispatcher.Invoke(() => this.GlobeController.GlobePresenter.RecentreGeographic(point, true)));
             instrumentPanel.Initialise(rootDataFolder, AppConfig.Current.IsEcdisMode, AppConfig.Current.IsInterMarine, AppConfig.Current.IsWecdisEnabled);
             BindingHelper.BindInstrumentsPanel(instrumentPanel);
 
