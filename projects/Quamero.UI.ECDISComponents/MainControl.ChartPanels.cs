@@ -14,6 +14,7 @@ using Drasavo.UI.Components;
 using Drasavo.UI.Components.PropertiesPanel;
 using Drasavo.UI.Utils;
 using Drasavo.UI.Utils.Adorners;
+using Drasavo.UI.Utils.HelperClasses;
 using Drasavo.UI.Utils.LayerProviders;
 using Drasavo.UI.Utils.SkiaUI.MouseHandling;
 using Drasavo.UI.Utils.SkiaUI.MultiTouchHandling;
@@ -159,7 +160,16 @@ namespace Quamero.UI.ECDISComponents
             };
             this.AddItemPanel("Imports", importHistoryPanel, () => this.SQLiteDBManager.Imports.ToList());
 
-            // --- S-102/S-104 time slices (opened while shown, closed when hidden)
+            // --- the picture of the AIO notice selected in the pick report (SearchResultsPanel)
+            TiffPanel tiffPanel = new TiffPanel();
+            this.AddItemPanel("AIO picture", tiffPanel, () =>
+            {
+                AIONotice notice = (this.SearchResultsPanel.FindName("uiAIOReport") as FrameworkElement)?.DataContext as AIONotice;
+                tiffPanel.TiffFilePath = notice?.TiffFilePath;
+                return string.IsNullOrEmpty(tiffPanel.TiffFilePath) ? null : notice;
+            });
+
+            // --- water level adjustment time slices of the S-100 cells (opened while shown, closed when hidden)
             TimeSlicePanel timeSlicePanel = new TimeSlicePanel() { OnRefresh = () => presenter.RefreshLayers() };
             timeSlicePanel.Loaded += (s, e) => timeSlicePanel.Open(this.GlobeViewer.CellDataModelLoader);
             this.AddChartPanel("Time slice", timeSlicePanel);
