@@ -76,6 +76,23 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Empty(db.FindByBounds(new Drasavo.IO.Spatial.GBounds(10, 10, 11, 11)));
         }
 
+        // The chart view points the catalogue's hooks at its S-100 database (GlobeViewer.InitialiseSupportS101):
+        // a cell added from a catalogue is indexed there, and a deleted one leaves it.
+        [Fact]
+        public void AddedAndDeletedCellsReachTheS100Database()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var s100 = new global::Quamero.Data.S100.S100_DatabaseManager(root);
+            var db = new S57DBManager(new TestFolders(root)) { OnDeleteS57 = s100.DeleteS57, OnUpdateInsertS57 = s100.AddOrUpdateS57 };
+            var record = new CatalogRecord { FilePath = Path.Combine("GB", "GB5X01NE", "3", "0", "GB5X01NE.000"), Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, Comment = "EDTN=3,UPDN=0,UADT=20240102,ISDT=20240102" };
+
+            db.AddBaseCell(ProductTypeEnum.AVCS, record, Path.Combine(root, "GB5X01NE.000"), UsageBand.Harbour);
+            Assert.NotNull(s100.FindProductByCellName("S57", "GB5X01NE"));
+
+            db.Delete(db.GetENC("GB5X01NE", db.GetENCProduct(ProductTypeEnum.AVCS)), true);
+            Assert.Null(s100.FindProductByCellName("S57", "GB5X01NE"));
+        }
+
         static byte[] Encode(S57ENCDataSet dataSet, bool update)
         {
             var stream = new MemoryStream();
