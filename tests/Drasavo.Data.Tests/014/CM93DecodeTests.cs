@@ -35,20 +35,20 @@ namespace Drasavo.Data.Tests.Part014
             return ms.ToArray();
         }
 
-        internal static byte[] MakeCell(int x, int y, ushort height)
+        // The cell header and the geographic reference, up to the first record; the caller writes the
+        // returned header length at the start once its records are written.
+        internal static ushort WriteCellStart(BinaryWriter w, byte[] counts, byte[] featureKinds, string name)
         {
-            var ms = new MemoryStream();
-            var w = new BinaryWriter(ms);
             w.Write((ushort)0);                                    // header length, set below
             w.Write((byte)3); w.Write((byte)0); w.Write(0u);       // version, sub-version, stamp
             w.Write(new byte[7]);                                  // all pointer sizes one byte
             w.Write((byte)0);                                      // codes, not a lookup table
             w.Write(new byte[13 * 4]);                             // byte counts and name bytes (no names)
-            w.Write(new byte[] { 0, 1, 0, 0, 0, 1, 1 });           // one node, one base, one feature
+            w.Write(counts);                                       // nodes, edges, bases and features
             w.Write(0u); w.Write(0u);
-            w.Write(new byte[] { 1, 0, 0, 0, 0, 0 });              // one point feature
+            w.Write(featureKinds);                                 // features by kind
             w.Write(new byte[11 * 4]);
-            w.Write((byte)1); w.Write((byte)4); w.Write(Fixed("TEST0001", 12));
+            w.Write((byte)1); w.Write((byte)4); w.Write(Fixed(name, 12));
             w.Write((ushort)1); w.Write((ushort)0); w.Write(20240115); w.Write(20240110);
             w.Write(Fixed("03.1", 4)); w.Write((byte)1); w.Write(Fixed("2.0", 4)); w.Write((byte)1);
             w.Write((byte)0); w.Write((ushort)540); w.Write((ushort)540); w.Write(new byte[20]);
@@ -58,7 +58,7 @@ namespace Drasavo.Data.Tests.Part014
             w.Write((ushort)0); w.Write((ushort)0); w.Write((ushort)0); w.Write(0); w.Write(0); w.Write(0);
             w.Write((ushort)0); w.Write(new byte[8]); w.Write(new byte[8]);
             w.Write(Encoding.ASCII.GetBytes("Test cell\0"));
-            var headerLength = (ushort)ms.Position;
+            var headerLength = (ushort)w.BaseStream.Position;
 
             // geographic reference
             w.Write((ushort)0); w.Write((ushort)2); w.Write((ushort)2); w.Write(0); w.Write(0);
@@ -67,6 +67,14 @@ namespace Drasavo.Data.Tests.Part014
             w.Write(0); w.Write(0); w.Write(1u); w.Write(1u); w.Write(1u); w.Write(1u);
             w.Write(500000000); w.Write(0); w.Write(510000000); w.Write(10000000); w.Write((byte)1);
             w.Write((byte)0);
+            return headerLength;
+        }
+
+        internal static byte[] MakeCell(int x, int y, ushort height)
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            var headerLength = WriteCellStart(w, new byte[] { 0, 1, 0, 0, 0, 1, 1 }, new byte[] { 1, 0, 0, 0, 0, 0 }, "TEST0001");   // one node, one base, one point feature
 
             w.Write((byte)0); w.Write(x); w.Write(y);                              // isolated node in ACU
             w.Write(Landmark); w.Write((byte)1); w.Write((ushort)IHOAttribute.HEIGHT); w.Write(height);
