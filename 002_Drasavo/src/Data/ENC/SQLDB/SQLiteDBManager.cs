@@ -365,13 +365,8 @@ namespace Drasavo.Data.ENC.SQLDB
         /// </summary>
         public override IS57ENC InsertNOAACatRecord(XElement cellElement)
         {
-            var enc = new ENC(SENCFolder, VolumeLoader.NOAAFolder, GetENCProduct(ProductTypeEnum.NOAA));
-            enc.ID = 0;
-            enc.CompiledToSENC = 0;
-            enc.CellName = (string)cellElement.Element("name");
-            UpdateNOAACatRecord(enc, cellElement);
-            Add(enc);
-            return enc;
+            return InsertCatalogueCell(VolumeLoader.NOAAFolder, ProductTypeEnum.NOAA, (string)cellElement.Element("name"),
+                enc => UpdateNOAACatRecord(enc, cellElement));
         }
 
         public override void UpdateNOAACatRecord(IS57ENC enc, XElement cellElement)
@@ -384,18 +379,27 @@ namespace Drasavo.Data.ENC.SQLDB
         /// </summary>
         public override IS57ENC InsertPRIMARCatRecord(XElement cell)
         {
-            var enc = new ENC(SENCFolder, VolumeLoader.PRIMARFolder, GetENCProduct(ProductTypeEnum.PRIMAR));
-            enc.ID = 0;
-            enc.CompiledToSENC = 0;
-            enc.CellName = (string)cell.Element("dsnm");
-            UpdatePRIMARCatRecord(enc, cell);
-            Add(enc);
-            return enc;
+            return InsertCatalogueCell(VolumeLoader.PRIMARFolder, ProductTypeEnum.PRIMAR, (string)cell.Element("dsnm"),
+                enc => UpdatePRIMARCatRecord(enc, cell));
         }
 
         public override void UpdatePRIMARCatRecord(IS57ENC enc, XElement cellElement)
         {
             UpdateFromCatalogueElement(enc, cellElement, "title", "edtn", "updn", "isdt", "uadt");
+        }
+
+        /// <summary>
+        /// A new cell of a catalogue product, filled by its catalogue's update before it is added.
+        /// </summary>
+        IS57ENC InsertCatalogueCell(string productFolder, ProductTypeEnum productType, string cellName, Action<IS57ENC> update)
+        {
+            var enc = new ENC(SENCFolder, productFolder, GetENCProduct(productType));
+            enc.ID = 0;
+            enc.CompiledToSENC = 0;
+            enc.CellName = cellName;
+            update(enc);
+            Add(enc);
+            return enc;
         }
 
         void UpdateFromCatalogueElement(IS57ENC enc, XElement element, string title, string edition, string update, string issue, string updateDate)
