@@ -14,8 +14,9 @@ namespace Drasavo.Data.Tests.Part002
 {
     public class ENCDatabaseTests
     {
-        // The data folders with a fixed HW_ID (the licence behind the real one is not asked).
-        class TestFolders : IFolderLookup
+        // The data folders with a fixed HW_ID (the licence behind the real one is not asked); the
+        // display tests of 029 use them too.
+        internal class TestFolders : IFolderLookup
         {
             readonly FolderLookUp folders;
             public TestFolders(string root) { folders = new FolderLookUp(root); }

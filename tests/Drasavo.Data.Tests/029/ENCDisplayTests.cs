@@ -18,29 +18,12 @@ using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S57ENCProvider;
 using SkiaSharp;
 using Xunit;
+using TestFolders = Drasavo.Data.Tests.Part002.ENCDatabaseTests.TestFolders;
 
 namespace Drasavo.Data.Tests.Part029
 {
     public class ENCDisplayTests
     {
-        // --- Test data folders with a fixed HW_ID
-        class TestFolders : IFolderLookup
-        {
-            readonly FolderLookUp folders;
-            public TestFolders(string root) { folders = new FolderLookUp(root); }
-            public string HWID => "12345";
-            public string RootFolder { get => folders.RootFolder; set => folders.RootFolder = value; }
-            public string AVCSFolder => folders.AVCSFolder;
-            public string NOAAFolder => folders.NOAAFolder;
-            public string ARCSFolder => folders.ARCSFolder;
-            public string PRIMARFolder => folders.PRIMARFolder;
-            public string AUSFolder => folders.AUSFolder;
-            public string NZFolder => folders.NZFolder;
-            public string DatabaseFolder => folders.DatabaseFolder;
-            public string UndefinedFolder => folders.UndefinedFolder;
-            public string GetProductFolder(ProductTypeEnum productType) => folders.GetProductFolder(productType);
-        }
-
         const string Cell = "GB5X01NE";
         static readonly GPoint Buoy = new GPoint(-1.325, 50.27);
         static readonly GPoint Rock = new GPoint(-1.225, 50.28);
