@@ -188,8 +188,9 @@ namespace Quamero.UI.ECDISComponents
 
                 this.GlobeViewer.InitialiseBackGroundLayer();
                 this.GlobeViewer.InitialiseS57ENCDisplay(rootDataFolder);
-                await this.GlobeViewer.InitialiseCM93ENCDisplay(rootDataFolder);
+                // CM93 registers its cache with the cell loader that InitialiseSupportS101 creates.
                 this.GlobeViewer.InitialiseSupportS101(rootDataFolder);
+                await this.GlobeViewer.InitialiseCM93ENCDisplay(rootDataFolder);
 
                 S100AppSettings s100AppSettings = new S100AppSettings(rootDataFolder);
                 s100AppSettings.Load();
