@@ -208,7 +208,7 @@ namespace Quamero.UI.ECDISComponents
                 this.GlobeViewer.S100CellManager.AppSettings = s100AppSettings;
                 this.GlobeViewer.S100CellManager.S102DisplaySettings = s100AppSettings.S102DisplaySettings;
                 S102Cache.S100AppSettings = s100AppSettings;
-                this.GlobeViewer.SetTheme(AppConfig.Current.ApplicationTheme);
+                this.GlobeViewer.SetTheme(AppConfig.Current.ENCTheme);
 
                 // --- mouse and touch (each helper hooks the viewer's events itself)
                 GlobePresenter presenter = this.GlobeController.GlobePresenter;
@@ -560,7 +560,7 @@ namespace Quamero.UI.ECDISComponents
 
         public void ResetUserInterface()
         {
-            this.GlobeViewer.SetTheme(AppConfig.Current.ApplicationTheme);
+            this.GlobeViewer.SetTheme(AppConfig.Current.ENCTheme);
             this.CrossTrackControl?.Bind();
             this.GlobeController.GlobePresenter.RefreshLayers();
         }

@@ -434,7 +434,7 @@ namespace Quamero.ECDIS.Properties
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("DayBrightTheme")]
         public string ENCTheme
         {
             get { return (string)this["ENCTheme"]; }
