@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -43,6 +44,7 @@ namespace Quamero.UI.ECDISComponents
     using KMLLayerProvider = global::Quamero.GlobeViewer.GlobeView.KMLLayerProvider;
     using ENCTheme = global::Quamero.SkiaUI.S57ENCProvider.ENCTheme;
     using SimpleSymbolPresenter = global::Quamero.SkiaUI.S57ENCProvider.SimpleSymbolPresenter;
+    using MouseToolMode = global::Quamero.GlobeViewer.GlobeView.MouseToolMode;
 
     /// <summary>
     /// The chart area of the main window: on load it builds the globe viewer with its background,
@@ -226,6 +228,7 @@ namespace Quamero.UI.ECDISComponents
                 AdornerHelper.ApplyHeadUpRotation = rotationAngle => InstrumentPanel.ApplyHeadUpRotation(rotationAngle);
 
                 this.CreateInputAdorners(presenter);
+                this.CreateToolControls();
 
                 // --- layers, adorners and panels
                 this.CreateLayerProviders();
@@ -264,6 +267,40 @@ namespace Quamero.UI.ECDISComponents
             this.mouseHelperZoomPanRightButton = new MouseHelperZoomPanRightButton(this.GlobeViewer, selectionSquareAdorner);
             this.mouseHelperEditAnnotations = new MouseHelperEditAnnotations(presenter, this.AnnotationsAdorner);
             this.multiTouchHelperEditAnnotation = new MultiTouchHelperEditAnnotation(presenter, this.AnnotationsAdorner);
+        }
+
+        /// <summary>
+        /// Over the chart: the tool mode of each mouse and touch helper the start creates (Pan is
+        /// the default mode), and zoom in and out. The right-drag zoom box sets its own mode.
+        /// </summary>
+        private void CreateToolControls()
+        {
+            ComboBox uiToolMode = new ComboBox() { DisplayMemberPath = "Key", SelectedValuePath = "Value" };
+            uiToolMode.ItemsSource = new Dictionary<string, MouseToolMode>()
+            {
+                { "Pan", MouseToolMode.None },
+                { "Edit route", MouseToolMode.RouteEdit },
+                { "Range/bearing points", MouseToolMode.RangeBearingEventRaise },
+                { "Range/bearing drag", MouseToolMode.RangeAndBearing },
+                { "Range/bearing own ship", MouseToolMode.OwnShipBrgDist },
+                { "Annotation", MouseToolMode.AnnotationEdit },
+                { "Line", MouseToolMode.LineEdit },
+                { "Position line", MouseToolMode.PositionLineEdit },
+                { "Danger line", MouseToolMode.PlotDangerLine },
+            };
+            uiToolMode.SelectedValue = this.GlobeViewer.MouseToolMode;
+            uiToolMode.SelectionChanged += (s, e) => this.GlobeViewer.MouseToolMode = (MouseToolMode)uiToolMode.SelectedValue;
+
+            Button uiZoomIn = new Button() { Content = "+" };
+            Button uiZoomOut = new Button() { Content = "-" };
+            uiZoomIn.Click += (s, e) => this.GlobeController.ZoomIn();
+            uiZoomOut.Click += (s, e) => this.GlobeController.ZoomOut();
+
+            StackPanel uiTools = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top };
+            uiTools.Children.Add(uiToolMode);
+            uiTools.Children.Add(uiZoomIn);
+            uiTools.Children.Add(uiZoomOut);
+            this.uiRoot.Children.Add(uiTools);
         }
 
         /// <summary>
