@@ -384,6 +384,8 @@ namespace Quamero.UI.ECDISComponents
                 NavWarningsLayerProvider = this.NavWarningsLayerProvider,
                 ModuLayerProvider = this.ModuLayerProvider,
             };
+            // A right click on the chart picks there: the pick report searches that point.
+            this.mouseHelperPan.OnTryDisplayItem = position => this.SearchResultsPanel.SearchPoint = position.Point;
 
             this.PlanValidationPanel = new PlanValidationPanel(this.ActualHeight, AppConfig.Current.IsEcdisMode)
             {
