@@ -136,6 +136,8 @@ namespace Quamero.UI.ECDISComponents
             ENCSearchGrid encSearchGrid = new ENCSearchGrid()
             {
                 OnLoadENC = (enc, allowMultiple) => this.GlobeViewer.ENCManager.AddCell(enc),
+                AutoLoadAction = () => this.GlobeViewer.ENCManager.AutoLoad = true,
+                ClearENCFilters = () => this.GlobeViewer.ENCManager.ENCClientFilter = null,
                 OnDeleteENC = enc => this.GlobeViewer.ENCManager.DeleteENC(enc),
                 UpdateDisplay = () => presenter.RefreshLayers(),
             };
