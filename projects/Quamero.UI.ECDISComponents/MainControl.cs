@@ -447,6 +447,9 @@ namespace Quamero.UI.ECDISComponents
             InstrumentPanel instrumentPanel = new InstrumentPanel(this.SQLiteDBManager,
                 point => this.Dispatcher.Invoke(() => this.GlobeController.GlobePresenter.RecentreGeographic(point, true)));
             instrumentPanel.Initialise(rootDataFolder, AppConfig.Current.IsEcdisMode, AppConfig.Current.IsInterMarine, AppConfig.Current.IsWecdisEnabled);
+            // Head-up turns the chart to the heading; its reset turns it back north-up.
+            instrumentPanel.InitialAutoRotate = instrumentPanel.AutoRotate = () => this.RotateChart(InstrumentPanel.ApplyHeadUpRotation(0d));
+            instrumentPanel.AutoRotateReset = () => this.RotateChart(0d);
             BindingHelper.BindInstrumentsPanel(instrumentPanel);
 
             // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
@@ -477,6 +480,18 @@ namespace Quamero.UI.ECDISComponents
             }
 
             this.CrossTrackControl.Bind();
+        }
+
+        /// <summary>
+        /// The head-up device calls this from its timer: the chart is turned on the UI thread.
+        /// </summary>
+        private void RotateChart(double worldRotation)
+        {
+            this.Dispatcher.Invoke(() =>
+            {
+                this.GlobeController.GlobePresenter.WorldRotation = worldRotation;
+                this.GlobeController.GlobePresenter.RefreshLayers();
+            });
         }
 
         public void ShutDownInstruments()
