@@ -156,6 +156,21 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         [Fact]
+        public void RTNFilePointsBelongToTheRouteSoItsArrivalTimesWork()
+        {
+            var rtn = Path.Combine(folder, "a.rtn");
+            var saved = MakeRoute("Saved", false, (50.0, -1.0), (50.5, -1.0));
+            saved[0].ExpectedSpeed = 10;
+            saved.SaveToFile(rtn);
+            var route = MakeRoute("R", false);
+
+            new VoyagePlan.VoyagePlan().ImportRTNFile(rtn, route);
+
+            // 30 NM at 10 kn.
+            Assert.Equal(route.ETD.AddHours(3), route[1].ETA, TimeSpan.FromMinutes(1));
+        }
+
+        [Fact]
         public void CSVRowsThatDoNotParseAreSkipped()
         {
             var csv = Path.Combine(folder, "b.csv");

@@ -72,6 +72,8 @@ namespace Drasavo.Data.VoyagePlan
                 return;
 
             route.LoadFromFile(fileName);
+            foreach (RoutePoint point in route.RoutePoints)
+                point.Route = route;
             SetDefaults(route);
             ClearValidation();
         }
