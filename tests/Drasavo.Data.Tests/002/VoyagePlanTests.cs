@@ -133,6 +133,7 @@ namespace Drasavo.Data.Tests.Part002
         {
             var plan = new VoyagePlan.VoyagePlan();
             plan.PlanOverview.Draft = 6;
+            plan.PlanOverview.ExpectedSpeed = 12;
             VoyagePlan.VoyagePlan.CurrentPlan = plan;
             var route = MakeRoute("Old", false, (0, 0), (1, 1));
             plan.AllRoutes.AddRoute(route);
@@ -144,6 +145,8 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(0.2 * 1852, route[0].CrossTrackLimitPort, 6);
             Assert.Equal(0.5, route[1].Radius);
             Assert.Equal(6, route.Draft);
+            // The points are made with the plan's speed.
+            Assert.Equal(12, route[0].ExpectedSpeed);
 
             var csv = Path.Combine(folder, "a.csv");
             VoyagePlan.VoyagePlan.ExportCSVfile(csv, route);
@@ -186,6 +189,7 @@ namespace Drasavo.Data.Tests.Part002
         public void RTZFromAnotherStationIsAddedAsANewRoute()
         {
             var plan = new VoyagePlan.VoyagePlan();
+            plan.PlanOverview.ExpectedSpeed = 12;
             VoyagePlan.VoyagePlan.CurrentPlan = plan;
             WriteRTZ("b.rtz");
 
@@ -195,6 +199,7 @@ namespace Drasavo.Data.Tests.Part002
             var route = plan.AllRoutes.Single();
             Assert.True(route.IsAlternative);
             Assert.Same(route[1], route.SelectedRoutePoint);
+            Assert.Equal(12, route[0].ExpectedSpeed);
         }
 
         [Fact]

@@ -23,8 +23,8 @@ namespace Drasavo.Data.VoyagePlan
             if (route == null)
                 return;
 
-            route.ImportRTZ(fileName);
             CurrentPlan?.SetDefaults(route);
+            route.ImportRTZ(fileName);
             CurrentPlan?.ClearValidation();
         }
 
@@ -43,6 +43,7 @@ namespace Drasavo.Data.VoyagePlan
                     return false;
 
                 var route = new Route(GetMinDepthAnnotationPoint);
+                plan.SetDefaults(route);
                 route.ImportRTZ(fileName);
                 if (route.Count < 2)
                     return false;
@@ -51,7 +52,6 @@ namespace Drasavo.Data.VoyagePlan
                 route.IsAlternative = isAlternative;
                 if (wayPointID >= 0 && wayPointID < route.Count)
                     route.SelectedRoutePoint = route[wayPointID];
-                plan.SetDefaults(route);
                 plan.AllRoutes.AddRoute(route);
                 return true;
             }
