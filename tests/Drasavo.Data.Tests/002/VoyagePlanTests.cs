@@ -327,6 +327,11 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(t1.x, centre.x, 4);
             Assert.Equal(t2.y, centre.y, 4);
             Assert.Equal(WheelOverResult.NoPreviousLeg, helper.CalculateWheelOverPoints(route[0], out _, out _, out _));
+
+            // After a great-circle leg (here along the equator) the turn is the same.
+            route[0].CalculationType = CalculationType.GreatCircle;
+            Assert.Equal(WheelOverResult.Valid, helper.CalculateWheelOverPoints(route[1], out var g1, out _, out _));
+            Assert.Equal(t1.x, g1.x, 4);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Drasavo.Data.Navigation
             if (prevPt.CalculationType == CalculationType.GreatCircle)
             {
                 var gcPoints = prevPt.GCSplitWayPointsTo(pt, 10).ToList();
-                p0 = gcPoints[gcPoints.Count() - 1].Point;
+                p0 = gcPoints[gcPoints.Count() - 2].Point;
             }
             else
             {
