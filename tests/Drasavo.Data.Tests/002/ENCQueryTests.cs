@@ -1,12 +1,16 @@
 using System.IO;
 using System.Linq;
 using Drasavo.Data.ENC;
+using Drasavo.Data.ENC.FileOnlyDB;
+using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.IHO;
+using Drasavo.Data.Navigation;
 using Drasavo.Data.S57;
 using Drasavo.IO.Spatial;
 using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
 using Xunit;
+using ChartCell = Drasavo.Data.Tests.Part029.ENCDisplayTests;
 
 namespace Drasavo.Data.Tests.Part002
 {
@@ -48,6 +52,36 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(159, (int)near.Single().GeoObjectLabel);
             Assert.Empty(far);
             Assert.Single(query.FeaturesInBounds(new GBounds(-1.31, 50.19, -1.29, 50.21)));
+        }
+
+        // --- route validation
+
+        [Fact]
+        public void UnderKeelClearanceTakesTheCellsZoneOfConfidence()
+        {
+            // One box, a quality area of CATZOC 4 (zone C) and a depth area of 12 m, as a cell in
+            // the AVCS folder that the file-only database reads.
+            var dataSet = new S57ENCDataSet();
+            dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
+            dataSet.DataSetGeneralInformationRecord.DataSetIdentification.DataSetName = "GB5X01NE.000";
+            dataSet.DataSetGeneralInformationRecord.DataSetIdentification.EditionNumber = "1";
+            dataSet.DataSetGeographicReferenceRecord = new S57DataSetGeographicReferenceRecord(new S57DataSetParameterField(2));
+            ulong box = ChartCell.Box(dataSet, 1, -1.4, 50.1, -1.2, 50.3);
+            ChartCell.AddFeature(dataSet, 20, GeometricPrimitive.Area, 2, (ushort)GeoObjectLabel.M_QUAL, box, new IHOAttrValue((ushort)IHOAttribute.CATZOC, "4"));
+            ChartCell.AddFeature(dataSet, 21, GeometricPrimitive.Area, 1, (ushort)GeoObjectLabel.DEPARE, box, new IHOAttrValue((ushort)IHOAttribute.DRVAL1, "12"));
+            var folders = new ENCDatabaseTests.TestFolders(Directory.CreateTempSubdirectory().FullName);
+            Directory.CreateDirectory(Path.Combine(folders.AVCSFolder, "INFO"));
+            File.WriteAllLines(Path.Combine(folders.AVCSFolder, "INFO", "PRODUCTS.TXT"), new[] { ":DATE 20240105 12:00", ":VERSION 1", ":ENC", "GB5X01NE.000,20240102,1,20240105,0,,50.1,-1.5,50.3,-1.2," });
+            string cellFolder = Directory.CreateDirectory(Path.Combine(folders.AVCSFolder, "ENC_ROOT", "GB", "GB5X01NE", "1")).FullName;
+            using (var file = File.Create(Path.Combine(cellFolder, "GB5X01NE.000")))
+                new BaseCellEncoder(dataSet).Encode(new BinaryWriter(file));
+            var db = new FileOnlyDBManager(folders, ProductTypeEnum.AVCS);
+            var point = new Route().AddRoutePoint(50.2, -1.3);
+
+            var depth = new ENCValidator(db, new Cache(new S63Value(folders.HWID), folders.RootFolder, false)).calculateUnderKeelClearance(db.ENCs, point, 5, 20);
+
+            Assert.Equal(12, depth);
+            Assert.Equal((int)CATZOC.C, point.Catzoc);
         }
     }
 }

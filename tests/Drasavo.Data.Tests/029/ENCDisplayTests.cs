@@ -31,7 +31,7 @@ namespace Drasavo.Data.Tests.Part029
         static GPoint S57(double lon, double lat) => new GPoint(Math.Round(lon * 1e7), Math.Round(lat * 1e7));
 
         // A closed box: one connected node at its south-west corner and one edge round it (clockwise).
-        static ulong Box(S57ENCDataSet dataSet, uint id, double west, double south, double east, double north)
+        internal static ulong Box(S57ENCDataSet dataSet, uint id, double west, double south, double east, double north)
         {
             var node = new S57VectorRecord(RecordName.VectorConnectedNode, id);
             node.AddCoordinates2D(new S57CoordinateField2D(new[] { S57(west, south) }));
@@ -47,7 +47,7 @@ namespace Drasavo.Data.Tests.Part029
             return edge.RecordId.RecordIdentifier;
         }
 
-        static void AddFeature(S57ENCDataSet dataSet, uint id, GeometricPrimitive prim, byte group, ushort objl, ulong spatial, params IHOAttrValue[] attributes)
+        internal static void AddFeature(S57ENCDataSet dataSet, uint id, GeometricPrimitive prim, byte group, ushort objl, ulong spatial, params IHOAttrValue[] attributes)
         {
             var feature = new S57FeatureRecord(new S57FeatureRecordIdentifierField(id, prim, group, objl));
             feature.ObjectIdentifierField = new S57FeatureRecordObjectIdentifierField(540, id, 1);

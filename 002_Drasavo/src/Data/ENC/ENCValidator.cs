@@ -305,7 +305,7 @@ namespace Drasavo.Data.ENC
                                 Feature feature = intersectedAreas[i];
                                 if (feature.GeoObjectLabel == GeoObjectLabel.M_QUAL)
                                 {
-                                    var catzoc = feature.GetStringAttribute(IHOAttribute.CATZOC_quality_of_bathymetric_data, string.Empty);
+                                    var catzoc = feature.GetStringAttribute(IHOAttribute.CATZOC, string.Empty);
                                     if (catzoc != string.Empty)
                                     {
                                         // Enum.Parse throws if the string is not a CATZOC name.
