@@ -66,11 +66,12 @@ namespace Quamero.UI.ECDISComponents
         {
             GlobePresenter presenter = this.GlobeController.GlobePresenter;
 
-            // --- the voyage plan the plan panels read: the newest stored plan, else a new one
+            // --- the voyage plan the plan panels read: the plan of AppConfig.CurrentVoyagePlan,
+            // else the newest stored plan, else a new one
             if (VoyagePlan.CurrentPlan == null)
             {
-                PassagePlan newest = DBManager.Manager.PassagePlans.FirstOrDefault();
-                if (newest == null || VoyagePlan.LoadVoyagePlan(newest.ID, this.SQLiteDBManager) == null)
+                PassagePlan stored = DBManager.Manager.PassagePlans.FirstOrDefault(p => p.ID == AppConfig.Current.CurrentVoyagePlan) ?? DBManager.Manager.PassagePlans.FirstOrDefault();
+                if (stored == null || VoyagePlan.LoadVoyagePlan(stored.ID, this.SQLiteDBManager) == null)
                 {
                     VoyagePlan.CurrentPlan = new VoyagePlan();
                 }
@@ -97,7 +98,10 @@ namespace Quamero.UI.ECDISComponents
             this.PortLayerProvider = new PortLayerProvider(this.GlobeViewer, AdornerHelper.BrushProvider);
             this.PortLayerProvider.AddLayers();
 
-            // --- routes (RoutePanel hosts the two PortInfoPanels)
+            // --- routes (RoutePanel hosts the two PortInfoPanels): the chart's routes are the
+            // plan's, also of a plan loaded later (QuameroSync calls OnShowPlan)
+            this.ShowCurrentPlan();
+            VoyagePlan.OnShowPlan = (_, _, _, _) => this.Dispatcher.Invoke(this.ShowCurrentPlan);
             RoutePanel routePanel = new RoutePanel(this.GlobeViewer.RouteAdorner)
             {
                 OnRouteChanged = () => presenter.RefreshLayers(),
@@ -186,6 +190,17 @@ namespace Quamero.UI.ECDISComponents
             // --- saved display settings
             this.AddChartPanel("Settings", new UserSettingsPanel() { DataContext = AppConfig.Current });
             this.AddChartPanel("S-101 settings", new S101UserSettingsPanel() { DataContext = AppConfig.Current.SavedS101UserSettings, OnLoaded = () => presenter.RefreshLayers() });
+        }
+
+        /// <summary>
+        /// The chart draws and edits the routes of the current plan, and the next start loads
+        /// that plan.
+        /// </summary>
+        private void ShowCurrentPlan()
+        {
+            this.GlobeViewer.RouteAdorner.AllRoutes = VoyagePlan.CurrentPlan.AllRoutes;
+            AppConfig.Current.CurrentVoyagePlan = VoyagePlan.CurrentPlan.ID;
+            this.GlobeController.GlobePresenter.RefreshLayers();
         }
 
         private void AddChartPanel(string header, FrameworkElement panel)

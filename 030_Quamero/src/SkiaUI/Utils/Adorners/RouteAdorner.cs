@@ -63,6 +63,10 @@ namespace Quamero.SkiaUI.Utils.Adorners
             {
                 return allRoutes;
             }
+            set
+            {
+                allRoutes = value;
+            }
         }
 
         public Action DisplayRoutePointEditor { get; set; }
