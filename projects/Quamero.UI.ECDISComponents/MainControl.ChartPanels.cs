@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -108,6 +109,10 @@ namespace Quamero.UI.ECDISComponents
             };
             this.AddChartPanel("Routes", routePanel);
 
+            // A→B routing over the graph in <root>/RoutingDB (its ECA zone updates come from <root>/Marpol).
+            string routingFolder = Path.Combine(AppConfig.Current.RootDataFolder, "RoutingDB");
+            Directory.CreateDirectory(routingFolder);
+            RouteGenerator.Initialise(routingFolder);
             RoutingOptionsPanel routingOptionsPanel = new RoutingOptionsPanel(VoyagePlan.CurrentPlan, RouteGenerator.RouteLookup?.GetOptionsDisplayList() ?? new List<RoutingOptionDisplay>());
             this.AddChartPanel("Routing", routingOptionsPanel);
 
