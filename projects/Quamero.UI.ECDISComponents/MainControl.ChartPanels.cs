@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -66,11 +67,12 @@ namespace Quamero.UI.ECDISComponents
         {
             GlobePresenter presenter = this.GlobeController.GlobePresenter;
 
-            // --- the voyage plan the plan panels read: the newest stored plan, else a new one
+            // --- the voyage plan the plan panels read: the plan of AppConfig.CurrentVoyagePlan,
+            // else the newest stored plan, else a new one
             if (VoyagePlan.CurrentPlan == null)
             {
-                PassagePlan newest = DBManager.Manager.PassagePlans.FirstOrDefault();
-                if (newest == null || VoyagePlan.LoadVoyagePlan(newest.ID, this.SQLiteDBManager) == null)
+                PassagePlan stored = DBManager.Manager.PassagePlans.FirstOrDefault(p => p.ID == AppConfig.Current.CurrentVoyagePlan) ?? DBManager.Manager.PassagePlans.FirstOrDefault();
+                if (stored == null || VoyagePlan.LoadVoyagePlan(stored.ID, this.SQLiteDBManager) == null)
                 {
                     VoyagePlan.CurrentPlan = new VoyagePlan();
                 }
@@ -97,13 +99,20 @@ namespace Quamero.UI.ECDISComponents
             this.PortLayerProvider = new PortLayerProvider(this.GlobeViewer, AdornerHelper.BrushProvider);
             this.PortLayerProvider.AddLayers();
 
-            // --- routes (RoutePanel hosts the two PortInfoPanels)
+            // --- routes (RoutePanel hosts the two PortInfoPanels): the chart's routes are the
+            // plan's, also of a plan loaded later (QuameroSync calls OnShowPlan)
+            this.ShowCurrentPlan();
+            VoyagePlan.OnShowPlan = (_, _, _, _) => this.Dispatcher.Invoke(this.ShowCurrentPlan);
             RoutePanel routePanel = new RoutePanel(this.GlobeViewer.RouteAdorner)
             {
                 OnRouteChanged = () => presenter.RefreshLayers(),
             };
             this.AddChartPanel("Routes", routePanel);
 
+            // A→B routing over the graph in <root>/RoutingDB (its ECA zone updates come from <root>/Marpol).
+            string routingFolder = Path.Combine(AppConfig.Current.RootDataFolder, "RoutingDB");
+            Directory.CreateDirectory(routingFolder);
+            RouteGenerator.Initialise(routingFolder);
             RoutingOptionsPanel routingOptionsPanel = new RoutingOptionsPanel(VoyagePlan.CurrentPlan, RouteGenerator.RouteLookup?.GetOptionsDisplayList() ?? new List<RoutingOptionDisplay>());
             this.AddChartPanel("Routing", routingOptionsPanel);
 
@@ -188,6 +197,17 @@ namespace Quamero.UI.ECDISComponents
             // --- saved display settings
             this.AddChartPanel("Settings", new UserSettingsPanel() { DataContext = AppConfig.Current });
             this.AddChartPanel("S-101 settings", new S101UserSettingsPanel() { DataContext = AppConfig.Current.SavedS101UserSettings, OnLoaded = () => presenter.RefreshLayers() });
+        }
+
+        /// <summary>
+        /// The chart draws and edits the routes of the current plan, and the next start loads
+        /// that plan.
+        /// </summary>
+        private void ShowCurrentPlan()
+        {
+            this.GlobeViewer.RouteAdorner.AllRoutes = VoyagePlan.CurrentPlan.AllRoutes;
+            AppConfig.Current.CurrentVoyagePlan = VoyagePlan.CurrentPlan.ID;
+            this.GlobeController.GlobePresenter.RefreshLayers();
         }
 
         private void AddChartPanel(string header, FrameworkElement panel)

@@ -133,6 +133,7 @@ namespace Drasavo.Data.Tests.Part002
         {
             var plan = new VoyagePlan.VoyagePlan();
             plan.PlanOverview.Draft = 6;
+            plan.PlanOverview.ExpectedSpeed = 12;
             VoyagePlan.VoyagePlan.CurrentPlan = plan;
             var route = MakeRoute("Old", false, (0, 0), (1, 1));
             plan.AllRoutes.AddRoute(route);
@@ -144,6 +145,8 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(0.2 * 1852, route[0].CrossTrackLimitPort, 6);
             Assert.Equal(0.5, route[1].Radius);
             Assert.Equal(6, route.Draft);
+            // The points are made with the plan's speed.
+            Assert.Equal(12, route[0].ExpectedSpeed);
 
             var csv = Path.Combine(folder, "a.csv");
             VoyagePlan.VoyagePlan.ExportCSVfile(csv, route);
@@ -153,6 +156,21 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(route.AsGPPoints().ToList(), copy.AsGPPoints().ToList());
             Assert.Equal(0.5, copy[1].Radius);
             Assert.Equal(route[0].CrossTrackLimitPort, copy[0].CrossTrackLimitPort);
+        }
+
+        [Fact]
+        public void RTNFilePointsBelongToTheRouteSoItsArrivalTimesWork()
+        {
+            var rtn = Path.Combine(folder, "a.rtn");
+            var saved = MakeRoute("Saved", false, (50.0, -1.0), (50.5, -1.0));
+            saved[0].ExpectedSpeed = 10;
+            saved.SaveToFile(rtn);
+            var route = MakeRoute("R", false);
+
+            new VoyagePlan.VoyagePlan().ImportRTNFile(rtn, route);
+
+            // 30 NM at 10 kn.
+            Assert.Equal(route.ETD.AddHours(3), route[1].ETA, TimeSpan.FromMinutes(1));
         }
 
         [Fact]
@@ -171,6 +189,7 @@ namespace Drasavo.Data.Tests.Part002
         public void RTZFromAnotherStationIsAddedAsANewRoute()
         {
             var plan = new VoyagePlan.VoyagePlan();
+            plan.PlanOverview.ExpectedSpeed = 12;
             VoyagePlan.VoyagePlan.CurrentPlan = plan;
             WriteRTZ("b.rtz");
 
@@ -180,6 +199,7 @@ namespace Drasavo.Data.Tests.Part002
             var route = plan.AllRoutes.Single();
             Assert.True(route.IsAlternative);
             Assert.Same(route[1], route.SelectedRoutePoint);
+            Assert.Equal(12, route[0].ExpectedSpeed);
         }
 
         [Fact]
@@ -307,6 +327,11 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(t1.x, centre.x, 4);
             Assert.Equal(t2.y, centre.y, 4);
             Assert.Equal(WheelOverResult.NoPreviousLeg, helper.CalculateWheelOverPoints(route[0], out _, out _, out _));
+
+            // After a great-circle leg (here along the equator) the turn is the same.
+            route[0].CalculationType = CalculationType.GreatCircle;
+            Assert.Equal(WheelOverResult.Valid, helper.CalculateWheelOverPoints(route[1], out var g1, out _, out _));
+            Assert.Equal(t1.x, g1.x, 4);
         }
     }
 }
