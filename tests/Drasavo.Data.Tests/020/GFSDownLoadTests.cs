@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -13,13 +15,17 @@ namespace Drasavo.Data.Tests.Part020
     {
         /// <summary>
         /// Stands in for the GRIB filter service on 127.0.0.1: answers every request with the
-        /// bytes given and remembers the path and query asked for.
+        /// bytes given (or chosen by its path and query) and remembers the path and query asked for.
         /// </summary>
         private sealed class FilterServer : IDisposable
         {
             private readonly HttpListener listener = new HttpListener();
 
-            public FilterServer(byte[] body)
+            public FilterServer(byte[] body) : this(url => body)
+            {
+            }
+
+            public FilterServer(Func<string, byte[]> answer)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
@@ -34,6 +40,7 @@ namespace Drasavo.Data.Tests.Part020
                     {
                         var context = await listener.GetContextAsync();
                         LastRequest = context.Request.RawUrl;
+                        byte[] body = answer(LastRequest);
                         context.Response.OutputStream.Write(body, 0, body.Length);
                         context.Response.Close();
                     }
@@ -63,6 +70,26 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Equal(grib, File.ReadAllBytes(file));
             Assert.Equal("/cgi-bin/filter_gfs_0p50.pl?file=gfs.t00z.pgrb2full.0p50.f006&lev_10_m_above_ground=on&var_UGRD=on"
                 + "&subregion=&leftlon=-80&rightlon=18&toplat=67&bottomlat=0&dir=%2Fgfs.20240305%2F00%2Fatmos", server.LastRequest);
+        }
+
+        [Fact]
+        public void ProcessAll_AppendsTheWaveForecastToTheRegionsGrib()
+        {
+            // only the first forecast step of each model has data; the empty later steps are skipped
+            byte[] wind = GribTestFiles.Grib2(2, 2, 0, 2, 2, 50, 0, 1, 0x40, new float[] { 1, 2, 3, 4 }, 0);
+            byte[] wave = GribTestFiles.Grib2(0, 3, 0, 2, 2, 50, 0, 1, 0x40, new float[] { 5, 6, 7, 8 }, 0);
+            using var server = new FilterServer(url => !url.Contains(".f000") ? new byte[0] : url.Contains("gfswave") ? wave : wind);
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var download = new GFSDownLoad { BaseAddress = server.BaseAddress };
+            download.Initialise(root);
+            download.DownloadFile = WeatherFile.World;
+
+            download.ProcessAll();
+
+            using var zip = ZipFile.OpenRead(Path.Combine(root, "Weather", "World.zip"));
+            using var grib = new MemoryStream();
+            zip.GetEntry("World.Grb").Open().CopyTo(grib);
+            Assert.Equal(wind.Concat(wave), grib.ToArray());
         }
     }
 }

@@ -253,7 +253,8 @@ namespace Drasavo.GFS
 
         int DetermineGribEdition(string gribFile) {
 
-            var g1 = new Grib1Input(new FileStream(gribFile, FileMode.Open, FileAccess.Read));
+            using var fs = new FileStream(gribFile, FileMode.Open, FileAccess.Read);
+            var g1 = new Grib1Input(fs);
 
             return g1.Edition;
         }

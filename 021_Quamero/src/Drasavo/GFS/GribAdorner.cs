@@ -263,7 +263,8 @@ namespace Drasavo.GFS
         /// </summary>
         private int DetermineGribEdition()
         {
-            Grib1Input i = new Grib1Input(new FileStream(gribFile, FileMode.Open, FileAccess.Read));
+            using FileStream fs = new FileStream(gribFile, FileMode.Open, FileAccess.Read);
+            Grib1Input i = new Grib1Input(fs);
             return i.Edition;
         }
     }
