@@ -4,6 +4,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Drasavo.Data.Tests.Part035;
 using Drasavo.GFS;
@@ -90,6 +91,27 @@ namespace Drasavo.Data.Tests.Part020
             using var grib = new MemoryStream();
             zip.GetEntry("World.Grb").Open().CopyTo(grib);
             Assert.Equal(wind.Concat(wave), grib.ToArray());
+        }
+
+        [Fact]
+        public void OpenDapManager_Process_LoadsTheAnalysisFromTheServerItIsGiven()
+        {
+            // before 06 UTC the manager reads the files of an earlier run instead of downloading
+            if (DateTime.UtcNow.Hour <= 5)
+                return;
+            // a 2 x 2 grid from 50N 0E: pressure rising eastwards, wind 10 m/s from the north
+            using var server = new FilterServer(url =>
+            {
+                string name = new[] { OpenDapDataSet.csPMSL, OpenDapDataSet.csWindU, OpenDapDataSet.csWindV }.First(n => url.Contains("?" + n + "["));
+                string row = name == OpenDapDataSet.csPMSL ? "100000, 101000" : name == OpenDapDataSet.csWindU ? "0, 0" : "-10, -10";
+                return Encoding.ASCII.GetBytes($"{name}, [1][2][2]\n[0][0], {row}\n[0][1], {row}\ntime, [1]\n739000\nlat, [2]\n50, 51\nlon, [2]\n0, 1\n");
+            });
+            var manager = new OpenDapManager(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())) { BaseAddress = server.BaseAddress };
+
+            manager.Process();
+
+            Assert.NotEmpty(manager.Contours);
+            Assert.Equal(4, manager.WindReadings.Count(w => Math.Round(w.Speed, 3) == 19.438));
         }
     }
 }

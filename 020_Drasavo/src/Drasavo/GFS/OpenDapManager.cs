@@ -27,6 +27,11 @@ namespace Drasavo.GFS
             query = new OpenDapQuery(workingFolder);
         }
 
+        /// <summary>
+        /// Scheme and host of the OpenDAP service, handed on to the query that downloads the analysis.
+        /// </summary>
+        public string BaseAddress { get => query.BaseAddress; set => query.BaseAddress = value; }
+
         public void Process()
         {
             // Day of year resets each January, so lastRunDay < thisDay stays false after the new
