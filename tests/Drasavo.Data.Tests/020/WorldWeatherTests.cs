@@ -1,7 +1,14 @@
+using System;
 using System.IO;
 using System.Linq;
+using Drasavo.Data.Tests.Part026;
 using Drasavo.Data.Tests.Part035;
+using Drasavo.IO.Spatial;
 using Quamero.GFS;
+using Quamero.GFS.SkiaUI;
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.GlobeViewer;
+using SkiaSharp;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part020
@@ -37,6 +44,37 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Equal((90.0, 19.438), (System.Math.Round(at.Wind.Direction, 3), System.Math.Round(at.Wind.Speed, 3)));
             Assert.Equal(1013, at.Pressure.Value, 3);
             Assert.Equal((0.0, 0.0), (at.Swell.Height, at.Swell.Direction));
+        }
+
+        /// <summary>
+        /// Renders the adorner alone on a 400 x 400 view of 10W..10E, 10S..10N.
+        /// </summary>
+        private static SKBitmap Render(Func<GlobePresenter, AdornerBase> adorner, out GlobePresenter presenter)
+        {
+            var viewer = new TestGlobeViewer(400, 400);
+            presenter = viewer.GlobeController.GlobePresenter;
+            viewer.GlobeController.SetView(new GlobeData.Bounds(-10f, 10f, 10f, -10f));
+            ((GlobeCanvas)viewer.Canvas).Adorners.Add(adorner(presenter));
+            presenter.RefreshLayers();
+            var info = new SKImageInfo(400, 400, SKColorType.Rgba8888, SKAlphaType.Premul);
+            using var surface = SKSurface.Create(info);
+            viewer.Canvas.Render(surface, info).Wait();
+            return SKBitmap.FromImage(surface.Snapshot());
+        }
+
+        [Fact]
+        public void StormWarningsAdorder_DrawsTheStormsNameUnderItsMarker()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(file, $"[{{\"storm_name\":\"ALPHA\",\"observed_track\":[{{\"lat\":0,\"lon\":0,\"time\":\"{DateTime.Now:s}\"}}],\"forecast_track\":[]}}]");
+            WorldWeather.Singleton.StormsStore = new StormsStore(file);
+
+            using var bitmap = Render(p => new StormWarningsAdorder(p) { Display = true }, out var presenter);
+
+            // the name stands centred under the (blank) marker, clear of the track's dot
+            var at = presenter.GetPixelPoint(new GPoint(0, 0));
+            Assert.Contains(Enumerable.Range(-20, 40), dx => Enumerable.Range(15, 30)
+                .Any(dy => bitmap.GetPixel((int)at.X + dx, (int)at.Y + dy).Alpha != 0));
         }
     }
 }
