@@ -323,7 +323,19 @@ namespace Quamero.UI.ECDISComponents
 
             // Weather stores and overlay images live under <root>/Weather.
             WorldWeather.WorkingFolder = Path.Combine(AppConfig.Current.RootDataFolder, "Weather");
-            this.WeatherAdorner = new WeatherAdorner(this.GlobeController.GlobePresenter) { WorkingFolder = WorldWeather.WorkingFolder };
+            // The layers the settings switch on, at the first forecast time of <root>/Weather/World.Grb.
+            this.WeatherAdorner = new WeatherAdorner(this.GlobeController.GlobePresenter)
+            {
+                WorkingFolder = WorldWeather.WorkingFolder,
+                IsShowing = true,
+                DisplayWindLayer = AppConfig.Current.WeatherEnableWind,
+                DisplayRainLayer = AppConfig.Current.WeatherEnableRain,
+                DisplayPressureLayer = AppConfig.Current.WeatherEnablePressure,
+                DisplaySwellLayer = AppConfig.Current.WeatherEnableSwell,
+                DisplayTemperatureLayer = AppConfig.Current.WeatherEnableTemperature,
+                OnGetPixelPoint = point => this.GlobeController.GlobePresenter.GetPixelPoint(new GPoint(point.X, point.Y)),
+                SelectedForecast = WorldWeather.Singleton.Store.ForecastTimes?.FirstOrDefault() as Tortedex.GribCS.Grib2.Grib2Record,
+            };
             this.GlobeViewer.Canvas.Add(this.WeatherAdorner);
 
             // The publication catalogues (<root>/Catalogues) that the order basket and the plan

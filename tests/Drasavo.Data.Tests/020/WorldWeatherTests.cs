@@ -63,6 +63,32 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
+        public void WeatherAdorner_JoinedAsMainControlJoinsIt_DrawsTheIsobarsOfWorldGrbInTheWorkingFolder()
+        {
+            // pressure rising 100 Pa a degree eastwards: the 101200 Pa isobar runs along 3.5E
+            float[] pressure = Enumerable.Range(0, 360 * 171).Select(i => 100850f + 100 * (i % 360 - 180)).ToArray();
+            string path = GribTestFiles.Write("World.Grb", GribTestFiles.Grib2(3, 1, 0, 360, 171, -85, -180, 1, 0x40, pressure, 0, surface: 101));
+            WorldWeather.WorkingFolder = Path.GetDirectoryName(path);
+            WorldWeather.Singleton.Store = null;
+            AdornerHelper.BrushProvider = (symbol, transparency) => new SKPaint { Color = SKColors.Blue, StrokeWidth = 3 };
+
+            // the settings' pressure layer on, the others off (MainControl.CreateLayerProviders)
+            using var bitmap = Render(p => new WeatherAdorner(p)
+            {
+                WorkingFolder = WorldWeather.WorkingFolder,
+                IsShowing = true,
+                DisplayPressureLayer = true,
+                OnGetPixelPoint = point => p.GetPixelPoint(new GPoint(point.X, point.Y)),
+                SelectedForecast = WorldWeather.Singleton.Store.ForecastTimes?.FirstOrDefault() as Tortedex.GribCS.Grib2.Grib2Record,
+            }, out var presenter);
+
+            var on = presenter.GetPixelPoint(new GPoint(3.5, 0));
+            var off = presenter.GetPixelPoint(new GPoint(1.5, 0));
+            Assert.NotEqual(0, bitmap.GetPixel((int)Math.Round(on.X), (int)Math.Round(on.Y)).Alpha);
+            Assert.Equal(0, bitmap.GetPixel((int)Math.Round(off.X), (int)Math.Round(off.Y)).Alpha);
+        }
+
+        [Fact]
         public void StormWarningsAdorder_DrawsTheStormsNameUnderItsMarker()
         {
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
