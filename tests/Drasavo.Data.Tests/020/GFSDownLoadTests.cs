@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Drasavo.Data.Tests.Part035;
 using Drasavo.GFS;
@@ -13,13 +16,17 @@ namespace Drasavo.Data.Tests.Part020
     {
         /// <summary>
         /// Stands in for the GRIB filter service on 127.0.0.1: answers every request with the
-        /// bytes given and remembers the path and query asked for.
+        /// bytes given (or chosen by its path and query) and remembers the path and query asked for.
         /// </summary>
         private sealed class FilterServer : IDisposable
         {
             private readonly HttpListener listener = new HttpListener();
 
-            public FilterServer(byte[] body)
+            public FilterServer(byte[] body) : this(url => body)
+            {
+            }
+
+            public FilterServer(Func<string, byte[]> answer)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
@@ -34,6 +41,7 @@ namespace Drasavo.Data.Tests.Part020
                     {
                         var context = await listener.GetContextAsync();
                         LastRequest = context.Request.RawUrl;
+                        byte[] body = answer(LastRequest);
                         context.Response.OutputStream.Write(body, 0, body.Length);
                         context.Response.Close();
                     }
@@ -63,6 +71,47 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Equal(grib, File.ReadAllBytes(file));
             Assert.Equal("/cgi-bin/filter_gfs_0p50.pl?file=gfs.t00z.pgrb2full.0p50.f006&lev_10_m_above_ground=on&var_UGRD=on"
                 + "&subregion=&leftlon=-80&rightlon=18&toplat=67&bottomlat=0&dir=%2Fgfs.20240305%2F00%2Fatmos", server.LastRequest);
+        }
+
+        [Fact]
+        public void ProcessAll_AppendsTheWaveForecastToTheRegionsGrib()
+        {
+            // only the first forecast step of each model has data; the empty later steps are skipped
+            byte[] wind = GribTestFiles.Grib2(2, 2, 0, 2, 2, 50, 0, 1, 0x40, new float[] { 1, 2, 3, 4 }, 0);
+            byte[] wave = GribTestFiles.Grib2(0, 3, 0, 2, 2, 50, 0, 1, 0x40, new float[] { 5, 6, 7, 8 }, 0);
+            using var server = new FilterServer(url => !url.Contains(".f000") ? new byte[0] : url.Contains("gfswave") ? wave : wind);
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var download = new GFSDownLoad { BaseAddress = server.BaseAddress };
+            download.Initialise(root);
+            download.DownloadFile = WeatherFile.World;
+
+            download.ProcessAll();
+
+            using var zip = ZipFile.OpenRead(Path.Combine(root, "Weather", "World.zip"));
+            using var grib = new MemoryStream();
+            zip.GetEntry("World.Grb").Open().CopyTo(grib);
+            Assert.Equal(wind.Concat(wave), grib.ToArray());
+        }
+
+        [Fact]
+        public void OpenDapManager_Process_LoadsTheAnalysisFromTheServerItIsGiven()
+        {
+            // before 06 UTC the manager reads the files of an earlier run instead of downloading
+            if (DateTime.UtcNow.Hour <= 5)
+                return;
+            // a 2 x 2 grid from 50N 0E: pressure rising eastwards, wind 10 m/s from the north
+            using var server = new FilterServer(url =>
+            {
+                string name = new[] { OpenDapDataSet.csPMSL, OpenDapDataSet.csWindU, OpenDapDataSet.csWindV }.First(n => url.Contains("?" + n + "["));
+                string row = name == OpenDapDataSet.csPMSL ? "100000, 101000" : name == OpenDapDataSet.csWindU ? "0, 0" : "-10, -10";
+                return Encoding.ASCII.GetBytes($"{name}, [1][2][2]\n[0][0], {row}\n[0][1], {row}\ntime, [1]\n739000\nlat, [2]\n50, 51\nlon, [2]\n0, 1\n");
+            });
+            var manager = new OpenDapManager(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())) { BaseAddress = server.BaseAddress };
+
+            manager.Process();
+
+            Assert.NotEmpty(manager.Contours);
+            Assert.Equal(4, manager.WindReadings.Count(w => Math.Round(w.Speed, 3) == 19.438));
         }
     }
 }

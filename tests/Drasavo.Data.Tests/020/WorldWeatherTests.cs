@@ -1,7 +1,14 @@
+using System;
 using System.IO;
 using System.Linq;
+using Drasavo.Data.Tests.Part026;
 using Drasavo.Data.Tests.Part035;
+using Drasavo.IO.Spatial;
 using Quamero.GFS;
+using Quamero.GFS.SkiaUI;
+using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.GlobeViewer;
+using SkiaSharp;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part020
@@ -37,6 +44,63 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Equal((90.0, 19.438), (System.Math.Round(at.Wind.Direction, 3), System.Math.Round(at.Wind.Speed, 3)));
             Assert.Equal(1013, at.Pressure.Value, 3);
             Assert.Equal((0.0, 0.0), (at.Swell.Height, at.Swell.Direction));
+        }
+
+        /// <summary>
+        /// Renders the adorner alone on a 400 x 400 view of 10W..10E, 10S..10N.
+        /// </summary>
+        private static SKBitmap Render(Func<GlobePresenter, AdornerBase> adorner, out GlobePresenter presenter)
+        {
+            var viewer = new TestGlobeViewer(400, 400);
+            presenter = viewer.GlobeController.GlobePresenter;
+            viewer.GlobeController.SetView(new GlobeData.Bounds(-10f, 10f, 10f, -10f));
+            ((GlobeCanvas)viewer.Canvas).Adorners.Add(adorner(presenter));
+            presenter.RefreshLayers();
+            var info = new SKImageInfo(400, 400, SKColorType.Rgba8888, SKAlphaType.Premul);
+            using var surface = SKSurface.Create(info);
+            viewer.Canvas.Render(surface, info).Wait();
+            return SKBitmap.FromImage(surface.Snapshot());
+        }
+
+        [Fact]
+        public void WeatherAdorner_JoinedAsMainControlJoinsIt_DrawsTheIsobarsOfWorldGrbInTheWorkingFolder()
+        {
+            // pressure rising 100 Pa a degree eastwards: the 101200 Pa isobar runs along 3.5E
+            float[] pressure = Enumerable.Range(0, 360 * 171).Select(i => 100850f + 100 * (i % 360 - 180)).ToArray();
+            string path = GribTestFiles.Write("World.Grb", GribTestFiles.Grib2(3, 1, 0, 360, 171, -85, -180, 1, 0x40, pressure, 0, surface: 101));
+            WorldWeather.WorkingFolder = Path.GetDirectoryName(path);
+            WorldWeather.Singleton.Store = null;
+            AdornerHelper.BrushProvider = (symbol, transparency) => new SKPaint { Color = SKColors.Blue, StrokeWidth = 3 };
+
+            // the settings' pressure layer on, the others off (MainControl.CreateLayerProviders)
+            using var bitmap = Render(p => new WeatherAdorner(p)
+            {
+                WorkingFolder = WorldWeather.WorkingFolder,
+                IsShowing = true,
+                DisplayPressureLayer = true,
+                OnGetPixelPoint = point => p.GetPixelPoint(new GPoint(point.X, point.Y)),
+                SelectedForecast = WorldWeather.Singleton.Store.ForecastTimes?.FirstOrDefault() as Tortedex.GribCS.Grib2.Grib2Record,
+            }, out var presenter);
+
+            var on = presenter.GetPixelPoint(new GPoint(3.5, 0));
+            var off = presenter.GetPixelPoint(new GPoint(1.5, 0));
+            Assert.NotEqual(0, bitmap.GetPixel((int)Math.Round(on.X), (int)Math.Round(on.Y)).Alpha);
+            Assert.Equal(0, bitmap.GetPixel((int)Math.Round(off.X), (int)Math.Round(off.Y)).Alpha);
+        }
+
+        [Fact]
+        public void StormWarningsAdorder_DrawsTheStormsNameUnderItsMarker()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(file, $"[{{\"storm_name\":\"ALPHA\",\"observed_track\":[{{\"lat\":0,\"lon\":0,\"time\":\"{DateTime.Now:s}\"}}],\"forecast_track\":[]}}]");
+            WorldWeather.Singleton.StormsStore = new StormsStore(file);
+
+            using var bitmap = Render(p => new StormWarningsAdorder(p) { Display = true }, out var presenter);
+
+            // the name stands centred under the (blank) marker, clear of the track's dot
+            var at = presenter.GetPixelPoint(new GPoint(0, 0));
+            Assert.Contains(Enumerable.Range(-20, 40), dx => Enumerable.Range(15, 30)
+                .Any(dy => bitmap.GetPixel((int)at.X + dx, (int)at.Y + dy).Alpha != 0));
         }
     }
 }
