@@ -18,7 +18,11 @@ namespace Drasavo.Data.Tests.Part008
         {
             using (var server = new QuameroWebApiServer())
             {
-                var client = new OEMClient(server.BaseAddress, "master", "secret", server.DataFolder);
+                // As the start sets them from the settings (empty by default) and the basket hands
+                // them on: null made Authorise throw, so no order was ever sent.
+                OEMClient.DefaultUserName = "";
+                OEMClient.DefaultPassword = "";
+                var client = new OEMClient(server.BaseAddress, OEMClient.DefaultUserName, OEMClient.DefaultPassword, server.DataFolder);
                 var order = new Order();
                 order.SystemID = "SYS-1";
                 order.Add("GB800001", "Dover Strait", "AVCS", 1);

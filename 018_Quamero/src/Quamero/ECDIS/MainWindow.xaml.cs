@@ -125,6 +125,11 @@ namespace Quamero.ECDIS {
             // This reads AppConfig.Current rather than the local appConfig instance.
             Drasavo.Data.ENC.OEMProcesses.S63ProtectionScheme.CypherBytes = AppConfig.Current.S63Licence;
 
+            // The sign-in that the order basket, status reports and downloads give OEMClient with
+            // the OEMWebAPI address.
+            Drasavo.Web.Client.OEMClient.DefaultUserName = this.appConfig.OEMWebAPIUserName;
+            Drasavo.Web.Client.OEMClient.DefaultPassword = this.appConfig.OEMWebAPIPassword;
+
             if ( AppConfig.Current.IsInstrumentsEnabled ) {
                 this.uiTitleBarControl.AlertsIndicatorPanel.Visibility = Visibility.Visible;
             }

@@ -733,6 +733,18 @@ namespace Drasavo.UI.Utils
             }
         }
 
+        public string OEMWebAPIUserName
+        {
+            // Read only. The start hands it to OEMClient.DefaultUserName.
+            get => Convert.ToString(settings["OEMWebAPIUserName"]);
+        }
+
+        public string OEMWebAPIPassword
+        {
+            // Read only. The start hands it to OEMClient.DefaultPassword.
+            get => Convert.ToString(settings["OEMWebAPIPassword"]);
+        }
+
         public string PrimarUri
         {
             // Read only. The value can come only from the settings store.

@@ -283,6 +283,22 @@ namespace Quamero.ECDIS.Properties
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string OEMWebAPIUserName
+        {
+            get { return (string)this["OEMWebAPIUserName"]; }
+            set { this["OEMWebAPIUserName"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string OEMWebAPIPassword
+        {
+            get { return (string)this["OEMWebAPIPassword"]; }
+            set { this["OEMWebAPIPassword"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string PrimarUri
         {
             get { return (string)this["PrimarUri"]; }
