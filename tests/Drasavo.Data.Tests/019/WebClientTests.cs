@@ -1,12 +1,16 @@
+using Drasavo.Data.ENC.SQLDB;
 using Quamero.Data.DataModel;
 using Quamero.Ends.WebClient;
 using Quamero.WebApi.Stubs;
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part019
 {
+    // MachineInfo.Impersonate is shared with LicenceGateTests: the two classes do not run at once.
+    [Collection("MachineInfo.Impersonate")]
     public class WebClientTests
     {
         [Fact]
@@ -47,6 +51,26 @@ namespace Drasavo.Data.Tests.Part019
                 finally
                 {
                     Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = null;
+                    manager.Shutdown();
+                }
+            }
+        }
+
+        [Fact]
+        public void EndsManager_FetchesFromTheVesselDataSiteItIsGiven()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                Directory.CreateDirectory(Path.Combine(server.DataFolder, "AVCS", "INFO", "2024", "2"));
+                File.WriteAllText(Path.Combine(server.DataFolder, "AVCS", "INFO", "2024", "2", "PRODUCTS.TXT"), ":DATE 20240111 12:00");
+                // As GlobeViewer.ENDSClient makes it: over the chart database, with AppConfig.VesselDataUri.
+                var manager = new EndsManager(new S57DBManager(new FolderLookUp(Directory.CreateTempSubdirectory().FullName))) { VesselDataUri = server.VesselDataUri };
+                try
+                {
+                    Assert.True(manager.CreateQuameroDownloadManager().ProductsTxtExists(2024, 2));
+                }
+                finally
+                {
                     manager.Shutdown();
                 }
             }

@@ -251,14 +251,15 @@ namespace Quamero.SkiaUI.Utils
 		public CellDataModelLoader CellDataModelLoader => loader;
 
 		/// <summary>
-		/// Created on first access over DBManager, so the S57 display must be initialised first.
+		/// Created on first access over DBManager, so the S57 display must be initialised first. It
+		/// reads the vessel data site of the settings (AppConfig.VesselDataUri).
 		/// </summary>
 		public EndsManager ENDSClient
 			{
 			get
 				{
 				if (ends == null)
-					ends = new EndsManager(DBManager);
+					ends = new EndsManager(DBManager) { VesselDataUri = Drasavo.UI.Utils.AppConfig.Current.VesselDataUri };
 
 				return ends;
 				}
