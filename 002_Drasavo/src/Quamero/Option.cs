@@ -92,8 +92,12 @@ namespace Drasavo.Quamero
         [EnumDisplayString(DisplayString = "Autonomous Control")]
         IsVesselControlEnabled,
 
+        /// <summary>
+        /// The licence holds 32 option bits (S63ProtectionScheme.GetOptionIsEnabled): the members
+        /// added after IsVesselControlEnabled take the free bits 20, 21 and 22.
+        /// </summary>
         [EnumDisplayString(DisplayString = "Multithreaded Chart Loading")]
-        Multithreaded,
+        Multithreaded = 20,
 
         [EnumDisplayString(DisplayString = "S-57 Migration")]
         S57Migration,
