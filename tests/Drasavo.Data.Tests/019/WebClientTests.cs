@@ -3,6 +3,7 @@ using Quamero.Data.DataModel;
 using Quamero.Ends.WebClient;
 using Quamero.WebApi.Stubs;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Xunit;
@@ -71,6 +72,33 @@ namespace Drasavo.Data.Tests.Part019
                 }
                 finally
                 {
+                    manager.Shutdown();
+                }
+            }
+        }
+
+        [Fact]
+        public void EndsManager_GetUpdates_AnswersNoLicence_WhenTheLicenceServerRefuses()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                // The daily update (AutomaticDataUpdater -> OnlineDataUpdateManager.UpdateAsync) runs GetUpdates.
+                var manager = new EndsManager(null) { VesselDataUri = server.VesselDataUri };
+                var log = new StringWriter();
+                var listener = new TextWriterTraceListener(log);
+                Trace.Listeners.Add(listener);
+                try
+                {
+                    Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = "test-machine";
+                    manager.WebClient.BaseAddress = server.BaseAddress;
+                    manager.GetUpdates();
+                    listener.Flush();
+                    Assert.Contains("No Licence", log.ToString());
+                }
+                finally
+                {
+                    Trace.Listeners.Remove(listener);
+                    Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = null;
                     manager.Shutdown();
                 }
             }

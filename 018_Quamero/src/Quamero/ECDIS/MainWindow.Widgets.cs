@@ -19,10 +19,12 @@ namespace Quamero.ECDIS {
         }
 
         /// <summary>
-        /// Event handler for Window_Closing: the instruments release their ports and sockets.
+        /// Event handler for Window_Closing: the instruments release their ports and sockets, and the
+        /// daily online update stops.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e) {
             this.uiMainControl.ShutDownInstruments();
+            Drasavo.UI.Utils.HelperClasses.AutomaticDataUpdater.automaticDataUpdater?.ShutDown();
         }
     }
 }

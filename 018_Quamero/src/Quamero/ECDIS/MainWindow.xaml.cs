@@ -332,6 +332,12 @@ namespace Quamero.ECDIS {
 
                 // Lets the shutdown logic close this window without a direct reference to it.
                 ShutdownManager.CloseMainWindow = this.Close;
+
+                // The daily online update over the chart database, from the vessel data site of
+                // the settings; Window_Closing shuts it down.
+                if ( this.appConfig.AutomaticUpdatesEnabled ) {
+                    new AutomaticDataUpdater(new OnlineDataUpdateManager(this.uiMainControl.SQLiteDBManager) { VesselDataUri = this.appConfig.VesselDataUri }).Startup();
+                }
             } catch ( Exception exc ) {
                 new ExceptionHandler(exc);
             }
