@@ -1,12 +1,17 @@
+using Drasavo.Data.ENC.SQLDB;
 using Quamero.Data.DataModel;
 using Quamero.Ends.WebClient;
 using Quamero.WebApi.Stubs;
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part019
 {
+    // MachineInfo.Impersonate is shared with LicenceGateTests: the two classes do not run at once.
+    [Collection("MachineInfo.Impersonate")]
     public class WebClientTests
     {
         [Fact]
@@ -46,6 +51,53 @@ namespace Drasavo.Data.Tests.Part019
                 }
                 finally
                 {
+                    Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = null;
+                    manager.Shutdown();
+                }
+            }
+        }
+
+        [Fact]
+        public void EndsManager_FetchesFromTheVesselDataSiteItIsGiven()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                Directory.CreateDirectory(Path.Combine(server.DataFolder, "AVCS", "INFO", "2024", "2"));
+                File.WriteAllText(Path.Combine(server.DataFolder, "AVCS", "INFO", "2024", "2", "PRODUCTS.TXT"), ":DATE 20240111 12:00");
+                // As GlobeViewer.ENDSClient makes it: over the chart database, with AppConfig.VesselDataUri.
+                var manager = new EndsManager(new S57DBManager(new FolderLookUp(Directory.CreateTempSubdirectory().FullName))) { VesselDataUri = server.VesselDataUri };
+                try
+                {
+                    Assert.True(manager.CreateQuameroDownloadManager().ProductsTxtExists(2024, 2));
+                }
+                finally
+                {
+                    manager.Shutdown();
+                }
+            }
+        }
+
+        [Fact]
+        public void EndsManager_GetUpdates_AnswersNoLicence_WhenTheLicenceServerRefuses()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                // The daily update (AutomaticDataUpdater -> OnlineDataUpdateManager.UpdateAsync) runs GetUpdates.
+                var manager = new EndsManager(null) { VesselDataUri = server.VesselDataUri };
+                var log = new StringWriter();
+                var listener = new TextWriterTraceListener(log);
+                Trace.Listeners.Add(listener);
+                try
+                {
+                    Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = "test-machine";
+                    manager.WebClient.BaseAddress = server.BaseAddress;
+                    manager.GetUpdates();
+                    listener.Flush();
+                    Assert.Contains("No Licence", log.ToString());
+                }
+                finally
+                {
+                    Trace.Listeners.Remove(listener);
                     Drasavo.Data.ENC.OEMProcesses.MachineInfo.Impersonate = null;
                     manager.Shutdown();
                 }

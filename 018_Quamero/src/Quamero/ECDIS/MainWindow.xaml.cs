@@ -125,6 +125,11 @@ namespace Quamero.ECDIS {
             // This reads AppConfig.Current rather than the local appConfig instance.
             Drasavo.Data.ENC.OEMProcesses.S63ProtectionScheme.CypherBytes = AppConfig.Current.S63Licence;
 
+            // The sign-in that the order basket, status reports and downloads give OEMClient with
+            // the OEMWebAPI address.
+            Drasavo.Web.Client.OEMClient.DefaultUserName = this.appConfig.OEMWebAPIUserName;
+            Drasavo.Web.Client.OEMClient.DefaultPassword = this.appConfig.OEMWebAPIPassword;
+
             if ( AppConfig.Current.IsInstrumentsEnabled ) {
                 this.uiTitleBarControl.AlertsIndicatorPanel.Visibility = Visibility.Visible;
             }
@@ -327,6 +332,12 @@ namespace Quamero.ECDIS {
 
                 // Lets the shutdown logic close this window without a direct reference to it.
                 ShutdownManager.CloseMainWindow = this.Close;
+
+                // The daily online update over the chart database, from the vessel data site of
+                // the settings; Window_Closing shuts it down.
+                if ( this.appConfig.AutomaticUpdatesEnabled ) {
+                    new AutomaticDataUpdater(new OnlineDataUpdateManager(this.uiMainControl.SQLiteDBManager) { VesselDataUri = this.appConfig.VesselDataUri }).Startup();
+                }
             } catch ( Exception exc ) {
                 new ExceptionHandler(exc);
             }
