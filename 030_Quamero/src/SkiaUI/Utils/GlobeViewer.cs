@@ -113,6 +113,8 @@ namespace Quamero.SkiaUI.Utils
 		public void InitialiseS57ENCDisplay(string workingFolder)
 			{
 			dBManager = InitialiseSQLDB(workingFolder);
+			// The database's compiler, which the downloaders and QuameroSync reach through it.
+			compiler = new SencCompiler(dBManager);
 			var locEncManager = CreateENCManager(dBManager);
 			locEncManager?.AddLayers();
 			InitialiseENCAutoLoadSubSystem();
