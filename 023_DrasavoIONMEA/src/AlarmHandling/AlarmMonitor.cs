@@ -263,7 +263,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
         void SendALC(List<Alert> alertList);
         void SendALF(IAlert alert);
         void ShutDown();
-        bool GetCrcCheck();
+        bool GetCRCCheck();
 
         /// <summary>
         /// Callback for forwarding the same outgoing text to a recorder; it may be null if nobody

@@ -115,7 +115,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
 
         public AlarmPanel AlarmPanel { get; private set; }
 
-        public bool GetCrcCheck()
+        public override bool GetCRCCheck()
             {
             return OnGetCrcCheck == null || OnGetCrcCheck();
             }

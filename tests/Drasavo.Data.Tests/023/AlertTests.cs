@@ -1,10 +1,15 @@
 // Compiles once 023's instrument files are in the build (they wait for TrafficLight, UsageBand and
 // ENCAccessType members, GPoint operators and the SyslogNet stand-in): rename to .cs then.
+using Drasavo.Data.ENC.SQLDB;
+using Drasavo.IO.NMEA;
 using Drasavo.IO.NMEA.AlarmHandling;
+using Drasavo.IO.NMEA.Instruments;
 using Quamero.Sqlite;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -30,6 +35,48 @@ namespace Drasavo.Data.Tests.Part023
 
             for (int i = 0; i < 50 && db.AlarmHistory.Count < 3; i++) { Thread.Sleep(100); db.ClearCache(); }
             Assert.Equal(3, db.AlarmHistory.Count);
+            panel.ShutDown();
+        }
+
+        // The BAM started by the panel's alarm panel (BAMCrcEnabled by default) takes an ACN over
+        // UDP on port 9100: one with a wrong checksum is refused, the right one acknowledges the
+        // alarm.
+        [Fact]
+        public void BAM_AcknowledgesOnlyAnACNWithTheRightChecksum()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "bam023_" + Guid.NewGuid().ToString("N"));
+            var panel = new InstrumentPanel(new S57DBManager(new FolderLookUp(root)));
+            panel.Initialise(root);
+            panel.RouterConfig.MulticastAddress = "224.0.0.1";
+            panel.RouterConfig.BAMEnabled = true;
+            panel.NmeaDBManager = new NMEA_DBManager(Path.Combine(root, "Database"));
+            panel.StartUpGPS();
+            panel.StartUpLoggers();
+            // The BAM acknowledges through AlarmPanel.TheAlarmPanel, which the thread of an alarm
+            // panel shut down by an earlier test clears when it ends, one cycle later.
+            Thread.Sleep(AlarmPanel.SleepTicks);
+            panel.StartAlarmPanel();
+            IAlert alert = panel.GPSReceiver.SetAlarm(AlertType.InCorrectNMEA, "GNSS", "Position lost");
+            string acn = new NmeaHelper().AddChecksum($"$INACN,120000.00,JTD,{(int)AlertType.InCorrectNMEA},{alert.Instance},A,C").TrimEnd();
+            void Send(string sentence)
+            {
+                using (var udp = new UdpClient())
+                {
+                    byte[] data = Encoding.ASCII.GetBytes(sentence + "\r\n");
+                    udp.Send(data, data.Length, "127.0.0.1", 9100);
+                }
+            }
+
+            // With a BAM, an alarm is listed (and found by an ACN) once it is 5 seconds old; the
+            // BAM reads its port every 3 seconds.
+            Thread.Sleep(5500);
+            Send(acn.Substring(0, acn.Length - 2) + (acn.EndsWith("00") ? "01" : "00"));
+            Thread.Sleep(4000);
+            Assert.Equal(AlertStatus.Set, alert.Status);
+
+            Send(acn);
+            for (int i = 0; i < 80 && alert.Status == AlertStatus.Set; i++) Thread.Sleep(100);
+            Assert.Equal(AlertStatus.Acknowledged, alert.Status);
             panel.ShutDown();
         }
     }
