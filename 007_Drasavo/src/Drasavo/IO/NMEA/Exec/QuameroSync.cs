@@ -751,7 +751,7 @@ namespace Drasavo.IO.NMEA.Exec
 						{
 							this.BinaryMessageBuilder.ProcessMessage(msgDQ, false);
 						}
-						if (msgDQStr.StartsWith(HeaderToken.BIM.ToString()))
+						if (msgDQStr.StartsWith(HeaderToken.RrUdP.ToString()))
 						{
 							//only the first BIM sub message is a parameter message containing addition meta data and filename.
 							this.BinaryMessageBuilder.ProcessMessage(msgDQ, true); 
