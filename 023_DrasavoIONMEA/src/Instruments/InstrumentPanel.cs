@@ -280,18 +280,18 @@ namespace Drasavo.IO.NMEA.Instruments
                 // skipped but later stages still run.
                 Checkpoint("starting sensors", () => StartUpSensors());
 
-                if (this.RouterConfig.NavTexEnabled)
-                {
-                    Checkpoint("starting navtex", () => StartupNavTex());
-                }
-
                 Checkpoint("starting logical devices", () => StartUpLogicalDevices());
 
-                // When full is false, the loggers, alarm panel, SCOM and the interception manager
-                // are not created.
+                // When full is false, the loggers, NAVTEX, alarm panel, SCOM and the interception
+                // manager are not created.
                 if (full)
                 {
                     Checkpoint("starting loggers", () => StartUpLoggers());
+                    // NAVTEX stores through the loggers' database.
+                    if (this.RouterConfig.NavTexEnabled)
+                    {
+                        Checkpoint("starting navtex", () => StartupNavTex());
+                    }
                     Checkpoint("starting alarm panel", () => StartAlarmPanel());
                     Checkpoint("starting SCOM", () => StartUpSCOM());
                     this.InterceptionManager = new InterceptionManager();
@@ -1222,8 +1222,7 @@ namespace Drasavo.IO.NMEA.Instruments
         }
 
         /// <summary>
-        /// Needs VesselTrackLogger, so it must run after the loggers. Within StartUP it runs before
-        /// them.
+        /// Needs VesselTrackLogger, so it must run after the loggers, as it does within StartUP.
         /// </summary>
         public void StartupNavTex()
         {

@@ -1,5 +1,6 @@
 // Compiles once 023's instrument files are in the build (they wait for TrafficLight, UsageBand and
 // ENCAccessType members, GPoint operators and the SyslogNet stand-in): rename to .cs then.
+using Drasavo.Data.ENC.SQLDB;
 using Drasavo.IO.NMEA;
 using Drasavo.IO.NMEA.Instruments;
 using Quamero.Sqlite;
@@ -43,6 +44,27 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Contains("GALE WARNING SOLE 45N 012W", navtex.Message);
             Assert.Equal(1, db.AvailableNavTexMessageCount);
             receiver.ShutDown();
+            panel.ShutDown();
+        }
+
+        // With NAVTEX saved on, StartUP starts it on the loggers' database and every later stage
+        // still runs. The multicast address points at this machine, so no router or receiver joins
+        // a group (each join fails and is logged).
+        [Fact]
+        public void StartUP_WithNavtexOn_StartsNavtexAndTheStagesAfterIt()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "ntst023_" + Guid.NewGuid().ToString("N"));
+            var panel = new InstrumentPanel(new S57DBManager(new FolderLookUp(root)));
+            panel.Initialise(root);
+            panel.RouterConfig.MulticastAddress = "127.0.0.1";
+            panel.RouterConfig.NavTexEnabled = true;
+            panel.NmeaDBManager = new NMEA_DBManager(Path.Combine(root, "Database"));
+
+            panel.StartUP();
+
+            Assert.NotNull(panel.NavTexReceiver);
+            Assert.NotNull(panel.AnchorWatch);
+            Assert.Same(panel.AlarmPanel, panel.NavTexReceiver.Monitor);
             panel.ShutDown();
         }
     }
