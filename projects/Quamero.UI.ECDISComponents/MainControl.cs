@@ -411,6 +411,16 @@ namespace Quamero.UI.ECDISComponents
 
             // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
             await Task.Run(() => instrumentPanel.StartUP());
+            // Route monitoring looks ahead over the cells of the chart database and the ENC cache,
+            // as far as the route monitor settings say.
+            if (instrumentPanel.RouteMonitoring != null)
+            {
+                instrumentPanel.RouteMonitoring.FindByBounds = bounds => this.SQLiteDBManager.FindByBounds(bounds).Select(this.SQLiteDBManager.GetENC).ToList();
+                instrumentPanel.RouteMonitoring.DBM = this.SQLiteDBManager;
+                instrumentPanel.RouteMonitoring.Cache = this.GlobeViewer.ENCManager?.Cache;
+                instrumentPanel.RouteMonitoring.LookAheadUsingTime = AppConfig.Current.RouteMonitorLookAheadUsingTime;
+                instrumentPanel.RouteMonitoring.LookAheadMinutes = AppConfig.Current.RouteMonitorLookAheadTime;
+            }
 
             // AIS/ARPA targets on the chart; the AIS and ARPA grids redraw it through TheAdorner.
             this.TargetTrackingAdorner = new TargetTrackingAdorner(this.GlobeController.GlobePresenter, instrumentPanel);
