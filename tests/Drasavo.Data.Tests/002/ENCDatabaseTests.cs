@@ -147,8 +147,20 @@ namespace Drasavo.Data.Tests.Part002
             using (var stream = File.Create(Path.Combine(volume, "ENC_ROOT", "CATALOG.031")))
                 new S57CatalogWriter().WriteCatalogFile(stream, catalog);
             var db = new S57DBManager(folders);
-            new ENCVolumeLoader(folders, db).ImportDiskVolume(volume, 0, null);
+            // Built as GlobeViewer.ImportS57 builds it.
+            new ENCVolumeLoader(folders, db, "", false).ImportDiskVolume(volume, 0, null);
             return db;
+        }
+
+        [Fact]
+        public void ImportedCellsStandWhereTheDatabasePoints()
+        {
+            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
+            var db = ImportCellWithUpdate(folders);
+
+            var cell = db.CreateS57Cell(db.GetAVCSByName("GB5X01NE"));
+            Assert.True(File.Exists(cell.BaseFilePath));
+            Assert.Single(cell.UpdatesToApply);
         }
 
         [Fact]

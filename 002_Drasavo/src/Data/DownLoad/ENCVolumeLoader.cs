@@ -20,20 +20,21 @@ namespace Drasavo.Data.DownLoad
         #region Class Fields
         readonly IFolderLookup folders;
         readonly IENCSQLDBManager dbManager;
-        readonly bool copyVolume;
         #endregion
 
         #region Constructors
         /// <summary>
-        /// With copyVolume the ENC_ROOT of an imported volume is copied into the product folder;
-        /// otherwise the volume must already sit there.
+        /// As its callers pass them: the S-63 SA certificate file (EndsManager gives
+        /// DigitalCertficate/IHO.CRT, the chart view none) and the preload switch (false from
+        /// both), as AddsDownloadManager keeps them. An imported volume is always copied into its
+        /// product folder, where the database resolves the cell paths.
         /// </summary>
-        public ENCVolumeLoader(IFolderLookup folders, IENCSQLDBManager dbManager, string volumeName = "", bool copyVolume = true)
+        public ENCVolumeLoader(IFolderLookup folders, IENCSQLDBManager dbManager, string certificateFileName = "", bool preloadEnabled = false)
         {
             this.folders = folders;
             this.dbManager = dbManager;
-            this.copyVolume = copyVolume;
-            VolumeName = volumeName;
+            CertificateFileName = certificateFileName;
+            PreloadEnabled = preloadEnabled;
             ProductType = ProductTypeEnum.AVCS;
             ENCDBLoader = new ENCDBLoader(dbManager) { ENCVolumeLoader = this, ProductType = ProductType };
         }
@@ -42,7 +43,8 @@ namespace Drasavo.Data.DownLoad
         #region Class Properties
         public static OnSyncFile OnSyncFile { get; set; }
 
-        public string VolumeName { get; set; }
+        public string CertificateFileName { get; }
+        public bool PreloadEnabled { get; }
         public ProductTypeEnum ProductType { get; set; }
         public ENCDBLoader ENCDBLoader { get; private set; }
         public SerialENC SerialENC { get; private set; }
@@ -92,7 +94,7 @@ namespace Drasavo.Data.DownLoad
                     SerialENC = new SerialENC(serial);
                 }
                 string productFolder = GetProductFolder(ProductType);
-                if (copyVolume && !SamePath(folder, productFolder))
+                if (!SamePath(folder, productFolder))
                 {
                     CopyFolder(folder, productFolder);
                     folder = productFolder;
