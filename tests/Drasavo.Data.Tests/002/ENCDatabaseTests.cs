@@ -9,6 +9,7 @@ using Quamero.Data.IHO;
 using Quamero.Data.IHO.Data;
 using Xunit;
 using ENCPermit = Drasavo.Data.ENC.ENCPermit;
+using ProductType = Drasavo.Data.ENC.SQLDB.ProductType;
 
 namespace Drasavo.Data.Tests.Part002
 {
@@ -33,10 +34,15 @@ namespace Drasavo.Data.Tests.Part002
             public string GetProductFolder(ProductTypeEnum productType) => folders.GetProductFolder(productType);
         }
 
-        // An exchange set: INFO/PRODUCTS.TXT and ENC_ROOT/CATALOG.031 listing a base cell and one update.
+        // SERIAL.ENC as SerialENC writes it for the product ("AVCS" gives data server GB).
+        internal static void WriteSerial(string folder, string product) =>
+            new SerialENC(new ProductType(0, product)).WriteSerialENC(Path.Combine(folder, "SERIAL.ENC"));
+
+        // An AVCS exchange set: SERIAL.ENC, INFO/PRODUCTS.TXT and ENC_ROOT/CATALOG.031 listing a base cell and one update.
         static string WriteExchangeSet(string folder)
         {
             Directory.CreateDirectory(Path.Combine(folder, "INFO"));
+            WriteSerial(folder, "AVCS");
             File.WriteAllLines(Path.Combine(folder, "INFO", "PRODUCTS.TXT"), new[]
             {
                 ":DATE 20240105 12:00", ":VERSION 1", ":ENC",
@@ -126,9 +132,10 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         // Imports an exchange set holding a base cell and one update (with their real CRCs).
-        static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false)
+        static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false, bool serial = true)
         {
             string volume = WriteExchangeSet(Path.Combine(folders.RootFolder, "volume"));
+            if (!serial) File.Delete(Path.Combine(volume, "SERIAL.ENC"));
             var cellBytes = new[] { BuoyCell("0", 7, 9, "Buoy A"), BuoyCell("1", 11, 10, "Buoy B") };
             if (encrypted)
             {
@@ -161,6 +168,17 @@ namespace Drasavo.Data.Tests.Part002
             var cell = db.CreateS57Cell(db.GetAVCSByName("GB5X01NE"));
             Assert.True(File.Exists(cell.BaseFilePath));
             Assert.Single(cell.UpdatesToApply);
+        }
+
+        // Without SERIAL.ENC the set is no AVCS (which needs a permit to count as on board).
+        [Fact]
+        public void UnencryptedSetWithoutSerialIsUndefinedAndOnBoard()
+        {
+            var db = ImportCellWithUpdate(new TestFolders(Directory.CreateTempSubdirectory().FullName), serial: false);
+
+            var enc = db.ENCs.Single();
+            Assert.Equal((long)ProductTypeEnum.UNDEFINED, enc.Product.ID);
+            Assert.True(enc.IsOnBoard);
         }
 
         [Fact]

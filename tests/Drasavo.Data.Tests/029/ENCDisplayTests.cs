@@ -88,6 +88,7 @@ namespace Drasavo.Data.Tests.Part029
         {
             string volume = Path.Combine(folders.RootFolder, "volume");
             Directory.CreateDirectory(Path.Combine(volume, "INFO"));
+            Part002.ENCDatabaseTests.WriteSerial(volume, "AVCS");
             File.WriteAllLines(Path.Combine(volume, "INFO", "PRODUCTS.TXT"), new[]
             {
                 ":DATE 20240105 12:00", ":VERSION 1", ":ENC", Cell + ".000,20240102,1,20240105,0,,50.1,-1.5,50.3,-1.2,"

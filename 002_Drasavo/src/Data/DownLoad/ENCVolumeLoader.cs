@@ -89,10 +89,16 @@ namespace Drasavo.Data.DownLoad
             try
             {
                 string serial = Path.Combine(folder, "SERIAL.ENC");
-                if (File.Exists(serial))
+                SerialENC = File.Exists(serial) ? new SerialENC(serial) : null;
+                // The product of the set's data server, by the codes SerialENC writes; a set
+                // without SERIAL.ENC (or "--") is UNDEFINED.
+                ProductType = SerialENC?.DataServerID switch
                 {
-                    SerialENC = new SerialENC(serial);
-                }
+                    "GB" => ProductTypeEnum.AVCS,
+                    "PM" => ProductTypeEnum.PRIMAR,
+                    "US" => ProductTypeEnum.NOAA,
+                    _ => ProductTypeEnum.UNDEFINED
+                };
                 string productFolder = GetProductFolder(ProductType);
                 if (!SamePath(folder, productFolder))
                 {
