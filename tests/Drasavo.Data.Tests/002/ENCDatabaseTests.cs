@@ -131,8 +131,8 @@ namespace Drasavo.Data.Tests.Part002
             return Encode(dataSet, update != "0");
         }
 
-        // Imports an exchange set holding a base cell and one update (with their real CRCs).
-        static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false, bool serial = true)
+        // Imports an exchange set holding a base cell and one update, or the given number (with their real CRCs).
+        static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false, bool serial = true, int updates = 1)
         {
             string volume = WriteExchangeSet(Path.Combine(folders.RootFolder, "volume"));
             if (!serial) File.Delete(Path.Combine(volume, "SERIAL.ENC"));
@@ -143,7 +143,7 @@ namespace Drasavo.Data.Tests.Part002
                 File.WriteAllLines(Path.Combine(volume, "PERMIT.TXT"), new[] { ":DATE 20240101 12:00", ":VERSION 2", ":ENC", S63TestData.MakePermit("GB5X01NE", "20991231") + ",0,3,GB," });
             }
             var catalog = new System.Collections.Generic.List<CatalogRecord>();
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i <= updates; i++)
             {
                 string folder = Path.Combine(volume, "ENC_ROOT", "GB", "GB5X01NE", "3", i.ToString());
                 Directory.CreateDirectory(folder);
@@ -234,6 +234,30 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(-12500000, point.x);
             Assert.Equal(502500000, point.y);
             Assert.Equal(update.VectorRecords.Single().RecordId.RecordIdentifier, update.FeatureRecords.Single().SpatialPointers.Single().Name);
+        }
+
+        // A correction (GB5X01NE.000m001 on a cell without automatic updates, numbered 0; .001m001
+        // after one) is applied when the cell is loaded again, right after saving and after a restart.
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void SavedManualUpdateComesBackWhenTheCellIsLoadedAgain(int updates)
+        {
+            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
+            var db = ImportCellWithUpdate(folders, updates: updates);
+            var cell = db.CreateS57Cell(db.GetAVCSByName("GB5X01NE"));
+            var builder = new UpdateBuilder(db, new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), folders.RootFolder, false), cell);
+            var wreck = builder.CreateFeature(GeometricPrimitive.Point);
+            wreck.GeoObjectLabel = GeoObjectLabel.WRECKS;
+            wreck.AddSpatialReference(builder.CreatePoint(new Drasavo.IO.Spatial.GPoint(-1.25, 50.25)));
+            builder.BuildDataset();
+            builder.EncodeDataset();
+            builder.SaveUpdates();
+
+            var reopened = new S57DBManager(folders);
+            foreach (var loaded in new[] { cell, reopened.CreateS57Cell(reopened.GetAVCSByName("GB5X01NE")) })
+                Assert.Contains(new Drasavo.Data.IHO.Cache(new S63Value(folders.HWID), folders.RootFolder, false).GetModel(loaded).Features,
+                    f => f.GeoObjectLabel == GeoObjectLabel.WRECKS);
         }
 
         [Fact]

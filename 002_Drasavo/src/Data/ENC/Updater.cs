@@ -72,8 +72,8 @@ namespace Drasavo.Data.ENC
             if (update.Identifier != null && int.TryParse(update.Identifier.UpdateNumber, out uid))
             {
                 // Update zero is the base edition itself, so only numbers above zero are treated
-                // as updates.
-                if (uid > 0)
+                // as updates; a manual update on a cell without automatic updates carries zero.
+                if (uid > 0 || isManual)
                 {
                     string updateName = string.Format("{0} {1}", update.Identifier.ProducingAgency, update.Identifier.DataSetName);
 

@@ -348,7 +348,8 @@ namespace Drasavo.Data.ENC.SQLDB
         #region Cells
         /// <summary>
         /// The cell with its base file and the update files (.001 onwards) of its file references
-        /// that exist on disk, in update order.
+        /// that exist on disk, in update order; each manual update (UpdateBuilder's .003m001)
+        /// follows the automatic update it was made on.
         /// </summary>
         public S57Cell CreateS57Cell(IS57ENC enc)
         {
@@ -360,15 +361,22 @@ namespace Drasavo.Data.ENC.SQLDB
             cell.BaseFilePath = GetBaseCellPath(enc) ?? string.Empty;
             string root = ProductRoot(enc.Product);
             var updates = GetAllENCReferences(enc.Product, enc)
-                .Select(r => new { Reference = r, Number = UpdateNumberOf(r.FileName ?? r.FilePath) })
-                .Where(u => u.Number > 0)
-                .OrderBy(u => u.Number);
+                .Select(r => new { Reference = r, Number = UpdateNumberOf(r.FileName ?? r.FilePath), Manual = ManualNumberOf(r.FileName ?? r.FilePath) })
+                .Where(u => u.Number > 0 || u.Manual > 0)
+                .OrderBy(u => u.Number).ThenBy(u => u.Manual);
             foreach (var update in updates)
             {
                 string path = Path.IsPathRooted(update.Reference.FilePath)
                     ? update.Reference.FilePath
                     : Path.Combine(root, ToLocalPath(update.Reference.FilePath));
-                cell.AddAutomaticUpdate(path, update.Number);
+                if (update.Manual > 0)
+                {
+                    cell.AddManualUpdate(path, update.Manual);
+                }
+                else
+                {
+                    cell.AddAutomaticUpdate(path, update.Number);
+                }
             }
             return cell;
         }
@@ -593,13 +601,24 @@ namespace Drasavo.Data.ENC.SQLDB
         }
 
         /// <summary>
-        /// "GB100001.003" gives 3; names without a numeric extension give -1.
+        /// "GB100001.003" and the manual update "GB100001.003m001" give 3; names without a numeric
+        /// extension give -1.
         /// </summary>
         protected static int UpdateNumberOf(string fileName)
         {
             int number;
-            string extension = Path.GetExtension(fileName ?? string.Empty).TrimStart('.');
+            string extension = Path.GetExtension(fileName ?? string.Empty).TrimStart('.').Split('m')[0];
             return extension.Length == 3 && int.TryParse(extension, out number) ? number : -1;
+        }
+
+        /// <summary>
+        /// "GB100001.003m002" gives 2; a name that is no manual update gives 0.
+        /// </summary>
+        protected static int ManualNumberOf(string fileName)
+        {
+            int number;
+            string[] parts = Path.GetExtension(fileName ?? string.Empty).Split('m');
+            return parts.Length == 2 && int.TryParse(parts[1], out number) ? number : 0;
         }
         #endregion
     }

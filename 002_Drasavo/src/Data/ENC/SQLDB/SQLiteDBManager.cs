@@ -344,7 +344,12 @@ namespace Drasavo.Data.ENC.SQLDB
                 Volume = volume
             };
             fileReferences.Add(reference);
-            cell.ENC.Add(reference);
+            // UpdateBuilder.SaveUpdates clears the cell's references before adding its updates:
+            // the stored ones (base cell and automatic updates) are linked to it again.
+            foreach (var stored in GetAllENCReferences(cell.ENC.Product, cell.ENC))
+            {
+                cell.ENC.Add(stored);
+            }
         }
 
         public override void AddBaseCell(ProductTypeEnum type, CatalogRecord baseRecord, string filePath, UsageBand usage)
