@@ -60,22 +60,24 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Null(new S124GMLDecoder().Decode(Path.Combine(folder, "absent.gml")));
         }
 
+        const string RouteSchedule = "<S421:routeSchedule gml:id='S1'><routeScheduleID>1</routeScheduleID><routeScheduleName>plan</routeScheduleName></S421:routeSchedule>";
+
+        static string Route(string schedule) =>
+            "<S421:Dataset xmlns:S421='http://www.iho.int/S421/gml/1.0' " + Namespaces + ">" +
+            "<S421:route gml:id='R1'><routeFormatVersion>1.0</routeFormatVersion><routeID>urn:mrn:test:route</routeID><routeEditionNo>2</routeEditionNo></S421:route>" +
+            "<S421:routeInfo gml:id='I1'><routeInfoName>Solent</routeInfoName><routeInfoVesselName>Test</routeInfoVesselName></S421:routeInfo>" +
+            "<S421:routeWaypoint gml:id='WP1'><routeWaypointID>1</routeWaypointID><routeWaypointTurnRadius>0.5</routeWaypointTurnRadius>" +
+            "<geometry><S100:pointProperty><S100:Point gml:id='PT1'><gml:pos>50.70 -1.30</gml:pos></S100:Point></S100:pointProperty></geometry></S421:routeWaypoint>" +
+            "<S421:routeWaypoint gml:id='WP2'><routeWaypointID>2</routeWaypointID>" +
+            "<geometry><S100:pointProperty><S100:Point gml:id='PT2'><gml:pos>50.80 -1.10</gml:pos></S100:Point></S100:pointProperty></geometry></S421:routeWaypoint>" +
+                schedule +
+            "<S421:routeWaypointLeg gml:id='L1'><routeWaypointLegStarboardXTDL>100</routeWaypointLegStarboardXTDL><routeWaypointLegSafetyContour>10</routeWaypointLegSafetyContour></S421:routeWaypointLeg>" +
+            "</S421:Dataset>";
+
         [Fact]
         public void RouteDecodesInfoWaypointsAndLegs()
         {
-            string path = Write("421TEST.gml",
-                "<S421:Dataset xmlns:S421='http://www.iho.int/S421/gml/1.0' " + Namespaces + ">" +
-                "<S421:route gml:id='R1'><routeFormatVersion>1.0</routeFormatVersion><routeID>urn:mrn:test:route</routeID><routeEditionNo>2</routeEditionNo></S421:route>" +
-                "<S421:routeInfo gml:id='I1'><routeInfoName>Solent</routeInfoName><routeInfoVesselName>Test</routeInfoVesselName></S421:routeInfo>" +
-                "<S421:routeWaypoint gml:id='WP1'><routeWaypointID>1</routeWaypointID><routeWaypointTurnRadius>0.5</routeWaypointTurnRadius>" +
-                "<geometry><S100:pointProperty><S100:Point gml:id='PT1'><gml:pos>50.70 -1.30</gml:pos></S100:Point></S100:pointProperty></geometry></S421:routeWaypoint>" +
-                "<S421:routeWaypoint gml:id='WP2'><routeWaypointID>2</routeWaypointID>" +
-                "<geometry><S100:pointProperty><S100:Point gml:id='PT2'><gml:pos>50.80 -1.10</gml:pos></S100:Point></S100:pointProperty></geometry></S421:routeWaypoint>" +
-                "<S421:routeSchedule gml:id='S1'><routeScheduleID>1</routeScheduleID><routeScheduleName>plan</routeScheduleName></S421:routeSchedule>" +
-                "<S421:routeWaypointLeg gml:id='L1'><routeWaypointLegStarboardXTDL>100</routeWaypointLegStarboardXTDL><routeWaypointLegSafetyContour>10</routeWaypointLegSafetyContour></S421:routeWaypointLeg>" +
-                "</S421:Dataset>");
-
-            S421Route route = new S421DataSetDecoder().Decode(path);
+            S421Route route = new S421DataSetDecoder().Decode(Write("421TEST.gml", Route(RouteSchedule)));
 
             Assert.Equal("urn:mrn:test:route", route.GMLID);
             Assert.Equal("Solent", route.Info.Name);
@@ -84,6 +86,15 @@ namespace Drasavo.Data.Tests.Part016
             GM_Point second = Assert.IsType<GM_Point>(route.WayPoints["WP2"].Geometry);
             Assert.Equal(-1.1f, second.X, 4);
             Assert.Equal(50.8f, second.Y, 4);
+        }
+
+        // The schedule is optional in S-421.
+        [Fact]
+        public void RouteWithoutAScheduleDecodes()
+        {
+            S421Route route = new S421DataSetDecoder().Decode(Write("421NOSCHEDULE.gml", Route("")));
+
+            Assert.Equal(new[] { "WP1", "WP2" }, route.WayPoints.Keys);
         }
     }
 }

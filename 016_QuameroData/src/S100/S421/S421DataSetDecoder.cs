@@ -348,9 +348,13 @@ namespace Quamero.Data.S100.S421
         {
             string xpath = $"//S421:routeSchedule";
 
-            // Only the first routeSchedule is read. If the file has none, node is null and reading
-            // the id throws.
+            // Only the first routeSchedule is read. The schedule is optional: without one the route
+            // keeps the empty schedule its constructor made.
             var node = xmlDocument.DocumentElement.SelectSingleNode(xpath, xmlnsManager);
+            if (node == null)
+            {
+                return;
+            }
 
             var routeSchedule = new RouteSchedule();
 
