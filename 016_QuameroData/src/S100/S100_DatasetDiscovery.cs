@@ -280,13 +280,13 @@ namespace Quamero.Data.S100
 
         /// <summary>
         /// Derives CellName by removing the extension text; Replace removes every occurrence, not
-        /// only the trailing one.
+        /// only the trailing one. A file name without an extension is the cell name.
         /// </summary>
         public virtual void Map(S100_DatabaseManager s100_DatabaseManager)
         {
             this.S100_DatabaseManager = s100_DatabaseManager;
             var name = Path.GetExtension(FileName);
-            CellName = Path.GetFileName(FileName).Replace(name, string.Empty);
+            CellName = string.IsNullOrEmpty(name) ? Path.GetFileName(FileName) : Path.GetFileName(FileName).Replace(name, string.Empty);
         }
 
         public string CellName { get; set; }

@@ -26,7 +26,7 @@ namespace Drasavo.Data.Tests.Part025
         /// The chart root as an import leaves it: the set's dictionary and .C00 cell, a licence
         /// naming the cell (another system's id, as in the licence tests) and CM93.db listing it.
         /// </summary>
-        string MakeChartRoot(bool licensed)
+        string MakeChartRoot(bool licensed, string fileName = "TEST0001.C00")
         {
             var cm93Root = Path.Combine(work, "CM93");
             var setDir = Path.Combine(cm93Root, CM93Paths.ExchangeSetsDir, "CM93TEST");
@@ -44,7 +44,7 @@ namespace Drasavo.Data.Tests.Part025
             db.AddDiscoveryItem(new CM93DatasetDiscovery
             {
                 ProductSpecification = new S100_ProductSpecification { Name = "CM93TEST", ProductIdentifier = "CM93", Version = "3" },
-                FileName = "TEST0001.C00",
+                FileName = fileName,
                 FilePath = cellPath,
                 IntendedUsage = 3,
                 Purpose = "",
@@ -101,6 +101,15 @@ namespace Drasavo.Data.Tests.Part025
                     if (bitmap.GetPixel(x, y).Alpha > 0)
                         drawn++;
             Assert.True(drawn > 0);
+        }
+
+        // S100_DatasetDiscovery.Map names the cell after its file name without the extension.
+        [Fact]
+        public async Task EntryWithoutExtensionLoads()
+        {
+            var manager = await Display(new TestGlobeViewer(400, 400), MakeChartRoot(true, "TEST0001"));
+
+            Assert.Single(manager.LayerProviders[3].Cells);
         }
 
         [Fact]
