@@ -357,7 +357,9 @@ namespace Quamero.SkiaUI.CM93CellProvider
         /// </summary>
         private BaseDataSet DecodeFromExchangeSet(CM93CellInfo cell)
         {
-            var expSet = new ExchangeSet(Path.Combine(cm93Root, cell.BaseFileName));
+            // The base file is the set's C01X01.DAT (CM93Importer stores its path), so the set is
+            // its folder, as for a .C00 cell in CreateModel.
+            var expSet = new ExchangeSet(Path.GetDirectoryName(Path.Combine(cm93Root, cell.BaseFileName)));
             var at = GetAttributeInfo(expSet.DictionaryPath);
             Stream contents = GetClearContent(expSet, cell);
             if (contents == null)

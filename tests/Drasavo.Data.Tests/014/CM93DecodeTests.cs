@@ -178,8 +178,8 @@ namespace Drasavo.Data.Tests.Part014
             Assert.False(supplementary.IsCM93);
         }
 
-        [Fact]
-        public void CatalogueListsCellWithBlobSectionAndBounds()
+        // A catalogue listing one band-4 cell TEST0001.C00 at the given blob section.
+        internal static byte[] MakeCatalogue(uint blobAddress, uint blobLength)
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
@@ -189,16 +189,22 @@ namespace Drasavo.Data.Tests.Part014
             w.Write(new byte[14]); w.Write(1u); w.Write(new byte[] { 1, 1, 1, 1, 1 });
             w.Write(1u); w.Write(0u); w.Write(0u); w.Write(0u); w.Write((byte)1);
             w.Write((byte)EntryType.DataSet); w.Write((byte)12); w.Write(Fixed("TEST0001.C00", 12)); w.Write(Fixed("V01", 6));
-            w.Write(9u); w.Write(4096u); w.Write(512u);
+            w.Write(9u); w.Write(blobAddress); w.Write(blobLength);
             w.Write((byte)4); w.Write(22000u); w.Write(500000000); w.Write(-10000000); w.Write(510000000); w.Write(10000000);
             w.Write(0u); w.Write((short)3); w.Write((ushort)2);
             w.Write((ushort)2024); w.Write((byte)1); w.Write((byte)10); w.Write((ushort)2024); w.Write((byte)1); w.Write((byte)5);
             w.Write((byte)0); w.Write((ushort)540); w.Write((ushort)540); w.Write(new byte[20]);
             var length = (uint)ms.Position;
-            ms.Position = lengthAt; w.Write(length); ms.Position = 0;
+            ms.Position = lengthAt; w.Write(length);
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void CatalogueListsCellWithBlobSectionAndBounds()
+        {
             var decoder = new CatalogueDecoder();
 
-            Assert.True(decoder.Decode(ms), string.Join("; ", decoder.DecodeErrors));
+            Assert.True(decoder.Decode(new MemoryStream(MakeCatalogue(4096u, 512u))), string.Join("; ", decoder.DecodeErrors));
 
             var entry = Assert.Single(decoder.Catalogue.Base.Entries);
             Assert.Equal(("TEST0001.C00", 4096u, 512u, 4, 22000u), (entry.FileName, entry.BlobAddress, entry.BlobFileLength, entry.IntendedUsage.Value, entry.CompilationScale.Value));

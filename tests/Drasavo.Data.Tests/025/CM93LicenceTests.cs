@@ -29,7 +29,7 @@ namespace Drasavo.Data.Tests.Part025
             Directory.Delete(root, true);
         }
 
-        static byte[] MakeAreas(string name)
+        internal static byte[] MakeAreas(string name)
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);

@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using Drasavo.Data.S52;
 using Drasavo.Data.Tests.Part014;
 using Drasavo.Data.Tests.Part026;
+using Quamero.Data.CM93.OEMProcesses;
 using Quamero.Data.S100;
 using Quamero.Data.S100.Common;
 using Quamero.GlobeViewer.GlobeView;
@@ -101,6 +104,33 @@ namespace Drasavo.Data.Tests.Part025
                     if (bitmap.GetPixel(x, y).Alpha > 0)
                         drawn++;
             Assert.True(drawn > 0);
+        }
+
+        // An unencrypted exchange set (its cell in the C01X01.DAT blob) imported by CM93Importer
+        // decodes from the path the importer stored. The system id and user key are this machine's
+        // identity for the importer, no cell licence.
+        [Fact]
+        public async Task ImportedCellDecodesFromTheBlob()
+        {
+            var set = Path.Combine(work, "set");
+            Directory.CreateDirectory(set);
+            var cell = CM93DecodeTests.MakeCell(5050000, 1230000, 123);
+            File.WriteAllBytes(Path.Combine(set, "C01X01.DAT"), new byte[16].Concat(cell).ToArray());
+            File.WriteAllBytes(Path.Combine(set, "CM93_3.CAT"), CM93DecodeTests.MakeCatalogue(16, (uint)cell.Length));
+            File.WriteAllBytes(Path.Combine(set, "CM93_3.COV"), new byte[0]);
+            File.WriteAllBytes(Path.Combine(set, "CM93_3.ARE"), CM93LicenceTests.MakeAreas("Zone 0 North"));
+            File.WriteAllBytes(Path.Combine(set, "CM93_3.DCT"), CM93DecodeTests.MakeDictionary());
+            File.WriteAllText(Path.Combine(set, "CM93_3._ID"), "[ID]\nBaseName=CM93ES\nIssueNumber=12\nVersion=3.1\n");
+            var cm93Root = Path.Combine(work, "CM93");
+            var licenceManager = CM93Licences.FindLicences(cm93Root);
+            var db = new S100_DatabaseManager(work);
+            var config = OEMConfig.InitialiseFromKey(new MemoryStream(Encoding.ASCII.GetBytes("[User]\nSystemID=quamero test 0001\nUserKey=KEY\n")));
+            var cache = new CM93Cache(null, licenceManager, cm93Root);
+
+            Assert.True(await new CM93Importer(db, config, cm93Root, licenceManager, cache).Import(set, db));
+
+            var ds = (CM93DatasetDiscovery)db.S100DataDictionary["CM93"].Values.Single();
+            Assert.Single(cache.GetModel(new CM93CellInfo(ds)).Features);
         }
 
         // S100_DatasetDiscovery.Map names the cell after its file name without the extension.
