@@ -86,7 +86,8 @@ namespace Quamero.SkiaUI.S101ENCProvider
         }
 
         /// <summary>
-        /// Exterior curves that are not LINEAR are skipped. Interior ring curves are always added,
+        /// Exterior curves that are not loxodromic are skipped, as in S100ShapeBuilder (whose shape
+        /// AcceptFeature tests). Interior ring curves are always added,
         /// whatever their interpolation. Reverse-oriented curves have their points reversed so each
         /// ring is traced in one direction.
         /// </summary>
@@ -100,7 +101,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 GM_Curve c = r.Curves[k];
                 var tpts = GetTextPoints(S100ShapeBuilder.GetCurveBoundary(c));
-                if (c.Interpolation == Quamero.Data.S101.Interpolation.Linear)
+                if (c.Interpolation == Quamero.Data.S101.Interpolation.Loxodromic)
                 {
                     if (c.Orientation == Quamero.Data.S101.Orientation.Reverse)
                     {
@@ -162,19 +163,15 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 GM_Curve c = spatialAssociation.CompositeCurve.Curves[k];
                 var p = GetTextPoints(S100ShapeBuilder.GetCurveBoundary(c));
-                // Here reversal happens before the interpolation check, and curves that are not
-                // LINEAR are still left out.
+                // Every curve is kept, whatever its interpolation, as in S100ShapeBuilder.
                 if (c.Orientation == Quamero.Data.S101.Orientation.Reverse)
                 {
                     p = p.Reverse().ToArray();
                 }
-                if (c.Interpolation == Quamero.Data.S101.Interpolation.Linear)
+                for (int i = 0; i < p.Length; i++)
                 {
-                    for (int i = 0; i < p.Length; i++)
-                    {
-                        TextPoint pt = p[i];
-                        builder.AddPoint(pt);
-                    }
+                    TextPoint pt = p[i];
+                    builder.AddPoint(pt);
                 }
             }
             builder.ComputeBounds();

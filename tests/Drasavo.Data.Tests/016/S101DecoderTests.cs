@@ -43,7 +43,8 @@ namespace Drasavo.Data.Tests.Part016
             return r;
         }
 
-        public static byte[] EncodeCell(bool secondBuoy = false)
+        // With depthArea, a DepthArea feature on a surface whose exterior ring is one loxodromic curve.
+        public static byte[] EncodeCell(bool secondBuoy = false, bool depthArea = false)
         {
             var records = new List<IEC8211LogicalRecord>();
             records.Add(Record(
@@ -65,7 +66,7 @@ namespace Drasavo.Data.Tests.Part016
                     for (int i = 0; i < 7; i++) e.AddB14(1);
                 }),
                 Field("ATCS", e => { Text(e, "buoyShape"); e.AddB12(1); Text(e, "colour"); e.AddB12(2); }),
-                Field("FTCS", e => { Text(e, "BuoyLateral"); e.AddB12(7); })));
+                Field("FTCS", e => { Text(e, "BuoyLateral"); e.AddB12(7); Text(e, "DepthArea"); e.AddB12(8); })));
             records.Add(Record(
                 Field("CSID", e => { Id(e, RecordName.CoordinateSystemReferenceIdentifier, 1); e.AddB11(1); }),
                 Field("CRSH", e => { e.AddB11(1); e.AddB11(1); e.AddB11(1); Text(e, "WGS84"); Text(e, "4326"); e.AddB11(2); Text(e, ""); }),
@@ -87,6 +88,20 @@ namespace Drasavo.Data.Tests.Part016
                     e.AddB12(2); e.AddB12(1); e.AddB12(0); e.AddB11(1); Text(e, "3,1");
                 }),
                 Field("SPAS", e => { Id(e, RecordName.Point, 1); e.AddB11(1); e.AddB14(0); e.AddB14(0); e.AddB11(1); })));
+            if (depthArea)
+            {
+                records.Add(Record(
+                    Field("CRID", e => { Id(e, RecordName.Curve, 4); e.AddB12(1); e.AddB11(1); }),
+                    Field("SEGH", e => e.AddB11((byte)Interpolation.Loxodromic)),
+                    Field("C2IL", e => { foreach (var c in new[] { 500000000, -13000000, 510000000, -13000000, 510000000, -12000000, 500000000, -13000000 }) e.AddB24(c); })));
+                records.Add(Record(
+                    Field("SRID", e => { Id(e, RecordName.Surface, 5); e.AddB12(1); e.AddB11(1); }),
+                    Field("RIAS", e => { Id(e, RecordName.Curve, 4); e.AddB11((byte)Orientation.Forward); e.AddB11((byte)UsageIndicator.Exterior); e.AddB11(1); })));
+                records.Add(Record(
+                    Field("FRID", e => { Id(e, RecordName.Feature, 6); e.AddB12(8); e.AddB12(1); e.AddB11(1); }),
+                    Field("FOID", e => { e.AddB12(550); e.AddB14(43); e.AddB12(0); }),
+                    Field("SPAS", e => { Id(e, RecordName.Surface, 5); e.AddB11(1); e.AddB14(0); e.AddB14(0); e.AddB11(1); })));
+            }
             if (secondBuoy)
             {
                 records.Add(Record(

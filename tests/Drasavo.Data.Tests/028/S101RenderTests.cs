@@ -1,10 +1,12 @@
 using System.IO;
+using System.Linq;
 using Drasavo.Data.ENC;
 using Drasavo.Data.Tests.Part016;
 using Drasavo.Data.Tests.Part026;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;
+using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
 using SkiaSharp;
 using Xunit;
@@ -19,6 +21,27 @@ namespace Drasavo.Data.Tests.Part028
     [Collection("S101SkiaExtension colours")]
     public class S101RenderTests
     {
+        // The chart's polygon of an S-101 area holds the curves S100ShapeBuilder (feature.Shape,
+        // which AcceptFeature tests) holds: S-101 curves are loxodromic.
+        [Fact]
+        public void LoxodromicDepthAreaIsAFilledPolygon()
+        {
+            var setup = new S101CatalogueTests();
+            try
+            {
+                S101ENCDataSet ds = new S101Decoder().Decode(new MemoryStream(S101DecoderTests.EncodeCell(depthArea: true)));
+                S101Feature area = new S101ENCBuilder(ds, new S101CatalogueManager(setup.work)).CreateENC().Features.Values.Single(f => f.FeatureCatalogueCode == "DepthArea");
+
+                var polygon = Assert.IsType<ENCPolygon>(S101ENCShapeBuilder.GetENCShape(area));
+                Assert.Equal(4, polygon.Perimeter.PointCount);
+                Assert.Equal(4, area.Shape.Points.Length);
+            }
+            finally
+            {
+                setup.Dispose();
+            }
+        }
+
         [Fact]
         public void LuaDrawingInstructionsOfACellAreDrawnToPng()
         {
