@@ -318,7 +318,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
 
         /// <summary>
         /// Called for every frame. Providers are emptied first and then filled again from the three
-        /// cell lists, so a cell left in a list is drawn again on each frame. Outside Ecdis mode
+        /// cell lists (the automatic one chosen again), so a cell left in a list is drawn again on each frame. Outside Ecdis mode
         /// the layers stay empty, but the completion callback still runs and the cache is still
         /// cleaned.
         /// </summary>
@@ -327,6 +327,16 @@ namespace Quamero.SkiaUI.S101ENCProvider
             ClearENC();
             if (currentContext.mode == RenderingContext.Mode.Ecdis)
             {
+                // As CM93CellManager: with auto load on, the on-board S-101 datasets in view that
+                // the loading algorithm selects for the scale become this frame's cells.
+                CellLoadDetails.AutoLoadedCells.Clear();
+                if (AutoLoad)
+                {
+                    foreach (var ds in new S100_DataLoadingAlgorithm().SelectDataCoverages(S100_DatabaseManager.FindS101ByBounds(ViewBounds), currentContext.ViewScale, ViewBounds))
+                    {
+                        CellLoadDetails.AutoLoadedCells.Add(new S101CellInfo(ds, S100_DatabaseManager.GetBaseFilePath(ds)));
+                    }
+                }
                 foreach (S101CellInfo cell in CellLoadDetails.AutoLoadedCells)
                 {
                     AddCell(cell);

@@ -1,13 +1,16 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Drasavo.Data.ENC;
 using Drasavo.Data.Tests.Part016;
 using Drasavo.Data.Tests.Part026;
 using Quamero.Data.S100;
+using Quamero.Data.S100.Common;
 using Quamero.Data.S101;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.S101ENCProvider;
+using Quamero.SkiaUI.Utils.S100;
 using SkiaSharp;
 using Xunit;
 
@@ -35,6 +38,46 @@ namespace Drasavo.Data.Tests.Part028
                 var polygon = Assert.IsType<ENCPolygon>(S101ENCShapeBuilder.GetENCShape(area));
                 Assert.Equal(4, polygon.Perimeter.PointCount);
                 Assert.Equal(4, area.Shape.Points.Length);
+            }
+            finally
+            {
+                setup.Dispose();
+            }
+        }
+
+        // The S-100 database as GlobeViewer.InitialiseSupportS101 opens it.
+        static async Task<S100_DatabaseManager> OpenS100Database(string work)
+        {
+            var db = new S100_DatabaseManager(work);
+            db.AddSegment(new DatabaseSegment(new S100_DatabaseReadWriter(S100Paths.DbPath(work)), null, S100Paths.S100Products));
+            await db.Load();
+            return db;
+        }
+
+        // An S-101 dataset saved in S100/S100.db by an earlier run is known at the next start and,
+        // with S101AutoLoad handed to the S-100 cell manager (as MainControl does), is the band
+        // provider's cell in the next frame.
+        [Fact]
+        public async Task DatasetOfAnEarlierRunIsAutoLoaded()
+        {
+            var setup = new S101CatalogueTests();
+            try
+            {
+                var earlier = await OpenS100Database(setup.work);
+                var ds = earlier.GetOrCreate("101AAAA4TEST.000", "S-101");
+                var extent = S100_Extent.Create(new Drasavo.IO.Spatial.GBounds(-1.5, 50.0, -1.0, 51.0));
+                ds.Purpose = "";
+                ds.DataCoverage = new S100_DataCoverage { Bounds = extent, LineString = extent.GetLineString(), MinimumDisplayScale = 10000000, MaximumDisplayScale = 1000 };
+                File.WriteAllBytes(earlier.GetBaseFilePath(ds), S101DecoderTests.EncodeCell());
+                earlier.Save();
+
+                var viewer = new TestGlobeViewer(400, 400);
+                var manager = new S101ENCManager(viewer.GlobeController, await OpenS100Database(setup.work), null);
+                new S100CellManager(viewer.GlobeController, manager).AppSettings = new S100AppSettings(setup.work) { S101AutoLoad = true };
+                viewer.GlobeController.SetView(new GlobeData.Bounds(-1.3f, 50.55f, -1.2f, 50.45f));
+                viewer.GlobeController.GlobePresenter.RefreshLayers();
+
+                Assert.Equal("101AAAA4TEST", Assert.Single(manager.LayerProviders[UsageBand.Approach].Cells).Name);
             }
             finally
             {

@@ -145,11 +145,12 @@ namespace Quamero.Data.S100.Common
                 for (int j = 0; j < dsKeys; j++)
                 {
                     // Each dataset needs the file version before Read so it can parse older
-                    // layouts; the factory must be non-null here.
-                    var ds = itemFactory.CreateDSD();
+                    // layouts. A segment without a factory (the S-100 products) reads plain
+                    // datasets.
+                    var ds = itemFactory?.CreateDSD() ?? new S100_DatasetDiscovery();
                     ds.SetFileVersion(fileVersion);
                     ds.Read(r);
-                    itemFactory.PostCreate(ds);
+                    itemFactory?.PostCreate(ds);
                     // Datasets are keyed by file name, so a later one with the same name replaces
                     // an earlier one.
                     dsDic[ds.FileName] = ds;

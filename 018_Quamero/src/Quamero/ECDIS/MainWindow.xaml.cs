@@ -371,6 +371,8 @@ namespace Quamero.ECDIS {
             // are forced off.
             if ( this.appConfig.S100AppSettings is S100AppSettings s100AppSettings && !Drasavo.UI.Utils.AppConfig.Current.IsS100ExtensionsEnabled ) {
                 s100AppSettings.S101AutoLoad = s100AppSettings.S102AutoLoad = s100AppSettings.S104AutoLoad = s100AppSettings.S111AutoLoad = false;
+                // The S-100 cell manager applies the switches when it is handed the settings.
+                this.uiMainControl.GlobeViewer.S100CellManager.AppSettings = s100AppSettings;
             }
 
             // Instruments are restarted so that they pick up the new licence. The startup is

@@ -237,6 +237,10 @@ namespace Quamero.SkiaUI.Utils
 		public S101ENCManager InitialiseSupportS101(string workingFolder)
 			{
 			s100_DatabaseManager = new S100_DatabaseManager(workingFolder);
+			// The S-100 datasets of earlier runs (S100/S100.db), read in the background; the
+			// frames drawn before the read ends show none of them.
+			s100_DatabaseManager.AddSegment(new DatabaseSegment(new S100_DatabaseReadWriter(S100Paths.DbPath(workingFolder)), null, S100Paths.S100Products));
+			s100_DatabaseManager.Load().ContinueWith(t => new ExceptionHandler(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
 			DBManager.OnDeleteS57 = s100_DatabaseManager.DeleteS57;
 			DBManager.OnUpdateInsertS57 = s100_DatabaseManager.AddOrUpdateS57;
 

@@ -38,6 +38,7 @@ namespace Quamero.SkiaUI.Utils.S100
         private         S100_DatabaseManager      s100_DatabaseManager;
         private         GlobeController           controller;
         private         double                    mapScale;
+        private         S100AppSettings           appSettings;
         public          ISchedule                 Schedule { get; set; }
         public          SkiaHelperExtensions      SkiaHelper => skiaHelper;
         public          IGISView                  GISView => GlobeController.GlobePresenter;
@@ -167,7 +168,22 @@ namespace Quamero.SkiaUI.Utils.S100
             }
         }
         public bool                      AutoLoad { get; set; }
-        public S100AppSettings           AppSettings { get; set; }
+        /// <summary>
+        /// The settings' auto-load switches (off without the S-100 licence) decide whether S-101
+        /// and the S-102/104/111 providers load their cells by themselves.
+        /// </summary>
+        public S100AppSettings           AppSettings
+        {
+            get => appSettings;
+            set
+            {
+                appSettings = value;
+                S102LayerProvider.S101ENCManager.AutoLoad = value.S101AutoLoad;
+                S102LayerProvider.AutoLoad = value.S102AutoLoad;
+                S104LayerProvider.AutoLoad = value.S104AutoLoad;
+                S111LayerProvider.AutoLoad = value.S111AutoLoad;
+            }
+        }
         public void                      SetScheduleNearestTimeStamp()
         {
             Timestamp = GetScheduleTimeStamp(Schedule.PreViewDateTime);
