@@ -318,9 +318,9 @@ namespace Quamero.SkiaUI.S101ENCProvider
 
         /// <summary>
         /// Called for every frame. Providers are emptied first and then filled again from the three
-        /// cell lists (the automatic one chosen again), so a cell left in a list is drawn again on each frame. Outside Ecdis mode
-        /// the layers stay empty, but the completion callback still runs and the cache is still
-        /// cleaned.
+        /// cell lists (the automatic one chosen again), so a cell left in a list is drawn again on
+        /// each frame. Outside Ecdis mode the layers stay empty, but the completion callback still
+        /// runs and the cache is still cleaned.
         /// </summary>
         private void RefreshCells(bool doDataLoad)
         {
