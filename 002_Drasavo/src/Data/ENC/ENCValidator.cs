@@ -504,14 +504,14 @@ namespace Drasavo.Data.ENC
                     if (label == GeoObjectLabel.RESARE)
                     {
                         double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN_restriction, ref restriction);
+                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
                         if (restriction == 14)
                             return true;
                     }
                     if (label == GeoObjectLabel.RESARE)
                     {
                         double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN_restriction, ref restriction);
+                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
                         double cat = 0;
                         f.GetDoubleAttribute(IHOAttribute.CATREA, ref cat);
                         return restriction != 14 && cat != 28;
@@ -600,7 +600,7 @@ namespace Drasavo.Data.ENC
                     if (this.IncludeAreaToBeAvoided && slabel == GeoObjectLabel.RESARE)
                     {
                         double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN_restriction, ref restriction);
+                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
                         if (restriction == 14)
                             return true;
                     }
@@ -609,7 +609,7 @@ namespace Drasavo.Data.ENC
                     if (this.IncludeRestrictedAreas && slabel == GeoObjectLabel.RESARE)
                     {
                         double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN_restriction, ref restriction);
+                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
                         double cat = 0;
                         f.GetDoubleAttribute(IHOAttribute.CATREA, ref cat);
                         return restriction != 14 && cat != 28;
@@ -658,7 +658,7 @@ namespace Drasavo.Data.ENC
                     if (testOnRESTRN.Contains(slabel))
                     {
                         var restrictions = new HashSet<RESTRN>();
-                        if (f.GetEnumAttribute(IHOAttribute.RESTRN_restriction, ref restrictions))
+                        if (f.GetEnumAttribute(IHOAttribute.RESTRN, ref restrictions))
                         {
                             // IntersectWith changes this local set only; restrnTestValues itself
                             // is not altered.
