@@ -16,14 +16,21 @@ namespace Drasavo.Data.Tests.Part002
 {
     public class ENCQueryTests
     {
-        // A model of a cell with one wreck (OBJL 159) at 50.2N 1.3W on an isolated node.
-        static IHOENCDataModel WreckModel()
+        // An empty edition 1 of the cell GB5X01NE.
+        static S57ENCDataSet NewDataSet()
         {
             var dataSet = new S57ENCDataSet();
             dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
             dataSet.DataSetGeneralInformationRecord.DataSetIdentification.DataSetName = "GB5X01NE.000";
             dataSet.DataSetGeneralInformationRecord.DataSetIdentification.EditionNumber = "1";
             dataSet.DataSetGeographicReferenceRecord = new S57DataSetGeographicReferenceRecord(new S57DataSetParameterField(2));
+            return dataSet;
+        }
+
+        // A model of a cell with one wreck (OBJL 159) at 50.2N 1.3W on an isolated node.
+        static IHOENCDataModel WreckModel()
+        {
+            var dataSet = NewDataSet();
             var node = new S57VectorRecord(RecordName.VectorIsolatedNode, 7);
             node.AddCoordinates2D(new S57CoordinateField2D(new[] { new GPoint(-13000000, 502000000) }));
             dataSet.AddVector(node);
@@ -61,11 +68,7 @@ namespace Drasavo.Data.Tests.Part002
         {
             // One box, a quality area of CATZOC 4 (zone C) and a depth area of 12 m, as a cell in
             // the AVCS folder that the file-only database reads.
-            var dataSet = new S57ENCDataSet();
-            dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
-            dataSet.DataSetGeneralInformationRecord.DataSetIdentification.DataSetName = "GB5X01NE.000";
-            dataSet.DataSetGeneralInformationRecord.DataSetIdentification.EditionNumber = "1";
-            dataSet.DataSetGeographicReferenceRecord = new S57DataSetGeographicReferenceRecord(new S57DataSetParameterField(2));
+            var dataSet = NewDataSet();
             ulong box = ChartCell.Box(dataSet, 1, -1.4, 50.1, -1.2, 50.3);
             ChartCell.AddFeature(dataSet, 20, GeometricPrimitive.Area, 2, (ushort)GeoObjectLabel.M_QUAL, box, new IHOAttrValue((ushort)IHOAttribute.CATZOC, "4"));
             ChartCell.AddFeature(dataSet, 21, GeometricPrimitive.Area, 1, (ushort)GeoObjectLabel.DEPARE, box, new IHOAttrValue((ushort)IHOAttribute.DRVAL1, "12"));
