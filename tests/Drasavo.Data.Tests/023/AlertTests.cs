@@ -78,6 +78,9 @@ namespace Drasavo.Data.Tests.Part023
             for (int i = 0; i < 80 && alert.Status == AlertStatus.Set; i++) Thread.Sleep(100);
             Assert.Equal(AlertStatus.Acknowledged, alert.Status);
             panel.ShutDown();
+            // The threads of the shut-down BAM and alarm panel end a cycle later; the next panel's
+            // receivers wait for them.
+            Thread.Sleep(AlarmPanel.SleepTicks);
         }
     }
 }
