@@ -462,6 +462,8 @@ namespace Quamero.UI.ECDISComponents
             // Head-up turns the chart to the heading; its reset turns it back north-up.
             instrumentPanel.InitialAutoRotate = instrumentPanel.AutoRotate = () => this.RotateChart(InstrumentPanel.ApplyHeadUpRotation(0d));
             instrumentPanel.AutoRotateReset = () => this.RotateChart(0d);
+            // The chart database's cell search, which StartUpRouteMonitoringDevice hands to the route monitor.
+            instrumentPanel.FindByBounds = bounds => this.SQLiteDBManager.FindByBounds(bounds).Select(this.SQLiteDBManager.GetENC).ToList();
             BindingHelper.BindInstrumentsPanel(instrumentPanel);
 
             // Routers, sensors and loggers open sockets and ports: kept off the UI thread.
@@ -470,7 +472,6 @@ namespace Quamero.UI.ECDISComponents
             // as far as the route monitor settings say.
             if (instrumentPanel.RouteMonitoring != null)
             {
-                instrumentPanel.RouteMonitoring.FindByBounds = bounds => this.SQLiteDBManager.FindByBounds(bounds).Select(this.SQLiteDBManager.GetENC).ToList();
                 instrumentPanel.RouteMonitoring.DBM = this.SQLiteDBManager;
                 instrumentPanel.RouteMonitoring.Cache = this.GlobeViewer.ENCManager?.Cache;
                 instrumentPanel.RouteMonitoring.LookAheadUsingTime = AppConfig.Current.RouteMonitorLookAheadUsingTime;

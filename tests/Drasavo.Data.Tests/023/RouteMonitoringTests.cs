@@ -30,11 +30,11 @@ namespace Drasavo.Data.Tests.Part023
             panel.RouterConfig.MulticastAddress = "224.0.0.1";
             panel.StartUpGPS();
             panel.StartUpManualFixing();
-            panel.StartUpRouteMonitoringDevice();
             GBounds asked = GBounds.Zeroed;
             bool complete = false;
+            panel.FindByBounds = bounds => { asked = bounds; return db.FindByBounds(bounds).Select(db.GetENC).ToList(); };
+            panel.StartUpRouteMonitoringDevice();
             var monitor = panel.RouteMonitoring;
-            monitor.FindByBounds = bounds => { asked = bounds; return db.FindByBounds(bounds).Select(db.GetENC).ToList(); };
             monitor.DBM = db;
             monitor.Cache = new Drasavo.Data.IHO.Cache(new S63Value("12345"), root, false);
             monitor.LookAheadUsingTime = true;
