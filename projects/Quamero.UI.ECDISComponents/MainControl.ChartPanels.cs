@@ -75,6 +75,14 @@ namespace Quamero.UI.ECDISComponents
                 if (stored == null || VoyagePlan.LoadVoyagePlan(stored.ID, this.SQLiteDBManager) == null)
                 {
                     VoyagePlan.CurrentPlan = new VoyagePlan();
+
+                    // --- its first route, selected, as RoutePanel gives a plan whose last route is
+                    // deleted: the route editor draws into the selected route
+                    Route firstRoute = new Route(VoyagePlan.GetMinDepthAnnotationPoint);
+                    VoyagePlan.CurrentPlan.AllRoutes.AddRoute(firstRoute);
+                    firstRoute.Description = firstRoute.CreateDescription();
+                    VoyagePlan.CurrentPlan.SetDefaults(firstRoute);
+                    VoyagePlan.CurrentPlan.AllRoutes.SelectedRoute = firstRoute;
                 }
             }
 
