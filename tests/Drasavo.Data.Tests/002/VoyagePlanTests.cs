@@ -186,6 +186,21 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         [Fact]
+        public void CSVWithoutSpeedsGivesThePointsThePlansSpeed()
+        {
+            var csv = Path.Combine(folder, "c.csv");
+            File.WriteAllLines(csv, new[] { "WPT,Name,Latitude,Longitude", "1,A,50.5,1.25", "2,B,50.6,1.3" });
+            var plan = new VoyagePlan.VoyagePlan();
+            plan.PlanOverview.ExpectedSpeed = 12;
+            var route = MakeRoute("R", false);
+
+            plan.ImportCSVFile(csv, route);
+
+            // Not 0, which reads back as 0.1 kn.
+            Assert.Equal(12, route[0].ExpectedSpeed);
+        }
+
+        [Fact]
         public void RTZFromAnotherStationIsAddedAsANewRoute()
         {
             var plan = new VoyagePlan.VoyagePlan();

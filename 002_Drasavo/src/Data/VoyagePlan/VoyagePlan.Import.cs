@@ -93,6 +93,7 @@ namespace Drasavo.Data.VoyagePlan
             {
                 var lines = File.ReadAllLines(fileName);
                 route.Clear();
+                SetDefaults(route);
                 foreach (var line in lines)
                 {
                     var cells = line.Split(',').Select(c => c.Trim().Trim('"')).ToArray();
@@ -112,7 +113,6 @@ namespace Drasavo.Data.VoyagePlan
                     if (cells.Length > 7 && double.TryParse(cells[7], NumberStyles.Float, CultureInfo.InvariantCulture, out var speed))
                         point.ExpectedSpeed = speed;
                 }
-                SetDefaults(route);
                 ClearValidation();
             }
             catch (Exception ex)
