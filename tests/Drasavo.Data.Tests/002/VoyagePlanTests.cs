@@ -348,5 +348,20 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(WheelOverResult.Valid, helper.CalculateWheelOverPoints(route[1], out var g1, out _, out _));
             Assert.Equal(t1.x, g1.x, 4);
         }
+
+        [Fact]
+        public void TurnAfterAShortGreatCircleLegKeepsItsRadius()
+        {
+            // A 6 NM great-circle leg along the equator, then 90 degrees north, radius 1 NM.
+            var route = MakeRoute("Turn", false, (0, 0), (0, 0.1), (0.1, 0.1));
+            route[0].CalculationType = CalculationType.GreatCircle;
+            route[1].Radius = 1;
+
+            var result = new WheelOverHelper().CalculateWheelOverPoints(route[1], out var t1, out _, out _);
+
+            // The arc fits the 6 NM leg, though not its last tenth: t1 lies one radius back.
+            Assert.Equal(WheelOverResult.Valid, result);
+            Assert.Equal(0.1 - 1 / 60.0, t1.x, 4);
+        }
     }
 }

@@ -195,8 +195,11 @@ namespace Drasavo.Data.Navigation
             // infinity.
             var x = diff * Math.Sin(0.5 * Math.PI - a) / Math.Sin(a);
 
-            // Both tangent points must fall within their legs, measured from p0 and p1.
-            if (x > l1 || x > l2)
+            // Both tangent points must fall within their legs: the incoming leg measured from the
+            // previous waypoint (p0 of a great-circle leg is only its last split point), the
+            // outgoing one to p1.
+            var leg1 = splitter.SplitAcrossDateLine(projection.Project(prevPt.Point), xm).Last()[0].DistanceTo(xm);
+            if (x > leg1 || x > l2)
             {
                 t1 = xm;
                 t2 = xm;
