@@ -503,18 +503,18 @@ namespace Drasavo.Data.ENC
                     }
                     if (label == GeoObjectLabel.RESARE)
                     {
-                        double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
-                        if (restriction == 14)
+                        var restrictions = new HashSet<RESTRN>();
+                        f.GetEnumAttribute(IHOAttribute.RESTRN, ref restrictions);
+                        if (restrictions.Contains(RESTRN.area_to_be_avoided))
                             return true;
                     }
                     if (label == GeoObjectLabel.RESARE)
                     {
-                        double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
+                        var restrictions = new HashSet<RESTRN>();
+                        f.GetEnumAttribute(IHOAttribute.RESTRN, ref restrictions);
                         double cat = 0;
                         f.GetDoubleAttribute(IHOAttribute.CATREA, ref cat);
-                        return restriction != 14 && cat != 28;
+                        return !restrictions.Contains(RESTRN.area_to_be_avoided) && cat != 28;
                     }
                     if (label == GeoObjectLabel.TSEZNE)
                         return true;
@@ -599,20 +599,20 @@ namespace Drasavo.Data.ENC
                     }
                     if (this.IncludeAreaToBeAvoided && slabel == GeoObjectLabel.RESARE)
                     {
-                        double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
-                        if (restriction == 14)
+                        var restrictions = new HashSet<RESTRN>();
+                        f.GetEnumAttribute(IHOAttribute.RESTRN, ref restrictions);
+                        if (restrictions.Contains(RESTRN.area_to_be_avoided))
                             return true;
                     }
                     // After the first two RESARE checks, this returns for every RESARE, so no
                     // later area rule applies to RESARE.
                     if (this.IncludeRestrictedAreas && slabel == GeoObjectLabel.RESARE)
                     {
-                        double restriction = 0;
-                        f.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
+                        var restrictions = new HashSet<RESTRN>();
+                        f.GetEnumAttribute(IHOAttribute.RESTRN, ref restrictions);
                         double cat = 0;
                         f.GetDoubleAttribute(IHOAttribute.CATREA, ref cat);
-                        return restriction != 14 && cat != 28;
+                        return !restrictions.Contains(RESTRN.area_to_be_avoided) && cat != 28;
                     }
                     if (this.IncludeTrafficSeperationZone && slabel == GeoObjectLabel.TSEZNE) //TrafficSeperationZone
                         return true;
