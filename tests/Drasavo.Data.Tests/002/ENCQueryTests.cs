@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Drasavo.Data.ENC;
 using Drasavo.Data.ENC.FileOnlyDB;
 using Drasavo.Data.ENC.SQLDB;
@@ -85,6 +86,21 @@ namespace Drasavo.Data.Tests.Part002
 
             Assert.Equal(12, depth);
             Assert.Equal((int)CATZOC.C, point.Catzoc);
+        }
+
+        [Fact]
+        public void AreaToBeAvoidedIsFoundAmongSeveralRestrictions()
+        {
+            // A restricted area whose RESTRN is the S-57 list "1,14", with restricted areas off
+            // and areas to be avoided on; the feature filter of ValidateRoute, below its gate.
+            var record = new FeatureRecordID(RecordName.Feature, 1, objectLabel: (int)GeoObjectLabel.RESARE) { ObjectGeometricPrimitive = GeometricPrimitive.Area };
+            var area = new Feature(new ObjectID(550, 1, 1), record);
+            area.UpdateAttributes(new[] { new IHOAttrValue((ushort)IHOAttribute.RESTRN, "1,14") });
+            var validator = new ENCValidator(null, null) { IncludeRestrictedAreas = false };
+
+            var accepted = (bool)typeof(ENCValidator).GetMethod("PreAcceptFeature", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(validator, new object[] { area });
+
+            Assert.True(accepted);
         }
     }
 }
