@@ -41,6 +41,7 @@ namespace Quamero.UI.ECDISComponents
 {
     using GlobeViewer = global::Quamero.SkiaUI.Utils.GlobeViewer;
     using WeatherAdorner = global::Quamero.GFS.SkiaUI.WeatherAdorner;
+    using WeatherImageGenerator = global::Quamero.GFS.SkiaUI.WeatherImageGenerator;
     using KMLLayerProvider = global::Quamero.GlobeViewer.GlobeView.KMLLayerProvider;
     using ENCTheme = global::Quamero.SkiaUI.S57ENCProvider.ENCTheme;
     using SimpleSymbolPresenter = global::Quamero.SkiaUI.S57ENCProvider.SimpleSymbolPresenter;
@@ -375,10 +376,31 @@ namespace Quamero.UI.ECDISComponents
                 SelectedForecast = WorldWeather.Singleton.Store.ForecastTimes?.FirstOrDefault() as Tortedex.GribCS.Grib2.Grib2Record,
             };
             this.GlobeViewer.Canvas.Add(this.WeatherAdorner);
+            // Its rain, temperature, swell and wind images (Images/<layer>_<hour>.webp) are made from World.Grb.
+            if (File.Exists(Path.Combine(WorldWeather.WorkingFolder, "World.Grb")))
+            {
+                this.GenerateWeatherOverlays();
+            }
 
             // The publication catalogues (<root>/Catalogues) that the order basket and the plan
             // validator read through TheBELRITIAProductCatalogueManager.
             this.ProductCatalogueManager = new BELRITIAProductCatalogueManager(AppConfig.Current.RootDataFolder);
+        }
+
+        /// <summary>
+        /// Writes the weather overlay images of each forecast time of World.Grb, then redraws the chart.
+        /// </summary>
+        private async void GenerateWeatherOverlays()
+        {
+            try
+            {
+                await new WeatherImageGenerator(WorldWeather.WorkingFolder).GenerateWeatherOverlays();
+                this.GlobeController.GlobePresenter.RefreshLayers();
+            }
+            catch (Exception exc)
+            {
+                new ExceptionHandler(exc);
+            }
         }
 
         /// <summary>
