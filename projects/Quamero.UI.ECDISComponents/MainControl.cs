@@ -42,6 +42,7 @@ namespace Quamero.UI.ECDISComponents
     using GlobeViewer = global::Quamero.SkiaUI.Utils.GlobeViewer;
     using WeatherAdorner = global::Quamero.GFS.SkiaUI.WeatherAdorner;
     using WeatherImageGenerator = global::Quamero.GFS.SkiaUI.WeatherImageGenerator;
+    using StormWarningsAdorder = global::Quamero.GFS.SkiaUI.StormWarningsAdorder;
     using KMLLayerProvider = global::Quamero.GlobeViewer.GlobeView.KMLLayerProvider;
     using ENCTheme = global::Quamero.SkiaUI.S57ENCProvider.ENCTheme;
     using SimpleSymbolPresenter = global::Quamero.SkiaUI.S57ENCProvider.SimpleSymbolPresenter;
@@ -381,6 +382,12 @@ namespace Quamero.UI.ECDISComponents
             {
                 this.GenerateWeatherOverlays();
             }
+
+            // The tracks of the storms of <root>/Weather/storm_warnings.json, and each storm's marker
+            // and name where it stands at the weather's current time.
+            StormWarningsAdorder stormWarningsAdorder = new StormWarningsAdorder(this.GlobeController.GlobePresenter) { Display = true };
+            stormWarningsAdorder.HandleCurrentTimestampChange(WorldWeather.Singleton.Timestamp);
+            this.GlobeViewer.Canvas.Add(stormWarningsAdorder);
 
             // The publication catalogues (<root>/Catalogues) that the order basket and the plan
             // validator read through TheBELRITIAProductCatalogueManager.

@@ -102,5 +102,37 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Contains(Enumerable.Range(-20, 40), dx => Enumerable.Range(15, 30)
                 .Any(dy => bitmap.GetPixel((int)at.X + dx, (int)at.Y + dy).Alpha != 0));
         }
+
+        [Fact]
+        public void StormWarningsAdorder_JoinedAsMainControlJoinsIt_DrawsTheTrackAndTheNameAtTheWeathersTime()
+        {
+            // observed two days and one day ago at 6W and 2W, forecast three hours on at 4E
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "storm_warnings.json"), $"[{{\"storm_name\":\"BRAVO\",\"observed_track\":["
+                + $"{{\"lat\":0,\"lon\":-6,\"time\":\"{DateTime.Now.AddDays(-2):s}\"}},{{\"lat\":0,\"lon\":-2,\"time\":\"{DateTime.Now.AddDays(-1):s}\"}}],"
+                + $"\"forecast_track\":[{{\"lat\":0,\"lon\":4,\"forecast_time\":\"{DateTime.Now.AddHours(3):s}\"}}]}}]");
+            WorldWeather.WorkingFolder = folder;
+            WorldWeather.Singleton.Store = null;
+            WorldWeather.Singleton.StormsStore = null;
+
+            // MainControl.CreateLayerProviders
+            using var bitmap = Render(p =>
+            {
+                var storms = new StormWarningsAdorder(p) { Display = true };
+                storms.HandleCurrentTimestampChange(WorldWeather.Singleton.Timestamp);
+                return storms;
+            }, out var presenter);
+
+            bool Drawn(double lon, double lat) => presenter.GetPixelPoint(new GPoint(lon, lat)) is var at
+                && bitmap.GetPixel((int)Math.Round(at.X), (int)Math.Round(at.Y)).Alpha != 0;
+            bool NameUnder(double lon) => presenter.GetPixelPoint(new GPoint(lon, 0)) is var at
+                && Enumerable.Range(-20, 40).Any(dx => Enumerable.Range(15, 30).Any(dy => bitmap.GetPixel((int)at.X + dx, (int)at.Y + dy).Alpha != 0));
+            Assert.True(Drawn(-4, 0));
+            Assert.False(Drawn(-4, 3));
+            // the name stands under the forecast position nearest the weather's time, not under the last observed one
+            Assert.True(NameUnder(4));
+            Assert.False(NameUnder(-2));
+        }
     }
 }
