@@ -94,22 +94,27 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
-        public void OpenDapManager_Process_LoadsTheAnalysisFromTheServerItIsGiven()
+        public void OpenDapManager_Process_LoadsTheAnalysisFromTheServerItIsGiven_Before06UtcFromTheCachedFiles()
         {
-            // before 06 UTC the manager reads the files of an earlier run instead of downloading
-            if (DateTime.UtcNow.Hour <= 5)
-                return;
             // a 2 x 2 grid from 50N 0E: pressure rising eastwards, wind 10 m/s from the north
-            using var server = new FilterServer(url =>
+            string[] names = { OpenDapDataSet.csPMSL, OpenDapDataSet.csWindU, OpenDapDataSet.csWindV };
+            byte[] Analysis(string name)
             {
-                string name = new[] { OpenDapDataSet.csPMSL, OpenDapDataSet.csWindU, OpenDapDataSet.csWindV }.First(n => url.Contains("?" + n + "["));
                 string row = name == OpenDapDataSet.csPMSL ? "100000, 101000" : name == OpenDapDataSet.csWindU ? "0, 0" : "-10, -10";
                 return Encoding.ASCII.GetBytes($"{name}, [1][2][2]\n[0][0], {row}\n[0][1], {row}\ntime, [1]\n739000\nlat, [2]\n50, 51\nlon, [2]\n0, 1\n");
-            });
-            var manager = new OpenDapManager(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())) { BaseAddress = server.BaseAddress };
+            }
+            using var server = new FilterServer(url => Analysis(names.First(n => url.Contains("?" + n + "["))));
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(root, "Weather"));
+            // before 06 UTC the manager reads the files of an earlier run, at the paths it names them by, instead of downloading
+            bool cached = DateTime.UtcNow.Hour <= 5;
+            foreach (string name in names)
+                File.WriteAllBytes(String.Format("{0}\\Weather\\Current_{1}.ascii", root, name), Analysis(name));
+            var manager = new OpenDapManager(root) { BaseAddress = server.BaseAddress };
 
             manager.Process();
 
+            Assert.Equal(cached, server.LastRequest == null);
             Assert.NotEmpty(manager.Contours);
             Assert.Equal(4, manager.WindReadings.Count(w => Math.Round(w.Speed, 3) == 19.438));
         }
