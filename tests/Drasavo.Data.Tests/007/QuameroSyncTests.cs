@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.ENC.WebApiModel;
@@ -95,6 +97,81 @@ namespace Drasavo.Data.Tests.Part007
             }
 
             Assert.Equal(file, File.ReadAllBytes(received));
+        }
+
+        // A station sends a file of three datagrams and then a small file, as OnSyncFile queues them,
+        // to a second station, which rebuilds them with BinaryMessageBuilder and acknowledges with the
+        // acknowledgement that the builder makes. The sending station is joined as in the test above;
+        // its group address is this machine, so it joins no group (the join fails and is logged) and
+        // its datagrams reach the second station's socket on 127.0.0.1, which answers to the address
+        // they came from. Both stations share the process-wide Constants.SrcID, so the second station
+        // sees the ids of the headers with this station's and its own (EC0002) swapped.
+        [Fact]
+        public void FileOfSeveralDatagrams_IsAcknowledgedAndSentOnce_ThenTheNextFileArrives()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var db = new S57DBManager(new FolderLookUp(root));
+            new SencCompiler(db);
+            var panel = new InstrumentPanel(db);
+            panel.Initialise(root);
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                panel.RouterConfig.DataTransferPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            }
+            panel.RouterConfig.QuameroSyncMulticastAddress = "127.0.0.1";
+            var sync = new QuameroSync(panel.NmeaDBManager, db, panel.RouterConfig) { AutomaticFileTransferEnabled = true };
+            byte[] first = Enumerable.Range(0, 80 * 1024).Select(i => (byte)(i * 13)).ToArray();
+            byte[] second = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
+            File.WriteAllBytes(Path.Combine(root, "first.bin"), first);
+            File.WriteAllBytes(Path.Combine(root, "second.bin"), second);
+            var received = new List<(string Path, byte[] Data)>();
+            var builder = new BinaryMessageBuilder();
+            builder.OnProcessCompleteMessage += (id, bytes) => received.Add((builder.StatusInfo[id].TrimStart('/', '\\'), bytes));
+            using (var station = new UdpClient(new IPEndPoint(IPAddress.Loopback, panel.RouterConfig.DataTransferPort)))
+            {
+                station.Client.ReceiveTimeout = 200;
+                IPEndPoint from = null;
+                builder.OnSendACKMessage += ack => station.Send(SwapStations((byte[])ack.Clone()), ack.Length, from);
+                panel.QuameroSync = sync;
+                panel.QuameroSyncEnabled = true;
+                try
+                {
+                    sync.OnSyncFile(Path.Combine(root, "first.bin"));
+                    sync.OnSyncFile(Path.Combine(root, "second.bin"));
+                    var waited = System.Diagnostics.Stopwatch.StartNew();
+                    while (waited.Elapsed.TotalSeconds < 15 && !received.Any(r => r.Path == "second.bin"))
+                    {
+                        try
+                        {
+                            builder.ProcessMessage(SwapStations(station.Receive(ref from)), true);
+                        }
+                        catch (SocketException)
+                        {
+                        }
+                    }
+                }
+                finally
+                {
+                    panel.ShutDown();
+                }
+            }
+
+            Assert.Equal(new[] { "first.bin", "second.bin" }, received.Select(r => r.Path));
+            Assert.Equal(first, received[0].Data);
+            Assert.Equal(second, received[1].Data);
+        }
+
+        // The two ids stand after the token, the version and (from version 2) the length.
+        static byte[] SwapStations(byte[] dataGram)
+        {
+            int at = BinaryMessageHeader.Version > 1 ? 10 : 8;
+            for (int i = at; i < at + 12; i += 6)
+            {
+                string id = Encoding.ASCII.GetString(dataGram, i, 6);
+                string seen = id == Constants.SrcID ? "EC0002" : id == "EC0002" ? Constants.SrcID : id;
+                Encoding.ASCII.GetBytes(seen).CopyTo(dataGram, i);
+            }
+            return dataGram;
         }
 
         // StatusReporter.LogSelfTestReport stores the self-test items as a SelfTestReport XML row.

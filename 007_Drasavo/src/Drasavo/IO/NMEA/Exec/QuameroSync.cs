@@ -760,7 +760,8 @@ namespace Drasavo.IO.NMEA.Exec
 						{
 							this.ProcessFileRequest(msgDQ);
 						}
-						else if (msgDQ.Length <= 38)
+						// An acknowledgement carries the RrUdP header it answers, so the builder above sees it too (and ignores its type 3)
+						if (msgDQ.Length <= 38)
 						{
 							//It is an Acknowledgement del bin file - check validity and remove from MsgQueue 
 							try
@@ -777,12 +778,12 @@ namespace Drasavo.IO.NMEA.Exec
 										{
 											var blockID = ByteUtilities.ByteToUInt16(binaryReader.ReadBytes(2));
 										}
-										var destinationID = Encoding.ASCII.GetString(binaryReader.ReadBytes(6));
 										var senderID = Encoding.ASCII.GetString(binaryReader.ReadBytes(6));
+										var destinationID = Encoding.ASCII.GetString(binaryReader.ReadBytes(6));
 										var status = ByteUtilities.ByteToInt16(binaryReader.ReadBytes(2));
 										var srcBlockID = ByteUtilities.ByteToInt32(binaryReader.ReadBytes(4));
-										var senderMaxSequenceNumber = ByteUtilities.ByteToInt32(binaryReader.ReadBytes(4));
 										var senderSequenceNumber = ByteUtilities.ByteToInt32(binaryReader.ReadBytes(4));
+										var senderMaxSequenceNumber = ByteUtilities.ByteToInt32(binaryReader.ReadBytes(4));
 										if (BinaryMessageBuilder.LoopBackTesting || senderID != Constants.SrcID)
 										{
 											if (status == 3) //ACK
