@@ -39,12 +39,12 @@ namespace Drasavo.UI.Utils.HelperClasses
         public static void BindQuameroSync( InstrumentPanel instrumentPanel )
         {
             QuameroSync quameroSync = new QuameroSync( instrumentPanel.NmeaDBManager, (AbstractSQLDBManager)instrumentPanel.ENCDBManager, instrumentPanel.RouterConfig );
-            quameroSync.AutomaticFileTransferEnabled = instrumentPanel.QuameroSyncEnabled;                 
             instrumentPanel.QuameroSync = quameroSync;
-            // These last two steps go through the static InstrumentPanel.TheInstrumentPanel, not
+            // These next two steps go through the static InstrumentPanel.TheInstrumentPanel, not
             // the panel passed in.
             InstrumentPanel.TheInstrumentPanel.QuameroSync.ReceivedData += AppConfig.Current.VesselConfig.QuameroSync_SubscribeToReceiveEvent;
             InstrumentPanel.TheInstrumentPanel.QuameroSyncEnabled = AppConfig.Current.ENCSync;  
+            quameroSync.AutomaticFileTransferEnabled = instrumentPanel.QuameroSyncEnabled;
         }
 
         private static void BindNMEA_DBManager( InstrumentPanel instrumentPanel )
