@@ -476,6 +476,8 @@ namespace Quamero.UI.ECDISComponents
                 instrumentPanel.RouteMonitoring.Cache = this.GlobeViewer.ENCManager?.Cache;
                 instrumentPanel.RouteMonitoring.LookAheadUsingTime = AppConfig.Current.RouteMonitorLookAheadUsingTime;
                 instrumentPanel.RouteMonitoring.LookAheadMinutes = AppConfig.Current.RouteMonitorLookAheadTime;
+                instrumentPanel.RouteMonitoring.LookAheadDistance = AppConfig.Current.RouteMonitorLookAheadDistance;
+                instrumentPanel.RouteMonitoring.ProximityLimit = AppConfig.Current.RouteMonitorProximityLimit;
             }
 
             // AIS/ARPA targets on the chart; the AIS and ARPA grids redraw it through TheAdorner.
