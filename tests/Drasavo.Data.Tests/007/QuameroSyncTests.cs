@@ -62,16 +62,7 @@ namespace Drasavo.Data.Tests.Part007
         public void FileSentByAnotherStation_IsReceived()
         {
             string root = Directory.CreateTempSubdirectory().FullName;
-            var db = new S57DBManager(new FolderLookUp(root));
-            new SencCompiler(db);
-            var panel = new InstrumentPanel(db);
-            panel.Initialise(root);
-            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                panel.RouterConfig.DataTransferPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            }
-            panel.RouterConfig.QuameroSyncMulticastAddress = "224.0.0.1";
-            var sync = new QuameroSync(panel.NmeaDBManager, db, panel.RouterConfig) { AutomaticFileTransferEnabled = true };
+            var (panel, sync) = NewStation(root, "224.0.0.1");
             panel.QuameroSync = sync;
             panel.QuameroSyncEnabled = true;
             sync.BinaryMessageBuilder.OnSendACKMessage = null;
@@ -110,16 +101,7 @@ namespace Drasavo.Data.Tests.Part007
         public void FileOfSeveralDatagrams_IsAcknowledgedAndSentOnce_ThenTheNextFileArrives()
         {
             string root = Directory.CreateTempSubdirectory().FullName;
-            var db = new S57DBManager(new FolderLookUp(root));
-            new SencCompiler(db);
-            var panel = new InstrumentPanel(db);
-            panel.Initialise(root);
-            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                panel.RouterConfig.DataTransferPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            }
-            panel.RouterConfig.QuameroSyncMulticastAddress = "127.0.0.1";
-            var sync = new QuameroSync(panel.NmeaDBManager, db, panel.RouterConfig) { AutomaticFileTransferEnabled = true };
+            var (panel, sync) = NewStation(root, "127.0.0.1");
             byte[] first = Enumerable.Range(0, 80 * 1024).Select(i => (byte)(i * 13)).ToArray();
             byte[] second = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
             File.WriteAllBytes(Path.Combine(root, "first.bin"), first);
@@ -159,6 +141,23 @@ namespace Drasavo.Data.Tests.Part007
             Assert.Equal(new[] { "first.bin", "second.bin" }, received.Select(r => r.Path));
             Assert.Equal(first, received[0].Data);
             Assert.Equal(second, received[1].Data);
+        }
+
+        // A station on a free port of 127.0.0.1 and the given group address, joined as
+        // BindingHelper.BindQuameroSync joins it, over the chart database and the SencCompiler that
+        // GlobeViewer gives it, with automatic file transfer on.
+        static (InstrumentPanel Panel, QuameroSync Sync) NewStation(string root, string groupAddress)
+        {
+            var db = new S57DBManager(new FolderLookUp(root));
+            new SencCompiler(db);
+            var panel = new InstrumentPanel(db);
+            panel.Initialise(root);
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                panel.RouterConfig.DataTransferPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            }
+            panel.RouterConfig.QuameroSyncMulticastAddress = groupAddress;
+            return (panel, new QuameroSync(panel.NmeaDBManager, db, panel.RouterConfig) { AutomaticFileTransferEnabled = true });
         }
 
         // The two ids stand after the token, the version and (from version 2) the length.
