@@ -41,7 +41,8 @@ namespace Quamero.GlobeViewer.GlobeView
 
         public GlobeData()
         {
-            ShowBaseMap = true;
+            // The base map is not shown yet: GlobeController.IsWorldMapVisible = true loads it.
+            ShowBaseMap = false;
         }
 
         public event LayerUpdateHandler LayerAdded;

@@ -5,6 +5,8 @@ using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
 using Quamero.Media;
 using Quamero.SkiaUI.GlobeViewer;
+using Quamero.SkiaUI.S57ENCProvider;
+using Drasavo.Data.S52;
 using SkiaSharp;
 using Xunit;
 using static Quamero.GlobeViewer.GlobeView.GlobeData;
@@ -46,7 +48,6 @@ namespace Drasavo.Data.Tests.Part026
             if (worldMap)
             {
                 // The base map goes in first, under the chart, as the host does.
-                controller.IsWorldMapVisible = false;
                 controller.IsWorldMapVisible = true;
             }
 
@@ -140,6 +141,28 @@ namespace Drasavo.Data.Tests.Part026
 
             Assert.Equal(MediaConverter.ColourFromRGB(new ThemeSettings().SeaColour), At(bitmap, presenter, 5, 5));
             Assert.Equal(Land, At(bitmap, presenter, 0, 0));
+        }
+
+        // MainControl starts the viewer with GlobeViewer.InitialiseBackGroundLayer: the no-data
+        // cover (CreateNoDataLayer), then the base map (CreateBaseMap). With no charts loaded the
+        // sea of the base map is drawn.
+        [Fact]
+        public void StartWithNoChartsDrawsTheSea()
+        {
+            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo026");
+            var viewer = new TestGlobeViewer(400, 400);
+            var controller = viewer.GlobeController;
+            var cover = new Layer("ENC no-data layer") { ViewScaleMin = 0, ViewScaleMax = 1000000000 };
+            cover.AddPolygon(Box(85, -180, -85, 180), new SkiaGlobeObjectPresenter(ENCTheme.Pattern("NODATA03", S52Blue.PILBL1).Invoke()));
+            controller.TheGlobe.AddLayer(cover);
+            controller.GSHHSLayerProvider.DefaultInitialisation();
+            controller.IsWorldMapVisible = true;
+
+            var presenter = controller.GlobePresenter;
+            using var bitmap = Draw(viewer);
+
+            // The view is centred on 0° 0°, in the Gulf of Guinea.
+            Assert.Equal(MediaConverter.ColourFromRGB(new ThemeSettings().SeaColour), At(bitmap, presenter, 0, 0));
         }
 
         [Fact]
