@@ -25,6 +25,10 @@ namespace Quamero.SkiaUI.S101ENCProvider
             for (int k = 0; k < feature.SpatialAssoications.Count; k++)
             {
                 IS101SpatialAssociation spatialAssociation = feature.SpatialAssoications[k];
+                // A cell read back from its SENC also lists each member curve of a composite
+                // curve, with the composite's type: the composite gives the shape.
+                if (spatialAssociation is S101SpatialAssociationCurve && spatialAssociation.SpatialType == RecordName.CompositeCurve.ToString())
+                    continue;
                 s = GetShape(feature, spatialAssociation, forcePoints);
             }
             return s;

@@ -29,6 +29,8 @@ namespace Drasavo.Data.Tests.Part016
             "<S100FC:code>BuoyLateral</S100FC:code><S100FC:alias>BOYLAT</S100FC:alias><S100FC:featureUseType>geographic</S100FC:featureUseType><S100FC:permittedPrimitives>point</S100FC:permittedPrimitives>" +
             "</S100FC:S100_FC_FeatureType><S100FC:S100_FC_FeatureType isAbstract='false'><S100FC:name>Depth area</S100FC:name><S100FC:definition>depths</S100FC:definition>" +
             "<S100FC:code>DepthArea</S100FC:code><S100FC:alias>DEPARE</S100FC:alias><S100FC:featureUseType>geographic</S100FC:featureUseType><S100FC:permittedPrimitives>surface</S100FC:permittedPrimitives>" +
+            "</S100FC:S100_FC_FeatureType><S100FC:S100_FC_FeatureType isAbstract='false'><S100FC:name>Coastline</S100FC:name><S100FC:definition>coast</S100FC:definition>" +
+            "<S100FC:code>Coastline</S100FC:code><S100FC:alias>COALNE</S100FC:alias><S100FC:featureUseType>geographic</S100FC:featureUseType><S100FC:permittedPrimitives>curve</S100FC:permittedPrimitives>" +
             "</S100FC:S100_FC_FeatureType></S100FC:S100_FC_FeatureTypes>" +
             "</S100FC:S100_FC_FeatureCatalogue>";
 

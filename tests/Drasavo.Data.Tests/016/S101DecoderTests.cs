@@ -44,7 +44,8 @@ namespace Drasavo.Data.Tests.Part016
         }
 
         // With depthArea, a DepthArea feature on a surface whose exterior ring is one loxodromic curve.
-        public static byte[] EncodeCell(bool secondBuoy = false, bool depthArea = false)
+        // With coastline, a Coastline feature on a composite curve of two curves of 3 points each.
+        public static byte[] EncodeCell(bool secondBuoy = false, bool depthArea = false, bool coastline = false)
         {
             var records = new List<IEC8211LogicalRecord>();
             records.Add(Record(
@@ -66,7 +67,7 @@ namespace Drasavo.Data.Tests.Part016
                     for (int i = 0; i < 7; i++) e.AddB14(1);
                 }),
                 Field("ATCS", e => { Text(e, "buoyShape"); e.AddB12(1); Text(e, "colour"); e.AddB12(2); }),
-                Field("FTCS", e => { Text(e, "BuoyLateral"); e.AddB12(7); Text(e, "DepthArea"); e.AddB12(8); })));
+                Field("FTCS", e => { Text(e, "BuoyLateral"); e.AddB12(7); Text(e, "DepthArea"); e.AddB12(8); Text(e, "Coastline"); e.AddB12(9); })));
             records.Add(Record(
                 Field("CSID", e => { Id(e, RecordName.CoordinateSystemReferenceIdentifier, 1); e.AddB11(1); }),
                 Field("CRSH", e => { e.AddB11(1); e.AddB11(1); e.AddB11(1); Text(e, "WGS84"); Text(e, "4326"); e.AddB11(2); Text(e, ""); }),
@@ -101,6 +102,28 @@ namespace Drasavo.Data.Tests.Part016
                     Field("FRID", e => { Id(e, RecordName.Feature, 6); e.AddB12(8); e.AddB12(1); e.AddB11(1); }),
                     Field("FOID", e => { e.AddB12(550); e.AddB14(43); e.AddB12(0); }),
                     Field("SPAS", e => { Id(e, RecordName.Surface, 5); e.AddB11(1); e.AddB14(0); e.AddB14(0); e.AddB11(1); })));
+            }
+            if (coastline)
+            {
+                records.Add(Record(
+                    Field("CRID", e => { Id(e, RecordName.Curve, 7); e.AddB12(1); e.AddB11(1); }),
+                    Field("SEGH", e => e.AddB11((byte)Interpolation.Loxodromic)),
+                    Field("C2IL", e => { foreach (var c in new[] { 500000000, -14000000, 501000000, -14000000, 502000000, -14500000 }) e.AddB24(c); })));
+                records.Add(Record(
+                    Field("CRID", e => { Id(e, RecordName.Curve, 8); e.AddB12(1); e.AddB11(1); }),
+                    Field("SEGH", e => e.AddB11((byte)Interpolation.Loxodromic)),
+                    Field("C2IL", e => { foreach (var c in new[] { 502000000, -14500000, 503000000, -14000000, 504000000, -14000000 }) e.AddB24(c); })));
+                records.Add(Record(
+                    Field("CCID", e => { Id(e, RecordName.CompositeCurve, 9); e.AddB12(1); e.AddB11(1); }),
+                    Field("CUCO", e =>
+                    {
+                        Id(e, RecordName.Curve, 7); e.AddB11((byte)Orientation.Forward);
+                        Id(e, RecordName.Curve, 8); e.AddB11((byte)Orientation.Forward);
+                    })));
+                records.Add(Record(
+                    Field("FRID", e => { Id(e, RecordName.Feature, 10); e.AddB12(9); e.AddB12(1); e.AddB11(1); }),
+                    Field("FOID", e => { e.AddB12(550); e.AddB14(44); e.AddB12(0); }),
+                    Field("SPAS", e => { Id(e, RecordName.CompositeCurve, 9); e.AddB11(1); e.AddB14(0); e.AddB14(0); e.AddB11(1); })));
             }
             if (secondBuoy)
             {

@@ -45,6 +45,31 @@ namespace Drasavo.Data.Tests.Part028
             }
         }
 
+        // After a restart a cell is read from its compiled copy (the SENC that LuaProcessor saves
+        // and S101Cache loads): a line on a composite curve has the points of both its curves.
+        [Fact]
+        public void CompositeCurveReadFromTheCompiledCopyKeepsAllItsPoints()
+        {
+            var setup = new S101CatalogueTests();
+            try
+            {
+                var catalogue = new S101CatalogueManager(setup.work);
+                S101ENCDataSet ds = new S101Decoder().Decode(new MemoryStream(S101DecoderTests.EncodeCell(coastline: true)));
+                string senc = Path.Combine(setup.work, "101TEST0001.senc");
+                S100_DatabaseReadWriter.Save(new S101ENCBuilder(ds, catalogue).CreateENC(), senc);
+                var model = new S101ENCDataModel(catalogue.S101FeatureCatalouge);
+                Assert.True(S100_DatabaseReadWriter.TryLoad(senc, model));
+
+                S101Feature coast = model.Features.Values.Single(f => f.FeatureCatalogueCode == "Coastline");
+                var line = Assert.IsType<ENCLine>(S101ENCShapeBuilder.GetENCShape(coast));
+                Assert.Equal(6, line.PointCount);
+            }
+            finally
+            {
+                setup.Dispose();
+            }
+        }
+
         // The S-100 database as GlobeViewer.InitialiseSupportS101 opens it.
         static async Task<S100_DatabaseManager> OpenS100Database(string work)
         {
