@@ -115,6 +115,7 @@ namespace Quamero.SkiaUI.Utils
 			dBManager = InitialiseSQLDB(workingFolder);
 			// The database's compiler, which the downloaders and QuameroSync reach through it.
 			compiler = new SencCompiler(dBManager);
+			compiler.Run(false);
 			var locEncManager = CreateENCManager(dBManager);
 			locEncManager?.AddLayers();
 			InitialiseENCAutoLoadSubSystem();
