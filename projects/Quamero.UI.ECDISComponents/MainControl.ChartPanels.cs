@@ -144,7 +144,12 @@ namespace Quamero.UI.ECDISComponents
             // --- ENCs, publications and imports
             ENCSearchGrid encSearchGrid = new ENCSearchGrid()
             {
-                OnLoadENC = (enc, allowMultiple) => this.GlobeViewer.ENCManager.AddCell(enc),
+                // Load shows the cell by hand: the chart leaves auto-loading, as AddCell needs.
+                OnLoadENC = (enc, allowMultiple) =>
+                {
+                    this.GlobeViewer.ENCManager.AutoLoad = false;
+                    this.GlobeViewer.ENCManager.AddCell(enc);
+                },
                 AutoLoadAction = () => this.GlobeViewer.ENCManager.AutoLoad = true,
                 ClearENCFilters = () => this.GlobeViewer.ENCManager.ENCClientFilter = null,
                 OnDeleteENC = enc => this.GlobeViewer.ENCManager.DeleteENC(enc),
