@@ -2,6 +2,7 @@
 // ENCAccessType members, GPoint operators and the SyslogNet stand-in): rename to .cs then.
 using Drasavo.Data.ENC.SQLDB;
 using Drasavo.IO.NMEA;
+using Drasavo.IO.NMEA.AlarmHandling;
 using Drasavo.IO.NMEA.Instruments;
 using Quamero.Sqlite;
 using System;
@@ -66,6 +67,9 @@ namespace Drasavo.Data.Tests.Part023
             Assert.NotNull(panel.AnchorWatch);
             Assert.Same(panel.AlarmPanel, panel.NavTexReceiver.Monitor);
             panel.ShutDown();
+            // The shut-down alarm panel's thread ends a cycle later and reads the static panel then;
+            // the next test's panel waits for it.
+            Thread.Sleep(AlarmPanel.SleepTicks);
         }
     }
 }
