@@ -4,7 +4,7 @@ using Quamero.SkiaUI.GlobeViewer;
 namespace Drasavo.Data.Tests.Part026
 {
     /// <summary>
-    /// Headless host for the globe: a GlobeCanvas of a fixed size, no window.
+    /// Headless host for the globe: a GlobeCanvas of the size it is given, no window.
     /// </summary>
     public class TestGlobeViewer : IGlobeViewer
     {
@@ -20,8 +20,8 @@ namespace Drasavo.Data.Tests.Part026
         public IGlobeCanvas Canvas { get; }
         public IResourceCache ResourceCache => Canvas.ResourceCache;
         public MouseToolMode MouseToolMode { get; set; }
-        public double Height { get; }
-        public double Width { get; }
+        public double Height { get; set; }
+        public double Width { get; set; }
         public double VisibleWidth { get; set; }
         public double VisibleHeight { get; set; }
         public double UIOffsetX { get; set; }
