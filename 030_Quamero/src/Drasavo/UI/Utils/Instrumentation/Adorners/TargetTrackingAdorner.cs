@@ -1045,8 +1045,7 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
 
                             // Only light floats get the dimension-based highlight, and it is drawn
                             // after the symbol and labels.
-                            if ((aidToNav.AidType == (int)NavAidTypes.LightVessel) ||
-                                (aidToNav.AidType == (int)NavAidTypes.LightVessel))
+                            if (aidToNav.AidType == (int)NavAidTypes.LightVessel)
                             {
                                 PlotAtoNHighlight(drawingContext, textPoint, aisTarget);
                             }
