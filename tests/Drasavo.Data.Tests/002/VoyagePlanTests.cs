@@ -363,5 +363,23 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(WheelOverResult.Valid, result);
             Assert.Equal(0.1 - 1 / 60.0, t1.x, 4);
         }
+
+        [Fact]
+        public void TurnIntoAShortGreatCircleLegKeepsItsRadius()
+        {
+            // 90 degrees north off the equator, radius 1 NM, into a 6 NM great-circle leg; a 0.8 NM
+            // leg out is shorter than the radius.
+            WheelOverResult Turn(double legOut, out GPoint t2)
+            {
+                var route = MakeRoute("Turn", false, (0, 0), (0, 0.1), (legOut / 60, 0.1));
+                route[1].CalculationType = CalculationType.GreatCircle;
+                route[1].Radius = 1;
+                return new WheelOverHelper().CalculateWheelOverPoints(route[1], out _, out t2, out _);
+            }
+
+            Assert.Equal(WheelOverResult.Valid, Turn(6, out var t2));
+            Assert.Equal(1 / 60.0, t2.y, 4);
+            Assert.Equal(WheelOverResult.ArcTooLarge, Turn(0.8, out _));
+        }
     }
 }

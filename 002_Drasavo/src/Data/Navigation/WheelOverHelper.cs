@@ -196,10 +196,11 @@ namespace Drasavo.Data.Navigation
             var x = diff * Math.Sin(0.5 * Math.PI - a) / Math.Sin(a);
 
             // Both tangent points must fall within their legs: the incoming leg measured from the
-            // previous waypoint (p0 of a great-circle leg is only its last split point), the
-            // outgoing one to p1.
+            // previous waypoint, the outgoing one to the next waypoint (p0 and p1 of a great-circle
+            // leg are only split points).
             var leg1 = splitter.SplitAcrossDateLine(projection.Project(prevPt.Point), xm).Last()[0].DistanceTo(xm);
-            if (x > leg1 || x > l2)
+            var leg2 = xm.DistanceTo(splitter.SplitAcrossDateLine(xm, projection.Project(nextPt.Point))[0][1]);
+            if (x > leg1 || x > leg2)
             {
                 t1 = xm;
                 t2 = xm;
