@@ -1114,7 +1114,7 @@ namespace Quamero.ECDIS.Properties
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.DefaultSettingValueAttribute("100")]
         public double RouteMonitorProximityLimit
         {
             get { return (double)this["RouteMonitorProximityLimit"]; }
