@@ -20,11 +20,12 @@ namespace Quamero.ECDIS {
 
         /// <summary>
         /// Event handler for Window_Closing: the instruments release their ports and sockets, and the
-        /// daily online update stops.
+        /// daily online update and the status reports stop.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e) {
             this.uiMainControl.ShutDownInstruments();
             Drasavo.UI.Utils.HelperClasses.AutomaticDataUpdater.automaticDataUpdater?.ShutDown();
+            Drasavo.Quamero.WebApi.StatusReporter.statusReporter?.ShutDown();
         }
     }
 }

@@ -338,6 +338,12 @@ namespace Quamero.ECDIS {
                 if ( this.appConfig.AutomaticUpdatesEnabled ) {
                     new AutomaticDataUpdater(new OnlineDataUpdateManager(this.uiMainControl.SQLiteDBManager) { VesselDataUri = this.appConfig.VesselDataUri }).Startup();
                 }
+
+                // The hourly status reports to the OEM web API (licence option 11), over the NMEA
+                // and chart databases; Window_Closing shuts them down.
+                if ( this.appConfig.IsAutomaticStatusReportsEnabled ) {
+                    new Drasavo.Quamero.WebApi.StatusReporter(InstrumentPanel.TheInstrumentPanel?.NmeaDBManager, this.uiMainControl.SQLiteDBManager).Startup();
+                }
             } catch ( Exception exc ) {
                 new ExceptionHandler(exc);
             }
