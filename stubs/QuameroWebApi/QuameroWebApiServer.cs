@@ -6,7 +6,9 @@
 //   - licence checks and licence files (api/allow-updates, api/AllowUpdate, api/licence, api/Licence,
 //     api/UserPermit, api/adds) always refuse: 403;
 //   - credit and billing (api/purchase, api/credit, api/xero, api/lookup/agent) answer unpaid: 402;
-//   - data: orders (PUT/GET api/order?ID=, GET api/order/inventory/{systemID}), track logs
+//   - data: orders (PUT/GET api/order?ID=, GET api/order/inventory/{systemID}), status reports
+//     (PUT api/SystemStatus?machineID=, a line each in DataFolder/SystemStatus/<machineID>/
+//     <ObjectType>.json), track logs
 //     (PUT api/tracklog?key=, GET api/tracklog?key=&daysInPast= as one list per day), files below
 //     DataFolder (api/File?url=, and /vesseldata/... as the vessel data site with its
 //     /vesseldata/Permits/{machine} listing page), weather overlays held as
@@ -137,6 +139,20 @@ namespace Quamero.WebApi.Stubs
                     var systemID = Uri.UnescapeDataString(request.Url.AbsolutePath.Substring("/api/order/inventory/".Length));
                     var orders = Orders.Values.Select(JObject.Parse).Where(o => string.Equals(Field(o, "SystemID"), systemID, StringComparison.OrdinalIgnoreCase));
                     Reply(response, HttpStatusCode.OK, new JArray(orders).ToString(Formatting.None));
+                }
+                else if (path == "/api/systemstatus" && method == "PUT")
+                {
+                    var report = JObject.Parse(body);
+                    var file = string.IsNullOrEmpty(query["machineID"]) ? null : MapFile(Path.Combine("SystemStatus", query["machineID"], Field(report, "ObjectType") + ".json"));
+                    if (file == null)
+                    {
+                        Reply(response, HttpStatusCode.BadRequest, null);
+                        return;
+                    }
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    lock (listener)
+                        File.AppendAllText(file, report.ToString(Formatting.None) + "\n");
+                    Reply(response, HttpStatusCode.OK, null);
                 }
                 else if (path == "/api/tracklog" && method == "PUT")
                 {
