@@ -114,13 +114,14 @@ namespace Drasavo.Data.Tests.Part029
             return new S57DBManager(folders);
         }
 
-        static (TestGlobeViewer viewer, ENCManager manager, S57DBManager db) LoadChart(string permitExpiry = null)
+        // With folders, the database of an earlier run is opened again (a restart) instead of importing.
+        static (TestGlobeViewer viewer, ENCManager manager, S57DBManager db) LoadChart(string permitExpiry = null, TestFolders folders = null, bool useSenc = false)
         {
             GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo029");
-            var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);
-            var db = ImportChart(folders, permitExpiry);
+            var db = folders != null ? new S57DBManager(folders) : ImportChart(new TestFolders(Directory.CreateTempSubdirectory().FullName), permitExpiry);
+            folders = (TestFolders)db.VolumeLoader;
             var viewer = new TestGlobeViewer(400, 400);
-            var manager = new ENCManager(viewer.GlobeController, db, new S63Value(folders.HWID), false);
+            var manager = new ENCManager(viewer.GlobeController, db, new S63Value(folders.HWID), useSenc);
             manager.SetQueryPresenter(viewer.GlobeController.GlobePresenter);
             manager.AddLayers();
             manager.AutoLoad = false;
@@ -188,6 +189,30 @@ namespace Drasavo.Data.Tests.Part029
                 finally
                 {
                     ENCTheme.ActiveTheme = "DayBrightTheme";
+                }
+            }
+        }
+
+        // With the SENC on, as GlobeViewer shows cells: the first view writes the cell's SENC and
+        // summary (SENC/<cell>.jeix) and the compiler marks it compiled; after a restart a new cache
+        // reads the feature bounds back from the summary.
+        [Fact]
+        public void CellShownAgainAfterARestartDrawsItsAreas()
+        {
+            lock (ThemeLock.Gate)
+            {
+                ENCTheme.ActiveTheme = "DayBrightTheme";
+                var (viewer, _, db) = LoadChart(useSenc: true);
+                Draw(viewer, "drasavo029-shown.png").Dispose();
+                db.UpdateJeix(db.GetAVCSByName(Cell));
+
+                // Zoomed into each area, so the area's bounds, not the whole cell, decide.
+                var (again, _, _) = LoadChart(folders: (TestFolders)db.VolumeLoader, useSenc: true);
+                foreach (var (lon, area) in new[] { (-1.40f, S52Brush.LANDA), (-1.25f, S52Brush.DEPVS) })
+                {
+                    again.GlobeController.SetView(new GlobeData.Bounds(lon - 0.01f, 50.21f, lon + 0.01f, 50.19f));
+                    using var restarted = Draw(again, "drasavo029-restarted.png");
+                    Assert.Equal(Themed(area), At(restarted, again, lon, 50.2));
                 }
             }
         }

@@ -520,7 +520,11 @@ namespace Drasavo.Data.IHO
 
             var staticDataEntryCount = header.staticDataSize / sizeof(ulong);
             var staticDataArray = new ulong[staticDataEntryCount];
-            headerAccessor.ReadArray(curOffset, staticDataArray, 0, staticDataEntryCount);
+            // The view may end where the file ends, so an empty block is not read.
+            if (staticDataEntryCount > 0)
+            {
+                headerAccessor.ReadArray(curOffset, staticDataArray, 0, staticDataEntryCount);
+            }
             staticData = new StaticData(staticDataArray);
 
             if (header.scaledRegionCount > 0)

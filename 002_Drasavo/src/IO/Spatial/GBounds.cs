@@ -12,10 +12,12 @@ namespace Drasavo.IO.Spatial
     /// </summary>
     public partial struct GBounds
     {
+        // In the order Summary.Save writes them (and the constructor takes them): the .jeix
+        // summary is read back as GBounds structs straight from the file.
         public double left;
-        public double top;
-        public double right;
         public double bottom;
+        public double right;
+        public double top;
 
         public static readonly GBounds Empty = new GBounds(double.NaN, double.NaN, double.NaN, double.NaN);
         public static readonly GBounds World = new GBounds(-180.0, -90.0, 180.0, 90.0);
