@@ -39,22 +39,22 @@ namespace Drasavo.Data.Tests.Part002
             new SerialENC(new ProductType(0, product)).WriteSerialENC(Path.Combine(folder, "SERIAL.ENC"));
 
         // An AVCS exchange set: SERIAL.ENC, INFO/PRODUCTS.TXT and ENC_ROOT/CATALOG.031 listing a base cell and one update.
-        static string WriteExchangeSet(string folder)
+        static string WriteExchangeSet(string folder, string cell = "GB5X01NE")
         {
             Directory.CreateDirectory(Path.Combine(folder, "INFO"));
             WriteSerial(folder, "AVCS");
             File.WriteAllLines(Path.Combine(folder, "INFO", "PRODUCTS.TXT"), new[]
             {
                 ":DATE 20240105 12:00", ":VERSION 1", ":ENC",
-                "GB5X01NE.000,20240102,3,20240105,1,,50.1,-1.5,50.3,-1.2,"
+                cell + ".000,20240102,3,20240105,1,,50.1,-1.5,50.3,-1.2,"
             });
             string encRoot = Path.Combine(folder, "ENC_ROOT");
             Directory.CreateDirectory(encRoot);
             using (var stream = File.Create(Path.Combine(encRoot, "CATALOG.031")))
                 new S57CatalogWriter().WriteCatalogFile(stream, new[]
                 {
-                    new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\0\\GB5X01NE.000", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, CRC = "0A1B2C3D", Comment = "EDTN=3,UPDN=0,UADT=20240102,ISDT=20240102" },
-                    new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\1\\GB5X01NE.001", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, CRC = "11223344", Comment = "EDTN=3,UPDN=1" },
+                    new CatalogRecord { FilePath = "GB\\" + cell + "\\3\\0\\" + cell + ".000", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, CRC = "0A1B2C3D", Comment = "EDTN=3,UPDN=0,UADT=20240102,ISDT=20240102" },
+                    new CatalogRecord { FilePath = "GB\\" + cell + "\\3\\1\\" + cell + ".001", Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2, CRC = "11223344", Comment = "EDTN=3,UPDN=1" },
                     new CatalogRecord { FilePath = "README.TXT", Implementation = "TXT" }
                 }.ToList());
             return folder;
@@ -109,12 +109,12 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         // A cell (or update) holding one buoy on an isolated node.
-        static byte[] BuoyCell(string update, uint nodeId, uint featureId, string name)
+        static byte[] BuoyCell(string update, uint nodeId, uint featureId, string name, string cell = "GB5X01NE")
         {
             var dataSet = new S57ENCDataSet();
             dataSet.DataSetGeneralInformationRecord = new S57DataSetGeneralInformationRecord(1);
             var id = dataSet.DataSetGeneralInformationRecord.DataSetIdentification;
-            id.DataSetName = "GB5X01NE.000";
+            id.DataSetName = cell + ".000";
             id.EditionNumber = "3";
             id.UpdateNumber = update;
             id.IssueDate = "20240102";
@@ -132,11 +132,11 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         // Imports an exchange set holding a base cell and one update, or the given number (with their real CRCs).
-        static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false, bool serial = true, int updates = 1)
+        internal static S57DBManager ImportCellWithUpdate(TestFolders folders, bool encrypted = false, bool serial = true, int updates = 1, string cell = "GB5X01NE")
         {
-            string volume = WriteExchangeSet(Path.Combine(folders.RootFolder, "volume"));
+            string volume = WriteExchangeSet(Path.Combine(folders.RootFolder, "volume"), cell);
             if (!serial) File.Delete(Path.Combine(volume, "SERIAL.ENC"));
-            var cellBytes = new[] { BuoyCell("0", 7, 9, "Buoy A"), BuoyCell("1", 11, 10, "Buoy B") };
+            var cellBytes = new[] { BuoyCell("0", 7, 9, "Buoy A", cell), BuoyCell("1", 11, 10, "Buoy B", cell) };
             if (encrypted)
             {
                 cellBytes = new[] { S63TestData.EncryptCell(cellBytes[0], S63TestData.CK1), S63TestData.EncryptCell(cellBytes[1], S63TestData.CK1, "GB5X01NE.001") };
@@ -145,10 +145,10 @@ namespace Drasavo.Data.Tests.Part002
             var catalog = new System.Collections.Generic.List<CatalogRecord>();
             for (int i = 0; i <= updates; i++)
             {
-                string folder = Path.Combine(volume, "ENC_ROOT", "GB", "GB5X01NE", "3", i.ToString());
+                string folder = Path.Combine(volume, "ENC_ROOT", "GB", cell, "3", i.ToString());
                 Directory.CreateDirectory(folder);
-                File.WriteAllBytes(Path.Combine(folder, "GB5X01NE.00" + i), cellBytes[i]);
-                catalog.Add(new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\" + i + "\\GB5X01NE.00" + i, Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2,
+                File.WriteAllBytes(Path.Combine(folder, cell + ".00" + i), cellBytes[i]);
+                catalog.Add(new CatalogRecord { FilePath = "GB\\" + cell + "\\3\\" + i + "\\" + cell + ".00" + i, Slat = 50.1, Wlon = -1.5, Nlat = 50.3, Elon = -1.2,
                     CRC = System.IO.Hashing.Crc32.HashToUInt32(cellBytes[i]).ToString("X8"), Comment = "EDTN=3,UPDN=" + i });
             }
             using (var stream = File.Create(Path.Combine(volume, "ENC_ROOT", "CATALOG.031")))

@@ -194,8 +194,8 @@ namespace Drasavo.Data.Tests.Part029
         }
 
         // With the SENC on, as GlobeViewer shows cells: the first view writes the cell's SENC and
-        // summary (SENC/<cell>.jeix) and the compiler marks it compiled; after a restart a new cache
-        // reads the feature bounds back from the summary.
+        // summary (SENC/<cell>.jeix) and the compiler's UpdateJeix marks it compiled; after a restart a
+        // new cache reads the feature bounds back from the summary.
         [Fact]
         public void CellShownAgainAfterARestartDrawsItsAreas()
         {

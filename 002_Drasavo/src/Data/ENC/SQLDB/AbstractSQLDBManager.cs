@@ -7,6 +7,7 @@ using System.Xml.Linq;
 
 using Drasavo.Data.ENC.WebApiModel;
 using Drasavo.Data.General;
+using Drasavo.Data.IHO;
 using Drasavo.Data.S57;
 using Drasavo.IO.SHP;
 using Drasavo.IO.Spatial;
@@ -461,17 +462,23 @@ namespace Drasavo.Data.ENC.SQLDB
         }
 
         /// <summary>
-        /// Marks the cell compiled, records the SENC index, and with deleteManualUpdates drops its
-        /// manual update files.
+        /// Writes the cell's SENC and summary through a Cache over this database's folders (the
+        /// HW_ID and root folder the display's Cache takes), with the decode results in results,
+        /// then marks the cell compiled and records the SENC index. With deleteManualUpdates its
+        /// manual update files are dropped first.
         /// </summary>
         public void UpdateJeix(IS57ENC enc, List<S63ImportResult> results = null, bool deleteManualUpdates = false)
         {
             try
             {
+                var cell = CreateS57Cell(enc);
                 if (deleteManualUpdates)
                 {
-                    CreateS57Cell(enc)?.DeleteManualUpdates();
+                    cell?.DeleteManualUpdates();
                 }
+                var cache = new Cache(new S63Value(VolumeLoader.HWID), VolumeLoader.RootFolder);
+                cache.GetModel(cell, results);
+                cache.SummariseCell(cell);
                 enc.CompiledToSENC = 1;
                 UpdateSENCIndex(enc);
                 SaveChanges();
