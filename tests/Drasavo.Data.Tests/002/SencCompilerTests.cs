@@ -50,5 +50,20 @@ namespace Drasavo.Data.Tests.Part002
                 Assert.Contains(cell.Value, r => r.Item.StartsWith("Decode base cell") && r.S63ErrorCode == S63ErrorCode.NoError);
             }
         }
+
+        // A licence change shuts the first compiler down before it makes the next: its thread, asleep
+        // in its 15 s poll when ShutDown stops waiting, ends when it wakes instead of polling on.
+        [Fact]
+        public void ShutDownEndsTheCompilersThread()
+        {
+            var compiler = new SencCompiler(new S57DBManager(new TestFolders(Directory.CreateTempSubdirectory().FullName)));
+            compiler.Run(false);
+            Thread.Sleep(1000);
+
+            compiler.ShutDown();
+            Thread.Sleep(11000);
+
+            Assert.Equal(CompilerState.Idle, compiler.State);
+        }
     }
 }

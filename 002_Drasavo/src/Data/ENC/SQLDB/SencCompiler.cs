@@ -233,9 +233,10 @@ namespace Drasavo.Data.ENC.SQLDB
             if (this.State == CompilerState.Idle)
             {
                 this.State = CompilerState.Running;
-                // Loops until ShutDown sets ShuttingDown; each pass of ProcessQueue ends with a 15
+                // Loops until ShutDown sets ShuttingDown, or drops or replaces this thread (when its
+                // 5 s wait ends before the thread wakes); each pass of ProcessQueue ends with a 15
                 // second sleep, so shutdown can take that long to be seen.
-                while (this.State != CompilerState.ShuttingDown)
+                while (this.State != CompilerState.ShuttingDown && this.t == Thread.CurrentThread)
                 {
                     this.ProcessQueue();
                 }
