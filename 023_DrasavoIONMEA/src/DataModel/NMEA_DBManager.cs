@@ -291,7 +291,7 @@ CREATE TABLE IF NOT EXISTS OtherEventHistories (
 
         public IEnumerable<ITrackHistory> GetShipTrack(string shipID, int lookBackDays)
         {
-            return Query<ITrackHistory>(TrackColumns + " where Vessel_ID = @v and Time_Stamp >= @from order by Time_Stamp", ReadTrack,
+            return Query<ITrackHistory>(TrackColumns + " where Vessel_ID = @v COLLATE NOCASE and Time_Stamp >= @from order by Time_Stamp", ReadTrack,
                 ("@v", shipID), ("@from", DateTime.UtcNow.AddDays(-lookBackDays)));
         }
 
