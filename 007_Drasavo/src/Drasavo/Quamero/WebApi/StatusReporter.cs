@@ -246,7 +246,7 @@ namespace Drasavo.Quamero.WebApi
 
                             l.AccessType = a.AccessType;
 
-                            if (a.ENC.Permit.ExpiryDate.HasValue)
+                            if (a.ENC.Permit?.ExpiryDate.HasValue == true)
                             {
                                 l.ExpiryDate = a.ENC.Permit.ExpiryDate.Value;
                             }
