@@ -113,9 +113,7 @@ namespace Quamero.SkiaUI.Utils
 		public void InitialiseS57ENCDisplay(string workingFolder)
 			{
 			dBManager = InitialiseSQLDB(workingFolder);
-			// The database's compiler, which the downloaders and QuameroSync reach through it; the
-			// compiler of an earlier call (a licence change) is shut down first.
-			compiler?.ShutDown();
+			// The database's compiler, which the downloaders and QuameroSync reach through it.
 			compiler = new SencCompiler(dBManager);
 			compiler.Run(false);
 			var locEncManager = CreateENCManager(dBManager);
