@@ -16,7 +16,12 @@ namespace ConsoleApplication1
         {
             // Setting XmlResolver to null stops external entities and DTDs in the file from being
             // resolved.
-            XElement xml = XElement.Load(new XmlTextReader(new FileStream("C:\\VesselData\\ENCProdCat_19115.xml", FileMode.Open)) { XmlResolver = null });
+            XElement xml;
+            using (var stream = new FileStream("C:\\VesselData\\ENCProdCat_19115.xml", FileMode.Open, FileAccess.Read))
+            using (var reader = new XmlTextReader(stream) { XmlResolver = null })
+            {
+                xml = XElement.Load(reader);
+            }
 
             XNamespace gmdNS = "http://www.isotc211.org/2005/gmd";
             XNamespace gcoNS = "http://www.isotc211.org/2005/gco";
@@ -41,8 +46,8 @@ namespace ConsoleApplication1
                             {
                                 var e8 = e7.Element(gmdNS + "MD_DataIdentification");
                                 // Chained Element calls throw NullReferenceException if any
-                                // element on the path is missing; only identificationInfo, extent
-                                // and distributionInfo are null-checked.
+                                // element on the path is missing; identificationInfo, extent,
+                                // distributionInfo and the optional elements below are null-checked.
                                 var e9 = e8.Element(gmdNS + "citation").Element(gmdNS + "CI_Citation");
                                 var e10 = e9.Element(gmdNS + "title");
                                 var e11 = e9.Element(gmdNS + "alternateTitle");
@@ -50,12 +55,11 @@ namespace ConsoleApplication1
                                 var e13 = e9.Element(gmdNS + "edition");
 
                                 string cellName = e10.Value.Trim();
-                                string title = e11.Value.Trim();
+                                string title = e11 != null ? e11.Value.Trim() : null;
                                 string edition = e13.Value.Trim();
                                 var e14 = e8.Element(gmdNS + "spatialResolution");
-                                // Throws if spatialResolution is missing, which ends the whole
-                                // read.
-                                string srs = e14.Value.Trim();
+                                // Left null if spatialResolution is missing.
+                                string srs = e14 != null ? e14.Value.Trim() : null;
 
                                 string s = string.Format("Cell Name = {0}  Title = {1}   Edition = {2} ", cellName, title, edition);
 
@@ -66,7 +70,7 @@ namespace ConsoleApplication1
                                     foreach (var x in extents)
                                     {
                                         var d = x.Element(gmdNS + "description");
-                                        var r = x.Element(gmdNS + "geographicElement").Element(gmdNS + "EX_BoundingPolygon").Element(gmdNS + "polygon").Element(gmlNS + "Polygon").Element(gmlNS + "exterior").Element(gmlNS + "LinearRing");
+                                        var r = x.Elements(gmdNS + "geographicElement").Elements(gmdNS + "EX_BoundingPolygon").Elements(gmdNS + "polygon").Elements(gmlNS + "Polygon").Elements(gmlNS + "exterior").Elements(gmlNS + "LinearRing").FirstOrDefault();
                                     }
                                 }
                             }
@@ -76,7 +80,7 @@ namespace ConsoleApplication1
                             {
                                 var x1 = e19.Element(gmdNS + "MD_Distribution").Element(gmdNS + "transferOptions").Element(gmdNS + "MD_DigitalTransferOptions");
                                 var x2 = x1.Element(gmdNS + "transferSize");
-                                var x3 = x1.Element(gmdNS + "onLine").Element(gmdNS + "CI_OnlineResource").Element(gmdNS + "linkage").Element(gmdNS + "URL");
+                                var x3 = x1.Elements(gmdNS + "onLine").Elements(gmdNS + "CI_OnlineResource").Elements(gmdNS + "linkage").Elements(gmdNS + "URL").FirstOrDefault();
 
                                 string size = x2.Value.Trim();
                             }
