@@ -167,11 +167,11 @@ namespace DRAVEREL.Server.DataManager.XMLToShape
                     newList.Add(denormalisedGPoint);
                     extraGPointRequiredAtEnd = false;
                 }
-                // newList grows faster than i once points are inserted, so newList[i-1] is not
-                // always the previous point.
-                if (i > 1 && IsBoundryPoint(newList[i-1]) && IsSplicable(currentGPoint))
+                // newList grows faster than i once points are inserted, so the previous point is
+                // read from points.
+                if (i > 0 && IsBoundryPoint(points[i - 1]) && IsSplicable(currentGPoint))
                 {
-                    denormalisedGPoint = new GPoint(newList[i - 1].x, 0);
+                    denormalisedGPoint = new GPoint(points[i - 1].x, 0);
                     newList.Add(denormalisedGPoint);
                     extraGPointRequiredAtEnd = false;
                 }
@@ -447,8 +447,8 @@ namespace DRAVEREL.Server.DataManager.XMLToShape
                                         lonPoint = latPoint;
                                         break;
                                     case 7:
-                                        latPoint = IntersectionLongitude(currentPoint, 90, GetGradient(currentPoint));
-                                        lonPoint = IntersectionLongitude(currentPoint, 180, GetGradient(currentPoint));
+                                        latPoint = IntersectionLongitude(currentPoint, 180, GetGradient(currentPoint));
+                                        lonPoint = IntersectionLongitude(currentPoint, 90, GetGradient(currentPoint));
                                         passThroughQuandantPointsList = GetQuadarantPointsList(6);
                                         passThroughQuandantPointsList.Add(lonPoint);
                                         passThroughQuandantPointsList.Add(latPoint);
