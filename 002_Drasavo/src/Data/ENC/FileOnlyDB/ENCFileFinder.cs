@@ -292,9 +292,9 @@ namespace Drasavo.Data.ENC.FileOnlyDB
                     edition = NumericDirNames(cellRoot).Count > 0 ? NumericDirNames(cellRoot).Max() : 0;
                 }
 
-                // The path is built from the catalogue's edition, not the edition worked out
-                // above; if that directory is missing the cell root is used.
-                string editionRoot = Path.Combine(cellRoot, result.Edition.ToString());
+                // The path is built from the edition requested or worked out above; if that
+                // directory is missing the cell root is used.
+                string editionRoot = Path.Combine(cellRoot, edition.ToString());
 
                 if (!Directory.Exists(editionRoot))
                 {
@@ -322,9 +322,9 @@ namespace Drasavo.Data.ENC.FileOnlyDB
 
                 for (int i = 1; i < BaseAndUpdates.Count; i++)
                 {
-                    // Update extensions come from position in the list, not the directory number.
+                    // Update extensions come from the directory number.
                     // Example: directories 0, 1, 2 give .000, .001, .002.
-                    string updateFilePath = Path.Combine(editionRoot, BaseAndUpdates[i].ToString(), cellName) + "." + i.ToString("d3");
+                    string updateFilePath = Path.Combine(editionRoot, BaseAndUpdates[i].ToString(), cellName) + "." + BaseAndUpdates[i].ToString("d3");
 
                     result.UpdatesToApply.Add(new S57Cell.UpdateToApply("Automatic", updateFilePath));
                 }
@@ -448,7 +448,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
 
             cell.BaseFilePath = baseFilePath;
 
-            // Stops at the first missing numbered file, up to .999, but the files found are not
+            // Stops at the first missing numbered file, up to .999; the files found are
             // added to the updates list.
             for (int i = 1; i < 1000; i++)
             {
@@ -458,6 +458,8 @@ namespace Drasavo.Data.ENC.FileOnlyDB
                 {
                     break;
                 }
+
+                cell.UpdatesToApply.Add(new S57Cell.UpdateToApply("Automatic", filepath));
             }
 
             FindExtraFiles(cell, editionDir);
