@@ -106,7 +106,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
             {
                 try
                 {
-                    fs = new FileStream(strFlename, FileMode.Open);
+                    fs = new FileStream(strFlename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                     // No resolver, so external entities and DTD references are not fetched.
                     XmlReader reader = new XmlTextReader(fs) { XmlResolver = null };
@@ -140,7 +140,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
             {
                 try
                 {
-                    fs = new FileStream(strFlename, FileMode.Open);
+                    fs = new FileStream(strFlename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                     XmlReader reader = new XmlTextReader(fs) { XmlResolver = null };
 
@@ -222,7 +222,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
             /// <summary>
             /// Pattern letters are case sensitive: lower-case mm is minutes, not month.
             /// </summary>
-            private const string csNOAAProductCatDateFormat = "yyyy-dd-mm";
+            private const string csNOAAProductCatDateFormat = "yyyy-MM-dd";
 
             public static DateTime ToDate(string inStr)
             {
