@@ -87,7 +87,7 @@ namespace Drasavo.Data.ENC.FileOnlyDB
                         enc.LookUpSencIndex = LookUpSencIndex;
                         string fileNamePath;
 
-                        if (object.Equals(ProductTypeName, "NOAA"))
+                        if (string.Equals(ProductTypeName.ToString(), "NOAA"))
                         {
                             fileNamePath = Path.Combine(
                                 this.VolumeLoader.NOAAFolder, 
@@ -333,11 +333,11 @@ namespace Drasavo.Data.ENC.FileOnlyDB
         {
             // get corresponding product
             IENCProduct iProdType;
-            if (object.Equals(strName, "NOAA"))
+            if (string.Equals(strName.ToString(), "NOAA"))
             {
                 iProdType = new NoaaProductType();
             }
-            else if (object.Equals(strName, "PRIMAR"))
+            else if (string.Equals(strName.ToString(), "PRIMAR"))
             {
                 iProdType = new PrimarProductType();
             }
