@@ -45,10 +45,10 @@ namespace Drasavo.Data.ENC {
 
         // Latitude and longitude are rounded to four decimals by formatting and parsing back, e.g.
         // 50.878060 becomes 50.8781.
-        nlat = string.Format("{0:0.0000}", Convert.ToDouble(productSplit[6], CultureInfo.InvariantCulture));
-        wlong = string.Format("{0:0.0000}", Convert.ToDouble(productSplit[7], CultureInfo.InvariantCulture));
-        slat = string.Format("{0:0.0000}", Convert.ToDouble(productSplit[8], CultureInfo.InvariantCulture));
-        elong = string.Format("{0:0.0000}", Convert.ToDouble(productSplit[9], CultureInfo.InvariantCulture));
+        nlat = string.Format(CultureInfo.InvariantCulture, "{0:0.0000}", Convert.ToDouble(productSplit[6], CultureInfo.InvariantCulture));
+        wlong = string.Format(CultureInfo.InvariantCulture, "{0:0.0000}", Convert.ToDouble(productSplit[7], CultureInfo.InvariantCulture));
+        slat = string.Format(CultureInfo.InvariantCulture, "{0:0.0000}", Convert.ToDouble(productSplit[8], CultureInfo.InvariantCulture));
+        elong = string.Format(CultureInfo.InvariantCulture, "{0:0.0000}", Convert.ToDouble(productSplit[9], CultureInfo.InvariantCulture));
 
         double.TryParse(wlong, System.Globalization.NumberStyles.Number, CultureInfo.InvariantCulture, out ldWLong);
         double.TryParse(slat, System.Globalization.NumberStyles.Number, CultureInfo.InvariantCulture, out ldSLat);
@@ -145,7 +145,7 @@ namespace Drasavo.Data.ENC {
     public string EncodeEN() {
       // sample:80,20031202,12,20031202,12,8284,37.171280818086255,-3.1832162948869456,38.33353213290569,-5.521710293641526,,,,,,,,,,,,,,,,,,,,,0,0,971,1,,,,terms_of_use;
 
-      return string.Format("{0},{1:yyyyMMdd},{2},{3:yyyyMMdd},{4},{5},{6:f10},{7:f10},{8:f10},{9:f10},,,,,,,,,,,,,,,,,,,,,{10},{11},{12},{13},{14},{15}",
+      return string.Format(CultureInfo.InvariantCulture, "{0},{1:yyyyMMdd},{2},{3:yyyyMMdd},{4},{5},{6:f10},{7:f10},{8:f10},{9:f10},,,,,,,,,,,,,,,,,,,,,{10},{11},{12},{13},{14},{15}",
         this.CellName,
         this.BaseCellIssueDate,
         this.BaseCellEdition,
