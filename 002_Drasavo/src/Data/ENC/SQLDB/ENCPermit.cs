@@ -11,6 +11,7 @@ namespace Drasavo.Data.ENC.SQLDB
     public class ENCPermit : ChangeTrackingRecord, IENCPermit
     {
         Drasavo.Data.ENC.ENCPermit permit;
+        DateTime? lastUpdate;
 
         public ENCPermit(Drasavo.Data.ENC.ENCPermit permit)
         {
@@ -51,11 +52,12 @@ namespace Drasavo.Data.ENC.SQLDB
         {
             get
             {
-                return this.permit.ExpiryDate;
+                return this.lastUpdate;
             }
 
             set
             {
+                this.lastUpdate = value;
             }
 
         }
