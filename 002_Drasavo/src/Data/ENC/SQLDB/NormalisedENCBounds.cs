@@ -5,8 +5,8 @@ using Drasavo.IO.Spatial;
 namespace Drasavo.Data.ENC.SQLDB
 {
     /// <summary>
-    /// Holds a cell's bounds with longitudes normalised to the 0–360 range, so cells crossing the
-    /// antimeridian compare on one scale.
+    /// Holds a cell's bounds with longitudes normalised to the 0–360 range (a right edge past the
+    /// prime meridian continues above 360), so cells crossing the antimeridian compare on one scale.
     /// </summary>
     public class NormalisedENCBounds
     {
@@ -19,6 +19,10 @@ namespace Drasavo.Data.ENC.SQLDB
             // Example: left -170 becomes 190; a cell spanning 170 to -170 then has left 170 and
             // right 190.
             var right = GeogPosition.NormalizeAngle360(enc.Bounds.right);
+            if (right < left)
+            {
+                right += 360;
+            }
 
             this.Bounds = new GBounds(left, bottom, right, top);
 
