@@ -141,7 +141,7 @@ namespace Drasavo.Data.ENC.SQLite.Import
             {
                 try
                 {
-                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         // Setting XmlResolver to null stops the reader from fetching external
                         // entities or DTDs named in the file.
@@ -166,7 +166,7 @@ namespace Drasavo.Data.ENC.SQLite.Import
 
                 try
                 {
-                    using (FileStream fileStream = new FileStream(strFlename, FileMode.Open))
+                    using (FileStream fileStream = new FileStream(strFlename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         XmlReader r = new XmlTextReader(fileStream) { XmlResolver = null };
                         Catalogue = XElement.Load(r);
@@ -214,8 +214,15 @@ namespace Drasavo.Data.ENC.SQLite.Import
                     // Elements that matched are removed from els, so only cells not yet in the
                     // database are left for the insert loop.
                     els.Remove(match.xelment);
-                    DBManager.UpdateNOAACatRecord(match.e, match.xelment);
-                    match.e.ReferenceDate = refDate;
+                    try
+                    {
+                        DBManager.UpdateNOAACatRecord(match.e, match.xelment);
+                        match.e.ReferenceDate = refDate;
+                    }
+                    catch (Exception ex)
+                    {
+                        new ExceptionHandler(ex);
+                    }
                     // Saving every 100 records keeps pending changes bounded; a failure partway
                     // still leaves the earlier batches stored.
                     if (count % 100 == 0)
