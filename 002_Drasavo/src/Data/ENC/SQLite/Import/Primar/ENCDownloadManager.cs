@@ -124,10 +124,9 @@ namespace Drasavo.Data.ENC.SQLite.Import.Primar
         {
             Stream responseStream = null;
             string result = String.Empty;
-            // The zip path is returned even when no request was sent or nothing came back, so
-            // callers checking for empty still go on to import; the import itself only checks
-            // whether the files exist.
-            result = Path.Combine(targetFolder, "PrimarUpdate.zip");
+            // The zip path is returned only once a response has been written to it; otherwise the
+            // result stays empty and callers skip the import.
+            string zipPath = Path.Combine(targetFolder, "PrimarUpdate.zip");
             FileStream fs = null;
 
             try
@@ -141,7 +140,7 @@ namespace Drasavo.Data.ENC.SQLite.Import.Primar
                     {
                         using (responseStream)
                         {                          
-                            fs = File.Create(result);
+                            fs = File.Create(zipPath);
                             int data;
                             byte[] buf = new byte[2048];
                             while ((data = responseStream.Read(buf, 0, buf.Length)) > 0)
@@ -152,6 +151,7 @@ namespace Drasavo.Data.ENC.SQLite.Import.Primar
                             fs.Close();
                             fs.Dispose();
                             fs = null;
+                            result = zipPath;
                         }
                     }
                 }
