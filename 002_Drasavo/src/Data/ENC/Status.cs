@@ -71,7 +71,7 @@ namespace Drasavo.Data.ENC
             try
             {
                 // GB ,GB664001,"26-Jun-2008", AVCS DVD  Issue No. 1  (Base )              , 20080626
-                string[] items = line.Split(",".ToCharArray());
+                string[] items = line.Split(",".ToCharArray()).Select(s => s.Trim()).ToArray();
                 if (items.Count() >= 4)
                 {
                     BaseCDNumber = items[0];
