@@ -289,8 +289,9 @@ namespace Drasavo.Data.ENC
             result.StartNode = startstopNode;
             result.EndNode = startstopNode;
 
+            var closedRing = points.Last().x == points.First().x && points.Last().y == points.First().y;
             if (points.Count() > 1)
-                for (int i = 1; i < points.Count() - 1; i++)
+                for (int i = 1; i < points.Count() - (closedRing ? 1 : 0); i++)
                     result.CoordinateList2D.Add(points.ElementAt(i));
 
             spatialsToAdd.Add(startstopNode);
