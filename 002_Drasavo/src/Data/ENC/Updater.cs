@@ -103,9 +103,9 @@ namespace Drasavo.Data.ENC
                                 {
                                     case UpdateInstruction.Delete:
                                         // Deletes apply only when the update number is below
-                                        // cellUpdatesToApply; with the default of -1 no delete is
-                                        // ever applied.
-                                        if (uid < cellUpdatesToApply)
+                                        // cellUpdatesToApply; with the default of -1 every delete
+                                        // is applied.
+                                        if (cellUpdatesToApply < 0 || uid < cellUpdatesToApply)
                                         {
                                             DeleteRecord(fupdate);
                                         }
@@ -140,7 +140,7 @@ namespace Drasavo.Data.ENC
                                 switch (vupdate.RecordUpdateInstruction)
                                 {
                                     case UpdateInstruction.Delete:
-                                        if (uid < cellUpdatesToApply)
+                                        if (cellUpdatesToApply < 0 || uid < cellUpdatesToApply)
                                         {
                                             DeleteRecord(vupdate);
                                         }
