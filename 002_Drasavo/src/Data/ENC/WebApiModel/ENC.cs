@@ -45,6 +45,7 @@ namespace Drasavo.Data.ENC.WebApiModel
                 this.UpdatedTo = data.UpdatedTo;
                 this.ExpiryDate = data.ExpiryDate;
                 this.S63ErrorCode = data.S63ErrorCode;
+                this.UpdateStatus = data.UpdateStatus;
                 this.ReferenceDate = data.ReferenceDate;
             }
             catch (Exception ex)
