@@ -258,9 +258,9 @@ namespace Drasavo.Data.IHO
 
 
             
-            // The count includes null children, but only non-null ones are written, so a null
-            // child makes the count larger than the identifiers that follow.
-            count = childFeatures.Count;
+            // Only non-null children are written, and the count covers just those, so it matches
+            // the identifiers that follow.
+            count = childFeatures.FindAll(c => c != null).Count;
             w.Write(count);
             foreach (var f in this.Children) {
                 
