@@ -278,9 +278,9 @@ namespace Drasavo.Data.IHO
 									case GeoObjectLabel.buoySafeWater:
 									case GeoObjectLabel.buoySpecialPurpose:
 										location = feature.Shapes.First().Points.First();
-										// Dictionary.Add throws if two buoys share the same first
-										// point, and the same applies to overhead cables.
-										buoys.Add(location, (IFeature)feature);
+										// If two buoys share the same first point, the last one is
+										// kept, and the same applies to overhead cables.
+										buoys[location] = (IFeature)feature;
 										break;
 								}
 							}
@@ -308,7 +308,7 @@ namespace Drasavo.Data.IHO
 								if (feature.GeoObjectLabel == GeoObjectLabel.overheadCable)
 								{
 									GPoint location = feature.Shapes.First().Points.First();
-									overheadFeatures.Add(location, (IFeature)feature);
+									overheadFeatures[location] = (IFeature)feature;
 								}
 							}
 						}
@@ -451,10 +451,6 @@ namespace Drasavo.Data.IHO
 			List<Feature> coverages  = new List<Feature>();
 			List<Feature> scaleRegions = new List<Feature>();
 
-			// The array is sized to the number of distinct identifiers in featureLookup, since
-			// repeated identifiers share one entry whose bounds are extended. This relies on every
-			// summarised feature's identifier being in featureLookup.
-			SummaryEntry[] summaryEntries = new SummaryEntry[this.featureLookup.Count];
 			int entryCount = 0;
 			List<Feature> featuresToSummarise;
 			if (manualFeatures == null || manualFeatures.Count == 0)
@@ -466,6 +462,9 @@ namespace Drasavo.Data.IHO
 				featuresToSummarise = new List<Feature>(this.allFeatures);
 				featuresToSummarise.AddRange(this.manualFeatures);
 			}
+			// The array is sized to the number of distinct identifiers among the summarised
+			// features, since repeated identifiers share one entry whose bounds are extended.
+			SummaryEntry[] summaryEntries = new SummaryEntry[featuresToSummarise.Select(f => f.Identifier).Distinct().Count()];
 
 			Dictionary<UInt64, int> summaryMap = new Dictionary<UInt64, int>();
 			foreach (Feature feature in featuresToSummarise)
@@ -1154,6 +1153,8 @@ namespace Drasavo.Data.IHO
         private const string cManualUpdatesHideListDirectory = @"C:\VesselData\ManualUpdatesToHide";
 		public void SaveManualFeaturesHideList()
 		{
+			if (this.manualFeaturesHideList == null)
+				this.LoadManualFeaturesHideList();
 			using (Stream stream = File.Open(this.ManualFeaturesHideListFilePath, FileMode.Create))
 			{
 				if (FileVersion <= 4) //use binary formatter
