@@ -696,8 +696,8 @@ namespace Drasavo.Data.IHO
 
         /// <summary>
         /// Returns the cell's summary, trying in order the cache, the file on disk (only for cells
-        /// compiled to SENC), and building a new one from the model. A file that fails to load is
-        /// rebuilt, and one that is not current is saved again.
+        /// compiled to SENC), and building a new one from the model. A file that fails to load, or
+        /// was built for another edition or update, is rebuilt.
         /// </summary>
         public Summary GetSummary(S57Cell cell)
         {
@@ -717,9 +717,9 @@ namespace Drasavo.Data.IHO
                 }
                 else
                 {
-                    if (!entry.summary.IsCurrent(0, 0))
+                    if (!entry.summary.IsCurrent(entry.cell.Edition, entry.cell.LatestUpdateNumber))
                     {
-                        UpdateSummary(cell, entry.summary);
+                        SummariseCell(entry);
                     }
                 }
                 NewSummaryCount++;

@@ -339,8 +339,10 @@ namespace Drasavo.Data.IHO
 
         public bool IsCurrent(int targetEdition, int targetUpdate)
         {
-            // Only the format version is compared; the edition and update arguments are not used.
-            return header.version == cCurrentVersion;
+            // The format version, edition and update must all match the requested ones.
+            return header.version == cCurrentVersion &&
+                header.targetEdition == targetEdition &&
+                header.validUpdate == targetUpdate;
         }
 
         public int TargetEdition
