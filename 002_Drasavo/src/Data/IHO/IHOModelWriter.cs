@@ -183,9 +183,9 @@ namespace Drasavo.Data.IHO
                         }
                         count = model.ManualUpdatesHashtable.Count;
                         BinaryWriter.Write(count);
-                        foreach (Feature f in model.ManualFeatures)
+                        foreach (var id in model.ManualUpdatesHashtable)
                         {
-                            BinaryWriter.Write(f.Identifier);
+                            BinaryWriter.Write(id);
                         }
                         // The hardware section comes last, where the reader expects it: the flag
                         // first, then this machine's hardware ID.
