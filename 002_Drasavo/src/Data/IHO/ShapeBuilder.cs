@@ -31,7 +31,7 @@ namespace Drasavo.Data.IHO
 
             if(sizePointZ > 0)
             {
-                shape = new Shape(ShapeType.MultipointM);
+                shape = new Shape(ShapeType.MultipointM, sizePoint);
 
                 shape.Points3 = new GPoint3[sizePointZ];
             }
