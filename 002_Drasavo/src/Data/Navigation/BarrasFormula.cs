@@ -90,7 +90,7 @@ namespace Drasavo.Data.Navigation
                 && draft != 0)
             {
                 var LBD = this.CalcBlockVolume(draft);
-                var C = disp / LBD;
+                var C = disp / (Density / 1000) / LBD;
 
                 double CsWithW = 0;
                 double dTw = 0;
@@ -174,7 +174,7 @@ namespace Drasavo.Data.Navigation
                 && this.VesselDraught != 0)
             {
                 var LBD = this.CalcBlockVolume(this.VesselDraught);
-                var squat = (VolumeDisplacement / LBD) * speed * speed / 100;
+                var squat = (VolumeDisplacement / (Density / 1000) / LBD) * speed * speed / 100;
                 if (calcType == UKCCalculationType.ConfindedWater)
                 {
                     squat = squat * 2;
@@ -198,7 +198,7 @@ namespace Drasavo.Data.Navigation
                 && draft != 0)
             {
                 var LBD = this.CalcBlockVolume(draft);
-                var C = disp / LBD;
+                var C = disp / (Density / 1000) / LBD;
 
                 double CsWithW = 0;
                 double dTw = 0;
