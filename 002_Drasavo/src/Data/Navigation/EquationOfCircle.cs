@@ -127,7 +127,7 @@ namespace Drasavo.Data.Navigation
                 double x0x = x - xB;
 
                 var tmpyA = (y0 + y1) / 2.0;
-                var tmpyB = (y1 - y0) * (r0 * r0 - r1 * r1) / (2.0 * (D * D));
+                var tmpyB = (y0 - y1) * (r0 * r0 - r1 * r1) / (2.0 * (D * D));
 
                 double y = tmpyA + tmpyB;
                 var yB = 2.0 * (x1 - x0) / (D * D) * A;
