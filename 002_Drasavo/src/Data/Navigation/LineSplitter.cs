@@ -175,7 +175,7 @@ namespace Drasavo.Data.Navigation
 
     /// <summary>
     /// Same grouping as the point version, but as routes. When nothing crosses on the last leg,
-    /// every point of the route is appended to the last segment.
+    /// the final route point is appended to the last segment.
     /// </summary>
     public List<Route> SplitRouteAcrossDateLine(Route route)
     {
@@ -215,9 +215,10 @@ namespace Drasavo.Data.Navigation
 
       }
 
-      if (!crossed)
+      if (!crossed && route.Count > 0)
       {
-        segment.Add(route.RoutePoints.ToList());
+        var last = route[route.Count - 1];
+        segment.Add(new RoutePoint(last.Latitude, last.Longitude));
       }
 
       return groups;
