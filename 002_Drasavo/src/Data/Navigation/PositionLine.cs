@@ -78,7 +78,7 @@ namespace Drasavo.Data.Navigation
             set
             {
                 cog = value;
-                NotifyPropertyChanged("Cog");
+                NotifyPropertyChanged("CoG");
             }
             get { return cog; }
         }
@@ -87,7 +87,7 @@ namespace Drasavo.Data.Navigation
             set
             {
                 sog = value;
-                NotifyPropertyChanged("Sog");
+                NotifyPropertyChanged("SoG");
             }
             get { return sog; }
         }
@@ -96,7 +96,7 @@ namespace Drasavo.Data.Navigation
             set
             {
                 run = value;
-                NotifyPropertyChanged("Run");
+                NotifyPropertyChanged("RunTime");
             }
             get { return run; }
         }
