@@ -213,10 +213,10 @@ namespace Drasavo.Data.Navigation
         {
             this.routes.Remove(route);
             // When the removed route was not an alternative, the first remaining route gets
-            // IsAlternative set to true.
+            // IsAlternative set to false.
             if (route.IsAlternative == false && this.routes.Count > 0)
             {
-                this.routes.FirstOrDefault().IsAlternative = true;
+                this.routes.FirstOrDefault().IsAlternative = false;
             }
             this.modified = true;
             this.DoUpdate();
