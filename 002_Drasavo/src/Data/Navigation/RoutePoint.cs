@@ -896,7 +896,7 @@ namespace Drasavo.Data.Navigation
                 // For a northerly course the abeam bearings wrap through 0, so the acute sector
                 // between them is contiguous. Otherwise it straddles 360 and needs OR. E.g. course
                 // 0: left 270, right 90.
-                if (this.NextCourse >= 270 || NextCourse <= 90)
+                if (this.RightAbeam <= this.LeftAbeam)
                 {
                     if (this.NextRoutePoint.NextCourse <= this.LeftAbeam && this.NextRoutePoint.NextCourse >= this.RightAbeam)
                         return true;
@@ -927,7 +927,7 @@ namespace Drasavo.Data.Navigation
             // angle in place of 90.
             double LeftAbeam = GeogPosition.NormalizeAngle360(this.NextCourse - angle);
             double RightAbeam = GeogPosition.NormalizeAngle360(this.NextCourse + angle);
-            if (this.NextCourse >= 270 || NextCourse <= 90)
+            if (RightAbeam <= LeftAbeam)
             {
                 if (this.NextRoutePoint.NextCourse <= LeftAbeam && this.NextRoutePoint.NextCourse >= RightAbeam)
                     return true;
