@@ -137,7 +137,7 @@ namespace Drasavo.Data.Navigation
             {
                 // Great-circle legs are offset piece by piece along 10 split segments so the
                 // corridor follows the curve.
-                var points = waypoint.GCSplitWayPointsTo(nextWaypointInDeg, 10);
+                var points = normalisedWaypointPos.GCSplitWayPointsTo(nextWaypointInDeg, 10);
 
                 for (int i = 1; i < points.Count; i++)
                 {
