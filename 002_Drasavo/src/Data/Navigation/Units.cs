@@ -68,7 +68,7 @@ namespace Drasavo.Data.Navigation
 
         static Dictionary<string, double> distanceConverter = new Dictionary<string, double> {
             { NauticalMiles + KM, 1.852},
-            { NauticalMiles + Cables, 0.1},
+            { NauticalMiles + Cables, 10.0},
             { NauticalMiles + Metres, 1852.0},
 
             { KM + NauticalMiles, 1.0 / 1.852},
@@ -79,7 +79,7 @@ namespace Drasavo.Data.Navigation
             { Metres + KM, 0.001},
             { Metres + Cables, 1.0 / 185.2},
 
-            { Cables + NauticalMiles, 1.0 / 0.1},
+            { Cables + NauticalMiles, 0.1},
             { Cables + KM, 0.1852},
             { Cables + Metres, 185.2}
         };
