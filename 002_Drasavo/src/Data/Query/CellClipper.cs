@@ -18,6 +18,8 @@ namespace Drasavo.Data.Query
     {
         private Dictionary<IS57ENC, Clipper> clipperDictionary;
 
+        private readonly Dictionary<Clipper, List<IntPoint>> clipPathDictionary = new Dictionary<Clipper, List<IntPoint>>();
+
         private readonly IProjection projection;
 
         /// <summary>
@@ -30,9 +32,9 @@ namespace Drasavo.Data.Query
 
             bool fromInRange = false, toInRange = false;
 
-            // Points are never cleared between bands, so each band is tested against the outlines
-            // of all bands seen so far, joined into a single path.
-            List<IntPoint> points = new List<IntPoint>();
+            // Outlines are never cleared between bands, so each band is tested against the loops
+            // of all bands seen so far, each kept as its own polygon.
+            List<List<IntPoint>> polygons = new List<List<IntPoint>>();
 
             Drasavo.Data.Navigation.IProjection projection = new Drasavo.Data.Navigation.MercatorProjection();
 
@@ -55,6 +57,8 @@ namespace Drasavo.Data.Query
                     foreach (Shape shape in shapes)
                     {
                         i++;
+                        List<IntPoint> points = new List<IntPoint>();
+                        polygons.Add(points);
                         foreach (GPoint pt1 in shape.Points)
                         {
                             GPoint pt = projection.Project(pt1);
@@ -72,10 +76,10 @@ namespace Drasavo.Data.Query
                 GPoint pt2 = projection.Project(from);
                 // PointInPolygon returns 0 when outside, so any nonzero result (inside or on the
                 // edge) counts as in range.
-                fromInRange = Clipper.PointInPolygon(new  IntPoint(pt2.x, pt2.y), points)!=0;
+                fromInRange = polygons.Any(p => Clipper.PointInPolygon(new  IntPoint(pt2.x, pt2.y), p)!=0);
 
                 pt2 = projection.Project(to);
-                toInRange = Clipper.PointInPolygon(new IntPoint(pt2.x, pt2.y), points)!=0;
+                toInRange = polygons.Any(p => Clipper.PointInPolygon(new IntPoint(pt2.x, pt2.y), p)!=0);
 
                 if(fromInRange && toInRange)
                 {
@@ -146,6 +150,7 @@ namespace Drasavo.Data.Query
                             points2.Reverse();
 
                         clpr.AddPath(points2, PolyType.ptClip, true);
+                        clipPathDictionary[clpr] = points2;
 
                         // Add throws if the same cell is added twice, so a duplicate cell is
                         // caught below and is never registered.
@@ -264,8 +269,9 @@ namespace Drasavo.Data.Query
                 try
                 {
                     Clipper clpr = clipperList[0];
-                    // The shared list is consumed, and the cached clipper is cleared after use, so
-                    // a clipper is reused for each call without leftover subjects.
+                    // The shared list is consumed, and the cached clipper is cleared and given its
+                    // cell polygon again after use, so a clipper is reused for each call without
+                    // leftover subjects.
                     clipperList.Remove(clpr); // the head of the list always contains the smallest and therefore most detailed polygon
 
                     foreach (GPoint[] line in lines)
@@ -309,6 +315,7 @@ namespace Drasavo.Data.Query
                     }
 
                     clpr.Clear();
+                    clpr.AddPath(clipPathDictionary[clpr], PolyType.ptClip, true);
                 }
                 catch (Exception ex)
                 {
