@@ -80,6 +80,7 @@ namespace Drasavo.Data.Query
             result.distance = double.MaxValue;
 
             int q = 0;
+            double testX = x;
             foreach (GPoint p in refLine)
             {
                 if (first)
@@ -155,7 +156,7 @@ namespace Drasavo.Data.Query
                     GPoint cpDeproj = projection.Deproject(closex, closey);
                     DatelineCrossing dateCross = this.dateline.NumericalCrossing(ptDep.x, cpDeproj.x);
                     // The test x is shifted by a dateline range in the same direction as the
-                    // crossing. x is not restored, so the shift carries into later segments.
+                    // crossing. x is restored before the next segment is measured.
                     switch (dateCross)
                     {
                         case DatelineCrossing.EastToWest:
@@ -219,6 +220,7 @@ namespace Drasavo.Data.Query
                         }
                     }
                     
+                    x = testX;
                     ++segmentIndex;
                 }
             }
