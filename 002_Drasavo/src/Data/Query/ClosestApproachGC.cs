@@ -45,7 +45,7 @@ namespace Drasavo.Data.Query
             double gamma2 = GeogPosition.GCInitialCourse(seg1, seg2) * 0.017453292519943295;
 
             // in radians
-            double x = seg1.SphericalCosineLaw(seg2);
+            double x = seg1.SphericalCosineLaw(pass);
             // Cross-track formula, asin(sin d13 · sin(θ13 − θ12)), with courses in radians. The
             // sign is negated, so a point to the right of start→end comes out negative.
             result.signedRadians = -Math.Asin(Math.Sin(x) * Math.Sin(gamma1 - gamma2));
