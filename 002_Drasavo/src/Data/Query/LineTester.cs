@@ -284,9 +284,9 @@ namespace Drasavo.Data.Query
             bool bothAvailable = Quamero.Build.MinorVersion > 3;
             if (API.RustSpatialTester.IsAvailable && bothAvailable)
             {
-                // The native intersection path accepts only an array line. For any other
-                // collection the method returns false without running the managed code.
-                if (this.refLine is GPoint[] gpoints)
+                // The native intersection path takes an array line, so any other collection is
+                // copied into one first.
+                if ((this.refLine as GPoint[] ?? this.refLine.ToArray()) is GPoint[] gpoints)
                 {
                     try
                     {
@@ -607,7 +607,7 @@ namespace Drasavo.Data.Query
                         bool clampedT = true;
 
                         // Check if either side is degenerate (ie a point)
-                        if (d < 0.0000001)
+                        if (d <= 0.0000001 * segmentLengthSquare * localLengthSquare)
                         {
                             // The lines are parallel so simply "project" from one end to the other line
                             // consider the ends as equal
@@ -711,8 +711,8 @@ namespace Drasavo.Data.Query
                         }
 
                         // get the real points from their clamped numerators
-                        double pointForSFraction = System.Math.Abs(sNum) < 0.0000001 ? 0 : sNum / sDenom;
-                        double pointForTFraction = System.Math.Abs(tNum) < 0.0000001 ? 0 : tNum / tDenom;
+                        double pointForSFraction = System.Math.Abs(sNum) <= 0.0000001 * sDenom ? 0 : sNum / sDenom;
+                        double pointForTFraction = System.Math.Abs(tNum) <= 0.0000001 * tDenom ? 0 : tNum / tDenom;
 
                         var pointForS = new GPoint { x = (x0 + (pointForSFraction * segmentLengthX)), y = (y0 + (pointForSFraction * segmentLengthY)) };
                         var pointForT = new GPoint { x = (x3 + (pointForTFraction * localLengthX)), y = (y3 + (pointForTFraction * localLengthY)) };
