@@ -120,7 +120,7 @@ namespace Drasavo.Data.Query {
 
     public List<Line> LinesNearLine(IEnumerable<GPoint> line, double linearProximity) {
 
-      LineSearchOperation operation = new LineQuery(this).DoProximityCheck;
+      LineSearchOperation operation = new LineQuery(this, linearProximity).DoProximityCheck;
 
       return RunLineTest(line, operation);
     }
@@ -235,9 +235,12 @@ namespace Drasavo.Data.Query {
       double linearProximity;
       public LineQuery(MarinerObjectQuery query) {
         this.query = query;
-        // Line queries always use a fixed proximity of 1000 metres. LinesNearLine takes a
-        // linearProximity argument, but that value does not reach this class.
+        // The default proximity is 1000 metres. LinesNearLine passes its own linearProximity
+        // through the other constructor.
         linearProximity = 1000;
+      }
+      public LineQuery(MarinerObjectQuery query, double linearProximity) : this(query) {
+        this.linearProximity = linearProximity;
       }
       public HashSet<Line> DoProximityCheck(GPoint start, GPoint end) {
         HashSet<Line> results = new HashSet<Line>();
