@@ -108,9 +108,8 @@ namespace Drasavo.Data.Query {
           }
         }
       }
-      else {
-        // Outside the perimeter, or when holes are not checked, nearness to the perimeter line
-        // decides.
+      else if(!pointIsInside) {
+        // Outside the perimeter, nearness to the perimeter line decides.
         LineTester lineTester = new LineTester(perimeter, refBounds, AngularCoordinates, linearProximity) {
           DetectOnly = DetectOnly,
           InternalOnly = InternalOnly,
@@ -202,11 +201,13 @@ namespace Drasavo.Data.Query {
       bool isNear = false;
       LineTester lineTester;
       if(bounds.Area > refBounds.Area) {
-        lineTester = new LineTester(polygon, bounds, AngularCoordinates, linearProximity) {
-          DetectOnly = DetectOnly, InternalOnly = InternalOnly, InternalTestToRefLine = UsingForLineTesting
+        PolygonTester polygonTester = new PolygonTester(polygon, bounds, AngularCoordinates, linearProximity) {
+          DetectOnly = DetectOnly, InternalOnly = InternalOnly, UsingForLineTesting = UsingForLineTesting, AcceptEdgePoints = AcceptEdgePoints
         };
-        isNear = RunLineTest(perimeter, lineTester.LineIsNearTo);
-        foreach(PointPair pair in lineTester.NearestPoints) pair.SwapSafely();
+        isNear = polygonTester.PolygonIsNearTo(perimeter, refBounds);
+        foreach(PointPair pair in polygonTester.NearestPoints) pair.SwapSafely();
+        NearestPoints = polygonTester.NearestPoints;
+        return isNear;
       }
       else {
         lineTester = new LineTester(perimeter, refBounds, AngularCoordinates, linearProximity) {
