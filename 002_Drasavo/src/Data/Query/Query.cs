@@ -88,6 +88,7 @@ namespace Drasavo.Data.Query {
                 // both are rebuilt every time it is set.
                 dateline = new Dateline(this.projection.WesternLimit, this.projection.EasternLimit);
                 distanceCalculator = new Distance(projection);
+                shapeCache.Clear();
             }
         }
 
@@ -166,13 +167,14 @@ namespace Drasavo.Data.Query {
             foreach (Feature f in this.FeaturesContainingPoint(x, y)) {
                 result.Add(f);
             }
+            toSkip.Clear();
             return result.ToList();
         }
 
         public List<Feature> FeaturesIntersectingLineFeature(Feature lineFeature) {
-            // Unlike the point and area variants, toSkip is not reset here, so features skipped by
-            // a previous call on this instance stay excluded from the geometric test, though they
-            // are still added to the result below.
+            // As in the point and area variants, toSkip is reset here, so only features sharing a
+            // spatial with this line are excluded from the geometric test and added to the result below.
+            toSkip = new HashSet<Feature>();
             GatherTouching_DEPRECATED(lineFeature, toSkip);
             HashSet<Feature> result = new HashSet<Feature>();
             foreach (SpatialLink link in lineFeature.IsLocatedBy) {
@@ -188,6 +190,7 @@ namespace Drasavo.Data.Query {
             foreach (Feature f in toSkip) {
                 result.Add(f);
             }
+            toSkip.Clear();
             return result.ToList();
         }
 
@@ -208,6 +211,7 @@ namespace Drasavo.Data.Query {
                     }
                 }
             }
+            toSkip.Clear();
             return result.ToList();
         }
 
@@ -514,15 +518,15 @@ namespace Drasavo.Data.Query {
             // Need to add eastern and western 'overlap' searches for equirectangular representations of the eastern
             // and western dateline.
             GBounds testbounds = fb.Clone(-dateline.Range, 0);
-            // The box shifted one range west is kept only if it still reaches the eastern limit,
+            // The box shifted one range west is kept only if it still reaches the western limit,
             // which means the original box overlaps the wrapped world on that side.
-            if (testbounds.right >= dateline.EasternLimit) {
+            if (testbounds.right >= dateline.WesternLimit) {
                 searches.Add(point.Clone(-dateline.Range, 0), testbounds);
             }
             GBounds testbounds2 = fb.Clone(dateline.Range, 0);
-            // Likewise the box shifted one range east is kept only if it still reaches the western
+            // Likewise the box shifted one range east is kept only if it still reaches the eastern
             // limit.
-            if (testbounds2.left <= dateline.WesternLimit) {
+            if (testbounds2.left <= dateline.EasternLimit) {
                 searches.Add(point.Clone(dateline.Range, 0), testbounds2);
             }
             return searches;
@@ -728,10 +732,10 @@ namespace Drasavo.Data.Query {
                                 DistanceCalc = query.distanceCalculator
                             };
                             foreach (Feature testFeature in foundList) {
-                                // A feature with stored results is skipped in detect-only mode, so
-                                // proximity uses featureResults rather than queryResults as its
-                                // record of what has already been found.
-                                if (query.DetectOnly && query.ResultsForFeature(testFeature) != null) {
+                                // A feature already found by this query is skipped in detect-only
+                                // mode, using queryResults and this call's result as the record of
+                                // what has already been found.
+                                if (query.DetectOnly && (query.queryResults.Contains(testFeature) || result.Contains(testFeature))) {
                                     continue;
                                 }
                                 switch (testFeature.GeometricPrimitive) {
@@ -1002,7 +1006,7 @@ namespace Drasavo.Data.Query {
 
         internal Shape ProjectedShape(Feature f) {
             // Shapes are cached per instance by identifier with the projection in force when they
-            // were first read, so shapes from an earlier Projection are reused after it changes.
+            // were first read; the cache is emptied whenever Projection is set.
             if (!this.shapeCache.TryGetValue(f.Identifier, out Shape shape)) {
                 shape = IHOENCDataModel.GetShape(f, null).Project(this.Projection);
                 this.shapeCache[f.Identifier] = shape;
