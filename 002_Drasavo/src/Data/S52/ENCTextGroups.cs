@@ -88,7 +88,7 @@ namespace Drasavo.Data.S52
             NatureOfSeabed = new VisibilityControl("25", "Nature of seabed", false, true, false, OtherText);
             MagneticVariationSweptDepth = new VisibilityControl("27", "Magnetic variation/swept depth", false, true, false, OtherText);
             HeightOfLand = new VisibilityControl("28", "Height of land features", false, true, false, OtherText);
-            CurrentVelocity = new VisibilityControl("30", "Current Velocity", false, true, false, OtherText);
+            CurrentVelocity = CurrentVelocity ?? new VisibilityControl("30", "Current Velocity", false, true, false, OtherText);
             NationalLanguageText = new VisibilityControl("31", "National language text", false, true, false, OtherText);
             MarinerText50 = new VisibilityControl("50", "Mariner's text", false, true, true);
             MarinerText51 = new VisibilityControl("51", "Mariner's text", false, true, true);
@@ -264,8 +264,9 @@ namespace Drasavo.Data.S52
             {
                 allGroups.Add(group.Name, group);
             }
-            // These two groups belong to no category array, so they are added here on their own to
+            // These groups belong to no category array, so they are added here on their own to
             // make them reachable through the indexer, Groups, ClearAll and GrabOptions.
+            allGroups.Add(OtherText.Name, OtherText);
             allGroups.Add(NotAllocated22.Name, NotAllocated22);
             allGroups.Add(CurrentVelocity.Name, CurrentVelocity);
 
