@@ -119,7 +119,7 @@ namespace Drasavo.Data.S52
         public const string ARPONE01 = "ARPONE01";
         public const string ARPONE02 = "ARPONE02";
         public const string ARPONE03 = "ARPONE03";
-        public const string ARPONE04 = "ARPONE42";
+        public const string ARPONE04 = "ARPONE04";
         public const string AISSIX01 = "AISSIX01";
         public const string AISSIX02 = "AISSIX02";
         public const string ARPSIX01 = "ARPSIX01";
