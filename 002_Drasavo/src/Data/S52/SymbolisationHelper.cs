@@ -273,15 +273,14 @@ namespace Drasavo.Data.S52
                 if ( least_depth == cUnknownNumeric )
                 {
                     least_depth = metric;
-                    break;
+                    continue;
                 }
 
                 // Else keeps the minimum.
                 if ( least_depth < metric )
-                    break;
+                    continue;
 
                 least_depth = metric;
-                break;
             }
 
             if ( least_depth != cUnknownNumeric )
