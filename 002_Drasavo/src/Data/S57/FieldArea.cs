@@ -225,14 +225,14 @@ namespace Drasavo.Data.S57
         }
 
         /// <summary>
-        /// Parses with the current culture and a fixed width of 4 characters; unparsable text gives
+        /// Parses with the invariant culture and a fixed width of 4 characters; unparsable text gives
         /// 0.
         /// </summary>
         public float GetReal4(ref int offset)
         {
             string intN = GetISO8859String(ref offset, 4);
             float num = 0;
-            float.TryParse(intN, out num);
+            float.TryParse(intN, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
             return num;
         }
 
