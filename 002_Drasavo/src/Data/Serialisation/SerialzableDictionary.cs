@@ -42,7 +42,8 @@ namespace Drasavo.Data.Serialisation
         }
 
         /// <summary>
-        /// Every pair is read under the same two names, the key and value type names.
+        /// Each pair is read under the key and value type names, suffixed by its index after the first;
+        /// a value of the key's own type is named "Value" plus its type name.
         /// </summary>
         protected SerialzableDictionary(SerializationInfo info, StreamingContext context)
         {
@@ -50,11 +51,12 @@ namespace Drasavo.Data.Serialisation
                 throw new ArgumentNullException("info");
 
             var kvpCount = (int)info.GetValue("Count", typeof(int));
-            for (int index = 0; index < kvpCount; index++)
+            for (int index = 0; IsSerialisableBaseType && index < kvpCount; index++)
             {
-                var key = (TKey)info.GetValue(KeyType.Name, KeyType);
+                var suffix = index == 0 ? "" : index.ToString();
+                var key = (TKey)info.GetValue(KeyType.Name + suffix, KeyType);
                 // valueType may still be null here, because only the ValueType getter fills it in.
-                var value = (TValue)info.GetValue(ValueType.Name, valueType);
+                var value = (TValue)info.GetValue((KeyType == ValueType ? "Value" : "") + ValueType.Name + suffix, valueType);
                 this.Add(key, value);
             }
         }
@@ -62,14 +64,16 @@ namespace Drasavo.Data.Serialisation
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("Count", this.Count());
-            // The count is written even when no pairs follow, so reading back expects pairs that
-            // are not there.
+            // The count is written even when no pairs follow; reading back then skips the pairs.
             if (IsSerialisableBaseType)
             {
+                var index = 0;
                 foreach (var kvp in this)
                 {
-                    info.AddValue(KeyType.Name, kvp.Key);
-                    info.AddValue(ValueType.Name, kvp.Value);
+                    var suffix = index == 0 ? "" : index.ToString();
+                    info.AddValue(KeyType.Name + suffix, kvp.Key);
+                    info.AddValue((KeyType == ValueType ? "Value" : "") + ValueType.Name + suffix, kvp.Value);
+                    index++;
                 }
             }
         }
@@ -108,7 +112,7 @@ namespace Drasavo.Data.Serialisation
         }
 
         /// <summary>
-        /// Only bool and byte produce any bytes; any other type writes nothing.
+        /// The concrete base types produce bytes; any other type writes nothing.
         /// </summary>
         private void WriteValue(object value, BinaryWriter bw)
         {
@@ -122,10 +126,25 @@ namespace Drasavo.Data.Serialisation
                 var temp = (byte)Convert.ChangeType(value, value.GetType());
                 bw.Write(temp);
             }
+            else if (value is char) bw.Write((char)value);
+            else if (value is decimal) bw.Write((decimal)value);
+            else if (value is double) bw.Write((double)value);
+            else if (value is float) bw.Write((float)value);
+            else if (value is int) bw.Write((int)value);
+            else if (value is long) bw.Write((long)value);
+            else if (value is sbyte) bw.Write((sbyte)value);
+            else if (value is short) bw.Write((short)value);
+            else if (value is uint) bw.Write((uint)value);
+            else if (value is ulong) bw.Write((ulong)value);
+            else if (value is ushort) bw.Write((ushort)value);
+            else if (value is string) bw.Write((string)value);
+            else if (value is DateTime) bw.Write(((DateTime)value).ToBinary());
+            else if (value is Guid) bw.Write(((Guid)value).ToByteArray());
+            else if (value is TimeSpan) bw.Write(((TimeSpan)value).Ticks);
         }
 
         /// <summary>
-        /// Only bool and byte are read; any other type returns null, and the cast then fails for
+        /// The concrete base types are read; any other type returns null, and the cast then fails for
         /// value types.
         /// </summary>
         private object ReadValue(Type t, BinaryReader br)
@@ -139,6 +158,21 @@ namespace Drasavo.Data.Serialisation
             {
                 value = br.ReadByte();
             }
+            else if (t == typeof(char)) value = br.ReadChar();
+            else if (t == typeof(decimal)) value = br.ReadDecimal();
+            else if (t == typeof(double)) value = br.ReadDouble();
+            else if (t == typeof(float)) value = br.ReadSingle();
+            else if (t == typeof(int)) value = br.ReadInt32();
+            else if (t == typeof(long)) value = br.ReadInt64();
+            else if (t == typeof(sbyte)) value = br.ReadSByte();
+            else if (t == typeof(short)) value = br.ReadInt16();
+            else if (t == typeof(uint)) value = br.ReadUInt32();
+            else if (t == typeof(ulong)) value = br.ReadUInt64();
+            else if (t == typeof(ushort)) value = br.ReadUInt16();
+            else if (t == typeof(string)) value = br.ReadString();
+            else if (t == typeof(DateTime)) value = DateTime.FromBinary(br.ReadInt64());
+            else if (t == typeof(Guid)) value = new Guid(br.ReadBytes(16));
+            else if (t == typeof(TimeSpan)) value = TimeSpan.FromTicks(br.ReadInt64());
             return value;
         }
 
