@@ -157,10 +157,13 @@ namespace Drasavo.Data.Utils
             {
                 try
                 {
-                    using (var archive = new ZipArchive(File.Open(zipFileName, FileMode.OpenOrCreate), ZipArchiveMode.Read))
+                    using (var archive = new ZipArchive(File.OpenRead(zipFileName), ZipArchiveMode.Read))
                     {
                         archive.Entries.ToList().ForEach(entry =>
                         {
+                            // Folder entries have an empty Name; they are skipped.
+                            if (string.IsNullOrEmpty(entry.Name))
+                                return;
                             // Only entry.Name is used, so any folders in the archive are flattened
                             // into WorkingFolder. Entries with the same name overwrite one
                             // another.
@@ -190,14 +193,14 @@ namespace Drasavo.Data.Utils
         public static List<string> UnzipOnly(string zipFileName, string targetFolder = "")
         {
             var outFiles = new List<string>();
-            using (var archive = new ZipArchive(File.Open(zipFileName, FileMode.OpenOrCreate), ZipArchiveMode.Read))
+            using (var archive = new ZipArchive(File.OpenRead(zipFileName), ZipArchiveMode.Read))
             {
                 archive.Entries.ToList().ForEach(entry =>
                 {
                     var filePath = entry.FullName;
                     // Folder entries have an empty Name but a full path ending in a separator;
-                    // they fall through to ExtractToFile.
-                    if (!string.IsNullOrEmpty(filePath))
+                    // they are skipped here.
+                    if (!string.IsNullOrEmpty(entry.Name))
                     {
                         var targetFilePath = Path.Combine(targetFolder, filePath);
                         // Entries whose path leaves the target folder, such as "..\x", stop the
