@@ -89,6 +89,7 @@ namespace Drasavo.Data.VoyagePlan
 
 		public LogbookItem(string note)
 		{
+			this.DateTime = DateTime.UtcNow;
 			this.Note = note;
 		}
 
