@@ -135,7 +135,7 @@ namespace Drasavo.IO.SHP
                 Byte[] entryBuff;
                 bytes = 8;
                 entryBuff = new Byte[bytes];
-                using (FileStream indexStream = new FileStream(indexFileName, FileMode.Open))
+                using (FileStream indexStream = new FileStream(indexFileName, FileMode.Open, FileAccess.Read))
                 {
                     // Skips the 100-byte index header. Each entry after it is a pair of big-endian
                     // word counts, offset then length.
