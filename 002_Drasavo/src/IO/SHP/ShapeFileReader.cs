@@ -41,7 +41,7 @@ namespace Drasavo.IO.SHP
             Projection = projection;
             if (File.Exists(shapeFileName))
             {
-                using (FileStream fs = new FileStream(shapeFileName, FileMode.Open))
+                using (FileStream fs = new FileStream(shapeFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     readLengthWords = 0;
                     ReadHeader(fs);
@@ -56,7 +56,7 @@ namespace Drasavo.IO.SHP
         {
             if (File.Exists(shapeFileName))
             {
-                using (FileStream fs = new FileStream(shapeFileName, FileMode.Open))
+                using (FileStream fs = new FileStream(shapeFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     readLengthWords = 0;
                     ReadHeader(fs);
@@ -71,7 +71,7 @@ namespace Drasavo.IO.SHP
         {
             if (File.Exists(shapeFileName))
             {
-                using (FileStream fs = new FileStream(shapeFileName, FileMode.Open))
+                using (FileStream fs = new FileStream(shapeFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     readLengthWords = 0;
                     ReadHeader(fs);
@@ -174,7 +174,7 @@ namespace Drasavo.IO.SHP
                 throw new ArgumentNullException("index");
 
             spatialIndex = index;
-            selectiveStream = new FileStream(shapePath, FileMode.Open);
+            selectiveStream = new FileStream(shapePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             ReadHeader(selectiveStream);
         }
 
@@ -297,21 +297,22 @@ namespace Drasavo.IO.SHP
                     // Read record length
                     int length = reader.recordLengthWords;
 
-                    // Read record bounds: Shpe Type + minX, minY, maxX and maxY (each double)
-                    byte[] contentBounds = new byte[36];
+                    // Read record bounds: Shpe Type + minX, minY, maxX and maxY (each double), or Shape Type + X and Y for points
+                    bool isPoint = (ShapeType)reader.shapeType == ShapeType.Point;
+                    byte[] contentBounds = new byte[isPoint ? 20 : 36];
                     shpfs.Read(contentBounds, 0, contentBounds.Length);
 
                     xmin = BitConverter.ToDouble(contentBounds, 4);
                     ymin = BitConverter.ToDouble(contentBounds, 12);
-                    xmax = BitConverter.ToDouble(contentBounds, 20);
-                    ymax = BitConverter.ToDouble(contentBounds, 28);
+                    xmax = isPoint ? xmin : BitConverter.ToDouble(contentBounds, 20);
+                    ymax = isPoint ? ymin : BitConverter.ToDouble(contentBounds, 28);
 
                     GBounds bounds = new GBounds(xmin, ymin, xmax, ymax);
 
                     entries.Add(new IndexEntry(id++, xmin, ymin, xmax, ymax, offset, length, (int)spatialType));
 
                     // Update stream position.
-                    int seekBytes = (reader.recordLengthWords * 2) - 32 - 4;
+                    int seekBytes = (reader.recordLengthWords * 2) - contentBounds.Length;
                     shpfs.Seek(seekBytes, SeekOrigin.Current);
                 }
 
