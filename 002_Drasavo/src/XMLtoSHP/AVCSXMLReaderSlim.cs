@@ -79,9 +79,11 @@ namespace XMLtoSHP
                     // over to later cells that lack those elements.
                     GBounds         bounds      = GBounds.Empty;
                     bool            running     = true;
+                    bool            advanced    = false;
 
-                    while (running && reader.Read())
+                    while (running && (advanced || reader.Read()))
                     {
+                        advanced = false;
                         if (reader.NodeType == XmlNodeType.Element)
                         {
                             switch (reader.Name)
@@ -90,12 +92,12 @@ namespace XMLtoSHP
                                 case "Metadata": continue; // <Metadata>...</Metadata>
                                 case "GeographicLimit": continue; // <GeographicLimit>...</GeographicLimit>
                                 case "BoundingBox": continue; // <BoundingBox>...</BoundingBox>
-                                case "ShortName": name = reader.ReadElementContentAsString().Trim(); continue; // <ShortName>...</ShortName>
-                                case "DatasetTitle": title = reader.ReadElementContentAsString().Trim(); continue; // <DatasetTitle>...</DatasetTitle>
-                                case "NorthLimit": bounds.top = reader.ReadElementContentAsDouble(); continue; // <NorthLimit>latitude</NorthLimit>
-                                case "SouthLimit": bounds.bottom = reader.ReadElementContentAsDouble(); continue; // <SouthLimit>latitude</SouthLimit>
-                                case "EastLimit": bounds.right = reader.ReadElementContentAsDouble(); continue; // <EastLimit>longitude</EastLimit>
-                                case "WestLimit": bounds.left = reader.ReadElementContentAsDouble(); continue; // <WestLimit>longitude</WestLimit>
+                                case "ShortName": name = reader.ReadElementContentAsString().Trim(); advanced = true; continue; // <ShortName>...</ShortName>
+                                case "DatasetTitle": title = reader.ReadElementContentAsString().Trim(); advanced = true; continue; // <DatasetTitle>...</DatasetTitle>
+                                case "NorthLimit": bounds.top = reader.ReadElementContentAsDouble(); advanced = true; continue; // <NorthLimit>latitude</NorthLimit>
+                                case "SouthLimit": bounds.bottom = reader.ReadElementContentAsDouble(); advanced = true; continue; // <SouthLimit>latitude</SouthLimit>
+                                case "EastLimit": bounds.right = reader.ReadElementContentAsDouble(); advanced = true; continue; // <EastLimit>longitude</EastLimit>
+                                case "WestLimit": bounds.left = reader.ReadElementContentAsDouble(); advanced = true; continue; // <WestLimit>longitude</WestLimit>
                                 case "Polygon":
                                     shape = ReadShape(reader);
                                     shape.CalcExtents();
@@ -106,7 +108,7 @@ namespace XMLtoSHP
 
                                 // Unknown elements are skipped with their content so their
                                 // children cannot be mistaken for known names.
-                                default: reader.Skip(); continue;
+                                default: reader.Skip(); advanced = true; continue;
                             }
                         }
                         
@@ -151,11 +153,13 @@ namespace XMLtoSHP
                                 break;
 
                     bool getTimeStamp = false;
+                    bool advanced     = false;
 
                     // Ends the metadata scan once the date stamp is read or the metadata element
                     // closes.
-                    while (reader.Read() && !getTimeStamp)
+                    while ((advanced || reader.Read()) && !getTimeStamp)
                     {
+                        advanced = false;
                         if (reader.NodeType == XmlNodeType.EndElement && reader.Name == cMetaData)
                             break;
 
@@ -167,7 +171,10 @@ namespace XMLtoSHP
                                 getTimeStamp        = true;
                             }
                             else
+                            {
                                 reader.Skip();
+                                advanced = true;
+                            }
                     }
 
                     if (!needCellCount) return;
@@ -180,13 +187,15 @@ namespace XMLtoSHP
                             CellCount = 1;
 
                             reader.Skip();  // the outline is skipped here, it is read by EnumerateENCShapes()
+                            advanced = true;
                             break;
                         }
 
                     bool counting = true;
 
-                    while (counting && reader.Read())
+                    while (counting && (advanced || reader.Read()))
                     {
+                        advanced = false;
                         if (reader.NodeType == XmlNodeType.Element)
                         {
                             if (reader.Name == cENC)
@@ -194,6 +203,7 @@ namespace XMLtoSHP
                                 CellCount++;
 
                                 reader.Skip();  // the outline is skipped here, it is read by EnumerateENCShapes()
+                                advanced = true;
                             }
                             else
                                 counting = false;
