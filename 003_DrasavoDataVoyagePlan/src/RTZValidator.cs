@@ -27,19 +27,6 @@ namespace Drasavo.Data.VoyagePlan
 				ValidationEventHandler eventHandler = new ValidationEventHandler(ValidationCallBack);
 
 				doc.Validate(eventHandler);
-
-				// validate node modifications.
-				XPathNavigator nav = doc.CreateNavigator();
-				// This namespace differs in case and path from the schema namespace above, so the
-				// move can fail and leave the navigator at the root.
-				nav.MoveToFollowing("routeInfo", "http://www.cirm.org/rtz/RTZ/1/0");
-				XmlWriter xmlw = nav.InsertAfter();
-				xmlw.WriteStartElement("anotherNode", "http://www.cirm.org/RTZ/1/0");
-				xmlw.WriteEndElement();
-				xmlw.Close();
-
-				// need to revalidate completely, as ValidateNode doesnt Create the necessary schema info for the new node.
-				doc.Validate(eventHandler, doc);
 			}
 			catch (Exception ex)
 			{
