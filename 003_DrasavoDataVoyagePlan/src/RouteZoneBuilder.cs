@@ -77,7 +77,7 @@ namespace Drasavo.Data.VoyagePlan
 			{
 				// A great-circle leg is cut into short rhumb-line pieces and each piece is offset
 				// on its own, so the corridor follows the curve.
-				List<GeogPosition> projectedWpPoints = waypoint.GCSplitWayPointsTo(pointToAimAt, 10);
+				List<GeogPosition> projectedWpPoints = pointToStartAt.GCSplitWayPointsTo(pointToAimAt, 10);
 
 				// Port Projected wpPoints
 				for (int i = 1; i < projectedWpPoints.Count; i++)
