@@ -95,10 +95,15 @@ namespace Drasavo.OEM.DataModel
 		{
 			try
 			{
+				// Serialise into memory first, so a failure leaves any existing file untouched.
+				MemoryStream ms = new MemoryStream();
+				XmlSerializer serialiser = new XmlSerializer(typeof(List<PiracyAttack>));
+				serialiser.Serialize(ms, attacks);
+
 				// FileMode.Create overwrites any existing file.
 				FileStream fs = new FileStream(fileName, FileMode.Create);	
 
-				WriteToStream(fs);
+				ms.WriteTo(fs);
 
 				fs.Close();
 			}
