@@ -210,9 +210,8 @@ namespace Drasavo.UI.Components
             }
         }
         /// <summary>
-        /// Only the caution button is collapsed first. The alert and warning buttons are only ever
-        /// made visible here, so they keep whatever visibility they already had when no alarms of
-        /// their priority remain.
+        /// All three buttons are collapsed first, and each is made visible again only while alarms
+        /// of its priority remain.
         /// </summary>
         private void SetButtonVisibility()
         {
@@ -224,8 +223,9 @@ namespace Drasavo.UI.Components
                         {
                             // Update the caution button.
                             uiCautionButton.Visibility = Visibility.Collapsed;
-                            // With no alarm panel, the caution button ends up collapsed and the
-                            // other two are left unchanged.
+                            uiAlertButton.Visibility = Visibility.Collapsed;
+                            uiWarningButton.Visibility = Visibility.Collapsed;
+                            // With no alarm panel, all three buttons end up collapsed.
                             if (InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel.TheInstrumentPanel.AlarmPanel != null)
                             {
                                 IEnumerable<Alert> alerts = InstrumentPanel.TheInstrumentPanel.AlarmPanel.Alarms;
