@@ -137,6 +137,7 @@ namespace Drasavo.UI.Components
             uiAllPlanningChecksButton.IsEnabled = false;
             uiAllAppraisalChecksButton.IsEnabled = false;
             uiCheckListGrid.IsEnabled = true;
+            uiCheckListGrid.IsReadOnly = false;
         }
 
         private void uiApproveButton_Click(object sender, RoutedEventArgs e)
