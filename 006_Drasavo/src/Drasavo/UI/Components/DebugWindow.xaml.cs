@@ -107,6 +107,7 @@ namespace Drasavo.UI.Components
         {
             actionTimer.Stop();
             actionTimer.Tick -= OnActionTimeout;
+            DoDebugDisconnect();
             // Clearing the singleton lets the next ShowDebug call open a fresh window.
             TheDebugWindow = null;
         }
