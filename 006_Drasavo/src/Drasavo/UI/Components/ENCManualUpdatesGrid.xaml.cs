@@ -205,6 +205,8 @@ namespace Drasavo.UI.Components
                 featureEditPopup.IsOpen = false;
                 CreateFeaturePopup(anchor);
             }
+            panel.CloseFeaturePanel -= PopupClosed;
+            panel.CloseFeaturePanel += PopupClosed;
             featureEditPopup.IsOpen = true;
         }
 
@@ -225,13 +227,15 @@ namespace Drasavo.UI.Components
 
            
 
-            // Closing the popup by any route clears a single selection, so picking the same row
-            // again raises SelectionChanged and reopens the editor. This handler also needs
-            // UserDefinedCellAdorner to be set.
+            // Closing the popup by any route clears a single selection of the popup's own row, so
+            // picking the same row again raises SelectionChanged and reopens the editor. This
+            // handler also needs UserDefinedCellAdorner to be set.
+            ENCFeaturePanel popupPanel = panel;
             featureEditPopup.Closed += (s, e) =>
             {
 
-                if(this.uiManualUpdatesGrid.SelectedItems.Count==1)
+                if(this.uiManualUpdatesGrid.SelectedItems.Count==1
+                    && this.uiManualUpdatesGrid.SelectedItem == popupPanel.DataContext)
                 {
                     this.uiManualUpdatesGrid.SelectedItem = null;
                 }
