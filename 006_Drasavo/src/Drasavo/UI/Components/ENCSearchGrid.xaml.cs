@@ -388,7 +388,10 @@ namespace Drasavo.UI.Components
         {
             this.Dispatcher.Invoke(() =>
             {
-                CollectionViewSource.GetDefaultView(this.uiENCGrid.ItemsSource).Refresh();
+                if (this.uiENCGrid.ItemsSource != null)
+                {
+                    CollectionViewSource.GetDefaultView(this.uiENCGrid.ItemsSource).Refresh();
+                }
 
                 if (this.UpdateDisplay != null)
                 {
@@ -407,7 +410,7 @@ namespace Drasavo.UI.Components
 
             // now put in Busy indicator as this can take some time
             var backgroundWorker = new BackgroundWorker();
-            backgroundWorker.RunWorkerCompleted += backgroundWorker_RunWorkerCompleted;
+            backgroundWorker.RunWorkerCompleted += (s, args) => backgroundWorker_RunWorkerCompleted(button, args);
             backgroundWorker.DoWork += DoLoad;
             backgroundWorker.RunWorkerAsync(button);
         }
@@ -442,14 +445,14 @@ namespace Drasavo.UI.Components
                 }
             });
 
-            // Passes the button on to RunWorkerCompleted, which BackgroundWorker raises on the UI
-            // thread that started it.
+            // Sets the result for RunWorkerCompleted, which BackgroundWorker raises on the UI
+            // thread that started it; that handler receives the button as sender.
             e.Result = e.Argument;
         }
 
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var button = (Button)e.Result;
+            var button = (Button)sender;
 
             // take away busy indicator and replace button content
             button.Content = button.Tag;
@@ -471,7 +474,7 @@ namespace Drasavo.UI.Components
                 // list such as an array throws NotSupportedException.
                 this.EncsToDisplay.Remove(enc);
 
-                this.RefreshData();
+                this.OnBoardFilter_Changed(this, null);
             }
         }
 
