@@ -125,7 +125,14 @@ namespace Drasavo.UI.Components
                 startInfo.ArgumentList.Add("-u");
                 // The updates folder may be null; an empty string keeps "-u" followed by a value.
                 startInfo.ArgumentList.Add(upPath ?? string.Empty);
-                Process.Start(startInfo);
+                try
+                {
+                    Process.Start(startInfo);
+                }
+                catch (System.ComponentModel.Win32Exception ex)
+                {
+                    MessageBox.Show($"The e-NP viewer could not be started from {exePath}: {ex.Message}");
+                }
             }
             else
             {
