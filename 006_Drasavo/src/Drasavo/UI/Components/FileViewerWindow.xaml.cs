@@ -28,10 +28,11 @@ namespace Drasavo.UI.Components
     {
         private static FileViewerWindow helpWindow = null;
         /// <summary>
-        /// This is shared by every viewer window. Save copies whichever file was set here last, not
-        /// necessarily the file shown in the window whose Save was pressed.
+        /// This is shared by every viewer window. Save uses the file loaded by its own window instead.
         /// </summary>
         private static string fileNameOnDisplay;
+
+        private string loadedFileName;
 
         public FileViewerWindow()
         {
@@ -168,6 +169,7 @@ namespace Drasavo.UI.Components
                     break;
             }
 
+            this.loadedFileName = fileName;
             return fileName;
         }
 
@@ -328,7 +330,7 @@ namespace Drasavo.UI.Components
         public void OnSaveFile(object param)
         {
             // Create save folder
-            if (param != null && fileNameOnDisplay != null && param.GetType() == typeof(DriveInfo))
+            if (param != null && this.loadedFileName != null && param.GetType() == typeof(DriveInfo))
             {
                 // The folder name is built from the current date and time, with "/" and ":"
                 // removed because they are not allowed in folder names. The time has minute
@@ -340,7 +342,7 @@ namespace Drasavo.UI.Components
                 }
 
                 // copy file
-                File.Copy(fileNameOnDisplay, Path.Combine(folderPath, Path.GetFileName(fileNameOnDisplay)));
+                File.Copy(this.loadedFileName, Path.Combine(folderPath, Path.GetFileName(this.loadedFileName)), true);
 
                 // display messagebox
                 MessageBox.Show(string.Format("File successfully saved to {0}", folderPath), "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
