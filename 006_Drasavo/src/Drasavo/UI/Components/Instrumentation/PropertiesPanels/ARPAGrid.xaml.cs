@@ -254,11 +254,10 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 
         private void uiARPAInfoButton_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is DropDownButton)
+            if (sender is DropDownButton button && button.DataContext is ARPATarget arpaTarget)
             {
-                // The popup is built for the grid's selected row, not for the row whose button
-                // raised the event.
-                ARPAGrid.CreateARPAPopup((ARPATarget)uiArpaTargetsGrid.SelectedItem);
+                // The popup is built for the row whose button raised the event.
+                ARPAGrid.CreateARPAPopup(arpaTarget);
             }
         }
     }
