@@ -49,7 +49,8 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            if (Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel != null)
+            if (Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel != null
+                && Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.NmeaIPRouter != null)
             {
                 Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.NmeaIPRouter.OnUpdate -= UpdatePanel;
                 Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.NmeaIPRouter.OnAddComplete -= DoAddComplete;
@@ -58,7 +59,8 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 
         private void uiAddButton_Click(object sender, RoutedEventArgs e)
         {
-            if (Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel != null)
+            if (Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel != null
+                && Drasavo.IO.NMEA.Instruments.InstrumentPanel.TheInstrumentPanel.NmeaIPRouter != null)
             {
                 // The add panel stays disabled until the router raises OnAddComplete, which
                 // prevents a second add while one is pending.
