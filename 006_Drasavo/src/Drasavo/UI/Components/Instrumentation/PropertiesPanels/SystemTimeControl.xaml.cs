@@ -103,6 +103,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                 if (InstrumentPanel.TheInstrumentPanel.TimeReceiver != null)
                 {
                     InstrumentPanel.TheInstrumentPanel.TimeReceiver.OnUpdate -= UpdateDisplayTimeStamp;
+                    isInitialised = false;
                 }
             }
         }
