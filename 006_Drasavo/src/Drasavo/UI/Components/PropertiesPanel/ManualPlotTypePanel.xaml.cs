@@ -81,7 +81,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             }
 
             // A line whose two ends coincide was never dragged and has no direction to plot.
-            if (Adorner.FromPoint.X == Adorner.ToPoint.X && Adorner.FromPoint.Y == Adorner.ToPoint.Y)
+            if (Adorner == null || (Adorner.FromPoint.X == Adorner.ToPoint.X && Adorner.FromPoint.Y == Adorner.ToPoint.Y))
             {
                 MessageBox.Show("Please drag the position line on screen.", "Plotting Position Lines", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
                 return;
