@@ -283,14 +283,14 @@ namespace Drasavo.UI.Components.PropertiesPanel
             PopulateHazardsTree();
             AnnotationsAdorner.TheAdorner.Annotations = VoyagePlan.CurrentPlan.Annotations;
             ENCManager.ClearRouteValidation();
-            ENCBordersLayerProvider.ShowRouteValidationResults();
+            ENCBordersLayerProvider?.ShowRouteValidationResults();
             PlanValidator.OnUpdateResults();
         }
 
         private void ClearValidation()
         {
             VoyagePlan.CurrentPlan.ClearValidation();
-            ENCBordersLayerProvider.ClearSearchResults();
+            ENCBordersLayerProvider?.ClearSearchResults();
         }
 
 
@@ -301,6 +301,13 @@ namespace Drasavo.UI.Components.PropertiesPanel
         /// </summary>
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                PlanValidator.Progress -= PlanValidator_Progress;
+                uiProgressPanel.IsIndeterminate = false;
+                uiProgressPanel.Text = "Validation failed: " + e.Error.Message;
+                return;
+            }
             AnnotationsAdorner.TheAdorner.Annotations = VoyagePlan.CurrentPlan.Annotations;
             //Rebind Product Checklist and refresh ENCMarkers
             if (SQLDBManager != null)
@@ -345,7 +352,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            ENCBordersLayerProvider.ClearSearchResults();
+            ENCBordersLayerProvider?.ClearSearchResults();
         }
         
         private void uiPubsButton_Click(object sender, RoutedEventArgs e)
