@@ -104,8 +104,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Throws if the time picker was cleared, because Value.Value is read on a null.
-            PositionLine.TimeStamp = uiTimeStamp.Value.Value;
+            // If the time picker was cleared, the time stamp keeps its previous value.
+            if (uiTimeStamp.Value.HasValue)
+                PositionLine.TimeStamp = uiTimeStamp.Value.Value;
             PositionLine.CoG = (double)uiCoG.Value;
             PositionLine.SoG = (double)uiSoG.Value;
             PositionLine.RunTime = (double)uiRun.Value;
@@ -124,9 +125,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
         {
             try
             {
-                // The Accept button sits inside a row, so this reads the grid's selection rather
-                // than the clicked row.
-                FixCandidate fix = (FixCandidate)uiFixCandidates.SelectedItem;
+                // The Accept button sits inside a row, so this reads the clicked row's candidate
+                // rather than the grid's selection.
+                FixCandidate fix = (FixCandidate)((Button)sender).DataContext;
                 fix.COG = (double)uiCoG.Value;
                 fix.SOG = (double)uiSoG.Value;
 
