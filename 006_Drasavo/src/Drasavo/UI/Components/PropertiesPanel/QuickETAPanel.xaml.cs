@@ -122,7 +122,8 @@ namespace Drasavo.UI.Components.PropertiesPanel
                     startTime = FromWayPoint.ETA;
                     uiSpeed.Value = (decimal)FromWayPoint.ExpectedSpeed;
                 }
-                uiETA.Value = ToWayPoint.ETA;
+                if (ToWayPoint != null)
+                    uiETA.Value = ToWayPoint.ETA;
                 CalculateSpeedGivenETA(ETA);
             }
 
@@ -328,6 +329,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
             }
             if (this.ToWayPoint != null)
             {
+                this.uiETA.ValueChanged -= uiETA_ValueChanged;
+                this.uiETA.Value = this.ToWayPoint.ETA;
+                this.uiETA.ValueChanged += uiETA_ValueChanged;
                 this.CalculateSpeedGivenETA(this.ToWayPoint.ETA);
             }
         }
