@@ -355,11 +355,16 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 }
 
                 currentRoute = this.uiRoutesGrid.SelectedItem as Route;
+                if (currentRoute == null)
+                {
+                    return;
+                }
                 // Slashes and colons are removed from the plan name, and colons from the time,
-                // e.g. 10:45 AM becomes "1045 AM"; the route description is inserted as it is.
+                // e.g. 10:45 AM becomes "1045 AM"; characters not allowed in file names are
+                // replaced with underscores in the route description.
                 string exportPath = System.IO.Path.Combine(saveFolder,
                         string.Format("{0}_{1}_{2}.rtz", VoyagePlan.CurrentPlan.Name.Replace("/", "").Replace(":", ""),
-                                                        currentRoute.Description,
+                                                        string.Join("_", (currentRoute.Description ?? string.Empty).Split(System.IO.Path.GetInvalidFileNameChars())),
                                                         DateTime.Now.ToShortTimeString().Replace(":", "")));
 
                 // Both derived paths swap the ".rtz" text, so they share the base name of the RTZ
