@@ -72,6 +72,11 @@ namespace Drasavo.UI.Components.PropertiesPanel
             // columns still works. Renaming that header makes FirstOrDefault return null and this
             // line throws.
             var index = this.uiAvailableConfigurations.Columns.Where(x => x.Header.ToString() == "Name").FirstOrDefault().DisplayIndex;
+            if (this.uiAvailableConfigurations.SelectedIndex < 0)
+            {
+                return;
+            }
+
             var cell = GetCell(this.uiAvailableConfigurations.SelectedIndex, index);
 
             if (cell != null)
