@@ -546,9 +546,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
         private void feature_Selected(object sender, RoutedEventArgs e)
         {
             TreeViewItem tvi = (TreeViewItem)e.OriginalSource;
-            // The DataContext is a List<Feature>; casting it to List<IFeature> only works when
-            // Feature is the same type as IFeature, as it is not a covariant cast.
-            List<IFeature> featureList = (List<IFeature>)tvi.DataContext;
+            // The DataContext is a List<Feature>; its items are copied into a new List<IFeature>,
+            // as a direct list cast is not covariant.
+            List<IFeature> featureList = ((List<Feature>)tvi.DataContext).Cast<IFeature>().ToList();
             this.ShowFeatureList(featureList, tvi);
         }
 
@@ -559,10 +559,12 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
             foreach (IFeature f in featureList)
             {
-                // Each feature is cast to S101Feature for S-101 highlighting and later to Feature
-                // for the ENC highlight, so both casts must hold for the same object.
-                var f1 = (S101Feature)f;
-                this.CellDataModelLoader.S101Cache.Highlight(f1);
+                // Only S101Feature items get S-101 highlighting; S-57 features are given the ENC
+                // highlight below.
+                if (f is S101Feature f1)
+                {
+                    this.CellDataModelLoader.S101Cache.Highlight(f1);
+                }
             }
 
             this.ENCManager.ClearUserMarks();
@@ -1243,7 +1245,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                         {
                             // Area messages are matched by their text against the message list,
                             // and duplicates already picked by position are skipped.
-                            foreach (IMsiPolyLine area in (InstrumentPanel.TheInstrumentPanel.NavTexReceiver.DB as NMEA_DBManager).Contains(clickPosPixelG))
+                            foreach (IMsiPolyLine area in (InstrumentPanel.TheInstrumentPanel.NavTexReceiver.DB as NMEA_DBManager).Contains(pt))
                             {
                                 NavTex navTex = nmeaDb.NavTexList.Where(x => x.Message == area.Msg).FirstOrDefault();
                                 if (navTex != null)
