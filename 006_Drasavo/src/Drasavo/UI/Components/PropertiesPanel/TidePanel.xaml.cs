@@ -39,22 +39,28 @@ namespace Drasavo.UI.Components.PropertiesPanel
         }
 
         /// <summary>
-        /// These handlers write straight into the point's tide. They assume CurrentPoint is set,
-        /// and that holds only once Loaded has found a RoutePoint.
+        /// These handlers write straight into the point's tide, and only once Loaded has found a
+        /// RoutePoint.
         /// </summary>
         private void uiTidePhase_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (this.CurrentPoint == null || uiTidePhase.SelectedItem == null)
+                return;
             this.CurrentPoint.Tide.Phase = (TidePhase)uiTidePhase.SelectedItem;
         }
 
         private void uiSet_ValueChanged(object sender, RoutedPropertyChangedEventArgs<decimal> e)
         {
+            if (this.CurrentPoint == null)
+                return;
             // The set is stored as a whole number, so fractions are truncated: 45.9 becomes 45.
             this.CurrentPoint.Tide.Direction = (int)e.NewValue;
         }
 
         private void uiRate_ValueChanged(object sender, RoutedPropertyChangedEventArgs<decimal> e)
         {
+            if (this.CurrentPoint == null)
+                return;
             this.CurrentPoint.Tide.Rate = (double)e.NewValue;
         }
 
