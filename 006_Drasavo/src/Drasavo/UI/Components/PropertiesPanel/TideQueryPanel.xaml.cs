@@ -54,10 +54,11 @@ namespace Drasavo.UI.Components.PropertiesPanel
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // Detach the handler while seeding the picker, so setting the initial value on load
-            // does not fire Requery. Note that selected is not updated here, so TimeStamp keeps
-            // its previous value until the user changes the picker.
+            // does not fire Requery. selected is seeded with the same value, so TimeStamp matches
+            // the time shown in the picker.
             uiTimeStamp.ValueChanged -= uiTimeStamp_ValueChanged;
-            uiTimeStamp.Value = DateTime.UtcNow;
+            selected = DateTime.UtcNow;
+            uiTimeStamp.Value = selected;
             uiTimeStamp.ValueChanged += uiTimeStamp_ValueChanged;
         }
 
@@ -76,9 +77,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
         private void uiShowButton_Click(object sender, RoutedEventArgs e)
         {
             var parent = new WindowInteropHelper(Application.Current.MainWindow).Handle;
-            // SelectedItem is the grid's current row. It may be null, for example when the click
-            // does not select the button's own row.
-            var tide = uiTidesGrid.SelectedItem as Tide;
+            // The clicked button's DataContext is its own row's Tide. It may be null if the
+            // button has no Tide bound.
+            var tide = (sender as FrameworkElement)?.DataContext as Tide;
             if (tide == null)
             {
                 return;
