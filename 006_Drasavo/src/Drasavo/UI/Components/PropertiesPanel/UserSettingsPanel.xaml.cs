@@ -64,6 +64,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
         private void uiLoadSettingsButton_Click(object sender, RoutedEventArgs e)
         {
+            if (uiAvailableConfigurations.SelectedItem == null) return;
             var selectedFileName = ((Utils.Configuration.UserControlSettings)uiAvailableConfigurations.SelectedItem).FileName;
 
 
@@ -85,6 +86,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
         private void uiRenameSettingsButton_Click(object sender, RoutedEventArgs e)
         {
             // Finds the column by its header text, so the XAML header must stay exactly "Name".
+            if (uiAvailableConfigurations.SelectedIndex < 0) return;
             var displayIndex = uiAvailableConfigurations.Columns.Where(x => x.Header.ToString() == "Name").FirstOrDefault().DisplayIndex;
             var newName = GetCell(uiAvailableConfigurations.SelectedIndex,displayIndex);
 
