@@ -108,6 +108,10 @@ namespace Drasavo.UI.Components.PropertiesPanel
         {
             // Automatic annotations get the grouped hazard tree; manual ones get the standard
             // editor.
+            if (this.AnnotationPoint == null)
+            {
+                return;
+            }
             if (this.AnnotationPoint.IsAutomatic)
             {
                 this.uiStandardAnnotationPointPanel.Visibility = System.Windows.Visibility.Collapsed;
@@ -130,6 +134,8 @@ namespace Drasavo.UI.Components.PropertiesPanel
         /// </summary>
         private void PopulateAnnotationTree()
         {
+            this.uiGroupedAnnotationsTree.Items.Clear();
+
             // locate relevant tree
             var trees = VoyagePlan.CurrentPlan.Annotations.GroupedAnnotations;
             foreach (AnnotationPoint tree in trees)
