@@ -109,9 +109,9 @@ namespace Quamero.SkiaUI.Reporting
             // PNG is lossless, so the quality value 100 has no effect on the output.
             using (var image = Image.Encode(SKEncodedImageFormat.Png, 100))
             {
-                // OpenWrite does not truncate, so writing over a larger existing file leaves its
-                // old trailing bytes in place.
-                using (var stream = File.OpenWrite(fileName))
+                // File.Create truncates an existing file, so none of its old trailing bytes
+                // remain after the new image.
+                using (var stream = File.Create(fileName))
                 {
                     image.SaveTo(stream);
                 }
