@@ -65,12 +65,12 @@ namespace Quamero.SkiaUI.Reporting
             {
                 string dayPath = CreateReport(items, title, summary, false);
 
-                // Both variants set FileName on the same ReportHelper, so they can run
-                // concurrently against shared state.
+                // Both variants set FileName on the same ReportHelper, so the night variant
+                // is built only after the day variant has finished.
                 Task.Factory.StartNew(() =>
                 {
                     var buildNightReport = CreateReport(items, title, summary, true);
-                });
+                }).Wait();
                 return dayPath;
             }).ContinueWith(x =>
             {
@@ -112,7 +112,7 @@ namespace Quamero.SkiaUI.Reporting
                 Task.Factory.StartNew(() =>
                 {
                     var buildNightReport = CreateReport(importSummary, title, subTitle, AppConfig.Current.ApplicationTheme != "Night");
-                });
+                }).Wait();
                 return dayPath;
             }).ContinueWith(x =>
             {
@@ -203,6 +203,8 @@ namespace Quamero.SkiaUI.Reporting
             }
 
             BuildImportReport(items, title);
+
+            ReportHelper.Run();
 
             return pfd;
         }
