@@ -27,15 +27,15 @@ namespace Quamero.SkiaUI.Reporting
         }
 
         /// <summary>
-        /// Needs a reading for every key from 0 to 359, because pairs (0,1), (2,3) ... (358,359)
-        /// are read and a missing key throws.
+        /// Needs a reading for every key from 0 to 359, because each key is joined to the next,
+        /// 359 back to 0, and a missing key throws.
         /// </summary>
         public void Plot(Dictionary<int, double> readings, SKPaint pen)
         {
             /* Everytime it must recalculate the angle of the point A and B 
               * with respect to the circle main radius (With trigonometric) and assign the position*/
 
-            for (int angle1Degree = 0; angle1Degree <= 358; angle1Degree += 2)
+            for (int angle1Degree = 0; angle1Degree <= 359; angle1Degree++)
             {
                 //doing with radian degrees.
                 double angle1Radian = (angle1Degree * Math.PI) / 180;
@@ -49,7 +49,7 @@ namespace Quamero.SkiaUI.Reporting
                 double x1 = (Math.Sin(angle1Radian) * r1);
                 double y1 = -(Math.Cos(angle1Radian) * r1);
 
-                double r2 = (Origin.X / maxReading) * readings[angle1Degree + 1];
+                double r2 = (Origin.X / maxReading) * readings[(angle1Degree + 1) % 360];
                 double x2 = (Math.Sin(angle2Radian) * r2);
                 double y2 = -(Math.Cos(angle2Radian) * r2);
                 //the movement of point A and B edge will start from the center of the circle
