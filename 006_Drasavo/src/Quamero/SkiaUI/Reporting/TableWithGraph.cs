@@ -351,7 +351,7 @@ namespace Quamero.SkiaUI.Reporting
                 int noOfGraphPoints = tableData.ColCount - tableData.DataStartsAtColumn;
                 // The ticks are evenly spaced: n graph points give n intervals across the axis.
                 float xValueRatio = xAxisLength / noOfGraphPoints;
-                for (var i = 0; i <= noOfGraphPoints; i++)
+                for (var i = 0; i < noOfGraphPoints; i++)
                 {
                     string s = tableData.GetData(i + tableData.DataStartsAtColumn, tableData.XAxisTableRow);
                     var pt = new SKPoint(origin.X + ((float)i * xValueRatio), origin.Y + DefaultBrush.FontSpacing);
