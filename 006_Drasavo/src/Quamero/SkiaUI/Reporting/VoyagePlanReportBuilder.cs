@@ -818,7 +818,7 @@ namespace Quamero.SkiaUI.Reporting
                     reportFormat.AddField(2, 80, "Heading");
                     reportFormat.AddField(3, 80, "Length");
                     reportFormat.AddField(4, 80, "Offset Bearing");
-                    reportFormat.AddField(4, 80, "Offset Range");
+                    reportFormat.AddField(5, 80, "Offset Range");
 
                     this.ReportHelper.AppendReportSection(data
                                         , "Parallel Index Lines"
@@ -1140,7 +1140,7 @@ namespace Quamero.SkiaUI.Reporting
                 reportFormat.AddField(1, 60, "Type");
                 reportFormat.AddField(2, 90, "Name");
                 reportFormat.AddField(3, 350, "Summary");
-                reportFormat.AddField(3, 80, "Status");
+                reportFormat.AddField(4, 80, "Status");
 
                 this.ReportHelper.AppendReportSection(data
                                     , "Request For Quote"
