@@ -174,6 +174,7 @@ namespace Drasavo.IO.NMEA.Exec
 			dataThread = new Thread(new ThreadStart(ThreadCycle));
 
 			// Start/Resume transfer of data
+			isRunning = true;
 			dataThread.Start();
 
 			// Run a thread to process any files imported from other devices 
@@ -300,11 +301,15 @@ namespace Drasavo.IO.NMEA.Exec
 						Task.Run(() =>
 						{
 							ReTransmittableProcess(msgToSend);
+							sending = false;
 						  
 						});
 					
 					}
-				sending = false;
+					else
+					{
+						sending = false;
+					}
 				}
 			}
 			catch (Exception ex)
@@ -544,11 +549,11 @@ namespace Drasavo.IO.NMEA.Exec
 				ipAddIn = IPAddress.Parse(ipAddressIn);
 				ipAddOut = IPAddress.Parse(ipAddressOut);
 				udpc = new UdpClient { };
-				udpc.JoinMulticastGroup(ipAddIn);
 				udpc.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 				udpc.ExclusiveAddressUse = false;
 				IPEndPoint localEp = new IPEndPoint(IPAddress.Any, port);              // IPAddress.Any is needed for multicast to work!
 				udpc.Client.Bind(localEp);
+				udpc.JoinMulticastGroup(ipAddIn);
 
 				if (InstrumentPanel.TheInstrumentPanel != null)
 				{
@@ -666,7 +671,7 @@ namespace Drasavo.IO.NMEA.Exec
 								}
 								break;
 							case SyncType.General:
-								if (!File.Exists(syncFile.FilePath))
+								if (File.Exists(syncFile.FilePath))
 								{
 									var filePath = syncFile.FilePath;
 									var fileInfo = new FileInfo(filePath);
@@ -708,10 +713,10 @@ namespace Drasavo.IO.NMEA.Exec
 					}
 				}
 
-				requestedFileDictionary.Clear();
-
 				Thread.Sleep(1000);
 			}
+
+			requestedFileDictionary.Clear();
 		}
 
 		/// <summary>
@@ -738,6 +743,12 @@ namespace Drasavo.IO.NMEA.Exec
 		{
 			Task.Run(() =>
 			{
+				if (!Monitor.TryEnter(InMsgQueue))
+				{
+					return;
+				}
+				try
+				{
 				var stopWatch = new Stopwatch();
 				stopWatch.Start();
 				var nn = 0;
@@ -802,6 +813,11 @@ namespace Drasavo.IO.NMEA.Exec
 					}
 				}
 				stopWatch.Stop();
+				}
+				finally
+				{
+					Monitor.Exit(InMsgQueue);
+				}
 			});
 		}
 
@@ -1244,7 +1260,10 @@ namespace Drasavo.IO.NMEA.Exec
 					udpc = null;
 				}
 
-				SaveOutFileQueue();
+				if (!isRunning)
+				{
+					SaveOutFileQueue();
+				}
 			}
 			catch (Exception ex)
 			{
@@ -1292,7 +1311,7 @@ namespace Drasavo.IO.NMEA.Exec
 			if (isValid)
 			{
 				var parts = msg.Split(',');
-				if (parts.Count() >= 2)
+				if (parts.Count() >= 2 && IsInsideRootFolder(parts[1]))
 				{
 					string filePath = parts[1];
 					this.SendFile(filePath);
