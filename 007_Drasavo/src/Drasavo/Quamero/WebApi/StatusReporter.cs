@@ -204,10 +204,17 @@ namespace Drasavo.Quamero.WebApi
 
         /// <summary>
         /// async void: the caller cannot await it, and an exception escaping the loop is not seen
-        /// by the caller. It runs a second loop over the same fields as the thread's loop.
+        /// by the caller. When the loop is already running it only flags an immediate run, which
+        /// takes effect once that loop's current delay ends.
         /// </summary>
         public async void RunImmediately()
         {
+            if (this.running)
+            {
+                this.immediateOverride = true;
+                return;
+            }
+
             await TryRunAndSendSatusReportsAsync(true);
         }
 
