@@ -121,6 +121,10 @@ namespace Drasavo.UI.Utils.Adorners
                     LinesCollection.SelectedLine = line;
                 }
 
+                // A line without a colour has no paint; DrawPath throws on a null paint.
+                if (paint == null)
+                    continue;
+
                 DrawLine(canvas, paint, line);
 
                 if (line.IsComplete)
