@@ -295,9 +295,9 @@ namespace Drasavo.UI.Utils.Adorners
       // Repeats the start so the integer polygon is explicitly closed.
       monitorRegionPoly.Add(startingPoint);
       GBounds renderCorner = GISView.GetPixelBounds();
-      // Only the four outer corners are tested. A zone that crosses the view with every corner off
-      // screen counts as not in view.
-      IsSaftetyZoneInView = renderCorner.Contains(point2.X, point2.Y) || renderCorner.Contains(point3.X, point3.Y) || renderCorner.Contains(point5.X, point5.Y) || renderCorner.Contains(point4.X, point4.Y);
+      // The vessel position and the four outer corners are tested. A zone that crosses the view
+      // with all of these off screen counts as not in view.
+      IsSaftetyZoneInView = renderCorner.Contains(point.X, point.Y) || renderCorner.Contains(point2.X, point2.Y) || renderCorner.Contains(point3.X, point3.Y) || renderCorner.Contains(point5.X, point5.Y) || renderCorner.Contains(point4.X, point4.Y);
       // A projected copy of the same vertices. It is built here but is not read in the code shown.
       foreach (IntPoint p in monitorRegionPoly)
       {
