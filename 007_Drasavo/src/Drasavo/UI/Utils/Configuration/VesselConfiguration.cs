@@ -317,6 +317,7 @@ namespace Drasavo.UI.Utils.Configuration
                 vesselLength = retVal.VesselLength;
                 vesselBeam = retVal.VesselBeam;
                 vesselDraught = retVal.VesselDraught;
+                vesselHeight = retVal.VesselHeight;
 
                 vesselConningFwdAft = retVal.VesselConningFwdAft;
                 vesselConningCentre = retVal.VesselConningCentre;
