@@ -88,6 +88,7 @@ namespace Drasavo.UI.Utils
                 // format.com shows.
                 proc.StandardInput.WriteLine();
 
+                proc.StandardOutput.ReadToEnd();
                 proc.WaitForExit();
                 result = true;
             }
