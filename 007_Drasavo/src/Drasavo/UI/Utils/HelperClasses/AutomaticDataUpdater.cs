@@ -25,6 +25,7 @@ namespace Drasavo.UI.Utils.HelperClasses
 
         private bool running = false;
         private bool immediateOverride = false;
+        private int loopGeneration = 0;
         private Thread t = null;
 
         private int lastDayRun = 0;
@@ -96,6 +97,12 @@ namespace Drasavo.UI.Utils.HelperClasses
         /// </summary>
         public async void RunImmediately()
         {
+            if ( running )
+            {
+                immediateOverride = true;
+                return;
+            }
+
             await TryAndUpdateAsync( true );
         }
 
@@ -115,6 +122,7 @@ namespace Drasavo.UI.Utils.HelperClasses
         private async Task TryAndUpdateAsync( bool immediately = false )
         {
             running = true;
+            int generation = Interlocked.Increment( ref loopGeneration );
             int retryCount = 0;
             immediateOverride = immediately;
 
@@ -203,11 +211,14 @@ namespace Drasavo.UI.Utils.HelperClasses
                     await Task.Delay( 500 );
                 }
 
-            } while ( running );
+            } while ( running && generation == Volatile.Read( ref loopGeneration ) );
 
-            // Reached only after ShutDown clears running.
-            this.AutomaticDataUpdaterStatus = AutomaticDataUpdaterStatus.ShutDown;
-            ReportProgress();
+            // Reached only after ShutDown clears running, or after a newer loop has started.
+            if ( generation == Volatile.Read( ref loopGeneration ) )
+            {
+                this.AutomaticDataUpdaterStatus = AutomaticDataUpdaterStatus.ShutDown;
+                ReportProgress();
+            }
         }
 
         private async Task< bool > Process()
