@@ -307,7 +307,9 @@ namespace Drasavo.UI.Utils.HelperClasses
                     // The file name is the section name plus "Theme.xaml", e.g. "Day" gives
                     // "DayTheme.xaml", and File.Create replaces an existing file. If the
                     // CalibratedThemes folder is missing, the exception is caught below.
-                    using ( FileStream fs = File.Create( Path.Combine( path, tableName + "Theme.xaml" ) ) )
+                    string filePath = Path.Combine( path, tableName + "Theme.xaml" );
+                    bool rowsValid = true;
+                    using ( FileStream fs = File.Create( filePath ) )
                     {
                         using ( StreamWriter stream = new StreamWriter( fs ) )
                         {
@@ -321,7 +323,8 @@ namespace Drasavo.UI.Utils.HelperClasses
                                 // ends this table as failed.
                                 if ( colourLookups.Length != 3 )
                                 {
-                                    return false;
+                                    rowsValid = false;
+                                    break;
                                 }
 
                                 string colour = "#ff";
@@ -330,11 +333,16 @@ namespace Drasavo.UI.Utils.HelperClasses
                                     int val = 0;
                                     if ( !int.TryParse( colourLookups[j], out val ) )
                                     {
-                                        return false;
+                                        rowsValid = false;
+                                        break;
                                     }
                                     // Example: "11;10;200" gives "#ff0b0ac8". x2 only pads to two
                                     // digits, so values above 255 produce longer strings.
                                     colour += string.Format( "{0:x2}", val );
+                                }
+                                if ( !rowsValid )
+                                {
+                                    break;
                                 }
                                 stream.Write( string.Format( "<SolidColorBrush x:Key=\"S52.brush.{0}\" Color=\"{1}\"/>\r\n", colourRow, colour ) );
                             }
@@ -350,6 +358,11 @@ namespace Drasavo.UI.Utils.HelperClasses
 
                             stream.Write( colourResourcesTail );
                         }
+                    }
+                    if ( !rowsValid )
+                    {
+                        File.Delete( filePath );
+                        return false;
                     }
                 }
                 catch
