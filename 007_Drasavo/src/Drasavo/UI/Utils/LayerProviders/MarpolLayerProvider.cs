@@ -613,11 +613,11 @@ public class MarpolLayerProvider : LayerProviderBase, INotifyPropertyChanged
                                 layer.AddPolygon(polygon, presenter);
                             }
                             
-                            // Returns after the first part, so only the first part of a multi-part
-                            // polygon is added and the rest of the shape is skipped.
+                            // Moves on to the next part, so every part of a multi-part polygon
+                            // is added.
                             if (i == 1)
                             {
-                                return;
+                                continue;
                             }
                         }
                     }
