@@ -153,6 +153,7 @@ public class PilotLayerPresenter : GlobeTextPointPresenter
 {
     public PilotLayerPresenter(GlobePresenter globePresenter)
     {
+        GlobePresenter = globePresenter;
     }
 
     public GlobePresenter GlobePresenter { get; private set; }
