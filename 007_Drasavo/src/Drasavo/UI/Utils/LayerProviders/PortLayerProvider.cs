@@ -240,6 +240,8 @@ namespace Drasavo.UI.Utils.LayerProviders
             if (p != null)
             {
                 RoutePoint rp = null;
+                if (VoyagePlan.CurrentPlan?.AllRoutes?.MainRoute == null)
+                    return;
                 //If it is a departure port then it is updating the first point of the route
                 if (port == VoyagePlan.CurrentPlan.PlanOverview.DeparturePort)
                 {
