@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -52,7 +53,7 @@ namespace Drasavo.UI.Utils.Popups
             }
             else if (value == ".")
             {
-                DisplayValue += ".";
+                DisplayValue += CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             }
             else
             {
