@@ -179,8 +179,20 @@ namespace Drasavo.UI.Utils.SkiaUI
 			double rightX = Math.Max(startPointReal.X, endPointReal.X);
 			double leftX = Math.Min(startPointReal.X, endPointReal.X);
 
+			// A horizontal or vertical segment has no height or width, so its distance is the offset on the other axis
+			if (topY == BottomY || rightX == leftX)
+			{
+				if (topY == BottomY && point.X > leftX && point.X < rightX)
+				{
+					returnValue = Math.Abs(point.Y - topY) < AdornerHelper.Proximity;
+				}
+				else if (rightX == leftX && point.Y > BottomY && point.Y < topY)
+				{
+					returnValue = Math.Abs(point.X - leftX) < AdornerHelper.Proximity;
+				}
+			}
 			/// Check whether the point is between the line segment
-			if (point.X > leftX && point.X < rightX && point.Y < topY && point.Y > BottomY)
+			else if (point.X > leftX && point.X < rightX && point.Y < topY && point.Y > BottomY)
 			{
 				// Calculate end point gradient
 				double endGradient = EquationOfLine.GetGradient(startPoint, endPoint);
@@ -222,7 +234,7 @@ namespace Drasavo.UI.Utils.SkiaUI
 			// Coordinates are narrowed to float for GM_Point.
 			selectedPoint = new GM_Point((float)point.x, (float)point.y);
 			//mid line insert point
-			if (insertIndex > -1 && insertIndex < selectedCurve.Boundary.Count - 1)
+			if (insertIndex > -1 && insertIndex < selectedCurve.Boundary.Count)
 			{
 				selectedCurve.Boundary.Insert(insertIndex, selectedPoint);
 			}
