@@ -154,6 +154,9 @@ namespace Drasavo.UI.Utils.SkiaUI.LayerProviders
         /// </summary>
         public void ThemeChanged(string theme = null)
         {
+            if (Layer.Visible)
+                Layer.Reset();
+
             if (pen != null)
             {
                 pen.Dispose();
@@ -161,6 +164,9 @@ namespace Drasavo.UI.Utils.SkiaUI.LayerProviders
             }
 
             linePresenter = null;
+
+            if (Layer.Visible)
+                LoadFromFile();
         }
 
         public SKPaint Pen
