@@ -123,9 +123,9 @@ namespace Drasavo.UI.Utils.SkiaUI.MouseHandling
             }
             if (GlobeViewer.CheckIsMouseOver(e))
             {
-                // No view factor is applied here, unlike left button down, so hit testing uses raw
-                // viewer coordinates.
-                StartPoint = e.GetPosition(GlobeViewer);
+                // The view factor is applied here, as on left button down, so hit testing uses
+                // scaled viewer coordinates.
+                StartPoint = ApplyViewFactor(e.GetPosition(GlobeViewer));
 
                 // The true flag lets a right click select outside the edit tool so the editor can
                 // open.
