@@ -110,9 +110,9 @@ namespace Drasavo.UI.Utils.SkiaUI.MouseHandling
 
             if (GlobeViewer.CheckIsMouseOver(e))
             {
-                // This position is not passed through ApplyViewFactor, unlike the left-button
+                // This position is passed through ApplyViewFactor, as in the left-button
                 // path.
-                StartPoint = e.GetPosition(GlobeViewer);
+                StartPoint = ApplyViewFactor(e.GetPosition(GlobeViewer));
 
                 bool attemptShowLinePointEditor = TrySelectedLinePoint(StartPoint, true);
 
