@@ -5,6 +5,7 @@ using Quamero.GlobeViewer.GlobeView;
 using GlobeView = Quamero.GlobeViewer.GlobeView;
 using Quamero.SkiaUI.GlobeViewer;
 using Quamero.SkiaUI.WPF;
+using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace Drasavo.UI.Utils.SkiaUI.MultiTouchHandling
@@ -14,11 +15,26 @@ namespace Drasavo.UI.Utils.SkiaUI.MultiTouchHandling
     /// </summary>
     public class MultiTouchHelperEditLine : AbstractLineEditor
     {
+        private static readonly ConditionalWeakTable<GlobePresenter, MultiTouchHelperEditLine> activeEditors =
+            new ConditionalWeakTable<GlobePresenter, MultiTouchHelperEditLine>();
+
         public MultiTouchHelperEditLine(GlobePresenter presenter, LineAdorner activeLineAdorner)
             : base(presenter, activeLineAdorner)
         {
             if (JTouch.Instance != null)
             {
+                if (presenter != null)
+                {
+                    MultiTouchHelperEditLine previous;
+                    if (activeEditors.TryGetValue(presenter, out previous))
+                    {
+                        JTouch.Instance.TouchDown -= previous.GlobeCanvas_TouchDown;
+                        JTouch.Instance.TouchMove -= previous.GlobeCanvas_TouchMove;
+                        JTouch.Instance.TouchUp -= previous.GlobeCanvas_TouchUp;
+                        activeEditors.Remove(presenter);
+                    }
+                    activeEditors.Add(presenter, this);
+                }
                 JTouch.Instance.TouchDown += GlobeCanvas_TouchDown;
                 JTouch.Instance.TouchMove += GlobeCanvas_TouchMove;
                 JTouch.Instance.TouchUp += GlobeCanvas_TouchUp;
