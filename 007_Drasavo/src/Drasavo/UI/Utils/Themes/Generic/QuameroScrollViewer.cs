@@ -134,6 +134,11 @@ namespace Drasavo.UI.Utils.Themes.Generic
             {
                 SimulateMouseClick(deferredEventArgs);
             }
+            else if (deferredEventArgs == null)
+            {
+                // The press that went through has ended; hold back the next press again.
+                isScroll = true;
+            }
         }
 
         private void OnScrollChanged(object sender, ScrollChangedEventArgs e)
