@@ -80,7 +80,7 @@ public class MouseHelperPositionLine : AbstractInputDevice
 		}
 		// A release outside the viewer keeps the Dragging state, so the line keeps following the
 		// cursor until a release inside the viewer.
-		if (base.GlobeViewer.CheckIsMouseOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && base.MouseDownOperation == MouseDownOperation.Dragging)
+		if (base.GlobeViewer.CheckIsMouseOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && (base.MouseDownOperation == MouseDownOperation.Dragging || base.MouseDownOperation == MouseDownOperation.Pressed))
 		{
 			base.MouseDownOperation = MouseDownOperation.None;
 		}
