@@ -36,9 +36,9 @@ public class MuiltiTouchHelperPositionLine : AbstractMultiTouchHelper
 		if (base.GlobeViewer.CheckIsTouchOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && base.IsFirstTouch(e) && base.MouseDownOperation == MouseDownOperation.None)
 		{
 			base.MouseDownOperation = MouseDownOperation.Pressed;
-			// This point is not passed through ApplyViewFactor, unlike the points taken in
+			// This point is passed through ApplyViewFactor, like the points taken in
 			// TouchMove.
-			Adorner.ToPoint = PointAdapter.ConvertToVector2(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			Adorner.ToPoint = PointAdapter.ConvertToVector2(base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer)));
 			Adorner.InvalidateVisual();
 		}
 	}
@@ -78,12 +78,12 @@ public class MuiltiTouchHelperPositionLine : AbstractMultiTouchHelper
 
 	private void GlobeCanvas_TouchUp(object sender, TouchEventArgs e)
 	{
-		// Only a drag ends the line; a press released without ten move events stays in the Pressed
-		// state.
-		if (base.GlobeViewer.CheckIsTouchOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && base.MouseDownOperation == MouseDownOperation.Dragging)
+		// A drag or a press ends the line; a press released without ten move events also returns
+		// to the None state.
+		if (base.GlobeViewer.CheckIsTouchOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && (base.MouseDownOperation == MouseDownOperation.Dragging || base.MouseDownOperation == MouseDownOperation.Pressed))
 		{
 			base.MouseDownOperation = MouseDownOperation.None;
-			Adorner.FromPoint = PointAdapter.ConvertToVector2(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			Adorner.FromPoint = PointAdapter.ConvertToVector2(base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer)));
 		}
 	}
 }
