@@ -231,7 +231,12 @@ namespace Drasavo.Web.Client
             string localPath = GetWorkingFilePath(url);
             Authorise();
             string requestUri = string.Format(GetUrl("api/File?url={0}"), url);
-            using (Stream inputStream = await HttpClient.GetAsync(requestUri).Result.Content.ReadAsStreamAsync())
+            HttpResponseMessage response = await HttpClient.GetAsync(requestUri);
+            if (!response.IsSuccessStatusCode)
+            {
+                return response;
+            }
+            using (Stream inputStream = await response.Content.ReadAsStreamAsync())
             {
                 FileInfo fileDetail = new FileInfo(localPath);
 
@@ -246,7 +251,7 @@ namespace Drasavo.Web.Client
                 inputStream.CopyTo(fileStream);
                 fileStream.Close();
             }
-            // This is always a fresh 200 response. It carries nothing from the server's reply.
+            // On success this is a fresh 200 response. It carries nothing from the server's reply.
             return new HttpResponseMessage(HttpStatusCode.OK);
         }
 
