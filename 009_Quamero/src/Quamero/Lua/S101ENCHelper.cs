@@ -303,14 +303,9 @@ namespace Quamero.Lua
             {
                 foreach (var item in S101ENC.Features[featureID].AssociatedFeatures)
                 {
-                    // A feature is included when its association code matches. Otherwise it is
-                    // included when its role code matches, so either one matching is enough, and
-                    // each associated feature is added at most once.
-                    if (item.FCFeatureAssociation.Code == associationCode)
-                    {
-                        array.Add(item.FeatureID);
-                    }
-                    else if (item.Role.Code == roleCode)
+                    // A feature is included only when both its association code and its role
+                    // code match, and each associated feature is added at most once.
+                    if (item.FCFeatureAssociation.Code == associationCode && item.Role.Code == roleCode)
                     {
                         array.Add(item.FeatureID);
                     }
@@ -449,10 +444,9 @@ namespace Quamero.Lua
                         asso = RecordName.Curve.ToString();
                         foreach (var tempCurve in temp)
                         {
-                            // Each interior edge takes the orientation of its enclosing ring, not
-                            // of the individual curve. All edges of all inner rings go into one
-                            // flat array.
-                            association = OnCreateSpatialAssociation(asso, ((GM_Object)tempCurve).Identifier.ToString(), inter.Orientation.ToString(), null, null);
+                            // Each interior edge keeps the orientation of its own curve. All edges
+                            // of all inner rings go into one flat array.
+                            association = OnCreateSpatialAssociation(asso, ((GM_Object)tempCurve).Identifier.ToString(), ((GM_Curve)tempCurve).Orientation.ToString(), null, null);
                             cs.Add(association);
                         }
                     }
@@ -516,10 +510,9 @@ namespace Quamero.Lua
             List<string> infoes = new List<string>();
             if (this.S101ENC.SpatialAttributeAssociations.TryGetValue(spatialID, out Dictionary<S101AttributeAssociation, S101InformationAssociation> info) && info != null)
             {
-                // Besides matching both codes, an entry must have an ObjectID equal to the spatial
-                // ID itself. The returned IDs are therefore that spatial ID repeated once per
-                // match.
-                var infoObjects = info.Where(aa => aa.Value.ObjectID == spatialID && aa.Value.FCInformationAssociation.Code == associationCode && aa.Value.Role.Code == roleCode).ToList();
+                // An entry is returned when both its association code and its role code match,
+                // and the associated information ID is returned once per match.
+                var infoObjects = info.Where(aa => aa.Value.FCInformationAssociation.Code == associationCode && aa.Value.Role.Code == roleCode).ToList();
                 foreach (var infoObject in infoObjects)
                 {
                     var io = infoObject.Value;
