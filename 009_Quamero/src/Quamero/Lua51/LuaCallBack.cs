@@ -4,6 +4,7 @@ using Quamero.Data.S101;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Drasavo.Data.General;
@@ -54,7 +55,7 @@ namespace Quamero.Lua51
 			{
 				// Coordinates cross into Lua as strings from ToString(), which follows the current
 				// culture.
-				result = GetFunction("CreatePoint").Call(new object[] { p2.X.ToString(), p2.Y.ToString() })[0];
+				result = GetFunction("CreatePoint").Call(new object[] { p2.X.ToString(CultureInfo.InvariantCulture), p2.Y.ToString(CultureInfo.InvariantCulture) })[0];
 			}
 			else
 			{
@@ -62,7 +63,7 @@ namespace Quamero.Lua51
 				if (p3 != null)
 				{
 					// The 3D form passes Z as a third argument to the same script function.
-					result = GetFunction("CreatePoint").Call(new object[] { p3.X.ToString(), p3.Y.ToString(), p3.Z.ToString() })[0];
+					result = GetFunction("CreatePoint").Call(new object[] { p3.X.ToString(CultureInfo.InvariantCulture), p3.Y.ToString(CultureInfo.InvariantCulture), p3.Z.ToString(CultureInfo.InvariantCulture) })[0];
 				}
 			}
 			return result;
@@ -121,7 +122,7 @@ namespace Quamero.Lua51
 		public object CreateInformationType(object objectType, string superType, List<string> subType)
 		{
 			object subType2 = GetLuaArray(subType);
-			return GetFunction("CreateInformationType").Call(new[] { objectType, subType, subType2 })[0];
+			return GetFunction("CreateInformationType").Call(new[] { objectType, superType, subType2 })[0];
 		}
 		public object CreateFeatureType(object objectType, string featureUseType, object permittedPrimitives , object featureBindings, string superType = null, string[] subType = null)
 		{
@@ -286,7 +287,7 @@ namespace Quamero.Lua51
 					listAttributeBindings.Add(attrBinding);
 				}
 				var bindings = GetLuaArray(listAttributeBindings);
-				result = CreateComplexAttribute(complexAttribute, bindings);
+				result = CreateComplexAttribute(CreateItem(complexAttribute), bindings);
 			}
 			catch (Exception ex)
 			{
@@ -368,6 +369,7 @@ namespace Quamero.Lua51
 					var subType = new List<string>();
 					var lrs = GetLuaArray(roles);
 					var thisAssociation = CreateInformationAssociation(fc_assocInfo, lrs, superType, subType);
+					infoBindings.Add(thisAssociation);
 				}
 				catch (Exception ex)
 				{
@@ -402,6 +404,7 @@ namespace Quamero.Lua51
 					var subType = new List<string>();
 					var lrs = GetLuaArray(roles);
 					var thisAssoc = CreateFeatureAssociation(assoc, lrs, superType, subType);
+					featureBindings.Add(thisAssoc);
 				}
 				catch (Exception ex)
 				{
