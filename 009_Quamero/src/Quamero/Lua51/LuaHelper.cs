@@ -78,6 +78,10 @@ namespace Quamero.Lua51
 
 		public object GetLuaArray(List<int> numbers)
 		{
+			if(numbers.Count == 0)
+			{
+				return GetEmptyArray;
+			}
 			var first = numbers.FirstOrDefault();
 			var list = string.Format("{0}", first);
 			for (int i = 1; i < numbers.Count; i++)
