@@ -71,7 +71,7 @@ namespace Quamero.AWS.Core
             // falls back to MailFrom below.
             string trainingMailFrom = ConfigurationManager.AppSettings["TrainingMailFrom"]?? MailFrom;
             bool mailSent = true;
-            if (IsValidEmail(trainingMailFrom))
+            if (!string.IsNullOrEmpty(trainingMailFrom) && IsValidEmail(trainingMailFrom))
             {
                 m.From = new MailAddress(trainingMailFrom);
             }
@@ -80,14 +80,14 @@ namespace Quamero.AWS.Core
                 m.From = new MailAddress(MailFrom);
             }
 
-            if (IsValidEmail(recipientEmail))
+            if (!string.IsNullOrEmpty(recipientEmail) && IsValidEmail(recipientEmail))
             {
                 m.To.Add(recipientEmail);  
             }
             try
             {
                 // Checked again so that a message with no recipient is never built or sent.
-                if (IsValidEmail(recipientEmail))
+                if (!string.IsNullOrEmpty(recipientEmail) && IsValidEmail(recipientEmail))
                 {
                     m.Headers.Add("Response", "Training Results");
                     m.Subject = string.Format("Training Course Completion: {0}, ({1})", notification.user, notification.vessel);
