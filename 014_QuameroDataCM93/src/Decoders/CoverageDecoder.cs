@@ -46,7 +46,7 @@ namespace Quamero.Data.CM93.Decoders
         {
             if (File.Exists(filePath))
             {
-                using (var stream = new FileStream(filePath, FileMode.Open))
+                using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     Decode(stream);
                 }
