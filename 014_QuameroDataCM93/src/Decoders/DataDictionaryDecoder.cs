@@ -103,11 +103,13 @@ namespace Quamero.Data.CM93.Decoders
 
 
             // Every case must consume exactly the bytes of its paragraph, because nothing seeks to
-            // the next paragraph; an unknown type reads nothing more and leaves the reader
-            // mid-paragraph.
+            // the next paragraph; an unknown type skips the rest of its paragraph using the
+            // computed length.
             switch (paragraph.Type)
             {
                 default:
+                    // The offset (2 bytes) and type (1 byte) are already read.
+                    reader.ReadBytes(nextLength - 3);
                     break;
                 case ParagraphType.ObjectClassOrAttributeFlags:
                     dump("Attribute Flags");
