@@ -988,8 +988,8 @@ namespace Quamero.Data.CM93.Decoders
 
             // Only change decoding for each value when needed, since the
             // x/y might be encoded differently.
-            var x = sign * ((2 >> bitShiftX) & (nX + bitShiftAx));
-            var y = signy * ((2 >> bitShiftY) & (nY + bitShiftAy));
+            var x = sign * ((nX + bitShiftAx) << bitShiftX);
+            var y = signy * ((nY + bitShiftAy) << bitShiftY);
 
             var (dx, dy) = converter!.DscuToACUVector(x, y);
             var vo = PreviousPt(record);
