@@ -381,8 +381,8 @@ namespace Quamero.Data.CM93.Decoders
             // Labels 400 and 401 follow pointers even when the record is not flagged as master.
             var isAgencyDataMaster = record.RecordId.ObjectLabel == 400 || record.RecordId.ObjectLabel == 401;
 
-            // When pointers are skipped, their bytes stay unread.
-            if (featControl == UpdateInstruction.Delete || !(isMaster || isAgencyDataMaster))
+            // Pointers are always read so the stream stays in step; only kept for masters.
+            if (featControl == UpdateInstruction.Delete)
                 return;
 
             for (var i = 0; i < record.FeatureControl.Count; i++)
@@ -402,7 +402,8 @@ namespace Quamero.Data.CM93.Decoders
                     var feature = new FeatureRecord(id) { RecordDetails = { RecordIdentifier = pointer.LongName } };
                     var link = new FeatureLinkage(feature, pointer);
 
-                    record.OtherFeatures.Add(link);
+                    if (isMaster || isAgencyDataMaster)
+                        record.OtherFeatures.Add(link);
                 }
                 else
                 {
