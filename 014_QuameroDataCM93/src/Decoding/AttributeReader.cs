@@ -5,6 +5,7 @@ namespace Quamero.Data.CM93.Decoding
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Globalization;
     using System.IO;
     using System.Text;
     using Dic = Quamero.Data.CM93.Dictionary;
@@ -81,7 +82,7 @@ namespace Quamero.Data.CM93.Decoding
                     // The divisor puts back the fixed decimal point, so a raw 1234 with a divisor
                     // of 100 gives "12.34".
                     double dValue = (double)raw / info.Divisor;
-                    value = new IHOAttrValue(ihoAttr, "" + dValue);
+                    value = new IHOAttrValue(ihoAttr, dValue.ToString(CultureInfo.InvariantCulture));
                 }
             }
             else if (type == Dic.AttributeInfo.Time)
@@ -218,7 +219,7 @@ namespace Quamero.Data.CM93.Decoding
                 else
                 {
                     var dValue = (double)raw / info.Divisor;
-                    result[x] = "" + dValue;
+                    result[x] = dValue.ToString(CultureInfo.InvariantCulture);
                 }
             }
 
