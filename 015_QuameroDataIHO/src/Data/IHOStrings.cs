@@ -187,6 +187,8 @@ namespace Quamero.Data.IHO.Data
 
             // A DateTime attribute that is not listed in the switch falls through to here and ends
             // up as DateTime.ToString(), which depends on the culture.
+            if (metaType.IsEnum && attributeValue is Enum)
+                return Convert.ToInt32(attributeValue).ToString();
             if (metaType.IsEnum && int.TryParse(attributeValue.ToString(), out int enumValue))
                 return ((int)Enum.ToObject(metaType, enumValue)).ToString();
 
@@ -1679,7 +1681,7 @@ namespace Quamero.Data.IHO.Data
     {
         { "0", "Undefined" },
         { "1", "Primary" },
-        { "", "Secondary" },
+        { "2", "Secondary" },
     };
         private static Dictionary<string, string> legchrValues = new Dictionary<string, string>
     {
