@@ -25,7 +25,7 @@ namespace Quamero.Data.IHO.Data
 			if (!IsPeriodic)
 				return start;
 
-			return PeriodicStart(DateTime.Today);
+			return PeriodicStart(testTime);
 		}
 
 		public override DateTime EndsAt(DateTime testTime)
@@ -33,7 +33,7 @@ namespace Quamero.Data.IHO.Data
 			if (!IsPeriodic)
 				return end;
 
-			return PeriodicEnd(DateTime.Today);
+			return PeriodicEnd(testTime);
 		}
 
 		public override bool IsPeriodic
@@ -55,6 +55,9 @@ namespace Quamero.Data.IHO.Data
 
 		private bool isWithin(int month, int startMonth, int endMonth)
 		{
+			if (startMonth > endMonth)
+				return month >= startMonth || month <= endMonth;
+
 			return month >= startMonth && month <= endMonth;
 		}
 
@@ -68,13 +71,8 @@ namespace Quamero.Data.IHO.Data
 				var sms = startDate.Month;
 				var sme = endDate.Month;
 
-				// For a range that crosses a year boundary with a later start month, the months
-				// are swapped so the containment check still works.
-				if (startDate.Month > endDate.Month && startDate.Year != endDate.Year)
-				{
-					sms = endDate.Month;
-					sme = startDate.Month;
-				}
+				// For a range that crosses a year boundary with a later start month, the
+				// containment check wraps past December.
 
 				return  IsEnabledAt(startDate) ||
 					    isWithin(ssm, sms, sme) ||
