@@ -83,7 +83,7 @@ namespace Quamero.Data.S100.Common
         public void Save(S100_DatabaseManager dbManager)
         {
             dataDictionary.Clear();
-            supportFilesDictionary.Clear();
+            supportFilesDictionary = new ConcurrentDictionary<string, S100_SupportFile>();
 
             foreach (var product in AvailableProducts)
             {
