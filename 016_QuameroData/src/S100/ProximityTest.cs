@@ -217,7 +217,7 @@ namespace Quamero.Data.S100
             // Uses the endpoint farther from the equator. A kilometre spans more degrees of
             // longitude at high latitude, so that endpoint gives the larger degree limit. The
             // offsets computed above are not used in the result.
-            if (Math.Abs(start.y) > Math.Abs(end.y))
+            if (Math.Abs(start.y) < Math.Abs(end.y))
             {
                 return Quamero.Data.S100.ProximityTest.GetLimitForCoordinateSystem(true, linearLimit, end);
             } else
