@@ -154,8 +154,8 @@ public class S100Cache : IS100Cache, ICellDataModelLoader
             }
             else
             {
-                // Reusing an entry here does not reset its age, so a cell read only through this
-                // path is removed at the next Clean.
+                // Reusing an entry here resets its age, so the next Clean keeps it.
+                cacheEntry.age = -1;
                 cell = cacheEntry.S100Cell;
             }
         }
