@@ -27,8 +27,11 @@ namespace Quamero.Data.S100
             if (string.IsNullOrWhiteSpace(path))
                 return path;
             // On Windows "C:/a//b" becomes "C:\a\b"; three separators in a row shrink only to two.
-            return path.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar).
-                Replace($"{Path.DirectorySeparatorChar}{Path.DirectorySeparatorChar}", Path.DirectorySeparatorChar.ToString());
+            path = path.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
+            string doubled = $"{Path.DirectorySeparatorChar}{Path.DirectorySeparatorChar}";
+            if (path.StartsWith(doubled))
+                return doubled + path.Substring(2).Replace(doubled, Path.DirectorySeparatorChar.ToString());
+            return path.Replace(doubled, Path.DirectorySeparatorChar.ToString());
         }
 
         /// <summary>
