@@ -918,10 +918,9 @@ namespace Quamero.Data.S100
                         }
                     }
 
-                    // Unlike the other names compared here, this one starts with a capital letter,
-                    // and the comparison is case-sensitive. An element spelled "stringLength"
-                    // would not match.
-                    strXpath = "S100CD:StringLength";
+                    // Like the other names compared here, this one starts with a lowercase letter,
+                    // and the comparison is case-sensitive.
+                    strXpath = "S100CD:stringLength";
                     if (node3.Name == strXpath)
                     {
                         string strLengthString = node3.InnerText;
