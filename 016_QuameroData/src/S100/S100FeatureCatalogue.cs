@@ -83,7 +83,7 @@ public class FC_Item : IDBItem
     /// The layout is Code, Definition and Name, then an int flag for Remarks, then an alias count
     /// followed by that many strings.
     /// </summary>
-    public void Read(System.IO.BinaryReader r)
+    public virtual void Read(System.IO.BinaryReader r)
     {
         Code = r.ReadString();
         Definition = r.ReadString();
@@ -103,7 +103,7 @@ public class FC_Item : IDBItem
         }
     }
 
-    public void Write(System.IO.BinaryWriter w)
+    public virtual void Write(System.IO.BinaryWriter w)
     {
         w.Write(Code);
         w.Write(Definition);
@@ -206,11 +206,10 @@ public class FC_InformationType : FC_NamedType
 public class FC_InformationAssociation : FC_NamedType
 {
     /// <summary>
-    /// With 'new' instead of override, this runs only when called through an
-    /// FC_InformationAssociation reference; through the base type or IDBItem, the roles are neither
-    /// read nor written.
+    /// This overrides the base method, so the roles are read and written also when called through
+    /// the base type or IDBItem.
     /// </summary>
-    public new void Read(System.IO.BinaryReader r)
+    public override void Read(System.IO.BinaryReader r)
     {
         base.Read(r);
         // The role count follows the FC_Item fields, so both sides must handle the base part
@@ -221,7 +220,7 @@ public class FC_InformationAssociation : FC_NamedType
             Roles.Add(r.ReadString());
         }
     }
-    public new void Write(System.IO.BinaryWriter w)
+    public override void Write(System.IO.BinaryWriter w)
     {
         base.Write(w);
         w.Write(Roles.Count);
@@ -236,10 +235,10 @@ public class FC_InformationAssociation : FC_NamedType
 public class FC_FeatureAssociation : FC_NamedType
 {
     /// <summary>
-    /// This hides the base method as well, so the roles are serialised only when the static type is
-    /// FC_FeatureAssociation.
+    /// This overrides the base method as well, so the roles are serialised whatever the static type
+    /// of the reference.
     /// </summary>
-    public new void Read(System.IO.BinaryReader r)
+    public override void Read(System.IO.BinaryReader r)
     {
         base.Read(r);
         var c = r.ReadInt32();
@@ -248,7 +247,7 @@ public class FC_FeatureAssociation : FC_NamedType
             Roles.Add(r.ReadString());
         }
     }
-    public new void Write(System.IO.BinaryWriter w)
+    public override void Write(System.IO.BinaryWriter w)
     {
         base.Write(w);
         w.Write(Roles.Count);
