@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using Drasavo.IO.Spatial;
@@ -293,9 +294,9 @@ namespace Quamero.Data.S100
 
             foreach (GM_Point cp in controlPoints)
             {
-                // X and Y are formatted with the current culture, so the decimal separator depends
-                // on the thread culture.
-                XmlElement cpElement = CreateControlPointElement(cp.X.ToString(), cp.Y.ToString());
+                // X and Y are formatted with the invariant culture, so the decimal separator is
+                // always a period.
+                XmlElement cpElement = CreateControlPointElement(cp.X.ToString(CultureInfo.InvariantCulture), cp.Y.ToString(CultureInfo.InvariantCulture));
 
                 segment.AppendChild((XmlNode)cpElement);
             }
@@ -599,8 +600,8 @@ namespace Quamero.Data.S100
                     double y = 0;
 
                     // A missing or unparsable coordinate becomes 0 rather than failing.
-                    double.TryParse(n.FirstChild.SelectSingleNode("x")?.InnerText, out x);
-                    double.TryParse(n.FirstChild.SelectSingleNode("y")?.InnerText, out y);
+                    double.TryParse(n.FirstChild.SelectSingleNode("x")?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    double.TryParse(n.FirstChild.SelectSingleNode("y")?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                     
                     return new GM_Point(x, y);
                 }
