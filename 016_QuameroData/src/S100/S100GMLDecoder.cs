@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Drasavo.IO.Spatial;
@@ -192,9 +193,8 @@ public class S100GMLDecoder
             {
                 result = new GM_Surface();
                 result.GMLID = GetGMLID(s100SurfacePatch);
-                // The exterior search is passed the geometry node, not the Surface element, and
-                // its XPath begins with "//", so it finds the first exterior anywhere in the
-                // document.
+                // The exterior search is passed the geometry node, not the Surface element, so it
+                // finds the first exterior anywhere under that geometry.
                 var exterior = TryDecodeExterior(node, xmlnsManager);
                 if (exterior != null)
                 {
@@ -221,15 +221,14 @@ public class S100GMLDecoder
         GM_Curve result = null;
 
         // Get the exterior boundary
-        var xpath = "//gml:exterior";
+        var xpath = ".//gml:exterior";
         var exteriorNode = node.SelectSingleNode(xpath, xmlnsManager);
         if (exteriorNode != null)
         {
             result = new GM_Curve();
             result.GMLID = GetGMLID(exteriorNode);
-            // Boundary points come from the inner text of the node passed in, not of the exterior
-            // element, so all coordinates under that node are read.
-            var spatialPointCollection = GM_Point.CreatePointsFromLineString(node.InnerText);
+            // Boundary points come from the inner text of the exterior element only.
+            var spatialPointCollection = GM_Point.CreatePointsFromLineString(exteriorNode.InnerText);
             result.Boundary = spatialPointCollection;
 
             // A circle segment is attached only when one is found; otherwise Curve_Segment keeps
@@ -249,7 +248,7 @@ public class S100GMLDecoder
         GM_Curve result = null;
 
         // Get the exterior boundary
-        var xpath = "//gml:LinearRing";
+        var xpath = ".//gml:LinearRing";
         var exteriorNode = node.SelectSingleNode(xpath, xmlnsManager);
         if (exteriorNode != null)
         {
@@ -266,7 +265,7 @@ public class S100GMLDecoder
     {
         GM_Curve_Segment result = null;
 
-        var xpath = "//S100:S100_CircleByCenterPoint";
+        var xpath = ".//S100:S100_CircleByCenterPoint";
         var circleByCenterPoint = node.SelectSingleNode(xpath, xmlnsManager);
         if (circleByCenterPoint != null)
         {
@@ -278,12 +277,11 @@ public class S100GMLDecoder
                 spatialPointCollection[0]);
 
             // A missing radius, start angle or angular distance becomes 0. float.Parse uses the
-            // current culture, so a comma-decimal locale can misread or reject a value such as
-            // "1.5".
-            gmCircleByCenterPoint.Radius = float.Parse(circleByCenterPoint.SelectSingleNode("S100:radius", xmlnsManager)?.InnerText ?? "0");
+            // invariant culture, so a value such as "1.5" is read the same in every locale.
+            gmCircleByCenterPoint.Radius = float.Parse(circleByCenterPoint.SelectSingleNode("S100:radius", xmlnsManager)?.InnerText ?? "0", CultureInfo.InvariantCulture);
             gmCircleByCenterPoint.StartAngle =
-                float.Parse(circleByCenterPoint.SelectSingleNode("S100:startAngle", xmlnsManager)?.InnerText ?? "0");
-            gmCircleByCenterPoint.AngularDistance = float.Parse(circleByCenterPoint.SelectSingleNode("S100:angularDistance", xmlnsManager)?.InnerText ?? "0");
+                float.Parse(circleByCenterPoint.SelectSingleNode("S100:startAngle", xmlnsManager)?.InnerText ?? "0", CultureInfo.InvariantCulture);
+            gmCircleByCenterPoint.AngularDistance = float.Parse(circleByCenterPoint.SelectSingleNode("S100:angularDistance", xmlnsManager)?.InnerText ?? "0", CultureInfo.InvariantCulture);
             result = gmCircleByCenterPoint;
         }
 
