@@ -288,29 +288,31 @@ public class S100Importer : IImporter
                     foreach (var catalogueDiscovery in catalogue.S100CatalogueDiscoveries)
                     {
                         var filePath = catalogueDiscovery.FileName;
-                        var sourceFilename = string.Empty;
+                        var sourceFilename = Path.Combine(source.DirectoryName, filePath);
                         if (filePath.Contains("file:"))
                         {
                             // "file:" is replaced by the catalogue's folder, and paths that end up
-                            // outside that folder are skipped. A path without "file:" is passed on
-                            // as an empty name.
+                            // outside that folder are skipped. A path without "file:" is taken
+                            // relative to the catalogue's folder.
                             sourceFilename = filePath.Replace("file:", source.DirectoryName);
-                            if (!IsInsideFolder(sourceFilename, source.DirectoryName))
-                            {
-                                continue;
-                            }
+                        }
+
+                        if (!IsInsideFolder(sourceFilename, source.DirectoryName))
+                        {
+                            continue;
                         }
 
                         if (catalogueDiscovery.Scope.ToLower().Contains("feature"))
                         {
-                            // The first feature or portrayal catalogue entry ends the whole
-                            // import, so dataset entries in the same catalogue are not processed.
-                            return ImportFeatureCatalogue(sourceFilename);
+                            // Each feature or portrayal catalogue entry is imported, and dataset
+                            // entries in the same catalogue are processed afterwards.
+                            ImportFeatureCatalogue(sourceFilename);
+                            continue;
                         }
 
                         if (catalogueDiscovery.Scope.ToLower().Contains("portrayal"))
                         {
-                            return ImportPortrayalCatalogue(sourceFilename);
+                            ImportPortrayalCatalogue(sourceFilename);
                         }
                     }
                 }
