@@ -224,6 +224,7 @@ namespace Quamero.Data.S100
             // In angular mode the linear distance is turned into coordinate units before the
             // search box is built. The testers still get the linear distance.
             double distance = GetLimitForCoordinateSystem(AngularCoordinates, linearDistance, u);
+            queryResults.Clear();
             foreach (KeyValuePair<GPoint, GBounds> kv in GetProjectedPointSearches(u, distance))
             {
                 IEnumerable<IGMLFeature> CellFeatures = FeaturesInProjectedBounds(kv.Value);
@@ -336,6 +337,7 @@ namespace Quamero.Data.S100
         public HashSet<IGMLFeature> FeaturesNearLine(IEnumerable<GPoint> line, double linearProximity)
         {
             ProximityTest tester = new ProximityTest(this, linearProximity);
+            featureResults.Clear();
             return RunLineTest(line, tester.DoProximityTest);
         }
 
@@ -529,10 +531,10 @@ namespace Quamero.Data.S100
             // compare the point and the features in the same shifted frame. If both copies are
             // needed for one point, the two keys differ.
             GBounds g = b.Clone(-dateline.Range, 0);
-            if (g.right >= dateline.EasternLimit)
+            if (g.right >= dateline.WesternLimit)
                 kvSet.Add(point.Clone(-dateline.Range, 0), g);
             GBounds h = b.Clone(dateline.Range, 0);
-            if (h.left <= dateline.WesternLimit)
+            if (h.left <= dateline.EasternLimit)
                 kvSet.Add(point.Clone(dateline.Range, 0), h);
             return kvSet;
         }
@@ -708,9 +710,10 @@ namespace Quamero.Data.S100
             bool intersects = false;
             foreach (IGM_Object geo in testFeature.Geometries.Values)
             {
-                // Each geometry overwrites the result from earlier ones, except where a curve
-                // inside a composite curve matches. So for a feature with several geometries, the
-                // outcome is decided by the last one tested.
+                // The loop stops once any geometry has matched, so a feature with several
+                // geometries counts if any one of them intersects the bounds.
+                if (intersects)
+                    break;
                 if (geo is GM_Point)
                     intersects = bounds.Contains(projection.Project(((GM_Point)geo).GPoint));
                 else if (geo is GM_Curve)
