@@ -65,9 +65,10 @@ public class S100XSLRulesProcessor
         catch (System.Exception e)
         {
             new Drasavo.Data.General.ExceptionHandler(e);
+            return null;
         }
-        // Decoding runs outside the try block, so a failed transform still decodes whatever file
-        // sits at the result path, and an empty path if the failure happened before it was set.
+        // Decoding runs outside the try block and is reached only when the transform succeeded;
+        // any failure above returns null, as the S-124 path does.
         var decoder = new S100_DrawingInstructionsDataSetDecoder();
         return decoder.Decode(strResultXML);
     }
