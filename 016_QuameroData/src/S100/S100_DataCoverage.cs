@@ -33,7 +33,7 @@ namespace Quamero.Data.S100
                 this.ID = r.ReadString();
             if (r.ReadInt32() != 0)
                 this.LineString = r.ReadString();
-            // Bounds stays null when the flag is zero, and Intersects then dereferences it.
+            // Bounds stays null when the flag is zero.
             if (r.ReadInt32() > 0)
             {
                 Bounds = new S100_Extent();
@@ -82,7 +82,10 @@ namespace Quamero.Data.S100
         public bool Intersects(GPoint startPoint, GPoint endPoint, double proximity = 0)
         {
             var line = new List<GPoint> { startPoint, endPoint };
-            if (Bounds.GBounds.Intersects(startPoint, endPoint))
+            if (Bounds == null)
+                return false;
+            var box = proximity == 0 ? Bounds.GBounds : Bounds.GBounds.GetExpandedByNauticalMiles(proximity);
+            if (box.Intersects(startPoint, endPoint))
             {
                 if (LineString != null)
                 {
