@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -82,6 +83,8 @@ namespace Quamero.Data.S100
                 // filled before it.
                 var xpath = ".//textPoint ";
                 node = node.SelectSingleNode(xpath);
+                if (node == null)
+                    return textPoint;
                 textPoint.Text = node.SelectSingleNode(".//text")?.InnerText;
                 if (int.TryParse(node.SelectSingleNode(".//bodySize")?.InnerText, out int bodySize))
                     textPoint.BodySize = bodySize;
@@ -95,11 +98,11 @@ namespace Quamero.Data.S100
                 textPoint.BackGround = DecodeTextColour(backgroundNode);
                 var fontReferenceNode = node.SelectSingleNode(".//fontReference");
                 textPoint.S100_TextFont = DecodeTextFont(fontReferenceNode);
-                if (float.TryParse(node.SelectSingleNode(".//startOffset")?.InnerText, out float startOffset))
+                if (float.TryParse(node.SelectSingleNode(".//startOffset")?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out float startOffset))
                 {
                     textPoint.StartOffset = startOffset;
                 }
-                if (float.TryParse(node.SelectSingleNode(".//endOffset")?.InnerText, out float endOffset))
+                if (float.TryParse(node.SelectSingleNode(".//endOffset")?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out float endOffset))
                 {
                     textPoint.EndOffset = endOffset;
                 }
@@ -114,9 +117,9 @@ namespace Quamero.Data.S100
             var textColour = new S100_TextColour();
             if (node != null)
             {
-                // Parsed with the current culture, so the decimal separator depends on the machine
-                // locale.
-                if (float.TryParse(node.Attributes["transparency"]?.InnerText, out float transparency))
+                // Parsed with the invariant culture, so the decimal separator does not depend on the
+                // machine locale.
+                if (float.TryParse(node.Attributes["transparency"]?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out float transparency))
                 {
                     textColour.Transparency = transparency;
                 }
@@ -131,10 +134,9 @@ namespace Quamero.Data.S100
             if (node != null)
             {
                 textFont.Reference = node.Attributes["reference"]?.Value;
-                // The leading double slash searches the whole document, not just this font node,
-                // and throws when no weight element exists.
-                textFont.Weight = node.SelectSingleNode("//weight").InnerText;
-                textFont.Slant = node.SelectSingleNode("//slant").InnerText;
+                // The search is limited to this font node; a missing element leaves the value null.
+                textFont.Weight = node.SelectSingleNode(".//weight")?.InnerText;
+                textFont.Slant = node.SelectSingleNode(".//slant")?.InnerText;
             }
             return textFont;
         }
@@ -161,7 +163,7 @@ namespace Quamero.Data.S100
             {
                 reuslt = new S100_Pen();
                 reuslt.Colour = node.SelectSingleNode(".//color")?.InnerText;
-                if (float.TryParse(node.Attributes["width"]?.InnerText, out float width))
+                if (float.TryParse(node.Attributes["width"]?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out float width))
                 {
                     reuslt.Width = width;
                 }
@@ -174,11 +176,11 @@ namespace Quamero.Data.S100
             if (node != null)
             {
                 result = new S100_Dash();
-                if (float.TryParse(node.SelectSingleNode(".//start")?.InnerText, out float start))
+                if (float.TryParse(node.SelectSingleNode(".//start")?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out float start))
                 {
                     result.Start = start;
                 }
-                if (float.TryParse(node.SelectSingleNode(".//length")?.InnerText, out float length))
+                if (float.TryParse(node.SelectSingleNode(".//length")?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out float length))
                 {
                     result.Length = length;
                 }
