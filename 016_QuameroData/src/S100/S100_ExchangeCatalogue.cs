@@ -790,7 +790,7 @@ namespace Quamero.Data.S100
 			{
 				if (DateTime.TryParse(timeNode.InnerText, out var time))
 				{
-					s100Time.TimeInstantEnd = time;
+					s100Time.TimeInstantBegan = time;
 				}
 			}
 			fullName = NS + ":timeInstantEnd";
