@@ -35,6 +35,7 @@ namespace Quamero.Data.S100.S124
             FeaturesElement.AppendChild(featureElement);
             foreach (NavWarningPart part in warning.NavWarningParts.Values)
             {
+                bool geometryExported = false;
                 foreach (string key in part.Geometries.Keys)
                 {
                     XmlElement geomElement = null;
@@ -65,10 +66,14 @@ namespace Quamero.Data.S100.S124
                     if (geomElement != null)
                     {
                         featureElement.AppendChild(geomElement);
-                        // This runs once for every exported geometry of the part. A part with two
-                        // exported geometries therefore appends its area-affected elements twice.
-                        AddNavareaAffectedElement(strFeatureID, part, featureElement);
+                        // The area-affected elements are appended once per part, after all of its
+                        // geometries have been exported.
+                        geometryExported = true;
                     }
+                }
+                if (geometryExported)
+                {
+                    AddNavareaAffectedElement(strFeatureID, part, featureElement);
                 }
                 AddFeature(part);
                 // Calls AddFeature once more for each impact entry, always passing the part
