@@ -99,8 +99,12 @@ namespace Quamero.Data.S100.S124
             string strLinqFind = "//*[translate(local-name(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz') = 'navwarnpreamble']";
             XmlNode preamble = xmlDocument.DocumentElement.SelectSingleNode(strLinqFind, xmlnsManager);
             NavWarningPreamble navWarnPreamble = new();
-            // When no preamble element exists, preamble is null. The later SelectNodes call on it
-            // then throws.
+            // When no preamble element exists, preamble is null and an empty preamble is
+            // returned.
+            if (preamble == null)
+            {
+                return navWarnPreamble;
+            }
             navWarnPreamble.GMLID = GetGMLID(preamble);
 
             // An XPath starting with "//" searches the whole document, not only the preamble.
@@ -121,7 +125,7 @@ namespace Quamero.Data.S100.S124
                 navWarnPreamble.Locality.LocationName = DecodeLocation(localityNode, xmlnsManager);
             }
 
-            strLinqFind = "//S124:messageSeriesIdentifier";
+            strLinqFind = ".//S124:messageSeriesIdentifier";
             var nodeMessageSeries = preamble.SelectSingleNode(strLinqFind, xmlnsManager);
             if (nodeMessageSeries != null)
             {
@@ -276,9 +280,9 @@ namespace Quamero.Data.S100.S124
                 {
                     FeatureName f = new();
                     f.Language = feature.SelectSingleNode("S124:language", xmlnsManager)?.InnerText;
-                    // This searches for "Name" with a capital letter, while the location decoder
+                    // This searches for "name", while the location decoder
                     // searches for "text".
-                    f.Text = feature.SelectSingleNode("S124:Name", xmlnsManager)?.InnerText;
+                    f.Text = feature.SelectSingleNode("S124:name", xmlnsManager)?.InnerText;
                     part.FeatureName = f;
                 }
 
