@@ -140,14 +140,14 @@ namespace Quamero.Data.S101
         /// <summary>
         /// Splits on every colon, so only the text before the first colon becomes Command and only
         /// the part between the first and second colon becomes Parameters. An instruction with no
-        /// colon throws IndexOutOfRangeException at sSplit[1].
+        /// colon gets an empty Parameters string.
         /// </summary>
         public virtual void Parse()
         {
             var sSplit = this.instruction.Split(":".ToCharArray());
 
             this.Command = sSplit[0];
-            this.Parameters = sSplit[1];
+            this.Parameters = sSplit.Length > 1 ? sSplit[1] : string.Empty;
 
             // An empty Parameters string still yields a list with one empty entry.
             this.ParametersList = this.Parameters.Split(",".ToCharArray());
