@@ -227,18 +227,17 @@ namespace Quamero.Data.S101.Portrayal_Catalogue
                         viewingGroupLayer.ViewingGroups.Add(viewingGroups[id]);
                     }
                 }
+            }
 
-                // This loop sits inside the layer loop, so each display mode receives its layers
-                // once for every viewing group layer. With three layers, every matching layer is
-                // added to a mode three times. The mode lists are appended to, not replaced.
-                foreach (DisplayMode dm in DisplayModes.Values)
+            // This loop runs once, after the layer loop, so each display mode receives each
+            // matching layer once. The mode lists are appended to, not replaced.
+            foreach (DisplayMode dm in DisplayModes.Values)
+            {
+                foreach (string layerId in dm.ViewingGroupLayerIds)
                 {
-                    foreach (string layerId in dm.ViewingGroupLayerIds)
+                    if (ViewingGroupLayers.ContainsKey(layerId))
                     {
-                        if (ViewingGroupLayers.ContainsKey(layerId))
-                        {
-                            dm.ViewingGroupLayers.Add(ViewingGroupLayers[layerId]);
-                        }
+                        dm.ViewingGroupLayers.Add(ViewingGroupLayers[layerId]);
                     }
                 }
             }
@@ -608,12 +607,12 @@ namespace Quamero.Data.S101.Portrayal_Catalogue
 
 
         /// <summary>
-        /// A prefix match plus a sublayer test: for layer "2", this yields "2a" and "2b". Because
-        /// the check is only a prefix, layer "2" also yields "21a".
+        /// A prefix match plus a sublayer test: for layer "2", this yields "2a" and "2b". The id
+        /// must be exactly one character longer than the layer id, so "21a" is not included.
         /// </summary>
         public List<String> GetSublayerIdsFor(string layerId)
         {
-            return ViewingGroupLayers.Values.Where((l) => l.ID.StartsWith(layerId) && IsSubLayer(l.ID)).Select((l) => l.ID).ToList();
+            return ViewingGroupLayers.Values.Where((l) => l.ID.StartsWith(layerId) && l.ID.Length == layerId.Length + 1 && IsSubLayer(l.ID)).Select((l) => l.ID).ToList();
         }
 
         public List<string> GetViewingGroupIdsFor(string layerId)
