@@ -625,10 +625,16 @@ namespace Quamero.Data.S101
 			if (curveComponentField.Name == RecordName.Curve)
 			{
 				S101CurveRecord s101CurveRecord = this.S101ENCDataSet.CurveRecords.Find(r => r.Identifier.RecordIdentifier == curveComponentField.RecordIdentifier);
-				curve = this.GetCurve(s101CurveRecord);
+				if (s101CurveRecord != null)
+				{
+					curve = this.GetCurve(s101CurveRecord);
+				}
 			}
-			curve.Orientation = curveComponentField.Orientation;
-			curve.Identifier = curveComponentField.RecordIdentifier;
+			if (curve != null)
+			{
+				curve.Orientation = curveComponentField.Orientation;
+				curve.Identifier = curveComponentField.RecordIdentifier;
+			}
 			return curve;
 		}
 
@@ -677,7 +683,10 @@ namespace Quamero.Data.S101
 			{
 				S101CurveComponentField feild = record.CurveComponentFields[i];
 				GM_Curve curve = this.GetCurve(feild);
-				composit.Curves.Add(curve);
+				if (curve != null)
+				{
+					composit.Curves.Add(curve);
+				}
 			}
 			return composit;
 		}
@@ -875,15 +884,23 @@ namespace Quamero.Data.S101
 								}
 							}
 
-							// AddFeature is called once per known simple attribute. A feature with
-							// no such attribute is never added to the result.
-							ihoEnc.AddFeature(ihoObj);
+
 						}
 						catch (Exception ex)
 						{
 							new ExceptionHandler(ex);
 						}
 					}
+				}
+
+				// AddFeature is called once per feature, after its attributes are set.
+				try
+				{
+					ihoEnc.AddFeature(ihoObj);
+				}
+				catch (Exception ex)
+				{
+					new ExceptionHandler(ex);
 				}
 			}
 			return ihoEnc;
@@ -918,16 +935,24 @@ namespace Quamero.Data.S101
 		private List<Spatial> GetSpatials(Feature feature, S101SpatialAssoicationSurface spatialAssoication)
 		{
 			List<Spatial> list = new List<Spatial>();
-			// Only the exterior ring is converted, so usage here always comes from that ring.
-			GM_Ring surface = spatialAssoication.Surface.Exterior;
-			foreach (GM_Curve curve in surface.Curves)
+			// The exterior ring, when present, is converted first, followed by the interior rings.
+			List<GM_Ring> rings = new List<GM_Ring>();
+			if (spatialAssoication.Surface.Exterior != null)
 			{
-				Spatial spatial = this.CreateSpatial(curve);
-				bool forward = curve.Orientation == Orientation.Forward;
-				bool master = false;
-				IHOUsageIndicator usage = surface.UsageIndicator == UsageIndicator.Exterior ? IHOUsageIndicator.Exterior : IHOUsageIndicator.Interior;
-				feature.AddSpatialReference(spatial, forward, master, usage);
-				list.Add(spatial);
+				rings.Add(spatialAssoication.Surface.Exterior);
+			}
+			rings.AddRange(spatialAssoication.Surface.Interior);
+			foreach (GM_Ring surface in rings)
+			{
+				foreach (GM_Curve curve in surface.Curves)
+				{
+					Spatial spatial = this.CreateSpatial(curve);
+					bool forward = curve.Orientation == Orientation.Forward;
+					bool master = false;
+					IHOUsageIndicator usage = surface.UsageIndicator == UsageIndicator.Exterior ? IHOUsageIndicator.Exterior : IHOUsageIndicator.Interior;
+					feature.AddSpatialReference(spatial, forward, master, usage);
+					list.Add(spatial);
+				}
 			}
 			return list;
 		}
@@ -960,8 +985,8 @@ namespace Quamero.Data.S101
 		private List<Spatial> GetSpatials(Feature feature, S101SpatialAssoicationMultiPoint spatialAssoication)
 		{
 			List<Spatial> list = new List<Spatial>();
-			// The spatial is referenced by the feature but never put in the returned list, so the
-			// caller does not pass it to AddSpatial.
+			// The spatial is referenced by the feature and returned, so the caller passes it to
+			// AddSpatial.
 			Spatial spatial = new Spatial(spatialAssoication.Identifier);
 			foreach (IGM_Object pt in spatialAssoication.Points.Points)
 			{
@@ -969,6 +994,7 @@ namespace Quamero.Data.S101
 				spatial.CoordinateList2D.Add(point);
 			}
 			feature.AddSpatialReference(spatial, true, true, IHOUsageIndicator.Exterior);
+			list.Add(spatial);
 			return list;
 		}
 
@@ -981,6 +1007,7 @@ namespace Quamero.Data.S101
 			spatial.CoordinateList2D.Add(point);
 
 			feature.AddSpatialReference(spatial, true, true, IHOUsageIndicator.Exterior);
+			list.Add(spatial);
 			return list;
 		}
 
