@@ -325,6 +325,10 @@ namespace Quamero.Data.S101
                 {
                     allRecords.Add(feature.Identifier.Identifier.Key, feature);
                 }
+                foreach (var info in InformationRecords)
+                {
+                    allRecords.Add(info.Identifier.Identifier.Key, info);
+                }
             }
             return allRecords;
         }
