@@ -57,6 +57,7 @@ namespace Quamero.Data.S101
                 switch (s101Feature.FeatureCatalogueCode)
                 {
                     case "DataCoverage":
+                        coverageFeatures.Add(s101Feature);
                         continue;
                     default:
                         break;
@@ -142,7 +143,7 @@ namespace Quamero.Data.S101
         /// </summary>
         public IEnumerable<IFeature> Underlying(S101Feature testFeature, System.Predicate<S101Feature> test)
         {
-            var query = new S101Query(null, test as System.Predicate<IFeature>);
+            var query = new S101Query(null, test == null ? null : new System.Predicate<IFeature>(f => f is S101Feature s && test(s)));
             query.TestSetNonOverlapping = true;
             switch (testFeature.GeometricPrimitive)
             {
