@@ -45,9 +45,9 @@ namespace Quamero.Data.S101
 
         public void Write(BinaryWriter w)
         {
-            // Written from the linked feature, so S101Feature must be set before writing, even
-            // after a Read that only restored FeatureID.
-            w.Write(this.S101Feature.FeatureID);
+            // Written from the linked feature when it is set, otherwise from the FeatureID
+            // restored by Read.
+            w.Write(this.S101Feature != null ? this.S101Feature.FeatureID : this.FeatureID);
             base.Write(w);
             this.Role.Write(w);
             this.FCFeatureAssociation.Write(w);
