@@ -882,10 +882,10 @@ namespace Quamero.Data.S101
                         }
 
                     }
-                    // The name is compared case-sensitively, so only an element spelt exactly
-                    // "S100CD:StringLength" sets StringLength.
+                    // The name is compared case-sensitively; an element spelt
+                    // "S100CD:stringLength" or "S100CD:StringLength" sets StringLength.
                     str = "S100CD:StringLength";
-                    if (n.Name == str)
+                    if (n.Name == str || n.Name == "S100CD:stringLength")
                     {
                         var text = n.InnerText;
                         var value = 0;
