@@ -265,8 +265,8 @@ namespace Quamero.Data.S101
         }
 
         /// <summary>
-        /// Contour depth of a DepthContour as an integer. Int32.Parse throws on a missing-digit or
-        /// fractional value such as "10.5" rather than returning Sucess false.
+        /// Contour depth of a DepthContour as an integer. A missing-digit or fractional value such
+        /// as "10.5" returns Sucess false.
         /// </summary>
         public static S101AttributeLookupResultInt32 DepthContour(S101Feature s101Feature)
         {
@@ -275,9 +275,10 @@ namespace Quamero.Data.S101
                 S101Attribute s101Attribute = s101Feature.Attributes.Find(a => a.FeatureCatalogueCode == S101AttributeCodeLookups.csValueOfDepthContour);
                 if (s101Attribute != null)
                 {
-                    int intValue = Int32.Parse(s101Attribute.Value);
-
-                    return new S101AttributeLookupResultInt32(true, intValue);
+                    if (Int32.TryParse(s101Attribute.Value, out int intValue))
+                    {
+                        return new S101AttributeLookupResultInt32(true, intValue);
+                    }
                 }
             }
             return new S101AttributeLookupResultInt32(false, 0);
