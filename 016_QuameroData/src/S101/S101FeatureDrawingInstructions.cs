@@ -195,7 +195,7 @@ namespace Quamero.Data.S101
                         }
                         ok = true;
                     }
-                    else if (splitInstruction.Length == 2)
+                    else if (splitInstruction.Length == 2 || splitInstruction[0] == "ClearOverride" || splitInstruction[0] == "ClearGeometry")
                     {
                         if (currentDrawingInstructionVisibility != null)
                         {
