@@ -99,7 +99,7 @@ namespace Quamero.Data.S101 {
 
         /// <summary>
         /// Returns the nearest-point pairs recorded for the feature, keyed by Identifier and
-        /// already deprojected back to input coordinates. Returns null when nothing was ever
+        /// already deprojected back to input coordinates. Returns null when nothing is
         /// recorded, or when the argument is not an IFeature.
         /// </summary>
         public HashSet<Drasavo.Data.Query.PointPair> ResultsForFeature(Quamero.Data.IHO.Model.ICellFeature cf) {
@@ -167,8 +167,9 @@ namespace Quamero.Data.S101 {
         }
 
         List<Drasavo.Data.IHO.IFeature> S101FeaturesIntersectingLineFeature(S101Feature lineFeature) {
-            // toSkip is not reset here. Features left over from an earlier query stay excluded,
-            // and the associated features of this line are added to them.
+            // toSkip starts empty for this query, and the associated features of this line are
+            // added to it.
+            this.toSkip = new HashSet<Drasavo.Data.IHO.IFeature>();
             GatherTouching_DEPRECATED(lineFeature, this.toSkip);
 
             HashSet<Drasavo.Data.IHO.IFeature> results = new HashSet<Drasavo.Data.IHO.IFeature>();
@@ -380,6 +381,7 @@ namespace Quamero.Data.S101 {
             // In angular coordinates the search distance is turned into degrees, so the box around
             // the point has the right size.
             double limit = S101Query.GetLimitForCoordinateSystem(this.AngularCoordinates, linearDistance, pt);
+            this.queryResults.Clear();
             Dictionary<Drasavo.IO.Spatial.GPoint, Drasavo.IO.Spatial.GBounds> pointSearches = GetProjectedPointSearches(pt, limit);
             foreach (KeyValuePair<Drasavo.IO.Spatial.GPoint, Drasavo.IO.Spatial.GBounds> kvp in pointSearches) {
                 IEnumerable<S101Feature> candidates = this.S101FeaturesInProjectedBounds(kvp.Value);
@@ -492,6 +494,7 @@ namespace Quamero.Data.S101 {
             // signature only passes the two end points. The small holder object carries the
             // distance through to the test.
             ProximityTest proximityTest = new ProximityTest(this, linearProximity);
+            this.featureResults.Clear();
             return this.RunLineTest(line, proximityTest.DoS101ProximityTest);
         }
 
@@ -767,12 +770,12 @@ namespace Quamero.Data.S101 {
             searches.Add(point, bounds1);
 
             Drasavo.IO.Spatial.GBounds bounds2 = bounds1.Clone(-dateline.Range, 0);
-            if (bounds2.right >= dateline.EasternLimit) {
+            if (bounds2.right >= dateline.WesternLimit) {
                 searches.Add(point.Clone(-dateline.Range, 0), bounds2);
             }
 
             Drasavo.IO.Spatial.GBounds bounds3 = bounds1.Clone(dateline.Range, 0);
-            if (bounds3.left <= dateline.WesternLimit) {
+            if (bounds3.left <= dateline.EasternLimit) {
                 searches.Add(point.Clone(dateline.Range, 0), bounds3);
             }
             return searches;
@@ -1206,7 +1209,11 @@ namespace Quamero.Data.S101 {
         }
 
         internal Drasavo.IO.SHP.Shape ProjectedShape(S101SpatialAssociation l) {
-            return l.Spatial.Shape.Project(this.Projection);
+            Drasavo.IO.SHP.Shape shape = l.Spatial.Shape;
+            if (shape == null) {
+                return null;
+            }
+            return shape.Project(this.Projection);
         }
 
         bool Touches(S101Feature subject, S101Feature test) {
