@@ -107,7 +107,7 @@ namespace Quamero.Data.S104
         }
 
         /// <summary>
-        /// Returns -1 when the Hours component of the difference is 0 or 1, e.g. 90 minutes. The
+        /// Returns -1 when the time lies before the first record. The
         /// result rounds down to whole intervals.
         /// </summary>
         public int GetIndex(DateTime dateTime)
@@ -123,7 +123,7 @@ namespace Quamero.Data.S104
             {
                 var duration2 = dateTime.Subtract(start.Value);
 
-                if (duration2.Hours > 1)
+                if (duration2 >= TimeSpan.Zero)
                 {
                     return (int)duration2.TotalSeconds / TimeRecordIntervalSeconds;
                 }
