@@ -72,8 +72,7 @@ namespace Quamero.Data.S111
         }
 
         /// <summary>
-        /// Only the Hours component of the difference is tested, not the total. Differences of 0 to
-        /// 1 h 59 min give -1, and so does exactly one day, whose Hours component is 0. An interval
+        /// The total difference is tested, and dates before the first record give -1. An interval
         /// of 0 makes the division throw.
         /// </summary>
         public int GetIndex(DateTime dateTime)
@@ -89,7 +88,7 @@ namespace Quamero.Data.S111
             {
                 var duration2 = dateTime.Subtract(start.Value);
 
-                if (duration2.Hours > 1)
+                if (duration2.TotalSeconds >= 0)
                 {
                     // The cast applies to TotalSeconds before dividing, so the result rounds down,
                     // e.g. 7 h 30 min = 27000 s with a 3600 s interval gives 7.
