@@ -109,7 +109,7 @@ namespace Quamero.Sqlite
                         //send nmea
                         while (ToSendQueue.Count > 0)
                         {
-                            if (ToSendQueue.TryDequeue(out hint))
+                            if (ToSendQueue.TryPeek(out hint))
                             {
                                 if (!downStreamClockInUse)
                                 {
@@ -122,12 +122,12 @@ namespace Quamero.Sqlite
 
                                 if (!TrySendNMEAItem(currentTime, referenceTime, hint))
                                 {
-                                    //we have popped this message of the queue so put back
-                                    ToSendQueue.Enqueue(hint);
+                                    //not yet due, so leave it at the head of the queue
                                     break;
                                 }
                                 else
                                 {
+                                    ToSendQueue.TryDequeue(out hint);
                                     tally++;
                                 }
                             }
@@ -154,6 +154,8 @@ namespace Quamero.Sqlite
                             DisplayOutMessages.Enqueue("Finished file, restarting...");
                             QueueContentsOfFile();
                             tally = 0;
+                            currentTime = DateTime.UtcNow;
+                            downStreamClockInUse = false;
                         }
                     }// thread cycle
                 }
@@ -238,7 +240,7 @@ namespace Quamero.Sqlite
 
                 string messageOut = new TagBlockHelper().Encode(item.Sentence, true, "", "");
                 // AIS talkers go to the target channel and everything else to navigation.
-                if (item.Talker_ID.StartsWith("AIS"))
+                if (item.Talker_ID.StartsWith("AI"))
                 {
                     Router.TGTD.SendMessage(messageOut);
                 }
