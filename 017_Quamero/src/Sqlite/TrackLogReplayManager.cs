@@ -17,6 +17,7 @@ namespace Quamero.Sqlite
     {
 
         private int ownShipIndex = 0;
+        private readonly object replayLock = new object();
         DateTime replayStartTimeStamp;
         private List<ITrackHistory> ownShipTrackHistory;
         private List<ITrackHistory> targetTrackHistory;
@@ -91,6 +92,8 @@ namespace Quamero.Sqlite
             // all are later than the requested time, the index stays at 0.
             set
             {
+              lock (replayLock)
+              {
                 replayStartTimeStamp = value;
                 Initialise(DBManager);
                 var last = OwnShipTrackHistory.Where(t => t.Time_Stamp <= replayStartTimeStamp).LastOrDefault();
@@ -116,6 +119,7 @@ namespace Quamero.Sqlite
                 }
                 // Shows the chosen point at once instead of waiting for the first timer tick.
                 ProcessStep();
+              }
             }
 
         }
@@ -126,12 +130,15 @@ namespace Quamero.Sqlite
         /// </summary>
         public void ForwardWind()
         {
-            Reset();
-            if (ownShipIndex + WindSpeed < Count)
-                ownShipIndex += WindSpeed;
-            else
-                ownShipIndex = Count;
-            ProcessStep();
+            lock (replayLock)
+            {
+                Reset();
+                if (ownShipIndex + WindSpeed < Count)
+                    ownShipIndex += WindSpeed;
+                else
+                    ownShipIndex = Count;
+                ProcessStep();
+            }
         }
 
 
@@ -140,12 +147,15 @@ namespace Quamero.Sqlite
         /// </summary>
         public void Rewind()
         {
-            Reset();
-            if (ownShipIndex - WindSpeed > 0)
-                ownShipIndex -= WindSpeed;
-            else
-                ownShipIndex = 0;
-            ProcessStep();
+            lock (replayLock)
+            {
+                Reset();
+                if (ownShipIndex - WindSpeed > 0)
+                    ownShipIndex -= WindSpeed;
+                else
+                    ownShipIndex = 0;
+                ProcessStep();
+            }
         }
 
         public void DoUpdate()
@@ -257,6 +267,8 @@ namespace Quamero.Sqlite
         /// </summary>
         private void ExecTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            // ProcessStep takes the lock itself; listeners are called outside it, so a listener
+            // waiting on the UI thread cannot deadlock with a jump made there.
             ProcessStep();
             if (!IsRunning)
             {
@@ -292,32 +304,35 @@ namespace Quamero.Sqlite
         /// </summary>
         private void ProcessStep()
         {
-            if(LastTrackPoint==null && NextTrackPoint!=null)
+            lock (replayLock)
             {
-                ReplayOwnshipTrack.Add(NextTrackPoint);
-            }
-            else if(LastTrackPoint!=null && LastTrackPoint!=NextTrackPoint)
-            { 
-                foreach (var target in TargetTrackHistory.Where(t=>t.Time_Stamp >=LastTrackPoint.Time_Stamp && t.Time_Stamp <=NextTrackPoint.Time_Stamp))
+                if(LastTrackPoint==null && NextTrackPoint!=null)
                 {
-                    List<ITrackHistory> targetReplay = null;
-                    if(!ReplayTargetTrack.TryGetValue(target.Vessel_ID,out targetReplay))
-                    {
-                        targetReplay = new List<ITrackHistory>();
-                        ReplayTargetTrack[target.Vessel_ID]=targetReplay;
-                    }
-                    targetReplay.Add(target);
+                    ReplayOwnshipTrack.Add(NextTrackPoint);
                 }
-                var alarm = AlarmHistory.Where(a => a.RaisedTime >= LastTrackPoint.Time_Stamp && a.RaisedTime <= NextTrackPoint.Time_Stamp);
-                ReplayAlert.AddRange(alarm);
-                ReplayOwnshipTrack.Add(NextTrackPoint);//Last
+                else if(LastTrackPoint!=null && LastTrackPoint!=NextTrackPoint)
+                { 
+                    foreach (var target in TargetTrackHistory.Where(t=>t.Time_Stamp >=LastTrackPoint.Time_Stamp && t.Time_Stamp <=NextTrackPoint.Time_Stamp))
+                    {
+                        List<ITrackHistory> targetReplay = null;
+                        if(!ReplayTargetTrack.TryGetValue(target.Vessel_ID,out targetReplay))
+                        {
+                            targetReplay = new List<ITrackHistory>();
+                            ReplayTargetTrack[target.Vessel_ID]=targetReplay;
+                        }
+                        targetReplay.Add(target);
+                    }
+                    var alarm = AlarmHistory.Where(a => a.RaisedTime >= LastTrackPoint.Time_Stamp && a.RaisedTime <= NextTrackPoint.Time_Stamp);
+                    ReplayAlert.AddRange(alarm);
+                    ReplayOwnshipTrack.Add(NextTrackPoint);//Last
+                }
+                // The index can reach Count. NextTrackPoint then returns the last point, which equals
+                // LastTrackPoint, so further steps add nothing, and the next step stops the replay.
+                if (ownShipIndex < OwnShipTrackHistory.Count)
+                    ownShipIndex += 1;
+                else
+                    IsRunning = false;
             }
-            // The index can reach Count. NextTrackPoint then returns the last point, which equals
-            // LastTrackPoint, so further steps add nothing, and the next step stops the replay.
-            if (ownShipIndex < OwnShipTrackHistory.Count)
-                ownShipIndex += 1;
-            else
-                IsRunning = false;
 
             DoUpdate();
         }
