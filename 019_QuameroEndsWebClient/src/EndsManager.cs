@@ -324,13 +324,13 @@ namespace Quamero.Ends.WebClient
 
 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-
+                        // Passed on, so the user is told the update failed and the error is
+                        // logged below instead of the run reporting completion.
+                        throw;
 
                     }
-                    // Failures in the chart update step are swallowed here, so the run continues
-                    // on to the remaining steps.
                     nextStepCount++;
                     //Weather Übersicht
                     if (S63ProtectionScheme.GetOptionIsEnabled(Option.TrackingOptionAllowed))
@@ -341,6 +341,7 @@ namespace Quamero.Ends.WebClient
 
                         nextStepCount++;
                     }
+                    nextStepCount = Math.Min(nextStepCount, updateStepCount);
                     progressPercent = GetProgressPercentage(updateStepCount, nextStepCount);
 
                     ProgressChanged(this, new ProgressChangedEventArgs(progressPercent, new ProgressMessages(string.Format("Step {0} of {1}", nextStepCount.ToString(), updateStepCount.ToString()), "Processing Complete")));
@@ -619,15 +620,14 @@ namespace Quamero.Ends.WebClient
             string update = "update enc set S63Code = 0  where S63Code = 27";
             this.SQLiteDBManager.RunSQL(update);
 
-            // These searches throw if a folder is missing, which ends Cleanup before the flag
-            // below is set.
-            var INFOProducts = Directory.GetFiles(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "INFO"), "PRODUCTS.TXT", SearchOption.AllDirectories);
+            // A missing folder yields no files, so the flag below is still set.
+            var INFOProducts = GetFilesIfFolderExists(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "INFO"), "PRODUCTS.TXT");
 
-            var AIOSProducts = Directory.GetFiles(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "AIO"), "PRODUCTS.TXT", SearchOption.AllDirectories);
+            var AIOSProducts = GetFilesIfFolderExists(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "AIO"), "PRODUCTS.TXT");
 
-            var AVCSProducts = Directory.GetFiles(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "ENC_ROOT", "AVCS"), "CATALOG.031", SearchOption.AllDirectories);
+            var AVCSProducts = GetFilesIfFolderExists(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "ENC_ROOT", "AVCS"), "CATALOG.031");
 
-            var AIOSCatalogs = Directory.GetFiles(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "ENC_ROOT", "AIO"), "CATALOG.031", SearchOption.AllDirectories);
+            var AIOSCatalogs = GetFilesIfFolderExists(Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "ENC_ROOT", "AIO"), "CATALOG.031");
 
             var AIOSPermit = Path.Combine(SQLiteDBManager.VolumeLoader.AVCSFolder, "PERMIT.TXT");
 
@@ -653,6 +653,14 @@ namespace Quamero.Ends.WebClient
 
             // Makes the next GetUpdates import the stored PERMIT.TXT again.
             ReImportPermitFlag = true;
+        }
+
+        private static string[] GetFilesIfFolderExists(string folder, string pattern)
+        {
+            if (!Directory.Exists(folder))
+                return new string[0];
+
+            return Directory.GetFiles(folder, pattern, SearchOption.AllDirectories);
         }
 
 
