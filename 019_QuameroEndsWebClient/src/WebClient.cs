@@ -84,14 +84,15 @@ namespace Quamero.Ends.WebClient
 		}
 
 		/// <summary>
-		/// When OnGetBearerToken is set, its value goes into BearerToken but no Authorization
-		/// header is added to the client.
+		/// When OnGetBearerToken is set, its value goes into BearerToken and the client's
+		/// Authorization header.
 		/// </summary>
 		private void TryGetBearerToken(HttpClient httpClient)
 		{
 			if (OnGetBearerToken != null)
 			{
 				BearerToken = OnGetBearerToken();
+				httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", BearerToken);
 				return;
 			}
 
