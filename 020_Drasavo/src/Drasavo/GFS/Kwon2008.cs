@@ -67,9 +67,9 @@ namespace Drasavo.GFS
                 double ftZeroPointSeven = 0.7 * b + Math.Pow(b, 6.5) / (22 * _3_3rd_root);
                 double ftZeroPointFive = 0.5 * b + Math.Pow(b, 6.5) / (2.7 * _3_3rd_root);
                 var diff = GetDiff(ftZeroPointSeven, ftZeroPointFive);
-                // The weight is (CbCoef - 0.7) * 0.05, so it stays below 0.0025 across this band
-                // and the result stays very close to the 0.7 curve.
-                var ccoefCalc = (CbCoef - 0.7) * 0.05;
+                // The weight is (CbCoef - 0.7) / 0.05, so it runs from 0 to 1 across this band
+                // and the result moves from the 0.7 curve toward the 0.75 curve.
+                var ccoefCalc = (CbCoef - 0.7) / 0.05;
                 retVal = ftZeroPointSeven + diff * ccoefCalc;
             }
 
@@ -182,9 +182,9 @@ namespace Drasavo.GFS
                 d1 = cbList[0];
                 d2 = cbList[1];
                 localDiff = d2 - d1;
-                // The weight is (coef - band start) * 0.05, so it is at most 0.0025 and the result
-                // stays near the lower table entry.
-                cbCoefAdjustment = (CbCoef - 0.55) * 0.05;
+                // The weight is (coef - band start) / 0.05, so it runs from 0 to 1 and the result
+                // moves from the lower table entry toward the next one.
+                cbCoefAdjustment = (CbCoef - 0.55) / 0.05;
                 returnValue = d1 + localDiff * cbCoefAdjustment;
             }
             else if (cbCoef >= 0.6 && cbCoef < 0.65)
@@ -192,7 +192,7 @@ namespace Drasavo.GFS
                 d1 = cbList[1];
                 d2 = cbList[2];
                 localDiff = d2 - d1;
-                cbCoefAdjustment = (CbCoef - 0.6) * 0.05;
+                cbCoefAdjustment = (CbCoef - 0.6) / 0.05;
                 returnValue = d1 + localDiff * cbCoefAdjustment;
             }
             else if (cbCoef >= 0.65 && cbCoef < 0.7)
@@ -200,7 +200,7 @@ namespace Drasavo.GFS
                 d1 = cbList[2];
                 d2 = cbList[3];
                 localDiff = GetDiff(d1, d2);
-                cbCoefAdjustment = (cbCoef - 0.65) * 0.05;
+                cbCoefAdjustment = (cbCoef - 0.65) / 0.05;
                 returnValue = d1 + localDiff * cbCoefAdjustment;
             }
             else if (cbCoef >= 0.7 && cbCoef < 0.75)
@@ -208,7 +208,7 @@ namespace Drasavo.GFS
                 d1 = cbList[3];
                 d2 = cbList[4];
                 localDiff = GetDiff(d1, d2);
-                cbCoefAdjustment = (cbCoef - 0.7) * 0.05;
+                cbCoefAdjustment = (cbCoef - 0.7) / 0.05;
                 returnValue = d1 + localDiff * cbCoefAdjustment;
             }
             else if (cbCoef >= 0.75 && cbCoef < 0.8)
@@ -216,7 +216,7 @@ namespace Drasavo.GFS
                 d1 = cbList[4];
                 d2 = cbList[5];
                 localDiff = GetDiff(d1, d2);
-                cbCoefAdjustment = (cbCoef - 0.75) * 0.05;
+                cbCoefAdjustment = (cbCoef - 0.75) / 0.05;
                 returnValue = d1 + localDiff * cbCoefAdjustment;
             }
             else if (cbCoef >= 0.8 && cbCoef < 0.85)
