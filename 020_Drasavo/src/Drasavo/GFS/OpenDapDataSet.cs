@@ -151,7 +151,7 @@ namespace Drasavo.GFS
 
                         var weatherReading = new PressureReading((float)lat, (float)lon);
 
-                        var val = Readings[GridName][timeIndex][latIndex][longIndex];
+                        var val = Readings[csPMSL][timeIndex][latIndex][longIndex];
                         weatherReading.Value = val;
                         values[longIndex, latIndex] = val; ;
                         weatherReadings.Add(weatherReading);
@@ -277,7 +277,7 @@ namespace Drasavo.GFS
             // loop throws and the whole row is lost.
             for (var longCount = 0; longCount < LongDimension; longCount++)
             {
-                if (float.TryParse(tokens[longCount + 1], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var value))
+                if (float.TryParse(tokens[longCount + 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value))
                     Readings[GridName][timeIndex][latIndex].Add(longCount, value);
             }
         }
