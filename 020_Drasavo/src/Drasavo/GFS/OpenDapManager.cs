@@ -39,6 +39,11 @@ namespace Drasavo.GFS
             var curTime = System.DateTime.UtcNow;
             var thisDay = curTime.DayOfYear;
 
+            if (processState == ProcessState.ready && lastRunDay < thisDay)
+            {
+                processState = ProcessState.initialising;
+            }
+
             if (processState == ProcessState.initialising)
             {
                 Console.WriteLine("Initialising weather");
@@ -95,8 +100,8 @@ namespace Drasavo.GFS
         {
             if (ods.Readings.Count > 0)
             {
-                // A dataset with the same grid name already present makes Add throw.
-                DataSetDic.Add(ods.GridName, ods);
+                // A dataset with the same grid name already present is replaced.
+                DataSetDic[ods.GridName] = ods;
             }
         }
 
