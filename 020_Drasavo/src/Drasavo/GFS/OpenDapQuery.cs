@@ -24,9 +24,9 @@ namespace Drasavo.GFS
             // Grid indices are at 0.25 degrees with latitude 0 at -90. For example bottom -90
             // gives 0 and top 90 gives 720. The upper longitude is exclusive: 360 degrees gives
             // 1439.
-            var lat1 = (int)(90 + bottomLat) * 4;
-            var lat2 = (int)(90 + topLat) * 4;
-            var long1 = (int)leftLong * 4;
+            var lat1 = (int)((90 + bottomLat) * 4);
+            var lat2 = (int)((90 + topLat) * 4);
+            var long1 = (int)(leftLong * 4);
             var long2 = (int)(rightLong * 4) - 1;
             var dayFilter = GetDayFilter();
             // Always requests the 00z analysis for today's UTC date, so it fails if that run has
@@ -48,9 +48,10 @@ namespace Drasavo.GFS
             catch (Exception exce)
             {
                 new ExceptionHandler(exce);
+                // No path when the download failed, so an older file of the same name is not
+                // loaded as current; it stays for the cached reload before 06 UTC.
+                localFile = string.Empty;
             }
-            // The path is returned even when the download failed. Callers find out only because
-            // LoadFromAsciiFile checks whether the file exists.
             return localFile;
         }
 
