@@ -244,7 +244,7 @@ namespace Drasavo.GFS
                         #endregion
                         #region Fixed
 
-                        targName = System.IO.Path.Combine(TargetFolder, "SoutAtlanticCurrents.ascii");
+                        targName = System.IO.Path.Combine(TargetFolder, "SouthAtlanticCurrents.ascii");
                         AddIfValidFile(fileList, targName);
                         targName = System.IO.Path.Combine(TargetFolder, "SouthAtlanticCurrentsB.ascii");
                         AddIfValidFile(fileList, targName);
