@@ -195,6 +195,8 @@ namespace Drasavo.GFS
                         if (contourDictionary == null)
                         {
                             this.contourDictionary = new Dictionary<double, WeatherContour>();
+                            this.currentContour = 0;
+                            this.CurrentWeatherContour = null;
                             List<WeatherContour> allContours = new List<WeatherContour>();
 
                             // Conrec calls GetContour once per segment, filling contourDictionary
