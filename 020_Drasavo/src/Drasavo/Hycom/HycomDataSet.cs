@@ -356,7 +356,7 @@ namespace Drasavo.Hycom
             for (int binIndex = 0; binIndex < LongDimension; binIndex++)
             {
                 float val = 0f;
-                if (float.TryParse(toks[binIndex + 1], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out val))
+                if (float.TryParse(toks[binIndex + 1], System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture, out val))
                 {
                     Readings[GridName][t][d][lat].Add(binIndex, val);
                 }
