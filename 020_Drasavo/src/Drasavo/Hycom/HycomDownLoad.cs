@@ -63,9 +63,8 @@ namespace Drasavo.Hycom
                 sets.Add(GetCDF_U(fileName + "_U", leftLong, rightLong, topLat, bottomLat));
                 sets.Add(GetCDF_V(fileName + "_V", leftLong, rightLong, topLat, bottomLat));
 
-                // Uses lowercase "weather" while the parts go to "Weather"; these match only on
-                // case-insensitive file systems.
-                var fullcvs = System.IO.Path.ChangeExtension(System.IO.Path.Combine(RootFolder, "weather", fileName), ".ascii");
+                // Uses the same "Weather" folder the parts go to.
+                var fullcvs = System.IO.Path.ChangeExtension(System.IO.Path.Combine(RootFolder, "Weather", fileName), ".ascii");
 
                 new Drasavo.Data.Utils.FileJoiner().JoinFile(sets.ToArray(), fullcvs, false);
 
