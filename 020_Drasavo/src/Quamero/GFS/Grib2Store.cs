@@ -102,7 +102,7 @@ namespace Quamero.GFS
 
         /// <summary>
         /// Maps the parsed valid time to the forecast time. It is filled once, and a duplicate time
-        /// throws.
+        /// keeps the first.
         /// </summary>
         public SortedDictionary<DateTime, int> Timestamps {
             get {
@@ -112,7 +112,8 @@ namespace Quamero.GFS
                     foreach (Grib2Record record in records) {
                         GribDateTimeConverter converter = new GribDateTimeConverter();
                         DateTime dt = DateTime.Parse((string)converter.Convert(record, record.GetType(), null, CultureInfo.CurrentCulture));
-                        timestampsDictionary.Add(dt, record.PDS.ForecastTime);
+                        if (!timestampsDictionary.ContainsKey(dt))
+                            timestampsDictionary.Add(dt, record.PDS.ForecastTime);
                     }
                 }
 
@@ -127,7 +128,7 @@ namespace Quamero.GFS
         public Dictionary<DateTime, object> GetGrib2Records() {
             GribDateTimeConverter converter = new GribDateTimeConverter();
             Dictionary<System.DateTime, object> grib2Records = new Dictionary<DateTime, object>();
-            foreach (object record in ForecastTimes) {
+            foreach (object record in ForecastTimes ?? Enumerable.Empty<object>()) {
                 DateTime dt;
                 if (!DateTime.TryParse((string)converter.Convert(record, record.GetType(), null, CultureInfo.CurrentCulture), out dt))
                     continue;
@@ -140,6 +141,8 @@ namespace Quamero.GFS
 
         public GribTimestamp FindTimestamp(string datetime) {
             Dictionary<DateTime, object> grib2Records = GetGrib2Records();
+            if (grib2Records.Count == 0)
+                return null;
 
             DateTime time;
             if (string.IsNullOrEmpty(datetime) || !DateTime.TryParse(datetime, out time)) {
@@ -147,7 +150,7 @@ namespace Quamero.GFS
                 time = DateTime.Now;
             }
             DateTime closestTimestamp = FindClosestTimestamp(time, grib2Records.Keys.ToArray());
-            // Throws when no records exist, because the DateTime.Now fallback is not a key.
+            // Records exist here, so the closest timestamp is always a key.
             int ts = (grib2Records[closestTimestamp] as Grib2Record).PDS.ForecastTime;
 
             return new GribTimestamp { DateTimeString = closestTimestamp.ToString(WorldWeather.DateTimeFormat), NumericValue = ts };
