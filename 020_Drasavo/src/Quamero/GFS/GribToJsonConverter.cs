@@ -169,7 +169,7 @@ namespace Quamero.GFS
 
         /// <summary>
         /// Maps the parsed valid time to its record. It is filled once, so records found later are
-        /// never added, and a duplicate time makes Add throw.
+        /// never added, and only the first record for a repeated time is kept.
         /// </summary>
         public SortedDictionary<DateTime, Grib2Record> TimeDic {
             get {
@@ -181,7 +181,9 @@ namespace Quamero.GFS
                         // Parses with the current culture, so the converter's string format has to
                         // match the machine's culture.
                         DateTime dt = DateTime.Parse((string)converter.Convert(record, record.GetType(), null, CultureInfo.CurrentCulture));
-                        timeDic.Add(dt, record);
+                        if (!timeDic.ContainsKey(dt)) {
+                            timeDic.Add(dt, record);
+                        }
 
                     }
                 }
