@@ -70,5 +70,16 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(S63ErrorCode.SSE23, results.Single().S63ErrorCode);
             Assert.Equal("Buoy A", cell.FeatureRecords.Single().Attributes.Single().Value);
         }
+
+        [Fact]
+        public void AppliesTheDeletesOfAnUpdateFile()
+        {
+            var cell = RoundTrip(DataSet("0", Feature(9, 17, 1, UpdateInstruction.Insert, "Buoy A"), Feature(10, 18, 1, UpdateInstruction.Insert, "Beacon C")), false);
+            var update = RoundTrip(DataSet("1", Feature(10, 18, 2, UpdateInstruction.Delete, "Beacon C")), true);
+
+            Assert.Equal(1, new Updater(cell).ApplyUpdate(update, false));
+
+            Assert.Equal(9u, cell.FeatureRecords.Single().RecordId.RecordIdentificationNumber);
+        }
     }
 }
