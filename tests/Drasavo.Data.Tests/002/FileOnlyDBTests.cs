@@ -45,5 +45,23 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Single(cell.UpdatesToApply);
             Assert.Equal(new[] { permitted.ID }, db.FindByBounds(new Drasavo.IO.Spatial.GBounds(-1.4, 50.2, -1.3, 50.25)));
         }
+
+        // A cell kept flat in its edition folder (GB5X01NE/3/GB5X01NE.000, .001, .002) comes with its updates.
+        [Fact]
+        public void TakesTheUpdatesOfACellKeptFlatInItsEditionFolder()
+        {
+            var folders = new Folders(Directory.CreateTempSubdirectory().FullName);
+            Directory.CreateDirectory(Path.Combine(folders.AVCSFolder, "INFO"));
+            File.WriteAllLines(Path.Combine(folders.AVCSFolder, "INFO", "PRODUCTS.TXT"), new[] { ":DATE 20240105 12:00", ":VERSION 1", ":ENC", "GB5X01NE.000,20240102,3,20240105,2,,50.1,-1.5,50.3,-1.2," });
+            string edition = Path.Combine(folders.AVCSFolder, "ENC_ROOT", "GB", "GB5X01NE", "3");
+            Directory.CreateDirectory(edition);
+            foreach (var extension in new[] { ".000", ".001", ".002" })
+                File.WriteAllBytes(Path.Combine(edition, "GB5X01NE" + extension), new byte[] { 1 });
+
+            var cell = new FileOnlyDBManager(folders, ProductTypeEnum.AVCS).ENCFileFinder.FindLatest("GB5X01NE");
+
+            Assert.Equal(Path.Combine(edition, "GB5X01NE.000"), cell.BaseFilePath);
+            Assert.Equal(new[] { ".001", ".002" }, cell.UpdatesToApply.Select(u => Path.GetExtension(u.FilePath)));
+        }
     }
 }
