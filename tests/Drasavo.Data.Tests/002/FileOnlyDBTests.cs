@@ -63,5 +63,26 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(Path.Combine(edition, "GB5X01NE.000"), cell.BaseFilePath);
             Assert.Equal(new[] { ".001", ".002" }, cell.UpdatesToApply.Select(u => Path.GetExtension(u.FilePath)));
         }
+
+        // PRODUCTS.TXT read on a machine set to a decimal-comma language.
+        [Fact]
+        public void FindsACellByBoundsUnderADecimalCommaCulture()
+        {
+            var folders = new Folders(Directory.CreateTempSubdirectory().FullName);
+            Directory.CreateDirectory(Path.Combine(folders.AVCSFolder, "INFO"));
+            File.WriteAllLines(Path.Combine(folders.AVCSFolder, "INFO", "PRODUCTS.TXT"), new[] { ":DATE 20240105 12:00", ":VERSION 1", ":ENC", "GB5X01NE.000,20240102,3,20240105,1,,50.1,-1.5,50.3,-1.2," });
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var db = new FileOnlyDBManager(folders, ProductTypeEnum.AVCS);
+
+                Assert.Single(db.FindByBounds(new Drasavo.IO.Spatial.GBounds(-1.4, 50.2, -1.3, 50.25)));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }
