@@ -279,16 +279,16 @@ namespace Drasavo.Data.Tests.Part002
             plan.PlanOverview.VolumeDisplacement = 8000;
 
             Assert.Equal(10000, plan.CalcBlockVolume(5));
-            // Cb = 8000 / 10000 = 0.8; open water 0.8 x 10² / 100, confined water twice that.
-            Assert.Equal(0.8, plan.CalcSquat(10, UKCCalculationType.OpenWater), 9);
-            Assert.Equal(1.6, plan.CalcSquat(10, UKCCalculationType.ConfindedWater), 9);
+            // Cb = 8000 t / 1.025 / 10000 = 0.78; open water Cb x 10² / 100, confined water twice that.
+            Assert.Equal(0.8 / 1.025, plan.CalcSquat(10, UKCCalculationType.OpenWater), 9);
+            Assert.Equal(1.6 / 1.025, plan.CalcSquat(10, UKCCalculationType.ConfindedWater), 9);
 
             // A route given the plan's defaults works out each waypoint's squat the same way and
             // fills in the waypoint's draft from the plan.
             var route = MakeRoute("R", false, (50.0, 1.0), (50.1, 1.0));
             plan.SetDefaults(route);
             route[0].ExpectedSpeed = 10;
-            Assert.Equal(0.8, route[0].Squat, 9);
+            Assert.Equal(0.8 / 1.025, route[0].Squat, 9);
             Assert.Equal(5, route[0].ExpectedDraft);
 
             plan.PlanOverview.Draft = 0;
