@@ -36,6 +36,23 @@ namespace Drasavo.Data.Tests.Part002
             Assert.True(dest.Longitude > -5);
         }
 
+        // --- Two range circles of different radii cross at two points lying on both circles
+        [Fact]
+        public void CrossingRangeCirclesMeetOnBothCircles()
+        {
+            var a = new EquationOfCircle(new GPoint(1, 2), 3);
+            var b = new EquationOfCircle(new GPoint(3, -1), 4);
+
+            var points = a.GetIntersectionWithCircle(b);
+
+            Assert.Equal(2, points.Count);
+            foreach (GPoint p in points)
+            {
+                Assert.Equal(3, System.Math.Sqrt((p.x - 1) * (p.x - 1) + (p.y - 2) * (p.y - 2)), 9);
+                Assert.Equal(4, System.Math.Sqrt((p.x - 3) * (p.x - 3) + (p.y + 1) * (p.y + 1)), 9);
+            }
+        }
+
         // --- Mercator: project and back gives the position; y grows northward
         [Fact]
         public void MercatorRoundTrip()
