@@ -48,6 +48,15 @@ namespace Drasavo.Data.Tests.Part002
             Assert.False(box.Intersects(new GPoint(-5, 11), new GPoint(15, 11)));
         }
 
+        // --- Two legs a hundredth of a degree long, in degrees, crossing each other are near
+        [Fact]
+        public void ShortLegsInDegreesThatCrossAreNear()
+        {
+            var tester = new Drasavo.Data.Query.LineTester(new[] { new GPoint(1.0, 50.0), new GPoint(1.01, 50.01) }, true, 10);
+
+            Assert.True(tester.LineIsNearTo(1.0, 50.01, 1.01, 50.0));
+        }
+
         // --- Empty bounds take the first extension as they are; latitudes given either way round
         [Fact]
         public void EmptyBoundsGrowFromFirstPoint()
