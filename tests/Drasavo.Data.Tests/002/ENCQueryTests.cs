@@ -62,6 +62,18 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Single(query.FeaturesInBounds(new GBounds(-1.31, 50.19, -1.29, 50.21)));
         }
 
+        [Fact]
+        public void ASecondSearchOnTheSameQueryFindsTheHazardAgain()
+        {
+            var query = new Drasavo.Data.Query.Query() { AngularCoordinates = true };
+            query.AddModel(WreckModel());
+            var leg = new[] { new GPoint(-1.4, 50.2005), new GPoint(-1.2, 50.2005) };
+
+            query.FeaturesNearLine(leg, 200);
+
+            Assert.Equal(159, (int)query.FeaturesNearLine(leg, 200).Single().GeoObjectLabel);
+        }
+
         // --- route validation
 
         [Fact]
