@@ -60,5 +60,22 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(zipPath, manager.UnpackUpdate(first));
             Assert.Equal(":DATE 20240105 12:00", File.ReadAllText(Path.Combine(folder, "PRODUCTS.TXT")));
         }
+
+        [Fact]
+        public void UnpacksAnArchiveHoldingFolderEntries()
+        {
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            string zipPath = Path.Combine(folder, "update.zip");
+            using (var zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
+            {
+                zip.CreateEntry("ENC_ROOT/");
+                using (var writer = new StreamWriter(zip.CreateEntry("ENC_ROOT/PRODUCTS.TXT").Open()))
+                    writer.Write(":DATE 20240105 12:00");
+            }
+
+            Drasavo.Data.Utils.ZipController.UnzipOnly(zipPath, folder);
+
+            Assert.Equal(":DATE 20240105 12:00", File.ReadAllText(Path.Combine(folder, "ENC_ROOT", "PRODUCTS.TXT")));
+        }
     }
 }
