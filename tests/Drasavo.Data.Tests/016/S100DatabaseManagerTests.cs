@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Threading.Tasks;
 using Drasavo.IO.Spatial;
 using Quamero.Data.S100;
+using Quamero.Data.S100.Common;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part016
@@ -59,6 +61,24 @@ namespace Drasavo.Data.Tests.Part016
             db.Remove(ds);
             Assert.Empty(db.FindByBounds(new[] { "S-104" }, search));
             Assert.Null(db.FromCellName("S-104/104TEST.h5"));
+        }
+
+        // A save after a load writes the support files the load handed to the manager.
+        [Fact]
+        public async Task SaveAfterLoadKeepsTheSupportFiles()
+        {
+            var db = new S100_DatabaseManager(work);
+            db.AddSegment(new DatabaseSegment(new S100_DatabaseReadWriter(Path.Combine(work, "S100", "S100.db")), null, "S-104"));
+            var file = new S100_SupportFile { FileName = "README.TXT", RevisionStatus = "new", EditionNumber = "1", DataType = "text", DigitalSignatureReference = "" };
+            file.SupportFileSpecification = new S100_SupportFileSpecification { Name = "S-100", Version = "5.0" };
+            db.S100_SupportFilesDictionary["S-104"] = new ConcurrentDictionary<string, S100_SupportFile> { ["README.TXT"] = file };
+            db.Save();
+            await db.Reload();
+
+            db.Save();
+            Assert.True(db.S100_SupportFilesDictionary["S-104"].ContainsKey("README.TXT"));
+            await db.Reload();
+            Assert.True(db.S100_SupportFilesDictionary["S-104"].ContainsKey("README.TXT"));
         }
     }
 }
