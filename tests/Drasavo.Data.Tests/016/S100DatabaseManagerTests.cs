@@ -63,6 +63,18 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Null(db.FromCellName("S-104/104TEST.h5"));
         }
 
+        // A leg 0.02 degrees north of the coverage box passes within a 2 NM (3704 m) proximity.
+        [Fact]
+        public void FindsCoveragePassingWithinTheProximityOfALeg()
+        {
+            var db = new S100_DatabaseManager(work);
+            S100_DatasetDiscovery ds = db.GetOrCreate("104TEST.h5", "S-104");
+            ds.DataCoverage = new S100_DataCoverage { Bounds = S100_Extent.Create(new GBounds(-1.0, 50.0, -0.7, 50.2)) };
+
+            Assert.Contains(ds, db.FindByIntersect(new[] { "S-104" }, new GPoint(-0.9, 50.22), new GPoint(-0.8, 50.22), 3704));
+            Assert.Empty(db.FindByIntersect(new[] { "S-104" }, new GPoint(-0.9, 50.3), new GPoint(-0.8, 50.3), 3704));
+        }
+
         // A save after a load writes the support files the load handed to the manager.
         [Fact]
         public async Task SaveAfterLoadKeepsTheSupportFiles()
