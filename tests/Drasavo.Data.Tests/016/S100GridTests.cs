@@ -93,6 +93,17 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Null(level.GetReadingAt(10, 10, 1));
         }
 
+        // Whole hourly intervals since the first record: 90 minutes is interval 1, 24.5 hours is 24.
+        [Fact]
+        public void WaterLevelTimeIndexCountsWholeIntervalsFromTheFirstRecord()
+        {
+            var level = new WaterLevel("104TEST.h5") { DateTimeOfFirstRecord = "20260101T000000Z", DateTimeOfLastRecord = "20260102T010000Z", TimeRecordIntervalSeconds = 3600 };
+            DateTime first = level.GetTimestamp(0).Value;
+
+            Assert.Equal(1, level.GetIndex(first.AddMinutes(90)));
+            Assert.Equal(24, level.GetIndex(first.AddHours(24.5)));
+        }
+
         [Fact]
         public void SurfaceCurrentsReadSpeedAndDirectionPerGroup()
         {
