@@ -60,6 +60,31 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Null(new S124GMLDecoder().Decode(Path.Combine(folder, "absent.gml")));
         }
 
+        static string Area(string id, string exteriorId, string interior) =>
+            "<S124:NAVWARNPart gml:id='P" + id + "'><S124:geometry><S100:surfaceProperty><S100:Surface gml:id='S" + id + "'><gml:patches><gml:PolygonPatch>" +
+            "<gml:exterior gml:id='" + exteriorId + "'><gml:LinearRing><gml:posList>50.0 -1.0 50.0 -0.9 50.1 -0.9 50.0 -1.0</gml:posList></gml:LinearRing></gml:exterior>" + interior +
+            "</gml:PolygonPatch></gml:patches></S100:Surface></S100:surfaceProperty></S124:geometry></S124:NAVWARNPart>";
+
+        // Each area keeps its own exterior ring, and a hole's points stay out of it.
+        [Fact]
+        public void EachWarningAreaKeepsItsOwnExterior()
+        {
+            string path = Write("124AREAS.gml",
+                "<S124:Dataset xmlns:S124='http://www.iho.int/S124/gml/2.0' " + Namespaces + " gml:id='DS1'>" +
+                "<S100:DatasetIdentificationInformation><S100:datasetTitle>Areas</S100:datasetTitle></S100:DatasetIdentificationInformation>" +
+                "<S124:NAVWARNPreamble gml:id='PR1'/>" + Area("1", "E1", "") +
+                Area("2", "E2", "<gml:interior><gml:LinearRing><gml:posList>50.02 -0.98 50.02 -0.96 50.04 -0.96 50.02 -0.98</gml:posList></gml:LinearRing></gml:interior>") +
+                "</S124:Dataset>");
+
+            S124NavigationWarning warning = new S124GMLDecoder().Decode(path);
+
+            GM_Surface first = Assert.IsType<GM_Surface>(warning.NavWarningParts["P1"].Geometries["S1"]);
+            GM_Surface second = Assert.IsType<GM_Surface>(warning.NavWarningParts["P2"].Geometries["S2"]);
+            Assert.Equal("E1", first.Exterior.Curves[0].GMLID);
+            Assert.Equal("E2", second.Exterior.Curves[0].GMLID);
+            Assert.Equal(4, second.Exterior.Curves[0].Boundary.Count);
+        }
+
         const string RouteSchedule = "<S421:routeSchedule gml:id='S1'><routeScheduleID>1</routeScheduleID><routeScheduleName>plan</routeScheduleName></S421:routeSchedule>";
 
         static string Route(string schedule) =>
