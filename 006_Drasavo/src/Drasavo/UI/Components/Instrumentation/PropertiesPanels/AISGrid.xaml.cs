@@ -128,7 +128,11 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 
         private void uiAISInfoButton_Click(object sender, RoutedEventArgs e)
         {
-            ShowPopup((DropDownButton)sender);
+            // The popup is built for the row whose button raised the event.
+            if (((DropDownButton)sender).DataContext is AISTarget aisTarget)
+            {
+                CreateAISPopup(aisTarget);
+            }
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
