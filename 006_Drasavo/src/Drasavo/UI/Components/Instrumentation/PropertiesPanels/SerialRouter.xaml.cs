@@ -29,7 +29,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            if (InstrumentPanel.TheInstrumentPanel != null)
+            if (InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel.TheInstrumentPanel.NmeaSerialRouter != null)
                 InstrumentPanel.TheInstrumentPanel.NmeaSerialRouter.OnUpdate -= UpdatePanel;
         }
 
@@ -50,6 +50,9 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
 
         private void uiConfigureButton_Click(object sender, RoutedEventArgs e)
         {
+            if (InstrumentPanel.TheInstrumentPanel == null || InstrumentPanel.TheInstrumentPanel.NmeaSerialRouter == null)
+                return;
+
             // Auto-detection runs on a background worker so the UI thread stays responsive while
             // ports are probed.
             BackgroundWorker bw = new BackgroundWorker();
