@@ -173,5 +173,24 @@ namespace Drasavo.Data.Tests.Part006
             Assert.Equal(1, PageCount(pdf));
             Assert.True(File.Exists(Path.Combine(folder, "Images", "RouteOptimisation.png")));
         }
+
+        [Fact]
+        public void RadialPlotJoinsEveryDegreeIntoOneClosedCurve()
+        {
+            using (var plot = new RadialPlot(10))
+            {
+                plot.Image.Erase(SkiaSharp.SKColors.Transparent);
+                var pen = new SkiaSharp.SKPaint() { IsStroke = true, StrokeWidth = 3, Color = SkiaSharp.SKColors.Black };
+                plot.Plot(Enumerable.Range(0, 360).ToDictionary(a => a, a => 10.0), pen);
+
+                // The middle of each one-degree chord, 359 back to 0 included, is drawn.
+                var gaps = Enumerable.Range(0, 360).Where(a =>
+                {
+                    double rad = (a + 0.5) * Math.PI / 180, r = 300 * Math.Cos(0.5 * Math.PI / 180);
+                    return plot.Image.GetPixel((int)(300 + Math.Sin(rad) * r), (int)(300 - Math.Cos(rad) * r)).Alpha == 0;
+                }).ToList();
+                Assert.Empty(gaps);
+            }
+        }
     }
 }
