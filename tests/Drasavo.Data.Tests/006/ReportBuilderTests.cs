@@ -192,5 +192,23 @@ namespace Drasavo.Data.Tests.Part006
                 Assert.Empty(gaps);
             }
         }
+
+        [Fact]
+        public void SavedChartImageReplacesALargerFileOfTheSameName()
+        {
+            Directory.CreateDirectory(folder);
+            string png = Path.Combine(folder, "RouteOptimisation.png");
+            File.WriteAllBytes(png, new byte[4 * 1024 * 1024]);
+            using (var plot = new RadialPlot(10))
+            {
+                plot.PlotBackground();
+                plot.SaveImage(png);
+            }
+
+            byte[] saved = File.ReadAllBytes(png);
+            // The file ends with the PNG's IEND chunk, with nothing of the old file after it.
+            Assert.Equal("IEND", Encoding.ASCII.GetString(saved, saved.Length - 8, 4));
+            Assert.NotNull(SkiaSharp.SKBitmap.Decode(png));
+        }
     }
 }
