@@ -97,6 +97,21 @@ namespace Drasavo.Data.Tests.Part006
             Assert.Equal("Update", np74.Action);
         }
 
+        [Fact]
+        public void ParallelIndexLineReportHasAColumnForEveryValue()
+        {
+            VoyagePlan.VoyagePlan.CurrentPlan = MakePlan();
+            var builder = new VoyagePlanReportBuilder(folder);
+            var line = new ParallelIndexLine() { Name = "PI 1", LineHeading = 45, LineLength = 2, OffsetBearing = 90, OffsetRange = 1.5 };
+
+            builder.BuildParrallelIndexLineReport(new List<ParallelIndexLine> { line }, "Parallel Index Lines", "pi.pdf");
+
+            var section = builder.ReportHelper.ReportSections.Single();
+            Assert.Equal(5, section.Lines[0].Length);
+            Assert.Equal(new[] { "Name", "Heading", "Length", "Offset Bearing", "Offset Range" },
+                Enumerable.Range(1, 5).Select(i => section.ReportFormat.FieldFormats.TryGetValue(i, out var f) ? f.Name : null));
+        }
+
         // --- merging (ExpertPdf stand-in over PDFsharp)
 
         [Fact]
