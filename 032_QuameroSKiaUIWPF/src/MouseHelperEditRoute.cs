@@ -140,8 +140,8 @@ namespace Quamero.SkiaUI.WPF
             if (LatestIsFromTouchMessage) return;
             if (GlobeViewer.CheckIsMouseOver(e))
             {
-                // Unlike the left-button path, this position is used without the view factor.
-                StartPoint = e.GetPosition(GlobeViewer);
+                // As in the left-button path, this position is passed through the view factor.
+                StartPoint = ApplyViewFactor(e.GetPosition(GlobeViewer));
                 if (TrySelectedRoutePoint(Quamero.SkiaUI.GlobeViewer.PointAdapter.Convert(StartPoint.X, StartPoint.Y), true))
                 {
                     RouteAdorner?.DisplayRoutePointEditor();
