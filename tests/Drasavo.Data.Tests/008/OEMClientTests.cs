@@ -53,5 +53,25 @@ namespace Drasavo.Data.Tests.Part008
                 Assert.Equal("Basic", client.HttpClient.DefaultRequestHeaders.Authorization.Scheme);
             }
         }
+
+        // A file the server does not hold: its 404 comes back to the caller and the copy already
+        // in the working folder stays as it was.
+        [Fact]
+        public async Task GetFile_NotOnTheServer_ReturnsTheError_AndKeepsTheLocalFile()
+        {
+            using (var server = new QuameroWebApiServer())
+            {
+                string workingFolder = System.IO.Directory.CreateTempSubdirectory().FullName;
+                string local = System.IO.Path.Combine(workingFolder, "charts", "a.dat");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(local));
+                System.IO.File.WriteAllText(local, "chart data");
+                var client = new OEMClient(server.BaseAddress, "", "", workingFolder);
+
+                var response = await client.GetFile("/charts/a.dat");
+
+                Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+                Assert.Equal("chart data", System.IO.File.ReadAllText(local));
+            }
+        }
     }
 }
