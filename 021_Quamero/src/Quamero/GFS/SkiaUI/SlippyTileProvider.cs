@@ -26,7 +26,7 @@ namespace Quamero.GFS.SkiaUI
 		public SlippyTileProvider(WeatherDataType dataType, string datetime)
 		{
 			var timestamp = WorldWeather.Singleton.Store.FindTimestamp(datetime);
-			Timestamp = timestamp.NumericValue;
+			Timestamp = timestamp?.NumericValue ?? -1;
 			this.WeatherDataType = dataType;
 			this.WorkingFolder = WorldWeather.WorkingFolder;
 		}
