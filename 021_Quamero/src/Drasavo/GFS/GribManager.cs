@@ -121,11 +121,11 @@ namespace Drasavo.GFS
                 {
                     foreach (Grib2.Grib2Record record in list)
                     {
-                        // Each record's time text is parsed with the current culture. Two records
-                        // that share a time would make Add throw, so the parameter filter in
-                        // ForecastTimes must leave one record per time.
+                        // Each record's time text is parsed with the current culture. Records
+                        // that share a time keep the first one.
                         DateTime dateTime = DateTime.Parse((string)(object) new GribDateTimeConverter().Convert(record, ((object) record).GetType(), null, CultureInfo.CurrentCulture));
-                        timeDic.Add(dateTime, record); 
+                        if (!timeDic.ContainsKey(dateTime))
+                            timeDic.Add(dateTime, record); 
                     }
                 }
                 return timeDic;
