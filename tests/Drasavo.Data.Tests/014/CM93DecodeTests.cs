@@ -114,6 +114,29 @@ namespace Drasavo.Data.Tests.Part014
         }
 
         [Fact]
+        public void DictionaryParagraphOfAnUnknownTypeIsSkippedByItsLength()
+        {
+            var dictionary = MakeDictionary();
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write(dictionary, 0, 260);
+            // LNDMRK with a paragraph of type 10, which the decoder has no case for, before its long name
+            w.Write((byte)0); w.Write(Landmark); w.Write(Fixed("LNDMRK", 6)); w.Write((ushort)2);
+            w.Write((ushort)(ms.Position + 3 + 4)); w.Write((byte)10); w.Write(new byte[] { 1, 2, 3, 4 });
+            var longName = Encoding.ASCII.GetBytes("Landmark\0");
+            w.Write((ushort)(ms.Position + 3 + longName.Length)); w.Write((byte)ParagraphType.ObjectClassOrAttributeLongName); w.Write(longName);
+            // HEIGHT as in MakeDictionary, moved by the extra paragraph
+            w.Write((byte)1); w.Write((ushort)IHOAttribute.HEIGHT); w.Write(Fixed("HEIGHT", 6)); w.Write((ushort)1);
+            w.Write((ushort)(ms.Position + 5)); w.Write((byte)ParagraphType.AttributeType); w.Write((ushort)0x23);
+            var decoder = new DataDictionaryDecoder();
+
+            Assert.True(decoder.Decode(new MemoryStream(ms.ToArray())));
+
+            Assert.Equal("HEIGHT", decoder.Dictionary.AttributeArticles[(ushort)IHOAttribute.HEIGHT].Acronym);
+            Assert.Equal(AttributeInfo.Numeric, decoder.AttributeInfo.MetaType(IHOAttribute.HEIGHT));
+        }
+
+        [Fact]
         public void CellDecodesToFeatureOnItsNode()
         {
             var cell = new MemoryStream(MakeCell(5050000, 1230000, 123));
