@@ -26,6 +26,14 @@ namespace Drasavo.Data.Tests.Part015
         }
 
         [Fact]
+        public void SummerPeriodIsNotEnabledInARangeAcrossTheTurnOfTheYear()
+        {
+            var summer = new PeriodicInterval("--0601", "--0831");
+            Assert.False(summer.IsEnabledAt(new DateTime(2024, 11, 1), new DateTime(2025, 2, 28)));
+            Assert.True(summer.IsEnabledAt(new DateTime(2024, 7, 1), new DateTime(2025, 2, 28)));
+        }
+
+        [Fact]
         public void FullDatesMakeAFixedInterval()
         {
             var once = new PeriodicInterval("20230501", "20230930");
