@@ -18,6 +18,16 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
+        public void CformAndCu_BetweenTableHullCoefficients_LieHalfwayBetweenTheirCurves()
+        {
+            double Cform(double cb) => new Kwon2008(50000, 225, cb).GetCForm(20);
+            double Cu(double cb) => new Kwon2008(50000, 225, cb).GetCu(cb, 15, false);
+
+            Assert.Equal((Cform(0.7) + Cform(0.75)) / 2, Cform(0.725), 6);
+            Assert.Equal((Cu(0.55) + Cu(0.6)) / 2, Cu(0.575), 6);
+        }
+
+        [Fact]
         public void GetActualSpeed_WindAbove46_GivesNoUsableSpeed()
         {
             Assert.Equal(-1, kwon.GetActualSpeed(15, 47, 0, false));
