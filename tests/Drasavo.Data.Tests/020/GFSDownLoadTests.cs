@@ -94,6 +94,21 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
+        public void OpenDapDataSet_GetReadings_GivesThePressureGrid_WithItsFillValueInExponentNotation()
+        {
+            // pressure first, then a wind grid; the server writes missing data as 9.999E20
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(file, $"{OpenDapDataSet.csPMSL}, [1][1][2]\n[0][0], 101000, 9.999E20\n"
+                + $"{OpenDapDataSet.csWindU}, [1][1][2]\n[0][0], 5, 6\ntime, [1]\n739000\nlat, [1]\n50\nlon, [2]\n0, 1\n");
+            var dataSet = new OpenDapDataSet();
+            dataSet.LoadFromAsciiFile(file);
+
+            var values = dataSet.GetReadings().Cast<PressureReading>().Select(r => r.Value).OrderBy(v => v);
+
+            Assert.Equal(new[] { 101000d, (double)9.999E20f }, values);
+        }
+
+        [Fact]
         public void OpenDapManager_Process_LoadsTheAnalysisFromTheServerItIsGiven_Before06UtcFromTheCachedFiles()
         {
             // a 2 x 2 grid from 50N 0E: pressure rising eastwards, wind 10 m/s from the north
