@@ -109,6 +109,23 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
+        public void OpenDapQuery_GetFile_GivesNoPath_WhenTheDownloadFails_AndKeepsTheEarlierFile()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string earlier = Path.Combine(root, "Weather", $"Current_{OpenDapDataSet.csPMSL}.ascii");
+            Directory.CreateDirectory(Path.GetDirectoryName(earlier));
+            File.WriteAllText(earlier, "yesterday");
+            var query = new OpenDapQuery(root) { BaseAddress = $"http://127.0.0.1:{port}" };
+
+            Assert.Equal(string.Empty, query.GetFile(OpenDapDataSet.csPMSL, 0, 360, 90, -90));
+            Assert.True(File.Exists(earlier));
+        }
+
+        [Fact]
         public void OpenDapManager_Process_LoadsTheAnalysisFromTheServerItIsGiven_Before06UtcFromTheCachedFiles()
         {
             // a 2 x 2 grid from 50N 0E: pressure rising eastwards, wind 10 m/s from the north
