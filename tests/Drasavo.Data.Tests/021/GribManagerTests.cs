@@ -41,6 +41,21 @@ namespace Drasavo.Data.Tests.Part021
         }
 
         [Fact]
+        public void TimeDic_WindAtTwoLevels_KeepsOneForecastPerTime()
+        {
+            // u wind 10 m above ground and at 850 hPa in each forecast step
+            string path = GribTestFiles.Write("levels.grb2",
+                GribTestFiles.Grib2(2, 2, 0, 3, 2, 50, 0, 1, 0x40, Grid(1), 0),
+                GribTestFiles.Grib2(2, 2, 0, 3, 2, 50, 0, 1, 0x40, Grid(2), 0, surface: 100),
+                GribTestFiles.Grib2(2, 2, 6, 3, 2, 50, 0, 1, 0x40, Grid(3), 0),
+                GribTestFiles.Grib2(2, 2, 6, 3, 2, 50, 0, 1, 0x40, Grid(4), 0, surface: 100));
+            var manager = new GribManager { GribFile = path, OnGetLatLong = v => v };
+
+            Assert.Equal(new[] { GribTestFiles.RefTime, GribTestFiles.RefTime.AddHours(6) }, manager.TimeDic.Keys);
+            Assert.Equal(6, manager.GetNearest(GribTestFiles.RefTime.AddHours(5)).PDS.ForecastTime);
+        }
+
+        [Fact]
         public void GetReadingsInterpolator_BottomLeftIsTheSouthWestPoint()
         {
             // the file scans north to south: the first row of values is the northern one
