@@ -40,7 +40,7 @@ namespace Quamero.SkiaUI.Reporting
                 blockVolume = Drasavo.Data.VoyagePlan.VoyagePlan.CurrentPlan.CalcBlockVolume(rpt.ExpectedDraft);
                 // Cb is displacement over block volume; if block volume is 0 this gives infinity
                 // or NaN, not an exception.
-                cb = rpt.ExpectedDisplacement / blockVolume;
+                cb = rpt.ExpectedDisplacement / (rpt.Density / 1000) / blockVolume;
             }
 
             // The squat is calculated on the route point here, so it is current when Squat,
