@@ -883,8 +883,6 @@ namespace Quamero.Data.S101
 									break;
 								}
 							}
-
-
 						}
 						catch (Exception ex)
 						{
