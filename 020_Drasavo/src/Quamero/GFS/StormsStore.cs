@@ -148,7 +148,7 @@ namespace Quamero.GFS
         private List<ITrack> ProcessTracks<T>(List<T> tracks) where T : ITrack {
             List<ITrack> processedTrack = new List<ITrack>();
 
-            foreach (T track in tracks) {
+            foreach (T track in tracks ?? new List<T>()) {
                 if (track.Lon == null) {
                     continue;
                 }
