@@ -256,6 +256,9 @@ namespace Quamero.GFS {
                         record.PDS.TypeFirstFixedSurface == 1 &&
                         (record.PDS.ParameterNumber == 7 || record.PDS.ParameterNumber == 196))
                     .FirstOrDefault();
+                if (rainRecord == null) {
+                    return null;
+                }
                 var data = Store.Grib2Data.getData(rainRecord.getGdsOffset(), rainRecord.getPdsOffset());
                 return data;
             }
@@ -457,8 +460,8 @@ namespace Quamero.GFS {
 
         private (int dataRow, int dataCol) GetDataRowColQuarterDegree(double lon, double lat) {
             var row = (int)Math.Round((lat + DATA_ROWS / 2) / 0.25);
-            // Each column is a quarter degree; longitude 10 gives (10 + 360) / 0.25 = 1480.
-            var col = (int)Math.Round((lon + DATA_COLS) / 0.25);
+            // Each column is a quarter degree; longitude 10 gives (10 + 180) / 0.25 = 760.
+            var col = (int)Math.Round((lon + DATA_COLS / 2) / 0.25) % DATA_COLS_QUARTER_DEGREE;
             return (row, col);
         }
 
