@@ -89,9 +89,9 @@ public class ReadingsInterpolator
 
             var dy = this.dy;
             nYF = Ny;
+            inflateStepY = this.inflateFactorY + 1;
             if (factorY > 0)
             {
-                inflateStepY = this.inflateFactorY + 1;
 
                 nYF = (nY - 1) * inflateFactorY + nY;
                 dy = this.dy / (inflateFactorY + 1);
@@ -168,8 +168,8 @@ public class ReadingsInterpolator
 
         return new ReadingsInterpolator(queriedData, nx, ny, this.dx, this.dy)
         {
-            BottomLeftLatitude = iy > 0 ? latitudeBL : this.BottomLeftLatitude,
-            BottomLeftLongitude = ix > 0 ? LongitudeBL : this.BottomLeftLongitude
+            BottomLeftLatitude = this.BottomLeftLatitude + iy * this.dy,
+            BottomLeftLongitude = this.BottomLeftLongitude + ix * this.dx
         };
     }
 
@@ -229,7 +229,7 @@ public class ReadingsInterpolator
 
                 // A sample needs the next column and row as well, so points on the last row or
                 // column are dropped.
-                if (jy + idy < nY && ix + idx < nX)
+                if (jy + idy < nY && ix + idx < nX && l.X >= BottomLeftLongitude && l.Y >= BottomLeftLatitude)
                 {
                     double value;
 
@@ -321,7 +321,7 @@ public class ReadingsInterpolator
                 var longitude = BottomLeftLongitude + ix * dx;
                 var latitude = BottomLeftLatitude + jy * dy;
 
-                if (jy + idy < nY && ix + idx < nX)
+                if (jy + idy < nY && ix + idx < nX && l.X >= BottomLeftLongitude && l.Y >= BottomLeftLatitude)
                 {
                     double value;
 
@@ -526,11 +526,11 @@ public class ReadingsInterpolator
     }
 
     /// <summary>
-    /// A zero at either end gives a difference of 0, so no interpolation happens across it.
+    /// Returns d2 - d1, also when either end is zero.
     /// </summary>
     public static double GetDiff(double d1, double d2)
     {
-        double diff = 0;
+        double diff = d2 - d1;
 
         if (d1 > 0 && d2 > 0)
         {
@@ -546,8 +546,8 @@ public class ReadingsInterpolator
         }
         else if (d1 < 0 && d2 > 0)
         {
-            // This branch adds rather than subtracts; -2 to 5 gives 3.
-            diff = d2 + d1;
+            // Crossing from negative to positive; -2 to 5 gives 7.
+            diff = d2 - d1;
         }
 
         return diff;
