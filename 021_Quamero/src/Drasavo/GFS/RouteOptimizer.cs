@@ -332,7 +332,7 @@ namespace Drasavo.GFS
                     if (item.Key == ptB)
                     {
                         recommendedPath = RebuildPth(cameFrom, item.Key);
-                        var t = GScore[recommendedPath[0]];
+                        var t = recommendedPath.Count > 0 ? GScore[recommendedPath[0]] : 0;
                         return recommendedPath;
                     }
 
