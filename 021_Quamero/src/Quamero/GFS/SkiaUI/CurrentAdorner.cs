@@ -72,13 +72,13 @@ namespace Quamero.GFS.SkiaUI
 				// reloaded on every access.
 				if(allreadings != null && allreadings.Count == 0 && hds != null)
 				{
-					// A negative index falls back to step 0 for the main set, but the B set below
-					// is asked for the raw index.
+					// A negative index falls back to step 0 for both the main set and the B set
+					// below.
 					var list = hds.GetReadings(SelectedTimeIndex >= 0 ? SelectedTimeIndex : 0);
 					allreadings.AddRange(list);
 					if(hdsb != null)
 					{
-						var listb = hdsb.GetReadings(SelectedTimeIndex);
+						var listb = hdsb.GetReadings(SelectedTimeIndex >= 0 ? SelectedTimeIndex : 0);
 						allreadings.AddRange(listb);
 					}
 				}
@@ -131,6 +131,7 @@ namespace Quamero.GFS.SkiaUI
 		{
 			// Loading also looks beside the file for a companion named with a "B" suffix and
 			// ".ascii" extension, e.g. "gulf.txt" gives "gulfB.ascii" in the same folder.
+			allreadings.Clear();
 			if(File.Exists(FileName))
 			{
 				hds = new HycomDataSet();
@@ -139,6 +140,7 @@ namespace Quamero.GFS.SkiaUI
 				FileNameB = Path.GetFileNameWithoutExtension(fileName) + "B";
 				FileNameB = Path.ChangeExtension(FileNameB, ".ascii");
 				FileNameB = Path.Combine(path, FileNameB);
+				hdsb = null;
 				if(File.Exists(FileNameB))
 				{
 					hdsb = new HycomDataSet();
