@@ -240,7 +240,7 @@ namespace Quamero.GFS.SkiaUI
 
 			int size = (int)Math.Round(Width * 8);
 			// The icon is decoded and scaled on every draw for every storm.
-			var scaledBitmap = new SKBitmap(new SKImageInfo(size, size));
+			using var scaledBitmap = new SKBitmap(new SKImageInfo(size, size));
 			originalBitmap.ScalePixels(scaledBitmap, new SKSamplingOptions(SKCubicResampler.Mitchell));
 
 			var x = point.X - scaledBitmap.Width / 2;
