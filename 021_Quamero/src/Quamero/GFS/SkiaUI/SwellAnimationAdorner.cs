@@ -94,6 +94,11 @@ namespace Quamero.GFS.SkiaUI
 			    Animation.Evolve();
 
 			    SKImage snapshot = Animation.Draw();
+			    var previousItems = trailEffectSnapshotsBuffer.GetItems();
+			    if (previousItems.Length >= trailEffectSnapshotsCount)
+			    {
+				    previousItems[0]?.Dispose();
+			    }
 			    trailEffectSnapshotsBuffer.Push(snapshot);
 
 			    for (int i = 0; i < trailEffectSnapshotsBuffer.GetItems().Length; i++)
@@ -159,10 +164,10 @@ namespace Quamero.GFS.SkiaUI
 			    return;
 
 		    // Replaces any existing animation without stopping it. The bounds come from the
-		    // current Bounds, which stay empty until the first render.
+		    // current Bounds and stay unset until the first render.
 		    Animation = new SwellAnimation(data)
 		    {
-			    CanvasBounds = new()
+			    CanvasBounds = Bounds.IsEmpty ? null : new CanvasBounds()
 			    {
 				    X = Bounds.Left,
 				    Y = Bounds.Top,
