@@ -330,7 +330,7 @@ namespace Quamero.GFS.SkiaUI
 			// Builds the path as the GRIB path without its extension, then the reference date as
 			// yyyyMMdd, the two-digit forecast hour, the layer name and .jwf.
 			return
-				$"{sinkGribPath.Replace(ext, string.Empty)}{refTime.ToString("yyyyMMdd")}{timestamp:00}{name}.jwf";
+				$"{sinkGribPath.Substring(0, sinkGribPath.Length - ext.Length)}{refTime.ToString("yyyyMMdd")}{timestamp:00}{name}.jwf";
 		}
 
 		private void PlotLine(SKPaint paint, GeogPosition from, GeogPosition to, float longOffset)
