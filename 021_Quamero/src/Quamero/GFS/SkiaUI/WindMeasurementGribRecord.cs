@@ -71,12 +71,14 @@ namespace Quamero.GFS.SkiaUI
         public void GetReadings(int x, int y)
         {
             // Read wind vectors
-            base.UWind = (double)GetUWind(x, y);
-            base.VWind = (double)GetVWind(x, y);
+            var uWind = (double)GetUWind(x, y);
+            var vWind = (double)GetVWind(x, y);
 
-            // If either component is NaN (no data here) the previous direction is kept.
-            if (double.IsNaN(UWind)) return;
-            if (double.IsNaN(VWind)) return;
+            // If either component is NaN (no data here) the previous wind and direction are kept.
+            if (double.IsNaN(uWind)) return;
+            if (double.IsNaN(vWind)) return;
+            base.UWind = uWind;
+            base.VWind = vWind;
             Direction = (int)WindDirection;
         }
         /// <summary>
