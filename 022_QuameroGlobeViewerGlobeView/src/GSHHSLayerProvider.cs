@@ -342,6 +342,7 @@ namespace Quamero.GlobeViewer.GlobeView
 
                     this.i1.ViewScaleMin = 6000000;
                     this.i2.ViewScaleMin = 6000000;
+                    this.i5.ViewScaleMin = 6000000;
                     if (river_i1 != null) {
                         this.river_i1.ViewScaleMin = 6000000;
                     }
@@ -353,6 +354,7 @@ namespace Quamero.GlobeViewer.GlobeView
 
                     this.i1.ViewScaleMin = 0;
                     this.i2.ViewScaleMin = 0;
+                    this.i5.ViewScaleMin = 0;
                     if (river_i1 != null) {
                         this.river_i1.ViewScaleMin = 0;
                     }
