@@ -94,8 +94,14 @@ namespace Quamero.GlobeViewer.GlobeView
                 // partly written.
                 writer = new FileStream(path, FileMode.Create);
                 var themeList = new List<ThemeSettings>();
-                // Rebuilds ThemeSettings from an empty list, so after a save the dictionary holds
-                // only the default and night themes.
+                foreach (var theme in ThemeSettings.Values)
+                {
+                    var settings = theme as ThemeSettings;
+                    if (settings != null)
+                        themeList.Add(settings);
+                }
+                // Rebuilds ThemeSettings from the current themes, adding the default and night
+                // themes if they are missing.
                 AutoInitialise(themeList);
                 serializer.Serialize(writer, themeList);
             }
