@@ -131,12 +131,12 @@ namespace Quamero.GlobeViewer.GlobeView
                     return IntersectVertical(start, end, left);
                 case Orientation.TopLeft:
                     var hor = IntersectHorizontal(start, end, top);
-                    if (hor.X <= right)
+                    if (hor.X >= left)
                         return hor;
                     return IntersectVertical(start, end, left);
                 case Orientation.TopRight:
                     var hor2 = IntersectHorizontal(start, end, top);
-                    if (hor2.X >= left)
+                    if (hor2.X <= right)
                         return hor2;
                     return IntersectVertical(start, end, right);
                 case Orientation.BottomLeft:
