@@ -80,9 +80,9 @@ namespace Drasavo.IO.NMEA.AIS
                 byte[] ascii = new byte[20];
 
                 int index = 0;
-                // Reads one 6-bit character every 6 bits from bit 43 while i <= 154, 19 characters
-                // in all. The 20th byte of ascii stays zero.
-                for (int i = 43; i <= 154; i += 6)
+                // Reads one 6-bit character every 6 bits from bit 43 while i <= 157, 20 characters
+                // in all.
+                for (int i = 43; i <= 157; i += 6)
                 {
                     val[index] = Get6Bit(i);
                     ascii[index] = (byte)AISMsg.Decode6BitChar(val[index]);
@@ -139,7 +139,7 @@ namespace Drasavo.IO.NMEA.AIS
 
                 byte octet4 = this.data[11];
                 byte[] tmpBytes = BitConverter.GetBytes(longValue);
-                this.data[20] = tmpBytes[3];
+                this.data[20] = (byte)((this.data[20] & 0xF0) | (tmpBytes[3] & 0x0F));
                 this.data[21] = tmpBytes[2];
                 this.data[22] = tmpBytes[1];
                 this.data[23] = tmpBytes[0];
@@ -183,7 +183,7 @@ namespace Drasavo.IO.NMEA.AIS
                 byte octet4 = this.data[27];
                 byte[] tmpBytes = BitConverter.GetBytes(latValue);
                 // The value is shifted left 5 across four bytes, so its lowest 3 bits land in the
-                // top of data[27]. The low 5 bits of data[27] are written as zero.
+                // top of data[27]. The low 5 bits of data[27] are kept.
                 byte b = (byte)((tmpBytes[3] << 5) | tmpBytes[2] >> 3);
                 byte j = (byte)((tmpBytes[2] << 5) | tmpBytes[1] >> 3);
                 byte k = (byte)((tmpBytes[1] << 5) | tmpBytes[0] >> 3);
@@ -191,7 +191,7 @@ namespace Drasavo.IO.NMEA.AIS
                 this.data[24] = b;
                 this.data[25] = j;
                 this.data[26] = k;
-                this.data[27] = i;                
+                this.data[27] = (byte)((this.data[27] & 0x1F) | i);                
             }
         }
 
