@@ -290,8 +290,8 @@ namespace Drasavo.IO.NMEA.AIS
                 bool tmp = false;
                 if (this.data.Length > 18)
                 {
-                    // The top bit of byte 17.
-                    tmp = (Convert.ToInt32(this.data[17]) >> 7 != 0);
+                    // Bit 3 of byte 18.
+                    tmp = ((this.data[18] & 0x8) >> 3) != 0;
                 }
                 return tmp;
             }        
