@@ -162,10 +162,10 @@ namespace Drasavo.IO.NMEA.AIS
                 if (this.data.Length > 6)
                 {
                     int tmpInt = ((int)value) >> 2;
-                    this.data[4] = (byte)(this.data[4] | tmpInt);
+                    this.data[4] = (byte)((this.data[4] & 0xFC) | (tmpInt & 0x3));
                     tmpInt = ((int)value) << 6;
-                    tmpInt = tmpInt & 0x77;
-                    this.data[5] = Convert.ToByte(this.data[5] | tmpInt);
+                    tmpInt = tmpInt & 0xC0;
+                    this.data[5] = Convert.ToByte((this.data[5] & 0x3F) | tmpInt);
 
                 }
             }        
@@ -251,9 +251,9 @@ namespace Drasavo.IO.NMEA.AIS
             {
                 int speedInt = (int)(value * 10);
                 int bytefiller = speedInt >> 4;
-                this.data[6] = (byte)(this.data[6] | bytefiller);
+                this.data[6] = (byte)((this.data[6] & 0xC0) | (bytefiller & 0x3F));
                 int bits3_0 = speedInt << 4;
-                this.data[7] = (byte)(this.data[7] | bits3_0);
+                this.data[7] = (byte)((this.data[7] & 0x0F) | (bits3_0 & 0xF0));
 
             }        
         }
@@ -273,7 +273,7 @@ namespace Drasavo.IO.NMEA.AIS
             set
             {
                 byte filler = Convert.ToByte(Convert.ToInt32(value) << 3);
-                this.data[7] = Convert.ToByte(this.data[7] | filler);
+                this.data[7] = Convert.ToByte((this.data[7] & 0xF7) | filler);
 
             }        
         }
@@ -327,7 +327,7 @@ namespace Drasavo.IO.NMEA.AIS
                 byte bits8_1 = (byte)((toInsert[1] << 7) | toInsert[0] >> 1);
                 byte bits0 = (byte)((toInsert[0] << 7) | tmp0);
 
-                this.data[7] = bits27_25;
+                this.data[7] = (byte)((this.data[7] & 0xF8) | (bits27_25 & 0x7));
                 this.data[8] = bits24_17;
                 this.data[9] = bits16_9;
                 this.data[10] = bits8_1;
@@ -379,7 +379,7 @@ namespace Drasavo.IO.NMEA.AIS
                 byte bits10_3 = (byte)((toInsert[1] << 4) | toInsert[0] >> 4);
                 byte bits2_0 = (byte)((toInsert[0] << 4) | tmp0);
 
-                this.data[11] = bits26_19;
+                this.data[11] = (byte)((this.data[11] & 0x80) | (bits26_19 & 0x7F));
                 this.data[12] = bits18_11;
                 this.data[13] = bits10_3;
                 this.data[14] = bits2_0;
@@ -447,7 +447,7 @@ namespace Drasavo.IO.NMEA.AIS
                 byte bits2_0 = (byte)(value << 7);
 
                 this.data[16] = (byte)masked11_3;
-                this.data[17] = (byte)(this.data[17] | bits2_0);
+                this.data[17] = (byte)((this.data[17] & 0x7F) | bits2_0);
             }
         }
 
@@ -469,7 +469,7 @@ namespace Drasavo.IO.NMEA.AIS
                 byte bits6_1 = (byte)(((short)value) << 1);
                 // Bit 0 of byte 17 belongs to Maneuver and is kept.
                 byte bits62 = (byte)(this.data[17] & 0x1);
-                this.data[17] = (byte)(bits6_1 | bits62);
+                this.data[17] = (byte)((this.data[17] & 0x80) | bits6_1 | bits62);
 
             }        
         }
@@ -499,7 +499,7 @@ namespace Drasavo.IO.NMEA.AIS
                 bool tmp = false;
                 if (this.data.Length > 18)
                 {
-                    tmp = (Convert.ToInt32(this.data[18]) >> 7) != 0;
+                    tmp = ((Convert.ToInt32(this.data[18]) >> 3) & 0x1) != 0;
                 }
                 return tmp;
             }        
