@@ -123,9 +123,9 @@ namespace Drasavo.IO.NMEA.AIS
                 if (data.Length >= 15)
                 {
                     int index = 0;
-                    // Twenty 6-bit characters starting at bit 40; bit 40 + 19 × 6 = 154 would
-                    // break the loop, so the last character starts at bit 154 - 6 = 148.
-                    for (int i = 40; i <= 153; i = i + 6)
+                    // Twenty 6-bit characters starting at bit 40; the last character starts at
+                    // bit 40 + 19 × 6 = 154.
+                    for (int i = 40; i <= 154; i = i + 6)
                     {
                         line[index] = Get6Bit(i);
                         temp[index] = (byte)AISMsg.Decode6BitChar(line[index]);
@@ -163,8 +163,8 @@ namespace Drasavo.IO.NMEA.AIS
                 if (data.Length >= 17)
                 {
                     int index = 0;
-                    // Seven characters read from bit 48; the loop stops once i passes 83.
-                    for (int i = 48; i <= 83; i = i + 6)
+                    // Seven characters read from bit 48; the loop stops once i passes 84.
+                    for (int i = 48; i <= 84; i = i + 6)
                     {
                         line[index] = Get6Bit(i);
                         temp[index] = (byte)AISMsg.Decode6BitChar(line[index]);
@@ -187,8 +187,8 @@ namespace Drasavo.IO.NMEA.AIS
                 if (data.Length >= 17)
                 {
                     int index = 0;
-                    // Seven characters read from bit 90; the loop stops once i passes 125.
-                    for (int i = 90; i <= 125; i = i + 6)
+                    // Seven characters read from bit 90; the loop stops once i passes 126.
+                    for (int i = 90; i <= 126; i = i + 6)
                     {
                         line[index] = Get6Bit(i);
                         temp[index] = (byte)AISMsg.Decode6BitChar(line[index]);
