@@ -225,7 +225,7 @@ namespace Drasavo.IO.NMEA.AIS
             {
                 int result = 0;
                 int type = ShipType;
-                if ((type > 6) || (type == 2) || (type == 4))
+                if (((type > 6) || (type == 2) || (type == 4)) && (type < 10))
                 {
                     if (data.Length > 29)
                     {
@@ -403,10 +403,10 @@ namespace Drasavo.IO.NMEA.AIS
                 byte[] temp = new byte[20];
 
                 // Destination starts at bit 302, and the last character may start no later than
-                // bit 396 or six bits before the end of the data. The array holds 20 entries, so
-                // the limit of 396 keeps index below 20: (396 - 302) / 6 + 1 = 16 characters at
+                // bit 416 or six bits before the end of the data. The array holds 20 entries, so
+                // the limit of 416 keeps index below 20: (416 - 302) / 6 + 1 = 20 characters at
                 // most.
-                int maxBitIndex = Math.Min(((data.Length * 8) - 6), 396);
+                int maxBitIndex = Math.Min(((data.Length * 8) - 6), 416);
                 {
                     int index = 0;
                     for (int i = 302; i <= maxBitIndex; i = i + 6)
