@@ -31,6 +31,15 @@ namespace Drasavo.IO.NMEA
 
         public void Close()
         {
+            if (AutoDetectTimeOut != null)
+            {
+                AutoDetectTimeOut.Stop();
+                AutoDetectTimeOut.Close();
+            }
+            if (IPClientDevice != null)
+            {
+                IPClientDevice.OnDataRecieved -= DetecNmeaMessageType;
+            }
             IPClientDevice?.Close();
             NmeaUDPMultiCastServer?.Close();
             IsRunning = false;
