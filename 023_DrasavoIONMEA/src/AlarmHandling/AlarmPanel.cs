@@ -267,9 +267,9 @@ namespace Drasavo.IO.NMEA.AlarmHandling
             }
             else
             {
-                // This dereferences TheInstrumentPanel without a null check, so there must be an
-                // instrument panel when SCOM is not available.
-                if (!string.IsNullOrEmpty(InstrumentPanel.TheInstrumentPanel.RouterConfig.SCOMPort))
+                // With no instrument panel there is no configured port or hardware type, so a
+                // plain beep is used.
+                if (InstrumentPanel.TheInstrumentPanel != null && !string.IsNullOrEmpty(InstrumentPanel.TheInstrumentPanel.RouterConfig.SCOMPort))
                 {
                     // A port is configured but SCOM is not available, so the hardware buzzer is
                     // reported as failed and a sound beep is used in its place.
@@ -278,7 +278,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                 } 
                 else
                 {
-                    if(InstrumentPanel
+                    if(InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel
                         .TheInstrumentPanel.RouterConfig.ECDISHardwareType==ECDISHardwareType.NorthInvent)
                     {
                         NorthInventInterface  northInventInterface
