@@ -323,7 +323,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
 
                 if (nCount % nMaxPerSentence == 0)
                     {
-                    strSentences.Add(strVarPart.ToString());
+                    strSentences.Add(strVarPart.ToString().TrimEnd(@",".ToCharArray()));
                     sentenceAlarmCountList.Add(nSentCount);
                     strVarPart = new StringBuilder();
                     nSentCount = 0;
@@ -685,7 +685,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                         if (int.TryParse(Convert.ToString(ai), out id))
                             {
                             Alert alert = this.AlarmPanel.Alarms.FirstOrDefault(a => a.Instance == id);
-                            if (alert == null && string.Equals(mc, ManufacturersCode) && (alert == null || string.Equals(at, alert.Type.ToString())))
+                            if (alert == null || !string.Equals(mc, ManufacturersCode))
                                 {
                                 SendARC(mc, at, ai, cr);
                                 }
