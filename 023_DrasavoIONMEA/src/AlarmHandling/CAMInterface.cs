@@ -71,7 +71,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                     if (alert.Status == AlertStatus.Set)
                         {
                         //Condition of Alert
-                        string msg = string.Format(@"${0}ALR,{1},{2:000}, A, A, {3} ", InstrumentPanel.TheInstrumentPanel.RouterConfig.Src, alert.LastUpdate.ToString(@"HHmmss"), alert.Instance, alert.Message != null ? alert.Message : string.Empty);
+                        string msg = string.Format(@"${0}ALR,{1},{2:000}, A, V, {3} ", InstrumentPanel.TheInstrumentPanel.RouterConfig.Src, alert.LastUpdate.ToString(@"HHmmss"), alert.Instance, alert.Message != null ? alert.Message : string.Empty);
                         msg = AddChecksum(msg);
                         OutMessageQueue.Enqueue(msg);
                         }
@@ -107,7 +107,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
             if (alert.Status == AlertStatus.Acknowledged && !alert.IsResetting)
                 {
                 //Condition of Alert
-                string msg = string.Format(@"${0}ALR,{1},{2:000}, A, V, {3} ", InstrumentPanel.TheInstrumentPanel.RouterConfig.Src, alert.LastUpdate.ToString(@"HHmmss"), alert.Instance, alert.Message != null ? alert.Message : string.Empty);
+                string msg = string.Format(@"${0}ALR,{1},{2:000}, A, A, {3} ", InstrumentPanel.TheInstrumentPanel.RouterConfig.Src, alert.LastUpdate.ToString(@"HHmmss"), alert.Instance, alert.Message != null ? alert.Message : string.Empty);
                 msg = AddChecksum(msg);
                 OutMessageQueue.Enqueue(msg);
                 }
@@ -277,7 +277,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
             {
             char[] endTrim = Environment.NewLine.ToCharArray();
             string tmp = inStr.Trim(endTrim);
-            tmp = tmp.Substring(1, tmp.Length - 2);
+            tmp = tmp.Substring(1, tmp.Length - 1);
             NmeaHelper hlp = new NmeaHelper();
             int chkSum = hlp.GetCheckSum(tmp);
             string strHex = chkSum.ToString("X2");
