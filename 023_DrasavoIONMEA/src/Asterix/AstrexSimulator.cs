@@ -21,11 +21,16 @@ namespace Drasavo.IO.NMEA.Asterix
                 // Stops any running send loop first; that loop closes and clears udpc when it
                 // exits.
                 Close();
+                if (t != null)
+                {
+                    t.Join();
+                }
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
                 udpc.JoinMulticastGroup(ipAdd);
                 ep = new IPEndPoint(ipAdd, port);
                 t = new Thread(ThreadCycle);
+                isRunning = true;
                 t.Start();
             }
             catch (Exception ex)
@@ -92,7 +97,6 @@ namespace Drasavo.IO.NMEA.Asterix
 
         private void ThreadCycle()
         {
-            isRunning = true;
             while(isRunning)
             {
 
@@ -103,12 +107,19 @@ namespace Drasavo.IO.NMEA.Asterix
                     Packet packet;
                     if (outQueue.TryDequeue(out packet))
                     {
-                        udpc.Send(packet.Data, packet.Data.Length, ep);
-                        MessageDecoder decoder = new MessageDecoder();
-                        // Every packet sent is decoded as CAT240 just for logging; another payload
-                        // type would make this cast fail.
-                        Cat240Message message = (Cat240Message)decoder.Decode(packet.Data);
-                        Console.WriteLine(packet.TimeStamp.ToLongTimeString() + "  " + message.ToString());
+                        try
+                        {
+                            udpc.Send(packet.Data, packet.Data.Length, ep);
+                            MessageDecoder decoder = new MessageDecoder();
+                            // Every packet sent is decoded as CAT240 just for logging; another payload
+                            // type would make this cast fail.
+                            Cat240Message message = (Cat240Message)decoder.Decode(packet.Data);
+                            Console.WriteLine(packet.TimeStamp.ToLongTimeString() + "  " + message.ToString());
+                        }
+                        catch (Exception ex)
+                        {
+                            ExceptionHandler eh = new ExceptionHandler(ex);
+                        }
                     }
                 }
                 Thread.Sleep(interval);
