@@ -196,13 +196,13 @@ namespace Drasavo.IO.NMEA.Asterix
                                 {
                                     //start of collection - 12 bytes
                                     data = reader.ReadBytes(12);
-                                    startAzi = ByteUtilities.ByteToUInt16(reader.ReadBytes(2));
+                                    startAzi = ByteUtilities.ByteToUInt16(data.Take(2).ToArray());
                                     message.Start_Az = ((double)startAzi / AzimuthScale) * 360;
-                                    startAzi = ByteUtilities.ByteToUInt16(reader.ReadBytes(2));
+                                    startAzi = ByteUtilities.ByteToUInt16(data.Skip(2).Take(2).ToArray());
                                     message.End_Az = ((double)startAzi / AzimuthScale) * 360;
 
-                                    message.Start_Rg = ByteUtilities.ByteToInt32(reader.ReadBytes(4));
-                                    message.Cell_Du = ByteUtilities.ByteToInt32(reader.ReadBytes(4)) * Math.Pow(10, -9);
+                                    message.Start_Rg = ByteUtilities.ByteToInt32(data.Skip(4).Take(4).ToArray());
+                                    message.Cell_Du = ByteUtilities.ByteToInt32(data.Skip(8).Take(4).ToArray()) * Math.Pow(10, -9);
 
                                 }
                                 break;
@@ -261,7 +261,7 @@ namespace Drasavo.IO.NMEA.Asterix
                                 repeat = (int)reader.ReadByte();
                                 for (int loop = 0; loop < repeat; loop++)
                                 {
-                                    data = reader.ReadBytes(1024);
+                                    data = reader.ReadBytes(256);
                                     message.ReadSampleAmplitude(loop, data);
                                 }
                                 break;
