@@ -33,14 +33,13 @@ namespace Drasavo.IO.NMEA.Asterix
                 Close();
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
-                udpc.JoinMulticastGroup(ipAdd);
-
                 udpc.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
 
                 IPEndPoint iep = new IPEndPoint(IPAddress.Any, port);
                 udpc.ExclusiveAddressUse = false;
                 if (udpc.Client != null)
                     udpc.Client.Bind(iep);
+                udpc.JoinMulticastGroup(ipAdd);
                 t = new Thread(ThreadCycle);
                 t.Start();
 
@@ -76,6 +75,8 @@ namespace Drasavo.IO.NMEA.Asterix
         void ThreadCycle()
         {
             isRunning = true;
+            UdpClient client = udpc;
+            bool reconnect = false;
 
             while (isRunning)
             {
@@ -83,9 +84,9 @@ namespace Drasavo.IO.NMEA.Asterix
                 {
                     IPEndPoint endPoint = null;
 
-                    while (udpc.Available > 0)
+                    while (client.Available > 0)
                     {
-                        byte[] data = udpc.Receive(ref endPoint);
+                        byte[] data = client.Receive(ref endPoint);
                         if (this.AsterixMsgDecoder != null)
                         {
                             this.AsterixMsgDecoder.DataInStack.Push(data);
@@ -102,20 +103,22 @@ namespace Drasavo.IO.NMEA.Asterix
                 {
                     string message = String.Format("Error on Multi-cast UDP port {0}, Error:{1}", port, e.Message);
                     new ExceptionHandler(e, message);
-                    this.InitialiseConnection();
+                    reconnect = true;
+                    break;
                 }
             }
 
             try
             {
 
-                if (udpc != null)
+                if (client != null)
                 {
 
-                    udpc.DropMulticastGroup(ipAdd);
-                    udpc.Close();
-                    udpc.Dispose();
-                    udpc = null;
+                    client.DropMulticastGroup(ipAdd);
+                    client.Close();
+                    client.Dispose();
+                    if (udpc == client)
+                        udpc = null;
 
                 }
             }
@@ -123,6 +126,9 @@ namespace Drasavo.IO.NMEA.Asterix
             {
                 new ExceptionHandler(e);
             }
+
+            if (reconnect)
+                this.InitialiseConnection();
 
         }
 
