@@ -160,7 +160,7 @@ namespace Drasavo.IO.NMEA.Exec
 
                 // APB fields are positional, so this order must not change. The bearing to the
                 // waypoint is written twice, each followed by the "T" marker.
-                msg = $"${InstrumentPanel.TheInstrumentPanel.RouterConfig.Src}APB,{statusCycleLock},A,{xte},{dirXTE},{units},{statusArrivalCircle},{statusPassedPerpenndicular},{courseFrWptToWpt:0.00},{brgplusminus},{identifOfNextWpt},{brgFrPosToWpt:0.00},{brgplusminus},{brgFrPosToWpt:0.00},{brgplusminus},{statusData}";
+                msg = $"${InstrumentPanel.TheInstrumentPanel.RouterConfig.Src}APB,{statusCycleLock},A,{Math.Abs(xte):0.00},{dirXTE},{units},{statusArrivalCircle},{statusPassedPerpenndicular},{courseFrWptToWpt:0.00},{brgplusminus},{identifOfNextWpt},{brgFrPosToWpt:0.00},{brgplusminus},{brgFrPosToWpt:0.00},{brgplusminus},{statusData}";
 
                 // The checksum covers the finished sentence, so it must be added last.
                 msg = new NmeaHelper().AddChecksum(msg);
@@ -580,7 +580,7 @@ namespace Drasavo.IO.NMEA.Exec
 
                                     warningActivated = true;
 
-                                    statusPassedPerpenndicular = "A";
+                                    statusPassedPerpenndicular = "V";
                                 }
                                 else
                                 {
