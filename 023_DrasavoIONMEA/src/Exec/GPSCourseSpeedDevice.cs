@@ -54,6 +54,8 @@ namespace Drasavo.IO.NMEA.Exec
                 if (beginCalc && gps.IsReceiving)
                 {
                     var delta = fromDateTime.Subtract(toDateTime);
+                    if (delta == TimeSpan.Zero)
+                        return;
 
                     double cog = toPostion.RLCourseTo(fromPostion);
                     // Distance over elapsed hours; if both ticks see the same fix timestamp the
