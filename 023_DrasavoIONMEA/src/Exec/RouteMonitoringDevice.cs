@@ -221,10 +221,10 @@ namespace Drasavo.IO.NMEA.Exec
         }
         #endregion
 
-        // if we have a look ahead distance then we consider this enabled
+        // if enabled and we have a look ahead distance then we consider this enabled
         public bool IsEnabled
         {
-            get { return (ActiveLookAhead != 0); }
+            get { return isEnabled && (ActiveLookAhead != 0); }
             set
             {
                 isEnabled = value;
@@ -407,6 +407,8 @@ namespace Drasavo.IO.NMEA.Exec
             if (!IsEnabled)
             {
                 resultsSet.Clear();
+                annotationPointResults = null;
+                lineResults = null;
                 if (OnClearResults != null)
                     OnClearResults();
                 this.ProcessResults();
