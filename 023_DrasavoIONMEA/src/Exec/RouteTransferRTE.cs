@@ -97,7 +97,8 @@ namespace Drasavo.IO.NMEA.Exec
 			}
 
 			// Closes the device after one route, so each instance sends only once.
-			this.Device.Close();
+			if (this.Device != null)
+				this.Device.Close();
 
 			return sb.ToString();
 		}
@@ -106,7 +107,8 @@ namespace Drasavo.IO.NMEA.Exec
 		{
 			NmeaHelper helper = new NmeaHelper(null);
 			string sNoma = helper.AddChecksum(strMsg);
-			this.Device.SendMessage(sNoma);
+			if (this.Device != null)
+				this.Device.SendMessage(sNoma);
 			System.Diagnostics.Trace.WriteLine(sNoma);
 
 			IEC61162.TagBlockHelper th = new IEC61162.TagBlockHelper();
@@ -114,7 +116,7 @@ namespace Drasavo.IO.NMEA.Exec
 			// one exists.
 			string sTagBlock = th.Encode(sNoma, true, "", "");
 
-			if (InstrumentPanel.TheInstrumentPanel.NmeaIPRouter != null)
+			if (InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel.TheInstrumentPanel.NmeaIPRouter != null)
 			{
 				InstrumentPanel.TheInstrumentPanel.NmeaIPRouter.MISC.SendMessage(sTagBlock);
 			}
