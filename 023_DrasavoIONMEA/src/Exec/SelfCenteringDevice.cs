@@ -29,7 +29,7 @@ namespace Drasavo.IO.NMEA.Exec
 		public override void ExecTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
 			// The timer stays stopped while a recentre runs and restarts in the continuation, so
-			// runs never overlap; if auto recentre is not allowed, it stays stopped.
+			// runs never overlap; if auto recentre is not allowed, it restarts straight away.
 			this.ExecTimer.Stop();
 			if (PerformanceTuner.CanAutoReCentre)
 			{
@@ -42,6 +42,10 @@ namespace Drasavo.IO.NMEA.Exec
 				{
 					this.ExecTimer.Start();
 				});
+			}
+			else
+			{
+				this.ExecTimer.Start();
 			}
 		}
 
