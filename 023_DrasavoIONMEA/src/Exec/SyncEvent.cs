@@ -37,8 +37,9 @@ namespace Drasavo.IO.NMEA.Exec
 				using (XmlReader reader = XmlReader.Create(stream, settings))
 				{
 					var syncEvent = (SyncEvent)serializer.Deserialize(reader);
-					// Only RelativePath is copied back; SyncType keeps its current value.
+					// RelativePath and SyncType are copied back.
 					RelativePath = syncEvent.RelativePath;
+					SyncType = syncEvent.SyncType;
 				}
 			}
 			catch (Exception e)
