@@ -253,6 +253,15 @@ namespace Drasavo.IO.NMEA.Exec
                 // Drops any previous socket first, so a call after a network restore replaces the
                 // old client.
                 this.Close();
+                if (this.t != null && this.t != Thread.CurrentThread)
+                {
+                    this.t.Join();
+                }
+                if (this.st != null && this.st != Thread.CurrentThread)
+                {
+                    this.st.Join();
+                }
+                NetworkChange.NetworkAvailabilityChanged += this.NetworkChange_NetworkAvailabilityChanged;
                 this.ipAddress = ipAddress;
                 this.port = port;
 
@@ -346,7 +355,6 @@ namespace Drasavo.IO.NMEA.Exec
         /// </summary>
         private void ThreadCycle()
         {
-            this.isRunning = true;
                         
             while (this.isRunning)
             {
@@ -529,7 +537,6 @@ namespace Drasavo.IO.NMEA.Exec
                                 }
 
                                 // Process ack messages... to see if otherside has received the lot
-                                if (ip >  1)
                                 {                                    
                                     if (dest != VDRImageCapture.DestID)
                                     {
