@@ -169,7 +169,7 @@ namespace Drasavo.IO.NMEA.IEC61162
                             if (seqNum == 1)
                             {
                                 MsgCout = 0;
-                                nextExpectedSequencID = seqNum;
+                                nextExpectedByBlock[blockID] = seqNum;
                                 // The descriptor length is needed below to work out how much of
                                 // this datagram is data.
                                 descriptorLength = (int)ByteUtilities.ByteToUInt32(reader.ReadBytes(4));
@@ -234,6 +234,8 @@ namespace Drasavo.IO.NMEA.IEC61162
 
                                 if (isRetransmitable)
                                 {
+                                    nextExpectedByBlock.TryGetValue(blockID, out nextExpectedSequencID);
+                                    ackByBlock.TryGetValue(blockID, out ackDataGram);
                                     // Only in-order datagrams rebuild the acknowledgement; it
                                     // always names the last in-order sequence received.
                                     if (seqNum == nextExpectedSequencID)
@@ -318,6 +320,8 @@ namespace Drasavo.IO.NMEA.IEC61162
 
                                         }
                                     }
+                                    nextExpectedByBlock[blockID] = nextExpectedSequencID;
+                                    ackByBlock[blockID] = ackDataGram;
                                 }
                                 if (MaxSequenceID.ContainsKey(blockID))
                                 {
@@ -358,6 +362,7 @@ namespace Drasavo.IO.NMEA.IEC61162
                         else if ((type == 2) & isRetransmitable)
                         {
                             // Type 2 asks for the last acknowledgement to be sent again.
+                            ackByBlock.TryGetValue(blockID, out ackDataGram);
                             SendAck();
                         }
                         else if (type == 3)
@@ -387,6 +392,10 @@ namespace Drasavo.IO.NMEA.IEC61162
 
         private int nextExpectedSequencID;
 
+        private readonly ConcurrentDictionary<long, int> nextExpectedByBlock = new ConcurrentDictionary<long, int>();
+
+        private readonly ConcurrentDictionary<long, byte[]> ackByBlock = new ConcurrentDictionary<long, byte[]>();
+
         /// <summary>
         /// Null until the first in-order datagram arrives, so SendAck does nothing before that.
         /// </summary>
@@ -403,6 +412,10 @@ namespace Drasavo.IO.NMEA.IEC61162
             int maxSequence;
             MaxSequenceID.TryRemove(blockID, out maxSequence);
             DataLength.TryRemove(blockID, out maxSequence);
+            nextExpectedByBlock.TryRemove(blockID, out maxSequence);
+
+            byte[] ack;
+            ackByBlock.TryRemove(blockID, out ack);
 
             string type;
             DataType.TryRemove(blockID, out type);
