@@ -35,8 +35,8 @@ namespace Drasavo.IO.NMEA.IEC61162
         }
 
         /// <summary>
-        /// Process-wide version used when writing headers and descriptors; HeaderVersion only sets
-        /// Length.
+        /// Process-wide version used when writing descriptors; HeaderVersion sets the header's
+        /// version field, layout and Length.
         /// </summary>
         public static UInt16 Version = 1;
         public HeaderToken HeaderToken
@@ -85,8 +85,7 @@ namespace Drasavo.IO.NMEA.IEC61162
         {
             get
             {
-                // Sized by HeaderVersion but filled by the static Version; if they differ the
-                // writes overflow or leave trailing zeros.
+                // Sized and filled by HeaderVersion so the layout always matches Length.
                 byte[] data = new byte[Length];
                 try
                 {
@@ -96,11 +95,11 @@ namespace Drasavo.IO.NMEA.IEC61162
                     d.CopyTo(data, index);
                     index = index + d.Length;
 
-                    d = ByteUtilities.UInt16ToByte(Version);
+                    d = ByteUtilities.UInt16ToByte(HeaderVersion);
                     d.CopyTo(data, index);
                     index = index + d.Length;
 
-                    if (Version > 1)
+                    if (HeaderVersion > 1)
                     {
                         d = ByteUtilities.UInt16ToByte(Length);
                         d.CopyTo(data, index);
@@ -133,7 +132,7 @@ namespace Drasavo.IO.NMEA.IEC61162
                     d.CopyTo(data, index);
                     index = index + d.Length;
 
-                    if (Version > 1)
+                    if (HeaderVersion > 1)
                     {
                         data[index] = Channel;
                         index = index + 1;
