@@ -72,9 +72,9 @@ namespace Drasavo.IO.NMEA.IEC61162
         /// <param name="length">Number of bytes to decode (all if -1).</param>
         public void AddBytes(byte[] bytes, int offset = 0, int length = -1)
         {
-            // Offset is added after the length, so length counts bytes from offset; with -1 and a
-            // nonzero offset the loop runs past the array end.
-            int max = (length == -1) ? bytes.Length : length;
+            // Offset is added after the length, so length counts bytes from offset; with -1 the
+            // length is the number of bytes remaining after offset.
+            int max = (length == -1) ? bytes.Length - offset : length;
             max += offset;
             for (int pos = offset; pos < max; pos++)
             {
