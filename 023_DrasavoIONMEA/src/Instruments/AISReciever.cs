@@ -104,7 +104,7 @@ namespace Drasavo.IO.NMEA.Instruments
                 etaMonth = ETA.Value.Month.ToString();
             }
 
-            string s = string.Format("${0}VSD{1},{2},{3},{4},{5},{6},{7},{8},{9}", InstrumentPanel.TheInstrumentPanel.RouterConfig.Src, typeCargo, shipDraft, 0, destination, etaHour, etaMinutes, etaMonth, ((int)navStatus).ToString(), 0);
+            string s = string.Format("${0}VSD,{1},{2},{3},{4},{5},{6},{7},{8},{9}", InstrumentPanel.TheInstrumentPanel.RouterConfig.Src, typeCargo, shipDraft, 0, destination, etaHour, etaMinutes, etaMonth, ((int)navStatus).ToString(), 0);
             s = AddChecksum(s);
             if(!string.IsNullOrEmpty(s))
             {
@@ -114,16 +114,14 @@ namespace Drasavo.IO.NMEA.Instruments
 
         private string AddChecksum(string inStr)
         {
-            // The checksum covers the text between the leading '$' and the final character. The
-            // input ends in the last field, so that trimmed character is part of the data.
+            // The checksum covers all the text after the leading '$'.
             char[] ss = Environment.NewLine.ToCharArray();
             string n = inStr.Trim(ss);
-            n = n.Substring(1, n.Length - 2);
+            n = n.Substring(1);
             NmeaHelper nmaHelper = new NmeaHelper();
             int checkSum = nmaHelper.GetCheckSum(n);
-            // The checksum is formatted in hex without padding, so values below 0x10 give a single
-            // digit.
-            string s1 = checkSum.ToString("X");
+            // The checksum is formatted as two hex digits.
+            string s1 = checkSum.ToString("X2");
 
             return string.Format("{0}*{1}{2}", inStr, s1, Environment.NewLine);
         }
