@@ -95,6 +95,10 @@ namespace Drasavo.IO.NMEA.Instruments
 
                   //deal with dateline and the continual shortest distance
                   double g1 = t1.Fix.GeogPosition.Longitude - t2.Fix.GeogPosition.Longitude;
+                  if (g1 > 180)
+                     g1 -= 360;
+                  else if (g1 < -180)
+                     g1 += 360;
                   // East-west offset is measured as a great-circle distance along t1's latitude,
                   // so it comes out in NM and shrinks with latitude; the sign is set from the
                   // longitude difference below.
@@ -348,9 +352,15 @@ namespace Drasavo.IO.NMEA.Instruments
 
       public double TCPA
       {
-         // This getter does not guard against a missing instrument panel the way CPA and
-         // InterceptCourse do.
-         get { return GetTCPA(InstrumentPanel.TheInstrumentPanel.GetOwnLatest()); }
+         // Without an instrument panel there is no own-ship fix, so 0 is shown, as for CPA and
+         // InterceptCourse.
+         get
+         {
+            if (InstrumentPanel.TheInstrumentPanel == null)
+               return 0;
+
+            return GetTCPA(InstrumentPanel.TheInstrumentPanel.GetOwnLatest());
+         }
       }
 
       public string TCPAFormated
