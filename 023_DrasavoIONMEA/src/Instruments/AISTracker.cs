@@ -408,7 +408,7 @@ namespace Drasavo.IO.NMEA.Instruments
                 }
                 // Dangerous targets are forced awake after the range test so a CPA alarm is never
                 // hidden as sleeping.
-                if (target.IsDangerous)
+                if (target.IsDangerous && TargetDictionary.ContainsKey(target.MMSI.ToString()))
                 {
                   target.IsSleeping = false;
                   var alert = SetAlarm(AlertType.CPA, GetObjectId(target), null, false);
