@@ -31,7 +31,7 @@ namespace Drasavo.IO.NMEA.Instruments
         /// <summary>
         /// </summary>
 
-        public GeogPosition DR { get { return this.Fix.GeogPosition; } }
+        public GeogPosition DR { get { return this.Fix == null ? null : this.Fix.GeogPosition; } }
 
         /// <summary>
         /// </summary>
@@ -103,6 +103,7 @@ namespace Drasavo.IO.NMEA.Instruments
         /// <returns></returns>
         public double GetInterceptCourse(ITarget interceptor)
         {
+            if (this.Fix == null) return 0;
             return InterceptCourseCalculator.GetInterceptCourse(this.GetTargetAsDr(), interceptor);
         }
 
@@ -363,14 +364,14 @@ namespace Drasavo.IO.NMEA.Instruments
         /// <returns>Target</returns>
         private VesselTarget GetTargetAsDr()
         {
-            // The relative bearing from own ship is used as the target's course here, with the
-            // vector speed, to form the dead-reckoned target for the intercept calculation.
+            // The target's own course is used here, with the vector speed, to form the
+            // dead-reckoned target for the intercept calculation.
             VesselTarget target = new VesselTarget();
             target.Name = Convert.ToString(this.ID);
             target.Fix = new Fix();
             target.Fix.GeogPosition = this.DR;
             target.Vector = new VesselVector();
-            target.Vector.Course = this.Bearing;
+            target.Vector.Course = this.Vector.Course;
             target.Vector.Speed = this.Vector.Speed;
             return target;
         }
