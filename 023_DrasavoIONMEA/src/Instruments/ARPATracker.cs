@@ -48,13 +48,13 @@ namespace Drasavo.IO.NMEA.Instruments
         {
             get
             {
-                // The query is lazy, so the lock only covers building it; enumeration runs later,
-                // outside the lock.
+                // The values are copied to a list inside the lock, so enumeration later works on a
+                // snapshot.
                 IEnumerable<IARPATarget> t = null;
                 lock (TargetDictionary)
                 {
-                    t = from a in TargetDictionary.Values
-                        select a;
+                    t = (from a in TargetDictionary.Values
+                        select a).ToList();
                 }
 
                 return t;
@@ -170,6 +170,7 @@ namespace Drasavo.IO.NMEA.Instruments
                     if(latest != null)
                     {
                         ArpaGPSFix af = new ArpaGPSFix();
+                        bool hasPosition = true;
                         // A bearing whose units start with "R" is relative to the bow, so own
                         // heading is added and the result normalised to 0..360. Example: heading
                         // 350 plus bearing 20 gives 10. If no heading is available, no position is
@@ -181,6 +182,10 @@ namespace Drasavo.IO.NMEA.Instruments
                                 double degree = GeogPosition.NormalizeAngle360(InstrumentPanel.TheInstrumentPanel.HeadingReceiver.Heading.Reading + ttm.BearingFromOwnShip);
                                 af.GeogPosition = GeogPosition.RLDestination(latest.GeogPosition, degree, ttm.TargetDistance);
                             }
+                            else
+                            {
+                                hasPosition = false;
+                            }
                         }
                         else
                         {
@@ -191,8 +196,11 @@ namespace Drasavo.IO.NMEA.Instruments
                         // The fix is built from the offset position, not the raw bearing/range
                         // position.
                         Fix f = new Fix();
-                        f.GeogPosition = af.GeogPositionOffSet;
-                        if(t is ARPATarget)
+                        if (hasPosition)
+                        {
+                            f.GeogPosition = af.GeogPositionOffSet;
+                        }
+                        if(hasPosition && t is ARPATarget)
                         {
                             ((ARPATarget)t).AcceptFix(f);
                         }
@@ -277,9 +285,12 @@ namespace Drasavo.IO.NMEA.Instruments
                             string id1 = GetObjectId(t);
                             if (t.IsLost)
                             {
-                                // This removal takes no lock itself; ProcessTargets calls it while
-                                // already holding the lock.
-                                TargetDictionary.Remove(id1);
+                                // The lock is reentrant, so ProcessTargets can call this while
+                                // already holding it.
+                                lock (TargetDictionary)
+                                {
+                                    TargetDictionary.Remove(id1);
+                                }
                             }
                         }
                     }
