@@ -29,7 +29,8 @@ namespace Drasavo.IO.NMEA.Instruments
                     double value;
                     // A field that fails to parse leaves Meters at its previous value, 0 for a new
                     // object.
-                    if (this.ConvertToDouble(sentence.parameters[0], out value))
+                    bool hasDepth = this.ConvertToDouble(sentence.parameters[0], out value);
+                    if (hasDepth)
                     {
                         this.Meters = value;
                     }
@@ -39,7 +40,7 @@ namespace Drasavo.IO.NMEA.Instruments
                         this.Offset = value;
                         // Only a negative offset is applied; e.g. 12.5 m with offset -1.5 gives
                         // Meters 11.0. A positive offset is stored but not added.
-                        if (this.Offset<0)
+                        if (hasDepth && this.Offset<0)
                         {
                             this.Meters = this.Meters + this.Offset;
                         }
