@@ -35,12 +35,12 @@ namespace Drasavo.IO.NMEA.Instruments
         public string NavigationalStatus { get; set; }
 
         /// <summary>
-        /// Offsets are in metres, X to starboard and Y ahead; a heading outside 0..359 returns the
+        /// Offsets are in metres, X to starboard and Y ahead; a heading outside [0, 360) returns the
         /// unshifted position.
         /// </summary>
         public GeogPosition GetShiftedPosition(double heading, double offsetX, double offsetY)
         {
-            if (heading >= 0 && heading <= 359)
+            if (heading >= 0 && heading < 360)
             {
                 // 1852 metres per nautical mile, because RLDestination takes nautical miles; 926 m
                 // becomes 0.5 NM.
