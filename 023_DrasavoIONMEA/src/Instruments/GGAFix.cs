@@ -99,11 +99,10 @@ namespace Drasavo.IO.NMEA.Instruments
                     {
                         Altitude = String.Format("{0} {1}", double1, Convert.ToString(sentence.parameters[9]));
                     }
-                    // When the second value parses it overwrites the first, so Altitude keeps only
-                    // the last pair found.
+                    // The second value is the geoidal separation and is kept in HeightAboveEllipsoid.
                     if (double.TryParse(Convert.ToString(sentence.parameters[10], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out double1))
                     {
-                        Altitude = String.Format("{0} {1}", double1, Convert.ToString(sentence.parameters[11]));
+                        HeightAboveEllipsoid = String.Format("{0} {1}", double1, Convert.ToString(sentence.parameters[11]));
                     }
                     double dgpsAge;
                     if (double.TryParse(Convert.ToString(sentence.parameters[12], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out dgpsAge))
