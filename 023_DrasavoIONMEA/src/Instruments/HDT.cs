@@ -41,11 +41,12 @@ namespace Drasavo.IO.NMEA.Instruments
                 if (sentence.SentenceID == SentenceIdentifiers.HDT)
                 {
                     double dblReading;
-                    // An empty or non-numeric heading field becomes 0 rather than being rejected,
-                    // so the receiver still treats it as a valid reading.
-                    double.TryParse(Convert.ToString(sentence.parameters[0],
+                    // An empty or non-numeric heading field is rejected and leaves ReadingType null,
+                    // as for a missing field.
+                    if (!double.TryParse(Convert.ToString(sentence.parameters[0],
                                 CultureInfo.InvariantCulture), NumberStyles.Number,
-                                CultureInfo.InvariantCulture, out dblReading);
+                                CultureInfo.InvariantCulture, out dblReading))
+                        return;
                     Reading = dblReading;
                     // Normally "T". A sentence missing this field throws after Reading is set, and
                     // the catch leaves ReadingType null.

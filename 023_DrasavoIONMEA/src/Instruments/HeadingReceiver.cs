@@ -219,7 +219,10 @@ namespace Drasavo.IO.NMEA.Instruments
                                     Heading = new HDM(sentence); ValidReadingReset();
                                     break;
                                 case SentenceIdentifiers.HDT:
-                                    Heading = new HDT(sentence); ValidReadingReset();
+                                    // An HDT whose heading field did not parse (ReadingType left
+                                    // null) is not taken, so the last heading and its timeout stay.
+                                    var hdt = new HDT(sentence);
+                                    if (hdt.ReadingType != null) { Heading = hdt; ValidReadingReset(); }
                                     break;
                                 case SentenceIdentifiers.THS:
                                     Heading = new THS(sentence);
