@@ -147,8 +147,9 @@ namespace Drasavo.IO.NMEA.Instruments
         {
             try
             {
-                // Unknown sentence types skip parsing but still reach the send below.
+                // Unknown sentence types skip parsing and are not relayed.
                 NmeaSensor nmeaType = NmeaHelper.AutoDetecNmeaMessageType(msg);
+                bool relay = false;
                 if (nmeaType != NmeaSensor.unKnown)
                 {
                     NMEAStandardSentence sentence = (NMEAStandardSentence) NMEAParser.Parse(msg.Message);
@@ -171,17 +172,17 @@ namespace Drasavo.IO.NMEA.Instruments
                     }
                     else
                     {
-                        IPEndPoint ep = new IPEndPoint(ipAdd, (int)nmeaType);
-                        byte[] sendBytes = Encoding.UTF8.GetBytes(msg.Message);
-                        udpc.Send(sendBytes, sendBytes.Length, ep);
+                        relay = true;
                     }
                 }
 
-                // This send runs for every message that gets here, including NSR sentences. A
-                // known non-NSR sentence goes out twice.
-                IPEndPoint endpoint = new IPEndPoint(ipAdd, (int)nmeaType);
-                byte[] bytes = Encoding.UTF8.GetBytes(msg.Message);
-                udpc.Send(bytes, bytes.Length, endpoint);
+                // This send runs once for each known non-NSR sentence.
+                if (relay)
+                {
+                    IPEndPoint endpoint = new IPEndPoint(ipAdd, (int)nmeaType);
+                    byte[] bytes = Encoding.UTF8.GetBytes(msg.Message);
+                    udpc.Send(bytes, bytes.Length, endpoint);
+                }
                 // This runs only after the sends succeed, so a failing send keeps the timeout from
                 // being reset.
                 ResetTimeOut();
