@@ -64,8 +64,7 @@ namespace Drasavo.IO.NMEA.Instruments
         {
             // Do the trigonometry
             GPoint relPos = targetPosition - interceptorPosition;
-            // When target and interceptor speeds are equal, a is 0 and the roots below divide by
-            // zero, giving infinity or NaN.
+            // When target and interceptor speeds are equal, a is 0 and the equation is linear in t.
             double a = Math.Pow(targetVelocity.x, 2) + Math.Pow(targetVelocity.y, 2) - Math.Pow(interceptorSpeed, 2);
             double b = 2 * ((relPos.x * targetVelocity.x) + (relPos.y * targetVelocity.y));
             double c = Math.Pow(relPos.x, 2) + Math.Pow(relPos.y, 2);
@@ -77,8 +76,20 @@ namespace Drasavo.IO.NMEA.Instruments
                 System.Console.WriteLine("Intercept not possible.");
                 return (hasSolution: false, pos: new GPoint(0.0, 0.0), time: 0.0);
             }
-            t1 = ((-b) + Math.Sqrt(test)) / (2 * a);
-            t2 = ((-b) - Math.Sqrt(test)) / (2 * a);
+            if (a == 0)
+            {
+                if (b == 0)
+                {
+                    System.Console.WriteLine("Intercept not possible.");
+                    return (hasSolution: false, pos: new GPoint(0.0, 0.0), time: 0.0);
+                }
+                t1 = t2 = -c / b;
+            }
+            else
+            {
+                t1 = ((-b) + Math.Sqrt(test)) / (2 * a);
+                t2 = ((-b) - Math.Sqrt(test)) / (2 * a);
+            }
             // The earliest non-negative root wins; the larger root is used only when the smaller
             // lies in the past.
             tMin = Math.Min(t1, t2);
@@ -111,9 +122,13 @@ namespace Drasavo.IO.NMEA.Instruments
 
         public static double GetInterceptCourse(ITarget target, ITarget interceptor)
         {
-            // With no solution, Position is left at its default, and that value goes straight into
-            // RLCourseTo.
+            // With no solution, Position is left at its default, so NaN is returned instead of a
+            // course.
             Interception intercept = GetIntercept(target, interceptor);
+            if (!intercept.HasSolution)
+            {
+                return double.NaN;
+            }
             return interceptor.Fix.GeogPosition.RLCourseTo(intercept.Position);
         }
 
