@@ -47,8 +47,8 @@ namespace Drasavo.IO.NMEA.Instruments
                     string latitude = System.Convert.ToString(sentence.parameters[1]);
                     // Latitude is taken as two degree digits and five characters of minutes, e.g.
                     // "5130.50" gives 51 + 30.50/60 = 51.5083°.
-                    if (int.TryParse(latitude.Substring(0, 2), out intValue)
-                    && double.TryParse(latitude.Substring(2, 5), NumberStyles.Number, CultureInfo.InvariantCulture, out doubleValue))
+                    if (latitude.Length > 2 && int.TryParse(latitude.Substring(0, 2), out intValue)
+                    && double.TryParse(latitude.Substring(2, System.Math.Min(5, latitude.Length - 2)), NumberStyles.Number, CultureInfo.InvariantCulture, out doubleValue))
                     {
                         location.Latitude = intValue + (doubleValue / 60);
                         location.IsNorth = System.Convert.ToString(sentence.parameters[2]).Contains("N");
@@ -57,15 +57,15 @@ namespace Drasavo.IO.NMEA.Instruments
                     string longitude = System.Convert.ToString(sentence.parameters[3]);
                     // Longitude uses three degree digits, e.g. "00012.30" gives 0 + 12.30/60 =
                     // 0.205°.
-                    if (int.TryParse(longitude.Substring(0, 3), out intValue)
-                    && double.TryParse(longitude.Substring(3, 5), NumberStyles.Number, CultureInfo.InvariantCulture, out doubleValue))
+                    if (longitude.Length > 3 && int.TryParse(longitude.Substring(0, 3), out intValue)
+                    && double.TryParse(longitude.Substring(3, System.Math.Min(5, longitude.Length - 3)), NumberStyles.Number, CultureInfo.InvariantCulture, out doubleValue))
                     {
                         location.Longitude = intValue + (doubleValue / 60);
                         location.IsEast = System.Convert.ToString(sentence.parameters[4]).Contains("E");
                     }
 
-                    // Only the magnitudes are copied out; the hemisphere flags stay on the local
-                    // position, so Latitude and Longitude carry no sign here.
+                    // The IsNorth/IsEast setters above already signed the values: south and west
+                    // are negative.
                     this.Latitude = location.Latitude;
                     this.Longitude = location.Longitude;
 
