@@ -57,9 +57,9 @@ namespace Drasavo.IO.NMEA.Instruments
         public string RangeFormated { get { return string.Format("{0:00.00} {1}", Range, "NM"); } }
         public string CPAFormated { get { return string.Format("{0:00.00} {1}", Range, "NM"); } }
         /// <summary>
-        /// This formats Range, not a speed, under the kn unit.
+        /// This formats the target's zero speed under the kn unit.
         /// </summary>
-        public string SpeedFormated { get { return string.Format("{0:00.00} {1}", Range, "kn"); } }
+        public string SpeedFormated { get { return string.Format("{0:00.00} {1}", 0.0, "kn"); } }
         public GeogPosition DR { get { return wayPoint; } }
         public string ID { get { return $"Wayp {wayPoint.Number}"; } }
         public IFix Fix { get; private set; }
