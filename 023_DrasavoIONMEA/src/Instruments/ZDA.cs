@@ -24,18 +24,18 @@ namespace Drasavo.IO.NMEA.Instruments
                 if (sentence.TalkerID == TalkerIdentifiers.GP
                     && sentence.SentenceID == SentenceIdentifiers.ZDA)
                 {
-                    // Field 0 is parsed with British culture; a value that does not parse leaves
-                    // DateTime at its default.
-                    if (DateTime.TryParse(Convert.ToString(sentence.parameters[0]), new CultureInfo("en-GB"), DateTimeStyles.None, out DateTime dt))
-                        this.DateTime = dt;
-
                     int m, s, tmsec, ofh, ofm;
-                    // These values are parsed into locals only and do not affect DateTime.
+                    // Fields 1-3 hold day, month and year; fields 4-5 are parsed into locals only.
                     int.TryParse(Convert.ToString(sentence.parameters[1]), out m);
                     int.TryParse(Convert.ToString(sentence.parameters[2]), out s);
                     int.TryParse(Convert.ToString(sentence.parameters[3]), out tmsec);
                     int.TryParse(Convert.ToString(sentence.parameters[4]), out ofh);
                     int.TryParse(Convert.ToString(sentence.parameters[5]), out ofm);
+
+                    // Field 0 is the time of day (hhmmss.ss); a value that does not parse leaves
+                    // DateTime at its default.
+                    if (DateTime.TryParseExact(Convert.ToString(sentence.parameters[0], CultureInfo.InvariantCulture), new[] { "HHmmss", "HHmmss.f", "HHmmss.ff", "HHmmss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt))
+                        this.DateTime = new DateTime(tmsec, s, m).Add(dt.TimeOfDay);
 
                 }
             }
