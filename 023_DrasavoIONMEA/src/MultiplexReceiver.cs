@@ -81,13 +81,20 @@ namespace Drasavo.IO.NMEA
                     hadrecieve = true;
                     if (InQueue.TryDequeue(out PortMessage msg))
                     {
-                        var sentenceIdentifier = NmeaHelper.AutoDetecNmeaMessageType(msg);
+                        try
+                        {
+                            var sentenceIdentifier = NmeaHelper.AutoDetecNmeaMessageType(msg);
 
-                        // Convert to IP EndPoint remote endpoint object. 
-                        IPEndPoint iPEndpoint = new IPEndPoint(ipAdd, (int)sentenceIdentifier);
-                        //Encodes a string into a sequence of bytes
-                        Byte[] sendBytes = Encoding.UTF8.GetBytes(msg.Message);
-                        udpc.Send(sendBytes, sendBytes.Length, iPEndpoint);
+                            // Convert to IP EndPoint remote endpoint object. 
+                            IPEndPoint iPEndpoint = new IPEndPoint(ipAdd, (int)sentenceIdentifier);
+                            //Encodes a string into a sequence of bytes
+                            Byte[] sendBytes = Encoding.UTF8.GetBytes(msg.Message);
+                            udpc.Send(sendBytes, sendBytes.Length, iPEndpoint);
+                        }
+                        catch (Exception e)
+                        {
+                            new ExceptionHandler(e);
+                        }
                     }
                 }
                 if(hadrecieve)
