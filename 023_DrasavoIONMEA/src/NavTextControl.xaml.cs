@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Drasavo.Data.General;
 using Drasavo.IO.NMEA.Instruments;
 using NMEA;
@@ -128,9 +129,8 @@ namespace Drasavo.IO.NMEA
                     {
                         this.Frequency = (Frequency)numberOf;
                     }
-                    // int.TryParse reads the mask as decimal, while Encode writes it as hex, so a
-                    // mask sent out and read back will not match.
-                    if (int.TryParse(Convert.ToString(sentence.parameters[2]), out numberOf))
+                    // The mask is read as hex, matching the format Encode writes.
+                    if (int.TryParse(Convert.ToString(sentence.parameters[2]), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out numberOf))
                     {
                         // BitConverter uses the machine's byte order, so on little-endian systems
                         // bit n of the BitArray is bit n of the integer.
@@ -143,7 +143,7 @@ namespace Drasavo.IO.NMEA
                             }
                         }
                     }
-                    if (int.TryParse(Convert.ToString(sentence.parameters[3]), out numberOf))
+                    if (int.TryParse(Convert.ToString(sentence.parameters[3]), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out numberOf))
                     {
                         System.Collections.BitArray val = new System.Collections.BitArray(BitConverter.GetBytes(numberOf));
                         foreach (var item in Enum.GetValues(typeof(NavTextType)))
