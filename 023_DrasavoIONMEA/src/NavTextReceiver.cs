@@ -188,17 +188,17 @@ namespace Drasavo.IO.NMEA
         {
             // Out-of-range sentence numbers are dropped, but the completeness check below still
             // runs.
-            if (msg.SentenceNumber <= msg.NumberOfSentences)
+            if (msg.SentenceNumber <= msg.NumberOfSentences && !fragments.Any(s => Equals(s.SequentialID, msg.SequentialID) && s.SentenceNumber == msg.SentenceNumber))
             {
                 fragments.Add(msg);
             }
-            // Completeness is judged by count alone, so a duplicate fragment can trigger assembly
-            // while another part is still missing. Fragments are not grouped by SequentialID.
-            if (msg.NumberOfSentences == 1 || fragments.Count >= msg.NumberOfSentences)
+            // Completeness is judged by the count of distinct parts sharing this SequentialID.
+            var group = fragments.Where(s => Equals(s.SequentialID, msg.SequentialID)).ToList();
+            if (msg.NumberOfSentences == 1 || group.Count >= msg.NumberOfSentences)
             {
                 // Ordering by SentenceNumber makes concatenation follow part order whatever order
                 // the parts arrived in.
-                var combination = fragments.OrderBy(s => s.SentenceNumber).ToList();
+                var combination = group.OrderBy(s => s.SentenceNumber).ToList();
 
                 var first = combination.FirstOrDefault();
                 if (first != null)
@@ -237,9 +237,8 @@ namespace Drasavo.IO.NMEA
             message = message.Replace(@"^21", s3.ToString());
             msg.Msg = message;
 
-            // The buffer is cleared even for single-part messages, so any partly assembled message
-            // is dropped.
-            fragments.Clear();
+            // Only buffered parts belonging to this message are removed from the buffer.
+            fragments.RemoveAll(s => Equals(s.SequentialID, msg.SequentialID));
 
             // Locks on this instance to serialise database writes between receive callbacks.
             lock (this)
