@@ -41,8 +41,8 @@ namespace Drasavo.IO.NMEA
             input = input.Substring(1, input.Length - 1);
             var checksum = GetCheckSum(input);
             var hexString = checksum.ToString("X2");
-            // Builds the result from inStr as it was passed in, not from the trimmed copy.
-            return String.Format("{0}*{1}{2}", inStr, hexString, Environment.NewLine);
+            // Builds the result from the trimmed copy of inStr.
+            return String.Format("{0}*{1}{2}", inStr.Trim(charactersToCut), hexString, Environment.NewLine);
         }
 
         /// <summary>
