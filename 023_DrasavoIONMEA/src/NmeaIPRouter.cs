@@ -279,7 +279,14 @@ namespace Drasavo.IO.NMEA
             // Rebuilds all special endpoints when the network comes back, because sockets joined
             // before the outage may no longer receive.
             if (e.IsAvailable)
+            {
+                if (udpc != null)
+                    udpc.Close();
+                foreach (NmeaUDPMultiCastClientDevice device in new[] { MISC, TGTD, SATD, NAVD, BAM1, BAM2, CAM1, CAM2, SRP })
+                    if (device != null)
+                        device.Close();
                 InitialiseConnection(RouterConfig.MulticastAddress);
+            }
         }
 
         #endregion Initialize
