@@ -265,7 +265,16 @@ namespace Drasavo.IO.NMEA
                     }
                     else
                     {
-                        server.StartUp();
+                        // A port that fails to start is reported and the remaining ports are still
+                        // processed.
+                        try
+                        {
+                            server.StartUp();
+                        }
+                        catch (Exception ex)
+                        {
+                            new Data.General.ExceptionHandler(ex);
+                        }
                     }
                     DoUpdate();
                 }
