@@ -57,9 +57,6 @@ namespace Drasavo.IO.NMEA
                 if (SerialPort.IsOpen)
                 {
                     SerialPort.WriteLine(strMessage);
-                    // Output buffer is discarded right after writing; a line not yet sent when
-                    // this runs may be lost.
-                    SerialPort.DiscardOutBuffer();
                 }
             }
             catch { }
