@@ -19,6 +19,10 @@ namespace Drasavo.IO.NMEA
         /// synchronous.
         /// </summary>
         ManualResetEvent connectDone = new ManualResetEvent(false);
+        /// <summary>
+        /// Text received after the last line ending, kept until the rest of the sentence arrives.
+        /// </summary>
+        string pendingData = string.Empty;
         public NmeaTCPClient(string ipAddress, int port, int interval = 1000) : base(ipAddress, port, interval)
         {
             this.DataTransferState = DataTransferState.Idle;
@@ -101,6 +105,7 @@ namespace Drasavo.IO.NMEA
 
         private void ThreadCycle()
         {
+            pendingData = string.Empty;
             this.DataTransferState = DataTransferState.Running;
 
             /// <summary>
@@ -121,7 +126,7 @@ namespace Drasavo.IO.NMEA
                         byte[] data = new byte[tcp.Available];
                         tcp.Client.Receive(data);
 
-                        string message = Encoding.UTF8.GetString(data);
+                        string message = pendingData + Encoding.UTF8.GetString(data);
 
                             //$BZZTA,192846,8,011216,bAAA,SHM05DCX129*5A\r
                             //$GPGST,192919.00,5.4,2.1,1.3,46.9,4.1,3.5,9.2*46\r\n
@@ -129,6 +134,9 @@ namespace Drasavo.IO.NMEA
                             // Check for multiple commands...
                             string eol = Environment.NewLine;
                         char[] c = Environment.NewLine.ToCharArray();
+                        int lastEnd = message.LastIndexOfAny(c);
+                        pendingData = message.Substring(lastEnd + 1);
+                        message = message.Substring(0, lastEnd + 1);
 
                         // Splitting on '\r' and '\n' separately with RemoveEmptyEntries treats
                         // "\r\n" and a lone "\r" alike.
@@ -189,6 +197,8 @@ namespace Drasavo.IO.NMEA
             {
                 tcp.Close();
             }
+            tcp.Dispose();
+            t = null;
 
             // Close leads to ShutDownComplete; any other exit, such as a reconnect, leads to Idle,
             // which releases ReInitialiseRequest.
@@ -200,8 +210,6 @@ namespace Drasavo.IO.NMEA
             {
                 this.DataTransferState = DataTransferState.Idle;
             }
-            tcp.Dispose();
-            t = null;
         }
     }
 }
