@@ -1,6 +1,7 @@
 using Drasavo.Data.General;
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -22,6 +23,8 @@ namespace Drasavo.IO.NMEA
         public ConcurrentQueue<string> MessageInQueue = new ConcurrentQueue<string>();
         public ConcurrentQueue<string> MessageOutQueue = new ConcurrentQueue<string>();
         ConcurrentBag<TcpClient> clients = new ConcurrentBag<TcpClient>();
+        readonly object clientsLock = new object();
+        ConcurrentDictionary<TcpClient, Task> lastWrites = new ConcurrentDictionary<TcpClient, Task>();
         /// <summary>
         /// Upper bound for each message queue; older entries are dropped beyond this.
         /// </summary>
@@ -50,7 +53,10 @@ namespace Drasavo.IO.NMEA
                         Console.Write("Waiting for a connection... ");
                         TcpClient client = server.AcceptTcpClient();
                         Console.WriteLine("Connected!");
-                        clients.Add(client);
+                        lock (clientsLock)
+                        {
+                            clients.Add(client);
+                        }
                     }
                 });
             }
@@ -64,6 +70,8 @@ namespace Drasavo.IO.NMEA
 
         public void ShutDown()
         {
+            isRunning = false;
+            server?.Stop();
             foreach (var client in clients)
             {
                 client.Close();
@@ -80,6 +88,10 @@ namespace Drasavo.IO.NMEA
                 //incase we need to remove it later
 
                 var rClient = client;
+                // Writes to one client wait for the previous write to that client, keeping order.
+                var ready = new TaskCompletionSource<bool>();
+                Task previous = Task.FromResult(true);
+                lastWrites.AddOrUpdate(client, c => ready.Task, (c, p) => { previous = p; return ready.Task; });
                 // Each client is written to on its own task, so a slow client does not hold up the
                 // others.
                 Task.Run(() =>
@@ -88,8 +100,10 @@ namespace Drasavo.IO.NMEA
                     {
 
                         // Get a stream object for reading and writing
+                        previous.Wait();
                         NetworkStream stream = client.GetStream();
                         stream.Write(data, 0, data.Length);
+                        ready.TrySetResult(true);
                         System.Console.WriteLine("Sent: {0}", msg);
                         this.MessageOutQueue.Enqueue(msg);
                         //Read the message
@@ -114,11 +128,15 @@ namespace Drasavo.IO.NMEA
                     }
                     catch (Exception ex)
                     {
-                        // A failing client is closed and a client is taken from the bag; TryTake
-                        // on a ConcurrentBag does not choose which one.
+                        // A failing client is closed and removed from the bag.
                         new ExceptionHandler(ex);
+                        ready.TrySetResult(true);
                         client.Close();
-                        clients.TryTake(out rClient);
+                        lock (clientsLock)
+                        {
+                            clients = new ConcurrentBag<TcpClient>(clients.Where(c => c != rClient));
+                        }
+                        lastWrites.TryRemove(rClient, out Task removed);
                         client.Dispose();
                     }
                 });
