@@ -68,12 +68,23 @@ namespace Drasavo.IO.NMEA
         {
             try
             {
-                // Close only clears the flag, so an old receive thread may still hold the port
-                // when the new UdpClient binds it.
+                // Close only clears the flag, so wait for an old receive thread to release the
+                // port, or release it here when called from that thread.
                 Close();
+                if (t != null && t != Thread.CurrentThread)
+                {
+                    t.Join();
+                }
+                else if (udpc != null)
+                {
+                    udpc.Close();
+                    udpc = null;
+                }
 
                 ipAdd = IPAddress.Parse(ipAddress);
                 udpc = new UdpClient(port);
+                // Set before the thread starts, so a Close straight after this still ends it.
+                isRunning = true;
                 t = new Thread(new ThreadStart(ThreadCycle));
                 t.Start();
             }
@@ -88,8 +99,6 @@ namespace Drasavo.IO.NMEA
         /// </summary>
         protected virtual void ThreadCycle()
         {
-            isRunning = true;
-
             while (isRunning)
             {
                 try
@@ -132,6 +141,7 @@ namespace Drasavo.IO.NMEA
                     // A receive error rebuilds the socket and starts a new receive thread from
                     // inside this one.
                     InitialiseConnection();
+                    return;
                 }
             }
             //if it was closed then do one closing off!
