@@ -35,10 +35,8 @@ namespace Drasavo.IO.NMEA
         /// </summary>
         protected override void ThreadCycle()
         {
-            isRunning = true;
-
-            // Receive blocks up to the timeout; a timeout raises a SocketException and triggers a
-            // reconnect.
+            // Receive blocks up to the timeout; a timeout raises a SocketException and the loop
+            // simply receives again.
             while (udpc != null && isRunning)
             {
                 try
@@ -64,14 +62,18 @@ namespace Drasavo.IO.NMEA
                         OnSenderDataReceived.Invoke(this, portMessage);
                     }
                 }
+                catch (SocketException ex) when (ex.SocketErrorCode == SocketError.TimedOut)
+                {
+                    // A quiet period with no datagram; keep receiving on the same socket.
+                }
                 catch (Exception ex)
                 {
                     string data = string.Format("Error on UDP client port {0}, Error:{1}", port, ex.Message);
                     new ExceptionHandler(ex, data);
-                    // Every error, a receive timeout included, re-creates the socket and starts
+                    // Every other error re-creates the socket and starts
                     // another receive thread.
                     InitialiseConnection();
-
+                    return;
                 }
             }
             //if it was closed then do one closing off!
