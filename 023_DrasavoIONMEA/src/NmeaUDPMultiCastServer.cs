@@ -67,16 +67,19 @@ namespace Drasavo.IO.NMEA
         {
             try
             {
-                // Stops any earlier cycle before new sockets are made; t is overwritten below
-                // without being joined.
+                // Stops any earlier cycle before new sockets are made, and waits for that
+                // thread to end before t is overwritten below.
                 Close();
+                if (t != null && t != Thread.CurrentThread)
+                {
+                    t.Join();
+                }
 
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
                 udpc.JoinMulticastGroup(ipAdd);
                 
                 udpcReceive = new UdpClient();
-                udpcReceive.JoinMulticastGroup(ipAdd);
                 // Address reuse is set before Bind, so other listeners on the same host can share
                 // port + 1.
                 udpcReceive.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
@@ -84,7 +87,10 @@ namespace Drasavo.IO.NMEA
                 // Replies come in on port + 1, e.g. port 9020 receives on 9021.
                 var localEp = new IPEndPoint(IPAddress.Any, port + 1);
                 udpcReceive.Client.Bind(localEp);
+                udpcReceive.JoinMulticastGroup(ipAdd);
 
+                // Set before the thread starts, so a Close straight after this still ends it.
+                isRunning = true;
                 t = new Thread(ThreadCycle);
                 t.Start();
             }
@@ -96,11 +102,10 @@ namespace Drasavo.IO.NMEA
 
         void ThreadCycle()
         {
-            // isRunning is only set here, once the new thread runs, so BroadCastMessage drops
-            // messages until then.
-            isRunning = true;
+            var sendClient = udpc;
+            var receiveClient = udpcReceive;
 
-            while (isRunning)
+            while (isRunning && t == Thread.CurrentThread)
             {
                 MulticastMessagesFromInstrument();
 
@@ -112,18 +117,18 @@ namespace Drasavo.IO.NMEA
             // Sockets are closed only after the loop ends, so a stopped cycle releases both ports.
             try
             {
-                if (udpc != null)
+                if (sendClient != null)
                 {
-                    udpc.Close();
-                    udpc.Dispose();
-                    udpc = null;
+                    sendClient.Close();
+                    sendClient.Dispose();
+                    if (udpc == sendClient) udpc = null;
                 }
 
-                if (udpcReceive != null)
+                if (receiveClient != null)
                 {
-                    udpcReceive.Close();
-                    udpcReceive.Dispose();
-                    udpcReceive = null;
+                    receiveClient.Close();
+                    receiveClient.Dispose();
+                    if (udpcReceive == receiveClient) udpcReceive = null;
                 }
             }
             catch (Exception ex)
@@ -187,9 +192,10 @@ namespace Drasavo.IO.NMEA
                         inMessageQueue.TryDequeue(out _);
                     }
                     t = null;
-                    // This builds new sockets and a new thread, while the current loop keeps going
-                    // until Close clears isRunning.
+                    // This builds new sockets and a new thread; the current loop then ends, since
+                    // t no longer refers to it.
                     InitialiseConnection();
+                    break;
                 }
             }
         }
