@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.WebSockets;
@@ -221,6 +222,9 @@ namespace Quamero.IO.NMEA
         async Task ReceiveMessage(ClientWebSocket webSocket)
         {
             var buffer = new byte[4096];
+            var received = new MemoryStream();
+            try
+            {
             while (webSocket.State == WebSocketState.Open)
             {
                 var result = await webSocket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
@@ -228,15 +232,18 @@ namespace Quamero.IO.NMEA
                     await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
                 else
                 {
+                    received.Write(buffer, 0, result.Count);
+                    if (!result.EndOfMessage)
+                        continue;
                     // Frames are only decoded when someone listens. A frame that fails to parse
                     // raises OnError, and the loop keeps reading.
                     if (OnMessage != null)
                     {
                         try
                         {
-                            // Each receive is decoded as its own JSON document, using only the
-                            // result.Count bytes filled in this call.
-                            var message = Encoding.UTF8.GetString(buffer, 0, result.Count);
+                            // Each complete message is decoded as its own JSON document, using
+                            // the bytes gathered from all of its frames.
+                            var message = Encoding.UTF8.GetString(received.ToArray());
                             var data = JsonConvert.DeserializeObject<SignalKMessage>(message);
                             OnMessage?.Invoke(data);
                         }
@@ -245,7 +252,13 @@ namespace Quamero.IO.NMEA
                             OnError?.Invoke(ex.Message);
                         }
                     }
+                    received.SetLength(0);
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                OnError?.Invoke(ex.Message);
             }
             OnConnected?.Invoke(IsConnected);
         }
