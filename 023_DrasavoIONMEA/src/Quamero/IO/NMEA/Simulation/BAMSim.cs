@@ -113,7 +113,6 @@ namespace Quamero.IO.NMEA.Simulation
             if (this.SelectedPort != null)
             {
                 this.SelectedPort.Write(strMsg);
-                this.SelectedPort.DiscardOutBuffer();
             }
         }
 
@@ -130,7 +129,7 @@ namespace Quamero.IO.NMEA.Simulation
             // Only messages with a valid tag block are parsed, but every tag block is logged.
             if (portMessage.TagBlock != null && portMessage.TagBlock.IsTagValid)
                 ProcessMessage(portMessage.Message);
-            if (this.IEC61162_450Sim != null)
+            if (this.IEC61162_450Sim != null && portMessage.TagBlock != null)
                 this.IEC61162_450Sim.AddReceivedMessage(portMessage.TagBlock.Raw);
         }
 
