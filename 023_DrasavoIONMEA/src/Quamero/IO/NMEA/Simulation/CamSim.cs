@@ -72,7 +72,6 @@ namespace Quamero.IO.NMEA.Simulation
             if (this.SelectedPort != null)
             {
                 this.SelectedPort.Write(strMsg);
-                this.SelectedPort.DiscardOutBuffer();
             }
         }
 
@@ -86,11 +85,11 @@ namespace Quamero.IO.NMEA.Simulation
 
         private void OnDataRecieved(PortMessage portMessage)
         {
-            // Only messages with a valid tag block are parsed, but the raw tag block is always
-            // logged and the UI refreshed.
+            // Only messages with a valid tag block are parsed, but the raw tag block is logged
+            // whenever present and the UI is always refreshed.
             if (portMessage.TagBlock != null && portMessage.TagBlock.IsTagValid)
                 ProcessMessage(portMessage.Message);
-            if (this.IEC61162_450Sim != null)
+            if (this.IEC61162_450Sim != null && portMessage.TagBlock != null)
                 this.IEC61162_450Sim.AddReceivedMessage(portMessage.TagBlock.Raw);
             OnUpdateUI?.Invoke();
         }
