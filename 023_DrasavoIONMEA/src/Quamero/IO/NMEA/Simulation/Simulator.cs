@@ -29,6 +29,7 @@ namespace Quamero.IO.NMEA.Simulation {
         System.Threading.Timer scenarioLeg1Timer;
         int changeStep;
         bool isRunning;
+        int runGeneration;
 
         public Simulator() {
             InitialiseStartupScenarios();
@@ -42,6 +43,7 @@ namespace Quamero.IO.NMEA.Simulation {
                 return;
 
             isRunning = true;
+            var generation = ++runGeneration;
 
             // A new instance is created on every start. StopSim shuts down the current one, and
             // the next StartSim replaces it.
@@ -49,7 +51,7 @@ namespace Quamero.IO.NMEA.Simulation {
             IEC61162_450.Start();
 
             await Task.Run(() => {
-                while (isRunning) {
+                while (isRunning && generation == runGeneration) {
                     //Position
                     var distInM = (OwnShip.SOG / 3600d);
                     OwnShip.TimeStamp = DateTime.UtcNow;
@@ -133,8 +135,12 @@ namespace Quamero.IO.NMEA.Simulation {
 
             // Start is called only on a task that has never started, because Task.Start throws on
             // a task that has already run.
-            if (OwnShip.Task != null && OwnShip.Task.Status == TaskStatus.Created)
+            if (OwnShip.Task != null && OwnShip.Task.Status == TaskStatus.Created) {
+                scenarioLegTimer?.Dispose();
+                scenarioLeg1Timer?.Dispose();
+                changeStep = 0;
                 OwnShip.Task.Start();
+            }
 
             UpdateUI();
         }
