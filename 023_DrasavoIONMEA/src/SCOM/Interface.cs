@@ -82,6 +82,8 @@ namespace Drasavo.IO.NMEA.SCOM
 		{
 			Message			returnMessage = SendAndGetResponse(new UnitType());
 
+			if (returnMessage == null)
+				return null;
             return System.Text.Encoding.ASCII.GetString(returnMessage.EncodedMessage);
 		}
 
@@ -256,8 +258,8 @@ namespace Drasavo.IO.NMEA.SCOM
 
 		/// <summary>
 		/// Serialises each request and reply, so one caller's Run loop never consumes another
-		/// caller's reply. Errors are passed to ExceptionHandler, not thrown, and the decoder's
-		/// current message is returned even after a timeout, so callers must check it with Ack or
+		/// caller's reply. Errors are passed to ExceptionHandler, not thrown, and null is returned
+		/// after a timeout or error; otherwise callers must check the reply with Ack or
 		/// Message.IsCorrect.
 		/// </summary>
 		public Message			SendAndGetResponse(Message message, double timeout = 1.0)
@@ -266,11 +268,11 @@ namespace Drasavo.IO.NMEA.SCOM
 			{
 				try
 				{
+					Stop = false;
 					// Subscribed before Send; the handler fires only from inside Run, while bytes
 					// are fed to the decoder.
 					decoder.MessageReceived += SAGRHandler;
 					Send(message);
-					Stop = false;
 					Run(timeout);
 				}
 				catch (Exception 				e)
@@ -282,7 +284,7 @@ namespace Drasavo.IO.NMEA.SCOM
 					decoder.MessageReceived -= SAGRHandler;
 				}
 			}
-			return CurrentMessage;
+			return Stop ? CurrentMessage : null;
 		}
 
 		/// <summary>
@@ -311,7 +313,7 @@ namespace Drasavo.IO.NMEA.SCOM
 				{
 					if (port.BytesToRead > 0)
 					{
-						int				bytesRead = port.Read(bytes, 0, port.BytesToRead);
+						int				bytesRead = port.Read(bytes, 0, Math.Min(port.BytesToRead, bytes.Length));
 						decoder.AddBytes(bytes, 0, bytesRead);
 					}
 					else
