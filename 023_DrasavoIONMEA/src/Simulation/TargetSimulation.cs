@@ -222,12 +222,12 @@ namespace Drasavo.IO.NMEA.Simulation
             //Speed over ground (Nm)
             double SOGNm = SOG;
             // One decimal at most, so 12.34 knots becomes "12.3" and 12.0 becomes "12".
-            string strSOGNm = String.Format("{0:0.#}", SOGNm);
+            string strSOGNm = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}", SOGNm);
 
       
             //Course over ground
             double COGNm = COG;
-            string strCOGNm = String.Format("{0:0.#}", COGNm);
+            string strCOGNm = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}", COGNm);
 
             //PosDate
             string strDate = String.Format("{0:ddMMyy}", DateTime.UtcNow.Date);
@@ -539,6 +539,14 @@ namespace Drasavo.IO.NMEA.Simulation
                     else
                     {
                         double olon = t1.Fix.GeogPosition.Longitude - t2.Fix.GeogPosition.Longitude;
+                        if (olon > 180)
+                        {
+                            olon -= 360;
+                        }
+                        else if (olon < -180)
+                        {
+                            olon += 360;
+                        }
                         // East offset is the great-circle distance along t1's latitude over the
                         // longitude gap, negated when t1 lies west of t2.
                         x = t1.Fix.GeogPosition.GCDistTo(new GeogPosition(t1.Fix.GeogPosition.Latitude, t1.Fix.GeogPosition.Longitude + olon, true));
