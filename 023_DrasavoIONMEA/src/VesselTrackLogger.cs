@@ -198,8 +198,8 @@ namespace Drasavo.IO.NMEA
 
         public void ExecTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // IsTrackingOwnVessel gates own-ship logging only; ARPA and AIS targets are logged
-            // regardless of their tracking flags.
+            // IsTrackingOwnVessel gates own-ship logging; ARPA and AIS targets are gated by
+            // their own tracking flags.
             if (IsTrackingOwnVessel)
             {
                 IFix iFixOwnShip = InstrumentPanel.TheInstrumentPanel.LastFix;
@@ -223,7 +223,7 @@ namespace Drasavo.IO.NMEA
             try
             {
 
-                if (InstrumentPanel.TheInstrumentPanel.ARPAReceiver != null && InstrumentPanel.TheInstrumentPanel.ARPAReceiver.ARPATracker != null)
+                if (IsTrackingARPATargets && InstrumentPanel.TheInstrumentPanel.ARPAReceiver != null && InstrumentPanel.TheInstrumentPanel.ARPAReceiver.ARPATracker != null)
                 {
                     // ToList copies the targets so the tracker can change its collection while
                     // this loop runs.
@@ -245,7 +245,7 @@ namespace Drasavo.IO.NMEA
                     }
 
                 }
-                if (InstrumentPanel.TheInstrumentPanel.AISReceiver != null && InstrumentPanel.TheInstrumentPanel.AISReceiver.AISTracker != null)
+                if (IsTrackingAISTargets && InstrumentPanel.TheInstrumentPanel.AISReceiver != null && InstrumentPanel.TheInstrumentPanel.AISReceiver.AISTracker != null)
                 {
                     var trackList = InstrumentPanel.TheInstrumentPanel.AISReceiver.AISTracker.TrackList;
                     if (trackList != null)
