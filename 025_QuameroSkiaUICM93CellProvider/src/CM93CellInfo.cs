@@ -10,6 +10,8 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
         private const string SummaryDir = "SUMMARIES";
 
+        private readonly string singleCellPath;
+
         /// <summary>
         /// The base file path is resolved through the shared database.
         /// </summary>
@@ -26,6 +28,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
             : base(new CM93DatasetDiscovery(), singleCellPath)
         {
             cm93Discovery = (CM93DatasetDiscovery)S100_DatasetDiscovery;
+            this.singleCellPath = singleCellPath;
         }
 
         public CM93DatasetDiscovery Discovery => cm93Discovery;
@@ -42,7 +45,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
         /// The summary sits in SUMMARIES beside the base file and is named after the cell, e.g.
         /// cell X gives SUMMARIES/X.jeix.
         /// </summary>
-        public string SummaryPath => Path.Combine(Path.GetDirectoryName(S100_DatabaseManager.TheDataBase.GetBaseFilePath(cm93Discovery)), SummaryDir, cm93Discovery.CellName + ".jeix");
+        public string SummaryPath => Path.Combine(Path.GetDirectoryName(singleCellPath ?? S100_DatabaseManager.TheDataBase.GetBaseFilePath(cm93Discovery)), SummaryDir, cm93Discovery.CellName + ".jeix");
 
         public object CellData { get; set; }
     }
