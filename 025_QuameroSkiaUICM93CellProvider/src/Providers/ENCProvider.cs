@@ -1232,8 +1232,8 @@ namespace Quamero.SkiaUI.CM93CellProvider.Providers
 							}
 							else
 							{
-								S52LookupTable.ParseSymbologyInstruction("LC(CHCRDEL1)", overlayModifier);
-								S52LookupTable.ParseSymbologyInstruction("SY(CHCRDEL1)", overlayModifier);
+								S52LookupTable.ParseSymbologyInstruction("LC(CHRVID02)", overlayModifier);
+								S52LookupTable.ParseSymbologyInstruction("SY(CHRVID01)", overlayModifier);
 							}
 						}
 						else
@@ -1629,7 +1629,7 @@ namespace Quamero.SkiaUI.CM93CellProvider.Providers
 					{
 						foreach (Feature o in overloadList)
 						{
-							displayCache.Remove(f);
+							displayCache.Remove(o);
 						}
 					}
 				}
