@@ -936,10 +936,9 @@ namespace Quamero.SkiaUI.GlobeViewer
                     SKPoint sStbd = PointAdapter.Convert(gisView.GetPixelPoint(relGPOffset));
                     path.LineTo(sStbd);
 
-                    // The rotation is applied around the fix's pixel point by rotating first and
-                    // then translating to sBow. The outline is built in map coordinates, so this
-                    // rotation acts on points that are already in pixels.
-                    var matrix = SKMatrix.CreateRotationDegrees((float)heading).PostConcat(SKMatrix.CreateTranslation(sBow.X, sBow.Y));
+                    // The rotation is applied around the fix's pixel point sBow. The outline
+                    // points are already in pixels, so the rotation pivots on sBow.
+                    var matrix = SKMatrix.CreateRotationDegrees((float)heading, sBow.X, sBow.Y);
 
                     path.Transform(matrix);
 
@@ -1317,7 +1316,7 @@ namespace Quamero.SkiaUI.GlobeViewer
                         double s = 0;
                         GlobeData.TextPoint prevPt = line[0];
                         //calculate run length to each endpoint
-                        for (int i = 1; i < line.PointCount; i += 2)
+                        for (int i = 1; i < line.PointCount; i++)
                         {
                             GlobeData.TextPoint currPt = line[i];
 
