@@ -137,9 +137,8 @@ namespace Quamero.SkiaUI.GlobeViewer
 
                         // --- computation of the background bitmap
                         int renderCount = 0;
-                        // A single queued item does not start a layer pass; the rendering branch
-                        // runs only when more than one item is waiting.
-                        if (ToRenderCount > 1)
+                        // The rendering branch runs whenever at least one item is waiting.
+                        if (ToRenderCount > 0)
                         {
                             SignalRefreshAdorners();
                             renderCycleWorkDoneCount++;
@@ -647,8 +646,11 @@ namespace Quamero.SkiaUI.GlobeViewer
         /// <param name="adorner"></param>
         public void Remove(AdornerBase adorner)
         {
-            // ConcurrentBag.TryTake removes an arbitrary item, not necessarily the one passed in.
-            Adorners.TryTake(out adorner);
+            // ConcurrentBag cannot remove a given item, so the bag is rebuilt without it. The bag
+            // lists its items newest first, so they are added back oldest first to keep the order.
+            var items = adorners.ToList();
+            if (items.Remove(adorner))
+                adorners = new ConcurrentBag<AdornerBase>(Enumerable.Reverse(items));
         }
 
         public int RenderingCount
