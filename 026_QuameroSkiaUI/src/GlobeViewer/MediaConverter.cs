@@ -30,7 +30,7 @@ namespace Quamero.SkiaUI.GlobeViewer
             return pointCurrent;
         }
         /// <summary>
-        /// Maps System.Numerics row-vector fields onto SkiaSharp names: M12 goes to SkewX and M21
+        /// Maps System.Numerics row-vector fields onto SkiaSharp names: M21 goes to SkewX and M12
         /// to SkewY, while M31/M32 become the translation. Persp2 is set to 1 so the result stays
         /// an affine matrix.
         /// </summary>
@@ -38,8 +38,8 @@ namespace Quamero.SkiaUI.GlobeViewer
         {
             float a, b, c, d, tx, ty;
             a = matrix3X2.M11;
-            c = matrix3X2.M12;
-            b = matrix3X2.M21;
+            c = matrix3X2.M21;
+            b = matrix3X2.M12;
             d = matrix3X2.M22;
             tx = matrix3X2.M31;
             ty = matrix3X2.M32;
