@@ -23,9 +23,9 @@ namespace Quamero.SkiaUI.GlobeViewer
                 // Here opacity is a 0–1 fraction, unlike AddAlphaTo, which takes a percentage; 0.5
                 // gives alpha 127.
                 skPaint.Color = color.WithAlpha((byte)(255f * brushInfo.Opacity));
-                // The Src blend mode replaces destination pixels instead of blending with them, so
-                // translucent fills overwrite what lies beneath.
-                skPaint.BlendMode = SKBlendMode.Src;
+                // The SrcOver blend mode blends with destination pixels, so translucent fills are
+                // drawn over what lies beneath.
+                skPaint.BlendMode = SKBlendMode.SrcOver;
                 ResourceDictionary.Add(brushInfo.Key, skPaint);
             }
             return skPaint;
