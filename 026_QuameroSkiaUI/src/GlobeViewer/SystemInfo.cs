@@ -188,6 +188,7 @@ namespace Quamero.SkiaUI.GlobeViewer
 			// is skipped because copying it would overwrite the shared instance. A failure on one
 			// property is reported and the rest are still copied.
 			var loadedData = (SystemInfo)JsonConvert.DeserializeObject(json,typeof(SystemInfo));
+			MediaConverter.PenWidthScaleFactor = (float)loadedData.PenWidthScaleFactor;
 
 			foreach (PropertyInfo prop in loadedData.GetType().GetProperties())
 			{
