@@ -215,12 +215,14 @@ namespace Quamero.GlobeViewer.GlobeView
             {
                 fileName=DocumentName;
             }
-            // Any exception from Save is swallowed by the empty catch, so the caller gets no sign
-            // that the file was not written.
+            // Any exception from Save is passed on to the caller, so a file that was not written
+            // is reported.
             xDoc.Save(fileName);
         }
         catch
-        {}
+        {
+            throw;
+        }
     }
 
   
