@@ -321,6 +321,7 @@ namespace Quamero.SkiaUI.Reporting
                         if (!string.IsNullOrEmpty(remainder))
                         {
                             canvas.DrawText(remainder, currentWidth, wy, font, paint);
+                            currentWidth += font.MeasureText(remainder) + spaceWidth;
                         }
                     }
                     else
