@@ -49,13 +49,17 @@ namespace Quamero.SkiaUI.Reporting
                                 cells[i] = skCell;
                             }
 
-                            // When reading a property throws, i is not advanced, so later values
-                            // shift left and the last slot stays null.
+                            // When reading a property throws, its slot gets an empty cell and i is
+                            // still advanced, so later values keep their columns.
                             i++;
                         }
                         catch (System.Exception ex)
                         {
                             new ExceptionHandler(ex);
+                            var emptyCell = new SkCell();
+                            emptyCell.Text = string.Empty;
+                            cells[i] = emptyCell;
+                            i++;
                         }
                     }
 
