@@ -46,9 +46,9 @@ namespace Quamero.SkiaUI.Reporting
                 totalLength += field.Text.Length;
             }
 
-            // Integer division; if every field text is empty totalLength is zero and this throws.
+            // Integer division; if every field text is empty totalLength is zero and every width is zero.
             // Example: 582 / 20 characters gives 29 per character.
-            int pxhar = (int)(this.PageWidth - this.MarginWidth) / totalLength;
+            int pxhar = totalLength == 0 ? 0 : (int)(this.PageWidth - this.MarginWidth) / totalLength;
             int index = 0;
             foreach (var field in fields)
             {
