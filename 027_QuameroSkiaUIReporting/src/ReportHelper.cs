@@ -115,9 +115,8 @@ namespace Quamero.SkiaUI.Reporting
                     Directory.CreateDirectory(fi.DirectoryName);
                 }
 
-                // OpenOrCreate does not truncate, so a shorter output over a longer existing file
-                // leaves old trailing bytes.
-                using (var fs = File.Open(this.FileName, FileMode.OpenOrCreate))
+                // Create truncates an existing file, so no old trailing bytes are left.
+                using (var fs = File.Open(this.FileName, FileMode.Create))
                 {
                     using (var pdfBuilder = new PDFReportBuilder(fs))
                     {
@@ -148,7 +147,7 @@ namespace Quamero.SkiaUI.Reporting
         {
             try
             {
-                using (var fs = File.Open(fileName, FileMode.OpenOrCreate))
+                using (var fs = File.Open(fileName, FileMode.Create))
                 {
                     using (var pdfBuilder = new PDFReportBuilder(fs))
                     {
@@ -168,7 +167,7 @@ namespace Quamero.SkiaUI.Reporting
         {
             try
             {
-                using (var fs = File.Open(this.fileName, FileMode.OpenOrCreate))
+                using (var fs = File.Open(this.fileName, FileMode.Create))
                 {
                     using (var pdfBuilder = new PDFReportBuilder(fs))
                     {
