@@ -116,10 +116,10 @@ namespace Quamero.SkiaUI.S101ENCProvider
             {
                 string[] parameters = command.ParametersList;
                 SKPoint realPoint = point.Value;
-                // Center offsets are added unscaled while the radius is scaled; int.Parse throws
-                // on decimal or bad input.
-                SKPoint center = new SKPoint(realPoint.X + int.Parse(parameters[0]), realPoint.Y + int.Parse(parameters[1]));
-                int radius = (int)(int.Parse(parameters[2]) * SkiaSymbol.ScaleFactor);
+                // Center offsets are added unscaled while the radius is scaled; float.Parse throws
+                // on bad input.
+                SKPoint center = new SKPoint(realPoint.X + float.Parse(parameters[0], CultureInfo.InvariantCulture), realPoint.Y + float.Parse(parameters[1], CultureInfo.InvariantCulture));
+                float radius = float.Parse(parameters[2], CultureInfo.InvariantCulture) * SkiaSymbol.ScaleFactor;
                 // Subtracting 90 turns a north-based angle into Skia's angle, which starts at the
                 // +X axis.
                 float startAngle = float.Parse(parameters[3], CultureInfo.InvariantCulture) - 90;
