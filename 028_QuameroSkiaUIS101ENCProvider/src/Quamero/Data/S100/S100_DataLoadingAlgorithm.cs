@@ -184,6 +184,7 @@ namespace Quamero.Data.S100
             Drasavo.IO.Spatial.GBounds viewPortBounds)
         {
             HashSet<S100_DatasetDiscovery> ret = new HashSet<S100_DatasetDiscovery>();
+            covered = false;
             SKPath viewPortPath = GreatPath(viewPortBounds);
             try
             {
