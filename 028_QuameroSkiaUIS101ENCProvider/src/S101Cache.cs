@@ -181,7 +181,6 @@ namespace Quamero.SkiaUI.S101ENCProvider
 
                         e = null;
 
-                        e = new S101ENCBuilder(d, S101CatalogueManager).CreateENC();
                         LogUpdate(cell.Name, "Loaded Base Cell", true);
 
                         // load updates
@@ -228,6 +227,8 @@ namespace Quamero.SkiaUI.S101ENCProvider
                             }
                         }
 
+                        e = new S101ENCBuilder(d, S101CatalogueManager).CreateENC();
+
                         if (updatesApplied)
                         {
                             S100_DatabaseManager.Save();
@@ -248,6 +249,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             catch (Exception ex)
             {
                 new ExceptionHandler(ex);
+                e = null;
             }
             return e;
         }
