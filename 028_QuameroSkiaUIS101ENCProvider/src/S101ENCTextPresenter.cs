@@ -65,7 +65,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
             }
 
             // Unlike the symbol presenter, this does not check FeatureDrawingInstruction for null
-            // before placement. CreateTextRendering dereferences it.
+            // before placement. CreateTextRendering skips features without it.
             if (points.DataContext is S101Feature s101Feature)
             {
                 using (SKPath path = new SKPath())
@@ -149,7 +149,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
         /// </summary>
         private void CreateTextRendering(S101Feature s101Feature, SKPoint point, RenderingResult result)
         {
-            if (s101Feature == null)
+            if (s101Feature == null || s101Feature.FeatureDrawingInstruction == null)
                 return;
 
             // A single engine serves the whole feature, so style state set in one group still
