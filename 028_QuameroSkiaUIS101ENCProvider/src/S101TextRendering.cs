@@ -60,14 +60,15 @@ namespace Quamero.SkiaUI.S101ENCProvider
             float fontSizeBoundingBox = FontSize + ascent;
             font.Size = fontSizeBoundingBox;
             _ = font.GetFontMetrics(out SKFontMetrics metrics);
-            // This changes PixelPoint itself, so each further Render shifts the label again unless
-            // ApplyTransform resets it.
+            // This changes PixelPoint itself, so the unaligned point is restored once it is used.
+            SKPoint unalignedPoint = PixelPoint;
             this.AlignVertically(metrics);
 
             canvas.Save();
             // Offset Y is subtracted because its positive direction is up while screen Y grows
             // downward.
             canvas.Translate(PixelPoint.X + Offset.X, PixelPoint.Y - Offset.Y);
+            PixelPoint = unalignedPoint;
             // The text turns about its anchor after the translation.
             canvas.RotateDegrees(Rotation);
             canvas.DrawText(
