@@ -34,10 +34,11 @@ namespace Quamero.SkiaUI.S101ENCProvider
         private SKPaint alarmBrush;
         private SkiaGlobeObjectPresenter featureHighlightPresenter;
         private SKPaint pen;
+        private SKPaint defaultPen;
 
         private IGISView gisview;
         private readonly S100_DatabaseManager s100_DatabaseManager;
-        private SKMatrix symbolMmScaler = new SKMatrix { ScaleX = SkiaSymbol.ScaleFactor, ScaleY = SkiaSymbol.ScaleFactor };
+        private SKMatrix symbolMmScaler = SKMatrix.CreateScale(SkiaSymbol.ScaleFactor, SkiaSymbol.ScaleFactor);
 
         public SkiaHelperExtensions(S100_DatabaseManager s100_DatabaseManager, IGISView gisview = null)
         {
@@ -374,11 +375,11 @@ namespace Quamero.SkiaUI.S101ENCProvider
 
         public SKPaint GetDefaultPen()
         {
-            if (pen == null)
+            if (defaultPen == null)
             {
-                pen = new SKPaint { Color = SKColors.Red, IsStroke = true, StrokeWidth = 3 };
+                defaultPen = new SKPaint { Color = SKColors.Red, IsStroke = true, StrokeWidth = 3 };
             }
-            return pen;
+            return defaultPen;
         }
 
         /// <summary>
@@ -605,7 +606,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
 
                             SkiaComplexLinePen pen = null;
 
-                            using (SkiaComplexLineStyle complexLineStyle = GetComplexLineStyle(style))
+                            SkiaComplexLineStyle complexLineStyle = GetComplexLineStyle(style);
                             {
                                 using (pen = new SkiaComplexLinePen(complexLineStyle))
                                 {
@@ -885,7 +886,7 @@ namespace Quamero.SkiaUI.S101ENCProvider
         public void ClearCache(Dictionary<string, SKPicture> cache)
         {
             foreach (var item in cache.Values) {
-                item.Dispose();
+                item?.Dispose();
             }
             cache.Clear();
         }
