@@ -77,6 +77,10 @@ namespace Quamero.SkiaUI.S57ENCProvider
             if (validENCs.Contains(cellName))
             {
                 validENCs.Remove(cellName);
+                if (layers == null)
+                {
+                    return;
+                }
                 // All six layers are reset so that features from the removed cell stop showing.
                 for (int i = 0; i < 6; i++)
                 {
@@ -88,6 +92,10 @@ namespace Quamero.SkiaUI.S57ENCProvider
         public void ClearENCReferences()
         {
             validENCs.Clear();
+            if (layers == null)
+            {
+                return;
+            }
             for (int i = 0; i < 6; i++)
             {
                 layers[i].Reset();
