@@ -27,6 +27,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
             if (nonVisibleFill.Brush != null)
             {
                 nonVisibleFill.Brush = nonVisibleFill.Brush.Clone();
+                nonVisibleFill.Brush.Color = SKColors.Transparent;
             }
         }
 
