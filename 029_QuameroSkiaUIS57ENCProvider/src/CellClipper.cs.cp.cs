@@ -94,8 +94,8 @@ namespace Quamero.SkiaUI.S57ENCProvider
                         }
 
                         // The lookup relies on the Add just above. A cell with no shapes never
-                        // reaches that Add, so this lookup would throw KeyNotFoundException.
-                        clippers.Add(clipperMap[otherCell]);
+                        // reaches that Add, so it adds no clipper here.
+                        if (clipperMap.TryGetValue(otherCell, out Clipper found)) clippers.Add(found);
 
                     }
                 }
