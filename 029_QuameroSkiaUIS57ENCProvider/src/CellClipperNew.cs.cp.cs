@@ -23,6 +23,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
     public class CellClipperNew
     {
         Dictionary<IS57ENC, Clipper> cellClipper;
+        Dictionary<Clipper, List<IntPoint>> clipPaths = new Dictionary<Clipper, List<IntPoint>>();
         IGISView gisView;
 
         public CellClipperNew(IGISView gisView, List<IS57ENC> cells)
@@ -71,6 +72,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     c.AddPath(pp, PolyType.ptClip, true);
                     // Throws if the same cell appears twice in the cells list.
                     cellClipper.Add(otherCell, c);
+                    clipPaths[c] = pp;
 
                     if (x > 0)
                     {
@@ -104,7 +106,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     if (cell.Bounds.Intersects(otherCell.Bounds)) // Quick test for efficiency.
                     {
                         // This is the shared cached Clipper, not a copy. RecursivelyClip clears
-                        // it, so the cell's clip path is gone for any later call.
+                        // it and then restores the cell's clip path for later calls.
                         clippers.Add(cellClipper[otherCell]);
 
                     }
@@ -249,8 +251,9 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
                 }
                 // Clear removes the subject paths, but it also removes the cached clip path, so
-                // this cell clips nothing the next time it is used.
+                // the clip path is added back for the next time this cell is used.
                 curClipper.Clear();
+                curClipper.AddPath(clipPaths[curClipper], PolyType.ptClip, true);
 
                 return RecursivelyClip(clipperList, allClippedLines);
 
