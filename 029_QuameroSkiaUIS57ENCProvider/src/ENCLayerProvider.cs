@@ -491,7 +491,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
         /// </summary>
         public void SymboliseUnofficialBoundaries(IEnumerable<S57Cell> higherBandCells, IEnumerable<GPoint> visibleRegion, bool renderNoCoverageInOfficial)
         {
-            if (renderNoCoverageInOfficial)
+            if (renderNoCoverageInOfficial && unofficialCellCount == 0)
             {
                 foreach (S57Cell cell in renderedCells)
                 {
@@ -532,6 +532,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 IHOENCDataModel model = cellCache.GetModel(cell, (List<S63ImportResult>)null);
                 if (model.IsOfficial)
                 {
+                    if (renderNoCoverageInOfficial)
                     foreach (Feature feature in model.Features)
                     {
                         SymboliseNoCoverage(feature);
@@ -1142,8 +1143,8 @@ namespace Quamero.SkiaUI.S57ENCProvider
                             }
                             else
                             {
-                                S52LookupTable.ParseSymbologyInstruction("LC(CHCRDEL1)", overlay);
-                                S52LookupTable.ParseSymbologyInstruction("SY(CHCRDEL1)", overlay);
+                                S52LookupTable.ParseSymbologyInstruction("LC(CHRVID02)", overlay);
+                                S52LookupTable.ParseSymbologyInstruction("SY(CHRVID01)", overlay);
                             }
                         }
                         else if (manualSymbol.Contains("CHCRDEL1"))
