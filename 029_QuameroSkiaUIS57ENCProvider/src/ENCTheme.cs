@@ -780,11 +780,21 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
                 SKMatrix transform = TransformMMToPixel;
                 bounds = transform.MapRect(bounds);
+                if (symbol != null)
+                {
+                    bounds.Union(symbol.CullRect);
+                }
 
                 using (SKPictureRecorder pictureRecorder = new SKPictureRecorder())
                 {
-                    // The recording area is the union of all path bounds in pixels.
+                    // The recording area is the union of all path bounds in pixels, including the
+                    // references recorded so far.
                     pictureRecorder.BeginRecording(bounds);
+                    if (symbol != null)
+                    {
+                        pictureRecorder.RecordingCanvas.DrawPicture(symbol);
+                        symbol.Dispose();
+                    }
 
                     int i = 0;
                     for (int index = 0; index < symbolResource.Count; ++index)
@@ -863,15 +873,16 @@ namespace Quamero.SkiaUI.S57ENCProvider
             foreach (var symbolRef in pointSymbolMap[symbolID])
             {
                 List<SKPath> symbolResource = ENCTheme.ResourceOrAlias<List<SKPath>>(themes[currentTheme], "ENC.symbol." + symbolRef.symbol);
-                bounds = symbolResource[0].Bounds;
+                SKRect refBounds = symbolResource[0].Bounds;
 
                 for (int index = 0; index < symbolResource.Count; ++index)
                 {
-                    bounds.Union(symbolResource[index].Bounds);
+                    refBounds.Union(symbolResource[index].Bounds);
                 }
 
                 SKMatrix transform = TransformMMToPixel;
-                bounds = transform.MapRect(bounds);
+                refBounds = transform.MapRect(refBounds);
+                bounds = bounds.IsEmpty ? refBounds : SKRect.Union(bounds, refBounds);
             }
             return bounds;
         }
