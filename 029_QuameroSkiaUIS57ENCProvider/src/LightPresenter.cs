@@ -174,8 +174,8 @@ namespace Quamero.SkiaUI.S57ENCProvider
             this.pxLineRadius = ENCTheme.ScaleMMToPixel(mmRadius);
 
             this.centrePoint = new SKPoint(0, 0);
-            // The radius is scaled a second time here, since pxLineRadius is already in pixels.
-            this.lineRadius = (float)ENCTheme.ScaleMMToPixel(this.pxLineRadius);
+            // The radius is used as is, since pxLineRadius is already in pixels.
+            this.lineRadius = (float)this.pxLineRadius;
 
             this.arcLineBounds = new SKRect(centrePoint.X - lineRadius, centrePoint.Y - lineRadius,
                     centrePoint.X + lineRadius, centrePoint.Y + lineRadius);
