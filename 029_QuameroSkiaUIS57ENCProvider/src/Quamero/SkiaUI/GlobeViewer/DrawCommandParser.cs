@@ -236,9 +236,9 @@ namespace Quamero.SkiaUI.GlobeViewer
             Vector2 pos = new Vector2(0);
             SKPath geometries = new SKPath();
             SKPath pathGeometry = null;
-            // newSegment is true once the current sub-path has been added, so the next move does
-            // not add it a second time.
-            bool newSegment = false;
+            // newSegment is true while no sub-path is pending, so the next move does not add one a
+            // second time or add one that does not exist yet.
+            bool newSegment = true;
             foreach (DrawCommand command in Commands)
             {
                 try
@@ -248,8 +248,8 @@ namespace Quamero.SkiaUI.GlobeViewer
                         case CommandType.M:
                             if (!newSegment)
                             {
-                                // On the first move pathGeometry is still null and is passed to
-                                // AddPath; any exception is caught below and the loop goes on.
+                                // Adds the pending sub-path before the new one starts; any
+                                // exception is caught below and the loop goes on.
                                 CompletePath(geometries, pathGeometry);
                             }
                             pathGeometry = new SKPath();
@@ -299,8 +299,10 @@ namespace Quamero.SkiaUI.GlobeViewer
                                 pos = vec;
                             }
                         break;
-                        // Closing adds the sub-path without calling Close on it.
+                        // Closing closes the sub-path and adds it.
+                        case CommandType.Z:
                         case CommandType.z:
+                            pathGeometry.Close();
                             geometries.AddPath(pathGeometry);
                             newSegment = true;
                         break;
