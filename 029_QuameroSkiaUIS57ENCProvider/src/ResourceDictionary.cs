@@ -161,6 +161,10 @@ namespace Quamero.SkiaUI.S57ENCProvider
                                 }
                             }
 
+                            // An odd dash list is repeated once so on and off lengths pair up.
+                            if (dashes.Count % 2 != 0)
+                                dashes.AddRange(dashes.ToArray());
+
                             if (bSegmentedLine)
                             {
                                 skPen.PathEffect = SKPathEffect.CreateDash(dashes.ToArray(), fDashOffset);
