@@ -415,12 +415,14 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     // because the width and precision become .NET alignment and fixed-point
                     // format. For example, %5.1lf becomes {n,5:f1}.
                     attributeTypes[position] = 'f';
-                    string aParameters = cTerm.Trim(new char[] { '%', 'f', 'l' });
+                    string aParameters = cTerm.Trim(new char[] { '%', 'f', 'l', 'd', 's', 'h', 'L' });
                     if (aParameters.IndexOf('.') == -1)
                     {
                         // Without a dot, returning here gives a bare alignment, so %4d becomes
                         // {n,4} while still being parsed as a double.
-                        return "{" + position.ToString() + "," + aParameters + "}";
+                        return aParameters.Length == 0
+                            ? "{" + position.ToString() + "}"
+                            : "{" + position.ToString() + "," + aParameters + "}";
                     }
                     else
                     {
@@ -953,13 +955,13 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
         /// <summary>
         /// This takes a six-letter attribute code followed by any run of digits, '?' and ','
-        /// characters, then recurses on what remains. A leftover of six characters or fewer is
+        /// characters, then recurses on what remains. A leftover of fewer than six characters is
         /// dropped without a test. Any other character after the code starts the next attribute, so
         /// for example "SQUAL&lt;91" yields only SQUAL with no values.
         /// </summary>
         private void GetNextAttribute(List<AttributeTest> tests, string instr)
         {
-            if (instr.Length > 6)
+            if (instr.Length >= 6)
             {
                 string attribute = instr.Substring(0, 6);
                 instr = instr.Remove(0, attribute.Length);
