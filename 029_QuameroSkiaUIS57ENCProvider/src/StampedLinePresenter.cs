@@ -71,7 +71,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                         + deltaArc * CurrentContext.ScaleTransform);
 
                     // Every stamp whose arc position lies inside this segment is placed here. If
-                    // repeat is zero or negative, this loop only ends through the break below.
+                    // repeat is zero or negative, the stamp is placed once and the loop stops.
                     while (lastArc < lastScaledArcEnd)
                     {
                         Vector2 v0 = PointAdapter.ConvertToVector2(pt0);
@@ -100,6 +100,10 @@ namespace Quamero.SkiaUI.S57ENCProvider
                         }
 
                         lastArc += repeat;
+                        if (repeat <= 0)
+                        {
+                            break;
+                        }
                     }
 
                     lastScaledArcStart = lastScaledArcEnd;
