@@ -161,7 +161,7 @@ namespace Drasavo.UI.Utils.LayerProviders
                                     // for example "AIS 123456789".
                                     var key = string.Format("AIS {0}", track.MMSI);
 
-                                    PlotTrack(aisShipLayer, pastTrackLinePresenter, key);
+                                    PlotTrack(aisShipLayer, PastTrackLinePresenter, key);
                                 }
                             }
                         }
