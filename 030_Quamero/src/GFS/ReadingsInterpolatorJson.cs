@@ -91,9 +91,9 @@ namespace Quamero.GFS
                 }
                 float newDy = dy;
                 nYF = Ny;
+                inflateStepY = factorY > 0 ? inflateFactorY + 1 : 1;
                 if (factorY > 0)
                 {
-                    inflateStepY = inflateFactorY + 1;
                     nYF = (nY - 1) * inflateFactorY + nY;
                     newDy = dy / (inflateFactorY + 1);
                 }
@@ -166,12 +166,12 @@ namespace Quamero.GFS
                 }
             }
 
-            // The corner moves to the requested corner only when the start index is positive.
-            // Otherwise the original grid corner is kept.
+            // The corner moves to the grid point at the start index. A start index of zero keeps
+            // the original grid corner.
             var S = new ReadingsInterpolatorJson(ExtentenQuery.GISView, edata, ____nX, ____nY, dx, dy)
             {
-                BottomLeftLatitude = startY > 0 ? latitudeBL : BottomLeftLatitude,
-                BottomLeftLongitude = startX > 0 ? LongitudeBL : BottomLeftLongitude
+                BottomLeftLatitude = BottomLeftLatitude + startY * dy,
+                BottomLeftLongitude = BottomLeftLongitude + startX * dx
             };
             return S;
         }
@@ -412,12 +412,11 @@ namespace Quamero.GFS
         int idx = 1;
         int idy = 1;
         /// <summary>
-        /// Returns d2-d1 except in these cases: it returns 0 when either value is zero, and d2+d1
-        /// when d1 is negative and d2 is positive. Example: GetDiff(-2, 3) is 1, not 5.
+        /// Returns d2-d1. Example: GetDiff(-2, 3) is 5.
         /// </summary>
         public static double GetDiff(double d1, double d2)
         {
-            var v = 0d;
+            var v = d2 - d1;
             if (d1 > 0d && d2 > 0d)
             {
                 v = d2 - d1;
@@ -432,7 +431,7 @@ namespace Quamero.GFS
             }
             else if (d1 < 0d && d2 > 0d)
             {
-                v = d2 + d1;
+                v = d2 - d1;
             }
             return v;
         }
