@@ -57,9 +57,10 @@ public class WeatherGeneratorAdornerJson : AdornerBase
         }
         if (displayWindLayer)
         {
-            // Unlike the other layers there is no null check here, so both wind records must be
-            // set before this layer is enabled.
-            DrawLayer(WeatherOverlay.Wind, WindRecordU, WindRecordV);
+            // As with the other layers, the wind layer is drawn only once both wind records are
+            // set.
+            if (WindRecordU != null && WindRecordV != null)
+                DrawLayer(WeatherOverlay.Wind, WindRecordU, WindRecordV);
         }
     }
 
