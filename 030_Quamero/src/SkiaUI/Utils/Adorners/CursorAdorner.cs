@@ -123,6 +123,8 @@ namespace Quamero.SkiaUI.Utils.Adorners
 			{
 				// The flag and delegate are checked on every pass, so enabling UKC or setting
 				// OnCalcUKC later takes effect within about 500 ms.
+				try
+				{
 				if (DynamicUKCEnabled && OnCalcUKC != null)
 				{
 					IUkcResults ukcResults = OnCalcUKC.Invoke(GeogPosition);
@@ -139,9 +141,13 @@ namespace Quamero.SkiaUI.Utils.Adorners
 					}
 				}
 
+				}
+				finally
+				{
 				// Blocks the pool thread for 500 ms between lookups and then queues the next pass.
 				Task.Delay(500).Wait();
 				LookUpDepthAsync();
+				}
 			});
 		}
 	}
