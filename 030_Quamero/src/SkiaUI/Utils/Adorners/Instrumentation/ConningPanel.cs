@@ -223,7 +223,10 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
 
                     // after painting contents onto canvas
                     viewWidth = (int)Presenter.ViewWidth - diameter * 2;
-                    sKCanvas.DrawImage(RRsurface.Snapshot(), new SKPoint(viewWidth, viewTop));
+                    using (var rrSnapshot = RRsurface.Snapshot())
+                    {
+                        sKCanvas.DrawImage(rrSnapshot, new SKPoint(viewWidth, viewTop));
+                    }
                 }
 
                 var anemometerImageInfo = new SKImageInfo(diameter, diameter);
@@ -237,7 +240,10 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                     // (diameter) down.
                     viewTop = viewTop + rrImageInfo.Height;
                     // after painting contents onto canvas
-                    sKCanvas.DrawImage(anemometerSurface.Snapshot(), new SKPoint(viewWidth, viewTop));
+                    using (var anemometerSnapshot = anemometerSurface.Snapshot())
+                    {
+                        sKCanvas.DrawImage(anemometerSnapshot, new SKPoint(viewWidth, viewTop));
+                    }
                 }
 
                 var depthImageInfo = new SKImageInfo(diameter, diameter);
@@ -251,7 +257,10 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                     // gauge width.
                     viewWidth = viewWidth + anemometerImageInfo.Width;
                     // after painting contents onto canvas
-                    sKCanvas.DrawImage(depthSurface.Snapshot(), new SKPoint(viewWidth, viewTop));
+                    using (var depthSnapshot = depthSurface.Snapshot())
+                    {
+                        sKCanvas.DrawImage(depthSnapshot, new SKPoint(viewWidth, viewTop));
+                    }
                 }
             }
         }
@@ -351,9 +360,12 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
 
                         if (File.Exists(crossTrackArcPath))
                         {
-                            var imageArc = SKImage.FromEncodedData(crossTrackArcPath);
-                            var cardinalsBitMap = SKBitmap.FromImage(SkiaInstrumentationUIHelper.ResizeImage(imageArc, imageArc.Width / 2, imageArc.Height));
-                            sKCanvas.DrawBitmap(cardinalsBitMap, new SKPoint(left + 60, top - 150));
+                            using (var imageArc = SKImage.FromEncodedData(crossTrackArcPath))
+                            using (var resizedArc = SkiaInstrumentationUIHelper.ResizeImage(imageArc, imageArc.Width / 2, imageArc.Height))
+                            using (var cardinalsBitMap = SKBitmap.FromImage(resizedArc))
+                            {
+                                sKCanvas.DrawBitmap(cardinalsBitMap, new SKPoint(left + 60, top - 150));
+                            }
                         }
 
                         // Cross-track deviation in metres becomes nautical miles (1852 m each).
@@ -365,13 +377,14 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
 
                         if (File.Exists(crossTrackArcThumbPath))
                         {
-                            var imageThumb = SKImage.FromEncodedData(crossTrackArcThumbPath);
-
-                            var thumbBitMap = SkiaInstrumentationUIHelper.ResizeImage(imageThumb, imageThumb.Height, imageThumb.Width);
-                            SKBitmap thumbArcBitMap = SKBitmap.FromImage(thumbBitMap);
-                            // The thumb is centred on the panel midpoint and then offset by the
-                            // deviation; a negative deviation moves it left.
-                            sKCanvas.DrawBitmap(thumbArcBitMap, new SKPoint(left + (centrePosition - thumbBitMap.Width / 2) + actualXTEPosition, top - 100));
+                            using (var imageThumb = SKImage.FromEncodedData(crossTrackArcThumbPath))
+                            using (var thumbBitMap = SkiaInstrumentationUIHelper.ResizeImage(imageThumb, imageThumb.Height, imageThumb.Width))
+                            using (SKBitmap thumbArcBitMap = SKBitmap.FromImage(thumbBitMap))
+                            {
+                                // The thumb is centred on the panel midpoint and then offset by the
+                                // deviation; a negative deviation moves it left.
+                                sKCanvas.DrawBitmap(thumbArcBitMap, new SKPoint(left + (centrePosition - thumbBitMap.Width / 2) + actualXTEPosition, top - 100));
+                            }
                         }
                     }
                 }
@@ -438,14 +451,22 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
 
                         if (File.Exists(compassPath))
                         {
-                            var bitmap = SkiaInstrumentationUIHelper.RotateImage(SKBitmap.FromImage(SKImage.FromEncodedData(compassPath)), headingAngleOfCompassRose);
-                            sKCanvas.DrawBitmap(bitmap, new SKPoint(left + 50, top));
+                            using (var compassImage = SKImage.FromEncodedData(compassPath))
+                            using (var compassBitmap = SKBitmap.FromImage(compassImage))
+                            using (var bitmap = SkiaInstrumentationUIHelper.RotateImage(compassBitmap, headingAngleOfCompassRose))
+                            {
+                                sKCanvas.DrawBitmap(bitmap, new SKPoint(left + 50, top));
+                            }
                         }
 
                         if (File.Exists(shipPath))
                         {
-                            var bitmap = SkiaInstrumentationUIHelper.RotateImage(SKBitmap.FromImage(SKImage.FromEncodedData(shipPath)), headingText);
-                            sKCanvas.DrawBitmap(bitmap, new SKPoint(left + 50, top));
+                            using (var shipImage = SKImage.FromEncodedData(shipPath))
+                            using (var shipBitmap = SKBitmap.FromImage(shipImage))
+                            using (var bitmap = SkiaInstrumentationUIHelper.RotateImage(shipBitmap, headingText))
+                            {
+                                sKCanvas.DrawBitmap(bitmap, new SKPoint(left + 50, top));
+                            }
                         }
 
                         if (wind != null)
