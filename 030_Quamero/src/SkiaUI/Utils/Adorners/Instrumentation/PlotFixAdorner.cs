@@ -193,9 +193,9 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                     }
                     if (target is ARPATarget arpaTarget)
                     {
-                        // For ARPA targets, Bearing is used as the course while the speed comes
-                        // from the target's own vector.
-                        towards = new VesselTarget() { Name = arpaTarget.Name, Fix = new Fix() { GeogPosition = arpaTarget.DR }, Vector = new VesselVector() { Course = arpaTarget.Bearing, Speed = arpaTarget.Vector.Speed } };
+                        // For ARPA targets, course and speed both come from the target's own
+                        // vector.
+                        towards = new VesselTarget() { Name = arpaTarget.Name, Fix = new Fix() { GeogPosition = arpaTarget.DR }, Vector = new VesselVector() { Course = arpaTarget.Vector.Course, Speed = arpaTarget.Vector.Speed } };
                     }
 
                     if (target is WaypointTarget waypointTarget)
