@@ -77,8 +77,10 @@ namespace Quamero.SkiaUI.Utils.Adorners
 				var height = ContainerElement.Height;
 
 				// The snapshot is reused only while the service's change count matches the last
-				// rendered one; the starting value of -1 forces a render on the first call.
-				if (source.ChangeCount == changeCount)
+				// rendered one and its size matches the panel; the starting value of -1 forces a
+				// render on the first call.
+				if (source.ChangeCount == changeCount && frameSnapshot != null
+					&& frameSnapshot.Width == (int)width && frameSnapshot.Height == (int)height)
 				{
 
 					if (frameSnapshot != null)
