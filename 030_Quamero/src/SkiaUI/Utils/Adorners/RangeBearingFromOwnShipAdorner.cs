@@ -274,7 +274,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
                 path.MoveTo(fromPt);
                 foreach (var pt in wayPts)
                 {
-                    var waypt = pt.Point.Clone(0, longOffset);
+                    var waypt = pt.Point.Clone(0, 0);
                     var latLonPtDisp = AdornerHelper.DenormaliseForDisplay(fromWpt.Point, waypt, 0);
                     // get in lon/lat
                     var latLonPt = latLonPtDisp.Clone(longOffset, 0);
