@@ -120,7 +120,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
 
                 // At the far end the outline crosses from port to starboard before retracing the
                 // leg backwards.
-                lastPointDrawn = DrawLineTo(addLineToGeometryAction, lastPointDrawn, OffsetBy(lastPointDrawn, this.portOffsetProvider(waypoint), courseEntry + 90));
+                lastPointDrawn = DrawLineTo(addLineToGeometryAction, lastPointDrawn, OffsetBy(lastPointDrawn, this.starboardOffsetProvider(waypoint), courseEntry + 90));
 
                 for (int c = gcPoints.Count - 1; c >= 1; c--)
                 {
