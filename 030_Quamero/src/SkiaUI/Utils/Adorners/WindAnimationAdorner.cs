@@ -98,6 +98,11 @@ namespace Quamero.SkiaUI.Utils.Adorners
                 {
                     Animation.Evolve();
                     var snapShot = Animation.Draw();
+                    var previousItems = trailEffectSnapshotsBuffer.GetItems();
+                    if (previousItems.Length >= WindAnimationAdorner.trailEffectSnapshotsCount)
+                    {
+                        previousItems[0]?.Dispose();
+                    }
                     trailEffectSnapshotsBuffer.Push(snapShot);
 
 
