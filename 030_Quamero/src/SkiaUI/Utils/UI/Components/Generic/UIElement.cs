@@ -102,8 +102,8 @@ namespace Quamero.SkiaUI.Utils.UI.Components.Generic
         }
 
         /// <summary>
-        /// Disposes whatever Background returns, which may be the parent's paint.
+        /// Disposes this element's own background paint, if it has one.
         /// </summary>
-        public void Dispose() => Background.Dispose();
+        public void Dispose() => _background?.Dispose();
     }
 }
