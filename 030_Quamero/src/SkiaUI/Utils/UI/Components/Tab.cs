@@ -20,6 +20,7 @@ namespace Quamero.SkiaUI.Utils.UI.Components
             {
                 canvas.Save();
                 canvas.ClipRect(Bounds, SKClipOperation.Intersect);
+                canvas.Translate(Bounds.Left, Bounds.Top);
                 Icon.Render(canvas);
                 canvas.Restore();
             }
@@ -35,6 +36,7 @@ namespace Quamero.SkiaUI.Utils.UI.Components
             {
                 canvas.Save();
                 canvas.ClipRect(Bounds, SKClipOperation.Intersect);
+                canvas.Translate(Bounds.Left, Bounds.Top);
                 Label.Render(canvas);
                 canvas.Restore();
             }
@@ -44,6 +46,7 @@ namespace Quamero.SkiaUI.Utils.UI.Components
             {
                 canvas.Save();
                 canvas.ClipRect(Bounds, SKClipOperation.Intersect);
+                canvas.Translate(Bounds.Left, Bounds.Top);
                 Label.Render(canvas);
                 canvas.Restore();
             }
