@@ -25,9 +25,9 @@ namespace Quamero.SkiaUI.Utils.UI.Components
             // For example, a strip 300 wide with 3 tabs gives each tab a width of 100.
             float itemWidth = Bounds.Width / TabItems.Count;
             float itemHeight = Bounds.Height;
-            // Tabs are placed from the origin, not from the strip's own Left or Top.
-            float x = 0;
-            float y = 0;
+            // Tabs are placed from the strip's own Left and Top.
+            float x = Bounds.Left;
+            float y = Bounds.Top;
 
             foreach (var tab in TabItems)
             {
