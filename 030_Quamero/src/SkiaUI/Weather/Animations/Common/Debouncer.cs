@@ -38,8 +38,8 @@ namespace Quamero.SkiaUI.Weather.Animations.Common
                 // Execute the callback if not canceled
                 if (!cts.Token.IsCancellationRequested)
                 {
-                    // The returned Task is not awaited, so the action's errors go unobserved.
-                    action.Invoke();
+                    // The returned Task is awaited, so the action's errors reach the caller.
+                    await action.Invoke();
                 }
             }
             catch (TaskCanceledException)
