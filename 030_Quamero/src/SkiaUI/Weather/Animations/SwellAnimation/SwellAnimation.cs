@@ -136,7 +136,7 @@ namespace Quamero.SkiaUI.Weather.Animations.SwellAnimation
         {
             // Makes a new transparent surface every frame, so earlier streaks are never left
             // behind.
-            var bmp = SKSurface.Create(new SKImageInfo((int)CanvasBounds.Width, (int)CanvasBounds.Height));
+            using var bmp = SKSurface.Create(new SKImageInfo((int)CanvasBounds.Width, (int)CanvasBounds.Height));
             var canvas = bmp.Canvas;
 
             if (Bucket.Count > 0)
