@@ -91,9 +91,9 @@ namespace Quamero.SkiaUI.Weather.Animations.SwellAnimation
             {
                 List<List<double>> row = Grid[jj];
 
-                if (row != null)
+                if (row != null && ii >= 0 && ii < row.Count)
                 {
-                    // ii is not range-checked. On rows shortened at line 449, or with no wrap
+                    // ii is range-checked. On rows shortened at line 449, or with no wrap
                     // cell, it can exceed the row.
                     var v = row[ii];
 
@@ -141,6 +141,7 @@ namespace Quamero.SkiaUI.Weather.Animations.SwellAnimation
 
             for (var y = canvasBounds.Y; y <= canvasBounds.YMax; y += 2)
             {
+                List<double> dest = Config.NULL_VECTOR.ToList();
                 var coord = Helper.Invert(x, y, mapBounds);
 
                 if (coord != null)
@@ -155,14 +156,14 @@ namespace Quamero.SkiaUI.Weather.Animations.SwellAnimation
                         if (values != null)
                         {
                             values = Swell.SwellHelper.Distort(X, Y, x, y, Config.VELOCITY_SCALE, values, mapBounds);
-                            var dest = values.ToList();
-                            // Each sample is added twice to match the 2-pixel step in y. Rows with
-                            // no data are skipped, which shifts later rows.
-                            column.Add(dest);
-                            column.Add(dest);
+                            dest = values.ToList();
                         }
                     }
                 }
+                // Each sample is added twice to match the 2-pixel step in y. Rows with
+                // no data get NULL_VECTOR entries, so later rows keep their positions.
+                column.Add(dest);
+                column.Add(dest);
             }
             Columns.Add(column);
             Columns.Add(column);
