@@ -181,7 +181,7 @@ namespace Quamero.SkiaUI.Weather.Animations.Wind
 		/// </summary>
 		public SKImage Draw()
 		{
-			var surface = SKSurface.Create( new SKImageInfo( (int)CanvasBounds.Width, (int)CanvasBounds.Height ) );
+			using var surface = SKSurface.Create( new SKImageInfo( (int)CanvasBounds.Width, (int)CanvasBounds.Height ) );
 
 			if ( surface == null)
 			{
@@ -193,7 +193,7 @@ namespace Quamero.SkiaUI.Weather.Animations.Wind
 			using ( var paint = new SKPaint()
 			{
 				IsAntialias = true,
-				BlendMode = SKBlendMode.DstIn,
+				BlendMode = SKBlendMode.SrcOver,
 				StrokeWidth= (float)Parameters.PARTICLE_LINE_WIDTH,
 				StrokeCap = SKStrokeCap.Round,
 				IsStroke = true
