@@ -195,11 +195,11 @@ namespace Quamero.SkiaUI.Weather.Animations.Wind
 
 			List<List<double>> column = new List<List<double>>();
 
-			// Pixels whose projected position falls outside the grid are skipped. This shortens
-			// the column, so column index and pixel y line up only while no pixel has been
-			// skipped.
+			// Pixels whose projected position falls outside the grid get NULL_VECTOR entries, so
+			// the column keeps one entry per pixel y.
 			for ( double y = canvasBounds.Y ; y <= canvasBounds.YMax ; y += 2 )
 			{
+				List<double> res = Config.NULL_VECTOR.ToList();
 				double[] coordinates = Helper.Invert( x, y, mapBounds );
 
 				if ( coordinates != null  )
@@ -215,14 +215,14 @@ namespace Quamero.SkiaUI.Weather.Animations.Wind
 						{
 							velocity = WindHelper.Distort( lambda, phi,x, y, Config.VELOCITY_SCALE, velocity, mapBounds );
 
-							List<double> res = velocity.ToList();
-
-							// Twice, to make odd and even.
-							column.Add( res);
-							column.Add( res );
+							res = velocity.ToList();
 						}
 					}
 				}
+
+				// Twice, to make odd and even.
+				column.Add( res );
+				column.Add( res );
 			}
 
 			// Both entries share the same list, so changes through one are visible through the
