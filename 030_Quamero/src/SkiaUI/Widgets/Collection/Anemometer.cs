@@ -85,9 +85,11 @@ namespace Quamero.SkiaUI.Widgets.Collection
                 {
                     // The compass gets 0.66 of the side and the vessel 0.50, so the outline fits
                     // inside the dial.
-                    var bitmap1 = WidgetHelper.CreateBitmapFromSvg(filePathCompass, Width, Height,0.66f);
+                    using var bitmap1 = WidgetHelper.CreateBitmapFromSvg(filePathCompass, Width, Height,0.66f);
+                    compassBitmap?.Dispose();
                     compassBitmap = SKBitmap.FromImage(bitmap1);
-                    var bitmap2 = WidgetHelper.CreateBitmapFromSvg(filePathShipShape, Width, Height,0.50f); 
+                    using var bitmap2 = WidgetHelper.CreateBitmapFromSvg(filePathShipShape, Width, Height,0.50f); 
+                    shipShapeBitmap?.Dispose();
                     shipShapeBitmap = SKBitmap.FromImage(bitmap2);
                 }
                 else
@@ -95,12 +97,14 @@ namespace Quamero.SkiaUI.Widgets.Collection
                     // use PNG via SkiaSharp (already installed)
                     using var src1 = SKBitmap.Decode(filePathCompass);
                     var scaledInfo = new SKImageInfo((int)Math.Round(Width * 0.66f), (int)Math.Round(Height * 0.66f));
+                    compassBitmap?.Dispose();
                     compassBitmap = new SKBitmap(scaledInfo);
                     src1.ScalePixels(compassBitmap, SKSamplingOptions.Default);
 
 
                     using var src2 = SKBitmap.Decode(filePathShipShape);
                     var scaledInfo2 = new SKImageInfo((int)Math.Round(Width * 0.66f), (int)Math.Round(Height * 0.66f));
+                    shipShapeBitmap?.Dispose();
                     shipShapeBitmap = new SKBitmap(scaledInfo2);
                     src2.ScalePixels(shipShapeBitmap, SKSamplingOptions.Default);
                 }
@@ -223,7 +227,7 @@ namespace Quamero.SkiaUI.Widgets.Collection
                 // Centres the compass square, since it is taken as square using its width.
                 canvas.Translate((Width - compassWidth) / 2, (Height - compassWidth) / 2);
                 // Rotate the image
-                SKBitmap rotatedImage1 = WidgetHelper.RotateImage(compassBitmap, (float)compassRotation);
+                using SKBitmap rotatedImage1 = WidgetHelper.RotateImage(compassBitmap, (float)compassRotation);
                 // Draw the rotated image
                 canvas.DrawBitmap(rotatedImage1, new SKPoint(0,0));
                 canvas.Restore();
@@ -231,7 +235,7 @@ namespace Quamero.SkiaUI.Widgets.Collection
                 canvas.Save();
                 canvas.Translate((Width - shipShapeWidth) / 2, (Height - shipShapeWidth) / 2);
                 // Rotate the image
-                SKBitmap rotatedImage2 = WidgetHelper.RotateImage(shipShapeBitmap, (float)vesselRotation);
+                using SKBitmap rotatedImage2 = WidgetHelper.RotateImage(shipShapeBitmap, (float)vesselRotation);
                 // Draw the rotated image
                 canvas.DrawBitmap(rotatedImage2, new SKPoint(0,0));
                 canvas.Restore();
