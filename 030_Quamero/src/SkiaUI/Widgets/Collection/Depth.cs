@@ -74,11 +74,15 @@ namespace Quamero.SkiaUI.Widgets.Collection
             Height = info.Width;
 
             try {
+                depthBitmap?.Dispose();
+                depthBitmap = null;
                 if (useSVG)
                 {
                     // The image fills the full width and the top half of the widget height.
-                    var img = Helpers.WidgetHelper.CreateBitmapFromSvg(filePathDepth, Width, Height / 2);
-                    depthBitmap = SKBitmap.FromImage(img);
+                    using (var img = Helpers.WidgetHelper.CreateBitmapFromSvg(filePathDepth, Width, Height / 2))
+                    {
+                        depthBitmap = SKBitmap.FromImage(img);
+                    }
                 } else
                 {
                     var source = SKBitmap.Decode(filePathDepth);
