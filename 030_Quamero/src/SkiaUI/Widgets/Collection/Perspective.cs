@@ -88,7 +88,11 @@ namespace Quamero.SkiaUI.Widgets.Collection
                 globeViewer.GlobeController.GlobePresenter.RecentreGeographic(lastFix.GeogPosition.Point, false);
                 // The heading is negated so the world turns opposite to the vessel, leaving the
                 // heading pointing up.
-                globeViewer.GlobeController.GlobePresenter.WorldRotation = InstrumentPanel.TheInstrumentPanel.HeadingReceiver.Heading.Reading * -1;
+                if (InstrumentPanel.TheInstrumentPanel.HeadingReceiver != null &&
+                        InstrumentPanel.TheInstrumentPanel.HeadingReceiver.Heading != null)
+                {
+                    globeViewer.GlobeController.GlobePresenter.WorldRotation = InstrumentPanel.TheInstrumentPanel.HeadingReceiver.Heading.Reading * -1;
+                }
                 globeViewer.GlobeController.GlobePresenter.RefreshLayers();
                 globeViewer.GlobeController.Canvas.Render(info);
                 var img = globeViewer.GlobeController.Canvas.TakeSnapShot();
