@@ -387,18 +387,18 @@ namespace Quamero.SkiaUI.Widgets.Collection
         public override void Dispose()
         {
             base.Dispose();
-            if (crosstrack != null)
+            if (InstrumentPanel.TheInstrumentPanel.CrossTrack != null)
             {
-                var ws = crosstrack;
+                var ws = InstrumentPanel.TheInstrumentPanel.CrossTrack;
                 ws.OnUpdate -= UpdateCrossTrack;
-                crosstrack = null;
             }
-            if (headingReceiver != null)
+            crosstrack = null;
+            if (InstrumentPanel.TheInstrumentPanel.HeadingReceiver != null)
             {
-                var ws = (AbstractSignalTimeOutReceiver)headingReceiver;
+                var ws = (AbstractSignalTimeOutReceiver)InstrumentPanel.TheInstrumentPanel.HeadingReceiver;
                 ws.OnUpdate -= UpdateHeadingReceiver;
-                headingReceiver = null;
             }
+            headingReceiver = null;
             lastFix = null;
             if (InstrumentPanel.TheInstrumentPanel.GPSReceiver != null)
             {
