@@ -150,7 +150,7 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                 case WTPosition.A4_4:
                     var textP5 = valueText.Width != 0 ? padding : 0;
                     c.DrawText(valueText.Text, _m+offsetX, height-_m+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, _m+valueText.Width + padding-_m+offsetX, height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(unitsText.Text, _m+valueText.Width + padding+offsetX, height-_m+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
                     c.DrawText(infoText.Text, _m+offsetX, height - textP5 - valueText.Height-_m+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Bottom-centre block; here the gap above the value is always padding, even when
