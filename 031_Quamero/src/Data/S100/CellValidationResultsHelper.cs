@@ -417,6 +417,7 @@ namespace Quamero.Data.S100
 		private void Clear()
 		{
 			ClipPath.Reset();
+			Results.Clear();
 			MonitorAreas.Clear();
 			DangerAreas.Clear();
 			DangerLines.Clear();
