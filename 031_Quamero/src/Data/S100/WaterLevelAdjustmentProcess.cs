@@ -479,13 +479,12 @@ namespace Quamero.Data.S100
 
 
                   // Shared across all datasets and time steps, so it ends up as the lowest height
-                  // overall. retVal resets per dataset, however, so a later dataset can replace it
-                  // with a higher reading.
+                  // overall.
                   S104Reading bestReading = null;
+                  double retVal = -1.0;
                 // Iterate through the WL results - Figure the height for each timestep
                 foreach (var wl in WaterLevelAdjustment.WaterLevels)
                 {
-                    double retVal = -1.0;
                     foreach (var timestep in timeslice)
                     {
                         var readings = wl.Values[timestep];
@@ -495,9 +494,8 @@ namespace Quamero.Data.S100
 
                         // Columns
                         var colmin = readings.GetLowerBound(0);
-                        // Only the first cell per time step that intersects the zone polygon is
-                        // used, so other cells in the corridor are not compared.
-                        for (; colmin <= columns && !considered; colmin++)
+                        // Every cell per time step that intersects the zone polygon is compared.
+                        for (; colmin <= columns; colmin++)
                         {
                             // Rows
                             for (var rowMin = readings.GetLowerBound(1); rowMin <= rows; rowMin++)
@@ -518,7 +516,6 @@ namespace Quamero.Data.S100
                                         retVal = reading.waterLevelHeight;
                                     }
                                     considered = true;
-                                    break;
                                 }
                             }
                         }
