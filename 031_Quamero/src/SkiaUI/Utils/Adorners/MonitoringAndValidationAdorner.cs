@@ -315,6 +315,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
                 var converter = new ShapeConverter(GISView);
                 using (var drawingPath = converter.GetPixelPathFromProjectedPath(ClipPath))
                 {
+                    sKCanvas.ClipPath(drawingPath);
                 }
             }
             else
@@ -323,7 +324,6 @@ namespace Quamero.SkiaUI.Utils.Adorners
             PlotAreasAndLines(sKCanvas);
             sKCanvas.Restore();
             PlotPoints(sKCanvas);
-            sKCanvas.Restore();
         }
 
         /// <summary>
@@ -564,19 +564,19 @@ namespace Quamero.SkiaUI.Utils.Adorners
         }
 
         /// <summary>
-        /// In projected mode the converted pixel path is created and disposed, but the original
-        /// path is the one drawn.
+        /// In projected mode the path is converted to pixels, and the converted path is drawn and
+        /// then disposed.
         /// </summary>
         private void PaintArea(SKCanvas sKCanvas, SKPath path, SKPaint skPen, SKPaint innerPen = null) {
             if (UseProjectedCoOrds)
             {
                 var converter = new ShapeConverter(GISView);
-                using (converter.GetPixelPathFromProjectedPath(path))
+                using (var pixelPath = converter.GetPixelPathFromProjectedPath(path))
                 {
-                    sKCanvas.DrawPath(path, skPen);
+                    sKCanvas.DrawPath(pixelPath, skPen);
                     if (innerPen != null)
                     {
-                        sKCanvas.DrawPath(path, innerPen);
+                        sKCanvas.DrawPath(pixelPath, innerPen);
                     }
                 }
             }
@@ -594,12 +594,12 @@ namespace Quamero.SkiaUI.Utils.Adorners
             if (UseProjectedCoOrds)
             {
                 var converter = new ShapeConverter(GISView);
-                using (converter.GetPixelPathFromProjectedPath(path))
+                using (var pixelPath = converter.GetPixelPathFromProjectedPath(path))
                 {
-                    sKCanvas.DrawPath(path, sKPen);
+                    sKCanvas.DrawPath(pixelPath, sKPen);
                     if (innerPen != null)
                     {
-                        sKCanvas.DrawPath(path, innerPen);
+                        sKCanvas.DrawPath(pixelPath, innerPen);
                     }
                 }
             }
@@ -791,7 +791,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
         public bool MonitorZoneIsCoveredBy(List<S100_DatasetDiscovery> cells) {
             var complete = false;
             var path = new SKPath();
-            path.AddPath(monitorZonePath);
+            path.AddPath(ClipPath);
             for (int i = 0; i < cells.Count; i++) {
                 var cell = cells[i];
                 using (var cellPath = CreatePathFromDataSetDiscovery(cell)) {
