@@ -277,14 +277,15 @@ namespace Quamero.SkiaUI.Utils.S100
                     AddCell(s102CellInfo);
                 }
             }
-            // The snapshot taken before ClearAll is compared with the new S-102 auto-load set by
-            // BaseFileName. Only cells that fell out of the view have their cache cleared; cells
+            // The snapshot taken before ClearAll is compared with the new S-102 auto-load set and
+            // the manual set by BaseFileName. Only cells that fell out of the view have their cache cleared; cells
             // still selected keep their cached data. The cast to S102CellInfo holds because the
             // snapshot is built only from S-102 lists.
             for (int i = allLoadedCells.Count - 1; i >= 0; i--)
             {
                 var cell = allLoadedCells[i];
-                if (S102LayerProvider.AutoLoadCells.FirstOrDefault(c => c.BaseFileName == cell.BaseFileName) == null)
+                if (S102LayerProvider.AutoLoadCells.FirstOrDefault(c => c.BaseFileName == cell.BaseFileName) == null
+                    && S102LayerProvider.ManualLoadCells.FirstOrDefault(c => c.BaseFileName == cell.BaseFileName) == null)
                 {
                     S102.S102Cache.ClearCellCache((S102CellInfo)cell);
                 }
