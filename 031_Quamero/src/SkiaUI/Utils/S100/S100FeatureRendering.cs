@@ -103,10 +103,12 @@ namespace Quamero.SkiaUI.Utils.S100
           {
             if (feature.Spatial is GM_Surface gM_Surface)
             {
-              // Only the first curve of the exterior is drawn. A wrong geometry type or an empty
-              // exterior is swallowed by the catch below.
-              var curve = ((GM_CompositeCurve)gM_Surface.Exterior).Curves.FirstOrDefault();
-              RenderCurve(lineInstruction, curve, sKCanvas);
+              // Each curve of the exterior is drawn in turn. A wrong geometry type is swallowed by
+              // the catch below.
+              foreach (var curve in ((GM_CompositeCurve)gM_Surface.Exterior).Curves)
+              {
+                RenderCurve(lineInstruction, curve, sKCanvas);
+              }
             }
           }
         }
@@ -140,9 +142,9 @@ namespace Quamero.SkiaUI.Utils.S100
               var points = GetSkiaPointsFromCurve(curve);
               using (var path = new SKPath())
               {
-                // The path is closed, so an open curve also gets a segment drawn from its last
+                // The path is left open, so an open curve gets no segment drawn from its last
                 // point back to its first.
-                path.AddPoly(points.ToArray(), true);
+                path.AddPoly(points.ToArray(), false);
                 sKCanvas.DrawPath(path, paint);
               }
             }
