@@ -116,7 +116,7 @@ namespace Quamero.SkiaUI.Utils.S100.S102
                 if (key.Contains("_nogo")) continue;
                 S102Images.TryRemove(key, out var image);
                 // If another thread removed the key first, image is null here.
-                image.Dispose();
+                image?.Dispose();
             }
         }
 
@@ -132,7 +132,7 @@ namespace Quamero.SkiaUI.Utils.S100.S102
                 if (key.Contains("_nogo"))
                 {
                     S102Images.TryRemove(key, out var image);
-                    image.Dispose();
+                    image?.Dispose();
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace Quamero.SkiaUI.Utils.S100.S102
                 if (key.Contains("_safetycontour"))
                 {
                     S102Images.TryRemove(key, out var image);
-                    image.Dispose();
+                    image?.Dispose();
                 }
             }
         }
