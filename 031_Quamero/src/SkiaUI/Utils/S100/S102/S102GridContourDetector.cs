@@ -102,11 +102,12 @@ namespace Quamero.SkiaUI.Utils.S100.S102
             // Parametric distance (0..1 along the line) to the first boundary crossed. For
             // example, x0 = 2.3 stepping right gives (3 - 2.3) * tDeltaX.
             var nextVoxelBoundaryX = stepX > 0 ? (Math.Floor(x0) + 1 - x0) * tDeltaX : (x0 - Math.Floor(x0)) * tDeltaX;
-            var nextVoxelBoundaryY = stepY > 0 ? (Math.Floor(y0) + 1 - y0) * tDeltaY : (y0 - Math.Floor(y0)) * tDeltaY;
+            var nextVoxelBoundaryY = y1 == y0 ? double.PositiveInfinity : stepY > 0 ? (Math.Floor(y0) + 1 - y0) * tDeltaY : (y0 - Math.Floor(y0)) * tDeltaY;
 
             if (IsValid(ix, iy)) cells.Add(CellId(ix, iy));
             var IX = (int)Math.Floor(x1);
             var IY = (int)Math.Floor(y1);
+            if (ix == IX && iy == IY) return cells;
 
             do
             {
@@ -199,8 +200,8 @@ namespace Quamero.SkiaUI.Utils.S100.S102
 
         private static double Interpolate(double v0, double v1, double x)
         {
-            // Flat edge: returns the mean depth, not a fraction in 0..1.
-            if (Math.Abs(v1 - v0) < 1e-12) return 0.5 * (v0 + v1);
+            // Flat edge: returns the midpoint fraction of the edge.
+            if (Math.Abs(v1 - v0) < 1e-12) return 0.5;
             // Fraction where x lies between v0 and v1, e.g. v0 = 10, v1 = 20, x = 15 gives 0.5.
             return (x - v0) / (v1 - v0);
         }
