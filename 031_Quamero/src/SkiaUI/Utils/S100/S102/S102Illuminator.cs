@@ -93,9 +93,9 @@ namespace Quamero.SkiaUI.Utils.S100.S102
             var sunAzimuthRad = Config.Azimuth * (Math.PI / 180.0);
 
             // Unit vector representing the surface normal
-            var nx = -Math.Cos(slopeRadians) * Math.Sin(aspectRadians);
-            var ny = -Math.Cos(slopeRadians) * Math.Cos(aspectRadians);
-            var nz = Math.Sin(slopeRadians);
+            var nx = -Math.Sin(slopeRadians) * Math.Sin(aspectRadians);
+            var ny = -Math.Sin(slopeRadians) * Math.Cos(aspectRadians);
+            var nz = Math.Cos(slopeRadians);
 
             // Unit vector representing the light source (sun)
             var lx = Math.Cos(sunAzimuthRad);
@@ -115,10 +115,10 @@ namespace Quamero.SkiaUI.Utils.S100.S102
         public static SKColor ApplyBrightness(SKColor colour, double brightness)
         {
             // Brightness grows with the square of the channel: Red 100 with 0.5 gives 100 +
-            // 100*0.5*100/255 = 119. The byte cast wraps above 255 before Clamp sees it.
-            var r = Clamp((byte)(colour.Red + colour.Red * brightness * colour.Red / 255), (byte)0, (byte)255);
-            var g = Clamp((byte)(colour.Green + colour.Green * brightness * colour.Green / 255), (byte)0, (byte)255);
-            var b = Clamp((byte)(colour.Blue + colour.Blue * brightness * colour.Blue / 255), (byte)0, (byte)255);
+            // 100*0.5*100/255 = 119. Values above 255 saturate before the byte cast.
+            var r = Clamp((byte)Math.Min(colour.Red + colour.Red * brightness * colour.Red / 255, 255.0), (byte)0, (byte)255);
+            var g = Clamp((byte)Math.Min(colour.Green + colour.Green * brightness * colour.Green / 255, 255.0), (byte)0, (byte)255);
+            var b = Clamp((byte)Math.Min(colour.Blue + colour.Blue * brightness * colour.Blue / 255, 255.0), (byte)0, (byte)255);
             return new SKColor(r, g, b, colour.Alpha);
         }
 
