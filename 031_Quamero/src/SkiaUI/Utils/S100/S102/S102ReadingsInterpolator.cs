@@ -245,6 +245,7 @@ namespace Quamero.SkiaUI.Utils.S100.S102
 
             try
             {
+                CreateS102Coverage();
                 if (wlGrid.Values.TryGetValue(timestamp, out var wlReadings))
                 {
                     for (var y = 0; y < h; y++)
@@ -325,9 +326,10 @@ namespace Quamero.SkiaUI.Utils.S100.S102
         {
             var x = (int) ((worldX - g.origin.X) / g.Dx);
             var y = (int) ((worldY - g.origin.Y) / g.Dy);
-            // Throws if the grid has no readings for ts; the caller's catch then stops the whole
-            // pass.
-            var reading = g.Values[ts][y, x];
+            // A grid with no readings for ts gives no adjustment.
+            if (!g.Values.TryGetValue(ts, out var readings))
+                return 0;
+            var reading = readings[y, x];
             if (reading == null || reading.waterLevelHeight == WaterLevel.FillValue)
                 return 0;
             return reading.waterLevelHeight;
