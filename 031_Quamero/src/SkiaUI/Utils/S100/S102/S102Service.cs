@@ -367,9 +367,8 @@ namespace Quamero.SkiaUI.Utils.S100.S102
                 if (!Directory.Exists(fileInfo.DirectoryName))
                     Directory.CreateDirectory(fileInfo.DirectoryName);
                 SKData data = sKImage.Encode(ImageFormat, 90);
-                // OpenWrite does not truncate, so a shorter image written over a longer file
-                // leaves the old trailing bytes.
-                using (FileStream stream = File.OpenWrite(filePath))
+                // FileMode.Create truncates, so a shorter image fully replaces a longer file.
+                using (FileStream stream = new FileStream(filePath, FileMode.Create))
                 {
                     data.SaveTo(stream);
                 }
