@@ -211,15 +211,14 @@ namespace Quamero.SkiaUI.Utils.S100
         {
             get
             {
-                // With four shades the contour moves to the deeper boundary. Using the defaults,
-                // this gives 30 instead of 10.
+                // The safety contour stays at the medium shallow boundary in both shading modes.
                 if (!FourShades)
                 {
                     return this.MediumShallowWater;
                 }
                 else
                 {
-                    return this.MediumDeepWater;
+                    return this.MediumShallowWater;
                 }
             }
         }
