@@ -353,10 +353,17 @@ namespace Quamero.SkiaUI.Utils.S100
 
                         if (!isWLAMode)
                         {
-                            await CreateS102Images(cell);
-                            // OnRefresh is called without a null check and must be set before the
-                            // queue starts.
-                            OnRefresh.Invoke();
+                            try
+                            {
+                                await CreateS102Images(cell);
+                                // OnRefresh is called without a null check and must be set before the
+                                // queue starts.
+                                OnRefresh.Invoke();
+                            }
+                            catch (Exception ex)
+                            {
+                                Trace.WriteLine(ex.Message);
+                            }
                         }
                         else
                         {
