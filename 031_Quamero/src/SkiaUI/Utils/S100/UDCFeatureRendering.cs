@@ -97,9 +97,9 @@ namespace Quamero.SkiaUI.Utils.S100
             {
                 try
                 {
-                    // A curve with only two boundary points, forming a single segment, is not
+                    // A curve needs at least two boundary points, forming a single segment, to be
                     // drawn by this path.
-                    if (curve.Boundary.Count > 2)
+                    if (curve.Boundary.Count > 1)
                     {
                         // Each consecutive pair of boundary points is drawn as its own path, so n
                         // points produce n - 1 separate strokes.
