@@ -85,7 +85,7 @@ namespace Quamero.SkiaUI.Utils.S100
         {
             // Dropping any cached cell at this path makes the next refresh reload the dataset from
             // disk.
-            var cellPath = Path.Combine(this.S100CellManager.S100_DatabaseManager.GetBaseFilePath(ds), ds.FileName);
+            var cellPath = this.S100CellManager.S100_DatabaseManager.GetBaseFilePath(ds);
             this.LoadedCells.TryRemove(cellPath, out UserDefinedCell cel);
             this.DataSets.Add(ds);
         }
@@ -99,7 +99,7 @@ namespace Quamero.SkiaUI.Utils.S100
             var bastFilePath = this.S100CellManager.S100_DatabaseManager.GetBaseFilePath(ds);
             this.DataSets.Remove(ds);
 
-            var cellPath = Path.Combine(bastFilePath, ds.FileName);
+            var cellPath = bastFilePath;
             this.LoadedCells.TryRemove(cellPath, out UserDefinedCell cel);
         }
 
