@@ -46,8 +46,8 @@ namespace Quamero.SkiaUI.WPF
 
 		public bool IsFirstTouch(TouchEventArgs e)
 		{
-			// If the current touch ID is higher, it becomes the first touch ID.
-			if (e.Id >= this.firstTouchID)
+			// If no touch is held, the current touch becomes the first touch ID.
+			if (this.firstTouchID == cNoTouch)
 			{
 				this.firstTouchID = e.Id;
 			}
