@@ -123,6 +123,14 @@ namespace Quamero.SkiaUI.WPF
                 return;
             }
 
+            // A release off the viewer never reaches MouseLeftButtonUp (MouseHelperDefault drops
+            // the capture when the pointer leaves), so a move with the button up ends the drag.
+            if (e.LeftButton == MouseButtonState.Released && StartPoint.X != 0 && StartPoint.Y != 0)
+            {
+                EndDrag();
+                StartPoint = new System.Windows.Point(0, 0);
+            }
+
             if (this.GlobeViewer.CheckIsMouseOver(e))
             {
                 var mp = ApplyViewFactor(e.GetPosition(this.GlobeViewer));
@@ -234,32 +242,37 @@ namespace Quamero.SkiaUI.WPF
 
             if (this.GlobeViewer.CheckIsMouseOver(e))
             {
-                if (this.GlobeViewer.MouseToolMode == GlobeView.MouseToolMode.None)
-                {
-                    if (AbstractInputDevice.AutoRouteMode == AutoRouteMode.WaitMouseUp)
-                    {
-                        this.PreviousMouseModeReset();
-                    }
-                    else
-                    {
-                        MouseDownOperation = GlobeView.MouseDownOperation.MouseDown;
-                    }
-
-                    if (rotating)
-                    {
-                        GlobePresenter.EndRotation();
-                    }
-                    else
-                    {
-                        GlobePresenter.EndPan();
-                    }
-                    rotating = false;
-                }
+                EndDrag();
             }
             // Reset to (0,0) even when the release is off the globe, so a later move is never
             // treated as a drag.
             StartPoint = new System.Windows.Point(0, 0);
             ((UIElement)sender).ReleaseMouseCapture();
+        }
+
+        private void EndDrag()
+        {
+            if (this.GlobeViewer.MouseToolMode == GlobeView.MouseToolMode.None)
+            {
+                if (AbstractInputDevice.AutoRouteMode == AutoRouteMode.WaitMouseUp)
+                {
+                    this.PreviousMouseModeReset();
+                }
+                else
+                {
+                    MouseDownOperation = GlobeView.MouseDownOperation.MouseDown;
+                }
+
+                if (rotating)
+                {
+                    GlobePresenter.EndRotation();
+                }
+                else
+                {
+                    GlobePresenter.EndPan();
+                }
+                rotating = false;
+            }
         }
 
         private void GlobeCanvas_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
