@@ -15,6 +15,7 @@ namespace Quamero.SkiaUI.WPF
     {
         private SelectionSquareAdorner selectionSqaureAdorner;
         private GlobeView.MouseToolMode originalMouseMode;
+        private bool rightZoomActive;
 
         public MouseHelperZoomPanRightButton(Quamero.SkiaUI.Utils.GlobeViewer globeViewer, SelectionSquareAdorner selectionSqaureAdorner)
              : base(globeViewer.Presenter)
@@ -45,6 +46,7 @@ namespace Quamero.SkiaUI.WPF
                 // Kept so release can restore the tool active before the right-button press.
                 originalMouseMode = this.GlobeViewer.MouseToolMode;
                 this.GlobeViewer.MouseToolMode = GlobeView.MouseToolMode.Zoom;
+                rightZoomActive = true;
 
                 // Always true after the assignment above; StartPoint is taken on every right press
                 // over the globe.
@@ -67,6 +69,14 @@ namespace Quamero.SkiaUI.WPF
 
             if (AbstractInputDevice.LatestIsFromTouchMessage)
             {
+                return;
+            }
+
+            // A release off the viewer never reaches MouseButtonUp (MouseHelperDefault drops the
+            // capture when the pointer leaves), so a move with the button up ends the box.
+            if (rightZoomActive && e.RightButton == MouseButtonState.Released)
+            {
+                EndRightZoom();
                 return;
             }
 
@@ -109,18 +119,31 @@ namespace Quamero.SkiaUI.WPF
                         GlobeViewer.Presenter.FitView(vep, vsp);
                     }
 
-                    // Restored only on a release over the globe; released elsewhere, the mode
-                    // stays Zoom.
+                    // Restored here on a release over the globe; a release elsewhere is
+                    // handled by EndRightZoom on the next move.
                     this.GlobeViewer.MouseToolMode = originalMouseMode;
                     GlobeViewer.SetCursor();
                     StartPoint = new System.Windows.Point(0, 0);
                 }
             }
 
+            EndRightZoom();
+        }
+
+        private void EndRightZoom()
+        {
             // always dissapear the box and update
             {
                 var rect = new SKRect(0, 0, 0, 0);
                 this.SelectionSquareAdorner.Rectangle = rect;
+            }
+
+            if (rightZoomActive)
+            {
+                rightZoomActive = false;
+                this.GlobeViewer.MouseToolMode = originalMouseMode;
+                GlobeViewer.SetCursor();
+                StartPoint = new System.Windows.Point(0, 0);
             }
 
             // State is reset regardless of where the button came up.
