@@ -43,6 +43,7 @@ namespace Drasavo.UI.Utils.HelperClasses
 		protected int validationCount;
 		protected int warningsCount;
 		protected List<IS57ENC> cellsToValidate;
+		private readonly object singlePointValidationLock = new object();
 
 		/// <summary>
 		/// Only legs whose NextDistToGo is below this value are re-checked automatically when a
@@ -770,6 +771,8 @@ namespace Drasavo.UI.Utils.HelperClasses
 			// the Progress event.
 			var thread = Task.Run(() =>
 			{
+				lock (singlePointValidationLock)
+				{
 				//want to test the legs that send to/from the point of interest
 				List<RoutePoint> pointsOfInterst = new List<RoutePoint>();
 
@@ -843,6 +846,7 @@ namespace Drasavo.UI.Utils.HelperClasses
 						ProgressChanged(this, new ProgressChangedEventArgs(0, progressMsg));
 						RunValidationTestOnCells(foundCells, pointsOfInterst);
 					}
+				}
 				}
 			}).ContinueWith((x) =>{
 				Application.Current.Dispatcher.Invoke(new Action(() =>
