@@ -607,7 +607,7 @@ namespace Drasavo.UI.Utils.Reporting
 				}
 
 				stringBuilder.AppendLine($"Last Update Number: {s57Cell.ENC.LastUpdateNumber} <br/>");
-				stringBuilder.AppendLine($"Edition: {s57Cell.ENC.Edition.ToString()}, {s57Cell.ENC.LastUpdateDate.Value.ToString("dd-MMM-yyyy")} <br/>");
+				stringBuilder.AppendLine($"Edition: {s57Cell.ENC.Edition.ToString()}, {s57Cell.ENC.LastUpdateDate?.ToString("dd-MMM-yyyy") ?? "unknown"} <br/>");
 
 				stringBuilder.AppendLine($"Projection: Mercator <br/>");
 
