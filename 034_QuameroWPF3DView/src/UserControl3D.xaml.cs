@@ -108,8 +108,12 @@ public partial class UserControl3D : UserControl
         ShowMarkers(i3DFeatures.Markers);
     }
 
+    // Counts scene rebuilds so a deferred grid from an earlier scene is not added to a newer one.
+    private int sceneGeneration;
+
     public void AddBathymtrySceneGridded()
     {
+        int generation = sceneGeneration;
         // The surface is built inside Dispatcher.Invoke, so the mesh work runs on the UI thread.
         // The hop only defers it, which means the seabed appears after the caller has returned and
         // after ShowFeatures has added markers.
@@ -118,6 +122,9 @@ public partial class UserControl3D : UserControl
             // UI-Thread
             Dispatcher.Invoke(() =>
             {
+                if (generation != sceneGeneration)
+                    return;
+
                 model3DGroup.Children.Add(
                     CreateBathymetricSurface(GridSizeHeightInMeters, GridSizeWidthInMeters));
 
@@ -144,6 +151,7 @@ public partial class UserControl3D : UserControl
 
         // Everything under model3DGroup is dropped here, including seabed, markers and footprint.
         // Each Show call must add them again after this.
+        sceneGeneration++;
         model3DGroup.Children.Clear();
 
         // Display units are metres divided by ViewScale. A 4 m draught puts the ship centre at
