@@ -130,9 +130,8 @@ namespace Drasavo.GFS
             DateTime refTimej = selectedForecast.ID.RefTime;
             var extension = Path.GetExtension(gribFile);
             // Example: "c:\gfs\a.grb2", reference date 2024-01-05 and forecast hour 6 give
-            // "c:\gfs\a2024010506Pressure.jwf". Replace removes every occurrence of the extension
-            // text, not only the final one.
-            var contourName = $"{gribFile.Replace(extension,String.Empty)}{refTimej.ToString("yyyyMMdd")}{forecastTimej.ToString("00")}{name}.jwf";
+            // "c:\gfs\a2024010506Pressure.jwf". Only the final extension is cut off.
+            var contourName = $"{gribFile.Substring(0, gribFile.Length - extension.Length)}{refTimej.ToString("yyyyMMdd")}{forecastTimej.ToString("00")}{name}.jwf";
             return contourName;
         }
 
