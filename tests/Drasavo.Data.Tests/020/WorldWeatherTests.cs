@@ -46,6 +46,47 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Equal((0.0, 0.0), (at.Swell.Height, at.Swell.Direction));
         }
 
+        [Fact]
+        public void GetWeatherAtTimestamp_WithoutARainRecord_GivesNoRain()
+        {
+            // the analysis time of GFS carries no precipitation rate
+            string path = GribTestFiles.Write("World.Grb",
+                GribTestFiles.Grib2(2, 2, 0, 360, 171, -85, -180, 1, 0x40, World(-10), 0),
+                GribTestFiles.Grib2(2, 3, 0, 360, 171, -85, -180, 1, 0x40, World(0), 0),
+                GribTestFiles.Grib2(3, 1, 0, 360, 171, -85, -180, 1, 0x40, World(101300), 0, surface: 101));
+            var weather = WorldWeather.Singleton;
+            weather.Store = new Grib2Store(path);
+            weather.SwellStore = new Grib2Store(Path.Combine(Path.GetDirectoryName(path), "WorldSwell.Grb"));
+
+            var at = weather.GetWeatherAtTimestamp(10, 20, weather.Store.Timestamps.First());
+
+            Assert.Equal(0, at.Rain.Value);
+            Assert.Equal(1013, at.Pressure.Value, 3);
+        }
+
+        [Fact]
+        public void GetWeatherAtTimestamp_GivesTheSwellOfThePointEastAndWestOfGreenwich()
+        {
+            // WorldSwell.Grb: the quarter-degree grid from 0E eastwards, 1440 columns by 681 rows
+            // from 85S, 3.5 m at 10E 20N and 2.5 m at 10W 20N
+            var swell = new float[1440 * 681];
+            swell[(20 + 85) * 4 * 1440 + 10 * 4] = 3.5f;
+            swell[(20 + 85) * 4 * 1440 + 350 * 4] = 2.5f;
+            string path = GribTestFiles.Write("World.Grb",
+                GribTestFiles.Grib2(2, 2, 0, 360, 171, -85, -180, 1, 0x40, World(-10), 0),
+                GribTestFiles.Grib2(2, 3, 0, 360, 171, -85, -180, 1, 0x40, World(0), 0),
+                GribTestFiles.Grib2(3, 1, 0, 360, 171, -85, -180, 1, 0x40, World(101300), 0, surface: 101),
+                GribTestFiles.Grib2(1, 7, 0, 360, 171, -85, -180, 1, 0x40, World(0), 0, surface: 1));
+            string swellPath = Path.Combine(Path.GetDirectoryName(path), "WorldSwell.Grb");
+            File.WriteAllBytes(swellPath, GribTestFiles.Grib2(0, 3, 0, 1440, 681, -85, 0, 0.25, 0x40, swell, 0, surface: 1));
+            var weather = WorldWeather.Singleton;
+            weather.Store = new Grib2Store(path);
+            weather.SwellStore = new Grib2Store(swellPath);
+
+            Assert.Equal(3.5, weather.GetWeatherAtTimestamp(10, 20, weather.Store.Timestamps.First()).Swell.Height, 3);
+            Assert.Equal(2.5, weather.GetWeatherAtTimestamp(-10, 20, weather.Store.Timestamps.First()).Swell.Height, 3);
+        }
+
         /// <summary>
         /// Renders the adorner alone on a 400 x 400 view of 10W..10E, 10S..10N.
         /// </summary>
