@@ -65,5 +65,17 @@ namespace Drasavo.Data.Tests.Part021
             var sample = readings.First(r => System.Math.Abs(r.GeogPosition.Longitude - 0.4) < 1e-4 && System.Math.Abs(r.GeogPosition.Latitude - 50.9) < 1e-4);
             Assert.Equal(1 + 0.4 + 9, sample.Value, 3);
         }
+
+        [Fact]
+        public void GetReadings_InterpolatesAcrossASignChange()
+        {
+            // a wind component turning from -2 to 4 between 0E and 1E
+            var interpolator = Interpolator(new float[] { -2, 4, 4, -2, 4, 4, -2, 4, 4 });
+
+            var readings = interpolator.GetReadings(new SKRect(0, 0, 20, 20));
+
+            var sample = readings.First(r => System.Math.Abs(r.GeogPosition.Longitude - 0.4) < 1e-4 && System.Math.Abs(r.GeogPosition.Latitude - 50.9) < 1e-4);
+            Assert.Equal(-2 + 0.4 * 6, sample.Value, 3);
+        }
     }
 }
