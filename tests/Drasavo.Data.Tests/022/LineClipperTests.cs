@@ -30,5 +30,19 @@ namespace Drasavo.Data.Tests.Part022
             var run = Assert.Single(runs);
             Assert.Equal(new[] { new Vector2(5, 10), new Vector2(5, 5) }, run.ToArray());
         }
+
+        [Fact]
+        public void LineLeavingTowardsATopCornerIsCutAtTheSideItCrosses()
+        {
+            var clipper = new LineClipper(0, 10, 10, 0);
+
+            // out through the left side at y 8, then beyond the top-left corner
+            var left = Assert.Single(clipper.ClipLine(new[] { new Vector2(5, 5), new Vector2(-5, 11) }));
+            Assert.True(left.SetEquals(new[] { new Vector2(5, 5), new Vector2(0, 8) }));
+
+            // out through the right side at y 8, then beyond the top-right corner
+            var right = Assert.Single(clipper.ClipLine(new[] { new Vector2(5, 5), new Vector2(15, 11) }));
+            Assert.True(right.SetEquals(new[] { new Vector2(5, 5), new Vector2(10, 8) }));
+        }
     }
 }
