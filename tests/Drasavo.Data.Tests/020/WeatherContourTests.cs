@@ -27,6 +27,18 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
+        public void Process_GribFileWithoutExtension_SavesIsobarsBesideIt()
+        {
+            float[] pressure = Enumerable.Range(0, 15).Select(i => 101000f + 300 * (i % 5)).ToArray();
+            string path = GribTestFiles.Write("pressure", GribTestFiles.Grib2(3, 1, 6, 5, 3, 50, 0, 1, 0x40, pressure, 3));
+
+            var names = new WeatherContourFactory().Process(path);
+
+            Assert.Equal(path + "2024030506Pressure.jwf", Assert.Single(names));
+            Assert.NotEmpty(new ContourReader().Read(path + "2024030506Pressure.jwf"));
+        }
+
+        [Fact]
         public void ContourWriter_SavesWhatContourReaderReads()
         {
             var contour = new WeatherContour(100400);
