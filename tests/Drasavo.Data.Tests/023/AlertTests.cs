@@ -8,6 +8,7 @@ using Quamero.Sqlite;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -80,6 +81,57 @@ namespace Drasavo.Data.Tests.Part023
             panel.ShutDown();
             // The threads of the shut-down BAM and alarm panel end a cycle later; the next panel's
             // receivers wait for them.
+            Thread.Sleep(AlarmPanel.SleepTicks);
+        }
+
+        // The CAM started by the panel's alarm panel reports a new alarm in an ALR on the port
+        // above its own (9091): condition "A", acknowledge state "V", and a checksum over all of
+        // the sentence as sent. Once acknowledged it reports acknowledge state "A".
+        [Fact]
+        public void CAM_SendsALR_UnacknowledgedThenAcknowledged_WithAValidChecksum()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "cam023_" + Guid.NewGuid().ToString("N"));
+            var panel = new InstrumentPanel(new S57DBManager(new FolderLookUp(root)));
+            panel.Initialise(root);
+            panel.RouterConfig.MulticastAddress = "224.0.0.1";
+            panel.RouterConfig.CAMEnabled = true;
+            panel.NmeaDBManager = new NMEA_DBManager(Path.Combine(root, "Database"));
+            panel.StartUpGPS();
+            panel.StartUpLoggers();
+            Thread.Sleep(AlarmPanel.SleepTicks);
+            panel.StartAlarmPanel();
+            using (var listener = new UdpClient())
+            {
+                listener.ExclusiveAddressUse = false;
+                listener.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                listener.Client.Bind(new IPEndPoint(IPAddress.Any, 9091));
+                listener.JoinMulticastGroup(IPAddress.Parse("224.0.0.1"));
+                listener.Client.ReceiveTimeout = 5000;
+                string[] NextALR(int instance)
+                {
+                    IPEndPoint from = null;
+                    while (true)
+                    {
+                        string sentence = Encoding.UTF8.GetString(listener.Receive(ref from)).TrimEnd();
+                        string[] fields = sentence.Split(',');
+                        if (fields[0].EndsWith("ALR") && fields[2] == instance.ToString("000"))
+                        {
+                            Assert.True(new NmeaHelper().ValidateCheckSum(sentence), sentence);
+                            return fields;
+                        }
+                    }
+                }
+
+                IAlert alert = panel.GPSReceiver.SetAlarm(AlertType.InCorrectNMEA, "GNSS", "Position lost");
+                string[] set = NextALR(alert.Instance);
+                Assert.Equal("A", set[3].Trim());
+                Assert.Equal("V", set[4].Trim());
+
+                panel.GPSReceiver.AcknowledgeAlert(alert.Key);
+                string[] acknowledged = NextALR(alert.Instance);
+                Assert.Equal("A", acknowledged[4].Trim());
+            }
+            panel.ShutDown();
             Thread.Sleep(AlarmPanel.SleepTicks);
         }
     }
