@@ -74,5 +74,78 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(msg.CommonNavigationalBlock.MMSI, again.CommonNavigationalBlock.MMSI);
             Assert.Equal(msg.CommonNavigationalBlock.Latitude, again.CommonNavigationalBlock.Latitude);
         }
+
+        [Fact]
+        public void Type1_FieldsWrittenOneByOne_KeepTheOthers()
+        {
+            var block = new AISMsg("!AIVDM,1,1,,B,177KQJ5000G?tO`K>RA1wUbN0TKH,0*5C").CommonNavigationalBlock;
+
+            block.NavigationStatus = NavigationStatus.Moored;
+            block.NavigationStatus = NavigationStatus.NotUnderCommand;
+            block.SpeedOverGround = 14.0;
+            block.SpeedOverGround = 10.2;
+            block.IsDGPSFix = true;
+            block.IsDGPSFix = false;
+            block.Longitude = -122.345833;
+            block.Latitude = 47.582833;
+            block.HeadingTrue = 180;
+            block.HeadingTrue = 181;
+            block.TimeStamp = 30;
+
+            Assert.Equal(477553000, block.MMSI);
+            Assert.Equal(NavigationStatus.NotUnderCommand, block.NavigationStatus);
+            Assert.Equal(10.2, block.SpeedOverGround, 1);
+            Assert.False(block.IsDGPSFix);
+            Assert.Equal(-122.345833, block.Longitude, 5);
+            Assert.Equal(47.582833, block.Latitude, 5);
+            Assert.Equal(51.0, block.COG, 1);
+            Assert.Equal(181, block.HeadingTrue);
+            Assert.Equal(30, block.TimeStamp);
+        }
+
+        /// <summary>
+        /// Writes AIS 6-bit text ('@' to '_' are 0 to 31, ' ' to '?' are 32 to 63) from bit on.
+        /// </summary>
+        private static void PutText(byte[] data, int bit, string text)
+        {
+            foreach (char c in text)
+            {
+                int value = c >= 64 ? c - 64 : c;
+                for (int b = 5; b >= 0; b--, bit++)
+                {
+                    if (((value >> b) & 1) != 0)
+                        data[bit / 8] |= (byte)(0x80 >> (bit % 8));
+                }
+            }
+        }
+
+        [Fact]
+        public void TextFields_ThatFillTheirWidth_KeepTheLastCharacter()
+        {
+            byte[] voyage = new byte[53];
+            voyage[0] = 5 << 2;
+            PutText(voyage, 302, "PORT OF ROTTERDAM NL");
+            var report = new VoyagerReport();
+            report.Decode(voyage);
+
+            byte[] partA = new byte[21];
+            partA[0] = 24 << 2;
+            PutText(partA, 40, "MAERSK MC-KINNEY MOL");
+            var a = new StaticDataReport();
+            a.Decode(partA);
+
+            byte[] partB = new byte[21];
+            partB[0] = 24 << 2;
+            partB[4] = 1;
+            PutText(partB, 48, "SRTABCD");
+            PutText(partB, 90, "9V12345");
+            var b = new StaticDataReport();
+            b.Decode(partB);
+
+            Assert.Equal("PORT OF ROTTERDAM NL", report.Destination);
+            Assert.Equal("MAERSK MC-KINNEY MOL", a.VesselName);
+            Assert.Equal("SRTABCD", b.VenderID);
+            Assert.Equal("9V12345", b.CallSign);
+        }
     }
 }
