@@ -64,5 +64,30 @@ namespace Drasavo.Data.Tests.Part023
 
             Assert.Null(new MessageDecoder().Decode(data));
         }
+
+        [Fact]
+        public void NanoVideoHeader_GivesAzimuthAndRangeOfItsOwnBytes()
+        {
+            var body = new List<byte>();
+            body.AddRange(new byte[] { 0xEB, 0xC0 });                 // FSPEC: items 1,2,3,5,7 + FX, items 8,9
+            body.AddRange(new byte[] { 7, 9 });                       // SAC, SIC
+            body.Add(2);                                              // video message
+            body.AddRange(new byte[] { 0, 0, 0, 16 });                // message index
+            body.AddRange(new byte[] { 0x40, 0x00, 0x41, 0x00 });     // start / end azimuth
+            body.AddRange(new byte[] { 0, 0, 0, 0 });                 // start range
+            body.AddRange(new byte[] { 0, 0, 0, 100 });               // cell duration 100 ns
+            body.AddRange(new byte[] { 0, 4 });                       // no compression, 8 bit
+            body.AddRange(new byte[] { 0, 1, 0, 0, 4 });              // 1 valid block, 4 cells
+            body.AddRange(new byte[] { 1, 10, 20, 30, 40 });          // one low data block
+            var record = new List<byte> { 240, 0, (byte)(body.Count + 3) };
+            record.AddRange(body);
+
+            var message = (Cat240Message)new MessageDecoder().Decode(record.ToArray());
+
+            Assert.Equal(90.0, message.Start_Az, 6);
+            Assert.Equal(91.40625, message.End_Az, 6);
+            Assert.Equal(new long[] { 10, 20, 30, 40 }, message.CellQueue.Select(c => c.Amplitude));
+            Assert.Equal(59.958, message.Distance, 3);
+        }
     }
 }
