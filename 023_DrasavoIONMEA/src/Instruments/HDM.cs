@@ -35,11 +35,12 @@ namespace Drasavo.IO.NMEA.Instruments
                 if (sentence.SentenceID == SentenceIdentifiers.HDM)
                 {
                     double dblReading;
-                    // A heading that does not parse becomes 0, and the receiver still accepts it
-                    // as a valid reading.
-                    double.TryParse(Convert.ToString(sentence.parameters[0],
+                    // An empty or non-numeric heading field is rejected and leaves ReadingType null,
+                    // so the receiver does not take it.
+                    if (!double.TryParse(Convert.ToString(sentence.parameters[0],
                                 CultureInfo.InvariantCulture), NumberStyles.Number,
-                                CultureInfo.InvariantCulture, out dblReading);
+                                CultureInfo.InvariantCulture, out dblReading))
+                        return;
                     
                     Reading = dblReading;
                     // Normally "M". It is copied from the sentence, so a malformed field passes

@@ -216,7 +216,8 @@ namespace Drasavo.IO.NMEA.Instruments
                                     break;
                                 case SentenceIdentifiers.HDM:
 
-                                    Heading = new HDM(sentence); ValidReadingReset();
+                                    var hdm = new HDM(sentence);
+                                    if (hdm.ReadingType != null) { Heading = hdm; ValidReadingReset(); }
                                     break;
                                 case SentenceIdentifiers.HDT:
                                     // An HDT whose heading field did not parse (ReadingType left
