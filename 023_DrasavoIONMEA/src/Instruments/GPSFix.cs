@@ -71,11 +71,11 @@ namespace Drasavo.IO.NMEA.Instruments
 
         /// <summary>
         /// Shifts the position by offsetX to starboard and offsetY ahead for the given heading; a
-        /// heading outside 0 to 359 returns the position unmoved.
+        /// heading outside [0, 360) returns the position unmoved.
         /// </summary>
         public GeogPosition GetShiftedPosition(double heading, double offsetX, double offsetY)
         {
-            if (heading >= 0 && heading <= 359)
+            if (heading >= 0 && heading < 360)
             {
                 double x = (double)offsetX / 1852.0;
                 double y = (double)offsetY / 1852.0;
