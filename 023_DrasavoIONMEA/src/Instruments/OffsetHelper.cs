@@ -11,9 +11,9 @@ namespace Drasavo.IO.NMEA.Instruments
             if (InstrumentPanel.IsHeadingAvailable)
             {
                 double head = InstrumentPanel.TheInstrumentPanel.HeadingReceiver.Heading.Reading;
-                // Without heading, or with a heading outside 0 to 359, the position is returned
+                // Without heading, or with a heading outside [0, 360), the position is returned
                 // unchanged.
-                if (head >= 0.0 && head <= 359.0)
+                if (head >= 0.0 && head < 360.0)
                 {
                     // Metres are converted to nautical miles, e.g. 926 m gives 0.5 NM.
                     double M1 = (double)OffsetCentre / 1852.0;
