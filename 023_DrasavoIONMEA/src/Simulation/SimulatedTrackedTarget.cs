@@ -147,6 +147,10 @@ namespace Drasavo.IO.NMEA.Simulation
                         return 0;
 
                     double dlon = t1.Fix.GeogPosition.Longitude - t2.Fix.GeogPosition.Longitude;
+                    if (dlon > 180)
+                        dlon -= 360;
+                    else if (dlon < -180)
+                        dlon += 360;
                     // The east offset is the great-circle distance along t1's latitude, and its
                     // sign follows dlon.
                     x = t1.Fix.GeogPosition.GCDistTo(new GeogPosition(t1.Fix.GeogPosition.Latitude, t1.Fix.GeogPosition.Longitude + dlon));
