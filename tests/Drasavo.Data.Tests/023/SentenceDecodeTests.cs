@@ -49,5 +49,17 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(UnitType.Nautical, ttm.UnitType);
             Assert.Equal(UnitType.Metric, new TTM(Parse("$RATTM,02,1.5,045.0,T,10.0,090.0,T,0.5,6.0,K,TGT2,T,,120000.00,A*00")).UnitType);
         }
+
+        // A latitude with one decimal of minutes is decoded, and south and west come out negative.
+        [Fact]
+        public void TLL_WithShortMinutesInTheSouthWest_GivesASignedPosition()
+        {
+            var tll = new TLL(Parse("$RATLL,02,5030.5,S,00100.25,W,TGT2,120000.00,T,*00"));
+
+            Assert.Equal(-50.508333, tll.Latitude, 5);
+            Assert.Equal(-1.004167, tll.Longitude, 5);
+            Assert.Equal("TGT2", tll.TargetID);
+            Assert.Equal("Tracking", tll.TargetStatus);
+        }
     }
 }
