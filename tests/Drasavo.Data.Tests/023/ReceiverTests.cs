@@ -85,6 +85,23 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(123.4, panel.HeadingReceiver.Heading.Reading, 1);
         }
 
+        // An HDT or HDM with an empty heading field does not replace the last heading with 0.
+        [Fact]
+        public void HDT_and_HDM_WithAnEmptyHeading_KeepTheLastHeading()
+        {
+            panel.StartUpGyro();
+            // HDT_GivesHeading's gyro socket on the same port closes up to a second after its
+            // panel shuts down.
+            Thread.Sleep(1500);
+            Send(NmeaSensor.Gyro, "$HEHDT,123.4,T*2B");
+            Assert.True(WaitFor(() => panel.HeadingReceiver.Heading != null && panel.HeadingReceiver.Heading.Reading > 0));
+
+            Send(NmeaSensor.Gyro, new NmeaHelper().AddChecksum("$HEHDT,,T").TrimEnd());
+            Send(NmeaSensor.Gyro, new NmeaHelper().AddChecksum("$HEHDM,,M").TrimEnd());
+            Thread.Sleep(2500);
+            Assert.Equal(123.4, panel.HeadingReceiver.Heading.Reading, 1);
+        }
+
         [Fact]
         public void DPT_GivesDepth()
         {
