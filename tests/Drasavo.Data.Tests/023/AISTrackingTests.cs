@@ -67,6 +67,17 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(23.1, target.TCPA, 0);
         }
 
+        // Own ship 0.2° west of a stopped target across the 180° meridian, heading east at 10 kn,
+        // meets it 12 NM ahead: TCPA is 1.2 hours, not in the past.
+        [Fact]
+        public void TCPA_AcrossTheDateLine_IsAhead()
+        {
+            var own = new VesselTarget { Fix = new Fix { GeogPosition = new Drasavo.Data.Navigation.GeogPosition(0.0, 179.9) }, Vector = new VesselVector { Course = 90.0, Speed = 10.0 } };
+            var other = new VesselTarget { Fix = new Fix { GeogPosition = new Drasavo.Data.Navigation.GeogPosition(0.0, -179.9) }, Vector = new VesselVector { Course = 0.0, Speed = 0.0 } };
+
+            Assert.Equal(1.2, new AISTarget("A").CalculateTCPA(own, other), 2);
+        }
+
         [Fact]
         public void StaticAndVoyageData_NamesAKnownTarget()
         {
