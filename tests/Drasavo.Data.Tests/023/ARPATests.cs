@@ -48,5 +48,19 @@ namespace Drasavo.Data.Tests.Part023
             Assert.True(ttmTarget.IsLost);
             panel.ShutDown();
         }
+
+        // A target 1 NM north closing at own ship's speed is met half way, 3 minutes on.
+        [Fact]
+        public void Intercept_AtEqualSpeeds_MeetsTheTargetHalfWay()
+        {
+            var own = new VesselTarget { Fix = new Fix { GeogPosition = new Drasavo.Data.Navigation.GeogPosition(50.0, 0.0) }, Vector = new VesselVector { Course = 0.0, Speed = 10.0 } };
+            var target = new VesselTarget { Fix = new Fix { GeogPosition = new Drasavo.Data.Navigation.GeogPosition(50.0 + 1.0 / 60, 0.0) }, Vector = new VesselVector { Course = 180.0, Speed = 10.0 } };
+
+            Interception intercept = InterceptCourseCalculator.GetIntercept(target, own);
+
+            Assert.True(intercept.HasSolution);
+            Assert.Equal(50.0 + 0.5 / 60, intercept.Position.Latitude, 3);
+            Assert.Equal(180.0, intercept.Time, 0);
+        }
     }
 }
