@@ -77,6 +77,17 @@ namespace Drasavo.IO.NMEA
             try
             {
                 Close();
+                // Waits for an old receive thread to release its socket, or releases it here when
+                // called from that thread.
+                if (t != null && t != Thread.CurrentThread)
+                {
+                    t.Join();
+                }
+                else if (udpc != null)
+                {
+                    udpc.Close();
+                    udpc = null;
+                }
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
                 // The group is joined and address reuse enabled before Bind; ReuseAddress has
@@ -90,6 +101,8 @@ namespace Drasavo.IO.NMEA
                 {
                     udpc.Client.Bind(endpoint);
                 }
+                // Set before the thread starts, so a Close straight after this still ends it.
+                isRunning = true;
                 t = new Thread(new ThreadStart(ThreadCycle));
                 t.Start();
             }
@@ -104,8 +117,6 @@ namespace Drasavo.IO.NMEA
         /// </summary>
         protected virtual void ThreadCycle()
         {
-            isRunning = true;
-
             while (isRunning)
             {
                 try
@@ -130,7 +141,7 @@ namespace Drasavo.IO.NMEA
                     // A receive error rebuilds and rejoins the socket and starts another receive
                     // thread.
                     InitialiseConnection();
-
+                    return;
                 }
             }
             //if it was closed then do one closing off!
