@@ -33,8 +33,6 @@ namespace Drasavo.IO.NMEA
         /// </summary>
         protected override void ThreadCycle()
         {
-            isRunning = true;
-
             // Receive blocks for up to the timeout; TimedOut is expected when no data arrives and
             // the loop simply tries again.
             while (udpc != null && isRunning)
@@ -74,10 +72,9 @@ namespace Drasavo.IO.NMEA
                 {
                     string data = string.Format("Error on Multicast UDP port {0}, Error:{1}", port, ex.Message);
                     new ExceptionHandler(ex, data);
-                    // Starts a new receive thread on a new socket while this thread keeps looping
-                    // on the field.
+                    // Starts a new receive thread on a new socket; this thread then ends.
                     InitialiseConnection();
-
+                    return;
                 }
             }
             //if it was closed then do one closing off!
