@@ -560,7 +560,7 @@ namespace Drasavo.Data.Navigation
 
 				// Degrees, then minutes to six decimals, with no separator: 51.5 gives
 				// "5130.000000".
-				return string.Format("{0:00}{1:00.000000}", deg, mins);
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:00}{1:00.000000}", deg, mins);
 			}
 		}
 
@@ -710,9 +710,9 @@ namespace Drasavo.Data.Navigation
 				var deg = (int)this.Longitude;
 				var mins = Math.Round(((decimal)(this.Longitude - Math.Floor(this.Longitude)) * (decimal)60), 6);
 
-				var full = decimal.Parse(string.Format("{0}{1}", deg, mins));
+				var full = decimal.Parse(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", deg, mins), System.Globalization.CultureInfo.InvariantCulture);
 
-				return string.Format("{0:00000.######;00000.######; 00000.00}", full);
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:00000.######;00000.######; 00000.00}", full);
 			}
 		}
 
