@@ -90,9 +90,9 @@ namespace Drasavo.IO.NMEA.Instruments
                 double speedKnots = sog;
                 // One decimal at most, for example 12.25 knots gives "12.2" or "12.3" depending on
                 // rounding and 12.0 gives "12".
-                string sogString = string.Format("{0:0.#}", speedKnots);
+                string sogString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}", speedKnots);
                 double cogTrue = cog;
-                string cogString = string.Format("{0:0.#}", cogTrue);
+                string cogString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}", cogTrue);
                 // The date is taken from the system clock, not from the fix time stamp.
                 string date = string.Format("{0:ddMMyy}", DateTime.UtcNow.Date);
                 // Magnetic variation is always written as 0 with direction W.
