@@ -75,6 +75,36 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(84.4, panel.GPSReceiver.COG, 1);
         }
 
+        // The RMC the GPS receiver rebuilds (sent on to the autopilot) keeps '.' decimals and its
+        // 13 fields under a culture with a decimal comma.
+        [Fact]
+        public void RMC_RebuiltFromTheFix_KeepsItsFieldsUnderACommaCulture()
+        {
+            panel.StartUpGPS();
+            Thread.Sleep(300);
+            Send(NmeaSensor.GNSS, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47");
+            Assert.True(WaitFor(() => panel.GPSReceiver.LastFix != null));
+            panel.GPSReceiver.SOG = 22.4;
+            panel.GPSReceiver.COG = 84.4;
+
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            string rmc;
+            try
+            {
+                rmc = panel.GPSReceiver.GetRMCMessage();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+            string[] fields = rmc.Split('*')[0].Split(',');
+            Assert.Equal(14, fields.Length);
+            Assert.Equal("4807.038000", fields[3]);
+            Assert.Equal("22.4", fields[7]);
+            Assert.Equal("84.4", fields[8]);
+        }
+
         [Fact]
         public void HDT_GivesHeading()
         {
