@@ -105,6 +105,53 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal("84.4", fields[8]);
         }
 
+        // A UDP client set up again, as on a network change, still receives on its port.
+        [Fact]
+        public void UDPClient_InitialisedAgain_StillReceives()
+        {
+            var client = new NmeaUDPClient("127.0.0.1", 47501, 100);
+            string received = null;
+            client.OnDataRecieved += msg => received = msg.Message;
+            client.InitialiseConnection();
+            Thread.Sleep(300);
+            client.InitialiseConnection();
+            Thread.Sleep(300);
+            using (var udp = new UdpClient())
+            {
+                byte[] data = Encoding.ASCII.GetBytes("$HEHDT,123.4,T*2B\r\n");
+                udp.Send(data, data.Length, "127.0.0.1", 47501);
+            }
+            bool got = WaitFor(() => received != null);
+            client.Close();
+            Assert.True(got);
+        }
+
+        // A sentence that reaches the TCP client in two pieces comes out as one message.
+        [Fact]
+        public void TCPClient_SentenceSplitAcrossReads_IsPassedOnWhole()
+        {
+            var listener = new TcpListener(System.Net.IPAddress.Loopback, 47502);
+            listener.Start();
+            var client = new NmeaTCPClient("127.0.0.1", 47502, 50);
+            var received = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            client.OnDataRecieved += msg => received.Enqueue(msg.Message.Trim());
+            client.InitialiseConnection();
+            using (var server = listener.AcceptTcpClient())
+            {
+                var stream = server.GetStream();
+                byte[] first = Encoding.ASCII.GetBytes("$HEHDT,12");
+                stream.Write(first, 0, first.Length);
+                Thread.Sleep(500);
+                byte[] rest = Encoding.ASCII.GetBytes("3.4,T*2B\r\n");
+                stream.Write(rest, 0, rest.Length);
+                WaitFor(() => received.Count > 0);
+                Thread.Sleep(500);
+            }
+            client.Close();
+            listener.Stop();
+            Assert.Equal(new[] { "$HEHDT,123.4,T*2B" }, received.ToArray());
+        }
+
         [Fact]
         public void HDT_GivesHeading()
         {
