@@ -357,7 +357,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             SkiaComplexLinePen? pen = null;
             if (style != null)
             {
-                using (var lineStyle = SkiaHelper.GetComplexLineStyle(style))
+                var lineStyle = SkiaHelper.GetComplexLineStyle(style);
                 {
                     // A style with no complex line definition leaves the preview blank.
                     if (lineStyle == null)
