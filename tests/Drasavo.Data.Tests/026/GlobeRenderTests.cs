@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Numerics;
 using Drasavo.IO.Spatial;
 using Quamero.GlobeViewer.GlobeView;
@@ -130,6 +131,39 @@ namespace Drasavo.Data.Tests.Part026
             Assert.True(presenter.GeographicCentrePoint.x > 2);
             using var panned = Draw(viewer);
             Assert.Equal(0, panned.GetPixel(200, 200).Alpha);
+        }
+
+        [Fact]
+        public void ALayerOfOneItemIsDrawn()
+        {
+            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo026");
+            var viewer = new TestGlobeViewer(400, 400);
+            var controller = viewer.GlobeController;
+            var layer = new Layer("island");
+            layer.AddPolygon(Box(2, -2, -2, 2), new SkiaGlobeObjectPresenter(new SKPaint { Color = Land, Style = SKPaintStyle.Fill }));
+            controller.TheGlobe.AddLayer(layer);
+            controller.SetView(new Bounds(-10f, 10f, 10f, -10f));
+            var presenter = controller.GlobePresenter;
+            using var bitmap = Draw(viewer);
+
+            Assert.Equal(Land, At(bitmap, presenter, 0, 0));
+        }
+
+        [Fact]
+        public void RemovingAnAdornerTakesThatOneAndKeepsTheOthersInTheirOrder()
+        {
+            var canvas = new GlobeCanvas();
+            var red = new AdornerBase(null);
+            var green = new AdornerBase(null);
+            var blue = new AdornerBase(null);
+            canvas.Add(red);
+            canvas.Add(green);
+            canvas.Add(blue);
+            var before = canvas.Adorners.ToArray();
+
+            canvas.Remove(green);
+
+            Assert.Equal(before.Where(a => a != green), canvas.Adorners.ToArray());
         }
 
         [Fact]
