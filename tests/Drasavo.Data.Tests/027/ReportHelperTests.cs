@@ -60,6 +60,27 @@ namespace Drasavo.Data.Tests.Part027
         }
 
         [Fact]
+        public void AReportWrittenOverALongerFileKeepsNoneOfItsBytes()
+        {
+            string file = TempPdf();
+            var helper = new ReportHelper(file);
+            var oldFile = new byte[4000000];
+
+            File.WriteAllBytes(file, oldFile);
+            helper.CreateReport(Rows(1), "Cells");
+            Assert.EndsWith("%%EOF", Encoding.Latin1.GetString(File.ReadAllBytes(file)).TrimEnd());
+
+            helper.AppendReportSection(Rows(1), "One");
+            File.WriteAllBytes(file, oldFile);
+            helper.Run();
+            Assert.EndsWith("%%EOF", Encoding.Latin1.GetString(File.ReadAllBytes(file)).TrimEnd());
+
+            File.WriteAllBytes(file, oldFile);
+            helper.Run(file);
+            Assert.EndsWith("%%EOF", Encoding.Latin1.GetString(File.ReadAllBytes(file)).TrimEnd());
+        }
+
+        [Fact]
         public void GetLinesGivesOneCellPerPublicPropertyAsText()
         {
             var lines = ReportDataAdapter.GetLines(Rows(2));
