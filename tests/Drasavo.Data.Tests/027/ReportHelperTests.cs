@@ -80,6 +80,20 @@ namespace Drasavo.Data.Tests.Part027
             Assert.EndsWith("%%EOF", Encoding.Latin1.GetString(File.ReadAllBytes(file)).TrimEnd());
         }
 
+        public class RowWithAFaultyValue
+        {
+            public string Name { get; set; }
+            public string Faulty => throw new InvalidOperationException();
+            public int Count { get; set; }
+        }
+
+        [Fact]
+        public void GetLinesKeepsTheColumnsWhenAValueCannotBeRead()
+        {
+            var lines = ReportDataAdapter.GetLines(new[] { new RowWithAFaultyValue { Name = "Cell 1", Count = 7 } });
+            Assert.Equal(new[] { "Cell 1", "", "7" }, lines.Single().Select(c => c.Text).ToArray());
+        }
+
         [Fact]
         public void GetLinesGivesOneCellPerPublicPropertyAsText()
         {
