@@ -167,6 +167,35 @@ namespace Drasavo.Data.Tests.Part026
         }
 
         [Fact]
+        public void ScaledVesselOutlineIsDrawnFromTheFixAlongTheHeading()
+        {
+            GlobeViewTheme.RootFolder = Path.Combine(Path.GetTempPath(), "drasavo026");
+            var viewer = new TestGlobeViewer(400, 400);
+            var presenter = viewer.GlobeController.GlobePresenter;
+            viewer.GlobeController.SetView(new Bounds(-0.002f, 0.002f, 0.002f, -0.002f));
+            var fix = new Drasavo.IO.NMEA.Instruments.Fix { GeogPosition = new Drasavo.Data.Navigation.GeogPosition(0, 0) };
+            using var bitmap = new SKBitmap(400, 400);
+            using var canvas = new SKCanvas(bitmap);
+            using var pen = new SKPaint { Color = Coast, Style = SKPaintStyle.Stroke, StrokeWidth = 3 };
+
+            Assert.True(AdornerHelper.PlotVesselScaledOutline(canvas, 0, 200, 30, fix, 90, presenter, pen));
+
+            // Heading 090: the outline runs east from the fix's pixel point (200, 200).
+            int ahead = 0, elsewhere = 0;
+            for (int x = 0; x < 400; x++)
+                for (int y = 0; y < 400; y++)
+                    if (bitmap.GetPixel(x, y).Alpha > 0)
+                    {
+                        if (x >= 195 && y >= 185 && y <= 215)
+                            ahead++;
+                        else
+                            elsewhere++;
+                    }
+            Assert.True(ahead > 100, "pixels ahead of the fix: " + ahead);
+            Assert.Equal(0, elsewhere);
+        }
+
+        [Fact]
         public void WorldMapDrawsTheSeaUnderTheChartLayers()
         {
             var viewer = Chart(worldMap: true);
