@@ -69,6 +69,37 @@ namespace Drasavo.Data.Tests.Part029
             }
         }
 
+        // INDHLT01 (the route-validation highlight) is a wide black ring with a yellow ring on it:
+        // the picture holds both references, not only the last one.
+        [Fact]
+        public void SymbolOfSeveralReferencesDrawsEveryReference()
+        {
+            lock (ThemeLock.Gate)
+            {
+                ENCTheme.ActiveTheme = "DayBrightTheme";
+                SKColor black = ENCTheme.ScaledPen("SOLD-4", S52Brush.CHBLK)().Color;
+                SKColor yellow = ENCTheme.ScaledPen("SOLD-2", S52Brush.CHYLW)().Color;
+                using SKPicture symbol = ENCTheme.CreateSymbolDrawing("INDHLT01", 0);
+                using var bitmap = new SKBitmap(100, 100);
+                using (var canvas = new SKCanvas(bitmap))
+                {
+                    canvas.Clear(SKColors.Transparent);
+                    canvas.Translate(50, 50);
+                    canvas.DrawPicture(symbol);
+                }
+
+                int blackPixels = 0, yellowPixels = 0;
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                    {
+                        if (bitmap.GetPixel(x, y) == black) blackPixels++;
+                        if (bitmap.GetPixel(x, y) == yellow) yellowPixels++;
+                    }
+                Assert.True(blackPixels > 0, "black pixels: " + blackPixels);
+                Assert.True(yellowPixels > 0, "yellow pixels: " + yellowPixels);
+            }
+        }
+
         private static SKColor WithTheme(string theme, System.Func<SKColor> read)
         {
             ENCTheme.ActiveTheme = theme;
