@@ -1,6 +1,9 @@
 using System.IO;
 using System.Reflection;
+using Drasavo.Data.IHO;
 using Drasavo.Data.S52;
+using Quamero.Data.IHO;
+using Quamero.Data.IHO.Data;
 using Quamero.SkiaUI.S57ENCProvider;
 using SkiaSharp;
 using Xunit;
@@ -98,6 +101,42 @@ namespace Drasavo.Data.Tests.Part029
                 Assert.True(blackPixels > 0, "black pixels: " + blackPixels);
                 Assert.True(yellowPixels > 0, "yellow pixels: " + yellowPixels);
             }
+        }
+
+        // A TE term with a width only (%4d) or a bare long float (%lf) formats the attribute value.
+        [Fact]
+        public void TextTermWithAWidthOrABareLongFloatFormatsTheValue()
+        {
+            var record = new FeatureRecordID(RecordName.Feature, 1, objectLabel: (int)GeoObjectLabel.SOUNDG) { ObjectGeometricPrimitive = GeometricPrimitive.Point };
+            var feature = new Feature(new ObjectID(550, 1, 1), record);
+            feature.SetAttribute(IHOAttribute.VALSOU, "12");
+
+            Assert.Equal("  12", new FormattedTextInstruction("TE('%4d','VALSOU',1,2,2,'15110',0,0,CHBLK,11)").GetText(feature));
+            Assert.Equal("12", new FormattedTextInstruction("TE('%lf','VALSOU',1,2,2,'15110',0,0,CHBLK,11)").GetText(feature));
+        }
+
+        // In a packed attribute field the last code, here ORIENT with no values, is tested too: a
+        // white light without ORIENT takes the plain row.
+        [Fact]
+        public void PackedAttributeTestsKeepTheirLastCode()
+        {
+            var table = new S52LookupTable();
+            using (var stream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(string.Join("\n",
+                "* *** Lights",
+                "\"######\",\"\",\"SY(QUESMRK1)\",\"4\",\"O\",\"STANDARD\",\"21010\"",
+                "\"LIGHTS\",\"\",\"SY(INFORM01)\",\"8\",\"O\",\"STANDARD\",\"27070\"",
+                "\"LIGHTS\",\"COLOUR1ORIENT\",\"SY(CHDATD01)\",\"8\",\"O\",\"STANDARD\",\"27070\""))))
+            {
+                table.LoadTable(stream);
+            }
+            var record = new FeatureRecordID(RecordName.Feature, 1, objectLabel: (int)GeoObjectLabel.LIGHTS) { ObjectGeometricPrimitive = GeometricPrimitive.Point };
+            var light = new Feature(new ObjectID(550, 1, 1), record);
+            light.SetAttribute(IHOAttribute.COLOUR, "1");
+
+            Assert.Equal("LIGHTS", table.GetSymbolisation(light).Key);
+
+            light.SetAttribute(IHOAttribute.ORIENT, "90");
+            Assert.Equal("LIGHTSCOLOUR1ORIENT", table.GetSymbolisation(light).Key);
         }
 
         private static SKColor WithTheme(string theme, System.Func<SKColor> read)
