@@ -78,5 +78,40 @@ namespace Drasavo.Data.Tests.Part030
             Assert.Equal(20 * 100 + 25, part.GetReadingValue(0, 0));
             Assert.True(float.IsNaN(part.GetReadingValue(10, 0)));
         }
+
+        [Fact]
+        public void ReadingsAreInterpolatedAcrossZero()
+        {
+            // The value equals the longitude, so it runs from negative through zero to positive.
+            var viewer = new TestGlobeViewer(400, 400);
+            var interpolator = Grid(viewer, (x, y) => x - 20);
+
+            var readings = interpolator.GetReadings(new SKRect(0, 0, 400, 400));
+
+            Assert.NotEmpty(readings);
+            Assert.All(readings, r => Assert.Equal(r.GeogPosition.Longitude, r.Value, 1));
+
+            // Twice the longitude plus one: the samples step from -1 straight to 1.
+            interpolator = Grid(viewer, (x, y) => 2 * x - 39);
+
+            readings = interpolator.GetReadings(new SKRect(0, 0, 400, 400));
+
+            Assert.NotEmpty(readings);
+            Assert.All(readings, r => Assert.Equal(2 * r.GeogPosition.Longitude + 1, r.Value, 1));
+        }
+
+        [Fact]
+        public void QueryBetweenGridPointsStartsAtTheGridPoint()
+        {
+            var viewer = new TestGlobeViewer(400, 400);
+            var interpolator = Grid(viewer, (x, y) => y * 100 + x);
+
+            var part = interpolator.Query(0.5f, 5.5f, 10, 15);
+
+            // The first sample is the one at 0° N 5° E, so the corner is that grid point.
+            Assert.Equal(20 * 100 + 25, part.GetReadingValue(0, 0));
+            Assert.Equal(0f, part.BottomLeftLatitude);
+            Assert.Equal(5f, part.BottomLeftLongitude);
+        }
     }
 }
