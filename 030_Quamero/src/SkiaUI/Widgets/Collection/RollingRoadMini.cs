@@ -340,13 +340,13 @@ namespace Quamero.SkiaUI.Widgets.Collection
         public override void Dispose()
         {
             base.Dispose();
-            // The handler is removed from the cached device; if no update ever arrived, the
-            // subscription made in the constructor stays in place.
-            if (crosstrack!=null)
+            // The handler is removed from the panel's device, the one the constructor subscribed
+            // to, even if no update ever arrived.
+            if (InstrumentPanel.TheInstrumentPanel?.CrossTrack != null)
             {
-                crosstrack.OnUpdate -= this.UpdateCrossTrack;
-                crosstrack = null;
+                InstrumentPanel.TheInstrumentPanel.CrossTrack.OnUpdate -= this.UpdateCrossTrack;
             }
+            crosstrack = null;
         }
     } // RollingRoadMini
 }
