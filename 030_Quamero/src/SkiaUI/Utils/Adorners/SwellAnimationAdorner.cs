@@ -89,6 +89,11 @@ namespace Quamero.SkiaUI.Utils.Adorners
                     Animation.Evolve();
                     SKImage snapshot = Animation.Draw();
 
+                    var previousItems = trailEffectSnapshotsBuffer.GetItems();
+                    if (previousItems.Length >= trailEffectSnapshotsCount)
+                    {
+                        previousItems[0]?.Dispose();
+                    }
                     trailEffectSnapshotsBuffer.Push(snapshot);
 
                     // Older frames come first in the buffer with the lowest opacity; with six
