@@ -1,5 +1,6 @@
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace Drasavo.IO.NMEA
 {
@@ -18,6 +19,23 @@ namespace Drasavo.IO.NMEA
         protected override IPProtocol GetIPProtocol()
         {
             return IPProtocol.UDP;
+        }
+
+        /// <summary>
+        /// Waits for an earlier receive thread to end and release its socket, or releases the
+        /// socket here when called from that thread.
+        /// </summary>
+        protected void EndPreviousCycle()
+        {
+            if (t != null && t != Thread.CurrentThread)
+            {
+                t.Join();
+            }
+            else if (udpc != null)
+            {
+                udpc.Close();
+                udpc = null;
+            }
         }
     }
 }

@@ -71,15 +71,7 @@ namespace Drasavo.IO.NMEA
                 // Close only clears the flag, so wait for an old receive thread to release the
                 // port, or release it here when called from that thread.
                 Close();
-                if (t != null && t != Thread.CurrentThread)
-                {
-                    t.Join();
-                }
-                else if (udpc != null)
-                {
-                    udpc.Close();
-                    udpc = null;
-                }
+                EndPreviousCycle();
 
                 ipAdd = IPAddress.Parse(ipAddress);
                 udpc = new UdpClient(port);

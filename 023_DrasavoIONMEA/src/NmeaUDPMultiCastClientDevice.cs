@@ -77,17 +77,7 @@ namespace Drasavo.IO.NMEA
             try
             {
                 Close();
-                // Waits for an old receive thread to release its socket, or releases it here when
-                // called from that thread.
-                if (t != null && t != Thread.CurrentThread)
-                {
-                    t.Join();
-                }
-                else if (udpc != null)
-                {
-                    udpc.Close();
-                    udpc = null;
-                }
+                EndPreviousCycle();
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
                 // The group is joined and address reuse enabled before Bind; ReuseAddress has
