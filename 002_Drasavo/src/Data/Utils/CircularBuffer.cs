@@ -17,13 +17,16 @@ namespace Drasavo.Data.Utils
             this.items = new Queue<T>(capacity);
         }
 
-        public void Push(T item)
+        /// <summary>
+        /// Returns the item dropped to make room, or default when the buffer was not full.
+        /// </summary>
+        public T Push(T item)
         {
             lock (locker)
             {
-                if (items.Count == capacity)
-                    items.Dequeue();
+                T dropped = items.Count == capacity ? items.Dequeue() : default;
                 items.Enqueue(item);
+                return dropped;
             }
         }
 

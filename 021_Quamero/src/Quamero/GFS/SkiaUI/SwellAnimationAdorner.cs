@@ -94,12 +94,8 @@ namespace Quamero.GFS.SkiaUI
 			    Animation.Evolve();
 
 			    SKImage snapshot = Animation.Draw();
-			    var previousItems = trailEffectSnapshotsBuffer.GetItems();
-			    if (previousItems.Length >= trailEffectSnapshotsCount)
-			    {
-				    previousItems[0]?.Dispose();
-			    }
-			    trailEffectSnapshotsBuffer.Push(snapshot);
+			    // The frame pushed out of the full buffer is no longer drawn, so it is disposed.
+			    trailEffectSnapshotsBuffer.Push(snapshot)?.Dispose();
 
 			    for (int i = 0; i < trailEffectSnapshotsBuffer.GetItems().Length; i++)
 			    {

@@ -89,12 +89,8 @@ namespace Quamero.SkiaUI.Utils.Adorners
                     Animation.Evolve();
                     SKImage snapshot = Animation.Draw();
 
-                    var previousItems = trailEffectSnapshotsBuffer.GetItems();
-                    if (previousItems.Length >= trailEffectSnapshotsCount)
-                    {
-                        previousItems[0]?.Dispose();
-                    }
-                    trailEffectSnapshotsBuffer.Push(snapshot);
+                    // The frame pushed out of the full buffer is no longer drawn, so it is disposed.
+                    trailEffectSnapshotsBuffer.Push(snapshot)?.Dispose();
 
                     // Older frames come first in the buffer with the lowest opacity; with six
                     // frames the newest gets 5/6/1.5, about 0.56, and the oldest 0.

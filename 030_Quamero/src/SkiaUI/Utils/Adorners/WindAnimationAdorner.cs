@@ -98,12 +98,8 @@ namespace Quamero.SkiaUI.Utils.Adorners
                 {
                     Animation.Evolve();
                     var snapShot = Animation.Draw();
-                    var previousItems = trailEffectSnapshotsBuffer.GetItems();
-                    if (previousItems.Length >= WindAnimationAdorner.trailEffectSnapshotsCount)
-                    {
-                        previousItems[0]?.Dispose();
-                    }
-                    trailEffectSnapshotsBuffer.Push(snapShot);
+                    // The frame pushed out of the full buffer is no longer drawn, so it is disposed.
+                    trailEffectSnapshotsBuffer.Push(snapShot)?.Dispose();
 
 
                     for (var i = 0; i < trailEffectSnapshotsBuffer.GetItems().Length; i++)
