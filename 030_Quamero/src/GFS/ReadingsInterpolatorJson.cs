@@ -416,24 +416,7 @@ namespace Quamero.GFS
         /// </summary>
         public static double GetDiff(double d1, double d2)
         {
-            var v = d2 - d1;
-            if (d1 > 0d && d2 > 0d)
-            {
-                v = d2 - d1;
-            }
-            else if (d1 < 0d && d2 < 0d)
-            {
-                v = d2 - d1;
-            }
-            else if (d1 > 0d && d2 < 0d)
-            {
-                v = d2 - d1;
-            }
-            else if (d1 < 0d && d2 > 0d)
-            {
-                v = d2 - d1;
-            }
-            return v;
+            return d2 - d1;
         }
         //---------------------------------------------------------
         public HashSet<WeatherReading> GetReadings(SKRect view, bool interpolate = true)

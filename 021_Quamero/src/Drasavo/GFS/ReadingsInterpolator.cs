@@ -530,26 +530,6 @@ public class ReadingsInterpolator
     /// </summary>
     public static double GetDiff(double d1, double d2)
     {
-        double diff = d2 - d1;
-
-        if (d1 > 0 && d2 > 0)
-        {
-            diff = d2 - d1;
-        }
-        else if (d1 < 0 && d2 < 0)
-        {
-            diff = d2 - d1;
-        }
-        else if (d1 > 0 && d2 < 0)
-        {
-            diff = d2 - d1;
-        }
-        else if (d1 < 0 && d2 > 0)
-        {
-            // Crossing from negative to positive; -2 to 5 gives 7.
-            diff = d2 - d1;
-        }
-
-        return diff;
+        return d2 - d1;
     }
 }
