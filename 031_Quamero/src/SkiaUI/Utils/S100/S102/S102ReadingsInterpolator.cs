@@ -256,7 +256,6 @@ namespace Quamero.SkiaUI.Utils.S100.S102
 
                         for (var x = 0; x < w; x++)
                         {
-                            this.s102Grid[y, x] = baseGrid.Values[y, x].depth;
                             // Fill cells keep the fill value unadjusted so colouring still treats
                             // them as empty.
                             if (s102Grid[y, x] != gridFillValue)
