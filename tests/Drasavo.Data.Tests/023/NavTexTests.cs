@@ -58,7 +58,9 @@ namespace Drasavo.Data.Tests.Part023
             panel.RouterConfig.MulticastAddress = "224.0.0.1";
             var db = new NMEA_DBManager(Path.Combine(root, "Database"));
             var receiver = new NavTextReceiver("NAVTEX", db);
-            Thread.Sleep(300);
+            // The other NAVTEX tests' sockets on the same port close up to a second after their
+            // receivers shut down.
+            Thread.Sleep(1500);
             var helper = new NmeaHelper();
             using (var udp = new UdpClient())
             {
