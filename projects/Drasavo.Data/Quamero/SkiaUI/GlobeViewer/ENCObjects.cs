@@ -335,8 +335,8 @@ namespace Quamero.SkiaUI.GlobeViewer
             {
                 // X holds longitude and Y holds latitude; they are swapped back when the
                 // TextPoints are built below.
-                pointsLong[i] = new Vector2((float)this.line.Points[i].Longitude,
-                                            (float)this.line.Points[i].Latitude);
+                pointsLong[i] = new Vector2(this.line.Points[i].Longitude,
+                                            this.line.Points[i].Latitude);
             }
 
             var clipper = new LineClipper(worldClipBox.LeftLongitude, worldClipBox.TopLatitude, worldClipBox.RightLongitude, worldClipBox.BottomLatitude);
@@ -349,7 +349,7 @@ namespace Quamero.SkiaUI.GlobeViewer
 
                 foreach (var point in clippedLine)
                 {
-                    builder.AddPoint(new TextPoint((float)point.Y, (float)point.X));
+                    builder.AddPoint(new TextPoint(point.Y, point.X));
                 }
 
                 lines.Add(this.GetRunLengthMidpoint(builder.ToPolyline()));

@@ -470,8 +470,8 @@ namespace Quamero.SkiaUI.GlobeViewer
                             new GPoint(poly.Bounds.LeftLongitude, poly.Bounds.TopLatitude));
                         Vector2 br = GlobePresenter.GetPixelPoint(
                             new GPoint(poly.Bounds.RightLongitude, poly.Bounds.BottomLatitude));
-                        var sTl = new SKPoint((float)tl.X, (float)tl.Y);
-                        var sBr = new SKPoint((float)br.X, (float)br.Y);
+                        var sTl = new SKPoint(tl.X, tl.Y);
+                        var sBr = new SKPoint(br.X, br.Y);
                         var rect = new SKRect(sTl.X, sTl.Y, sBr.X, sBr.Y);
                         RectHighlighter.Draw(canvas, rect);
                     }
@@ -483,8 +483,8 @@ namespace Quamero.SkiaUI.GlobeViewer
                             new GPoint(line.Bounds.LeftLongitude, line.Bounds.TopLatitude));
                         Vector2 br = GlobePresenter.GetPixelPoint(
                             new GPoint(line.Bounds.RightLongitude, line.Bounds.BottomLatitude));
-                        var sTl = new SKPoint((float) tl.X, (float) tl.Y);
-                        var sBr = new SKPoint((float) br.X, (float) br.Y);
+                        var sTl = new SKPoint(tl.X, tl.Y);
+                        var sBr = new SKPoint(br.X, br.Y);
                         var rect = new SKRect(sTl.X, sTl.Y, sBr.X, sBr.Y);
                         RectHighlighter.Draw(canvas, rect);
                     }

@@ -2559,7 +2559,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
         /// </summary>
         private void SYMINS02(Feature callingFeature, Symbolisation symbolisation) {
             if (callingFeature.GetStringAttribute(IHOAttribute.SYMINS, null) != null) {
-                var instruction = ((String)callingFeature.GetStringAttribute(IHOAttribute.SYMINS, null)).Split('\"')[0];
+                var instruction = callingFeature.GetStringAttribute(IHOAttribute.SYMINS, null).Split('\"')[0];
                 if (!String.IsNullOrEmpty(instruction)) {
                     Symbolisation subSymbolisation = symbolisation.CloneConfiguration();
                     S52LookupTable.ParseSymbologyInstruction(instruction, subSymbolisation);
