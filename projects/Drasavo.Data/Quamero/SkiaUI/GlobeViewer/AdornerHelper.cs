@@ -227,14 +227,12 @@ namespace Quamero.SkiaUI.GlobeViewer
 
         public static GPoint OffsetBy(GeogPosition basePt, double nm, double bearing)
         {
-            GPoint gp = GeogPosition.RLDestination(basePt, bearing, nm).Point;
-            return gp;
+            return GeogPosition.RLDestination(basePt, bearing, nm).Point;
         }
         
         public static GeogPosition GeogOffsetBy(GeogPosition basePt, double nm, double bearing)
         {
-            GeogPosition gp = GeogPosition.RLDestination(basePt, bearing, nm);
-            return gp;
+            return GeogPosition.RLDestination(basePt, bearing, nm);
         }
 
         /// <summary>
@@ -652,9 +650,7 @@ namespace Quamero.SkiaUI.GlobeViewer
         /// <param name="fontFamily">Font family.</param>
         public static SKTypeface GetSKTypeface(string fontFamily = "Arial")
         {
-            SKTypeface sKTypeface = SKTypeface.FromFamilyName(fontFamily);
-
-            return sKTypeface;
+            return SKTypeface.FromFamilyName(fontFamily);
         }
 
         public static SKPath CourseArrowGeometry
@@ -1065,9 +1061,7 @@ namespace Quamero.SkiaUI.GlobeViewer
             }
 
             SKMatrix translate = SKMatrix.CreateTranslation((float)dx, (float)dy);
-            SKPoint teXtPt = translate.MapPoint(wp);
-
-            return teXtPt;
+            return translate.MapPoint(wp);
         }
 
         /// <summary>
@@ -1089,9 +1083,7 @@ namespace Quamero.SkiaUI.GlobeViewer
             double dyr = dy * radscale;
 
             SKMatrix translate = SKMatrix.CreateTranslation((float)dxr, (float)dyr);
-            SKPoint teXtPt = translate.MapPoint(p2);
-
-            return teXtPt;
+            return translate.MapPoint(p2);
         }
 
 

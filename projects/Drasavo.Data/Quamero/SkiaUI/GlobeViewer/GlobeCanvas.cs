@@ -497,8 +497,7 @@ namespace Quamero.SkiaUI.GlobeViewer
             int height = (int)this.GlobePresenter.ViewHeight;
             var fastInfo = new SKImageInfo(width, height, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
             SKSurface surface = this.Render(fastInfo);
-            var snap = surface.Snapshot();
-            return snap;
+            return surface.Snapshot();
         }
 
         private SKImage backgroundImage;

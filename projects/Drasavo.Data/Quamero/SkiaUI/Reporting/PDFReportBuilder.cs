@@ -156,8 +156,7 @@ namespace Quamero.SkiaUI.Reporting
                     using (var font2 = new SKFont(font, ReportFormat.FontSizeNormal, 1f, 0f))
                     {
                         var rect = new SKRect(x, y, ReportFormat.PageWidth, ReportFormat.PageHeight - pageY);
-                        var nextY = this.DrawWrappedText(skCanvas, text, rect, font2, paint);
-                        return nextY;
+                        return this.DrawWrappedText(skCanvas, text, rect, font2, paint);
                     }
                 }
             }

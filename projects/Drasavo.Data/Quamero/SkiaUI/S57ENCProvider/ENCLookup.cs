@@ -1109,8 +1109,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     {
                         lmaj_color=Drasavo.Data.S52.S52Brush.DEEP_YELLOW;
                     }
-                    MajorLightPresenter majorLight = new MajorLightPresenter(encOptions, lmaj_color, cRegularSectorRadius);
-                    return majorLight;
+                    return new MajorLightPresenter(encOptions, lmaj_color, cRegularSectorRadius);
                 }
 
                 string symbol="LITDEF11";

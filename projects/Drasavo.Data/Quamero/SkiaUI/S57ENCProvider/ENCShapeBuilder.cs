@@ -248,8 +248,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
         public static ENCLine BuildLine(SpatialLink link)
         {
             Shape shape = IHOENCDataModel.GetShape(link, null);
-            ENCLine line = BuildLine(shape);
-            return line;
+            return BuildLine(shape);
         }
 
         /// <summary>

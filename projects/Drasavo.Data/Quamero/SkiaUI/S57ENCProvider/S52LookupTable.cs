@@ -316,8 +316,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                         break;
                 }
             }
-            string text = string.Format(format, items);
-            return text;
+            return string.Format(format, items);
         }
         public string GetInstructionText(Feature feature, bool displayNational = false)
         {
@@ -366,8 +365,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                         break;
                 }
             }
-            string text = string.Format(format, items);
-            return text;
+            return string.Format(format, items);
         }
 
         protected void DecodeFormatting(string text)
@@ -489,8 +487,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
         }
         public static SimpleLineInstruction Direct(string style, S52Brush colour)
         {
-            SimpleLineInstruction sli = new SimpleLineInstruction(style, colour);
-            return sli;
+            return new SimpleLineInstruction(style, colour);
         }
 
 
