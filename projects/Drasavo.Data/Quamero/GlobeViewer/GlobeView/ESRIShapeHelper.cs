@@ -19,14 +19,14 @@ namespace Quamero.GlobeViewer.GlobeView
         public List<GlobeData.Polygon> GetPolygonPartsFromShape(Drasavo.IO.SHP.Shape shape)
         {
             //converting to internal types
-            GlobeData.Line lengon;
+            GlobeData.Line perimeter;
             List<GlobeData.Polygon> rings=new List<GlobeData.Polygon>();
             for(int i = 0; i < shape.Parts.Count(); i++)
             {
                 GPoint[] part = shape.Parts[i];
                 //not decimation needed for no level of detais.
-                 lengon = CreatePolyLine(part);                
-                rings.Add(new GlobeData.Polygon(lengon));
+                 perimeter = CreatePolyLine(part);                
+                rings.Add(new GlobeData.Polygon(perimeter));
             }
             return rings;
         }
@@ -43,28 +43,28 @@ namespace Quamero.GlobeViewer.GlobeView
         public GlobeData.Line GetPolyLineFromShape(Drasavo.IO.SHP.Shape shape)
         {
             //converting to internal types
-            GlobeData.Line bogon;
+            GlobeData.Line line;
 
             // the constructor calculates the bound box so that we don't need to
             // check whether the minx and miny is valie or not
             if (shape.MinX == 0 && shape.MinY == 0 && shape.MaxX == 0 && shape.MaxY == 0)
             {
                 //not decimation needed for no level of detais.
-                bogon = CreatePolyLine(shape.Points);
+                line = CreatePolyLine(shape.Points);
             }
             else
             {
                 
                 // Sized to the point count. j fills each slot in order.
-                bogon = new GlobeData.Line(shape.Points.Length);
+                line = new GlobeData.Line(shape.Points.Length);
                 float lat;
-                float log;
+                float lon;
                 TextPoint tp;
                 int j = 0;
                 foreach (GPoint p in shape.Points)
                 {
                     lat = (float)p.y;
-                    log = (float)p.x;
+                    lon = (float)p.x;
                     // Latitude is clamped to ±85, so 89.5 becomes 85 and -90 becomes -85.
                     // Longitude is left as is.
                     if (lat > 85)
@@ -76,19 +76,19 @@ namespace Quamero.GlobeViewer.GlobeView
                         lat = -85;
                     }
 
-                    tp = new GlobeData.TextPoint(lat, log);
-                    bogon.Points[j] = tp;
+                    tp = new GlobeData.TextPoint(lat, lon);
+                    line.Points[j] = tp;
                     j++;
                 }
 
                 // The box comes from the shape unclamped, so its latitudes may pass ±85 while the
                 // clamped points do not.
-                bogon.Bounds.LeftLongitude = (float)shape.MinX;
-                bogon.Bounds.BottomLatitude = (float)shape.MinY;
-                bogon.Bounds.RightLongitude = (float)shape.MaxX;
-                bogon.Bounds.TopLatitude = (float)shape.MaxY;
+                line.Bounds.LeftLongitude = (float)shape.MinX;
+                line.Bounds.BottomLatitude = (float)shape.MinY;
+                line.Bounds.RightLongitude = (float)shape.MaxX;
+                line.Bounds.TopLatitude = (float)shape.MaxY;
             }
-            return bogon;
+            return line;
         }
 
 
@@ -98,7 +98,7 @@ namespace Quamero.GlobeViewer.GlobeView
         /// </summary>
         private GlobeData.Line CreatePolyLine(GPoint[] points)
         {
-           GlobeData.Line bogon = new GlobeData.Line(points.Length);
+           GlobeData.Line line = new GlobeData.Line(points.Length);
             float latitude;
             float longitude;
 
