@@ -868,8 +868,8 @@ namespace Quamero.SkiaUI.GlobeViewer
         {
 
             // scaling to sm
-            double widthnm = breadthm / 1852;
-            double lengthnm = lengthm / 1852;
+            double widthnm = breadthm / GeogPosition.METERSinNAUTICALMILE;
+            double lengthnm = lengthm / GeogPosition.METERSinNAUTICALMILE;
 
             // The pixel width is estimated from the breadth and the view scale. An outline under 3
             // pixels wide is not drawn and the method returns false, so at small scales callers
@@ -950,7 +950,7 @@ namespace Quamero.SkiaUI.GlobeViewer
             double lengthm, double breadthm, IFix fix, double heading, IGISView gisView, SKPaint pen)
         {
             double side;
-            side = lengthm / 1852;
+            side = lengthm / GeogPosition.METERSinNAUTICALMILE;
             // The line length depends only on the view scale; the first assignment from the vessel
             // length is overwritten. Example: at scale 100000 the line is 0.05 / 1000 * 100000 = 5
             // nautical miles.
@@ -995,7 +995,7 @@ namespace Quamero.SkiaUI.GlobeViewer
         {
 
             double side;
-            side = breadthm / 1852;
+            side = breadthm / GeogPosition.METERSinNAUTICALMILE;
             // The beam half-length depends only on the view scale; the breadth value is
             // overwritten. Example: at scale 50000 each side is 0.5 nautical miles.
             side = (0.01 / 1000) * gisView.ViewScale;

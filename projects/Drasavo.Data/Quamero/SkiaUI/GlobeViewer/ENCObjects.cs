@@ -269,7 +269,7 @@ namespace Quamero.SkiaUI.GlobeViewer
                         var geogPos = new GeogPosition(this.globePresenter.GetGeographicPoint(pixelPosition2));
                         var rhumbCourse = position.RLCourseTo(geogPos);
                         distance = 0.02; // expressed in nautical miles
-                        distance = (distance * this.globePresenter.ViewScale) / 1852.0; // 1852.0 => meters in 1 nautical mile;
+                        distance = (distance * this.globePresenter.ViewScale) / GeogPosition.METERSinNAUTICALMILE;
                         var outPos = position.RLDestination(rhumbCourse, distance);
                         centroid = new TextPoint(outPos.Latitude, outPos.Longitude);
                     }
