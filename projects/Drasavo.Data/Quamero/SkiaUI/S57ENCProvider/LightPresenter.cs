@@ -284,7 +284,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
         {
             var arcOuterPath = new SKPath();
             arcOuterPath.MoveTo(centerPoint);
-            var startPointAngle = (float) (0.017453292519943295*startAngle);
+            var startPointAngle = (float) (Drasavo.Data.Navigation.GeogPosition.DEGREEStoRADIANS*startAngle);
             var startPointX = centerPoint.X + (float) (outerRadius*Math.Cos(startPointAngle));
             var startPointY = centerPoint.Y + (float) (outerRadius*Math.Sin(startPointAngle));
             arcOuterPath.LineTo(startPointX, startPointY);
