@@ -48,12 +48,12 @@ namespace Quamero.SkiaUI.Reporting
 
             // Integer division; if every field text is empty totalLength is zero and every width is zero.
             // Example: 582 / 20 characters gives 29 per character.
-            int pxhar = totalLength == 0 ? 0 : (int)(this.PageWidth - this.MarginWidth) / totalLength;
+            int pixelsPerChar = totalLength == 0 ? 0 : (int)(this.PageWidth - this.MarginWidth) / totalLength;
             int index = 0;
             foreach (var field in fields)
             {
                 index++;
-                int width = field.Text.Length * pxhar;
+                int width = field.Text.Length * pixelsPerChar;
                 this.AddField(index, width);
             }
         }
@@ -61,11 +61,11 @@ namespace Quamero.SkiaUI.Reporting
         public void Fit2Columns(int col1Max, int colMax2)
         {
             // For example col1Max 10 and colMax2 20 give 582 / 30 = 19, so widths 228 and 380.
-            int pxhar = (int)(this.PageWidth - this.MarginWidth) / (col1Max + colMax2);
+            int pixelsPerChar = (int)(this.PageWidth - this.MarginWidth) / (col1Max + colMax2);
 
             // always give the first two columns' more width then what they calculate at....
-            this.AddField(1, (col1Max * pxhar) + (pxhar * 2));
-            this.AddField(2, colMax2 * pxhar);
+            this.AddField(1, (col1Max * pixelsPerChar) + (pixelsPerChar * 2));
+            this.AddField(2, colMax2 * pixelsPerChar);
         }
 
         public FieldFormat AddField(int index, int width)
