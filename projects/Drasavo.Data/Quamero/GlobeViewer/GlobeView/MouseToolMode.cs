@@ -28,9 +28,9 @@ namespace Quamero.GlobeViewer.GlobeView
 		WeatherAtLocation,
 		WaterLevelAtLocation,
         AutoCentreBox,
-		// The 030 range and bearing adorner's mode.
+		// The range and bearing adorner's mode.
 		RangeAndBearing,
-		// The 032/007 input helpers' modes.
+		// The mouse and touch input helpers' modes.
 		AddPoint,
 		AutoR2Me,
 		CreateRange,
@@ -70,7 +70,7 @@ namespace Quamero.GlobeViewer.GlobeView
 		AddPoint,
 		AddAnnotation,
 		AddLinePoint,
-		// The 032/007 input helpers' states.
+		// The mouse and touch input helpers' states.
 		Pressed,
 		InsertPoint,
 		DragRouteMDIPoint,

@@ -1,7 +1,7 @@
 namespace Quamero.SkiaUI.GlobeViewer
 {
     /// <summary>
-    /// The side of the antimeridian on which the view's nearer copy of the world lies (030's
+    /// The side of the antimeridian on which the view's nearer copy of the world lies (the
     /// PlotFixAdorner draws its second copy of the fix there).
     /// </summary>
     public partial class GlobePresenter

@@ -21,7 +21,7 @@ namespace Quamero.SkiaUI.GlobeViewer
         private IResourceCache resourceCache;
 
         /// <summary>
-        /// For subclasses that supply their paints themselves (029's themed presenters); until
+        /// For subclasses that supply their paints themselves (the S-57 themed presenters); until
         /// then both paints are null, which counts as simple.
         /// </summary>
         public SkiaGlobeObjectPresenter()

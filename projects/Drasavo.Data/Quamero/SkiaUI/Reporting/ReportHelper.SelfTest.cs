@@ -6,8 +6,8 @@ namespace Quamero.SkiaUI.Reporting
     using Drasavo.IO.NMEA.Instruments;
 
     /// <summary>
-    /// The self-test items (device / result) for the self-test report (006) and the status
-    /// reporter (007), which build it with `new ReportHelper().GetSelfTestItems()`.
+    /// The self-test items (device / result) for the self-test report and the status
+    /// reporter, which build it with `new ReportHelper().GetSelfTestItems()`.
     /// </summary>
     public partial class ReportHelper
     {
