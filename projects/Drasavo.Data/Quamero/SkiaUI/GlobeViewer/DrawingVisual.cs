@@ -89,7 +89,7 @@ namespace Quamero.SkiaUI.GlobeViewer
                 {
                     // Exceptions are handed to ExceptionHandler and not rethrown, so one bad
                     // feature does not stop the rest of the frame.
-                    var hander = new ExceptionHandler(ex);
+                    new ExceptionHandler(ex);
                 }
             }
         }
