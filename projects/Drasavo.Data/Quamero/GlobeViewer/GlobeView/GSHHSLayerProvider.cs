@@ -738,7 +738,7 @@ namespace Quamero.GlobeViewer.GlobeView
                     layer.Reset();
                 }
                 GlobeObjectPresenter presenter;
-                ESRIShapeHelper fieldConverter = new ESRIShapeHelper();
+                ESRIShapeHelper shapeHelper = new ESRIShapeHelper();
                 int i = 0;
 
                 // Suppresses change notices while the shapes are added, so the layer is not
@@ -760,7 +760,7 @@ namespace Quamero.GlobeViewer.GlobeView
 
                             case ShapeType.PolyLine: {
 
-                                GlobeData.Line poly = fieldConverter.GetPolyLineFromShape(shape);
+                                GlobeData.Line poly = shapeHelper.GetPolyLineFromShape(shape);
 
                                 if (presenter != null && poly != null) {
 
@@ -775,7 +775,7 @@ namespace Quamero.GlobeViewer.GlobeView
 
                                     if (shape.NumParts == 1) {
 
-                                        GlobeData.Polygon poly = fieldConverter.GetPolygonFromShape(shape);
+                                        GlobeData.Polygon poly = shapeHelper.GetPolygonFromShape(shape);
 
                                         if (poly != null) {
 
@@ -784,7 +784,7 @@ namespace Quamero.GlobeViewer.GlobeView
                                     }
                                     else {
 
-                                        List<GlobeData.Polygon> parts = fieldConverter.GetPolygonPartsFromShape(shape);
+                                        List<GlobeData.Polygon> parts = shapeHelper.GetPolygonPartsFromShape(shape);
 
                                         for (int index = 0; index < parts.Count; index++) {
 
@@ -810,7 +810,7 @@ namespace Quamero.GlobeViewer.GlobeView
                     }
                 }
 
-                fieldConverter = null;
+                shapeHelper = null;
             }
         }
         #endregion Private Methods
