@@ -497,10 +497,10 @@ namespace Quamero.SkiaUI.S57ENCProvider
                 // When an edge is shared, a co-located feature whose line-table priority is higher
                 // takes over. This feature's midpoint symbols and text are then not loaded, though
                 // the presenter and midpoint shapes are still output.
-                var test = links.Where(x => x.spatial.Features.Count > 1).FirstOrDefault();
+                var sharedLink = links.Where(x => x.spatial.Features.Count > 1).FirstOrDefault();
 
-                if (test.spatial != null) {
-                    var features = test.spatial.Features;
+                if (sharedLink.spatial != null) {
+                    var features = sharedLink.spatial.Features;
                     foreach (var tmpFeature in features) {
                         if (tmpFeature.Identifier != feature.Identifier) {
                             var sym = linesTable.GetSymbolisation(tmpFeature);

@@ -2193,13 +2193,13 @@ namespace Quamero.SkiaUI.S57ENCProvider
         {
             bool largerScaleDataAvailable = false;
 
-            var q = ModelCache.GetModel(LoadedCells.FirstOrDefault());
+            var firstModel = ModelCache.GetModel(LoadedCells.FirstOrDefault());
 
-            if (q != null)
+            if (firstModel != null)
             {
                 foreach (var loadedCell in LoadedCells)
                 {
-                    if (loadedCell.ENC.UsageBand > q.UsageBand)
+                    if (loadedCell.ENC.UsageBand > firstModel.UsageBand)
                     {
                         largerScaleDataAvailable = true;
                     }
