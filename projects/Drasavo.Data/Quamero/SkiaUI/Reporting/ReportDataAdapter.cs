@@ -25,10 +25,10 @@ namespace Quamero.SkiaUI.Reporting
                         {
                             // A property that already holds an SkCell is used as is, keeping its
                             // own colour and bold setting.
-                            var chk = prop.GetValue(inputLine) as SkCell;
-                            if (chk != null)
+                            var existingCell = prop.GetValue(inputLine) as SkCell;
+                            if (existingCell != null)
                             {
-                                cells[i] = chk;
+                                cells[i] = existingCell;
                             }
                             else
                             {
