@@ -744,7 +744,7 @@ namespace Quamero.SkiaUI.GlobeViewer
                 using (SKPath pg = new SKPath(spgm))
                 {
 
-                    SKMatrix translate = SKMatrix.CreateTranslation((float)wp.X, (float)wp.Y);
+                    SKMatrix translate = SKMatrix.CreateTranslation(wp.X, wp.Y);
                     // The rotation is applied before the translation, so the arrow turns around
                     // its tip at the origin and then moves to wp.
                     SKMatrix rotate = SKMatrix.CreateRotationDegrees((float)course);
