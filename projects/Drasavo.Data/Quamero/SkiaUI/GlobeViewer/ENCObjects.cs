@@ -340,10 +340,10 @@ namespace Quamero.SkiaUI.GlobeViewer
             }
 
             var clipper = new LineClipper(worldClipBox.LeftLongitude, worldClipBox.TopLatitude, worldClipBox.RightLongitude, worldClipBox.BottomLatitude);
-            var point2 = clipper.ClipLine(pointsLong);
+            var clippedLines = clipper.ClipLine(pointsLong);
             var lines = new HashSet<TextPoint>();
 
-            foreach (var clippedLine in point2)
+            foreach (var clippedLine in clippedLines)
             {
                 LineBuilder builder = new LineBuilder();
 
