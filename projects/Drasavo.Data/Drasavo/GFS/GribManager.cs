@@ -123,7 +123,7 @@ namespace Drasavo.GFS
                     {
                         // Each record's time text is parsed with the current culture. Records
                         // that share a time keep the first one.
-                        DateTime dateTime = DateTime.Parse((string)(object) new GribDateTimeConverter().Convert(record, ((object) record).GetType(), null, CultureInfo.CurrentCulture));
+                        DateTime dateTime = DateTime.Parse((string)new GribDateTimeConverter().Convert(record, ((object) record).GetType(), null, CultureInfo.CurrentCulture));
                         if (!timeDic.ContainsKey(dateTime))
                             timeDic.Add(dateTime, record); 
                     }
@@ -412,7 +412,7 @@ namespace Drasavo.GFS
         {
             // The time is parsed before the null check, so a null uWindRecord can fail here before
             // that check is reached.
-            DateTime time = DateTime.Parse((string)(object)new GribDateTimeConverter().Convert(uWindRecord, ((object)uWindRecord).GetType(), null, CultureInfo.CurrentCulture));
+            DateTime time = DateTime.Parse((string)new GribDateTimeConverter().Convert(uWindRecord, ((object)uWindRecord).GetType(), null, CultureInfo.CurrentCulture));
 
             int offSetSeconds = 0;
             Random r = new Random();
@@ -552,7 +552,7 @@ namespace Drasavo.GFS
             // The ForecastTimes position is the index passed to TheAdorner. This assumes the
             // current data uses the same ordering.
             List<Grib2.Grib2Record> forecasts = ForecastTimes.ToList();            
-            DateTime time = DateTime.Parse((string)(object)new GribDateTimeConverter().Convert(record, ((object)record).GetType(), null, CultureInfo.CurrentCulture));
+            DateTime time = DateTime.Parse((string)new GribDateTimeConverter().Convert(record, ((object)record).GetType(), null, CultureInfo.CurrentCulture));
             // Current readings are built once per forecast time. Later calls for the same time
             // reuse the stored set.
             if (!CurrentMeasurementDic.ContainsKey(time))

@@ -58,7 +58,7 @@ namespace Drasavo.GFS
         private string GetDayFilter()
         {
 
-            return ((DateTime)DateTime.UtcNow).ToString("yyyyMMdd");
+            return DateTime.UtcNow.ToString("yyyyMMdd");
         }
 
         public string RootFolder { get; set; }

@@ -343,7 +343,7 @@ public class ReadingsInterpolator
                         value = data[index];
                     }
 
-                    var wr = new WeatherReading((float)l.Y, (float)l.X);
+                    var wr = new WeatherReading(l.Y, l.X);
                     wr.Value = value;
                     weatherReadings.Add(wr);
                 }
@@ -455,7 +455,7 @@ public class ReadingsInterpolator
                         {
                             var diff = (float)GetDiff(value1, value2) * i / this.inflateStepX;
                             var inflatedValue = value1 + diff;
-                            inflatedData[ryIF + xx * this.inflateFactorX + xx + i] = (float)inflatedValue;
+                            inflatedData[ryIF + xx * this.inflateFactorX + xx + i] = inflatedValue;
                         }
                 }
         }
@@ -494,7 +494,7 @@ public class ReadingsInterpolator
                             var inflatedValue = value1 + diff;
 
                             var dy = (y + i) * (this.nXF) + xx;
-                            inflatedData[dy] = (float)inflatedValue;
+                            inflatedData[dy] = inflatedValue;
                         }
                     }
                 }

@@ -126,7 +126,7 @@ namespace Drasavo.GFS
         }
 
         private static string  GetContourName(string gribFile, Grib2Record selectedForecast, string name) {
-            int forecastTimej = (int)selectedForecast.PDS.ForecastTime;
+            int forecastTimej = selectedForecast.PDS.ForecastTime;
             DateTime refTimej = selectedForecast.ID.RefTime;
             var extension = Path.GetExtension(gribFile);
             // Example: "c:\gfs\a.grb2", reference date 2024-01-05 and forecast hour 6 give

@@ -478,7 +478,7 @@ namespace Quamero.GFS
                             {
                                 var rindex = latitudeY * nX + (longitudeX);
                                 var val = data[rindex];
-                                var reading = new WeatherReading((float)p.Y, (float)p.X);
+                                var reading = new WeatherReading(p.Y, p.X);
                                 reading.Value = val;
                                 list.Add(reading);
                             }

@@ -430,7 +430,7 @@ namespace Quamero.Lua
                 {
                     GM_Surface s = geo as GM_Surface;
                     //外环
-                    var exter = s.Exterior as GM_Ring;
+                    var exter = s.Exterior;
                     String asso = RecordName.Surface.ToString();
                     // The exterior ring is tagged as a face record, and its own identifier and
                     // orientation are passed. Scale bounds are null for ring and edge references.
@@ -446,7 +446,7 @@ namespace Quamero.Lua
                         {
                             // Each interior edge keeps the orientation of its own curve. All edges
                             // of all inner rings go into one flat array.
-                            association = OnCreateSpatialAssociation(asso, ((GM_Object)tempCurve).Identifier.ToString(), ((GM_Curve)tempCurve).Orientation.ToString(), null, null);
+                            association = OnCreateSpatialAssociation(asso, ((GM_Object)tempCurve).Identifier.ToString(), tempCurve.Orientation.ToString(), null, null);
                             cs.Add(association);
                         }
                     }

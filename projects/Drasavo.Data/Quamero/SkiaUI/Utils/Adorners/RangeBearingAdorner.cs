@@ -286,7 +286,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
             {
                 // TextPoint takes latitude first, unlike GPoint, which takes longitude first.
                 TextPoint ptBearingPoint = new TextPoint((float) geogPt.Latitude, (float) geogPt.Longitude);
-                SimpleSymbolPresenter presenter = (SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter((string)"EBLVRM11");
+                SimpleSymbolPresenter presenter = (SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("EBLVRM11");
                 presenter.RenderToScreen(drawingContext, ptBearingPoint);
             }
             else

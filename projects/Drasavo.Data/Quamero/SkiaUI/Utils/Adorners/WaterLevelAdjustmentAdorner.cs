@@ -113,7 +113,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
                                             // A null AdjustedRecord gives an empty label. The text
                                             // sits 10 pixels above the point.
                                             using (var rep = AdornerHelper.GetFormattedText(adjustmentPoint.AdjustedRecord ?? "", 15, "Arial"))
-                                                sKCanvas.DrawText(rep, (float)point.X, (float)point.Y - 10, paint);
+                                                sKCanvas.DrawText(rep, point.X, point.Y - 10, paint);
                                         }
                                     }
                                 }

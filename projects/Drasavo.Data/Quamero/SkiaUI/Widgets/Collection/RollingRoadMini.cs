@@ -43,7 +43,7 @@ namespace Quamero.SkiaUI.Widgets.Collection
             // header stays empty and the road line sits at the centre.
             if (InstrumentPanel.TheInstrumentPanel?.CrossTrack != null)
             {
-                crosstrack = InstrumentPanel.TheInstrumentPanel.CrossTrack as CrossTrackDevice;
+                crosstrack = InstrumentPanel.TheInstrumentPanel.CrossTrack;
                 OnRefresh?.Invoke();
             }
         }

@@ -372,7 +372,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                         // The thumb moves width/2 px per mile from the centre: 926 m → 0.5 nm →
                         // 125 px right of centre.
                         double xteMiles = InstrumentPanel.CrossTrack.CrossTrackDeviation / 1852;
-                        float centrePosition = (float)width / 2;
+                        float centrePosition = width / 2;
                         float actualXTEPosition = (float)(xteMiles * width / 2);
 
                         if (File.Exists(crossTrackArcThumbPath))
@@ -471,7 +471,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
 
                         if (wind != null)
                         {
-                            float centrePosition = (float)width / 2 + left;
+                            float centrePosition = width / 2 + left;
                             float compassCentre = (float)xteHeight / 2 + top;
                             
                             // A 180 px segment from the origin pointing up (negative y is up on

@@ -224,9 +224,9 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                         var dottPen = AdornerHelper.PenProvider("DOTT-1", S52Brush.HRBBL);
 
                         Vector2 towardsPt = base.GISView.GetPixelPoint(towards.Fix.GeogPosition.Point);
-                        SKPoint towardsPt2 = new SKPoint((float)towardsPt.X, (float)(towardsPt.Y));
+                        SKPoint towardsPt2 = new SKPoint(towardsPt.X, towardsPt.Y);
                         Vector2 ownshipPt = base.GISView.GetPixelPoint(ownship.Fix.GeogPosition.Point);
-                        SKPoint ownshipPt2 = new SKPoint((float)ownshipPt.X, (float)(ownshipPt.Y));
+                        SKPoint ownshipPt2 = new SKPoint(ownshipPt.X, ownshipPt.Y);
 
                         Vector2 optimalPt = base.GISView.GetPixelPoint(p.Position.Point);
                         // The meeting point is truncated to whole pixels for the line ends, while

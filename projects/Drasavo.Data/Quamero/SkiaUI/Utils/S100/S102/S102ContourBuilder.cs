@@ -39,8 +39,8 @@ namespace Quamero.SkiaUI.Utils.S100.S102
             this.coverage = coverage;
 
             this.fillValue = (float)coverage.FillValue;
-            this.NX = (int)coverage.NX;
-            this.NY = (int)coverage.NY;
+            this.NX = coverage.NX;
+            this.NY = coverage.NY;
             this.origin = coverage.origin;
             this.Dx = coverage.Dx;
             this.Dy = coverage.Dy;

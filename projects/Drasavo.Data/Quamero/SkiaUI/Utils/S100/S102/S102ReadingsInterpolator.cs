@@ -57,8 +57,8 @@ namespace Quamero.SkiaUI.Utils.S100.S102
             }
             else
             {
-                cNearlyNoGo = "CHYLW".GetPaint().Color.WithAlpha(((int)25).GetAlpha());
-                cNoGo = "CHRED".GetPaint().Color.WithAlpha(((int)25).GetAlpha());
+                cNearlyNoGo = "CHYLW".GetPaint().Color.WithAlpha(25.GetAlpha());
+                cNoGo = "CHRED".GetPaint().Color.WithAlpha(25.GetAlpha());
             }
         }
 
