@@ -236,8 +236,7 @@ namespace Quamero.GFS
         public HashSet<WeatherReading> GetWetherReadings(bool interpolate = true)
         {
             var view = GetReadingsView();
-            var list = GetReadings(view, interpolate);
-            return list;
+            return GetReadings(view, interpolate);
 
         }
         public SKRect GetReadingsView()
@@ -406,8 +405,7 @@ namespace Quamero.GFS
             var nf = this.Data[rindex];
             var diff = GetDiff(cf, nf);
             var val = diff * dX;
-            var fval = cf + val;
-            return fval;
+            return cf + val;
         }
         int idx = 1;
         int idy = 1;

@@ -99,8 +99,7 @@ namespace Quamero.Ends.WebClient
 
         public async Task<bool> IsLicenced()
         {
-            var result = await this.WebClient.GetCanUpdate(this.MachineID, "ends-client");
-            return result;
+            return await this.WebClient.GetCanUpdate(this.MachineID, "ends-client");
         }
 
         public ProgressChangedEventHandler OnProgressChanged { get; set; }

@@ -183,8 +183,7 @@ namespace Quamero.GFS.SkiaUI
 
         private double GetScale()
         {
-            var result = GlobeController.GlobePresenter.ViewScale;
-            return result;
+            return GlobeController.GlobePresenter.ViewScale;
 
         }
         private Vector2 GetLatLong(Vector2 pp)

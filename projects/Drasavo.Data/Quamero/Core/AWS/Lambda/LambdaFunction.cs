@@ -34,9 +34,7 @@ namespace Quamero.Core.AWS.Lambda
             // Disposing the reader also closes the response payload stream.
             using (var reader = new StreamReader(response.Payload))
             {
-                var result = reader.ReadToEnd();
-
-                return result;
+                return reader.ReadToEnd();
             }
         }
 

@@ -222,9 +222,7 @@ namespace Quamero.Core.AWS.SNS
                 Protocol = protocol
             };
 
-            SubscribeResponse response = await client.SubscribeAsync(request);
-
-            return response;
+            return await client.SubscribeAsync(request);
         }
     }
 }
