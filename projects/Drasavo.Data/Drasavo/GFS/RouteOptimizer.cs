@@ -518,7 +518,7 @@ namespace Drasavo.GFS
             {
                 // After an exception wm is still null, and the caller then keeps the wind-free leg
                 // time.
-                ExceptionHandler exceptionHandler = new ExceptionHandler(ex);
+                new ExceptionHandler(ex);
             }
             return wm;
         }

@@ -70,7 +70,7 @@ namespace Drasavo.GFS
                 {
                     // Exceptions are handed to ExceptionHandler and not rethrown, so callers see a
                     // null result.
-                    var eh = new ExceptionHandler(e);
+                    new ExceptionHandler(e);
                 }
             }
 

@@ -167,7 +167,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception e)
 			{
-				var eh = new ExceptionHandler(e);
+				new ExceptionHandler(e);
 			}
 
 
@@ -270,7 +270,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			// Null on any failure, including non-success status, since GetByteArrayAsync throws on
@@ -332,7 +332,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			return weatherAnimationData;
@@ -353,7 +353,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			return data;
@@ -378,7 +378,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			return weatherData;
@@ -409,7 +409,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			return weatherData;
@@ -429,7 +429,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			return result;
@@ -456,7 +456,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 			}
 
 			return result;
@@ -555,7 +555,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 				// Any exception is reported as a synthesized 404, so callers cannot tell it from a
 				// real server 404.
 				response = new HttpResponseMessage(HttpStatusCode.NotFound);
@@ -578,7 +578,7 @@ namespace Quamero.Ends.WebClient
 			}
 			catch (Exception ex)
 			{
-				var exh = new ExceptionHandler(ex);
+				new ExceptionHandler(ex);
 				response = new HttpResponseMessage(HttpStatusCode.NotFound);
 			}
 			return response;

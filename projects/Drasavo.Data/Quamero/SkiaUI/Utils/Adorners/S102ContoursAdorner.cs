@@ -158,7 +158,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
             catch (Exception e)
             {
                 // Any read or projection error gives null, and the caller skips that cell.
-                var handler = new Drasavo.Data.General.ExceptionHandler(e, "Error building S-102 contour path");
+                new Drasavo.Data.General.ExceptionHandler(e, "Error building S-102 contour path");
             }
             return null;
         }

@@ -98,7 +98,7 @@ namespace Quamero.SkiaUI.Utils.S100
       }
       catch (Exception ex)
       {
-        var exception = new ExceptionHandler(ex);
+        new ExceptionHandler(ex);
       }
     }
     /// <summary>

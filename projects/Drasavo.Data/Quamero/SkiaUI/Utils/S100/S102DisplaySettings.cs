@@ -278,7 +278,7 @@ namespace Quamero.SkiaUI.Utils.S100
             }
             catch (Exception ex)
             {
-                var handler = new ExceptionHandler(ex);
+                new ExceptionHandler(ex);
             }
         }
 

@@ -334,7 +334,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
             }
             catch (Exception ex)
             {
-                ExceptionHandler handler = new ExceptionHandler(ex);
+                new ExceptionHandler(ex);
             }
             return gpsPanelHeight;
         }
@@ -552,7 +552,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                 }
                 catch(Exception ex)
                 {
-                    ExceptionHandler handler = new ExceptionHandler(ex);
+                    new ExceptionHandler(ex);
                 }
             }
 
@@ -721,7 +721,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
             }
             catch (Exception ex)
             {
-                ExceptionHandler handler = new ExceptionHandler(ex);
+                new ExceptionHandler(ex);
             }
 
             return depthPanelHeight;

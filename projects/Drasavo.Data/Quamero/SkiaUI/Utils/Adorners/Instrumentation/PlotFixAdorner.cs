@@ -179,7 +179,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                         {
                             // Errors are caught here so a failure in one frame does not break the
                             // rest of rendering; the interception plot below still runs.
-                            var h = new ExceptionHandler(ex);
+                            new ExceptionHandler(ex);
                         }
                     }
 
@@ -533,7 +533,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
             }
             catch (Exception e)
             {
-                ExceptionHandler eh = new ExceptionHandler(e);
+                new ExceptionHandler(e);
             }
         }
 
