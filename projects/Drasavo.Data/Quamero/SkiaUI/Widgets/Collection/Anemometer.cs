@@ -368,11 +368,11 @@ namespace Quamero.SkiaUI.Widgets.Collection
 
             var a = (byte)(lowerColour.Item1.Alpha + adj * (higherColour.Item1.Alpha - lowerColour.Item1.Alpha));
             var r = (byte)(lowerColour.Item1.Red + adj * (higherColour.Item1.Red - lowerColour.Item1.Red));
-            var b = (byte)(lowerColour.Item1.Green + adj * (higherColour.Item1.Green - lowerColour.Item1.Green));
-            var g = (byte)(lowerColour.Item1.Blue + adj * (higherColour.Item1.Blue - lowerColour.Item1.Blue));
+            var g = (byte)(lowerColour.Item1.Green + adj * (higherColour.Item1.Green - lowerColour.Item1.Green));
+            var b = (byte)(lowerColour.Item1.Blue + adj * (higherColour.Item1.Blue - lowerColour.Item1.Blue));
             
             
-            SKColor adjColor= new SKColor(r, b, g, a);
+            SKColor adjColor= new SKColor(r, g, b, a);
             return adjColor;
         }
     }
