@@ -189,7 +189,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
             // course 45.5 gives "045.5 °T  x 463.0 m".
             if (rlDist < 1)
             {
-                sb.AppendLine(string.Format("{0:000.0} {2}  x {1:0.0} {3}", rlCourse, rlDist * 1852, "°T", "m"));
+                sb.AppendLine(string.Format("{0:000.0} {2}  x {1:0.0} {3}", rlCourse, rlDist * GeogPosition.METERSinNAUTICALMILE, "°T", "m"));
             }
             else
             {
@@ -216,7 +216,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
             StringBuilder sb = new StringBuilder();
             if (rlDist < 1)
             {
-                sb.AppendLine(string.Format("{0:000.0} {2}  x {1:0.0} {3}", rlCourse, rlDist * 1852, "°T", "m"));
+                sb.AppendLine(string.Format("{0:000.0} {2}  x {1:0.0} {3}", rlCourse, rlDist * GeogPosition.METERSinNAUTICALMILE, "°T", "m"));
             }
             else
             {

@@ -194,7 +194,7 @@ namespace Quamero.SkiaUI.Utils.Adorners
             StringBuilder sb = new StringBuilder();
             if (rlDist < 1)
             {
-                sb.AppendLine(string.Format("{0:000.0} {2}  x {1:0.0} {3}", rlCourse, rlDist * 1852, "°T", "m"));
+                sb.AppendLine(string.Format("{0:000.0} {2}  x {1:0.0} {3}", rlCourse, rlDist * GeogPosition.METERSinNAUTICALMILE, "°T", "m"));
             }
             else
             {

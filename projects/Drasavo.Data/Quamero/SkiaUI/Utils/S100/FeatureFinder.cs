@@ -63,8 +63,8 @@ namespace Quamero.SkiaUI.Utils.S100
                     // per nautical mile, with longitude scaled by the cosine of the reference
                     // latitude. For example, 0.001° of latitude gives 0.001 × 60 × 1852 = 111.12
                     // m.
-                    var x = ((point.X - referencePoint.Longitude) * 60 * 1852 * Math.Cos(referencePoint.LatAsRad));
-                    var y = ((point.Y - referencePoint.Latitude) * 60 * 1852);                    
+                    var x = ((point.X - referencePoint.Longitude) * 60 * GeogPosition.METERSinNAUTICALMILE * Math.Cos(referencePoint.LatAsRad));
+                    var y = ((point.Y - referencePoint.Latitude) * 60 * GeogPosition.METERSinNAUTICALMILE);                    
                     var z = point.Z;
                     // X is negated and depth Z goes in the second component, with northing last,
                     // to match the axis order of the 3D view's points.

@@ -195,8 +195,8 @@ namespace Quamero.SkiaUI.Widgets.Collection
                     WTOptions btwoptions = new WTOptions(WTPosition.D1_4);
                     // Distances under 1852 m (one nautical mile) are shown in metres. Longer ones
                     // are shown in NM with two decimals, so 2778 m reads 1.50 NM.
-                    bool metres = Math.Abs(crosstrack.DistanceToWaypoint) < 1852;
-                    btwoptions.VALUE = metres ? string.Format("{0:0.0}", crosstrack.DistanceToWaypoint) : string.Format("{0:0.00}", crosstrack.DistanceToWaypoint / 1852);
+                    bool metres = Math.Abs(crosstrack.DistanceToWaypoint) < GeogPosition.METERSinNAUTICALMILE;
+                    btwoptions.VALUE = metres ? string.Format("{0:0.0}", crosstrack.DistanceToWaypoint) : string.Format("{0:0.00}", crosstrack.DistanceToWaypoint / GeogPosition.METERSinNAUTICALMILE);
                     WTOptions dlboptions = new WTOptions(WTPosition.D1_4) { INFO = "BTW & DTW", INFO_COLOUR = SKColors.Gray };
                     btwoptions.UNITS = metres ? "m" : "NM";
                     helper.DrawBlock(canvas, dlboptions, 0, 0);
@@ -233,8 +233,8 @@ namespace Quamero.SkiaUI.Widgets.Collection
                     if (crosstrack.IsPassedFirstWayPoint)
                     {
                         // XTD uses the same metres/NM switch at 1852 as the waypoint distance.
-                        bool metresxtd = Math.Abs(crosstrack.CrossTrackDeviation) < 1852;
-                        xtdoptions.VALUE = metresxtd ? string.Format("{0:0.0}", crosstrack.CrossTrackDeviation) : string.Format("{0:0.00}", crosstrack.CrossTrackDeviation / 1852);
+                        bool metresxtd = Math.Abs(crosstrack.CrossTrackDeviation) < GeogPosition.METERSinNAUTICALMILE;
+                        xtdoptions.VALUE = metresxtd ? string.Format("{0:0.0}", crosstrack.CrossTrackDeviation) : string.Format("{0:0.00}", crosstrack.CrossTrackDeviation / GeogPosition.METERSinNAUTICALMILE);
                         xtdoptions.UNITS = metresxtd ? "m" : "NM";
                         xtdoptions.VALUE_COLOUR = trafficlightcolour;
                         xtdoptions.UNITS_COLOUR = trafficlightcolour;

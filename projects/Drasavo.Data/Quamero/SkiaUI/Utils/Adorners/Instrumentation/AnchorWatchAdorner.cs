@@ -72,7 +72,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
         {
             // Converts metres to nautical miles, with 1852 m to 1 nm; for example, 100 m is about
             // 0.054 nm.
-            var nm = metres / 1852.0;
+            var nm = metres / GeogPosition.METERSinNAUTICALMILE;
             if (InstrumentPanel.TheInstrumentPanel == null) return;
             var deref = InstrumentPanel.OnGetAnchorPosition;
             if (deref == null) return;

@@ -371,7 +371,7 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
                         // Cross-track deviation in metres becomes nautical miles (1852 m each).
                         // The thumb moves width/2 px per mile from the centre: 926 m → 0.5 nm →
                         // 125 px right of centre.
-                        double xteMiles = InstrumentPanel.CrossTrack.CrossTrackDeviation / 1852;
+                        double xteMiles = InstrumentPanel.CrossTrack.CrossTrackDeviation / GeogPosition.METERSinNAUTICALMILE;
                         float centrePosition = width / 2;
                         float actualXTEPosition = (float)(xteMiles * width / 2);
 

@@ -328,19 +328,19 @@ namespace Quamero.SkiaUI.Utils.Adorners.Instrumentation
             var vesselCenter = Presenter.ScreenCentre;
             GeogPosition gp = new GeogPosition(Presenter.GetGeographicPoint(vesselCenter));
             // Metres to nautical miles, using 1852 m per nautical mile.
-            double length = vesselLength / 1852;
+            double length = vesselLength / GeogPosition.METERSinNAUTICALMILE;
             GeogPosition newgp = gp.RLDestination(-Presenter.WorldRotation, length);
             var newScreenPoint = Presenter.GetPixelPoint(newgp.Point);
             // Y scale is the on-screen length in pixels divided by the symbol's native height; the
             // X scale below does the same with the beam and the symbol width.
             var sy = (vesselCenter.Y - newScreenPoint.Y) / bounds.Height;
 
-            length = vesselWidth / 1852;
+            length = vesselWidth / GeogPosition.METERSinNAUTICALMILE;
             newgp = gp.RLDestination(- Presenter.WorldRotation + 90, length);
             newScreenPoint = Presenter.GetPixelPoint(newgp.Point);
             var sx = (vesselCenter.X - newScreenPoint.X) / bounds.Width;
 
-            double halfLength = vesselLength / 2 / 1852;
+            double halfLength = vesselLength / 2 / GeogPosition.METERSinNAUTICALMILE;
             var sp = new SimpleSymbolPresenter("OWNSHP05", hdg, SKMatrix.CreateScale(sx, sy), Presenter);
             // The symbol is placed half a ship length ahead of the fix along the heading, which
             // treats the fix as sitting at the stern.
