@@ -79,8 +79,8 @@ namespace Drasavo.GFS
         {
             var currentCoa = pta.RLCourseTo(ptb);
             double degreesDifference = GetEncounterAngle(currentCoa);
-            var ok = new Kwon2008(expectedDisplacement, length, cbCoef);
-            var actualSpeed = ok.GetActualSpeed(exepectedLegSpeed, this.WindSpeed, degreesDifference, isUnderBallast);
+            var kwon2008 = new Kwon2008(expectedDisplacement, length, cbCoef);
+            var actualSpeed = kwon2008.GetActualSpeed(exepectedLegSpeed, this.WindSpeed, degreesDifference, isUnderBallast);
             if (actualSpeed < 0 || double.IsNaN(actualSpeed))
             {
                 actualSpeed = exepectedLegSpeed;

@@ -148,27 +148,27 @@ namespace Quamero.GFS
             }
             var startX = GetX(LongitudeBL);
             var startY = GetY(latitudeBL);
-            var ____nX = GetNX(LongitudeBL, LongitudeTR);
-            var ____nY = GetNY(latitudeBL, latitudeTR);
-            edata = new float[(____nX * ____nY)];
+            var subsetNX = GetNX(LongitudeBL, LongitudeTR);
+            var subsetNY = GetNY(latitudeBL, latitudeTR);
+            edata = new float[(subsetNX * subsetNY)];
 
-            for (int i = startX; i < startX + ____nX; i++)
+            for (int i = startX; i < startX + subsetNX; i++)
             {
                 var ex = i - startX;
-                for (int j = startY; j < startY + ____nY; j++)
+                for (int j = startY; j < startY + subsetNY; j++)
                 {
                     var ey = j - startY;
                     var val = GetReadingValue(i, j);
-                    // Output is row-major with width ____nX, the same layout GetReadingValue
+                    // Output is row-major with width subsetNX, the same layout GetReadingValue
                     // expects.
-                    var eindex = ey * ____nX + ex;
+                    var eindex = ey * subsetNX + ex;
                     edata[eindex] = val;
                 }
             }
 
             // The corner moves to the grid point at the start index. A start index of zero keeps
             // the original grid corner.
-            var S = new ReadingsInterpolatorJson(ExtentenQuery.GISView, edata, ____nX, ____nY, dx, dy)
+            var S = new ReadingsInterpolatorJson(ExtentenQuery.GISView, edata, subsetNX, subsetNY, dx, dy)
             {
                 BottomLeftLatitude = BottomLeftLatitude + startY * dy,
                 BottomLeftLongitude = BottomLeftLongitude + startX * dx

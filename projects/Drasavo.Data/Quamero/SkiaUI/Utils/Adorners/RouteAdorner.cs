@@ -282,9 +282,9 @@ namespace Quamero.SkiaUI.Utils.Adorners
                     var geogLength = pixelLength / pixelScale;
                     var rlDest = GeogPosition.RLDestination(rp, bearing, geogLength);
                     var gDest = new GPoint(rlDest.Longitude, rlDest.Latitude);
-                    var test = AdornerHelper.DenormaliseForDisplay(refPoint, gDest,0);
+                    var displayDest = AdornerHelper.DenormaliseForDisplay(refPoint, gDest,0);
                     var rotatedFrom = PointAdapter.Convert(GISView.GetPixelPoint(refPoint.Clone(offsetLong, 0)));
-                    var rotatedTo = PointAdapter.Convert(GISView.GetPixelPoint(test.Clone(offsetLong, 0)));
+                    var rotatedTo = PointAdapter.Convert(GISView.GetPixelPoint(displayDest.Clone(offsetLong, 0)));
                     AdornerHelper.PlotLine(canvas, _pen, rotatedFrom, rotatedTo);
 
                     // helper lines perpendicular to forward course at waypoint

@@ -160,12 +160,12 @@ namespace Quamero.SkiaUI.Utils.S100
                             if (feature.UseCustomStyle)
                             {
                                 RenderCurveCustomStyle(sKCanvas, rindCurve, feature.CustomStyle);
-                                using (var test_paint = new CustomLineStyle(feature.CustomStyle).CreatePaint())
+                                using (var fill_paint = new CustomLineStyle(feature.CustomStyle).CreatePaint())
                                 {
                                     // Switches the same style to fill mode so the surface interior
                                     // is painted after the outline has been stroked.
-                                    test_paint.IsStroke = false;
-                                    sKCanvas.DrawPath(path, test_paint);
+                                    fill_paint.IsStroke = false;
+                                    sKCanvas.DrawPath(path, fill_paint);
                                 }
                             }
                             else

@@ -96,10 +96,10 @@ namespace Quamero.SkiaUI.Utils.S100
         /// <param name="ds">The ds.</param>
         public void Remove(S100_DatasetDiscovery ds)
         {
-            var bastFilePath = this.S100CellManager.S100_DatabaseManager.GetBaseFilePath(ds);
+            var baseFilePath = this.S100CellManager.S100_DatabaseManager.GetBaseFilePath(ds);
             this.DataSets.Remove(ds);
 
-            var cellPath = bastFilePath;
+            var cellPath = baseFilePath;
             this.LoadedCells.TryRemove(cellPath, out UserDefinedCell cel);
         }
 

@@ -1102,14 +1102,14 @@ namespace Drasavo.UI.Utils.Instrumentation.Adorners
 
                 var ppt = GISView.GetPixelPoint(pt);
                 // The radius is the vertical pixel gap to the point due north at that distance.
-                float gg = Math.Abs(ppt.Y - p.Y);
+                float radius = Math.Abs(ppt.Y - p.Y);
 
 
 
                 canvas.DrawCircle(
                       p.X,
                       p.Y,
-                      gg,
+                      radius,
                       brush);
 
             }
