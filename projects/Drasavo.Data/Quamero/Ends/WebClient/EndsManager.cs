@@ -37,7 +37,7 @@ namespace Quamero.Ends.WebClient
         public string VesselDataUri = "https://data.vessel-updates.example/vesseldata";
         Drasavo.Data.ENC.SQLDB.IENCSQLDBManager dbManger;
         IFixHandler onfix;      
-        // ENDS keeps the tracked positions this long (013's TrackLog defaults to 180 days).
+        // ENDS keeps the tracked positions this long (TrackLog itself defaults to 180 days).
         const int TrackTimeToLiveDays = 60;
         public EndsManager(IENCSQLDBManager dbManger)
         {
