@@ -168,12 +168,11 @@ namespace Quamero.GFS
 
             // The corner moves to the grid point at the start index. A start index of zero keeps
             // the original grid corner.
-            var S = new ReadingsInterpolatorJson(ExtentenQuery.GISView, edata, subsetNX, subsetNY, dx, dy)
+            return new ReadingsInterpolatorJson(ExtentenQuery.GISView, edata, subsetNX, subsetNY, dx, dy)
             {
                 BottomLeftLatitude = BottomLeftLatitude + startY * dy,
                 BottomLeftLongitude = BottomLeftLongitude + startX * dx
             };
-            return S;
         }
 
         //---------------------------------------------------------
