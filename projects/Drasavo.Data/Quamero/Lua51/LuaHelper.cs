@@ -45,9 +45,9 @@ namespace Quamero.Lua51
 				// in quotes would give {''}, a one-element table.
 				return GetEmptyArray;
 			}
-			var res2 = ids.Select(s => EscapeLuaString(s));
+			var escapedIds = ids.Select(s => EscapeLuaString(s));
 			// Example: ["a", "b"] joins to a','b and is wrapped into myLuaArray = {'a','b'}.
-			var list = String.Join("','", res2);
+			var list = String.Join("','", escapedIds);
 			var line = "myLuaArray = {" + "'" + list + "'" + "}";
 			var result = DoLuaString(line);
 			result = GetLuaObject("myLuaArray");

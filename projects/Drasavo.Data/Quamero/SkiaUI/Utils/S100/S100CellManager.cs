@@ -291,13 +291,13 @@ namespace Quamero.SkiaUI.Utils.S100
                 }
             }
             string[] s104ProductTypeString = new[] { "S-104", "S-111" };
-            var cellInfos02 = S100_DatabaseManager.FindByBounds(s104ProductTypeString, currentViewBounds);
+            var tidalCellInfos = S100_DatabaseManager.FindByBounds(s104ProductTypeString, currentViewBounds);
             var tidalThreshold = 500000;
             // S-104 and S-111 cells are only added at 1:500000 or larger. Further out, their
             // AutoLoadCells stay empty after ClearAll, so water-level and current layers drop out
             // of the view.
             if (ScaleIsGreaterThan(tidalThreshold))
-                foreach (S100_DatasetDiscovery s100CellInfo in cellInfos02)
+                foreach (S100_DatasetDiscovery s100CellInfo in tidalCellInfos)
                 {
                     if(s100CellInfo.ProductTypeString.Contains("S-104"))
                     {

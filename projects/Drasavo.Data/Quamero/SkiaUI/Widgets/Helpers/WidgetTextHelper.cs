@@ -15,14 +15,14 @@ namespace Quamero.SkiaUI.Widgets.Helpers
         private int width;
 
         private int height;
-        private float _m;
+        private float _margin;
         private float padding;
 
         public WidgetTextHelper(int width, int height,float scale,float margin=0)
         {
             this.width = width;
             this.height = height;
-            this._m = margin;
+            this._margin = margin;
             // Both padding and font size follow scale: at scale 0.5 padding is 5 and the large
             // font is 60.
             this.padding = 10 * scale;
@@ -100,9 +100,9 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                     // The extra gap under the value is added only when the value has width, so an
                     // empty value leaves no blank band.
                     var textP = valueText.Width != 0 ? padding : 0;
-                    c.DrawText(valueText.Text, _m+offsetX, _m+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, _m+valueText.Width + padding+offsetX, _m+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, _m+offsetX, _m+valueText.Height+infoText.Height + textP+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, _margin+offsetX, _margin+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, _margin+valueText.Width + padding+offsetX, _margin+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, _margin+offsetX, _margin+valueText.Height+infoText.Height + textP+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Top-centre block: value and units together are centred on width/2, and each
                 // centre-aligned text is placed at the middle of its own part.
@@ -114,23 +114,23 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                     // Half of the combined width, e.g. value 80, units 20, padding 10 gives 55, so
                     // the value centre lands at width/2 - 15 and the units centre at width/2 + 45.
                     var textPX = (valueText.Width + unitsText.Width + padding) / 2;
-                    c.DrawText(valueText.Text, width/2-(textPX-valueText.Width/2)+offsetX, _m+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width/2+(textPX-unitsText.Width/2)+offsetX, _m+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width/2+offsetX, _m+infoText.Height+valueText.Height+textP1+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width/2-(textPX-valueText.Width/2)+offsetX, _margin+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width/2+(textPX-unitsText.Width/2)+offsetX, _margin+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width/2+offsetX, _margin+infoText.Height+valueText.Height+textP1+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // The block starts at a quarter of the width, left aligned.
                 case WTPosition.A2_4:
                     var textP2 = valueText.Width != 0 ? padding : 0;
-                    c.DrawText(valueText.Text, width / 4+offsetX, _m+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width/4+valueText.Width + padding+offsetX, _m+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width / 4 + offsetX, _m+infoText.Height+valueText.Height + textP2+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width / 4+offsetX, _margin+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width/4+valueText.Width + padding+offsetX, _margin+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width / 4 + offsetX, _margin+infoText.Height+valueText.Height + textP2+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // The block starts at the middle of the width, left aligned.
                 case WTPosition.A3_4:
                     var textP3 = valueText.Width != 0 ? padding : 0;
-                    c.DrawText(valueText.Text, width / 2+offsetX, _m+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width /2+ valueText.Width + padding+offsetX, _m+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width /2+ offsetX, _m+infoText.Height+valueText.Height + textP3+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width / 2+offsetX, _margin+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width /2+ valueText.Width + padding+offsetX, _margin+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width /2+ offsetX, _margin+infoText.Height+valueText.Height + textP3+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Top-right block: right-aligned texts anchored at width minus margin, with units
                 // to the left of the value.
@@ -140,18 +140,18 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                     unitsText = unitsText.Set(SKTextAlign.Right);
                     infoText = infoText.Set(SKTextAlign.Right);
                     var textP4 = valueText.Width != 0 ? padding : 0;
-                    c.DrawText(valueText.Text, width-_m+offsetX, _m+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width-valueText.Width - padding-_m+offsetX, _m+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width -_m+ offsetX,_m+valueText.Height+ infoText.Height + textP4+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width-_margin+offsetX, _margin+valueText.Height+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width-valueText.Width - padding-_margin+offsetX, _margin+valueText.Height+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width -_margin+ offsetX,_margin+valueText.Height+ infoText.Height + textP4+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Bottom-left block: the value baseline sits at the bottom margin and info is
                 // drawn above the value.
                 case WTPosition.A3_3:
                 case WTPosition.A4_4:
                     var textP5 = valueText.Width != 0 ? padding : 0;
-                    c.DrawText(valueText.Text, _m+offsetX, height-_m+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, _m+valueText.Width + padding+offsetX, height-_m+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, _m+offsetX, height - textP5 - valueText.Height-_m+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, _margin+offsetX, height-_margin+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, _margin+valueText.Width + padding+offsetX, height-_margin+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, _margin+offsetX, height - textP5 - valueText.Height-_margin+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Bottom-centre block; here the gap above the value is always padding, even when
                 // the value is empty.
@@ -160,9 +160,9 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                     unitsText = unitsText.Set(SKTextAlign.Center);
                     infoText = infoText.Set(SKTextAlign.Center);
                     var textPX3 = (valueText.Width + unitsText.Width + padding) / 2;
-                    c.DrawText(valueText.Text, width/2-(textPX3-valueText.Width/2)+offsetX, height-_m+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width / 2 + (textPX3 - unitsText.Width / 2)+offsetX,height-_m+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width / 2+offsetX, height - padding - valueText.Height-_m+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width/2-(textPX3-valueText.Width/2)+offsetX, height-_margin+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width / 2 + (textPX3 - unitsText.Width / 2)+offsetX,height-_margin+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width / 2+offsetX, height - padding - valueText.Height-_margin+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Bottom-right block, a mirror of the bottom-left one with right-aligned text.
                 case WTPosition.C3_3:
@@ -171,16 +171,16 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                     unitsText = unitsText.Set(SKTextAlign.Right);
                     infoText = infoText.Set(SKTextAlign.Right);
                     var textP6 = valueText.Width != 0 ? padding : 0;
-                    c.DrawText(valueText.Text, width-_m+offsetX, height-_m+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width - valueText.Width - padding-_m+offsetX,height-_m+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width-_m+offsetX, height - textP6 - valueText.Height-_m+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width-_margin+offsetX, height-_margin+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width - valueText.Width - padding-_margin+offsetX,height-_margin+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width-_margin+offsetX, height - textP6 - valueText.Height-_margin+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Middle-left block: the value is centred vertically on height/2 and info sits
                 // above it.
                 case WTPosition.A2_3:                    
-                    c.DrawText(valueText.Text, _m+offsetX, height / 2 + valueText.Height / 2+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, _m+valueText.Width + padding+offsetX, height / 2 + valueText.Height / 2+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, _m+offsetX, (height / 2) - valueText.Height / 2 - infoText.Height / 2 - padding+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, _margin+offsetX, height / 2 + valueText.Height / 2+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, _margin+valueText.Width + padding+offsetX, height / 2 + valueText.Height / 2+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, _margin+offsetX, (height / 2) - valueText.Height / 2 - infoText.Height / 2 - padding+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
                 // Middle-centre block draws only the info text, centred on the canvas; value and
                 // units are ignored.
@@ -193,9 +193,9 @@ namespace Quamero.SkiaUI.Widgets.Helpers
                     valueText = valueText.Set(SKTextAlign.Right);
                     unitsText = unitsText.Set(SKTextAlign.Right);
                     infoText = infoText.Set(SKTextAlign.Right);
-                    c.DrawText(valueText.Text, width-_m+offsetX, height / 2 + valueText.Height / 2+offsetY, valueText.Align, valueText.Font, valueText.Paint);
-                    c.DrawText(unitsText.Text, width - valueText.Width - padding-_m+offsetX, height / 2 + valueText.Height / 2+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
-                    c.DrawText(infoText.Text, width-_m+offsetX, (height / 2) - valueText.Height / 2 - infoText.Height / 2 - padding+offsetY, infoText.Align, infoText.Font, infoText.Paint);
+                    c.DrawText(valueText.Text, width-_margin+offsetX, height / 2 + valueText.Height / 2+offsetY, valueText.Align, valueText.Font, valueText.Paint);
+                    c.DrawText(unitsText.Text, width - valueText.Width - padding-_margin+offsetX, height / 2 + valueText.Height / 2+offsetY, unitsText.Align, unitsText.Font, unitsText.Paint);
+                    c.DrawText(infoText.Text, width-_margin+offsetX, (height / 2) - valueText.Height / 2 - infoText.Height / 2 - padding+offsetY, infoText.Align, infoText.Font, infoText.Paint);
                     break;
             }
             // The texts own their cloned paints and fonts, so they are freed here once drawing is
