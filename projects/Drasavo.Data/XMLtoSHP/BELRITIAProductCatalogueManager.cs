@@ -186,7 +186,7 @@ namespace XMLtoSHP
                 count++;
                 // Progress counts points, not segments; with 4 points it reports 25, 50, 75 and
                 // 100.
-                percentComplete = (int)(count * 100 / total);
+                percentComplete = count * 100 / total;
                 string userToken = string.Format("Finding ENC {0}% complete.", percentComplete);
                 NotifyProgressChanged(this, new ProgressChangedEventArgs(percentComplete, userToken)); ;
             }

@@ -289,7 +289,7 @@ namespace Drasavo.Data.ENC
                 // Pads the 10 byte week field with spaces up to offset 12.
                 for (int i = WeekOfIssue.Length + 2; i < 12; i++)
                 {
-                    data[i] = (byte)32;
+                    data[i] = 32;
                 }
                 var pbDate = this.PublicationDate.ToString("yyyyMMdd");
                 Buffer.BlockCopy(Encoding.ASCII.GetBytes(pbDate.ToCharArray()), 0, data, 12, 8);

@@ -64,7 +64,7 @@ namespace Drasavo.Data.ENC
             // maximum.
             var keyObject = new S57FeatureRecordObjectIdentifierField(cUpdatingAgency, NextObjectID(), (int)(cSubdivision + featureType));
             var keyRecord = new S57FeatureRecordIdentifierField(NextRecordID(), featureType, 1, 1, 1, UpdateInstruction.Insert);
-            var result = new Feature(keyObject as IObjectIdentification, keyRecord as IFeatureRecordId);
+            var result = new Feature(keyObject, keyRecord);
 
             AddFeature(result);
 
@@ -472,9 +472,9 @@ namespace Drasavo.Data.ENC
             // new IDs each time.
             var keyrecord = new S57FeatureRecordIdentifierField(NextRecordID(), feature.GeometricPrimitive, 1, (int)feature.GeoObjectLabel, 1, UpdateInstruction.Insert);
             var keyObject = new S57FeatureRecordObjectIdentifierField(
-                (int)feature.ObjectIdentifier.ProducingAgency,
+                feature.ObjectIdentifier.ProducingAgency,
                 feature.ObjectIdentifier.FeatureIdentificationNumber,
-                (int)feature.ObjectIdentifier.FeatureIdentificationSubdivision);
+                feature.ObjectIdentifier.FeatureIdentificationSubdivision);
 
             var record = new S57FeatureRecord(keyrecord);
             record.ObjectIdentifierField = keyObject;

@@ -215,7 +215,7 @@ namespace Drasavo.Data.IHO
 
             w.Write ((Int32)GeometricPrimitive);
             w.Write ((Int32)GeoObjectLabel);
-            w.Write ((Int32)FeatureGroup);
+            w.Write (FeatureGroup);
             
             w.Write ((Int32)RecordName);
             w.Write (RecordIdentificationNumber);

@@ -280,7 +280,7 @@ namespace Drasavo.Data.IHO
 										location = feature.Shapes.First().Points.First();
 										// If two buoys share the same first point, the last one is
 										// kept, and the same applies to overhead cables.
-										buoys[location] = (IFeature)feature;
+										buoys[location] = feature;
 										break;
 								}
 							}
@@ -308,7 +308,7 @@ namespace Drasavo.Data.IHO
 								if (feature.GeoObjectLabel == GeoObjectLabel.overheadCable)
 								{
 									GPoint location = feature.Shapes.First().Points.First();
-									overheadFeatures[location] = (IFeature)feature;
+									overheadFeatures[location] = feature;
 								}
 							}
 						}
@@ -433,8 +433,8 @@ namespace Drasavo.Data.IHO
 					// An automatic record without an object identifier is matched on its vector
 					// record identifier instead. That feature then takes the record's identifier
 					// and update number.
-					var feature = this.allFeatures.FirstOrDefault(f => ((VectorRecordID)f.RecordIdentifier).RecordIdentificationNumber == ((IVectorRecordId)rec.RecordId).RecordIdentificationNumber
-																	&& ((VectorRecordID)f.RecordIdentifier).RecordIdentifier == ((IVectorRecordId)rec.RecordId).RecordIdentifier);
+					var feature = this.allFeatures.FirstOrDefault(f => f.RecordIdentifier.RecordIdentificationNumber == rec.RecordId.RecordIdentificationNumber
+																	&& f.RecordIdentifier.RecordIdentifier == rec.RecordId.RecordIdentifier);
 					if (feature != null)
 					{
 						feature.RecordIdentifier.UpdateFrom(rec.RecordId);
@@ -616,7 +616,7 @@ namespace Drasavo.Data.IHO
 					// The old path queries only group 1 areas. Primitive types other than area,
 					// point and line yield an empty list.
 					q.TestSetNonOverlapping = true;
-					switch ((GeometricPrimitive)testFeature.GeometricPrimitive)
+					switch (testFeature.GeometricPrimitive)
 					{
 						case GeometricPrimitive.area:
 							return q.FeaturesIntersectingAreaFeature(testFeature);
@@ -640,7 +640,7 @@ namespace Drasavo.Data.IHO
 			try
 			{
 				HashSet<Feature> result = new HashSet<Feature>();
-				switch ((GeometricPrimitive)testFeature.GeometricPrimitive)
+				switch (testFeature.GeometricPrimitive)
 				{
 					case GeometricPrimitive.area:
 						result = UnderlyingArea(testFeature, test);
@@ -718,7 +718,7 @@ namespace Drasavo.Data.IHO
 			HashSet<Feature> hs2 = new HashSet<Feature>();
 			foreach (Feature feature in candidates)
 			{
-				switch ((GeometricPrimitive)feature.GeometricPrimitive)
+				switch (feature.GeometricPrimitive)
 				{
 					case GeometricPrimitive.line:
 						//find all computed lines for this feature
@@ -912,8 +912,8 @@ namespace Drasavo.Data.IHO
 			{
 				if (this.MaxObjectIdentifier < featureRecord.ObjectId.FeatureIdentificationNumber)
 					this.MaxObjectIdentifier = featureRecord.ObjectId.FeatureIdentificationNumber;
-				if (this.MaxRecordIdentier < ((IVectorRecordId)featureRecord.RecordId).RecordIdentificationNumber)
-					this.MaxRecordIdentier = ((IVectorRecordId)featureRecord.RecordId).RecordIdentificationNumber;
+				if (this.MaxRecordIdentier < featureRecord.RecordId.RecordIdentificationNumber)
+					this.MaxRecordIdentier = featureRecord.RecordId.RecordIdentificationNumber;
 			}
 
 			foreach (var vectorRecord in dataSet.VectorRecords)

@@ -22,12 +22,12 @@ namespace Drasavo.Data.Navigation
         {
             // Enumerates the backing list directly, so changing the collection during a loop
             // throws from the list enumerator.
-            return (IEnumerator<AnnotationPoint>)annotationPoints.GetEnumerator();
+            return annotationPoints.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)annotationPoints.GetEnumerator();
+            return annotationPoints.GetEnumerator();
         }
 
         public bool Modified

@@ -270,7 +270,7 @@ namespace Drasavo.Data.Navigation
 			var remainder = (Math.Abs(angle) - (angle_Deg + (angle_Min / GeogPosition.DEGREEStoMINUTES)));
 			// The part below the whole minute, in hundredths of a minute: 12.5125 leaves 0.75
 			// minute and gives 75.
-			int angle_Sec = (int)Math.Round((remainder * GeogPosition.DEGREEStoMINUTES * (double)GeogPosition.DECIMALFACTOR), 0);
+			int angle_Sec = (int)Math.Round((remainder * GeogPosition.DEGREEStoMINUTES * GeogPosition.DECIMALFACTOR), 0);
 			return angle_Sec;
 		}
 
@@ -556,7 +556,7 @@ namespace Drasavo.Data.Navigation
 			get
 			{
 				var deg = (int)this.Latitude;
-				var mins = Math.Round(((decimal)(this.Latitude - Math.Floor(this.Latitude)) * (decimal)60), 6);
+				var mins = Math.Round(((decimal)(this.Latitude - Math.Floor(this.Latitude)) * 60), 6);
 
 				// Degrees, then minutes to six decimals, with no separator: 51.5 gives
 				// "5130.000000".
@@ -708,7 +708,7 @@ namespace Drasavo.Data.Navigation
 			get
 			{
 				var deg = (int)this.Longitude;
-				var mins = Math.Round(((decimal)(this.Longitude - Math.Floor(this.Longitude)) * (decimal)60), 6);
+				var mins = Math.Round(((decimal)(this.Longitude - Math.Floor(this.Longitude)) * 60), 6);
 
 				var full = decimal.Parse(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", deg, mins), System.Globalization.CultureInfo.InvariantCulture);
 

@@ -18,12 +18,12 @@ namespace Drasavo.Data.Navigation
         {
             // Enumerates the underlying list directly, so adding or removing routes while
             // iterating throws.
-            return (IEnumerator<Route>)routes.GetEnumerator();
+            return routes.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)routes.GetEnumerator();
+            return routes.GetEnumerator();
         }
 
         #region Private Variable

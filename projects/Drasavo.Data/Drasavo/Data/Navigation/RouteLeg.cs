@@ -93,8 +93,8 @@ namespace Drasavo.Data.Navigation
             // Return true if the fields match.
             // Note that the base class is not invoked because it is
             // System.Object, which defines Equals as reference equality.
-            return ((GeogPosition)this.StartPoint == (GeogPosition)p.StartPoint)
-                    && ((GeogPosition)this.EndPoint == (GeogPosition)p.EndPoint);
+            return (this.StartPoint == p.StartPoint)
+                    && (this.EndPoint == p.EndPoint);
         }
 
         public override bool Equals(Object obj)

@@ -69,7 +69,7 @@ namespace Drasavo.Data.S57
 			this.recordIdentifier = 0;
 			for (int index = 0; index < 5; index++)
 			{
-				this.recordIdentifier = (this.recordIdentifier << 8) | (ulong)b[index];
+				this.recordIdentifier = (this.recordIdentifier << 8) | b[index];
 			}
 		}
 

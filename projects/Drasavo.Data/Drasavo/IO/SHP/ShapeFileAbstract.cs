@@ -85,10 +85,10 @@ namespace Drasavo.IO.SHP
         /// </summary>
         public static int ReadBigEndian32BitInt(Byte[] bytes, int offset)
         {
-            int x1 = ((int)bytes[offset]) << 24;
-            int x2 = ((int)bytes[offset + 1]) << 16;
-            int x3 = ((int)bytes[offset + 2]) << 8;
-            int x4 = ((int)bytes[offset + 3]);
+            int x1 = bytes[offset] << 24;
+            int x2 = bytes[offset + 1] << 16;
+            int x3 = bytes[offset + 2] << 8;
+            int x4 = bytes[offset + 3];
             return x1 + x2 + x3 + x4;
         }
 

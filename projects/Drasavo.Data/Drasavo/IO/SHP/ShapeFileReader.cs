@@ -397,7 +397,7 @@ namespace Drasavo.IO.SHP
             recordNumber = ReadBigEndian32BitInt(recordHeader, 0);
             recordLengthWords = ReadBigEndian32BitInt(recordHeader, 4);
 
-            if (recordLengthWords < 0 || (long)recordLengthWords > (long)FileLength ||
+            if (recordLengthWords < 0 || recordLengthWords > FileLength ||
                 (fs.CanSeek && (long)recordLengthWords * 2 > fs.Length - fs.Position))
             {
                 throw new InvalidDataException("Invalid shape record length.");

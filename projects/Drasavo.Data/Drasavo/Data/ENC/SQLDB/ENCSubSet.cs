@@ -44,7 +44,7 @@ namespace Drasavo.Data.ENC.SQLDB
                 this.permits[permit.Cell] = permit;
             this.cells.Clear();
             foreach (var cell in cells)
-                this.cells[(long)cell.ENC.ID] = cell;
+                this.cells[cell.ENC.ID] = cell;
         }
 
         #region IENCPermitFinder Members
