@@ -428,12 +428,12 @@ namespace Drasavo.RoutingDB
 				// vertices so that the route joins the network however far off they are.
 				if (rte.RoutePoints.Count > 1)
 				{
-					GeogPosition vStart = ((GeogPosition)rte.RoutePoints.FirstOrDefault()).NearestNeighbour(this.Graph.Keys);
-					GeogPosition vEnd = ((GeogPosition)rte.RoutePoints.LastOrDefault()).NearestNeighbour(this.Graph.Keys);
-					((GeogPosition)rte.RoutePoints[0]).Latitude = vStart.Latitude;
-					((GeogPosition)rte.RoutePoints[0]).Longitude = vStart.Longitude;
-					((GeogPosition)rte.RoutePoints[rte.Count - 1]).Latitude = vEnd.Latitude;
-					((GeogPosition)rte.RoutePoints[rte.Count - 1]).Longitude = vEnd.Longitude;
+					GeogPosition vStart = rte.RoutePoints.FirstOrDefault().NearestNeighbour(this.Graph.Keys);
+					GeogPosition vEnd = rte.RoutePoints.LastOrDefault().NearestNeighbour(this.Graph.Keys);
+					rte.RoutePoints[0].Latitude = vStart.Latitude;
+					rte.RoutePoints[0].Longitude = vStart.Longitude;
+					rte.RoutePoints[rte.Count - 1].Latitude = vEnd.Latitude;
+					rte.RoutePoints[rte.Count - 1].Longitude = vEnd.Longitude;
 				}
 			}
 
@@ -444,8 +444,8 @@ namespace Drasavo.RoutingDB
 				GeogPosition gpp = gp.NearestNeighbour(this.Graph.Keys);
 				if (gpp != null && gp.RLDistTo(gpp) < .1)
 				{
-					((GeogPosition)gp).Latitude = gpp.Latitude;
-					((GeogPosition)gp).Longitude = gpp.Longitude;
+					gp.Latitude = gpp.Latitude;
+					gp.Longitude = gpp.Longitude;
 				}
 				if (!this.Graph.ContainsKey(gp))
 				{

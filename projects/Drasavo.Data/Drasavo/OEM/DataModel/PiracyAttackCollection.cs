@@ -148,7 +148,7 @@ namespace Drasavo.OEM.DataModel
 
 		public IEnumerator<PiracyAttack> GetEnumerator()
 		{
-			return (IEnumerator<PiracyAttack>)attacks.GetEnumerator();
+			return attacks.GetEnumerator();
 		}
 
 		#region IEnumerable Members

@@ -31,7 +31,7 @@ namespace Drasavo.OEM.DataModel
         {
             Number = rpt.Number;
             Name = rpt.Name;
-            Position = ((GeogPosition)rpt).Point;
+            Position = rpt.Point;
             Course = Course;
             Speed = rpt.ExpectedSpeed;
             DistToGO = rpt.NextDistToGo;

@@ -335,7 +335,7 @@ namespace Drasavo.Web.Client
                 OtherEventHistory oeh = new OtherEventHistory();
                 oeh.ID = VoyagePlan.CurrentPlan.ID.ToString();
                 oeh.ObjectType = typeof(VoyagePlan).ToString();
-                oeh.XML = ((AbstractXMLSerialisable)VoyagePlan.CurrentPlan).AsString();
+                oeh.XML = VoyagePlan.CurrentPlan.AsString();
                 oeh.Status = 1;
                 oeh.Time_Stamp = DateTime.UtcNow;
                 response = await SendReport(oeh);
