@@ -107,15 +107,13 @@ namespace XMLtoSHP
         {
             // Example: "Digital/AVCS" selects //BELRITIACatalogueFile/Products/Digital/AVCS.
             string selection = string.Format("//BELRITIACatalogueFile/Products/{0}", productCatalogueReference);
-            XmlNodeList nodes = Doc.SelectNodes(selection);
-            return nodes;
+            return Doc.SelectNodes(selection);
         }
 
         protected XmlNodeList GetUnitOfSaleNodes()
         {
             string selection = "//BELRITIACatalogueFile/Products/UnitOfSale";
-            XmlNodeList nodes = Doc.SelectNodes(selection);
-            return nodes;
+            return Doc.SelectNodes(selection);
         }
 
         /// <summary>

@@ -58,8 +58,7 @@ namespace Drasavo.Quamero
             get
             {
                 // Strictly below: at exactly 30 percent route validation is refused.
-                bool returnValue = GetECDISCurrentCPU() < routeValidationHighwaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < routeValidationHighwaterCpu;
             }
         }
 
@@ -67,8 +66,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < compilerHighwaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < compilerHighwaterCpu;
             }
         }
 
@@ -76,8 +74,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < aisHighwaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < aisHighwaterCpu;
             }
         }
 
@@ -85,8 +82,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < arpaHighwaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < arpaHighwaterCpu;
             }
         }
 
@@ -94,8 +90,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < vdrHighWaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < vdrHighWaterCpu;
             }
         }
 
@@ -103,8 +98,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < radarImageHighWaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < radarImageHighWaterCpu;
             }
         }
 
@@ -112,8 +106,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < loggingHighwaterCpu;
-                return returnValue;
+                return GetECDISCurrentCPU() < loggingHighwaterCpu;
             }
         }
 
@@ -123,8 +116,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < autoRotateHighWater;
-                return returnValue;
+                return GetECDISCurrentCPU() < autoRotateHighWater;
             }
         }
 
@@ -132,8 +124,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < autoReCentreHighWater;
-                return returnValue;
+                return GetECDISCurrentCPU() < autoReCentreHighWater;
             }
         }
 
@@ -141,8 +132,7 @@ namespace Drasavo.Quamero
         {
             get
             {
-                bool returnValue = GetECDISCurrentCPU() < syncHighWater;
-                return returnValue;
+                return GetECDISCurrentCPU() < syncHighWater;
             }
         }
 

@@ -151,20 +151,17 @@ namespace Drasavo.Data.IHO
 
         private IsolatedNode CreateIsolatedNode(IVectorRecord vectorRecord)
         {
-            var f = new IsolatedNode(vectorRecord.RecordId.RecordIdentifier);
-            return f;
+            return new IsolatedNode(vectorRecord.RecordId.RecordIdentifier);
         }
 
         private ConnectedNode CreateConnectedNode(IVectorRecord vectorRecord)
         {
-            var f = new ConnectedNode(vectorRecord.RecordId.RecordIdentifier);
-            return f;
+            return new ConnectedNode(vectorRecord.RecordId.RecordIdentifier);
         }
 
         private Edge CreateEdge(IVectorRecord vectorRecord)
         {
-            var f = new Edge(vectorRecord.RecordId.RecordIdentifier);
-            return f;
+            return new Edge(vectorRecord.RecordId.RecordIdentifier);
         }
 
         public static Predicate<IVectorRecord> ALL = f => true;

@@ -218,8 +218,7 @@ namespace Drasavo.Data.Query {
         public List<Feature> FeaturesIntersectingAreaOld(Feature areaFeature) {
             Shape shape = IHOENCDataModel.GetShape(areaFeature, null).Project(this.Projection);
             GBounds bounds = shape.Bounds;
-            List<Feature> found = this.FeaturesIntersectingPolygon(shape.Part(0), bounds);
-            return found;
+            return this.FeaturesIntersectingPolygon(shape.Part(0), bounds);
         }
 
         public List<Feature> FeaturesInBounds(GBounds bounds) {
@@ -447,8 +446,7 @@ namespace Drasavo.Data.Query {
 
         public List<Feature> FeaturesNearLine(IEnumerable<GPoint> line, double linearProximity) {
             ProximityTest proximityTest = new ProximityTest(this, linearProximity);
-            List<Feature> features = RunLineTest(line, new LineOperation(proximityTest.DoProximityTest));
-            return features;
+            return RunLineTest(line, new LineOperation(proximityTest.DoProximityTest));
         }
 
         public List<Feature> FeaturesIntersectingPolygon(IEnumerable<GPoint> perimeter, GBounds bounds) {

@@ -121,9 +121,7 @@ namespace Drasavo.OEM.DataModel
             // Rewinds so the reader starts at the beginning of what was just written.
             ms.Position = 0;
 
-            string output = new StreamReader(ms).ReadToEnd();
-
-			return output;
+			return new StreamReader(ms).ReadToEnd();
 		}
 
 		public void LoadFromString(string xml)

@@ -367,8 +367,7 @@ namespace Drasavo.Web.Client
         {
             MonitoringMessage msg = new MonitoringMessage(systemName, strMsg);
             msg.DateTimeSent = DateTime.UtcNow;
-            HttpResponseMessage response = await SendMonitorMessage(msg);
-            return response;
+            return await SendMonitorMessage(msg);
         }
 
         public async Task<HttpResponseMessage> SendReport(OtherEventHistory otherEvent)

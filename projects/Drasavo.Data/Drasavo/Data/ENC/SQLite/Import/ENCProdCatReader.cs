@@ -57,16 +57,14 @@ namespace Drasavo.Data.ENC.SQLite.Import
             {
                 // Returns null when the catalogue has no Header element; DecodeCatalogEntries then
                 // throws before any record is touched.
-                XElement element = Catalogue.Element("Header");
-                return element;
+                return Catalogue.Element("Header");
             }
         }
         public IEnumerable<XElement> CellElements
         {
             get
             {
-                IEnumerable<XElement> elements = Catalogue.Elements("cell");
-                return elements;
+                return Catalogue.Elements("cell");
             }
         }
 

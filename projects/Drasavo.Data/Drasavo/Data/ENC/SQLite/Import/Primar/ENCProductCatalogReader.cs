@@ -52,8 +52,7 @@ namespace Drasavo.Data.ENC.SQLite.Import.Primar
         {
             get
             {
-                XElement element = Catalogue.Element("enc");
-                return element;
+                return Catalogue.Element("enc");
             }
 
         }
@@ -61,8 +60,7 @@ namespace Drasavo.Data.ENC.SQLite.Import.Primar
         {
             get
             {
-                IEnumerable<XElement> elements = ENCElement.Elements("cell");
-                return elements;
+                return ENCElement.Elements("cell");
             }
             
         }
