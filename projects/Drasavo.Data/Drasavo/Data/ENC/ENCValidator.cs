@@ -406,8 +406,8 @@ namespace Drasavo.Data.ENC
                                 var points_ = IHOENCDataModel.GetShape(f_.IsLocatedBy.FirstOrDefault(), null);
                                 var points = new List<GPoint[]>();
                                 points.Add(points_.Points);
-                                var list5 = clipQuery.ClipByCell(Cell, points);
-                                var some = list5.Count;
+                                var clippedLines = clipQuery.ClipByCell(Cell, points);
+                                var clippedCount = clippedLines.Count;
                             }
                             if (trashFeature)
                             {

@@ -160,15 +160,15 @@ namespace Drasavo.Data.Navigation
                 if (grouped == null)
                 {
                     grouped = new Annotations();
-                    var gule = this.Where(aa => aa.IsAutomatic)
+                    var positionGroups = this.Where(aa => aa.IsAutomatic)
                         .GroupBy(a => new { a.LatitudeAsString, a.LongitudeAsString })
                         .Select(ga => new GroupedAnnotations(string.Format("{0} {1}", ga.Key.LatitudeAsString, ga.Key.LongitudeAsString), ga.ToList()));
 
-                    var ghf = gule.ToList();
+                    var positionGroupList = positionGroups.ToList();
 
                     // Group labels are numbered from 1 in the order the groups first appear.
                     int counter = 1;
-                    foreach (var item in ghf)
+                    foreach (var item in positionGroupList)
                     {
                         System.Text.StringBuilder details = new System.Text.StringBuilder();
                         AnnotationPoint point = new AnnotationPoint();
@@ -201,14 +201,14 @@ namespace Drasavo.Data.Navigation
 
                         // Sub-groups by warning type, sorted by key, give one detail line per type
                         // as "count name".
-                        var gus = item.Annotations.GroupBy(a => new { a.WarningType })
+                        var warningTypeGroups = item.Annotations.GroupBy(a => new { a.WarningType })
                             .Select(nga => new GroupedAnnotations(string.Format("{0}", nga.Key.WarningType), nga.ToList()))
                             .ToList().OrderBy(a => a.Key).ToList();
                             
 
-                        foreach (var sitem in gus)
+                        foreach (var warningTypeGroup in warningTypeGroups)
                         {
-                            details.AppendLine(String.Format("{1} {0}", RetrieveKeyDisplayName(sitem.Key), sitem.Annotations.Count()));
+                            details.AppendLine(String.Format("{1} {0}", RetrieveKeyDisplayName(warningTypeGroup.Key), warningTypeGroup.Annotations.Count()));
                         }
                         point.DisplayText = counter.ToString();
                         if (grouped != null)

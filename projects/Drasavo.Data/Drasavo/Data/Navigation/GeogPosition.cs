@@ -359,12 +359,12 @@ namespace Drasavo.Data.Navigation
 				{
 					var pts = projection.Project(splx).ToList();
 					var gb = GBounds.Calcbounds(pts);
-					var benson = new LineTester(pts, gb, false, radiusMeters);
-					benson.DetectOnly = true;
-					benson.InternalOnly = true;
-					benson.DistanceCalc = new Distance(projection);
+					var lineTester = new LineTester(pts, gb, false, radiusMeters);
+					lineTester.DetectOnly = true;
+					lineTester.InternalOnly = true;
+					lineTester.DistanceCalc = new Distance(projection);
 					var pp = projection.Project(this.point);
-					tc = benson.PointIsNearTo(pp.x, pp.y);
+					tc = lineTester.PointIsNearTo(pp.x, pp.y);
 					if (tc) break;
 				}
 			}
@@ -372,12 +372,12 @@ namespace Drasavo.Data.Navigation
 			{
 				var pts = projection.Project(line).ToList();
 				var gb = GBounds.Calcbounds(pts);
-				var benson = new LineTester(pts, gb, false, radiusMeters);
-				benson.DetectOnly = true;
-				benson.InternalOnly = true;
-				benson.DistanceCalc = new Distance(projection);
+				var lineTester = new LineTester(pts, gb, false, radiusMeters);
+				lineTester.DetectOnly = true;
+				lineTester.InternalOnly = true;
+				lineTester.DistanceCalc = new Distance(projection);
 				var pp = projection.Project(this.point);
-				tc = benson.PointIsNearTo(pp.x, pp.y);
+				tc = lineTester.PointIsNearTo(pp.x, pp.y);
 			}
 
 			return tc;

@@ -13,13 +13,13 @@ namespace Drasavo.IO.SHP
         /// </summary>
         public static Shape CalcParts(ref Shape shape)
         {
-            List<List<GPoint>> list = new List<List<GPoint>>();
-            List<int> list3 = new List<int>();
-            GPoint point;
-            point = default(GPoint);
-            GPoint item;
-            List<GPoint> list2 = new List<GPoint>();
-            bool flag = true;
+            List<List<GPoint>> rings = new List<List<GPoint>>();
+            List<int> partStarts = new List<int>();
+            GPoint ringStart;
+            ringStart = default(GPoint);
+            GPoint clampedPoint;
+            List<GPoint> currentRing = new List<GPoint>();
+            bool startNewRing = true;
             for (int i = 0; i < shape.Points.Length; i++)
             {
                 double B = shape.Points[i].y;
@@ -30,39 +30,39 @@ namespace Drasavo.IO.SHP
                     B = 85;
                 if (B < -85)
                     B = -85;
-                item = new GPoint(L, B);
-                if (flag)
+                clampedPoint = new GPoint(L, B);
+                if (startNewRing)
                 {
-                    point = item;
-                    list2 = new List<GPoint>();
-                    list2.Add(point);
-                    flag = false;
+                    ringStart = clampedPoint;
+                    currentRing = new List<GPoint>();
+                    currentRing.Add(ringStart);
+                    startNewRing = false;
                 }
                 else
                 {
-                    list2.Add(item);
-                    if (item.x == point.x && item.y == point.y)
+                    currentRing.Add(clampedPoint);
+                    if (clampedPoint.x == ringStart.x && clampedPoint.y == ringStart.y)
                     {
-                        list.Add(list2);
-                        flag = true;
+                        rings.Add(currentRing);
+                        startNewRing = true;
                     }
                 }
             }
-            list3.Clear();
-            List<GPoint> list4 = new List<GPoint>();
-            foreach (List<GPoint> list5 in list)
+            partStarts.Clear();
+            List<GPoint> allPoints = new List<GPoint>();
+            foreach (List<GPoint> ring in rings)
             {
-                list3.Add(list4.Count);
-                list4.AddRange(list5);
+                partStarts.Add(allPoints.Count);
+                allPoints.AddRange(ring);
             }
             // Only the first NumParts ring starts are kept. GetRange throws if fewer closed rings
             // were found than NumParts.
-            shape.SetParts(list3.GetRange(0, shape.NumParts).ToArray());
-            shape.Points = list4.ToArray();
+            shape.SetParts(partStarts.GetRange(0, shape.NumParts).ToArray());
+            shape.Points = allPoints.ToArray();
             shape.DbaseRecord = (shape.DbaseRecord);
-            list2.Clear();
-            list3.Clear();
-            list.Clear();
+            currentRing.Clear();
+            partStarts.Clear();
+            rings.Clear();
             return shape;
         }
     }

@@ -80,7 +80,7 @@ namespace Drasavo.Data.ENC.SQLDB
             {
                 // Reading FileReferences creates the list. AddFileReferences adds to the field
                 // directly, so the list must exist first.
-                var foo = this.FileReferences;
+                var createdReferences = this.FileReferences;
                 this.AddFileReferences(s57Folder);
                 this.IsCompiledToSENC = true;
             }
