@@ -279,8 +279,8 @@ namespace Drasavo.Data.Navigation
         {
             if (heel != 0)
             {
-                var sis = 0.5 * VesselBeam * Math.Sin(heel * (Math.PI / 180));
-                var cs = VesselDraught * Math.Cos(heel * (Math.PI / 180));
+                var sis = 0.5 * VesselBeam * Math.Sin(heel * GeogPosition.DEGREEStoRADIANS);
+                var cs = VesselDraught * Math.Cos(heel * GeogPosition.DEGREEStoRADIANS);
                 var z = sis + cs - VesselDraught;
                 return z;
             }
@@ -308,7 +308,7 @@ namespace Drasavo.Data.Navigation
                         meterTolerance = companyPolicy.CompanyUKCPolicyCoastalDraughtMeters;
                         break;
                     case UKCCompanyPolicyType.Approaches:
-                        precentageTolance = (0.5 * companyPolicy.VesselBeam) * Math.Sin(companyPolicy.CompanyUKCPolicyApproachesHeel * (Math.PI / 180)) + (companyPolicy.VesselDraught) * Math.Cos(companyPolicy.CompanyUKCPolicyApproachesHeel * (Math.PI / 180)) - companyPolicy.VesselDraught;
+                        precentageTolance = (0.5 * companyPolicy.VesselBeam) * Math.Sin(companyPolicy.CompanyUKCPolicyApproachesHeel * GeogPosition.DEGREEStoRADIANS) + (companyPolicy.VesselDraught) * Math.Cos(companyPolicy.CompanyUKCPolicyApproachesHeel * GeogPosition.DEGREEStoRADIANS) - companyPolicy.VesselDraught;
                         meterTolerance = companyPolicy.CompanyUKCPolicyApproachesDraughtMeters;
                         break;
                     default:

@@ -164,7 +164,7 @@ namespace Drasavo.Data.Navigation
                     // shows as 740.8m.
                     if (Range < 1)
                     {
-                        desc = string.Format("Range {0:0.0}{3} and Bearing {1:000.0}{4} at {2} {5}.", Range * 1852, Bearing, timeStamp.ToString("dd-MMM-yyyy HH:mm:ss"), "m", "° (true)", note);
+                        desc = string.Format("Range {0:0.0}{3} and Bearing {1:000.0}{4} at {2} {5}.", Range * GeogPosition.METERSinNAUTICALMILE, Bearing, timeStamp.ToString("dd-MMM-yyyy HH:mm:ss"), "m", "° (true)", note);
                     }
                     else
                     {
@@ -174,7 +174,7 @@ namespace Drasavo.Data.Navigation
                 case ManualPlot.Range:
                     if (Range < 1)
                     {
-                        desc = string.Format("Range {0:0.0}{2} at {1} {3}.", Range * 1852, timeStamp.ToString("dd-MMM-yyyy HH:mm:ss"), "m", note);
+                        desc = string.Format("Range {0:0.0}{2} at {1} {3}.", Range * GeogPosition.METERSinNAUTICALMILE, timeStamp.ToString("dd-MMM-yyyy HH:mm:ss"), "m", note);
                     }
                     else
                     {

@@ -153,8 +153,8 @@ namespace Drasavo.Data.Navigation
                                     // the factor 1852 turns them into metres, e.g. 0.1 NM becomes
                                     // 185.2 m. The starboard value also sets the general
                                     // CrossTrackLimit.
-                                    rp.PreviousRoutePoint.CrossTrackLimit = xtd * 1852;
-                                    rp.PreviousRoutePoint.CrossTrackLimitStbd = xtd * 1852;
+                                    rp.PreviousRoutePoint.CrossTrackLimit = xtd * GeogPosition.METERSinNAUTICALMILE;
+                                    rp.PreviousRoutePoint.CrossTrackLimitStbd = xtd * GeogPosition.METERSinNAUTICALMILE;
                                 }
 
                                 if (eleg.Attribute("portsideXTD") != null &&
@@ -168,7 +168,7 @@ namespace Drasavo.Data.Navigation
                                      CultureInfo.InvariantCulture, out xtd)
                                    )
                                 {
-                                    rp.PreviousRoutePoint.CrossTrackLimitPort = xtd * 1852;
+                                    rp.PreviousRoutePoint.CrossTrackLimitPort = xtd * GeogPosition.METERSinNAUTICALMILE;
                                 }
                             }
                         }

@@ -327,7 +327,7 @@ namespace Drasavo.Data.Navigation
             return GeogPosition.RLDestination(
                 basePt,
                 bearing,
-                (m / 1852.0));
+                (m / GeogPosition.METERSinNAUTICALMILE));
         }
     }
 }

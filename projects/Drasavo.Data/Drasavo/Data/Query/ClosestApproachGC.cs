@@ -13,13 +13,13 @@ namespace Drasavo.Data.Query
             {
                 // Converts radians to degrees and then to minutes of arc, at one nautical mile per
                 // minute. For example, 0.001 rad gives about 3.44 nm.
-                return signedRadians * 57.29577951308232 * 60.0;
+                return signedRadians * GeogPosition.RADIANStoDEGREES * GeogPosition.DEGREEStoMINUTES;
             }
 
             public double signedKm()
             {
                 // Uses the WGS84 equatorial radius in metres, scaled to kilometres.
-                return signedRadians * 6378137.0 * 0.001;
+                return signedRadians * GeogPosition.WGS84SEMIMAJOR * 0.001;
             }
         };
 
@@ -41,8 +41,8 @@ namespace Drasavo.Data.Query
             GeogPosition seg2 = end;
             GeogPosition pass = pt;
 
-            double gamma1 = GeogPosition.GCInitialCourse(seg1, pass) * 0.017453292519943295;
-            double gamma2 = GeogPosition.GCInitialCourse(seg1, seg2) * 0.017453292519943295;
+            double gamma1 = GeogPosition.GCInitialCourse(seg1, pass) * GeogPosition.DEGREEStoRADIANS;
+            double gamma2 = GeogPosition.GCInitialCourse(seg1, seg2) * GeogPosition.DEGREEStoRADIANS;
 
             // in radians
             double x = seg1.SphericalCosineLaw(pass);
