@@ -53,7 +53,7 @@ namespace Drasavo.RoutingDB
                         projection.Project(geogPosition1.Point),
                         projection.Project(geogPosition2.Point)
                     });
-                    var flag = false;
+                    var zonePointFound = false;
                     var gPoint = new GPoint();
                     // Only the first zone point found inside the leg's box is kept, because the
                     // loop stops at the first hit.
@@ -62,11 +62,11 @@ namespace Drasavo.RoutingDB
                         var point = projection.Project(gPoint1);
                         if (gBounds.Contains(point))
                         {
-                            flag = true;
+                            zonePointFound = true;
                             gPoint = point;
                         }
 
-                        if (flag)
+                        if (zonePointFound)
                             break;
                     }
 
@@ -86,7 +86,7 @@ namespace Drasavo.RoutingDB
                     {
                         // A leg leaving a zone counts only up to the zone point found in its box.
                         // With no such point the leg adds nothing.
-                        if (flag)
+                        if (zonePointFound)
                         {
                             var geogPosition3 = new GeogPosition(projection.Deproject(gPoint));
                             rlDistance = geogPosition1.RLDistTo(geogPosition3);
@@ -95,7 +95,7 @@ namespace Drasavo.RoutingDB
                     }
                     else if (PointInsideZone(point2))
                     {
-                        if (flag)
+                        if (zonePointFound)
                         {
                             var geogPosition3 = new GeogPosition(projection.Deproject(gPoint));
                             rlDistance = new GeogPosition(point2).RLDistTo(geogPosition3);
@@ -129,10 +129,10 @@ namespace Drasavo.RoutingDB
             // hours after departure.
             if (!(speed > 0.0))
                 return;
-            var num = TotalRLDistance / speed;
-            ETARhumbLine = departure.AddHours(num);
-            num = TotalGCDistance / speed;
-            ETAGreatCircle = departure.AddHours(num);
+            var hours = TotalRLDistance / speed;
+            ETARhumbLine = departure.AddHours(hours);
+            hours = TotalGCDistance / speed;
+            ETAGreatCircle = departure.AddHours(hours);
         }
 
         public double TotalRLDistance { get; set; }

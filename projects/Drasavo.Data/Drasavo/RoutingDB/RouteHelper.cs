@@ -447,19 +447,19 @@ namespace Drasavo.RoutingDB {
     public override void ReadFromStream(Stream fs)
     {
       XmlSerializer reader = new XmlSerializer(typeof(RouteHelper));
-      var thing = reader.Deserialize(fs) as RouteHelper;
-      foreach (var item in thing.ECAZoneTestersPolygons) {
+      var loaded = reader.Deserialize(fs) as RouteHelper;
+      foreach (var item in loaded.ECAZoneTestersPolygons) {
         // Only the first polygon with exactly 209 points is modified, gaining one vertex.
         if (item.Count == 209) {
           ModifyEastUSAEca(item);
           break;
         }
       }
-      LandTesterPolygons = thing.LandTesterPolygons;
-      ECAZoneTestersPolygons = thing.ECAZoneTestersPolygons;
-      TSSZonesPolygons = thing.TSSZonesPolygons;
-      HighRiskPolygons = thing.HighRiskPolygons;
-      InternationalWatersPolygons = thing.InternationalWatersPolygons;
+      LandTesterPolygons = loaded.LandTesterPolygons;
+      ECAZoneTestersPolygons = loaded.ECAZoneTestersPolygons;
+      TSSZonesPolygons = loaded.TSSZonesPolygons;
+      HighRiskPolygons = loaded.HighRiskPolygons;
+      InternationalWatersPolygons = loaded.InternationalWatersPolygons;
       LandTesters = LandTesterPolygons;
       ECAZoneTesters = ECAZoneTestersPolygons;
       TSSZones = TSSZonesPolygons;

@@ -89,17 +89,17 @@ namespace Drasavo.OEM.DataModel
             // This refills the existing list instead of swapping it, so code holding the Items
             // reference sees the loaded items. Items are copied as given, without Add's ProductID
             // check.
-            var obj = (Order)JsonConvert.DeserializeObject(json, typeof(Order));
-            this.GUID = obj.GUID;
-            this.SystemID = obj.SystemID;
-            this.IMONumber = obj.IMONumber;
-            this.VesselName = obj.VesselName;
-            this.Sent = obj.Sent;
-            this.Received = obj.Received;
-            this.ActiveStatus = obj.ActiveStatus;
-            this.VoyagePlanID = obj.VoyagePlanID;
+            var loaded = (Order)JsonConvert.DeserializeObject(json, typeof(Order));
+            this.GUID = loaded.GUID;
+            this.SystemID = loaded.SystemID;
+            this.IMONumber = loaded.IMONumber;
+            this.VesselName = loaded.VesselName;
+            this.Sent = loaded.Sent;
+            this.Received = loaded.Received;
+            this.ActiveStatus = loaded.ActiveStatus;
+            this.VoyagePlanID = loaded.VoyagePlanID;
             itemList.Clear();
-            foreach(var item in obj.Items)
+            foreach(var item in loaded.Items)
             {
                 this.Items.Add(item);
             }
