@@ -136,7 +136,7 @@ namespace Drasavo.Data.IHO
 		get { 
                 if (shapes == null) {
                     
-                    var temp = new List <Shape>();
+                    var builtShapes = new List <Shape>();
 
 
                     // Point and area features produce a single shape from the whole feature, which
@@ -150,7 +150,7 @@ namespace Drasavo.Data.IHO
                         }
 
 
-                        temp.Add (n);
+                        builtShapes.Add (n);
                         
                         
                     } else if (this.GeometricPrimitive == GeometricPrimitive.Line) {
@@ -165,7 +165,7 @@ namespace Drasavo.Data.IHO
                             
                             if (n != null) {
                                 n.CalcExtents();
-                                temp.Add (n);
+                                builtShapes.Add (n);
 
                             }
                             
@@ -176,7 +176,7 @@ namespace Drasavo.Data.IHO
                         
                     }
                     
-                    shapes = temp.ToArray();
+                    shapes = builtShapes.ToArray();
                 }
                 return shapes; 
             }

@@ -982,12 +982,12 @@ namespace Drasavo.Data.Navigation
                 points.Add(v);
                 if (rp.CalculationType == CalculationType.GreatCircle && rp.NextRoutePoint != null)
                 {
-                    List<GeogPosition> temp = rp.GCSplitWayPointsTo(rp.NextRoutePoint, 10);
+                    List<GeogPosition> splitPositions = rp.GCSplitWayPointsTo(rp.NextRoutePoint, 10);
                     // The first and last entries of the split list are skipped, so each leg's list
                     // holds its start point plus only interior points.
-                    for (int i = 1; i < temp.Count() - 1; i++)
+                    for (int i = 1; i < splitPositions.Count() - 1; i++)
                     {
-                        GeogPosition position = temp[i];
+                        GeogPosition position = splitPositions[i];
 
                         x = position.Longitude;
                         y = position.Latitude;

@@ -1045,14 +1045,14 @@ namespace Drasavo.Data.Query {
                 return linearLimit;
             }
             // For lat/long coords, offset due east (bearing 90) by the linear limit to find its angular equivalent at this latitude
-            GeogPosition tmp = new GeogPosition(start);
-            tmp.GCOffsetByKM(90, linearLimit / 1000);
-            GeogPosition tmp2 = new GeogPosition(end);
-            tmp2.GCOffsetByKM(90, linearLimit / 1000);
+            GeogPosition offsetStart = new GeogPosition(start);
+            offsetStart.GCOffsetByKM(90, linearLimit / 1000);
+            GeogPosition offsetEnd = new GeogPosition(end);
+            offsetEnd.GCOffsetByKM(90, linearLimit / 1000);
 
             // The limit is taken at whichever end lies nearer the equator, where a degree of
-            // longitude covers the most ground, so the limit there is the smaller one; tmp and
-            // tmp2 do not change the result.
+            // longitude covers the most ground, so the limit there is the smaller one; offsetStart and
+            // offsetEnd do not change the result.
             if (Math.Abs(start.y) > Math.Abs(end.y)) {
                 return Query.GetLimitForCoordinateSystem(true, linearLimit, end);
             }
