@@ -1,6 +1,4 @@
-// Waits for 008's OEMClient.cs to build (VoyagePlan, OtherEventHistory, GeogPosition and 004's
-// Vessel.cs/Order.cs keep it pending); then it moves to tests/Drasavo.Data.Tests/008/ and the
-// tests project compiles ..\..\stubs\QuameroWebApi\*.cs.
+// Runs OEMClient against the OEM Web API server in stubs/QuameroWebApi, on 127.0.0.1.
 using Drasavo.OEM.DataModel;
 using Drasavo.Web.Client;
 using Quamero.WebApi.Stubs;
