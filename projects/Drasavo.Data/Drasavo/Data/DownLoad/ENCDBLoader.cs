@@ -233,7 +233,7 @@ namespace Drasavo.Data.DownLoad
                     // running from the update loop, so the percentage continues on from where it
                     // stopped.
                     var toAdd = ProductsFile.Products.Except(encsToAdd);
-                    var ss = toAdd.Count();
+                    var toAddCount = toAdd.Count();
 
                     foreach (Product p in toAdd)
                     {
@@ -499,8 +499,8 @@ namespace Drasavo.Data.DownLoad
                 // Records without a reference are split into two groups. Those with a known cell
                 // get a reference to that cell, and the rest are added against the product.
                 var recordNotAdded = reader.Dictionary.Values.Except(catalogAndFileReferences).ToList();
-               var recordNotMigthComapre = new List<CatalogRecord>();
-                recordNotMigthComapre.AddRange(recordNotAdded);
+               var recordsWithoutCell = new List<CatalogRecord>();
+                recordsWithoutCell.AddRange(recordNotAdded);
               var existing = from record in recordNotAdded
                                            join enc in encs on record.CellName equals enc.CellName
                                            select new CatalogMapping(record, enc);
@@ -517,7 +517,7 @@ namespace Drasavo.Data.DownLoad
                         sqlDBManager.AddEncFileReferenceFromCatalogueRecord(mapping.CatalogRecord, mapping.ENC);
                         // Removing the record leaves only records with no existing cell for the
                         // final loop.
-                        recordNotMigthComapre.Remove(mapping.CatalogRecord);
+                        recordsWithoutCell.Remove(mapping.CatalogRecord);
                         if (index%progressMax == 0)
                         {
                             NotifyProgressChanged(this, new ProgressChangedEventArgs(pp,
@@ -539,7 +539,7 @@ namespace Drasavo.Data.DownLoad
                 sqlDBManager.SaveChanges();
 
                 // Lastly add the remaining
-                foreach (CatalogRecord record in recordNotMigthComapre)
+                foreach (CatalogRecord record in recordsWithoutCell)
                 {
                     // The index is not reset, so progress and batch saving continue across both
                     // insert loops. Total only counts records without a reference.

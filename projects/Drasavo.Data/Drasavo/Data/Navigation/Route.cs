@@ -660,11 +660,11 @@ namespace Drasavo.Data.Navigation
         public void Append(RoutePoint routePoint)
         {
             routePoint.Route = this;
-            var plp = routePoints.LastOrDefault();
+            var lastPoint = routePoints.LastOrDefault();
             // A point equal to the current last one is not added twice.
-            if (plp != null)
+            if (lastPoint != null)
             {
-                if (routePoint != plp)
+                if (routePoint != lastPoint)
                 {
                     routePoints.Add(routePoint);
                 }

@@ -475,14 +475,14 @@ namespace Drasavo.Data.ENC.SQLDB
             string fileReference_ = System.IO.Path.Combine(this.sencFolder, this.CellName + ".jeix"); ;
             
 
-            var isTrue = false;
+            var isInSencIndex = false;
             if (this.LookUpSencIndex != null)
             {
                 var id=this.LookUpSencIndex(this.CellName);
-                isTrue = id == this.ID;
+                isInSencIndex = id == this.ID;
             }
             
-            if (isTrue)
+            if (isInSencIndex)
             {
                 if (this.CompiledToSENC == 1)
                 {
