@@ -1335,11 +1335,11 @@ namespace Drasavo.RoutingDB
 							ptLinks = new HashSet<IRouteGraphLeg>();
 							this.Graph.TryAdd(pt, ptLinks);
 
-							GPoint one = mercator.Project(pt.Point);
-							GPoint two = mercator.Project((existingGPpt ?? pt).Point);
+							GPoint ptProjected = mercator.Project(pt.Point);
+							GPoint existingProjected = mercator.Project((existingGPpt ?? pt).Point);
 							if (isFan && existingGPpt != null)
 							{
-								if (!this.RouteHelper.TestLineIntersectsLand(one, two))
+								if (!this.RouteHelper.TestLineIntersectsLand(ptProjected, existingProjected))
 								{
 									ptLinks.Add(new RouteGraphLeg(existingGPpt));
 									this.Graph[existingGPpt].Add(new RouteGraphLeg(pt));
@@ -1455,32 +1455,32 @@ namespace Drasavo.RoutingDB
 				GeogPosition endPoint = null;
 				while (remainingPoints.Count > 0)
 				{
-					GeogPosition tempA = remainingPoints.Dequeue();
-					distance = distances[tempA];
+					GeogPosition currentPoint = remainingPoints.Dequeue();
+					distance = distances[currentPoint];
 
-					HashSet<IRouteGraphLeg> tempB = this.Graph[tempA];
+					HashSet<IRouteGraphLeg> currentLegs = this.Graph[currentPoint];
 					int i = 0;
-					foreach (IRouteGraphLeg gp in tempB)
+					foreach (IRouteGraphLeg gp in currentLegs)
 					{
 						GeogPosition gpp = (GeogPosition)gp;
 						i++;
 						if (!closedpoints.Contains(gpp))
 						{
-							double dist = tempA.RLDistTo(gpp);
+							double dist = currentPoint.RLDistTo(gpp);
 							if (distances.ContainsKey(gpp))
 							{
 								if (distances[gpp] > distance + dist)
 								{
 									distances[gpp] = distance + dist; // new shortest
 									remainingPoints.Enqueue(gpp);
-									previous[gpp] = tempA;
+									previous[gpp] = currentPoint;
 								}
 							}
 							else
 							{
 								distances[gpp] = dist;
 								remainingPoints.Enqueue(gpp);
-								previous[gpp] = tempA;
+								previous[gpp] = currentPoint;
 							}
 
 							if (gpp == ptB)
@@ -1492,7 +1492,7 @@ namespace Drasavo.RoutingDB
 							}
 						}
 					}
-					closedpoints.Add(tempA);
+					closedpoints.Add(currentPoint);
 					bool contans = closedpoints.Contains(ptB);
 					if (endPoint != null)
 					{

@@ -663,11 +663,11 @@ namespace Drasavo.Data.Query {
                                 break;
                             case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                                 Shape inner = this.ProjectedShape(testFeature);
-                                bool thecrew = false;
+                                bool pointHit = false;
                                 if (inner.Type == ShapeType.MultiPoint) {
                                     foreach (GPoint p in inner.Points) {
                                         if (tester.PointIsCoincident(p.x, p.y)) {
-                                            thecrew = true;
+                                            pointHit = true;
                                             if (DetectOnly) {
                                                 break;
                                             }
@@ -676,14 +676,14 @@ namespace Drasavo.Data.Query {
                                 } else {
                                     foreach (GPoint3 p in inner.Points3) {
                                         if (tester.PointIsCoincident(p.x, p.y)) {
-                                            thecrew = true;
+                                            pointHit = true;
                                             if (DetectOnly) {
                                                 break;
                                             }
                                         }
                                     }
                                 }
-                                if (thecrew) {
+                                if (pointHit) {
                                     queryResults.Add(testFeature);
                                     this.AddOrAppend(testFeature, tester.NearestPoints);
                                     tester.NearestPoints.Clear();
@@ -787,11 +787,11 @@ namespace Drasavo.Data.Query {
                                         break;
                                     case global::Quamero.Data.IHO.GeometricPrimitive.Point:
                                         Shape inner = query.ProjectedShape(testFeature);
-                                        bool thecrew = false;
+                                        bool pointHit = false;
                                         if (inner.Type == ShapeType.MultiPoint) {
                                             foreach (GPoint p in inner.Points) {
                                                 if (tester.PointIsNearTo(p.x, p.y)) {
-                                                    thecrew = true;
+                                                    pointHit = true;
                                                     if (query.DetectOnly) {
                                                         break;
                                                     }
@@ -809,7 +809,7 @@ namespace Drasavo.Data.Query {
                                                 }
                                             }
                                         }
-                                        if (thecrew) {
+                                        if (pointHit) {
                                             result.Add(testFeature);
                                             query.AddOrAppend(testFeature, tester.NearestPoints);
                                             tester.NearestPoints.Clear();

@@ -170,8 +170,8 @@ namespace Quamero.Data.IHO.Model
 
             // Every feature with this object identifier gets the new attributes and any added
             // spatial references.
-            List<Feature> xx = Model.FindAllFeatures(id).ToList();
-            foreach (Feature f in xx)
+            List<Feature> matchingFeatures = Model.FindAllFeatures(id).ToList();
+            foreach (Feature f in matchingFeatures)
             {
                 f.UpdateAttributes(update.Attributes);
 
