@@ -174,7 +174,7 @@ namespace Drasavo.Data.DownLoad
             if(week == 0)   // first week of year
             {
                 year--;
-                week = 53;    // last week of previous year
+                week = Constants.NumberOfWeeksInYear;    // last week of previous year
             }
 
             try
@@ -193,25 +193,25 @@ namespace Drasavo.Data.DownLoad
                     // Weeks are flattened to year*53+week so the search can step back across a
                     // year boundary; for example, 2024 week 2 gives 107274, and three steps back
                     // give 107271, which decodes to 2023 week 52.
-                    int currentYearWeek = year * 53;
+                    int currentYearWeek = year * Constants.NumberOfWeeksInYear;
                     currentYearWeek += week;
                     // Looks at the current week and the three weeks before it, and stops at the
                     // first week that has a base layer.
-                    for(int i=currentYearWeek;i> currentYearWeek - 4;i--)
+                    for(int i=currentYearWeek;i> currentYearWeek - Constants.LookBackWeeks;i--)
                     {
                         // precedingYear and precedingWeek stay fixed at the first week whose
                         // PRODUCTS.TXT exists on the server, while the loop may keep moving back
                         // to look for a base.
                         if(productsTxtExists == false)
                         {
-                            precedingYear = i / 53;
-                            precedingWeek = i % 53;
+                            precedingYear = i / Constants.NumberOfWeeksInYear;
+                            precedingWeek = i % Constants.NumberOfWeeksInYear;
                             // A remainder of 0 stands for week 53 of the previous year, because
                             // week 53 itself encodes as the next year's 0.
                             if (precedingWeek == 0)
                             {
                                 precedingYear--;
-                                precedingWeek = 53;    // last week of previous year
+                                precedingWeek = Constants.NumberOfWeeksInYear;    // last week of previous year
                             }
 
                             if(this.ProductsTxtExists(precedingYear, precedingWeek) == true)
@@ -219,12 +219,12 @@ namespace Drasavo.Data.DownLoad
                                 productsTxtExists = true;
                             }
                         }
-                        lastDownloadedWeekYear = i / 53;
-                        lastDownloadedWeekWeek = i % 53;
+                        lastDownloadedWeekYear = i / Constants.NumberOfWeeksInYear;
+                        lastDownloadedWeekWeek = i % Constants.NumberOfWeeksInYear;
                         if (lastDownloadedWeekWeek == 0)
                         {
                             lastDownloadedWeekYear--;
-                            lastDownloadedWeekWeek = 53;    // last week of previous year
+                            lastDownloadedWeekWeek = Constants.NumberOfWeeksInYear;    // last week of previous year
                         }
                         // For a CD image, a week counts as a base only when CD_INFO.TXT reports
                         // nine volumes; otherwise any week with a PRODUCTS.TXT is taken as the
