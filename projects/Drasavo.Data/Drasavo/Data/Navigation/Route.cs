@@ -496,8 +496,8 @@ namespace Drasavo.Data.Navigation
                 // TopLeft is the north-west corner. Min and Max throw on an empty route, so at
                 // least one point is required; the same applies to BottomRight.
                 var minX = GetNormalisedLongitude().Min();
-                var minY = this.routePoints.Max(rt => rt.Latitude);
-                return new GPoint(minX, minY);
+                var topY = this.routePoints.Max(rt => rt.Latitude);
+                return new GPoint(minX, topY);
             }
         }
 
@@ -506,8 +506,8 @@ namespace Drasavo.Data.Navigation
             get
             {
                 var maxX = GetNormalisedLongitude().Max();
-                var maxY = this.routePoints.Min(rt => rt.Latitude);
-                return new GPoint(maxX, maxY);
+                var bottomY = this.routePoints.Min(rt => rt.Latitude);
+                return new GPoint(maxX, bottomY);
             }
         }
 
