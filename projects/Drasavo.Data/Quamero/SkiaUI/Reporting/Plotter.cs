@@ -222,7 +222,7 @@ namespace Quamero.SkiaUI.Reporting
 
             var end = System.Numerics.Vector2.Add(new System.Numerics.Vector2(Image.Width, Image.Height), new System.Numerics.Vector2(-Margin, -Margin));
 
-            DrawLine(new SKPoint((float)start.X, (float)start.Y), new SKPoint((float)end.X, (float)end.Y));
+            DrawLine(new SKPoint(start.X, start.Y), new SKPoint(end.X, end.Y));
 
 
             // Tick spacing in pixels; with width 460 and IntervalX 5 a tick falls every 92 px.
@@ -275,7 +275,7 @@ namespace Quamero.SkiaUI.Reporting
 
             var end = System.Numerics.Vector2.Add(new System.Numerics.Vector2(0, 0), new System.Numerics.Vector2(Margin, Margin));
 
-            DrawLine(new SKPoint((float)start.X, (float)start.Y), new SKPoint((float)end.X, (float)end.Y));
+            DrawLine(new SKPoint(start.X, start.Y), new SKPoint(end.X, end.Y));
 
             double period = PlotHeight / (double)IntervalY;
             double xpos = Margin;

@@ -256,7 +256,7 @@ namespace Quamero.SkiaUI.Reporting
             var evcc = new EnumToDisplayNameConverter();
             WayPt = rpt.Number.ToString();
             Note = rpt.Text;
-            Position = ((GeogPosition)rpt).LatitudeAsString + Environment.NewLine + ((GeogPosition)rpt).LongitudeAsString;
+            Position = rpt.LatitudeAsString + Environment.NewLine + rpt.LongitudeAsString;
             Fixes = rpt.FixType1Str + Environment.NewLine + rpt.FixType2Str;
             // Spaces in the engine speed display name become line breaks so a multi-word name
             // stacks inside the narrow Engine column.
@@ -344,7 +344,7 @@ namespace Quamero.SkiaUI.Reporting
         public AnnotationPointReportitem(AnnotationPoint pt)
         {
             Number.Text = pt.Number.ToString();
-            Position.Text = ((GeogPosition)pt).LatitudeAsString + Environment.NewLine + ((GeogPosition)pt).LongitudeAsString;
+            Position.Text = pt.LatitudeAsString + Environment.NewLine + pt.LongitudeAsString;
             DisplayText.Text = pt.DisplayText.Trim();
             // Descriptions are HTML-decoded before trimming so escaped entities print as text.
             Description.Text = HttpUtility.HtmlDecode(pt.Description).Trim();
@@ -358,7 +358,7 @@ namespace Quamero.SkiaUI.Reporting
             if (pt != null)
             {
                 Number.Text = line.Number.ToString();
-                Position.Text = ((GeogPosition)pt).LatitudeAsString + Environment.NewLine + ((GeogPosition)pt).LongitudeAsString;
+                Position.Text = pt.LatitudeAsString + Environment.NewLine + pt.LongitudeAsString;
                 DisplayText.Text = line.ObjectName;
                 Description.Text = HttpUtility.HtmlDecode(line.Description).Trim();
             }

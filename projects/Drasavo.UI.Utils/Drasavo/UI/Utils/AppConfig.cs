@@ -1271,7 +1271,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToInt32(settings["MarinerSafetyContour"]);
             set
             {
-                settings["MarinerSafetyContour"] = (double)value;
+                settings["MarinerSafetyContour"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1283,7 +1283,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToInt32(settings["MarinerDeepContour"]);
             set
             {
-                settings["MarinerDeepContour"] = (double)value;
+                settings["MarinerDeepContour"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1295,7 +1295,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToInt32(settings["MarinerShallowContour"]);
             set
             {
-                settings["MarinerShallowContour"] = (double)value;
+                settings["MarinerShallowContour"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1307,7 +1307,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToInt32(settings["MarinerSafetyDepth"]);
             set
             {
-                settings["MarinerSafetyDepth"] = (double)value;
+                settings["MarinerSafetyDepth"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1319,7 +1319,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToDouble(settings["ProximityLimitPlanning"], CultureInfo.InvariantCulture);
             set
             {
-                settings["ProximityLimitPlanning"] = (double)value;
+                settings["ProximityLimitPlanning"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1329,7 +1329,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToDouble(settings["ProximityLimitOverview"], CultureInfo.InvariantCulture);
             set
             {
-                settings["ProximityLimitOverview"] = (double)value;
+                settings["ProximityLimitOverview"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1339,7 +1339,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToDouble(settings["ProximityLimitGeneral"], CultureInfo.InvariantCulture);
             set
             {
-                settings["ProximityLimitGeneral"] = (double)value;
+                settings["ProximityLimitGeneral"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1359,7 +1359,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToDouble(settings["ProximityLimitApproach"], CultureInfo.InvariantCulture);
             set
             {
-                settings["ProximityLimitApproach"] = (double)value;
+                settings["ProximityLimitApproach"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1369,7 +1369,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToDouble(settings["ProximityLimitHarbour"], CultureInfo.InvariantCulture);
             set
             {
-                settings["ProximityLimitHarbour"] = (double)value;
+                settings["ProximityLimitHarbour"] = value;
                 NotifyPropertyChanged();
             }
         }
@@ -1389,7 +1389,7 @@ namespace Drasavo.UI.Utils
             get => Convert.ToDouble(settings["ProximityLimitAIO"], CultureInfo.InvariantCulture);
             set
             {
-                settings["ProximityLimitAIO"] = (double)value;
+                settings["ProximityLimitAIO"] = value;
                 NotifyPropertyChanged();
             }
         }

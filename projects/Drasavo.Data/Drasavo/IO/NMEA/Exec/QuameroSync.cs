@@ -369,10 +369,10 @@ namespace Drasavo.IO.NMEA.Exec
 						{
 							var ms = new MemoryStream(DeCompress(msgData));
 							var importVoyagePlan = new VoyagePlan();
-							((Data.API.AbstractXMLSerialisable)importVoyagePlan).ReadFromStream(ms);
+							importVoyagePlan.ReadFromStream(ms);
 							importVoyagePlan.SaveToDBWithoutQuameroSync();
 							var planID = importVoyagePlan.ID;
-							Data.VoyagePlan.VoyagePlan.LoadVoyagePlan((long)planID, this.encDB);
+							Data.VoyagePlan.VoyagePlan.LoadVoyagePlan(planID, this.encDB);
 							var plan2 = DBManager.Manager.PassagePlans.FirstOrDefault(p => p.ID == planID);
 							if (Data.VoyagePlan.VoyagePlan.OnShowPlan != null)
 								Data.VoyagePlan.VoyagePlan.OnShowPlan.Invoke(plan2, true, 0, null);
@@ -489,7 +489,7 @@ namespace Drasavo.IO.NMEA.Exec
 							var loggingHistory = new OtherEventHistory();
 							loggingHistory.ID = Guid.NewGuid().ToString();
 							loggingHistory.ObjectType = typeof(SyncEvent).ToString();
-							loggingHistory.XML = ((Data.API.AbstractXMLSerialisable)syncEvent).AsString();
+							loggingHistory.XML = syncEvent.AsString();
 							loggingHistory.Status = 0;
 							loggingHistory.Time_Stamp = DateTime.UtcNow;
 
@@ -1157,7 +1157,7 @@ namespace Drasavo.IO.NMEA.Exec
 			int sequenceHistory = -1;
 			if (SequenceID.TryDequeue(out int seqID))
 			{
-				sequenceHistory = (int)seqID;
+				sequenceHistory = seqID;
 			}
 			return sequenceHistory;
 		}

@@ -35,7 +35,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 {
                     this.GeometricPrimitive = enumconv.Convert(s101feature.GeometricPrimitive, typeof(string), null, null).ToString();
                     // The cast throws if FeatureTypeInfo is not an FC_Item.
-                    this.GeoObjectLabel = ((FC_Item)s101feature.FeatureTypeInfo).Name;
+                    this.GeoObjectLabel = s101feature.FeatureTypeInfo.Name;
                     this.Priority = s101feature.DisplayPriority.ToString();
                 }
             }

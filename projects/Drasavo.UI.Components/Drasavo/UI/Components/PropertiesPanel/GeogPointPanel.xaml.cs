@@ -88,28 +88,28 @@ namespace Drasavo.UI.Components.PropertiesPanel
     private void UpdateSourceValues()
     {
       BindingExpression b = this.uiLatitudeDegSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiLatitudeMinSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiLatitudeSecSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiNorth.GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiLongitudeDegSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiLongitudeMinSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiLongitudeSecSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiEast.GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       FireUpdate();
     }
@@ -198,10 +198,10 @@ namespace Drasavo.UI.Components.PropertiesPanel
     {
       BindingExpression l = this.uiLatitudeDegSpinner.GetBindingExpression(UI.Controls.SpinnerControl.ValueProperty);
       BindingExpression b = this.uiNorth.GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       b = this.uiEast.GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty);
-      ((System.Windows.Data.BindingExpressionBase)b).UpdateSource();
+      b.UpdateSource();
 
       FireUpdate();
     }

@@ -24,7 +24,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
 		public void Refresh()
 		{
-			(uiLinePointsGrid.Items as CollectionView).Refresh();
+			uiLinePointsGrid.Items.Refresh();
 		}
 
 		private void uiDeleteButton_Click(object sender, RoutedEventArgs e)

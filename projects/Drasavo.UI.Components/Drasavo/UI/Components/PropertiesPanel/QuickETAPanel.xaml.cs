@@ -200,7 +200,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             if (ownship != null)
             {
                 pos = ownship.GeogPosition;
-                dist = pos.RLDistTo((GeogPosition)this.FromWayPoint);
+                dist = pos.RLDistTo(this.FromWayPoint);
             }
 
             if (this.FromWayPoint != null)

@@ -39,7 +39,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             // The setter dereferences the new value at once, so null is not accepted. The
             // cell-name converter then shares this manager's cell finder.
             set { encManager = value;
-                ((CellIdNameConverter)this.FindResource("CellIdNameConverter")).S57CellFinder = (IENCFinder)ENCManager.CellFinder;
+                ((CellIdNameConverter)this.FindResource("CellIdNameConverter")).S57CellFinder = ENCManager.CellFinder;
             }
         }
         public GlobeController GlobeController { get; set; }

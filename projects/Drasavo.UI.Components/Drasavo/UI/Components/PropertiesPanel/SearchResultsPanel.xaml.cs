@@ -184,13 +184,13 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 
                 var s100Keys = this.CellDataModelLoader.ENCKeys;
                 
-                var S101_databaseNames = ((S100Cache)this.CellDataModelLoader.S101Cache).S100_DatabaseManager.FindByPoint(s100Keys, this.SearchPoint);
+                var S101_databaseNames = this.CellDataModelLoader.S101Cache.S100_DatabaseManager.FindByPoint(s100Keys, this.SearchPoint);
 
                 S101ENCDataModel s101ENCDataModel = null;
                 
                 // S-101 cells are tried from the highest usage band down, so the most detailed
                 // cell covering the point wins and the loop stops at the first hit.
-                foreach (var cacheEntry in ((S100Cache)this.CellDataModelLoader.S101Cache).CacheEntries.Values.OrderByDescending(c => (c.CellInfo as S101CellInfo).UsageBand))
+                foreach (var cacheEntry in this.CellDataModelLoader.S101Cache.CacheEntries.Values.OrderByDescending(c => (c.CellInfo as S101CellInfo).UsageBand))
                 {
                     if (cacheEntry.CellInfo.S100_DatasetDiscovery.DataCoverage.Bounds.GBounds.Contains(gp.Point))
                     {

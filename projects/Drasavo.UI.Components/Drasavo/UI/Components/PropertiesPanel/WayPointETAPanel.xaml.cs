@@ -29,7 +29,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             // picked up.
             this.current = (RoutePoint)this.DataContext;
 
-            if ((GeogPosition)this.CurrentPoint != null)
+            if (this.CurrentPoint != null)
             {
                 // Selected indexes map directly to enum values, so ComboBox item order must match
                 // the enums: High Water is 0 and Low Water is 1; Speed is 0 and ETA is 1.

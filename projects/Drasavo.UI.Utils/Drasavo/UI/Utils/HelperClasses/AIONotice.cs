@@ -87,7 +87,7 @@ namespace Drasavo.UI.Utils.HelperClasses
     {
       get 
       { 
-        return  ValueConverter.EnumToDisplayNameConverter ( feature.GeoObjectLabel, typeof(string) ) as string;
+        return  ValueConverter.EnumToDisplayNameConverter ( feature.GeoObjectLabel, typeof(string) );
       }
     }
 

@@ -128,7 +128,7 @@ namespace Drasavo.UI.Utils.HelperClasses
               annotation.S57Symbol = "DNGHILIT";
             }
             
-            content += ValueConverter.EnumToDisplayNameConverter ( currentFeature.GeoObjectLabel, typeof ( string ))  as string;
+            content += ValueConverter.EnumToDisplayNameConverter ( currentFeature.GeoObjectLabel, typeof ( string ));
             description = ReportGenerator.GenerateFeatureDescription ( productFolder, cell, currentFeature);
 
             // Branch order matters: a depth area or underwater rock is classed before the
@@ -276,7 +276,7 @@ namespace Drasavo.UI.Utils.HelperClasses
           {
             // Only argument {1}, the content, is shown; the hazard name in argument {0} is left
             // unused.
-            annotation.DisplayText = string.Format ( "{1}", ValueConverter.EnumToDisplayNameConverter (annotation.WarningType, typeof ( string )) as string, content );
+            annotation.DisplayText = string.Format ( "{1}", ValueConverter.EnumToDisplayNameConverter (annotation.WarningType, typeof ( string )), content );
             annotation.Description = description;
             if  ( Annotations != null )
             {

@@ -21,7 +21,7 @@ public class ButtonInvoker : IInvokeProvider
       if (toggleButton != null)
       {
           MyToggleButtonAutomationPeer peer = new MyToggleButtonAutomationPeer(toggleButton);
-         _invoker = ((AutomationPeer)peer).GetPattern( PatternInterface.Invoke ) as IInvokeProvider;
+         _invoker = peer.GetPattern( PatternInterface.Invoke ) as IInvokeProvider;
          return;
       }
 
@@ -29,7 +29,7 @@ public class ButtonInvoker : IInvokeProvider
       if (button1 != null)
       {
          ButtonAutomationPeer peer = new ButtonAutomationPeer(button1);
-         _invoker = ((AutomationPeer)peer).GetPattern( PatternInterface.Invoke ) as IInvokeProvider;
+         _invoker = peer.GetPattern( PatternInterface.Invoke ) as IInvokeProvider;
       }
       else
          throw new ArgumentException( "Must be of type Button or ToggleButton",  "button" );

@@ -610,7 +610,7 @@ namespace Drasavo.UI.Utils.HelperClasses
 				{
 					// Runs on the UI thread; UpdateResults at the end reports progress for this
 					// leg.
-					string strStatus = string.Format("Leg {0} complete.", (object)legNumber);
+					string strStatus = string.Format("Leg {0} complete.", legNumber);
 					string path = "";
 
 					if (ds is IS57ENC)

@@ -28,7 +28,7 @@ namespace Drasavo.UI.Utils.HelperClasses
       foreach ( PointPair point in points )
       {
         string displayText = string.Empty;        
-        displayText += ValueConverter.EnumToDisplayNameConverter (f.GeoObjectLabel, typeof ( string ))  as string;
+        displayText += ValueConverter.EnumToDisplayNameConverter (f.GeoObjectLabel, typeof ( string ));
 
         switch ( f.GeoObjectLabel )
         {

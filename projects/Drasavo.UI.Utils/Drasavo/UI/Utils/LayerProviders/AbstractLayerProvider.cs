@@ -26,7 +26,7 @@ namespace Drasavo.UI.Utils.LayerProviders
     {
         protected int minViewScale;
 
-        public AbstractLayerProvider(global::Quamero.SkiaUI.Utils.GlobeViewer globeViewer) :base(globeViewer as global::Quamero.SkiaUI.Utils.S100.IS100GlobeViewer) {
+        public AbstractLayerProvider(global::Quamero.SkiaUI.Utils.GlobeViewer globeViewer) :base(globeViewer) {
 
         }
 

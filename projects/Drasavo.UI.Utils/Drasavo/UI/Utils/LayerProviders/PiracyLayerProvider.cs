@@ -101,7 +101,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 			: base(globeViewer)
 		{
 			base.GlobeViewer = globeViewer;
-			GlobeData = ((IGlobeViewer)base.GlobeViewer).GlobeController.TheGlobe;
+			GlobeData = base.GlobeViewer.GlobeController.TheGlobe;
 			provider = this;
 			AddLayers();
 		}
@@ -171,14 +171,14 @@ namespace Drasavo.UI.Utils.LayerProviders
 				ViewScaleMax = maxViewScale,
 				Visible = false
 			};
-			GlobeData.AddLayer((ILayer)HighRiskZoneLayer);
+			GlobeData.AddLayer(HighRiskZoneLayer);
 			base.Layer = new GlobeData.Layer("PiracyLayer")
 			{
 				ViewScaleMin = minViewScale,
 				ViewScaleMax = maxViewScale,
 				Visible = false
 			};
-			GlobeData.AddLayer((ILayer)base.Layer);
+			GlobeData.AddLayer(base.Layer);
 		}
 
 		/// <summary>

@@ -65,7 +65,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                 // unchanged.
                 if (GISView != null)
                 {
-                    var geogPt = (GPoint)GISView.GetGeographicPoint(fromPoint);
+                    var geogPt = GISView.GetGeographicPoint(fromPoint);
                     CurrentPositionLine.From = new GeogPosition(geogPt);
                 }
 
@@ -83,7 +83,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                 toPoint = value;
                 if (GISView != null)
                 {
-                    var geogPt = (GPoint)GISView.GetGeographicPoint(toPoint);
+                    var geogPt = GISView.GetGeographicPoint(toPoint);
 
                     CurrentPositionLine.To = new GeogPosition(geogPt);
 
@@ -141,7 +141,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             get
             {
                 // Returns 0 until both ends of the line being edited are set.
-                if (CurrentPositionLine != null && CurrentPositionLine.From != (GeogPosition)null && CurrentPositionLine.To != (GeogPosition)null)
+                if (CurrentPositionLine != null && CurrentPositionLine.From != null && CurrentPositionLine.To != null)
                     return CurrentPositionLine.From.RLDistTo(CurrentPositionLine.To);
                 return 0;
             }
@@ -157,7 +157,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                 if (baseBearing < 0)
                     baseBearing += 360;
 
-                if (CurrentPositionLine != null && CurrentPositionLine.From != (GeogPosition)null && CurrentPositionLine.To != (GeogPosition)null)
+                if (CurrentPositionLine != null && CurrentPositionLine.From != null && CurrentPositionLine.To != null)
                     CurrentPositionLine.From = CurrentPositionLine.To.RLDestination(baseBearing, value);
 
 
@@ -171,7 +171,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             {
                 // Returns 0 until both ends are set, which cannot be told apart from a true
                 // bearing of north.
-                if (CurrentPositionLine != null && CurrentPositionLine.From != (GeogPosition)null && CurrentPositionLine.To != (GeogPosition)null)
+                if (CurrentPositionLine != null && CurrentPositionLine.From != null && CurrentPositionLine.To != null)
                     return CurrentPositionLine.From.RLCourseTo(CurrentPositionLine.To);
                 return 0;
             }
@@ -194,7 +194,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
 
                 var baseRange = Range;
 
-                if (CurrentPositionLine != null && CurrentPositionLine.From != (GeogPosition)null && CurrentPositionLine.To != (GeogPosition)null)
+                if (CurrentPositionLine != null && CurrentPositionLine.From != null && CurrentPositionLine.To != null)
                     CurrentPositionLine.From = CurrentPositionLine.To.RLDestination(baseBearing, baseRange);
 
                 InvalidateVisual();
@@ -356,7 +356,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                 // A Range pl2 has no straight line to cut, so it yields no points.
                 if (pl2.PlotType != ManualPlot.Range)
                 {
-                    if (pl2.From != (GeogPosition)null && pl2.To != (GeogPosition)null)
+                    if (pl2.From != null && pl2.To != null)
                     {
                         tempToPoint = GISView.GetPixelPoint(pl2.To.Point);
                         tempFromPoint = GISView.GetPixelPoint(pl2.From.Point);
@@ -383,7 +383,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
 
             if (pl1.PlotType == ManualPlot.RngBrg)
             {
-                if (pl1.From != (GeogPosition)null)
+                if (pl1.From != null)
                 {
                     Vector2 tempFromPoint = GISView.GetPixelPoint(pl1.From.Point);
                     intersectionPoints.Add(PointAdapter.ConvertToGPoint(tempFromPoint));
@@ -407,7 +407,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             var constant = EquationOfLine.GetC(PointAdapter.ConvertToGPoint(tempFromPoint), slope);
             if (pl2.PlotType != ManualPlot.Range)
             {
-                if (pl2.From != (GeogPosition)null && pl2.To != (GeogPosition)null)
+                if (pl2.From != null && pl2.To != null)
                 {
                     var fromPixelFromP = GISView.GetPixelPoint(pl2.From.Point);
                     tempToPoint = GISView.GetPixelPoint(pl2.To.Point);
@@ -437,7 +437,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                 var eqCircle1 = new EquationOfCircle(PointAdapter.ConvertToGPoint(tempToPoint), PointAdapter.ConvertToGPoint(tempFromPoint));
                 if (pl2.PlotType != ManualPlot.Bearing)
                 {
-                    if (pl2.From != (GeogPosition)null && pl2.To != (GeogPosition)null)
+                    if (pl2.From != null && pl2.To != null)
                     {
                         tempToPoint = GISView.GetPixelPoint(pl2.To.Point);
                         tempFromPoint = GISView.GetPixelPoint(pl2.From.Point);
@@ -482,7 +482,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                             Vector2 pixelPoint = new(point.Key, point.Value);
                             // The rounded pixel is converted back to a chart position so the
                             // symbol can be placed geographically.
-                            var geogPt = (GPoint)GISView.GetGeographicPoint(pixelPoint);
+                            var geogPt = GISView.GetGeographicPoint(pixelPoint);
                             ((SimpleSymbolPresenter)AdornerHelper.OnGetWayPointPresenter("POSITN02"))
                                          .RenderToScreen(drawingContext, new global::Quamero.GlobeViewer.GlobeView.GlobeData.TextPoint(geogPt.y, geogPt.x));
 
@@ -507,7 +507,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             GeogPosition geogPos1 = line.From;
             var geogPos2 = line.To;
             // Lines missing either end are skipped entirely, including their run line.
-            if (geogPos1 != (GeogPosition)null && geogPos2 != (GeogPosition)null)
+            if (geogPos1 != null && geogPos2 != null)
             {
                 int fontSize = AdornerHelper.OverlayTextFontSize;
 

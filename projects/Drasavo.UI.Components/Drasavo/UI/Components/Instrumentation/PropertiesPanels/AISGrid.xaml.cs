@@ -179,7 +179,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                     // Assumes every IAISTarget passed in also implements ITrackedTarget; otherwise
                     // the cast throws and the exception handler below takes over.
                     if (isInterception)
-                        ((Drasavo.IO.NMEA.Instruments.ITrackedTarget)aisTarget).IsInterceptTarget = true;
+                        aisTarget.IsInterceptTarget = true;
 
                     FlowDocumentPanel panel = new FlowDocumentPanel();
                     panel.DataContext = ReportGenerator.GenerateAISReportFlowDoc(aisTarget);
@@ -249,7 +249,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                 if (ais != null)
                 {
                     ais.IsSelected = true;
-                    TheAISGrid?.SelectAIS((IAISTarget)ais);
+                    TheAISGrid?.SelectAIS(ais);
                     TargetTrackingAdorner.TheAdorner.InvalidateVisual();
                 }
             }

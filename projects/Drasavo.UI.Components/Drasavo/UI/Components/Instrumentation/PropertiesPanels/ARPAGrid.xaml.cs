@@ -52,7 +52,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                 ((ARPATarget)item).IsSelected = false;
             }
 
-            ((global::Quamero.SkiaUI.GlobeViewer.AdornerBase)TargetTrackingAdorner.TheAdorner).InvalidateVisual();
+            TargetTrackingAdorner.TheAdorner.InvalidateVisual();
         }
 
         public void SelectARPA(IARPATarget arpa)
@@ -144,7 +144,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                 {
                     arpaTarget.IsSelected = true;
                     TheARPAGrid?.SelectARPA(arpaTarget);
-                    ((global::Quamero.SkiaUI.GlobeViewer.AdornerBase)TargetTrackingAdorner.TheAdorner).InvalidateVisual();
+                    TargetTrackingAdorner.TheAdorner.InvalidateVisual();
                 }
             }
         }

@@ -131,7 +131,7 @@ namespace Drasavo.UI.Utils.SkiaUI.MouseHandling
                     }
                 }
 
-                ((IDBItem)selectedFeature.Spatial).DoUpdate();
+                selectedFeature.Spatial.DoUpdate();
             }
 
             // The feature is saved on every release while one is selected, even when nothing

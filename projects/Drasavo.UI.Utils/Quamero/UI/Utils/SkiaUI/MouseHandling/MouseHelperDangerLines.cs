@@ -27,9 +27,9 @@ public class MouseHelperDangerLines : AbstractInputDevice
 	public MouseHelperDangerLines(GlobePresenter presenter, DangerLineAdorner adorner)
 		: base(presenter)
 	{
-		((UIElement)base.GlobeViewer).MouseLeftButtonDown += GlobeCanvas_MouseLeftButtonDown;
-		((UIElement)base.GlobeViewer).MouseMove += GlobeCanvas_MouseMove;
-		((UIElement)base.GlobeViewer).MouseLeftButtonUp += GlobeCanvas_MouseLeftButtonUp;
+		base.GlobeViewer.MouseLeftButtonDown += GlobeCanvas_MouseLeftButtonDown;
+		base.GlobeViewer.MouseMove += GlobeCanvas_MouseMove;
+		base.GlobeViewer.MouseLeftButtonUp += GlobeCanvas_MouseLeftButtonUp;
 		DangerLineAdorner = adorner;
 	}
 
@@ -43,7 +43,7 @@ public class MouseHelperDangerLines : AbstractInputDevice
 		}
 		if (base.GlobeViewer.CheckIsMouseOver(e))
 		{
-			base.StartPoint = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			base.StartPoint = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			// The state is set to ObjectStart right before it is tested, so the check below always
 			// passes in DangerLine mode.
 			base.MouseDownOperation = MouseDownOperation.ObjectStart;
@@ -76,7 +76,7 @@ public class MouseHelperDangerLines : AbstractInputDevice
 		}
 		if (base.GlobeViewer.CheckIsMouseOver(e))
 		{
-			Point point = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			Point point = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			if (base.GlobeViewer.MouseToolMode == MouseToolMode.DangerLine)
 			{
 				if (base.MouseDownOperation == MouseDownOperation.ObjectDrag)

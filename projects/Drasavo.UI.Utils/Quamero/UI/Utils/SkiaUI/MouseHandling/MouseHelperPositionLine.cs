@@ -24,9 +24,9 @@ public class MouseHelperPositionLine : AbstractInputDevice
 		: base(presenter)
 	{
 		Adorner = adorner;
-		((UIElement)base.GlobeViewer).MouseLeftButtonDown += GlobeCanvas_MouseLeftButtonDown;
-		((UIElement)base.GlobeViewer).MouseMove += GlobeCanvas_MouseMove;
-		((UIElement)base.GlobeViewer).MouseLeftButtonUp += GlobeCanvas_MouseLeftButtonUp;
+		base.GlobeViewer.MouseLeftButtonDown += GlobeCanvas_MouseLeftButtonDown;
+		base.GlobeViewer.MouseMove += GlobeCanvas_MouseMove;
+		base.GlobeViewer.MouseLeftButtonUp += GlobeCanvas_MouseLeftButtonUp;
 		MouseHandler = this;
 	}
 
@@ -41,7 +41,7 @@ public class MouseHelperPositionLine : AbstractInputDevice
 		if (base.GlobeViewer.CheckIsMouseOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && base.MouseDownOperation == MouseDownOperation.None)
 		{
 			base.MouseDownOperation = MouseDownOperation.Pressed;
-			base.StartPoint = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			base.StartPoint = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			// The start point is scaled by ApplyViewFactor, so later points must be scaled the
 			// same way to line up with it.
 			Adorner.FromPoint = PointAdapter.ConvertToVector2(base.StartPoint);
@@ -56,7 +56,7 @@ public class MouseHelperPositionLine : AbstractInputDevice
 		}
 		if (base.GlobeViewer.CheckIsMouseOver(e))
 		{
-			Point point = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			Point point = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			// The first move after a press changes the state to Dragging, so this same event
 			// already sets ToPoint.
 			if (base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && base.MouseDownOperation == MouseDownOperation.Pressed)

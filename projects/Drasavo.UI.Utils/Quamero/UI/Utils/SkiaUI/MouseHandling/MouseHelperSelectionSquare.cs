@@ -25,9 +25,9 @@ public class MouseHelperSelectionSquare : AbstractInputDevice
 		: base(presenter)
 	{
 		this.selectionSqaureAdorner = selectionSqaureAdorner;
-		((UIElement)base.GlobeViewer).MouseLeftButtonDown += GlobeCanvas_MouseButtonDown;
-		((UIElement)base.GlobeViewer).MouseMove += GlobeCanvas_MouseMove;
-		((UIElement)base.GlobeViewer).MouseLeftButtonUp += GlobeCanvas_MouseButtonUp;
+		base.GlobeViewer.MouseLeftButtonDown += GlobeCanvas_MouseButtonDown;
+		base.GlobeViewer.MouseMove += GlobeCanvas_MouseMove;
+		base.GlobeViewer.MouseLeftButtonUp += GlobeCanvas_MouseButtonUp;
 	}
 
 	private void GlobeCanvas_MouseButtonDown(object sender, MouseButtonEventArgs e)
@@ -40,7 +40,7 @@ public class MouseHelperSelectionSquare : AbstractInputDevice
 		{
 			// StartPoint moves on every press in this mode, while the state advances only from
 			// None.
-			base.StartPoint = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			base.StartPoint = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			if (base.MouseDownOperation == MouseDownOperation.None)
 			{
 				base.MouseDownOperation = MouseDownOperation.Pressed;
@@ -56,7 +56,7 @@ public class MouseHelperSelectionSquare : AbstractInputDevice
 		}
 		if (base.GlobeViewer.CheckIsMouseOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.SelectionSquare)
 		{
-			Point point = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			Point point = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			float x = (float)base.StartPoint.X;
 			float y = (float)base.StartPoint.Y;
 			float x2 = (float)point.X;
@@ -84,7 +84,7 @@ public class MouseHelperSelectionSquare : AbstractInputDevice
 		}
 		if (base.GlobeViewer.CheckIsMouseOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.SelectionSquare)
 		{
-			base.EndPoint = base.ApplyViewFactor(e.GetPosition((IInputElement)base.GlobeViewer));
+			base.EndPoint = base.ApplyViewFactor(e.GetPosition(base.GlobeViewer));
 			// Unlike the touch handler, SearchArea fires only after a real drag, so a plain click
 			// reports no area.
 			if (base.MouseDownOperation == MouseDownOperation.Dragging)

@@ -38,7 +38,7 @@ public class MuiltiTouchHelperPositionLine : AbstractMultiTouchHelper
 			base.MouseDownOperation = MouseDownOperation.Pressed;
 			// This point is passed through ApplyViewFactor, like the points taken in
 			// TouchMove.
-			Adorner.ToPoint = PointAdapter.ConvertToVector2(base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer)));
+			Adorner.ToPoint = PointAdapter.ConvertToVector2(base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer)));
 			Adorner.InvalidateVisual();
 		}
 	}
@@ -54,7 +54,7 @@ public class MuiltiTouchHelperPositionLine : AbstractMultiTouchHelper
 		eventCount++;
 		if (base.GlobeViewer.CheckIsTouchOver(e) && eventCount >= 10)
 		{
-			Point point = base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			Point point = base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer));
 			if (base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine)
 			{
 				if (base.MouseDownOperation == MouseDownOperation.Pressed)
@@ -83,7 +83,7 @@ public class MuiltiTouchHelperPositionLine : AbstractMultiTouchHelper
 		if (base.GlobeViewer.CheckIsTouchOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.PositionLine && (base.MouseDownOperation == MouseDownOperation.Dragging || base.MouseDownOperation == MouseDownOperation.Pressed))
 		{
 			base.MouseDownOperation = MouseDownOperation.None;
-			Adorner.FromPoint = PointAdapter.ConvertToVector2(base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer)));
+			Adorner.FromPoint = PointAdapter.ConvertToVector2(base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer)));
 		}
 	}
 }

@@ -36,7 +36,7 @@ public class MuiltiTouchSelectionSquare : AbstractMultiTouchHelper
 		// in progress.
 		if (base.GlobeViewer.CheckIsTouchOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.SelectionSquare)
 		{
-			base.StartPoint = base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			base.StartPoint = base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer));
 			if (base.MouseDownOperation == MouseDownOperation.None)
 			{
 				base.MouseDownOperation = MouseDownOperation.Pressed;
@@ -51,7 +51,7 @@ public class MuiltiTouchSelectionSquare : AbstractMultiTouchHelper
 		eventCount++;
 		if (base.GlobeViewer.CheckIsTouchOver(e) && eventCount >= 10)
 		{
-			Point point = base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			Point point = base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer));
 			float x = (float)base.StartPoint.X;
 			float y = (float)base.StartPoint.Y;
 			float x2 = (float)point.X;
@@ -84,7 +84,7 @@ public class MuiltiTouchSelectionSquare : AbstractMultiTouchHelper
 		SKRect emptyRect = default(SKRect);
 		if (base.GlobeViewer.CheckIsTouchOver(e) && base.GlobeViewer.MouseToolMode == MouseToolMode.SelectionSquare)
 		{
-			base.EndPoint = base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			base.EndPoint = base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer));
 			// Both corners are converted in the scaled space that ApplyViewFactor produced for
 			// StartPoint and EndPoint.
 			GPoint geographicPoint = base.GISView.GetGeographicPoint(base.StartPoint.X, base.StartPoint.Y);

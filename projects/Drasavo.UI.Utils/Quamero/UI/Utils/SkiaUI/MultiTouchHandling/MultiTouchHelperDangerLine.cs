@@ -45,7 +45,7 @@ public class MultiTouchHelperDangerLine : AbstractMultiTouchHelper
 		}
 		if (base.GlobeViewer.CheckIsTouchOver(e))
 		{
-			base.StartPoint = base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			base.StartPoint = base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer));
 			// The state is set to ObjectStart right before it is tested, so the check below always
 			// passes in DangerLine mode.
 			base.MouseDownOperation = MouseDownOperation.ObjectStart;
@@ -81,7 +81,7 @@ public class MultiTouchHelperDangerLine : AbstractMultiTouchHelper
 		eventCount++;
 		if (base.GlobeViewer.CheckIsTouchOver(e) && eventCount >= 10)
 		{
-			Point point = base.ApplyViewFactor(e.GetTouchPoint((IInputElement)base.GlobeViewer));
+			Point point = base.ApplyViewFactor(e.GetTouchPoint(base.GlobeViewer));
 			if (base.GlobeViewer.MouseToolMode == MouseToolMode.DangerLine)
 			{
 				if (base.MouseDownOperation == MouseDownOperation.ObjectDrag)
