@@ -380,8 +380,8 @@ namespace Drasavo.Quamero.WebApi
 
             if (accessL.Count > 0)
             {
-                ENCAccessReport eal = new ENCAccessReport();
-                eal.ENCAccessLogCollection = new ENCAccessLogCollection(accessL);
+                ENCAccessReport accessReport = new ENCAccessReport();
+                accessReport.ENCAccessLogCollection = new ENCAccessLogCollection(accessL);
 
                 IOtherEventHistory log = this.NMEADBManager.OtherEventHistory.Where(x => x.ObjectType == typeof(ENCAccessReport).FullName).FirstOrDefault();
 
@@ -392,7 +392,7 @@ namespace Drasavo.Quamero.WebApi
                     log.ObjectType = typeof(ENCAccessReport).ToString();
                 }
 
-                log.XML = eal.AsString();
+                log.XML = accessReport.AsString();
                 log.Status = 0;
                 log.Time_Stamp = DateTime.UtcNow;
 

@@ -232,12 +232,12 @@ namespace Drasavo.UI.Utils.HelperClasses
 
             // Runs even when the download failed or no network was found. WaitOne has no timeout,
             // so this blocks until the compiler sets SyncEvent.
-            SencCompiler dER = SencCompiler.TheSencCompiler;
-            if ( dER != null )
+            SencCompiler sencCompiler = SencCompiler.TheSencCompiler;
+            if ( sencCompiler != null )
             {
-                dER.SignalWait();
-                dER.SyncEvent.WaitOne();
-                dER.ClearWait();
+                sencCompiler.SignalWait();
+                sencCompiler.SyncEvent.WaitOne();
+                sencCompiler.ClearWait();
             }
 
             if ( complete )

@@ -93,13 +93,13 @@ namespace Drasavo.UI.Utils.Adorners
                             text = $"NMT {dl.ReverseBearing:0} °T";
                         }
 
-                        var text_ponit = AdornerHelper.CalcTextPoint(formPoint, dl.Bearing);
+                        var textPoint = AdornerHelper.CalcTextPoint(formPoint, dl.Bearing);
 
                         using (var formText = AdornerHelper.GetFormattedText(text, fontSize))
                         {
                             try
                             {
-                                drawingContext.DrawText(formText, text_ponit.X, text_ponit.Y, AdornerHelper.DangerBrush);
+                                drawingContext.DrawText(formText, textPoint.X, textPoint.Y, AdornerHelper.DangerBrush);
                             }
                             catch
                             {

@@ -577,9 +577,9 @@ namespace Drasavo.UI.Utils.Adorners
 
     private void HighlightAnnotationPoint(SKCanvas drawingContext, AnnotationPoint point)
     {
-      Vector2 gPoint = GISView.GetPixelPoint(point.Point);
+      Vector2 pixelPoint = GISView.GetPixelPoint(point.Point);
       SKPicture pictWarn = ENCTheme.SymbolAsDrawing("JJWRNHILIT", 0);
-      drawingContext.DrawPicture(pictWarn, gPoint.X, gPoint.Y);
+      drawingContext.DrawPicture(pictWarn, pixelPoint.X, pixelPoint.Y);
     }
 
     private void HighlightMarinerLines(SKCanvas drawingContext, double longOffset)
@@ -602,8 +602,8 @@ namespace Drasavo.UI.Utils.Adorners
       List<IntPoint> polyline = new List<IntPoint>();
       foreach (var point in globePresenter.GetOutsideOperationalAreaNorth())
       {
-        Vector2 gPoint = GISView.GetPixelPoint(point);
-        polyline.Add(new IntPoint((long)gPoint.X, (long)gPoint.Y));
+        Vector2 pixelPoint = GISView.GetPixelPoint(point);
+        polyline.Add(new IntPoint((long)pixelPoint.X, (long)pixelPoint.Y));
       }
       // Closed-polygon intersection with the zone.
       return this.GetClippedPermiterLines(polyline);
@@ -617,8 +617,8 @@ namespace Drasavo.UI.Utils.Adorners
         List<IntPoint> lineSegment = new List<IntPoint>();
         foreach (var point in lineData.AsGPPoints())
         {
-          Vector2 gPoint = GISView.GetPixelPoint(point);
-          lineSegment.Add(new IntPoint((long)gPoint.X, (long)gPoint.Y));
+          Vector2 pixelPoint = GISView.GetPixelPoint(point);
+          lineSegment.Add(new IntPoint((long)pixelPoint.X, (long)pixelPoint.Y));
         }
         linesSegments.Add(lineSegment);
       }

@@ -27,9 +27,9 @@ namespace Drasavo.UI.Utils.HelperClasses
             {
                 // The server returns an HTML listing for this machine's GUID, so the permit file
                 // links are scraped out of the href attributes below.
-                var prqst = (HttpWebRequest)WebRequest.Create($"{AppConfig.Current.VesselDataUri}/Permits/{MachineInfo.MachineGUID}");
+                var request = (HttpWebRequest)WebRequest.Create($"{AppConfig.Current.VesselDataUri}/Permits/{MachineInfo.MachineGUID}");
 
-                var response = (HttpWebResponse)prqst.GetResponse();
+                var response = (HttpWebResponse)request.GetResponse();
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {

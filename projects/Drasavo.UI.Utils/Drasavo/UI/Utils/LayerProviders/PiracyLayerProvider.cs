@@ -112,55 +112,55 @@ namespace Drasavo.UI.Utils.LayerProviders
 
 		public Dictionary<int, HashSet<PiracyAttack>> RouteCheck()
 		{
-			Dictionary<int, HashSet<PiracyAttack>> dictionary = new Dictionary<int, HashSet<PiracyAttack>>();
+			Dictionary<int, HashSet<PiracyAttack>> attacksByLeg = new Dictionary<int, HashSet<PiracyAttack>>();
 			if (PiracyAttacks != null)
 			{
-                bool flag = true;
-                GPoint gPoint = default(GPoint);
-				GPoint gPoint2 = default(GPoint);
+                bool startSegment = true;
+                GPoint segmentStart = default(GPoint);
+				GPoint segmentEnd = default(GPoint);
 				// Leg keys are taken to start at 1; the result is keyed by key minus one, so the
 				// first leg appears under 0.
-				Dictionary<int, List<GPoint>> dictionary2 = VoyagePlan.CurrentPlan.AllRoutes.MainRoute.AsLegGPPoints();
-				foreach (int key in dictionary2.Keys)
+				Dictionary<int, List<GPoint>> legPoints = VoyagePlan.CurrentPlan.AllRoutes.MainRoute.AsLegGPPoints();
+				foreach (int key in legPoints.Keys)
 				{
-					int num = key - 1;
-					List<GPoint> list = dictionary2[key];
-					dictionary[num] = new HashSet<PiracyAttack>();
-					if (list.Count > 1)
+					int legIndex = key - 1;
+					List<GPoint> legPointList = legPoints[key];
+					attacksByLeg[legIndex] = new HashSet<PiracyAttack>();
+					if (legPointList.Count > 1)
 					{
-						// The flag is set again only for legs with two or more points. A
+						// startSegment is set again only for legs with two or more points. A
 						// single-point leg is then paired with the last point of the previous leg.
-						flag = true;
+						startSegment = true;
 					}
-					foreach (GPoint item in list)
+					foreach (GPoint legPoint in legPointList)
 					{
-						if (flag)
+						if (startSegment)
 						{
 							// On the first point the segment collapses to that point twice, so the
 							// check runs against a zero-length segment before real segments begin.
-							gPoint2 = item;
-							flag = false;
+							segmentEnd = legPoint;
+							startSegment = false;
 						}
-						gPoint = gPoint2;
-						gPoint2 = item;
+						segmentStart = segmentEnd;
+						segmentEnd = legPoint;
 						GPoint[] points = new GPoint[2]
 						{
-							gPoint,
-							gPoint2
+							segmentStart,
+							segmentEnd
 						};
-						foreach (PiracyAttack item2 in PiracyAttacks)
+						foreach (PiracyAttack attack in PiracyAttacks)
 						{
 							// An attack that lies near several segments of one leg is stored once,
 							// because the set drops duplicates.
-							if (new GeogPosition(item2.Latitude, item2.Longitude, true).ProximityCheck(points, SafetyDistance))
+							if (new GeogPosition(attack.Latitude, attack.Longitude, true).ProximityCheck(points, SafetyDistance))
 							{
-								dictionary[num].Add(item2);
+								attacksByLeg[legIndex].Add(attack);
 							}
 						}
 					}
 				}
 			}
-			return dictionary;
+			return attacksByLeg;
 		}
 
 		public override void AddLayers()
@@ -212,36 +212,36 @@ namespace Drasavo.UI.Utils.LayerProviders
 
 		private SKPaint GetBrush(string attackType)
 		{
-			SKPaint sKPaint;
+			SKPaint brush;
 			if (attackType.Contains("Boarded"))
 			{
-				sKPaint = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
+				brush = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
 			}
 			else if (attackType.Contains("Attempted"))
 			{
-				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+				brush = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
 			}
 			else if (attackType.Contains("Approached"))
 			{
-				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+				brush = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
 			}
 			else if (attackType.Contains("Suspicious"))
 			{
-				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+				brush = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
 			}
 			else if (attackType.Contains("Miscellaneous"))
 			{
-				sKPaint = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
+				brush = ENCTheme.Brush(S52Brush.DNGHL1).Invoke();
 			}
             else
             {
-				sKPaint = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
+				brush = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
 			}
 			// The fill is made almost fully transparent so the chart stays readable under the
 			// safety circles.
-			sKPaint.Color = MediaConverter.AddAlphaTo(sKPaint.Color, 20);
-			sKPaint.IsStroke = false;
-			return sKPaint;
+			brush.Color = MediaConverter.AddAlphaTo(brush.Color, 20);
+			brush.IsStroke = false;
+			return brush;
 		}
 
 		public void FreeMemory()
@@ -267,18 +267,18 @@ namespace Drasavo.UI.Utils.LayerProviders
 					base.Layer.Reset();
 					foreach (IPiracyattack piracyAttack in PiracyAttacks)
 					{
-						List<GlobeData.TextPoint> list = new List<GlobeData.TextPoint>();
+						List<GlobeData.TextPoint> textPoints = new List<GlobeData.TextPoint>();
 						GlobeData.TextPoint textPoint = new GlobeData.TextPoint((float)piracyAttack.Latitude, (float)piracyAttack.Longitude)
 						{
 							DataContext = piracyAttack
 						};
-						list.Add(textPoint);
+						textPoints.Add(textPoint);
 						// An attack without a number or a type is skipped, and it gets no icon and
 						// no circle.
 						if (piracyAttack.AttackNumber != null && piracyAttack.AttackType != null)
 						{
 							textPoint.Text = piracyAttack.AttackNumber;
-							piracyPointCollection = new PiracyPointCollection(piracyAttack.AttackNumber, list, SafetyDistance);
+							piracyPointCollection = new PiracyPointCollection(piracyAttack.AttackNumber, textPoints, SafetyDistance);
 							PiracyLayerPresenter piracyLayerPresenter = new PiracyLayerPresenter(SafetyDistance);
 							piracyLayerPresenter.SKPaint = GetBrush(piracyAttack.AttackType);
 							piracyPointCollection.Presenter = piracyLayerPresenter;
@@ -310,7 +310,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 		private Dictionary<string, SKBitmap> LoadPiracyIcons()
 		{
 			Assembly assembly = GetType().GetTypeInfo().Assembly;
-			Dictionary<string, SKBitmap> dictionary = new Dictionary<string, SKBitmap>();
+			Dictionary<string, SKBitmap> icons = new Dictionary<string, SKBitmap>();
 			foreach (string iconName in PiracyIcon.LIST)
 			{
 				SKBitmap value;
@@ -320,31 +320,31 @@ namespace Drasavo.UI.Utils.LayerProviders
 				{
 					value = SKBitmap.Decode(manifestResourceStream);
 				}
-				dictionary.Add(iconName, value);
+				icons.Add(iconName, value);
 			}
-			return dictionary;
+			return icons;
 		}
 
 		private void LoadHighRiskPolygons()
 		{
-			SKPaint sKPaint = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
-			SKPaint sKPaint2 = new SKPaint
+			SKPaint dangerBrush = ENCTheme.Brush(S52Brush.DNGHL).Invoke();
+			SKPaint outlinePen = new SKPaint
 			{
-				Color = sKPaint.Color,
+				Color = dangerBrush.Color,
 				IsStroke = true,
 				StrokeWidth = 2f
 			};
-			highRiskZonePresenter = new SkiaGlobeObjectPresenter(sKPaint, sKPaint2);
+			highRiskZonePresenter = new SkiaGlobeObjectPresenter(dangerBrush, outlinePen);
 			MercatorProjection mercatorProjection = new MercatorProjection();
             foreach (List<IO.Spatial.GPoint> highRiskTester in RouteHelper.HighRiskTesters)
 			{
 				LineBuilder lineBuilder = new LineBuilder();
-				foreach (IO.Spatial.GPoint item in highRiskTester)
+				foreach (IO.Spatial.GPoint mercatorPoint in highRiskTester)
 				{
-					IO.Spatial.GPoint gPoint = mercatorProjection.Deproject(item);
+					IO.Spatial.GPoint geogPoint = mercatorProjection.Deproject(mercatorPoint);
 					// Deproject gives x as longitude and y as latitude. AddPoint takes latitude
 					// first, so the order is swapped here.
-					lineBuilder.AddPoint(gPoint.y, gPoint.x);
+					lineBuilder.AddPoint(geogPoint.y, geogPoint.x);
 				}
 				lineBuilder.ComputeBounds();
 				GlobeData.Polygon polygon = new GlobeData.Polygon(new GlobeData.Line(lineBuilder));

@@ -34,7 +34,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 
 		public override ICollection<TextPoint> GetVisible(Bounds worldClipBox, ref bool visibilityChanged)
 		{
-			HashSet<TextPoint> hashSet = new HashSet<TextPoint>();
+			HashSet<TextPoint> visiblePoints = new HashSet<TextPoint>();
 			visibilityChanged = false;
 			for (int i = 0; i < base.PointCount; i++)
 			{
@@ -42,7 +42,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 				// This is the longitude half-width in degrees, widened by 1/cos(latitude) because
 				// meridians converge. With radius 100 at latitude 60, the half-width is 100/0.5/60
 				// ≈ 3.33°.
-				double num = radius / Math.Cos(GeogPosition.AngleAsRadian(textPoint.Latitude)) / 60.0;
+				double halfWidth = radius / Math.Cos(GeogPosition.AngleAsRadian(textPoint.Latitude)) / 60.0;
 				if ((double)textPoint.Latitude - ClipLatitude > worldClipBox.TopLatitude || (double)textPoint.Latitude + ClipLatitude < worldClipBox.BottomLatitude)
 				{
 					visibilityChanged |= pointVisibility[i] != PointCollection.PointVisibility.None;
@@ -50,24 +50,24 @@ namespace Drasavo.UI.Utils.LayerProviders
 					continue;
 				}
 				PointCollection.PointVisibility visibility = PointCollection.PointVisibility.None;
-				float num2 = textPoint.Longitude;
-				if (num2 - num <= worldClipBox.RightLongitude && num2 + num >= worldClipBox.LeftLongitude)
+				float longitude = textPoint.Longitude;
+				if (longitude - halfWidth <= worldClipBox.RightLongitude && longitude + halfWidth >= worldClipBox.LeftLongitude)
 				{
-					hashSet.Add(textPoint);
+					visiblePoints.Add(textPoint);
 					visibility |= PointCollection.PointVisibility.Center;
 				}
 				// The longitude test is repeated at -360 and +360 so a circle near the
 				// antimeridian is drawn on whichever copy of the world is in view.
-				num2 -= 360f;
-				if (num2 - num <= worldClipBox.RightLongitude && num2 + num >= worldClipBox.LeftLongitude)
+				longitude -= 360f;
+				if (longitude - halfWidth <= worldClipBox.RightLongitude && longitude + halfWidth >= worldClipBox.LeftLongitude)
 				{
-					hashSet.Add(textPoint.Clone(0f, -360f));
+					visiblePoints.Add(textPoint.Clone(0f, -360f));
 					visibility |= PointCollection.PointVisibility.West;
 				}
-				num2 += 720f;
-				if (num2 - num <= worldClipBox.RightLongitude && num2 + num >= worldClipBox.LeftLongitude)
+				longitude += 720f;
+				if (longitude - halfWidth <= worldClipBox.RightLongitude && longitude + halfWidth >= worldClipBox.LeftLongitude)
 				{
-					hashSet.Add(textPoint.Clone(0f, 360f));
+					visiblePoints.Add(textPoint.Clone(0f, 360f));
 					visibility |= PointCollection.PointVisibility.East;
 				}
 				visibilityChanged |= visibility != pointVisibility[i];
@@ -76,7 +76,7 @@ namespace Drasavo.UI.Utils.LayerProviders
 			// Always reporting a change makes the caller redraw on every pass, whatever the checks
 			// above found.
 			visibilityChanged = true;
-			return hashSet;
+			return visiblePoints;
 		}
 	}
 }
