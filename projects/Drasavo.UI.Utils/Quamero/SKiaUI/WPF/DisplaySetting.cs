@@ -24,8 +24,8 @@ namespace Quamero.SKiaUI.WPF
 			this.propertyName = propertyName;
 			this.displayName = displayName;
 
-			var t1 = item.GetType();
-			var p = t1.GetProperty(propertyName);
+			var type = item.GetType();
+			var p = type.GetProperty(propertyName);
 			if (p != null)
 			{
 				var v = p.GetValue(item);
@@ -78,10 +78,10 @@ namespace Quamero.SKiaUI.WPF
 		{
 			try
 			{
-				var t1 = this.item;
-				var t2 = t1.GetType();
-				var t3 = t2.GetProperty(this.propertyName);
-				t3.SetValue(this.item, this.isChecked, null);
+				var target = this.item;
+				var type = target.GetType();
+				var property = type.GetProperty(this.propertyName);
+				property.SetValue(this.item, this.isChecked, null);
 			}
 			catch (Exception ex)
 			{

@@ -59,20 +59,20 @@ namespace Quamero.SkiaUI.WPF
 				// Reset here so distances from an earlier call do not block this one.
 				this.nearest = 999999999.0;
 
-				bool flag = false;
+				bool selectionAllowed = false;
 
 				if (displayEditor)
 				{
-					flag = true;
+					selectionAllowed = true;
 				}
 				else
 				{
 					// Without the editor flag, selection runs only in DistanceBearing mode with no
 					// operation in progress.
-					flag = this.GlobeViewer.MouseToolMode == MouseToolMode.DistanceBearing && this.MouseDownOperation == MouseDownOperation.None;
+					selectionAllowed = this.GlobeViewer.MouseToolMode == MouseToolMode.DistanceBearing && this.MouseDownOperation == MouseDownOperation.None;
 				}
 
-				if (flag)
+				if (selectionAllowed)
 				{
 					foreach (Route r in this.RouteAdorner.AllRoutes)
 					{

@@ -138,10 +138,10 @@ namespace Quamero.SkiaUI.WPF
 
                 eventcount++;
 
-                var mpw = GlobePresenter.GetGeographicPoint(new Vector2((float)mousePosition.X, (float)mousePosition.Y));
+                var mouseGeogPoint = GlobePresenter.GetGeographicPoint(new Vector2((float)mousePosition.X, (float)mousePosition.Y));
                 // The geographic point comes back as x = longitude, y = latitude.
-                Pointer.GeogPosition.Latitude = mpw.y;
-                Pointer.GeogPosition.Longitude = mpw.x;
+                Pointer.GeogPosition.Latitude = mouseGeogPoint.y;
+                Pointer.GeogPosition.Longitude = mouseGeogPoint.x;
 
                 if (this.GlobeViewer.MouseToolMode == GlobeView.MouseToolMode.None)
                 {

@@ -72,11 +72,11 @@ namespace Quamero.SkiaUI.WPF
             {
                 if (GlobeViewer.MouseToolMode == GlobeView.MouseToolMode.EditRoute)
                 {
-                    var lep = ApplyViewFactor(e.GetTouchPoint(GlobeViewer));
+                    var touchPoint = ApplyViewFactor(e.GetTouchPoint(GlobeViewer));
 
                     if (MouseDownOperation == GlobeView.MouseDownOperation.PanningRoutePoint)
                     {
-                        var geogpt = this.GlobeViewer.GetGeographicPoint(lep);
+                        var geogpt = this.GlobeViewer.GetGeographicPoint(touchPoint);
                         if (this.SelectedRoutePoint!=null)
                         {
                             this.SelectedRoutePoint.Latitude = geogpt.y;
@@ -111,8 +111,8 @@ namespace Quamero.SkiaUI.WPF
                         if(curRoute is not null)
                         {
 
-                            var geoga = this.GlobeViewer.GetGeographicPoint(StartPoint);
-                            var newRoutePoint = curRoute.NewRoutePoint(geoga.y, geoga.x);
+                            var geogPoint = this.GlobeViewer.GetGeographicPoint(StartPoint);
+                            var newRoutePoint = curRoute.NewRoutePoint(geogPoint.y, geogPoint.x);
                             // to disable automatically insert at start or end
                             if (curRoute.RoutePoints.Count() > 1)
                             {
