@@ -282,8 +282,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
             // Only the Y offset is used, so the radius follows the screen's vertical scale at this
             // point.
             System.Numerics.Vector2 endPx = new System.Numerics.Vector2(startPx.X, startPx.Y + pixelTolerance);
-            GPoint end = this.GlobeController.GlobePresenter.GetGeographicPoint(endPx);
-            return end;
+            return this.GlobeController.GlobePresenter.GetGeographicPoint(endPx);
         }
 
         private bool AreasOnly(Feature f)

@@ -593,8 +593,7 @@ namespace Drasavo.UI.Utils.Adorners
     /// </summary>
     private int HighlightOutSideOperational(SKCanvas drawingContext)
     {
-      int count = 0;
-      return count;
+      return 0;
     }
 
     private List<global::Quamero.GlobeViewer.GlobeView.GlobeData.Line> HighlightOutSideOperationalAreaNorth()
