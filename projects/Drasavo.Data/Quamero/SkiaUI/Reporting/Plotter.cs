@@ -243,25 +243,25 @@ namespace Quamero.SkiaUI.Reporting
                 DrawLine(pGrad1, pGrad2);
 
 
-                double num; string strLabel = string.Empty;
+                double tickValue; string strLabel = string.Empty;
                 // Label precision drops as the range grows: three decimals below 1, two below 10,
                 // whole numbers otherwise.
                 if (MaxX < 1)
                 {
                     // Each tick label is the matching fraction of MaxX, for example tick 2 of 5
                     // with MaxX 23 gives 9.2, rounded to 9.
-                    num = MaxX * (counter / (double)IntervalX);
-                    strLabel = string.Format("{0:0.000}", num);
+                    tickValue = MaxX * (counter / (double)IntervalX);
+                    strLabel = string.Format("{0:0.000}", tickValue);
                 }
                 else if (MaxX < 10)
                 {
-                    num = MaxX * (counter / (double)IntervalX);
-                    strLabel = string.Format("{0:0.00}", num);
+                    tickValue = MaxX * (counter / (double)IntervalX);
+                    strLabel = string.Format("{0:0.00}", tickValue);
                 }
                 else
                 {
-                    num = Math.Round(MaxX * (counter / (double)IntervalX));
-                    strLabel = string.Format("{0:0}", num);
+                    tickValue = Math.Round(MaxX * (counter / (double)IntervalX));
+                    strLabel = string.Format("{0:0}", tickValue);
                 }
                 pGrad1.X -= 3;
                 DrawText(strLabel, new SKPoint(pGrad1.X, pGrad1.Y + AxisFont.Spacing), AxisFont);
@@ -294,21 +294,21 @@ namespace Quamero.SkiaUI.Reporting
 
                 DrawLine(pGrad1, pGrad2);
 
-                double num; string strLabel = string.Empty;
+                double tickValue; string strLabel = string.Empty;
                 if (MaxY < 1)
                 {
-                    num = MaxY * (counter / (double)IntervalY);
-                    strLabel = string.Format("{0:0.000}", num);
+                    tickValue = MaxY * (counter / (double)IntervalY);
+                    strLabel = string.Format("{0:0.000}", tickValue);
                 }
                 else if (MaxY < 10)
                 {
-                    num = MaxY * (counter / (double)IntervalY);
-                    strLabel = string.Format("{0:0.00}", num);
+                    tickValue = MaxY * (counter / (double)IntervalY);
+                    strLabel = string.Format("{0:0.00}", tickValue);
                 }
                 else
                 {
-                    num = Math.Round(MaxY * (counter / (double)IntervalY));
-                    strLabel = string.Format("{0:0}", num);
+                    tickValue = Math.Round(MaxY * (counter / (double)IntervalY));
+                    strLabel = string.Format("{0:0}", tickValue);
                 }
 
                 // Labels sit 32 px left of the tick so short numbers end just before the axis.

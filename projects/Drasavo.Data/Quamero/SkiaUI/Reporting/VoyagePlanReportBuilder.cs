@@ -1182,8 +1182,8 @@ namespace Quamero.SkiaUI.Reporting
                     wave.Add(dta.SignificantWaveHeight);
                 }
 
-                var listt = new List<GraphSeries>();
-                listt.Add(new GraphSeries()
+                var graphSeries = new List<GraphSeries>();
+                graphSeries.Add(new GraphSeries()
                 {
                     Series = wave.ToArray(),
                     SeriesName = "Wave Height",
@@ -1191,7 +1191,7 @@ namespace Quamero.SkiaUI.Reporting
                     SeriesBrushColour = SKColors.Pink,
                     AxisLocation = AxisLocation.NotDisplayed
                 });
-                listt.Add(new GraphSeries()
+                graphSeries.Add(new GraphSeries()
                 {
                     Series = windSpeed.ToArray(),
                     SeriesName = "Wind Speed (L)",
@@ -1199,7 +1199,7 @@ namespace Quamero.SkiaUI.Reporting
                     SeriesBrushColour = SKColors.SkyBlue,
                     AxisLocation = AxisLocation.AxisLeft
                 });
-                listt.Add(new GraphSeries()
+                graphSeries.Add(new GraphSeries()
                 {
                     Series = currentSpeed.ToArray(),
                     SeriesName = "Current Speed (R)",
@@ -1218,7 +1218,7 @@ namespace Quamero.SkiaUI.Reporting
 
                 // The graph helper is disposed before the image is used, so the image it returns
                 // has to stay valid on its own.
-                using (TableWithGraph tableGraph = new TableWithGraph(listt, data, 3, filePath))
+                using (TableWithGraph tableGraph = new TableWithGraph(graphSeries, data, 3, filePath))
                 {
                     image = tableGraph.GetGraphicImage();
                 }

@@ -49,17 +49,17 @@ namespace Drasavo.UI.Components
         {
             
             this.uiAllAppraisalChecksButton.DataContext = VoyagePlan.CurrentPlan.AppraisalPhaseChecklist;
-            var bab = this.uiAllAppraisalChecksButton.GetBindingExpression(ToggleButton.IsCheckedProperty);
-            if ( bab != null)
+            var bindingExpression = this.uiAllAppraisalChecksButton.GetBindingExpression(ToggleButton.IsCheckedProperty);
+            if ( bindingExpression != null)
             {
-                bab.UpdateTarget();
+                bindingExpression.UpdateTarget();
             }
             
             this.uiAllPlanningChecksButton.DataContext = VoyagePlan.CurrentPlan.PlanningPhaseChecklist;
-            bab = this.uiAllPlanningChecksButton.GetBindingExpression(ToggleButton.IsCheckedProperty);
-            if (bab != null)
+            bindingExpression = this.uiAllPlanningChecksButton.GetBindingExpression(ToggleButton.IsCheckedProperty);
+            if (bindingExpression != null)
             {
-                bab.UpdateTarget();
+                bindingExpression.UpdateTarget();
             }
 
             // This resets the enabled state before the phase branches and approval checks below

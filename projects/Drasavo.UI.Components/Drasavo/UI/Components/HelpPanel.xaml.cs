@@ -155,14 +155,14 @@ namespace Drasavo.UI.Components
       {
         // Searches every subfolder under ENC_ROOT/AVCS, so several Readme.txt files can be found.
         // A missing folder throws, and the catch hands the exception to ExceptionHandler.
-        string[] surveyArray = Directory.GetFiles(
+        string[] readmeFiles = Directory.GetFiles(
           Path.Combine(this.SQLLiteDBManager.VolumeLoader.AVCSFolder, "ENC_ROOT", "AVCS"),
           "Readme.txt",
           SearchOption.AllDirectories);
 
         var fileInfoList = new List<FileInfo>();
 
-        foreach (string file in surveyArray)
+        foreach (string file in readmeFiles)
         {
           var fileInfo = new FileInfo(file);
           fileInfoList.Add(fileInfo);
@@ -174,9 +174,9 @@ namespace Drasavo.UI.Components
           .OrderBy(f => f.CreationTimeUtc)
           .LastOrDefault();
 
-        // The list is empty exactly when surveyArray is, so readMeInfo is null only in the else
+        // The list is empty exactly when readmeFiles is, so readMeInfo is null only in the else
         // branch.
-        if (surveyArray.Count() > 0)
+        if (readmeFiles.Count() > 0)
         {
           this.DisplayFile(readMeInfo.FullName);
         }

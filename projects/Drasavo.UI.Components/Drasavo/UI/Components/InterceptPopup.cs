@@ -64,12 +64,12 @@ namespace Drasavo.UI.Components
             catch (Exception ex) { new ExceptionHandler(ex); }
         }
 
-        private static void PopupFocused(QuameroPopup obj)
+        private static void PopupFocused(QuameroPopup popup)
         {
             //This only happens when the popup contains a panel with all the details
-            if (obj.PopupContent is FlowDocumentPanel)
+            if (popup.PopupContent is FlowDocumentPanel)
             {
-                if (obj.Tag is WaypointTarget target)
+                if (popup.Tag is WaypointTarget target)
                 {
                     target.IsSelected = true;
                     // The adorner redraws at once so the chart shows the selection without waiting
@@ -79,21 +79,21 @@ namespace Drasavo.UI.Components
             }
         }
 
-        void PopupClosedEvent(QuameroPopup obj)
+        void PopupClosedEvent(QuameroPopup popup)
         {
-            obj.OnClosedEvent -= PopupClosedEvent;
-            obj.OnReceivedFocus -= PopupFocused;
+            popup.OnClosedEvent -= PopupClosedEvent;
+            popup.OnReceivedFocus -= PopupFocused;
 
             // Read from the config again at close time, so if the mode changed while the pop-up
             // was open, the Intercept handler may stay attached.
             if (AppConfig.Current.IsWecdisEnabled)
-                obj.OnSecondaryAction -= PopupInterceptEvent;
+                popup.OnSecondaryAction -= PopupInterceptEvent;
 
             // Cleared before the intercept check so a new pop-up is not closed later by this stale
             // reference.
             existingPopup = null;
 
-            if (obj.Tag is WaypointTarget target)
+            if (popup.Tag is WaypointTarget target)
             {
                 // If closing the popup of "to intercept" target, remove the intercept state
                 if (target == InstrumentPanel.TheInstrumentPanel?.InterceptionManager?.ToIntercept)
@@ -103,9 +103,9 @@ namespace Drasavo.UI.Components
             }
         }
 
-        private static void PopupInterceptEvent(QuameroPopup obj)
+        private static void PopupInterceptEvent(QuameroPopup popup)
         {
-            if (obj.Tag is WaypointTarget target)
+            if (popup.Tag is WaypointTarget target)
             {
                 InstrumentPanel.TheInstrumentPanel?.InterceptionManager?.Intercept(target);
             }

@@ -613,10 +613,10 @@ namespace Drasavo.UI.Utils.Reporting
 
 				// M_QUAL attributes CATZOC Table used
 				
-				var cmcl = featureList.Where(f => f.GeoObjectLabel == GeoObjectLabel.M_QUAL_QualityOfData)?.FirstOrDefault();
-				if (cmcl != null)
+				var qualityOfData = featureList.Where(f => f.GeoObjectLabel == GeoObjectLabel.M_QUAL_QualityOfData)?.FirstOrDefault();
+				if (qualityOfData != null)
 				{
-					var catZoc = cmcl.GetStringAttribute(IHOAttribute.CATZOC, string.Empty);
+					var catZoc = qualityOfData.GetStringAttribute(IHOAttribute.CATZOC, string.Empty);
 					if (catZoc != string.Empty)
 					{
 						var catZocStr = ValueConverter.EnumToDisplayNameConverter(Enum.Parse(typeof(CATZOC), catZoc), typeof(CATZOC));

@@ -235,9 +235,9 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             }
         }
 
-        private static void PopupFocused(QuameroPopup obj)
+        private static void PopupFocused(QuameroPopup popup)
         {
-            if (obj.PopupContent is FlowDocumentPanel)
+            if (popup.PopupContent is FlowDocumentPanel)
             {
                 // Focusing a popup makes its vessel the only selected target, then syncs the grid
                 // and redraws the chart overlay.
@@ -245,7 +245,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                 {
                     item.IsSelected = false;
                 }
-                var ais = obj.Tag as AISTarget;
+                var ais = popup.Tag as AISTarget;
                 if (ais != null)
                 {
                     ais.IsSelected = true;
@@ -255,19 +255,19 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             }
         }
 
-        private static void PopupClosedEvent(QuameroPopup obj)
+        private static void PopupClosedEvent(QuameroPopup popup)
 		{
-			obj.OnClosedEvent -= PopupClosedEvent;
-			obj.OnReceivedFocus -= PopupFocused;
+			popup.OnClosedEvent -= PopupClosedEvent;
+			popup.OnReceivedFocus -= PopupFocused;
 			// Mirrors the subscription in CreateAISPopup; it is only balanced if the setting has
 			// not changed while the popup was open.
 			if (AppConfig.Current.IsWecdisEnabled)
-                obj.OnSecondaryAction -= PopupInterceptEvent;
+                popup.OnSecondaryAction -= PopupInterceptEvent;
 
-			if(popups.IndexOf(obj) != -1)
-				popups.Remove(obj);
+			if(popups.IndexOf(popup) != -1)
+				popups.Remove(popup);
 
-			var ais = obj.Tag as AISTarget;
+			var ais = popup.Tag as AISTarget;
 			if (ais != null)
             {
 				// Closing the popup of the vessel currently being intercepted also clears the
@@ -278,9 +278,9 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             }
 		}
 
-        private static void PopupInterceptEvent(QuameroPopup obj)
+        private static void PopupInterceptEvent(QuameroPopup popup)
         {
-            var ais = obj.Tag as AISTarget;
+            var ais = popup.Tag as AISTarget;
             if (ais != null)
                 InstrumentPanel.TheInstrumentPanel?.InterceptionManager?.Intercept(ais);
           

@@ -127,10 +127,10 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             }
         }
 
-        private static void PopupFocused(QuameroPopup obj)
+        private static void PopupFocused(QuameroPopup popup)
         {
             // Only report popups carry a FlowDocumentPanel; other content is ignored.
-            if (obj.PopupContent is FlowDocumentPanel)
+            if (popup.PopupContent is FlowDocumentPanel)
             {
                 // Clears every tracked target first so that only the focused popup's vessel stays
                 // highlighted.
@@ -139,7 +139,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
                     item.IsSelected = false;
                 }
 
-                ARPATarget arpaTarget = obj.Tag as ARPATarget;
+                ARPATarget arpaTarget = popup.Tag as ARPATarget;
                 if (arpaTarget != null)
                 {
                     arpaTarget.IsSelected = true;
@@ -149,24 +149,24 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             }
         }
 
-        private static void PopupClosedEvent(QuameroPopup obj)
+        private static void PopupClosedEvent(QuameroPopup popup)
         {
             // Detaches every handler so the closed popup holds no static event references and is
             // not handled twice.
-            obj.OnClosedEvent -= PopupClosedEvent;
-            obj.OnReceivedFocus -= PopupFocused;
+            popup.OnClosedEvent -= PopupClosedEvent;
+            popup.OnReceivedFocus -= PopupFocused;
 
             // Unsubscribing depends on the current setting, so if it changed while the popup was
             // open the intercept handler may stay attached.
             if (AppConfig.Current.IsWecdisEnabled)
-                obj.OnSecondaryAction -= PopupInterceptEvent;
+                popup.OnSecondaryAction -= PopupInterceptEvent;
 
-            if (popups.IndexOf(obj) != -1)
+            if (popups.IndexOf(popup) != -1)
             {
-                popups.Remove(obj);
+                popups.Remove(popup);
             }
 
-            ARPATarget arpaTarget = obj.Tag as ARPATarget;
+            ARPATarget arpaTarget = popup.Tag as ARPATarget;
             if (arpaTarget != null)
             {
                 // Only the interception for this popup's own target is cleared; closing another
@@ -178,9 +178,9 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             }
         }
 
-        private static void PopupInterceptEvent(QuameroPopup obj)
+        private static void PopupInterceptEvent(QuameroPopup popup)
         {
-            ARPATarget arpaTarget = obj.Tag as ARPATarget;
+            ARPATarget arpaTarget = popup.Tag as ARPATarget;
 
             if (arpaTarget != null)
             {
