@@ -34,7 +34,7 @@ namespace Quamero.UI.ECDISComponents
     using PlanPhase = global::Drasavo.Data.VoyagePlan.PlanPhase;
 
     /// <summary>
-    /// The chart, route, plan and settings panels of 006, each with the objects its code reads.
+    /// The chart, route, plan and settings panels of Drasavo.UI.Components, each with the objects its code reads.
     /// Panels that edit one item (a line, a log book entry, a route point …) are shown with the
     /// current item as their DataContext, looked up each time their tab is selected, and stay
     /// empty while there is no such item.

@@ -18,7 +18,7 @@ namespace Quamero.UI.ECDISComponents
         // Instrument panels
 
         /// <summary>
-        /// The instrument panels of 006 that read InstrumentPanel.TheInstrumentPanel. A panel
+        /// The instrument panels of Drasavo.UI.Components that read InstrumentPanel.TheInstrumentPanel. A panel
         /// whose code calls a router or receiver of the instrument panel is made usable only while
         /// that object exists. AutoCentreConfigPanel is opened by ExecDevices; DebugWindow is a
         /// window that nothing opens.

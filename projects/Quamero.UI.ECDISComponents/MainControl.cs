@@ -411,7 +411,7 @@ namespace Quamero.UI.ECDISComponents
         }
 
         /// <summary>
-        /// Each 006 panel gets the globe, database and layer objects it reads.
+        /// Each Drasavo.UI.Components panel gets the globe, database and layer objects it reads.
         /// </summary>
         private void CreatePanels()
         {
@@ -455,12 +455,12 @@ namespace Quamero.UI.ECDISComponents
         }
 
         /// <summary>
-        /// The chart, route and settings panels of 006 (MainControl.ChartPanels.cs).
+        /// The chart, route and settings panels of Drasavo.UI.Components (MainControl.ChartPanels.cs).
         /// </summary>
         partial void AddChartPanels();
 
         /// <summary>
-        /// The instrument panels of 006 (MainControl.InstrumentPanels.cs), once the instruments run.
+        /// The instrument panels of Drasavo.UI.Components (MainControl.InstrumentPanels.cs), once the instruments run.
         /// </summary>
         partial void AddInstrumentPanels();
 

@@ -10,7 +10,7 @@ using Xunit;
 namespace Drasavo.Data.Tests.Part032
 {
     /// <summary>
-    /// The non-WPF rules the 032/007 mouse and touch helpers rest on.
+    /// The non-WPF rules the mouse and touch helpers of Quamero.SkiaUI.WPF and Drasavo.UI.Utils rest on.
     /// </summary>
     public class InputRulesTests
     {
