@@ -190,7 +190,7 @@ namespace Quamero.ECDIS {
                             // Distances are in nautical miles. Under 1 NM they are shown in
                             // metres, so 0.25 NM prints as 463.0 m, while 2.5 NM prints as 2.5 NM.
                             if ( dist < 1.0 ) {
-                                bearingDistTextBuilder.AppendLine(string.Format("({0:000.0} {2}  x {1:0.0} {3})", brg, dist * 1852, "°T", "m"));
+                                bearingDistTextBuilder.AppendLine(string.Format("({0:000.0} {2}  x {1:0.0} {3})", brg, dist * GeogPosition.METERSinNAUTICALMILE, "°T", "m"));
                             } else {
                                 bearingDistTextBuilder.AppendLine(string.Format("({0:000.0} {2}  x {1:0.0} {3})", brg, dist, "°T", "NM"));
                             }

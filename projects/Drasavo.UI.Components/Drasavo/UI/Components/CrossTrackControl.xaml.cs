@@ -224,7 +224,7 @@ namespace Drasavo.UI.Components
                             // shown in metres, otherwise in NM. For example, 2778 m shows as "XTD
                             // 1.50NM", and -300 m shows as "XTD -300.0m". Math.Abs keeps the sign
                             // out of the unit choice.
-                            if (Math.Abs(InstrumentPanel.TheInstrumentPanel.CrossTrack.CrossTrackDeviation) < 1852)
+                            if (Math.Abs(InstrumentPanel.TheInstrumentPanel.CrossTrack.CrossTrackDeviation) < GeogPosition.METERSinNAUTICALMILE)
                             {
                                 //meters
                                 this.uiXTE.Text = string.Format("XTD {0:0.0}{1}", InstrumentPanel.TheInstrumentPanel.CrossTrack.CrossTrackDeviation, "m");
@@ -232,7 +232,7 @@ namespace Drasavo.UI.Components
                             else
                             {
                                 //NM
-                                this.uiXTE.Text = string.Format("XTD {0:0.00}{1}", InstrumentPanel.TheInstrumentPanel.CrossTrack.CrossTrackDeviation / 1852, "NM");
+                                this.uiXTE.Text = string.Format("XTD {0:0.00}{1}", InstrumentPanel.TheInstrumentPanel.CrossTrack.CrossTrackDeviation / GeogPosition.METERSinNAUTICALMILE, "NM");
                             }
                         }
                         else
@@ -245,7 +245,7 @@ namespace Drasavo.UI.Components
 
                         // Uses the same metre/NM switch as XTD. For example, 926 m shows as "DWOL
                         // 926.0m".
-                        if (Math.Abs(InstrumentPanel.TheInstrumentPanel.CrossTrack.DistanceToWaypoint) < 1852)
+                        if (Math.Abs(InstrumentPanel.TheInstrumentPanel.CrossTrack.DistanceToWaypoint) < GeogPosition.METERSinNAUTICALMILE)
                         {
                             //Meter
                             this.uiXTEDtG.Text = string.Format("DWOL {0:0.0}{1}", InstrumentPanel.TheInstrumentPanel.CrossTrack.DistanceToWaypoint, "m");
@@ -253,7 +253,7 @@ namespace Drasavo.UI.Components
                         else
                         {
                             //NM..
-                            this.uiXTEDtG.Text = string.Format("DWOL {0:0.00}{1}", InstrumentPanel.TheInstrumentPanel.CrossTrack.DistanceToWaypoint / 1852, "NM");
+                            this.uiXTEDtG.Text = string.Format("DWOL {0:0.00}{1}", InstrumentPanel.TheInstrumentPanel.CrossTrack.DistanceToWaypoint / GeogPosition.METERSinNAUTICALMILE, "NM");
                         }
 
                         var nextRoutePoint = InstrumentPanel.TheInstrumentPanel.CrossTrack.SelectedRoutePoint.NextRoutePoint;
@@ -267,7 +267,7 @@ namespace Drasavo.UI.Components
                             // padded to three integer digits, so 5.2 shows as "005.2".
                             if (InstrumentPanel.TheInstrumentPanel.CrossTrack.RangeToWaypoint < 1)
                             {
-                                postfix = string.Format("Rng {0:0.0}{2} and Brg {1:000.0}{3}.", InstrumentPanel.TheInstrumentPanel.CrossTrack.RangeToWaypoint * 1852, InstrumentPanel.TheInstrumentPanel.CrossTrack.BrgToWaypoint, "m", "\u00B0 (true)");
+                                postfix = string.Format("Rng {0:0.0}{2} and Brg {1:000.0}{3}.", InstrumentPanel.TheInstrumentPanel.CrossTrack.RangeToWaypoint * GeogPosition.METERSinNAUTICALMILE, InstrumentPanel.TheInstrumentPanel.CrossTrack.BrgToWaypoint, "m", "\u00B0 (true)");
                             }
                             else
                             {

@@ -527,7 +527,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                             if (distTo > 1)
                                 distanceText = string.Format("{0:0.0} {1}", distTo, "NM");
                             else
-                                distanceText = string.Format("{0:0.0} {1}", distTo * 1852d, "m");
+                                distanceText = string.Format("{0:0.0} {1}", distTo * CONSTS.M_PER_NM, "m");
                             break;
                         case ManualPlot.Bearing:
                             distanceText = string.Format("{0:0.0} {1}", courseTo, "°T");
@@ -536,7 +536,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                             if (distTo > 1)
                                 distanceText = string.Format("{0:0.0} {3} x {1:0.0} {2} ", courseTo, distTo, "NM", "°T");
                             else
-                                distanceText = string.Format("{0:0.0} {3} x {1:0.0} {2}", courseTo, distTo * 1852d, "m", "°T");
+                                distanceText = string.Format("{0:0.0} {3} x {1:0.0} {2}", courseTo, distTo * CONSTS.M_PER_NM, "m", "°T");
                             break;
                     }
                     formattedText = AdornerHelper.GetFormattedText(distanceText, fontSize, "Arial");

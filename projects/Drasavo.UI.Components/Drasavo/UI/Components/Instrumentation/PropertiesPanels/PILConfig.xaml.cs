@@ -58,7 +58,7 @@ namespace Drasavo.UI.Components.Instrumentation.PropertiesPanels
             {
                 // Below 1 NM the range is shown in whole metres at 1852 m per NM, so 0.5 NM shows
                 // as 926 m.
-                uiPILBeamBearing.Text = string.Format("Beam Range {0:0} {1}", (PILBeamRange * 1852), "m");
+                uiPILBeamBearing.Text = string.Format("Beam Range {0:0} {1}", (PILBeamRange * CONSTS.M_PER_NM), "m");
             }
 
             InitialiseActionTimer();
