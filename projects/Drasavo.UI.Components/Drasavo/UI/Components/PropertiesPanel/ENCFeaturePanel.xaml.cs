@@ -254,8 +254,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 case GeometricPrimitive.Point:
                     if (manualUpdate.Feature.Spatial is GM_Point point)
                     {
-                        var xxx = (DrasavoData.Navigation.GeogPosition)uiGeogPointPanel.DataContext;
-                        point.AsGeogPosition = xxx;
+                        point.AsGeogPosition = (DrasavoData.Navigation.GeogPosition)uiGeogPointPanel.DataContext;
                     }
                     break;
 
