@@ -182,20 +182,20 @@ namespace Quamero.SkiaUI.Reporting
         private string CreateReport(List<S63ImportResult> items, string title, Summary summary, bool nightMode)
         {
 
-            string pfd = Path.Combine(ReportsFolder,
+            string pdfFileName = Path.Combine(ReportsFolder,
                                                 string.Format("DataImport {0} {1}_Day.pdf",
                                                 title,
                                                  DateTime.UtcNow.ToString("yyyyMMdd HHmmss")
                                                 ));
             if (nightMode)
             {
-                pfd = Path.Combine(ReportsFolder,
+                pdfFileName = Path.Combine(ReportsFolder,
                                    string.Format("DataImport {0} {1}_Night.pdf",
                                                 title,
                                                 DateTime.UtcNow.ToString("yyyyMMdd HHmmss")
                                    ));
             }
-            ReportHelper.FileName = pfd;
+            ReportHelper.FileName = pdfFileName;
 
             if (summary != null)
             {
@@ -206,7 +206,7 @@ namespace Quamero.SkiaUI.Reporting
 
             ReportHelper.Run();
 
-            return pfd;
+            return pdfFileName;
         }
 
 
@@ -279,20 +279,20 @@ namespace Quamero.SkiaUI.Reporting
                                               importSummary.Stopwatch.Elapsed.Minutes,
                                               importSummary.Stopwatch.Elapsed.Seconds));
 
-            string pfd = Path.Combine(ReportsFolder,
+            string pdfFileName = Path.Combine(ReportsFolder,
                                                 string.Format("DataImport {0} {1}_Day.pdf",
                                                 pdfTitle,
                                                  DateTime.UtcNow.ToString("yyyyMMdd HHmmss")
                                                 ));
             if (nightMode)
             {
-                pfd = Path.Combine(ReportsFolder,
+                pdfFileName = Path.Combine(ReportsFolder,
                                    string.Format("DataImport {0} {1}_Night.pdf",
                                                 pdfTitle,
                                                 DateTime.UtcNow.ToString("yyyyMMdd HHmmss")
                                    ));
             }
-            ReportHelper.FileName = pfd;
+            ReportHelper.FileName = pdfFileName;
 
 
             BuildCoverPageReport(summary);
@@ -327,7 +327,7 @@ namespace Quamero.SkiaUI.Reporting
             // have been appended.
             ReportHelper.Run();
 
-            return pfd;
+            return pdfFileName;
         }
 
 

@@ -1248,45 +1248,45 @@ namespace Drasavo.UI.Utils.Configuration
 					{
 					case GeometricPrimitive.point:
 					{
-						GeoObjectLabel geoObjectLabel2 = feature.GeoObjectLabel;
-						if (HighlightCautionArea && geoObjectLabel2 == GeoObjectLabel.CTNARE)
+						GeoObjectLabel geoObjectLabel = feature.GeoObjectLabel;
+						if (HighlightCautionArea && geoObjectLabel == GeoObjectLabel.CTNARE)
 						{
 							result = true;
 						}
-						else if (HighlightMilitaryPracticeArea && geoObjectLabel2 == GeoObjectLabel.MIPARE)
+						else if (HighlightMilitaryPracticeArea && geoObjectLabel == GeoObjectLabel.MIPARE)
 						{
 							result = true;
 						}
-						else if (HighlightSeaplaneLandingArea && geoObjectLabel2 == GeoObjectLabel.SEAARE)
+						else if (HighlightSeaplaneLandingArea && geoObjectLabel == GeoObjectLabel.SEAARE)
 						{
 							result = true;
 						}
-						else if (HighlightAnchorageArea && geoObjectLabel2 == GeoObjectLabel.ACHARE)
+						else if (HighlightAnchorageArea && geoObjectLabel == GeoObjectLabel.ACHARE)
 						{
 							result = true;
 						}
-						else if (HighlightMarineFarm && geoObjectLabel2 == GeoObjectLabel.MARCUL)
+						else if (HighlightMarineFarm && geoObjectLabel == GeoObjectLabel.MARCUL)
 						{
 							result = true;
 						}
 						else if (HighlightNavigationalHazard)
 						{
-							result = ENCValidator.alwaysTest.Contains(geoObjectLabel2) || ENCValidator.checkForIsolatedHazard.Contains(geoObjectLabel2);
+							result = ENCValidator.alwaysTest.Contains(geoObjectLabel) || ENCValidator.checkForIsolatedHazard.Contains(geoObjectLabel);
 						}
 						break;
 					}
 					case GeometricPrimitive.line:
 					{
-						GeoObjectLabel geoObjectLabel3 = feature.GeoObjectLabel;
+						GeoObjectLabel geoObjectLabel = feature.GeoObjectLabel;
 						// Line features check only the marine farm flag and the navigational
 						// hazard fallback.
-						if (HighlightMarineFarm && geoObjectLabel3 == GeoObjectLabel.MARCUL)
+						if (HighlightMarineFarm && geoObjectLabel == GeoObjectLabel.MARCUL)
 						{
 							result = true;
 						}
 						else if (HighlightNavigationalHazard)
 						{
-							result = ENCValidator.alwaysTest.Contains(geoObjectLabel3) || ENCValidator.checkForIsolatedHazard.Contains(geoObjectLabel3);
+							result = ENCValidator.alwaysTest.Contains(geoObjectLabel) || ENCValidator.checkForIsolatedHazard.Contains(geoObjectLabel);
 						}
 						break;
 					}
@@ -1301,23 +1301,23 @@ namespace Drasavo.UI.Utils.Configuration
 						if (geoObjectLabel == GeoObjectLabel.RESARE)
 						{
 							// Both values start at 0.0, which equals neither 14 nor 28.
-							double doubleAttribute = 0.0;
-							feature.GetDoubleAttribute(IHOAttribute.RESTRN, ref doubleAttribute);
-							double doubleAttribute2 = 0.0;
-							feature.GetDoubleAttribute(IHOAttribute.CATREA, ref doubleAttribute2);
-							if (HighlightAreasToBeAvoided && doubleAttribute == 14.0)
+							double restriction = 0.0;
+							feature.GetDoubleAttribute(IHOAttribute.RESTRN, ref restriction);
+							double categoryOfRestrictedArea = 0.0;
+							feature.GetDoubleAttribute(IHOAttribute.CATREA, ref categoryOfRestrictedArea);
+							if (HighlightAreasToBeAvoided && restriction == 14.0)
 							{
-								return doubleAttribute == 14.0;
+								return restriction == 14.0;
 							}
-							if (HighlightPSSA && doubleAttribute2 == 28.0)
+							if (HighlightPSSA && categoryOfRestrictedArea == 28.0)
 							{
-								return result = doubleAttribute2 == 28.0;
+								return result = categoryOfRestrictedArea == 28.0;
 							}
 							// The result is true only for RESARE features that match neither the
 							// RESTRN 14 case nor the CATREA 28 case.
 							if (HighlightRestrictedArea)
 							{
-								return doubleAttribute != 14.0 && doubleAttribute2 != 28.0;
+								return restriction != 14.0 && categoryOfRestrictedArea != 28.0;
 							}
 						}
 						else if (HighlightTrafficSeparationZone && geoObjectLabel == GeoObjectLabel.TSEZNE)
