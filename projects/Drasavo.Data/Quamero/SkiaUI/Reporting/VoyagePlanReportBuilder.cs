@@ -1265,9 +1265,9 @@ namespace Quamero.SkiaUI.Reporting
                 // 900x700 image on a page with PageHeight 612, PageWidth 792 and MarginWidth 36
                 // gives 540/900 = 0.6 and 720/700 ≈ 1.03, so the image is scaled by 0.6 to
                 // 540x420.
-                var ratu = (format.PageHeight - format.MarginWidth * 2) / (float)image.Width;
-                var ratv = (format.PageWidth - format.MarginWidth * 2) / (float)image.Height;
-                var ratio = Math.Min(ratu, ratv);
+                var widthRatio = (format.PageHeight - format.MarginWidth * 2) / (float)image.Width;
+                var heightRatio = (format.PageWidth - format.MarginWidth * 2) / (float)image.Height;
+                var ratio = Math.Min(widthRatio, heightRatio);
                 rect = new SKRect(format.MarginWidth, format.MarginWidth, image.Width * ratio, image.Height * ratio);
             }
             else if (format.PageHeight < image.Width)
