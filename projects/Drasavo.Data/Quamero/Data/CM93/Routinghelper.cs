@@ -108,8 +108,8 @@ namespace Quamero.Data.CM93
                 // consecutive legs; the final leg to the end node is added after the if.
                 if (link.isForward)
                 {
-                    ptA = new GeogPosition(((Spatial)edge.StartNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.StartNode).CoordinateList2D[0].x, normalize: true);
+                    ptA = new GeogPosition(edge.StartNode.CoordinateList2D[0].y,
+                        edge.StartNode.CoordinateList2D[0].x, normalize: true);
                     foreach (IHOPoint2 point in link.spatial.CoordinateList2D)
                     {
                         ptB = new GeogPosition(point.y, point.x, normalize: true);
@@ -117,15 +117,15 @@ namespace Quamero.Data.CM93
                         ptA = ptB;
                     }
 
-                    ptB = new GeogPosition(((Spatial)edge.EndNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.EndNode).CoordinateList2D[0].x, normalize: true);
+                    ptB = new GeogPosition(edge.EndNode.CoordinateList2D[0].y,
+                        edge.EndNode.CoordinateList2D[0].x, normalize: true);
                 }
                 else
                 {
-                    ptB = new GeogPosition(((Spatial)edge.StartNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.StartNode).CoordinateList2D[0].x, normalize: true);
-                    ptA = new GeogPosition(((Spatial)edge.EndNode).CoordinateList2D[0].y,
-                        ((Spatial)edge.EndNode).CoordinateList2D[0].x, normalize: true);
+                    ptB = new GeogPosition(edge.StartNode.CoordinateList2D[0].y,
+                        edge.StartNode.CoordinateList2D[0].x, normalize: true);
+                    ptA = new GeogPosition(edge.EndNode.CoordinateList2D[0].y,
+                        edge.EndNode.CoordinateList2D[0].x, normalize: true);
                 }
 
                 AddLeg(graph, ptA, ptB);

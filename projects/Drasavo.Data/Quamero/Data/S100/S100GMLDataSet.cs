@@ -70,14 +70,14 @@ namespace Quamero.Data.S100
             // The declaration is appended first so that it stays ahead of the Dataset root element
             // in the saved output.
             XmlDeclaration xmldecl = DocElement.CreateXmlDeclaration("1.0", "utf-8", "yes");
-            DocElement.AppendChild((XmlNode)xmldecl);
+            DocElement.AppendChild(xmldecl);
 
             dataset = doc.CreateElement("Dataset");
 
             dataset.SetAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
             dataset.SetAttribute("xmlns:s100", "http://www.iho.int/S100BaseModel");
 
-            DocElement.AppendChild((XmlNode)dataset);
+            DocElement.AppendChild(dataset);
 
             // The container order (Points, Curves, CompositeCurves, Surfaces, Features) is fixed
             // by the append order in this constructor.
@@ -85,31 +85,31 @@ namespace Quamero.Data.S100
 
             pointsElement.SetAttribute("id", "PS1");
 
-            dataset.AppendChild((XmlNode)pointsElement);
+            dataset.AppendChild(pointsElement);
 
             curvesElement = DocElement.CreateElement("Curves");
 
             curvesElement.SetAttribute("id", "CS1");
 
-            dataset.AppendChild((XmlNode)curvesElement);
+            dataset.AppendChild(curvesElement);
 
             compCurvesElement = DocElement.CreateElement("CompositeCurves");
 
             compCurvesElement.SetAttribute("id", "CCS1");
 
-            dataset.AppendChild((XmlNode)compCurvesElement);
+            dataset.AppendChild(compCurvesElement);
 
             surfacesElement = doc.CreateElement("Surfaces");
 
             surfacesElement.SetAttribute("id", "SS01");
 
-            dataset.AppendChild((XmlNode)surfacesElement);
+            dataset.AppendChild(surfacesElement);
 
             featuresElement = DocElement.CreateElement("Features");
 
             featuresElement.SetAttribute("id", "FTS1");
 
-            dataset.AppendChild((XmlNode)featuresElement);
+            dataset.AppendChild(featuresElement);
         }
 
         /// <summary>
@@ -213,10 +213,10 @@ namespace Quamero.Data.S100
             XmlElement ordinate = DocElement.CreateElement("y");
             ordinate.InnerText = y;
 
-            coordinate.AppendChild((XmlNode)abscissa);
-            coordinate.AppendChild((XmlNode)ordinate);
+            coordinate.AppendChild(abscissa);
+            coordinate.AppendChild(ordinate);
 
-            pt.AppendChild((XmlNode)coordinate);
+            pt.AppendChild(coordinate);
 
             return pt;
         }
@@ -237,8 +237,8 @@ namespace Quamero.Data.S100
             XmlElement ordinate = DocElement.CreateElement("y");
             ordinate.InnerText = y;
 
-            cp.AppendChild((XmlNode)abscissa);
-            cp.AppendChild((XmlNode)ordinate);
+            cp.AppendChild(abscissa);
+            cp.AppendChild(ordinate);
 
             return cp;
         }
@@ -269,10 +269,10 @@ namespace Quamero.Data.S100
             {
                 XmlElement cpElement = CreateControlPointElement(cp.Item1, cp.Item2);
 
-                segment.AppendChild((XmlNode)cpElement);
+                segment.AppendChild(cpElement);
             }
 
-            curve.AppendChild((XmlNode)segment);
+            curve.AppendChild(segment);
 
             return curve;
         }
@@ -298,10 +298,10 @@ namespace Quamero.Data.S100
                 // always a period.
                 XmlElement cpElement = CreateControlPointElement(cp.X.ToString(CultureInfo.InvariantCulture), cp.Y.ToString(CultureInfo.InvariantCulture));
 
-                segment.AppendChild((XmlNode)cpElement);
+                segment.AppendChild(cpElement);
             }
 
-            curve.AppendChild((XmlNode)segment);
+            curve.AppendChild(segment);
 
             return curve;
         }
@@ -323,7 +323,7 @@ namespace Quamero.Data.S100
 
                 element.SetAttribute("ref", xmlElement.Attributes["id"].Value);
 
-                compCurve.AppendChild((XmlNode)element);
+                compCurve.AppendChild(element);
             }
 
             return compCurve;
@@ -343,7 +343,7 @@ namespace Quamero.Data.S100
 
             // The exterior ring element is moved into the surface as a child. Interior rings are
             // only referenced by their "id" attribute.
-            surface.AppendChild((XmlNode)exteriorRingRef);
+            surface.AppendChild(exteriorRingRef);
 
             if (interiorRingRefs != null)
             {
@@ -353,7 +353,7 @@ namespace Quamero.Data.S100
 
                     element.SetAttribute("ref", ringRef.Attributes["id"].Value);
 
-                    surface.AppendChild((XmlNode)element);
+                    surface.AppendChild(element);
                 }
             }
 
@@ -375,7 +375,7 @@ namespace Quamero.Data.S100
             // parent they already had.
             foreach (XmlElement curve in curveRefs)
             {
-                ring.AppendChild((XmlNode)curve);
+                ring.AppendChild(curve);
             }
             ring.SetAttribute("usageIndicator", usageIndicator);
             ring.SetAttribute("orientation", orientation);

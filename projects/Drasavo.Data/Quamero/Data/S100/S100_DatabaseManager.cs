@@ -623,7 +623,7 @@ namespace Quamero.Data.S100
             s100_DatasetDiscovery.ProducerCode = eNC.ProducerCode;
             s100_DatasetDiscovery.DigitalSignatureValues = new List<S100_DigitalSignature>();
             s100_DatasetDiscovery.DigitalSignatureReference = "";
-            s100_DatasetDiscovery.EditionNumber = (int)eNC.Edition.Value;
+            s100_DatasetDiscovery.EditionNumber = eNC.Edition.Value;
 
             if (eNC.IssueDate != null)
             {
@@ -633,9 +633,9 @@ namespace Quamero.Data.S100
             {
                 s100_DatasetDiscovery.UpdateApplicationDate = eNC.LastUpdateDate.Value;
             }
-            s100_DatasetDiscovery.UpdateNumber = (int)eNC.LastUpdateNumber.Value;
+            s100_DatasetDiscovery.UpdateNumber = eNC.LastUpdateNumber.Value;
 
-            s100_DatasetDiscovery.CellName = ((IDataSetDiscovery)eNC).CellName;
+            s100_DatasetDiscovery.CellName = eNC.CellName;
             s100_DatasetDiscovery.FilePath = eNC.FileName;
 
             return s100_DatasetDiscovery;
@@ -705,7 +705,7 @@ namespace Quamero.Data.S100
                         // time, so it should not be zero while the loop runs.
                         var percent = i * 100 / eNCSQLDBManager.ENCs.Count();
 
-                        var msg = "Adding S57 " + ((IDataSetDiscovery)ienc).CellName + " index to S100 Database.";
+                        var msg = "Adding S57 " + ienc.CellName + " index to S100 Database.";
                         var args = new ProgressChangedEventArgs(percent, msg);
                         eNCSQLDBManager.NotifyProgressChanged(this, args);
                     }

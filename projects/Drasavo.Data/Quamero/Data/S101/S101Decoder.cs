@@ -76,7 +76,7 @@ namespace Quamero.Data.S101
         {
             if (File.Exists(filePath))
             {
-                using (Stream stream = (Stream)File.OpenRead(filePath))
+                using (Stream stream = File.OpenRead(filePath))
                     this.Decode(stream);
             }
             // Decode's result is not used here; it returns the same shared instance, so returning
@@ -96,7 +96,7 @@ namespace Quamero.Data.S101
             // Tracks the most recent CRSH field in this record so that later CSAX and VDAT fields
             // attach to it. It is reset for every record, so axes never carry over from a previous
             // record.
-            S101CoordinateReferenceSystemHeaderField header = (S101CoordinateReferenceSystemHeaderField)null;
+            S101CoordinateReferenceSystemHeaderField header = null;
             for (int index = 0; index < logicalRecord.FieldAreas.Count; ++index)
             {
                 S101FieldArea fieldArea = new S101FieldArea(logicalRecord.FieldAreas[index]);

@@ -153,31 +153,31 @@ namespace Quamero.Data.S101
 										s.GeometricPrimitive = GeometricPrimitive.Point;
 										S101SpatialAssociation point = this.CreatePointAssociation(s101SpatialAssociationField, s, s101SpatialAssociationField.Name.ToString());
 										s.SpatialAssoications.Add(point);
-										set.Add((IS101SpatialAssociation)point);
+										set.Add(point);
 										break;
 									case RecordName.MultiPoint:
 										s.GeometricPrimitive = GeometricPrimitive.PointSet;
 										S101SpatialAssociation multiPoint = this.CreateMultiPointAssociation(s101SpatialAssociationField, s, s101SpatialAssociationField.Name.ToString());
 										s.SpatialAssoications.Add(multiPoint);
-										set.Add((IS101SpatialAssociation)multiPoint);
+										set.Add(multiPoint);
 										break;
 									case RecordName.Curve:
 										s.GeometricPrimitive = GeometricPrimitive.Curve;
 										S101SpatialAssociation curve = this.CreateCurveAssociation(s101SpatialAssociationField, s, s101SpatialAssociationField.Name.ToString());
 										s.SpatialAssoications.Add(curve);
-										set.Add((IS101SpatialAssociation)curve);
+										set.Add(curve);
 										break;
 									case RecordName.CompositeCurve:
 										s.GeometricPrimitive = GeometricPrimitive.Curve;
 										S101SpatialAssociation compositeCurve = this.CreateCompositeCurveAssociation(s101SpatialAssociationField, s, s101SpatialAssociationField.Name.ToString());
 										s.SpatialAssoications.Add(compositeCurve);
-										set.Add((IS101SpatialAssociation)compositeCurve);
+										set.Add(compositeCurve);
 										break;
 									case RecordName.Surface:
 										s.GeometricPrimitive = GeometricPrimitive.Surface;
 										S101SpatialAssociation surface = this.CreateSurfaceAssociation(s101SpatialAssociationField, s, s101SpatialAssociationField.Name.ToString());
 										s.SpatialAssoications.Add(surface);
-										set.Add((IS101SpatialAssociation)surface);
+										set.Add(surface);
 										break;
 									default:
 										// Unknown record names skip to the next field and add
@@ -325,28 +325,28 @@ namespace Quamero.Data.S101
 				{
 					S101MultiPointRecord s57Point = this.s101ENCDataSet.MultiPointsRecords[i];
 					GM_MultiPoint point = this.GetMultiPointPoints(s57Point);
-					this.S101ENC.Spatials.Add(point.Identifier.ToString(), point as IGM_Object);
+					this.S101ENC.Spatials.Add(point.Identifier.ToString(), point);
 				}
 
 				for (int i = 0; i < this.s101ENCDataSet.CurveRecords.Count; i++)
 				{
 					S101CurveRecord record = this.s101ENCDataSet.CurveRecords[i];
 					GM_Curve curve = this.GetCurve(record);
-					this.S101ENC.Spatials.Add(curve.Identifier.ToString(), curve as IGM_Object);
+					this.S101ENC.Spatials.Add(curve.Identifier.ToString(), curve);
 				}
 
 				for (int i = 0; i < this.s101ENCDataSet.CompositeCurvesRecords.Count; i++)
 				{
 					S101CompositeCurveRecord record = this.s101ENCDataSet.CompositeCurvesRecords[i];
 					GM_CompositeCurve curves = this.GetCompositeCurveComponents(record);
-					this.S101ENC.Spatials.Add(curves.Identifier.ToString(), curves as IGM_Object);
+					this.S101ENC.Spatials.Add(curves.Identifier.ToString(), curves);
 				}
 
 				for (int i = 0; i < this.s101ENCDataSet.SurfaceRecords.Count; i++)
 				{
 					S101SurfaceRecord point = this.s101ENCDataSet.SurfaceRecords[i];
 					GM_Surface curves = this.GetSurface(point);
-					this.S101ENC.Spatials.Add(curves.Identifier.ToString(), curves as IGM_Object);
+					this.S101ENC.Spatials.Add(curves.Identifier.ToString(), curves);
 				}
 			}
 			catch
@@ -879,7 +879,7 @@ namespace Quamero.Data.S101
 							{
 								if (String.Equals(code.ToString(), simple.Alias[0], StringComparison.OrdinalIgnoreCase))
 								{
-									((Quamero.Data.IHO.Data.IHOObject)ihoObj).SetAttribute(code, attribAss.Value);
+									ihoObj.SetAttribute(code, attribAss.Value);
 									break;
 								}
 							}
@@ -1023,7 +1023,7 @@ namespace Quamero.Data.S101
 				foreach (GM_Point pt in curve.Boundary)
 				{
 					GPoint point = GetPoint(pt);
-					((Spatial)edge).CoordinateList2D.Add(point);
+					edge.CoordinateList2D.Add(point);
 				}
 				edge.StartNode = new ConnectedNode(curve.Identifier);
 				edge.EndNode = new ConnectedNode(curve.Identifier);
@@ -1031,15 +1031,15 @@ namespace Quamero.Data.S101
 				if (curve.Curve_Segment.ControlPoints.Count == 2)
 				{
 					GM_Point pt = curve.Curve_Segment.ControlPoints[TopologyIndicator.Begining];
-					((Spatial)edge.StartNode).CoordinateList2D.Add(GetPoint(pt));
+					edge.StartNode.CoordinateList2D.Add(GetPoint(pt));
 					GM_Point pt2 = curve.Curve_Segment.ControlPoints[TopologyIndicator.End];
-					((Spatial)edge.EndNode).CoordinateList2D.Add(GetPoint(pt2));
+					edge.EndNode.CoordinateList2D.Add(GetPoint(pt2));
 				}
 				else if (curve.Curve_Segment.ControlPoints.Count == 1)
 				{
 					GM_Point pt = curve.Curve_Segment.ControlPoints[TopologyIndicator.BeginingAndEnd];
-					((Spatial)edge.StartNode).CoordinateList2D.Add(GetPoint(pt));
-					((Spatial)edge.EndNode).CoordinateList2D.Add(GetPoint(pt));
+					edge.StartNode.CoordinateList2D.Add(GetPoint(pt));
+					edge.EndNode.CoordinateList2D.Add(GetPoint(pt));
 				}
 			}
 			catch

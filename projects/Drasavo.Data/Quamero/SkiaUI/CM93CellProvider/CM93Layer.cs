@@ -23,7 +23,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
     public IEnumerable<PointCollection> PointsInContext(RenderingContext context)
     {
-      foreach (var p in Points.OrderBy(p => ((Shape) p).DisplayPriority))
+      foreach (var p in Points.OrderBy(p => p.DisplayPriority))
       {
         // Every point collection in this layer is assumed to be an ENCPoints; any other type gives
         // null here and throws on the next line.
@@ -41,7 +41,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
     public IEnumerable<Line> LinesInContext(RenderingContext context)
     {
-      foreach (var p in Lines.OrderBy(p => ((Shape) p).DisplayPriority))
+      foreach (var p in Lines.OrderBy(p => p.DisplayPriority))
       {
         var line = p as ENCLine;
         if ((line.MinScale >= 0) && (line.MinScale < context.ViewScale))
@@ -58,7 +58,7 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
     public IEnumerable<Polygon> PolygonsInContext(RenderingContext context)
     {
-      foreach (var p in Polygons.OrderBy(p => ((Shape) p).DisplayPriority))
+      foreach (var p in Polygons.OrderBy(p => p.DisplayPriority))
       {
         var poly = p as ENCPolygon;
         if ((poly.MinScale >= 0) && (poly.MinScale < context.ViewScale))

@@ -146,7 +146,7 @@ namespace Quamero.Data.S100.S421
 
             rw.SetAttribute("primitive", "Point");
 
-            FeaturesElement.AppendChild((XmlNode)rw);
+            FeaturesElement.AppendChild(rw);
             #endregion
 
         }
