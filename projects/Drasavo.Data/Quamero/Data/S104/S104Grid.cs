@@ -243,8 +243,7 @@ namespace Quamero.Data.S104
 
             if (Values.TryGetValue(timestamp.Value, out S104Reading[,] sc_104data))
             {
-                var d = sc_104data[j, i];
-                return d;
+                return sc_104data[j, i];
             }
 
             return null;

@@ -313,9 +313,7 @@ namespace Quamero.Data.CM93.Decoding
             }
 
             // Read the rest of the string
-            var value = DecodingHelper.DecodeCM93String(lexicalLevel, buffer.ToArray());
-
-            return value;
+            return DecodingHelper.DecodeCM93String(lexicalLevel, buffer.ToArray());
         }
 
         /// <summary>

@@ -133,8 +133,7 @@ namespace Quamero.Data.CM93.Decoding
                 item = reader.ReadByte();
             }
 
-            var value = DecodeCM93String(LexicalLevel.Lex1, buffer.ToArray());
-            return value;
+            return DecodeCM93String(LexicalLevel.Lex1, buffer.ToArray());
         }
 
         #endregion

@@ -687,9 +687,7 @@ namespace Quamero.SkiaUI.CM93CellProvider.Providers
 			get
 			{
 				ENCLayer lastLayer = layers.FirstOrDefault();
-				int index = globeData.IndexOf(lastLayer);
-
-				return index;
+				return globeData.IndexOf(lastLayer);
 			}
 		}
 
