@@ -791,9 +791,9 @@ namespace Quamero.Data.S100
                         // checked.
                         if (ds.CellName.StartsWith("GB8") || ds.DataCoverage.Bounds == null)
                             continue;
-                        // The proximity is divided by 1852, the number of metres in a nautical
-                        // mile, so a value of 3704 becomes 2 nm.
-                        var p = proximity / 1852.0;//nm
+                        // The proximity is divided by the number of metres in a nautical mile,
+                        // so a value of 3704 becomes 2 nm.
+                        var p = proximity / Drasavo.Data.VoyagePlan.CONSTS.M_PER_NM;//nm
                         if (ds.DataCoverage.Intersects(start, end, p))
                         {
                             dss.Add(ds);
