@@ -19,7 +19,7 @@ namespace Drasavo.Data.Tests.Part015
             Assert.False(IHOAttributeMeta.TryParse("drval1", ref a));
         }
 
-        // The names added for the other parts have codes of their own (attributes from 30001,
+        // The names beyond the S-57 set have codes of their own (attributes from 30001,
         // labels from 0x3001): each S-57 code must still give back its acronym, which TryParse
         // and the S-52 lookup keys rely on.
         [Fact]

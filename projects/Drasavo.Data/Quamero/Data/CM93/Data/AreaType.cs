@@ -1,8 +1,8 @@
 namespace Quamero.Data.CM93.Data
 {
     /// <summary>
-    /// Type byte of an area record in the .ARE file (AreaDecoder). The byte values are not described
-    /// in the tree: the letter types take their character code.
+    /// Type byte of an area record in the .ARE file (AreaDecoder). The byte values are not documented:
+    /// the letter types take their character code.
     /// </summary>
     public enum AreaType : byte
     {

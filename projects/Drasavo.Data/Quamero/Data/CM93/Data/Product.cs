@@ -3,7 +3,7 @@ using System;
 namespace Quamero.Data.CM93.Data
 {
     /// <summary>
-    /// One product section of the ._ID file. The bit values of Flags are not described in the tree.
+    /// One product section of the ._ID file. The bit values of Flags are not documented.
     /// </summary>
     public class Product
     {

@@ -6,7 +6,7 @@ namespace Quamero.Data.CM93.Import
     /// its usage and scale for DataSet, the importer takes InformationCell entries with a usage band,
     /// the discovery record keeps usage and scale for ProductBase and the layer provider draws
     /// S57Cell. The four names are therefore one value; any other type byte is another kind of entry.
-    /// The byte value itself is not described in the tree.
+    /// The byte value itself is not documented.
     /// </summary>
     public enum EntryType : byte
     {
