@@ -735,8 +735,8 @@ namespace Quamero.Data.S100
         public HashSet<S100_DatasetDiscovery> FindS101ByBounds(GBounds bounds, int usageBand)
         {
             var dss = new HashSet<S100_DatasetDiscovery>();
-            var dss2 = FindS101ByBounds(bounds);
-            foreach (var ds in dss2)
+            var inBounds = FindS101ByBounds(bounds);
+            foreach (var ds in inBounds)
             {
                 var file = GetBaseFilePath(ds);
                 var si = new S101CellInfo(ds, file);

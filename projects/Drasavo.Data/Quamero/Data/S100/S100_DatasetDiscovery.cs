@@ -265,10 +265,10 @@ namespace Quamero.Data.S100
                 this.DataCoverage = new S100_DataCoverage();
                 this.DataCoverage.Read(r);
             }
-            int num2 = r.ReadInt32();
+            int updateCount = r.ReadInt32();
             // Duplicate update numbers overwrite earlier entries, so the map can end up smaller
             // than the count read.
-            for (int k = 1; k <= num2; k++)
+            for (int k = 1; k <= updateCount; k++)
             {
                 r.ReadInt32();
                 S100_DatasetDiscovery fileDatasetDiscovery = new S100_DatasetDiscovery();

@@ -121,11 +121,11 @@ namespace Quamero.Data.S104
 
             if (start.HasValue)
             {
-                var duration2 = dateTime.Subtract(start.Value);
+                var duration = dateTime.Subtract(start.Value);
 
-                if (duration2 >= TimeSpan.Zero)
+                if (duration >= TimeSpan.Zero)
                 {
-                    return (int)duration2.TotalSeconds / TimeRecordIntervalSeconds;
+                    return (int)duration.TotalSeconds / TimeRecordIntervalSeconds;
                 }
             }
 

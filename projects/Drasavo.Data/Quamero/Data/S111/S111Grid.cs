@@ -86,13 +86,13 @@ namespace Quamero.Data.S111
 
             if (start.HasValue)
             {
-                var duration2 = dateTime.Subtract(start.Value);
+                var duration = dateTime.Subtract(start.Value);
 
-                if (duration2.TotalSeconds >= 0)
+                if (duration.TotalSeconds >= 0)
                 {
                     // The cast applies to TotalSeconds before dividing, so the result rounds down,
                     // e.g. 7 h 30 min = 27000 s with a 3600 s interval gives 7.
-                    return (int)duration2.TotalSeconds / TimeRecordIntervalSeconds;
+                    return (int)duration.TotalSeconds / TimeRecordIntervalSeconds;
                 }
             }
 

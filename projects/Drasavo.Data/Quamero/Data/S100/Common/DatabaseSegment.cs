@@ -95,9 +95,9 @@ namespace Quamero.Data.S100.Common
             }
 
             var supportFilesProduct = AvailableProducts[0];
-            if (!dbManager.S100_SupportFilesDictionary.TryGetValue(supportFilesProduct, out var dic1))
-            { dic1 = new ConcurrentDictionary<string, S100_SupportFile>(); }
-            supportFilesDictionary = dic1;
+            if (!dbManager.S100_SupportFilesDictionary.TryGetValue(supportFilesProduct, out var supportFiles))
+            { supportFiles = new ConcurrentDictionary<string, S100_SupportFile>(); }
+            supportFilesDictionary = supportFiles;
 
             DatabaseReadWriter.Save(this);
         }
