@@ -143,7 +143,7 @@ namespace Quamero.Data.S100
                 var x = kv.Key.x;
                 var y = kv.Key.y;
 
-                var so = new PointTester(kv.Key, false, 0.0000001);
+                var so = new PointTester(kv.Key, false, Query.cCoincidence);
                 so.DetectOnly = DetectOnly;
                 so.DistanceCalc = distanceCalculator;
 
@@ -166,7 +166,7 @@ namespace Quamero.Data.S100
                         else if (geo is GM_Curve)
                         {
                             Shape shape = ((GM_Curve)geo).Shape.Project(Projection);
-                            var lo = new LineTester(shape.Part(0), shape.Bounds, false, 0.0000001);
+                            var lo = new LineTester(shape.Part(0), shape.Bounds, false, Query.cCoincidence);
                             lo.DetectOnly = DetectOnly;
                             lo.InternalOnly = RejectExternalLineDetections;
                             lo.DistanceCalc = distanceCalculator;
@@ -181,7 +181,7 @@ namespace Quamero.Data.S100
                             foreach (GM_Curve exterior in ((GM_Surface)geo).Exterior.Curves)
                             {
                                 Shape shape = exterior.Shape.Project(Projection);
-                                var polytest = new PolygonTester(shape.AllParts(), shape.Bounds, false, 0.0000001);
+                                var polytest = new PolygonTester(shape.AllParts(), shape.Bounds, false, Query.cCoincidence);
                                 polytest.DetectOnly = DetectOnly;
                                 polytest.InternalOnly = RejectExternalLineDetections;
                                 polytest.DistanceCalc = distanceCalculator;
@@ -365,7 +365,7 @@ namespace Quamero.Data.S100
             // itself. The tester, however, gets the projected copy.
             GBounds u = bounds.Project(Projection);
             List<IGMLFeature> results = new List<IGMLFeature>();
-            var so = new PolygonTester(polyList, u, false, 0.0000001);
+            var so = new PolygonTester(polyList, u, false, Query.cCoincidence);
             foreach (IGMLFeature f in FeaturesInBounds(bounds))
             {
                 foreach (var geo in f.Geometries.Values)
@@ -563,7 +563,7 @@ namespace Quamero.Data.S100
                 if (CellFeatures.Count == 0)
                     continue;
 
-                var so = new LineTester(pl, qb, false, 0.0000001);
+                var so = new LineTester(pl, qb, false, Query.cCoincidence);
                 so.DetectOnly = DetectOnly;
                 so.InternalOnly = RejectExternalLineDetections;
                 so.DistanceCalc = distanceCalculator;
@@ -608,7 +608,7 @@ namespace Quamero.Data.S100
                                     continue;
 
                                 Shape shape = exterior.Shape.Project(Projection);
-                                var polytest = new PolygonTester(shape.AllParts(), shape.Bounds, false, 0.0000001);
+                                var polytest = new PolygonTester(shape.AllParts(), shape.Bounds, false, Query.cCoincidence);
                                 polytest.DetectOnly = DetectOnly;
                                 polytest.DistanceCalc = distanceCalculator;
                                 polytest.AcceptEdgePoints = AcceptEdgePoints;

@@ -26,7 +26,7 @@ namespace Quamero.Data.S102
         /// </summary>
         public const int DefaultFill = 1000000;
 
-        public double FillValue = 1000000;
+        public double FillValue = DefaultFill;
 
         /// <summary>
         /// Clipper works in integers. Coordinates are scaled and truncated to long, e.g. 12.3456789
