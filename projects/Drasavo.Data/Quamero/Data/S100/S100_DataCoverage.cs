@@ -92,7 +92,7 @@ namespace Quamero.Data.S100
                     var polygon = GPoint.CreatePointsFromLineString(LineString);
                     if (proximity == 0)
                     {
-                        var polygonTester = new PolygonTester(polygon, Bounds.GBounds, true, 1e-07);
+                        var polygonTester = new PolygonTester(polygon, Bounds.GBounds, true, Query.cCoincidence);
                         // True if the leg lies wholly inside the polygon or crosses its edge, with
                         // a tolerance of 1e-07.
                         return polygonTester.IntersectCompletelyEnclosed || polygonTester.LineIntersects(line);
@@ -102,7 +102,7 @@ namespace Quamero.Data.S100
                         var bounds = Bounds.GBounds.GetExpandedByNauticalMiles(proximity);
                         // Proximity is in nautical miles; one minute of latitude is one mile, so 3
                         // NM becomes 0.05 degrees.
-                        double proximityDeg = proximity / 60.0;
+                        double proximityDeg = proximity / Drasavo.Data.Navigation.GeogPosition.DEGREEStoMINUTES;
                         var polygonTesterProximity = new PolygonTester(polygon, bounds,true, proximityDeg);
                         return polygonTesterProximity.IntersectCompletelyEnclosed || polygonTesterProximity.LineIntersects(line);
                     }
