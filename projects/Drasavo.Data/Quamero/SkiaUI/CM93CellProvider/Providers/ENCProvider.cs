@@ -686,8 +686,8 @@ namespace Quamero.SkiaUI.CM93CellProvider.Providers
 		{
 			get
 			{
-				ENCLayer lastLayer = layers.FirstOrDefault();
-				return globeData.IndexOf(lastLayer);
+				ENCLayer firstLayer = layers.FirstOrDefault();
+				return globeData.IndexOf(firstLayer);
 			}
 		}
 
