@@ -355,7 +355,7 @@ namespace Quamero.Data.CM93.Decoders
         /// <param name="reader"></param>
         internal void DecodeObjectClassAndAttributeCodes(BinaryReader reader)
         {
-            var length = reader.BaseStream.Position;
+            var start = reader.BaseStream.Position;
 
             // 5.55 Object class and attribute code records
             // Field 550 - CODT
