@@ -33,10 +33,10 @@ namespace Quamero.Sqlite
             er.ReportHeader = new ReportHeader();
             er.ReportSummary = new ReportSummary();
             var ct = DateTime.UtcNow;
-            var pgv = Assembly.GetEntryAssembly().GetName().Version.ToString();
+            var programVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
             // Time is UTC, with the month as an abbreviated name in the current culture.
             er.ReportHeader.ReportDate = $"{ct.ToString("dd-MMM-yyyy HH:mm:ss")}";
-            er.ReportHeader.ProgramVersion = $"{pgv}";
+            er.ReportHeader.ProgramVersion = $"{programVersion}";
 
             er.OnBoardCount = dBManager.ENCs.Where(e=>e.IsOnBoard==true).Count();
             // Status 1 counts as up to date and 2 as not up to date; any other value is in neither

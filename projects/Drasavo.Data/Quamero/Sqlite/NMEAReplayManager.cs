@@ -234,8 +234,8 @@ namespace Quamero.Sqlite
             // Due when the time since start passes the item's offset from the first timestamp.
             // Example: reference 12:00:00, item 12:00:05, so it is sent about five seconds after
             // start.
-            var bl = DateTime.UtcNow.Subtract(simulationStartTime) > offset;
-            if (bl)
+            var isDue = DateTime.UtcNow.Subtract(simulationStartTime) > offset;
+            if (isDue)
             {
 
                 string messageOut = new TagBlockHelper().Encode(item.Sentence, true, "", "");
@@ -250,24 +250,24 @@ namespace Quamero.Sqlite
                 }
                 DisplayOutMessages.Enqueue(messageOut.Trim());
             }
-            return bl;
+            return isDue;
 
         }
 
         private bool TrySendCat240(DateTime  simulationStartTime, DateTime referenceTime, Packet packet, AstrexSimulator aSim)
         {
             var offset = packet.TimeStamp.Subtract(referenceTime);
-            var bl = DateTime.UtcNow.Subtract(simulationStartTime) > offset;
-             if (bl)
+            var isDue = DateTime.UtcNow.Subtract(simulationStartTime) > offset;
+             if (isDue)
             {
                 aSim.SendPacket(packet);
-                return bl;
+                return isDue;
             }
             else
             {
                 aSim.BinaryMessageRecorder.PacketQueue.Enqueue(packet);
             }
-            return bl;
+            return isDue;
         }
 
         private SqliteConnection CreateSqlConnection()

@@ -65,18 +65,18 @@ namespace Quamero.Data.IHO.Data
 		{
 			try
 			{
-				var ssm = PeriodicStart(startDate).Month;
-				var sem = PeriodicEnd(startDate).Month;
+				var periodStartMonth = PeriodicStart(startDate).Month;
+				var periodEndMonth = PeriodicEnd(startDate).Month;
 
-				var sms = startDate.Month;
-				var sme = endDate.Month;
+				var rangeStartMonth = startDate.Month;
+				var rangeEndMonth = endDate.Month;
 
 				// For a range that crosses a year boundary with a later start month, the
 				// containment check wraps past December.
 
 				return  IsEnabledAt(startDate) ||
-					    isWithin(ssm, sms, sme) ||
-					    isWithin(sem, sms, sme);
+					    isWithin(periodStartMonth, rangeStartMonth, rangeEndMonth) ||
+					    isWithin(periodEndMonth, rangeStartMonth, rangeEndMonth);
 					
 				
 			}

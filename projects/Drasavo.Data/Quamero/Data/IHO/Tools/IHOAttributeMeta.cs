@@ -266,14 +266,14 @@ namespace Quamero.Data.IHO.Tools
 		static IHOAttributeMeta()
 		{
 			// Matches only a leading underscore.
-			var _ = new Regex("^_");
+			var leadingUnderscore = new Regex("^_");
 			fromStringMap = new Dictionary<string, IHOAttribute>();
 			foreach (IHOAttribute attr in Enum.GetValues(typeof(IHOAttribute)))
 			{
 				// A leading underscore in the enum name becomes "$", so "_CHARS" is found by the
 				// text "$CHARS". Members sharing a numeric value map through ToString, which
 				// returns one name, so some names may have no entry.
-				fromStringMap[_.Replace(attr.ToString(), "$")] = attr;
+				fromStringMap[leadingUnderscore.Replace(attr.ToString(), "$")] = attr;
 			}
 		}
 
