@@ -132,8 +132,8 @@ namespace Quamero.Data.S100
 		public override int GetHashCode()
 		{
 			// The hash uses the same X and Y as Equals, so equal points hash alike.
-			int vdaf = AsGeogPosition.Latitude.GetHashCode();
-			return AsGeogPosition.Longitude.GetHashCode() + ( 1 << 12 ) + vdaf;
+			int latitudeHash = AsGeogPosition.Latitude.GetHashCode();
+			return AsGeogPosition.Longitude.GetHashCode() + ( 1 << 12 ) + latitudeHash;
 		}
 
 		public static bool operator ==( GM_Point lhs, GM_Point rhs )

@@ -214,12 +214,12 @@ namespace Quamero.Data.S100
             string digitalSignatureReference = r.ReadString();
             // ReadString never returns null, so this always keeps the read value.
             this.DigitalSignatureReference = ((digitalSignatureReference != null) ? digitalSignatureReference : "");
-            int num = r.ReadInt32();
+            int signatureCount = r.ReadInt32();
             // With a zero count the list from the constructor is kept rather than replaced.
-            if (num > 0)
+            if (signatureCount > 0)
             {
                 this.DigitalSignatureValues = new List<S100_DigitalSignature>();
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < signatureCount; i++)
                 {
                     S100_DigitalSignature s100_DigitalSignature = new S100_DigitalSignature();
                     this.DigitalSignatureValues.Add(s100_DigitalSignature);
