@@ -446,7 +446,7 @@ namespace Drasavo.IO.NMEA.AIS
                 byte masked11_3 = (byte)(value >> 1);
                 byte bits2_0 = (byte)(value << 7);
 
-                this.data[16] = (byte)masked11_3;
+                this.data[16] = masked11_3;
                 this.data[17] = (byte)((this.data[17] & 0x7F) | bits2_0);
             }
         }

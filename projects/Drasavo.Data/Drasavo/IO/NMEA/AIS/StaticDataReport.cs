@@ -48,7 +48,7 @@ namespace Drasavo.IO.NMEA.AIS
                 {
                     // The message type is the top 6 bits of byte 0; casting an int to an enum
                     // never throws, so values with no named member pass through unchanged.
-                    int value = (int)(data[0] >> 2);
+                    int value = data[0] >> 2;
                     try
                     {
                         result = (AISMsgType)value;

@@ -22,7 +22,7 @@ namespace Drasavo.IO.NMEA.AIS
                 AISMsgType result = AISMsgType.UnKnown;
                 if (data.Length != 0)
                 {
-                    int value = (int)(data[0] >> 2);
+                    int value = data[0] >> 2;
                     try
                     {
                         result = (AISMsgType)value;

@@ -160,7 +160,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                     src = InstrumentPanel.TheInstrumentPanel.RouterConfig.Src;
                     }
 
-                string alertDefinition = Data.ValueConverters.ValueConverter.EnumToDisplayNameConverter(alert.Type, typeof(string)) as string;
+                string alertDefinition = Data.ValueConverters.ValueConverter.EnumToDisplayNameConverter(alert.Type, typeof(string));
                 string subStr = string.Format("-{0} ", alert.Message);
                 alertDefinition = string.IsNullOrEmpty(alert.Definition) ? string.Format("{0}", alertDefinition) : alert.Definition;
                 if (string.IsNullOrEmpty(alertDefinition))

@@ -534,7 +534,7 @@ namespace Drasavo.IO.NMEA.Exec
             Dictionary<string, Alert> lastAlarms =
                 new Dictionary<string, Alert>(AlarmDictionary);
             if (underKeelBelowSafety != null)
-                lastAlarms.Remove((string)underKeelBelowSafety);
+                lastAlarms.Remove(underKeelBelowSafety);
 
             // can process up to 3 cycles before
             // not updating infoPane
@@ -577,7 +577,7 @@ namespace Drasavo.IO.NMEA.Exec
                                     a = SetCaution(type, id, alertText);
                                 break;
                             default:
-                                a = this.SetCaution(AlertType.CrossingNavigationHazard, (string)id, alertText);
+                                a = this.SetCaution(AlertType.CrossingNavigationHazard, id, alertText);
                                 break;
                         }
                         a.Data = perm;

@@ -419,7 +419,7 @@ namespace Drasavo.IO.NMEA.Exec
                 }
 
                 // The sleep comes after each pass's work, so a cycle takes longer than interval.
-                Thread.Sleep((int)(this.interval));
+                Thread.Sleep(this.interval);
             }
 
             this.Close();

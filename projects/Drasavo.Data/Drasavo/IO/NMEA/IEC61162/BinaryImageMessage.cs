@@ -98,7 +98,7 @@ namespace Drasavo.IO.NMEA.IEC61162
                         // Only the first datagram draws a new block ID; later ones reuse it so the
                         // receiver groups them.
                         header.BlockID = blockID = GetNextBlockID();
-                        header.MaxSequence = (uint)maxSequence;
+                        header.MaxSequence = maxSequence;
                         header.SequenceNumber = sequenceID;
 
                         imageDescriptor = new BinaryImageDescriptor(dataType, statusMessage, ackDestPort);

@@ -247,7 +247,7 @@ namespace Drasavo.IO.NMEA.Instruments
         public string GetRotMessage(AISMsg aisMsg)
         {
             object[] arg = new object[2];
-            arg[0] =(double) aisMsg.CommonNavigationalBlock.RateOfTurn;
+            arg[0] = aisMsg.CommonNavigationalBlock.RateOfTurn;
             arg[1] = "A";
             return global::NMEA.NMEAParser.BuildSentence(global::NMEA.TalkerIdentifiers.TI, global::NMEA.SentenceIdentifiers.ROT, arg);
         }

@@ -165,7 +165,7 @@ namespace Drasavo.IO.NMEA.Instruments
         // IsReceiving is cleared only when an alert object is returned.
         if (alert != null)
         {
-          string message = ValueConverter.EnumToDisplayNameConverter(alert.Type, typeof(string)) as string;
+          string message = ValueConverter.EnumToDisplayNameConverter(alert.Type, typeof(string));
           alert.Message = message;
           IsReceiving = false;
         }
