@@ -28,7 +28,7 @@ namespace Drasavo.ADPSDK
             try
             {
                 XDocument routeDoc = SDKHelper.GetRouteDocument(route);
-                string stations = SDKHelper.ADLL.LightsOnRoute(routeDoc.ToString(), within * 1852);
+                string stations = SDKHelper.ADLL.LightsOnRoute(routeDoc.ToString(), within * GeogPosition.METERSinNAUTICALMILE);
                 // An empty result means no lights were found. Details is then left null instead of
                 // parsing an empty string, which XDocument.Parse would reject.
                 if (!String.IsNullOrEmpty(stations))
@@ -248,7 +248,7 @@ namespace Drasavo.ADPSDK
             try
             {
                 XDocument routeDoc = SDKHelper.GetRouteDocument(route);
-                string stations = SDKHelper.ADRS2.StationsOnRoute(routeDoc.ToString(), within*1852);
+                string stations = SDKHelper.ADRS2.StationsOnRoute(routeDoc.ToString(), within*GeogPosition.METERSinNAUTICALMILE);
                 if (!String.IsNullOrEmpty(stations))
                     results.Details = XDocument.Parse(SDKHelper.ADRS2.StationsDetails(stations));
             }
@@ -293,7 +293,7 @@ namespace Drasavo.ADPSDK
             try
             {
                 XDocument routeDoc = SDKHelper.GetRouteDocument(route);
-                string stations = SDKHelper.ADRS6.StationsOnRoute(routeDoc.ToString(), within * 1852);
+                string stations = SDKHelper.ADRS6.StationsOnRoute(routeDoc.ToString(), within * GeogPosition.METERSinNAUTICALMILE);
                 if (!String.IsNullOrEmpty(stations))
                     results.Details = XDocument.Parse(SDKHelper.ADRS6.StationsDetails(stations));
             }

@@ -30,7 +30,7 @@ namespace Drasavo.ADPSDK
             try
             {
                 XDocument routeDoc = SDKHelper.GetRouteDocument(route);
-                string stations = SDKHelper.TotalTidesApp.StationsOnRoute(routeDoc.ToString(), within * 1852, PRIRORIO.TotalTide.tagSearchType.SearchFor_Both);
+                string stations = SDKHelper.TotalTidesApp.StationsOnRoute(routeDoc.ToString(), within * GeogPosition.METERSinNAUTICALMILE, PRIRORIO.TotalTide.tagSearchType.SearchFor_Both);
                 if (!String.IsNullOrEmpty(stations))
                 {
                     results.Details = XDocument.Parse(SDKHelper.TotalTidesApp.StationsDetails(stations));

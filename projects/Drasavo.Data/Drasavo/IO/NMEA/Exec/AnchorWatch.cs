@@ -49,9 +49,9 @@ namespace Drasavo.IO.NMEA.Exec
             }
             if (config.AnchorOffsetX != 0 || config.AnchorOffsetY != 0)
             {
-                anchor = anchor.RLDestination(90.0, config.AnchorOffsetX / 1852.0).RLDestination(0.0, config.AnchorOffsetY / 1852.0);
+                anchor = anchor.RLDestination(90.0, config.AnchorOffsetX / GeogPosition.METERSinNAUTICALMILE).RLDestination(0.0, config.AnchorOffsetY / GeogPosition.METERSinNAUTICALMILE);
             }
-            DistanceFromAnchor = anchor.GCDistTo(fix.GeogPosition) * 1852.0;
+            DistanceFromAnchor = anchor.GCDistTo(fix.GeogPosition) * GeogPosition.METERSinNAUTICALMILE;
             if (DistanceFromAnchor > config.AnchorZoneRange)
             {
                 SetAlarm(AlertType.AnchorWatch, Name, "Anchor watch: outside the anchor zone");

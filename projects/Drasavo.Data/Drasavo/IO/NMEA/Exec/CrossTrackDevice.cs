@@ -125,7 +125,7 @@ namespace Drasavo.IO.NMEA.Exec
                 // Converts metres to nautical miles for the sentence, e.g. 926 m gives 0.5.
                 // CrossTrackDeviation is the negated signed distance, so a negative value is
                 // reported as "R".
-                double xte = CrossTrackDeviation / 1852;
+                double xte = CrossTrackDeviation / GeogPosition.METERSinNAUTICALMILE;
                 string dirXTE = xte < 0 ? "R" : "L"; // L/C/R
                 string units = "N"; // "N" 
                 double courseFrWptToWpt = 0.0;

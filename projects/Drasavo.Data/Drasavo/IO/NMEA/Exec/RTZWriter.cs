@@ -62,8 +62,8 @@ namespace Drasavo.IO.NMEA.Exec
                 if (previous != null)
                 {
                     waypoint.Add(new XElement(RTZ + "leg",
-                        new XAttribute("starboardXTD", Number(previous.CrossTrackLimitStbd / 1852.0)),
-                        new XAttribute("portsideXTD", Number(previous.CrossTrackLimitPort / 1852.0)),
+                        new XAttribute("starboardXTD", Number(previous.CrossTrackLimitStbd / GeogPosition.METERSinNAUTICALMILE)),
+                        new XAttribute("portsideXTD", Number(previous.CrossTrackLimitPort / GeogPosition.METERSinNAUTICALMILE)),
                         new XAttribute("geometryType", previous.CalculationType == CalculationType.GreatCircle ? "Orthodrome" : "Loxodrome")));
                 }
                 waypoints.Add(waypoint);

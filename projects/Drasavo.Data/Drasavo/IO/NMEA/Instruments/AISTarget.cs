@@ -511,7 +511,7 @@ namespace Drasavo.IO.NMEA.Instruments
          get
          {
             if (Range < 1)
-               return string.Format("{0:0.0}{1}", Range * 1852, "m");
+               return string.Format("{0:0.0}{1}", Range * GeogPosition.METERSinNAUTICALMILE, "m");
             else
                return string.Format("{0:0.0}{1}", Range, "NM");
          }

@@ -44,8 +44,8 @@ namespace Drasavo.IO.NMEA.Instruments
             {
                 // 1852 metres per nautical mile, because RLDestination takes nautical miles; 926 m
                 // becomes 0.5 NM.
-                double nm_offset_x = offsetX / 1852.0;
-                double nm_offset_y = offsetY / 1852.0;
+                double nm_offset_x = offsetX / GeogPosition.METERSinNAUTICALMILE;
+                double nm_offset_y = offsetY / GeogPosition.METERSinNAUTICALMILE;
                 double bearingToStarboard = heading + 90.0;
                 // Only values above 360 wrap, so heading 270 gives 360, not 0.
                 bearingToStarboard = bearingToStarboard > 360 ? bearingToStarboard - 360 : bearingToStarboard;

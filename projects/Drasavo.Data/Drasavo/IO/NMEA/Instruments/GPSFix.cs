@@ -47,13 +47,13 @@ namespace Drasavo.IO.NMEA.Instruments
                 {
                     // Configured offsets are in metres; dividing by 1852 gives nautical miles, for
                     // example 18.52 m gives 0.01 NM.
-                    x = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSSOffsetX / 1852.0;
-                    y = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSSOffsetY / 1852.0;
+                    x = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSSOffsetX / GeogPosition.METERSinNAUTICALMILE;
+                    y = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSSOffsetY / GeogPosition.METERSinNAUTICALMILE;
                 }
                 else
                 {
-                    x = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSS2OffsetX / 1852.0;
-                    y = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSS2OffsetY / 1852.0;
+                    x = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSS2OffsetX / GeogPosition.METERSinNAUTICALMILE;
+                    y = InstrumentPanel.TheInstrumentPanel.RouterConfig.GNSS2OffsetY / GeogPosition.METERSinNAUTICALMILE;
                 }
                 if(x==0&&y==0)
                 {
@@ -77,8 +77,8 @@ namespace Drasavo.IO.NMEA.Instruments
         {
             if (heading >= 0 && heading < 360)
             {
-                double x = offsetX / 1852.0;
-                double y = offsetY / 1852.0;
+                double x = offsetX / GeogPosition.METERSinNAUTICALMILE;
+                double y = offsetY / GeogPosition.METERSinNAUTICALMILE;
                 double headingX = heading;
                 double headingY = heading;
                 headingX = headingX + 90.0;

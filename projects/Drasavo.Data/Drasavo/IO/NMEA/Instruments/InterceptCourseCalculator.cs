@@ -24,8 +24,8 @@ namespace Drasavo.IO.NMEA.Instruments
         {
             var projection = new MercatorProjection();
             // 1852/3600 turns knots into m/s; 10 kn is about 5.144 m/s.
-            var targetSpeedMs = target.Vector.Speed*1852.0/3600.0;
-            var interceptorSpeedMs = interceptor.Vector.Speed * 1852.0 / 3600.0;
+            var targetSpeedMs = target.Vector.Speed*GeogPosition.METERSinNAUTICALMILE/3600.0;
+            var interceptorSpeedMs = interceptor.Vector.Speed * GeogPosition.METERSinNAUTICALMILE / 3600.0;
             // Position and movement of target
             GPoint targetVelocity = CalculateVelocityVector(targetSpeedMs, target.Vector.Course);
             var posTarget = projection.Project(target.Fix.GeogPosition.Point);

@@ -16,8 +16,8 @@ namespace Drasavo.IO.NMEA.Instruments
                 if (head >= 0.0 && head < 360.0)
                 {
                     // Metres are converted to nautical miles, e.g. 926 m gives 0.5 NM.
-                    double M1 = OffsetCentre / 1852.0;
-                    double M2 = OffsetFwdAft / 1852.0;
+                    double M1 = OffsetCentre / GeogPosition.METERSinNAUTICALMILE;
+                    double M2 = OffsetFwdAft / GeogPosition.METERSinNAUTICALMILE;
                     if (M1 != 0 || M2 != 0)
                     {
                         // Starboard is heading plus 90, wrapped into 0 to 360, e.g. 300 gives 30.
