@@ -1,5 +1,3 @@
-// Compiles once 023's instrument files are in the build (they wait for TrafficLight, UsageBand and
-// ENCAccessType members, GPoint operators and the SyslogNet stand-in): rename to .cs then.
 using Drasavo.Data.Navigation;
 using Drasavo.IO.NMEA.Exec;
 using Drasavo.IO.NMEA.Instruments;
