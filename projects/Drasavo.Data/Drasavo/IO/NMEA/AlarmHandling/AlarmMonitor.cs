@@ -190,7 +190,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
         [EnumDisplayString(DisplayString = "AC Power FAIL")]
         ACPowerLost = 10021,
 
-        // Raised by 007's MonitoringAdorner when the monitored region leaves the operational area
+        // Raised by MonitoringAdorner when the monitored region leaves the operational area
         [EnumDisplayString(DisplayString = "Outside operational area")]
         OutSideOperationalArea = 10022,
     }
