@@ -655,8 +655,8 @@ namespace Drasavo.ADPSDK
                             {
                                 // Lists every nested Racon element as "name : value" lines,
                                 // including parents, whose value joins their children's text.
-                                var rachenNodes = racon.DescendantNodes();
-                                foreach (var node in rachenNodes)
+                                var raconNodes = racon.DescendantNodes();
+                                foreach (var node in raconNodes)
                                 {
                                     if (node is XElement)
                                     {

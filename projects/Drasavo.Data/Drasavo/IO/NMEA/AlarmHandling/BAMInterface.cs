@@ -181,7 +181,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                     }
 
                 string strBa;
-                string msBa;
+                string firstPartText;
                 string strPart1 = string.Format("${0}ALF,{1},{2},{3},{4},{5},{6},{7},{8},{9:000000},{10:000000},{11},{12},",
                         src,
                         nSCount,
@@ -201,19 +201,19 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                     {
                     if (alertDefinition.IndexOf("-") >= 0)
                         {
-                        msBa = alertDefinition.Substring(0, alertDefinition.IndexOf("-"));
+                        firstPartText = alertDefinition.Substring(0, alertDefinition.IndexOf("-"));
                         }
                     else
                         {
-                        msBa = alertDefinition.Substring(0, 16);
+                        firstPartText = alertDefinition.Substring(0, 16);
                         }
                     }
                 else
                     {
-                    msBa = alertDefinition;
+                    firstPartText = alertDefinition;
                     }
 
-                strBa = msBa;
+                strBa = firstPartText;
                 strPart1 = strPart1 + strBa;
 
                 NmeaHelper hlp = new NmeaHelper();
@@ -223,7 +223,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
 
                 if (!string.IsNullOrEmpty(alertDefinition))
                     {
-                    alertDefinition = alertDefinition.Replace(msBa, string.Empty);
+                    alertDefinition = alertDefinition.Replace(firstPartText, string.Empty);
                     if (alertDefinition.StartsWith("-"))
                         {
                         alertDefinition = alertDefinition.Substring(1, alertDefinition.Length - 1);

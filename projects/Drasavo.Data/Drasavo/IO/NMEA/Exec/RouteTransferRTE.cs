@@ -106,22 +106,22 @@ namespace Drasavo.IO.NMEA.Exec
 		public string SendMessage(string strMsg)
 		{
 			NmeaHelper helper = new NmeaHelper(null);
-			string sNoma = helper.AddChecksum(strMsg);
+			string checksummedSentence = helper.AddChecksum(strMsg);
 			if (this.Device != null)
-				this.Device.SendMessage(sNoma);
-			System.Diagnostics.Trace.WriteLine(sNoma);
+				this.Device.SendMessage(checksummedSentence);
+			System.Diagnostics.Trace.WriteLine(checksummedSentence);
 
 			IEC61162.TagBlockHelper th = new IEC61162.TagBlockHelper();
 			// The same checksummed sentence is also wrapped in a tag block for the IP router when
 			// one exists.
-			string sTagBlock = th.Encode(sNoma, true, "", "");
+			string sTagBlock = th.Encode(checksummedSentence, true, "", "");
 
 			if (InstrumentPanel.TheInstrumentPanel != null && InstrumentPanel.TheInstrumentPanel.NmeaIPRouter != null)
 			{
 				InstrumentPanel.TheInstrumentPanel.NmeaIPRouter.MISC.SendMessage(sTagBlock);
 			}
 
-			return sNoma;
+			return checksummedSentence;
 		}
 
 		private void Device_OnDataRecieved(PortMessage p)

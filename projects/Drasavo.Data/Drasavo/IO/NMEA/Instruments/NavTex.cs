@@ -300,9 +300,9 @@ namespace Drasavo.IO.NMEA.Instruments
             try
             {
                 Regex r = new Regex(regex2);
-                for (Match murMac = r.Match(s); murMac.Success; murMac = murMac.NextMatch())
+                for (Match pairMatch = r.Match(s); pairMatch.Success; pairMatch = pairMatch.NextMatch())
                 {
-                    foreach (var gCapture in murMac.Groups[1].Captures)
+                    foreach (var gCapture in pairMatch.Groups[1].Captures)
                     {
                         string g = gCapture.ToString();
 

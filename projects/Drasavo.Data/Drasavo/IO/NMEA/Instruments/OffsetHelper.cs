@@ -21,9 +21,9 @@ namespace Drasavo.IO.NMEA.Instruments
                     if (M1 != 0 || M2 != 0)
                     {
                         // Starboard is heading plus 90, wrapped into 0 to 360, e.g. 300 gives 30.
-                        double KiwiBearing = head + 90.0;
-                        KiwiBearing = KiwiBearing > 360.0 ? KiwiBearing - 360.0 : KiwiBearing;
-                        ret = geog.RLDestination(KiwiBearing, M1).RLDestination(head, M2);
+                        double starboardBearing = head + 90.0;
+                        starboardBearing = starboardBearing > 360.0 ? starboardBearing - 360.0 : starboardBearing;
+                        ret = geog.RLDestination(starboardBearing, M1).RLDestination(head, M2);
                     }
                 }
             }
