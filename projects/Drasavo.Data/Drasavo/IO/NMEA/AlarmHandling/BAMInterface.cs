@@ -180,7 +180,6 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                     nCode = GetNextGroupCode();
                     }
 
-                string strBa;
                 string firstPartText;
                 string strPart1 = string.Format("${0}ALF,{1},{2},{3},{4},{5},{6},{7},{8},{9:000000},{10:000000},{11},{12},",
                         src,
@@ -213,8 +212,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
                     firstPartText = alertDefinition;
                     }
 
-                strBa = firstPartText;
-                strPart1 = strPart1 + strBa;
+                strPart1 = strPart1 + firstPartText;
 
                 NmeaHelper hlp = new NmeaHelper();
                 strPart1 = hlp.AddChecksum(strPart1);

@@ -281,8 +281,7 @@ namespace Drasavo.IO.NMEA.AlarmHandling
             NmeaHelper hlp = new NmeaHelper();
             int chkSum = hlp.GetCheckSum(tmp);
             string strHex = chkSum.ToString("X2");
-            string outStr = string.Format("{0}*{1}{2}", inStr, strHex, Environment.NewLine);
-            return outStr;
+            return string.Format("{0}*{1}{2}", inStr, strHex, Environment.NewLine);
             }
         }
     }

@@ -130,8 +130,7 @@ namespace Drasavo.IO.NMEA.DataModel
                     }
                 }
             }
-            GBounds bounds = new GBounds(minX, minY, maxX, maxY);
-            return bounds;
+            return new GBounds(minX, minY, maxX, maxY);
         }
         private IProjection Projection = new MercatorProjection();
     }

@@ -679,8 +679,7 @@ namespace Drasavo.IO.NMEA.Exec
             this.UpdateLookAheadDistance();
             // ActiveLookAhead is in metres, so it is divided by 1000 for the rhumb-line call in
             // km.
-            var rp = GeogPosition.RLDestinationKM(fix.GeogPosition, vector.Course, ActiveLookAhead / 1000.0, true);
-            return rp;
+            return GeogPosition.RLDestinationKM(fix.GeogPosition, vector.Course, ActiveLookAhead / 1000.0, true);
         }
 
         private void UpdateLookAheadDistance()

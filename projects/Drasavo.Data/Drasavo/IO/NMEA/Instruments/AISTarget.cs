@@ -325,8 +325,7 @@ namespace Drasavo.IO.NMEA.Instruments
       {
          // CPA is taken from this target's dead-reckoned position, not its last reported one.
          VesselTarget vesselAsDr = GetTargetAsDr();
-         double cpa = CalculateCPA(target, vesselAsDr);
-         return cpa;
+         return CalculateCPA(target, vesselAsDr);
       }
 
       private VesselTarget GetTargetAsDr()
