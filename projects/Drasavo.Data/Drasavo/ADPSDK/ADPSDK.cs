@@ -504,8 +504,8 @@ namespace Drasavo.ADPSDK
                                     // The explicit XElement casts throw when the element is
                                     // missing. The throw is caught per station.
                                     tide.Time = (DateTime)rate.Element("Time");
-                                    tide.Rate = (double)(Double)rate.Element("Rate");
-                                    tide.Direction = (double)(Double)rate.Element("Direction");
+                                    tide.Rate = (Double)rate.Element("Rate");
+                                    tide.Direction = (Double)rate.Element("Direction");
                                     string key = string.Format("{0}-{1}", number, tide.Time.ToString());
                                     tides.Add(key, tide);
                                 }
@@ -552,7 +552,7 @@ namespace Drasavo.ADPSDK
                                     tide.StationNumber = number;
                                     tide.Time = (DateTime)rate.Element("Time");
                                     string key = string.Format("{0}-{1}", number, tide.Time.ToString());
-                                    tide.Height = (double)(Double)rate.Element("Height");
+                                    tide.Height = (Double)rate.Element("Height");
                                     tides.Add(key, tide);
                                 }
                             }
