@@ -541,18 +541,18 @@ namespace Drasavo.ADPSDK
                             string name = detailsDoc.XPathSelectElement(query).Value;
                             string stationQuery = string.Format("//Station[StationNumber='{0}']", number);
                             GeogPosition geogPosition = SDKHelper.GetPosition(detailsDoc.XPathSelectElement(stationQuery));
-                            var rates = station.Descendants("TideHeight");
-                            foreach (var rate in rates)
+                            var heights = station.Descendants("TideHeight");
+                            foreach (var height in heights)
                             {
-                                if (rate.HasElements)
+                                if (height.HasElements)
                                 {
                                     Tide tide = new Tide();
                                     tide.GeogPosition = geogPosition;
                                     tide.StationName = name;
                                     tide.StationNumber = number;
-                                    tide.Time = (DateTime)rate.Element("Time");
+                                    tide.Time = (DateTime)height.Element("Time");
                                     string key = string.Format("{0}-{1}", number, tide.Time.ToString());
-                                    tide.Height = (Double)rate.Element("Height");
+                                    tide.Height = (Double)height.Element("Height");
                                     tides.Add(key, tide);
                                 }
                             }
@@ -613,12 +613,12 @@ namespace Drasavo.ADPSDK
             {
                 if (element.Element("Position")!=null)
                 {
-                    string[] strLat = element.Element("Position").Value.Split(",".ToCharArray());
-                    if (strLat.Length >= 2)
+                    string[] latLon = element.Element("Position").Value.Split(",".ToCharArray());
+                    if (latLon.Length >= 2)
                     {
                         double lat, lng;
-                        if (double.TryParse(strLat[0], System.Globalization.NumberStyles.Number, CultureInfo.InvariantCulture, out lat) &&
-                            double.TryParse(strLat[1], System.Globalization.NumberStyles.Number, CultureInfo.InvariantCulture, out lng))
+                        if (double.TryParse(latLon[0], System.Globalization.NumberStyles.Number, CultureInfo.InvariantCulture, out lat) &&
+                            double.TryParse(latLon[1], System.Globalization.NumberStyles.Number, CultureInfo.InvariantCulture, out lng))
                             geogPosition = new GeogPosition(lat, lng, true);
                     }
                 }
