@@ -137,14 +137,12 @@ namespace Drasavo.ADPSDK
         {
             get
             {
-                byte[] response = null;
                 // The BinaryWriter is disposed before ToArray, which flushes everything written.
                 // ToArray still works on a MemoryStream once it is closed.
                 using var outMemoryStream = new MemoryStream();
                 using (var streamWriter = new BinaryWriter(outMemoryStream))
                     Write(streamWriter);
-                response = outMemoryStream.ToArray();
-                return response;
+                return outMemoryStream.ToArray();
 
             }
             set
@@ -461,14 +459,13 @@ namespace Drasavo.ADPSDK
         /// </summary>
         public static XDocument GetRouteDocument(Route route)
         {
-            var document = new XDocument(new[]
+            return new XDocument(new[]
             { 
                 new XElement("Route",
                     new XElement("Waypoints",
                         new XElement("Coordinates",
                             string.Join("\r\n",route.AsGPPoints(false).Select(waypoint => string.Format("{0},{1}", waypoint.y.ToString().Replace(",", "."), waypoint.x.ToString().Replace(",", "."))))))) 
             });
-            return document;
         }
         /// <summary>
         /// Reads current rate, time and direction per station into a map keyed by "number-time". A
