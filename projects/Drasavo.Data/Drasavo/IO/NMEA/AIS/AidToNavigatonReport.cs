@@ -74,7 +74,6 @@ namespace Drasavo.IO.NMEA.AIS
         {
             get
             {
-                string tmp = string.Empty;                
                 int[] val = new int[20];
 
                 byte[] ascii = new byte[20];
@@ -90,8 +89,7 @@ namespace Drasavo.IO.NMEA.AIS
                 }
 
                 // '@' padding is trimmed from both ends.
-                tmp = System.Text.Encoding.ASCII.GetString(ascii).Trim('@');                                             
-                return tmp;
+                return System.Text.Encoding.ASCII.GetString(ascii).Trim('@');
             }
         }
             
