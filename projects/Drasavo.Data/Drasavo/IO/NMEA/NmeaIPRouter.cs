@@ -216,19 +216,19 @@ namespace Drasavo.IO.NMEA
 
                 // The fixed 239.192.0.x groups and 600xx ports are the standard 61162-450
                 // channels; only the BAM and CAM groups can be overridden from config.
-                MISC = new NmeaUDPMultiCastClientDevice("239.192.0.1", 60001, 1000, true);
+                MISC = new NmeaUDPMultiCastClientDevice("239.192.0.1", (int)IEC61162_450_Ports.MISC, 1000, true);
                 MISC.OnDataRecieved += DataRecieved;
                 MISC.InitialiseConnection();
-                TGTD = new NmeaUDPMultiCastClientDevice("239.192.0.2", 60002, 1000, true);
+                TGTD = new NmeaUDPMultiCastClientDevice("239.192.0.2", (int)IEC61162_450_Ports.TGTD, 1000, true);
                 TGTD.OnDataRecieved += DataRecieved;
                 TGTD.InitialiseConnection();
-                SATD = new NmeaUDPMultiCastClientDevice("239.192.0.3", 60003, 1000, true);
+                SATD = new NmeaUDPMultiCastClientDevice("239.192.0.3", (int)IEC61162_450_Ports.SATD, 1000, true);
                 SATD.OnDataRecieved += DataRecieved;
                 SATD.InitialiseConnection();
-                NAVD = new NmeaUDPMultiCastClientDevice("239.192.0.4", 60004, 1000, true);
+                NAVD = new NmeaUDPMultiCastClientDevice("239.192.0.4", (int)IEC61162_450_Ports.NAVD, 1000, true);
                 NAVD.OnDataRecieved += DataRecieved;
                 NAVD.InitialiseConnection();
-                SRP = new NmeaUDPMultiCastClientDevice("239.192.0.56", 60056, 1000, true);
+                SRP = new NmeaUDPMultiCastClientDevice("239.192.0.56", (int)IEC61162_450_Ports.SRP, 1000, true);
                 SRP.OnDataRecieved += SRPDataRecieved;
                 SRP.InitialiseConnection();
 
@@ -237,31 +237,31 @@ namespace Drasavo.IO.NMEA
                 // has been assigned yet.
                 if (RouterConfig != null)
                 {
-                    BAM1 = new NmeaUDPMultiCastClientDevice(RouterConfig.BAM1_IEC_61162_450_IPAddress, 60017, 1000, true);
+                    BAM1 = new NmeaUDPMultiCastClientDevice(RouterConfig.BAM1_IEC_61162_450_IPAddress, (int)IEC61162_450_Ports.BAM1, 1000, true);
                     BAM1.OnDataRecieved += BAMDataRecieved;
                     BAM1.InitialiseConnection();
-                    BAM2 = new NmeaUDPMultiCastClientDevice(RouterConfig.BAM2_IEC_61162_450_IPAddress, 60018, 1000, true);
+                    BAM2 = new NmeaUDPMultiCastClientDevice(RouterConfig.BAM2_IEC_61162_450_IPAddress, (int)IEC61162_450_Ports.BAM2, 1000, true);
                     BAM2.OnDataRecieved += BAMDataRecieved;
                     BAM2.InitialiseConnection();
-                    CAM1 = new NmeaUDPMultiCastClientDevice(RouterConfig.CAM1_IEC_61162_450_IPAddress, 60019, 1000, true);
+                    CAM1 = new NmeaUDPMultiCastClientDevice(RouterConfig.CAM1_IEC_61162_450_IPAddress, (int)IEC61162_450_Ports.CAM1, 1000, true);
                     CAM1.OnDataRecieved += CAMDataRecieved;
                     CAM1.InitialiseConnection();
-                    CAM2 = new NmeaUDPMultiCastClientDevice(RouterConfig.CAM2_IEC_61162_450_IPAddress, 60020, 1000, true);
+                    CAM2 = new NmeaUDPMultiCastClientDevice(RouterConfig.CAM2_IEC_61162_450_IPAddress, (int)IEC61162_450_Ports.CAM2, 1000, true);
                     CAM2.OnDataRecieved += CAMDataRecieved;
                     CAM2.InitialiseConnection();
                 }
                 else
                 {
-                    BAM1 = new NmeaUDPMultiCastClientDevice("239.192.0.17", 60017, 1000, true);
+                    BAM1 = new NmeaUDPMultiCastClientDevice("239.192.0.17", (int)IEC61162_450_Ports.BAM1, 1000, true);
                     BAM1.OnDataRecieved += BAMDataRecieved;
                     BAM1.InitialiseConnection();
-                    BAM2 = new NmeaUDPMultiCastClientDevice("239.192.0.18", 60018, 1000, true);
+                    BAM2 = new NmeaUDPMultiCastClientDevice("239.192.0.18", (int)IEC61162_450_Ports.BAM2, 1000, true);
                     BAM2.OnDataRecieved += BAMDataRecieved;
                     BAM2.InitialiseConnection();
-                    CAM1 = new NmeaUDPMultiCastClientDevice("239.192.0.19", 60019, 1000, true);
+                    CAM1 = new NmeaUDPMultiCastClientDevice("239.192.0.19", (int)IEC61162_450_Ports.CAM1, 1000, true);
                     CAM1.OnDataRecieved += CAMDataRecieved;
                     CAM1.InitialiseConnection();
-                    CAM2 = new NmeaUDPMultiCastClientDevice("239.192.0.20", 60020, 1000, true);
+                    CAM2 = new NmeaUDPMultiCastClientDevice("239.192.0.20", (int)IEC61162_450_Ports.CAM2, 1000, true);
                     CAM2.OnDataRecieved += CAMDataRecieved;
                     CAM2.InitialiseConnection();
                 }
