@@ -156,7 +156,7 @@ namespace Drasavo.IO.NMEA.Exec
 
                         if (InstrumentPanel.TheInstrumentPanel.VesselTrackLogger != null)
                         {
-                            var lastTrack = InstrumentPanel.TheInstrumentPanel.VesselTrackLogger.LastTrackPoint("Ownship");
+                            var lastTrack = InstrumentPanel.TheInstrumentPanel.VesselTrackLogger.LastTrackPoint(VesselTrackLogger.csOwnShip);
                             if (lastTrack != null && newFix == null)
                             {
                                 pt = new GPoint(lastTrack.GeogPosition.Longitude, lastTrack.GeogPosition.Latitude);

@@ -531,7 +531,7 @@ namespace Drasavo.IO.NMEA.Instruments
                 }
                 if (this.VesselTrackLogger != null)
                 {
-                    var trackPoint = this.VesselTrackLogger.LastTrackPoint("Ownship");
+                    var trackPoint = this.VesselTrackLogger.LastTrackPoint(VesselTrackLogger.csOwnShip);
                     if (trackPoint == null) return null;
                     var time = DateTime.UtcNow;
                     var timeSpan = time.Subtract(trackPoint.TimeStamp);
