@@ -94,15 +94,15 @@ namespace Drasavo.IO.NMEA.Instruments
                     {
                         HDOP = hdop;
                     }
-                    double double1;
-                    if (double.TryParse(Convert.ToString(sentence.parameters[8], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out double1))
+                    double height;
+                    if (double.TryParse(Convert.ToString(sentence.parameters[8], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out height))
                     {
-                        Altitude = String.Format("{0} {1}", double1, Convert.ToString(sentence.parameters[9]));
+                        Altitude = String.Format("{0} {1}", height, Convert.ToString(sentence.parameters[9]));
                     }
                     // The second value is the geoidal separation and is kept in HeightAboveEllipsoid.
-                    if (double.TryParse(Convert.ToString(sentence.parameters[10], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out double1))
+                    if (double.TryParse(Convert.ToString(sentence.parameters[10], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out height))
                     {
-                        HeightAboveEllipsoid = String.Format("{0} {1}", double1, Convert.ToString(sentence.parameters[11]));
+                        HeightAboveEllipsoid = String.Format("{0} {1}", height, Convert.ToString(sentence.parameters[11]));
                     }
                     double dgpsAge;
                     if (double.TryParse(Convert.ToString(sentence.parameters[12], CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out dgpsAge))

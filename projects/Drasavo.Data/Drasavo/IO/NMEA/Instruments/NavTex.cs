@@ -314,18 +314,18 @@ namespace Drasavo.IO.NMEA.Instruments
                         {
                             foreach (var capture in m.Groups[1].Captures)
                             {
-                                string xx = capture.ToString();
-                                char cardinal = xx.LastOrDefault();
+                                string coordinate = capture.ToString();
+                                char cardinal = coordinate.LastOrDefault();
                                 // Splits the text before the hemisphere letter into degrees and
                                 // minutes, e.g. "51-30.5" gives 51 and 30.5.
-                                string[] vectors = xx.TrimEnd(cardinal).Split(sep, StringSplitOptions.RemoveEmptyEntries);
+                                string[] degreesAndMinutes = coordinate.TrimEnd(cardinal).Split(sep, StringSplitOptions.RemoveEmptyEntries);
 
                                 double x;
-                                double.TryParse(vectors[0], NumberStyles.Number, CultureInfo.InvariantCulture, out x);
-                                if (vectors.Length > 1)
+                                double.TryParse(degreesAndMinutes[0], NumberStyles.Number, CultureInfo.InvariantCulture, out x);
+                                if (degreesAndMinutes.Length > 1)
                                 {
                                     double y;
-                                    double.TryParse(vectors[1], NumberStyles.Number, CultureInfo.InvariantCulture, out y);
+                                    double.TryParse(degreesAndMinutes[1], NumberStyles.Number, CultureInfo.InvariantCulture, out y);
                                     // Minutes become decimal degrees: 51 degrees 30.5 minutes
                                     // gives 51.5083.
                                     x = x + (y / 60.0);
