@@ -71,7 +71,7 @@ namespace Drasavo.IO.NMEA
             var sentence = string.Empty;
 
 
-            byte[] testin;
+            byte[] navTextBytes;
             // Each enum value is a bit index, so values must be in 0..31 or Set throws.
             var navAreaBits = new System.Collections.BitArray(new byte[4]);
             foreach (var item in this.NavAreas)
@@ -79,22 +79,22 @@ namespace Drasavo.IO.NMEA
                 navAreaBits.Set((int)item, true);
             }
 
-            testin = new byte[4];
-            var navTextBits = new System.Collections.BitArray(testin);
+            navTextBytes = new byte[4];
+            var navTextBits = new System.Collections.BitArray(navTextBytes);
             foreach (var item in this.MessageTypes)
             {
                 navTextBits.Set((int)item, true);
             }
 
             byte[] area = ConvertToByte(navAreaBits);
-            testin = ConvertToByte(navTextBits);
+            navTextBytes = ConvertToByte(navTextBits);
 
             // Each mask is written as 8 hex digits, with the highest bit first because of the
             // reversal in ConvertToByte.
             string navArea = ByteArrayConverter.ByteArrayToString(area).ToUpper();
-            string navTest = ByteArrayConverter.ByteArrayToString(testin).ToUpper();
+            string navText = ByteArrayConverter.ByteArrayToString(navTextBytes).ToUpper();
 
-            sentence = $"EINRM,{FunctionCode},{Frequency},{navArea},{navTest},{Status}";
+            sentence = $"EINRM,{FunctionCode},{Frequency},{navArea},{navText},{Status}";
             var nh = new NmeaHelper(null);
             // Unlike the query, there is no leading '$' and no '*' before the checksum is added.
             sentence = nh.AddChecksum(sentence);
