@@ -236,7 +236,7 @@ namespace Drasavo.IO.NMEA.IEC61162
         {
             byte[] headerData = this.header.ToArray();
             // Bytes 2 to 4 of the header are the command signature.
-            string mi = System.Text.Encoding.ASCII.GetString(headerData, 2, 3);
+            string mi = System.Text.Encoding.ASCII.GetString(headerData, 2, Message.CommandSignatureLength);
             byte[] dataBuffer;
             if (this.body != null)
             {

@@ -21,7 +21,7 @@ namespace Drasavo.IO.NMEA.IEC61162
         /// <summary>
         /// Maximum number of bytes in a message.
         /// </summary>
-        public const int MaxMessageLength = ((((1 + 1) + 3) + 1) + 1 + Message.MaxPayloadLength + 1);
+        public const int MaxMessageLength = ((((1 + 1) + Message.CommandSignatureLength) + 1) + 1 + Message.MaxPayloadLength + 1);
 
         /// <summary>
         /// Encoded form of the message.
@@ -55,7 +55,7 @@ namespace Drasavo.IO.NMEA.IEC61162
             {
                 stream.WriteByte((byte)attn);
                 stream.WriteByte((byte)address);
-                stream.Write(System.Text.Encoding.ASCII.GetBytes(command), 0, 3);
+                stream.Write(System.Text.Encoding.ASCII.GetBytes(command), 0, Message.CommandSignatureLength);
                 stream.WriteByte((byte)((payload != null) ? payload.Length : 0));
                 // Header checksum is the bitwise NOT of the byte sum, so the seven header bytes
                 // add to 255 modulo 256, as Decoder.CheckBlock expects.
