@@ -289,10 +289,10 @@ namespace Quamero.IO.NMEA
             try
             {
                 var url = Origin + "/signalk/v1/access/requests";
-                var requ = new { requestId = Guid.NewGuid().ToString(), description = "Application request" };
-                var json = JsonConvert.SerializeObject(requ, Formatting.Indented);
-                var conten = new StringContent(json, Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(url, conten);
+                var request = new { requestId = Guid.NewGuid().ToString(), description = "Application request" };
+                var json = JsonConvert.SerializeObject(request, Formatting.Indented);
+                var content = new StringContent(json, Encoding.UTF8, "application/json");
+                var response = await client.PostAsync(url, content);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseContent = await response.Content.ReadAsStringAsync();
