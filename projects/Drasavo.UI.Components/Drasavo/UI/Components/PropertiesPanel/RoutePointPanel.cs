@@ -77,9 +77,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 // enumerates it.
                 uiHazardsGrid.ItemsSource = Drasavo.Data.VoyagePlan.VoyagePlan.CurrentPlan.Annotations.Where(a => a.SortingIndex == RoutePoint.Number);
             }
-            // This runs outside the design-mode guard and dereferences RouteAdorner, which is null
-            // when the viewer has no route support.
-            uiHideShowNotes.IsChecked = RouteAdorner.IsWaypointNotesVisible;
+            // This runs outside the design-mode guard. RouteAdorner is null when the viewer has no
+            // route support; the toggle then stays off.
+            uiHideShowNotes.IsChecked = RouteAdorner?.IsWaypointNotesVisible ?? false;
 
         }
 
