@@ -395,8 +395,11 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 var gposition = ENCEditWindow.GlobeController.GlobePresenter.GeographicCentrePoint;
                 spatialCurve.Boundary.Add(new SGLibrary.GM_Point((float)gposition.x, (float)gposition.y));
                 // DataContext is set again because AsLine is read fresh from the curve after the
-                // point is added.
-                uiLinePointsProperties.DataContext = spatialCurve.AsLine;
+                // point is added. The fresh line gets the same hook as in UpdateNavLine, so point
+                // edits are copied back into the feature.
+                var nline = spatialCurve.AsLine;
+                nline.OnUpdate = this.UpdateSpatial;
+                uiLinePointsProperties.DataContext = nline;
                 uiLinePointsProperties.Refresh();
             }
         }
