@@ -100,10 +100,9 @@ namespace Drasavo.UI.Components
                     productTypeFilter.Clear();
 
                     foreach (IENCProduct item in availableProductTypes) {
-                        // Product types start unchecked while usage bands start checked. Once both
-                        // lists are filled, nothing passes EncFilterOptionsCheck until a product
-                        // type is checked or Clear is pressed.
-                        productTypeFilter.Add(new CheckedListItem<ProductTypeItem>(new ProductTypeItem { ProductType = item }, false));
+                        // Product types start checked, like the usage bands, so no ENC fails
+                        // EncFilterOptionsCheck on its product type until the user unchecks it.
+                        productTypeFilter.Add(new CheckedListItem<ProductTypeItem>(new ProductTypeItem { ProductType = item }, true));
                     }
 
                     this.uiProductTypeFilters.ItemsSource = productTypeFilter;
@@ -509,7 +508,7 @@ namespace Drasavo.UI.Components
 
             foreach (var filter in productTypeFilter)
             {
-                // Unlike the initial state, Clear checks every product type, so both option
+                // As in the initial state, Clear checks every product type, so both option
                 // filters pass.
                 filter.IsChecked = true;
             }
