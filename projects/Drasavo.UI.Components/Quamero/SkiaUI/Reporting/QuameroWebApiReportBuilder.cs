@@ -71,8 +71,7 @@ namespace Quamero.SkiaUI.Reporting
 
             item = new SystemConfiguration();
             item.Device = "Beam";
-            // The Beam row is filled from VesselLength, not from a beam value.
-            item.Configuration = System.Convert.ToString(AppConfig.Current.VesselLength);
+            item.Configuration = System.Convert.ToString(AppConfig.Current.VesselBeam);
             list.Add(item);
 
             item = new SystemConfiguration();
