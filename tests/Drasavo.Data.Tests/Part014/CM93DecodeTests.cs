@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using Quamero.Data.CM93.Data;
 using Quamero.Data.CM93.Decoders;
 using Quamero.Data.CM93.Decoding;
 using Quamero.Data.CM93.Import;
@@ -247,6 +248,26 @@ namespace Drasavo.Data.Tests.Part014
         public void FileThatIsNotACellIsNotADataSet()
         {
             Assert.False(DataSetDecoder.IsDataSet(new MemoryStream(MakeDictionary())));
+        }
+
+        [Fact]
+        public void AreaKeepsEachOfItsPolygons()
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write(0u); w.Write((byte)AreaType.Z); w.Write(7u); w.Write((byte)4); w.Write(Fixed("Zone", 4));
+            w.Write((ushort)2);                                                     // an overview and a general polygon
+            foreach (ushort purpose in new ushort[] { 0x04, 0x08 })
+            {
+                w.Write(purpose); w.Write((ushort)3);
+                w.Write(0); w.Write(0); w.Write(10000000); w.Write(0); w.Write(0); w.Write(10000000);
+            }
+            var decoder = new AreaDecoder();
+
+            Assert.True(decoder.Decode(new MemoryStream(ms.ToArray())), string.Join("; ", decoder.DecodeErrors));
+
+            var area = Assert.Single(decoder.Areas.Areas);
+            Assert.Equal(new[] { true, false }, area.Polygons.Select(p => p.ForOverview));
         }
     }
 }

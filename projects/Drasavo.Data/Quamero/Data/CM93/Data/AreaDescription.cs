@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using Drasavo.IO.SHP;
 
 namespace Quamero.Data.CM93.Data
 {
     /// <summary>
-    /// Describes one chart area with its codes, agency and coverage polygon.
+    /// Describes one chart area with its codes, agency and coverage polygons.
     /// </summary>
     public class AreaDescription
     {
@@ -31,7 +32,7 @@ namespace Quamero.Data.CM93.Data
 
         public int ExchangeSetId { get; set; }
 
-        public AreaPolygon Polygon { get; set; }
+        public List<AreaPolygon> Polygons { get; } = new List<AreaPolygon>();
     }
 
     /// <summary>

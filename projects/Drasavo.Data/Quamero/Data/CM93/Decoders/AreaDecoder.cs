@@ -133,7 +133,7 @@ namespace Quamero.Data.CM93.Decoders
             ushort index = reader.ReadUInt16();
             GPoint[] points = ReadPoints(reader);
             Shape shape = new Shape(ShapeType.Polygon, new GPoint[][] { points });
-            area.Polygon = new AreaPolygon(index, shape);
+            area.Polygons.Add(new AreaPolygon(index, shape));
         }
 
         private GPoint[] ReadPoints(BinaryReader reader)
