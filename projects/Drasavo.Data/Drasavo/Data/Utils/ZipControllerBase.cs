@@ -26,17 +26,17 @@ namespace Drasavo.Data.Utils
         public string ZippedDataPath => Path.Combine(WorkingFolder, "Zipped");
 
         /// <summary>
-        /// Strings are joined with no separator. For example, "a.txt" becomes WorkingFolder +
-        /// "Zipped" + "a.zip", unless fileName starts with one.
+        /// The zip goes inside the Zipped folder: "a.txt" becomes WorkingFolder\Zipped\a.zip. A
+        /// separator is added only when fileName does not start with one.
         /// </summary>
         public string GetTargetZipName(string fileName)
         {
             var ext = Path.GetExtension(fileName);
             string targetName = null;
             if (string.IsNullOrEmpty(ext))
-                targetName = $"{ZippedDataPath}{fileName+".zip"}";
+                targetName = Path.Join(ZippedDataPath, fileName+".zip");
             else
-                targetName = $"{ZippedDataPath}{fileName.Replace(ext, ".zip")}";
+                targetName = Path.Join(ZippedDataPath, fileName.Replace(ext, ".zip"));
             return targetName;
         }
 
