@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Drasavo.Data.Tests.Part016;
+using Quamero.Data.S100.Portrayal_Catalogue;
 using Quamero.Data.S101;
 using Quamero.Lua;
 using Xunit;
@@ -47,6 +48,29 @@ namespace Drasavo.Data.Tests.Part009
                 S101Feature buoy = enc.Features.Values.Single();
                 Assert.Equal(new[] { "ViewingGroup:27010", "PointInstruction:BuoyLateral" }, buoy.DrawingInstructions);
                 Assert.Equal(new[] { buoy.ID }, enc.ObservedParameters["SafetyContour:30.0"]);
+            }
+            finally
+            {
+                setup.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SecondParameterChangeIsKept()
+        {
+            var setup = new S101CatalogueTests();
+            try
+            {
+                var manager = new S101CatalogueManager(setup.work);
+                S101ENCDataModel enc = new S101ENCBuilder(new S101Decoder().Decode(new MemoryStream(S101DecoderTests.EncodeCell())), manager).CreateENC();
+                enc.S101Cell = new S101CellInfo(null, "101TEST0001.000");
+                var processor = new LuaProcessor(manager);
+                processor.LoadedENCs[enc.S101Cell.Name] = enc;
+
+                processor.ParameterChanged(new Parameter { ID = "SafetyContour", Type = "Double", DefaultValue = "20.0" });
+                processor.ParameterChanged(new Parameter { ID = "SafetyContour", Type = "Double", DefaultValue = "10.0" });
+
+                Assert.Equal("10.0", processor.ContextParameters.Single(p => p.Name == "SafetyContour").Value);
             }
             finally
             {

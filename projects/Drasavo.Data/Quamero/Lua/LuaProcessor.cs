@@ -210,13 +210,10 @@ namespace Quamero.Lua
 
         public void ParameterChanged(Parameter parameter)
         {
-            // With no loaded cells the change is dropped entirely, not even stored into
-            // ContextParameters.
-            if (LoadedENCs.Count > 0)
-            {
-                ContextParameter contextParameter = new ContextParameter(parameter);
-                ContextParameterChanged(contextParameter);
-            }
+            // The value is stored even with no loaded cells; cells that are not loaded take it up
+            // in their next ProcessENC.
+            ContextParameter contextParameter = new ContextParameter(parameter);
+            ContextParameterChanged(contextParameter);
         }
 
         public void SaveChanges(S101ENCDataModel enc)
