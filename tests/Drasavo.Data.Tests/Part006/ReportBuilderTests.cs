@@ -190,6 +190,17 @@ namespace Drasavo.Data.Tests.Part006
         }
 
         [Fact]
+        public void WeatherOptimisationReportWritesTheCuCoefficientPage()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Images"));
+            var report = new WeatherOptimisationReport(folder);
+
+            report.BuildCuCoefficienChartReport(new[] { new SkiaSharp.SKPoint(0, 1.2f), new SkiaSharp.SKPoint(10, 1.6f) }, "Cu", 12, 0.7, false);
+
+            Assert.Equal(1, PageCount(report.Run()));
+        }
+
+        [Fact]
         public void RadialPlotJoinsEveryDegreeIntoOneClosedCurve()
         {
             using (var plot = new RadialPlot(10))

@@ -281,6 +281,7 @@ namespace Quamero.SkiaUI.Reporting
         {          
             ReportFormat format = new ReportFormat();
            
+            string strategyHeading = "Route Optimisation Cu Coefficient";
             StringBuilder sb = new StringBuilder();
 
             #region Calculation Info
@@ -318,6 +319,10 @@ namespace Quamero.SkiaUI.Reporting
             sb.AppendLine($"3.1 - 18.7 * fr + 28 * frSq");
 
             #endregion
+
+            string[] split = sb.ToString().Split(Environment.NewLine);
+            format.AddField(0, 300);
+            this.ReportHelper.AppendReportSection(split, strategyHeading, "", format);
 
             string imageName = BuildCoefficienChart(points, name, "Wind Speed in Knots", "CForm Coefficient");
             if (File.Exists(imageName) && File.Exists(imageName))
