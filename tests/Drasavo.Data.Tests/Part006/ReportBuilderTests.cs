@@ -201,6 +201,17 @@ namespace Drasavo.Data.Tests.Part006
         }
 
         [Fact]
+        public void WeatherOptimisationReportWritesTheCFormCoefficientPage()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Images"));
+            var report = new WeatherOptimisationReport(folder);
+
+            report.BuildCoefficienChartReport(new[] { new SkiaSharp.SKPoint(0, 0.5f), new SkiaSharp.SKPoint(10, 2.5f) }, "CForm");
+
+            Assert.Equal(1, PageCount(report.Run()));
+        }
+
+        [Fact]
         public void RadialPlotJoinsEveryDegreeIntoOneClosedCurve()
         {
             using (var plot = new RadialPlot(10))

@@ -335,6 +335,7 @@ namespace Quamero.SkiaUI.Reporting
         public void BuildCoefficienChartReport(SkiaSharp.SKPoint[] points,string name)
         {            
             ReportFormat format = new ReportFormat();            
+            string strategyHeading = "Route Optimisation CForm Coefficient";
             StringBuilder sb = new StringBuilder();
 
             #region Calculation Info
@@ -367,6 +368,10 @@ namespace Quamero.SkiaUI.Reporting
             sb.Append(Environment.NewLine);
             sb.Append(Environment.NewLine);
             sb.Append(Environment.NewLine);
+
+            string[] split = sb.ToString().Split(Environment.NewLine);
+            format.AddField(0, 300);
+            this.ReportHelper.AppendReportSection(split, strategyHeading, "", format);
 
             string imageName = BuildCoefficienChart(points, name, "Wind Speed in Knots", "CForm Coefficient");
             if (File.Exists(imageName) && File.Exists(imageName))
