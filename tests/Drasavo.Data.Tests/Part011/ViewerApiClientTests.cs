@@ -11,7 +11,7 @@ using Xunit;
 namespace Drasavo.Data.Tests.Part011
 {
     /// <summary>
-    /// The client gives the viewer 10 ms to accept, so this runs apart from the other tests.
+    /// The viewer pipe has one fixed name, so this runs apart from the other tests.
     /// </summary>
     [CollectionDefinition("Viewer pipe", DisableParallelization = true)]
     public class ViewerPipeCollection

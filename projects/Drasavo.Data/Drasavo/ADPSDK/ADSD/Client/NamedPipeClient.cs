@@ -74,9 +74,9 @@ namespace Drasavo.ADPSDK.ADSD.Client
         {
             _cancellationTokenSource = new System.Threading.CancellationTokenSource();
 
-            // The timeout is 10 milliseconds; if the viewer pipe is not already listening the
-            // connect fails almost at once.
-            pipe.ConnectAsync(10, _cancellationTokenSource.Token).Wait();
+            // The viewer has one second to accept; if its pipe is not listening by then the
+            // connect fails.
+            pipe.ConnectAsync(1000, _cancellationTokenSource.Token).Wait();
         }
     }
 }
