@@ -34,5 +34,13 @@ namespace Drasavo.Data.Tests.Part002
             categories.BuoysBeaconsEtc.IsVisible = true;
             Assert.True(categories.Standard.IsVisible);
         }
+
+        [Fact]
+        public void HidingTheStandardDisplayHidesTheDryingLine()
+        {
+            var categories = new ENCDisplayCategories();
+            categories.Standard.IsVisible = false;
+            Assert.False(categories.DryingLine.IsVisible);
+        }
     }
 }

@@ -110,10 +110,6 @@ namespace Drasavo.Data.S52
             allCategories[ChartDisplayInformationStandard.Name] = ChartDisplayInformationStandard;
             this.ChartScaleBoundaries = new VisibilityControl("21030", "Overscaled region overlay", true, true, false, Standard);
             allCategories[ChartScaleBoundaries.Name] = ChartScaleBoundaries;
-            // ConspicuousFeatures is only assigned further down, so the value passed here is
-            // whatever that property holds at this point.
-            this.DryingLine = new VisibilityControl("22010", "Lakes causeways and dams", true, true, false, ConspicuousFeatures);
-            allCategories[DryingLine.Name] = DryingLine;
 
             this.BuoysBeaconsEtc = new VisibilityControl("27000", "Buoys, beacons, topmarks, lights & fog Signals", true, true, false, Standard);
             // Locals such as this one have no property. They can only be reached through the
@@ -160,6 +156,8 @@ namespace Drasavo.Data.S52
             allCategories[conspicuousFeatures22.Name] = conspicuousFeatures22;
             allCategories[VisualConspicuousObject.Name] = VisualConspicuousObject;
             allCategories[BuiltUpArea.Name] = BuiltUpArea;
+            this.DryingLine = new VisibilityControl("22010", "Lakes causeways and dams", true, true, false, ConspicuousFeatures);
+            allCategories[DryingLine.Name] = DryingLine;
 
             this.Depths = new VisibilityControl("23000", "Depths", true, true, false, Standard);
             allCategories[Depths.Name] = Depths;
