@@ -182,6 +182,15 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         [Fact]
+        public void StatusLineGivesTheServerIdFirstAndTheCDNumberSecond()
+        {
+            var record = new StatusRecord();
+            Assert.True(record.DecodeLine("GB ,GB664001,\"26-Jun-2008\", AVCS DVD  Issue No. 1  (Base )              , 20080626"));
+            Assert.Equal("GB", record.DataServerID);
+            Assert.Equal("GB664001", record.BaseCDNumber);
+        }
+
+        [Fact]
         public void LoadsTheImportedCellWithItsUpdateThroughTheCache()
         {
             var folders = new TestFolders(Directory.CreateTempSubdirectory().FullName);

@@ -74,8 +74,8 @@ namespace Drasavo.Data.ENC
                 string[] items = line.Split(",".ToCharArray()).Select(s => s.Trim()).ToArray();
                 if (items.Count() >= 4)
                 {
-                    BaseCDNumber = items[0];
-                    DataServerID = items[1];
+                    DataServerID = items[0];
+                    BaseCDNumber = items[1];
                     LatestBaseCDIssueDate = items[2];
                     Text = items[3];
                     DateTime d;
