@@ -78,6 +78,14 @@ namespace Drasavo.Data.Tests.Part002
         }
 
         [Fact]
+        public void FogSignalOffersTheCategoryOfFogSignal()
+        {
+            var keys = Drasavo.Data.IHO.FeatureAttributes.RetrieveAttributesForFeatureType(GeoObjectLabel.FogSignal);
+            Assert.Contains(IHOAttribute.CATFOG, keys);
+            Assert.DoesNotContain(IHOAttribute.categoryOfFishingFacility, keys);
+        }
+
+        [Fact]
         public void RejectsDataThatIsNotISO8211()
         {
             Assert.False(S57Decoder.IsValid(new MemoryStream(new byte[] { 0x50, 0x4B, 0x03, 0x04, 1, 2, 3 })));

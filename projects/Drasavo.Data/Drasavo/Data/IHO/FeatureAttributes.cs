@@ -605,7 +605,7 @@ namespace Drasavo.Data.IHO
                     AddCommonAttributeKeys(ref attributeKeys, false, true);
                     break;
                 case GeoObjectLabel.FogSignal:
-                    attributeKeys.Add(IHOAttribute.categoryOfFishingFacility);
+                    attributeKeys.Add(IHOAttribute.CATFOG);
                     attributeKeys.Add(IHOAttribute.dateEnd);
                     attributeKeys.Add(IHOAttribute.dateStart);
                     attributeKeys.Add(IHOAttribute.provinceCode);
