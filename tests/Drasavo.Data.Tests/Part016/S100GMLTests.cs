@@ -85,6 +85,24 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Equal(4, second.Exterior.Curves[0].Boundary.Count);
         }
 
+        // Each part keeps only the affected area written inside it.
+        [Fact]
+        public void EachWarningPartKeepsItsOwnAffectedArea()
+        {
+            string path = Write("124AFFECTED.gml",
+                "<S124:Dataset xmlns:S124='http://www.iho.int/S124/gml/2.0' " + Namespaces + " gml:id='DS1'>" +
+                "<S100:DatasetIdentificationInformation><S100:datasetTitle>Affected</S100:datasetTitle></S100:DatasetIdentificationInformation>" +
+                "<S124:NAVWARNPreamble gml:id='PR1'/>" +
+                "<S124:NAVWARNPart gml:id='P1'><S124:NavwarnAreaAffected gml:id='A1'/></S124:NAVWARNPart>" +
+                "<S124:NAVWARNPart gml:id='P2'><S124:NavwarnAreaAffected gml:id='A2'/></S124:NAVWARNPart>" +
+                "</S124:Dataset>");
+
+            S124NavigationWarning warning = new S124GMLDecoder().Decode(path);
+
+            Assert.Equal(new[] { "A1" }, warning.NavWarningParts["P1"].Impacts.Keys);
+            Assert.Equal(new[] { "A2" }, warning.NavWarningParts["P2"].Impacts.Keys);
+        }
+
         const string RouteSchedule = "<S421:routeSchedule gml:id='S1'><routeScheduleID>1</routeScheduleID><routeScheduleName>plan</routeScheduleName></S421:routeSchedule>";
 
         static string Route(string schedule) =>

@@ -331,7 +331,7 @@ namespace Quamero.Data.S100.S124
         private HashSet<NavwarnAreaAffected> DecodeNavareaAffected(XmlNode node, XmlNamespaceManager xmlnsManager)
         {
             HashSet<NavwarnAreaAffected> areaAffects = new();
-            string strLinqFind = "//S124:NavwarnAreaAffected";
+            string strLinqFind = ".//S124:NavwarnAreaAffected";
             XmlNodeList areasNote = node.SelectNodes(strLinqFind, xmlnsManager);
             foreach (XmlElement item in areasNote)
             {
