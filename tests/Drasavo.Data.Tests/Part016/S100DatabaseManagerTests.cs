@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Drasavo.IO.Spatial;
 using Quamero.Data.S100;
 using Quamero.Data.S100.Common;
+using Quamero.Data.S101;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part016
@@ -73,6 +74,25 @@ namespace Drasavo.Data.Tests.Part016
 
             Assert.Contains(ds, db.FindByIntersect(new[] { "S-104" }, new GPoint(-0.9, 50.22), new GPoint(-0.8, 50.22), 3704));
             Assert.Empty(db.FindByIntersect(new[] { "S-104" }, new GPoint(-0.9, 50.3), new GPoint(-0.8, 50.3), 3704));
+        }
+
+        // A circle segment reads back with its radius, and the next curve from the right place.
+        [Fact]
+        public void CurveWithACircleSegmentReadsBackAsWritten()
+        {
+            var circle = new GM_CircleByCenterPoint { Radius = 0.5f };
+            circle.ControlPoints[TopologyIndicator.BeginingAndEnd] = new GM_Point(-1.0f, 50.0f);
+            var written = new GM_CompositeCurve();
+            written.Curves.Add(new GM_Curve { Curve_Segment = circle });
+            written.Curves.Add(new GM_Curve { Boundary = { new GM_Point(-0.9f, 50.1f) } });
+            var stream = new MemoryStream();
+            written.Write(new BinaryWriter(stream));
+            stream.Position = 0;
+            var read = new GM_CompositeCurve();
+            read.Read(new BinaryReader(stream));
+
+            Assert.Equal(0.5f, Assert.IsType<GM_CircleByCenterPoint>(read.Curves[0].Curve_Segment).Radius);
+            Assert.Equal(50.1f, read.Curves[1].Boundary[0].Y);
         }
 
         // A save after a load writes the support files the load handed to the manager.

@@ -414,7 +414,10 @@ namespace Quamero.Data.S100
         {
             base.Read(r);
             this.Orientation = (Orientation)r.ReadByte();
-            this.Interpolation = (Interpolation)r.ReadByte();
+            // Interpolation codes run 1 to 11, so the top bit of the byte is free to mark a
+            // circle-by-center-point segment; a curve without one is stored as before.
+            byte interpolation = r.ReadByte();
+            this.Interpolation = (Interpolation)(interpolation & 0x7F);
 
             int count = r.ReadInt32();
             // Boundary points are written as X,Y float pairs; 5 points take 10 floats.
@@ -424,9 +427,8 @@ namespace Quamero.Data.S100
                 this.Boundary.Add(new GM_Point(flat[i], flat[i + 1]));
             }
 
-            // Always read as the base segment type, so circle fields written by
-            // GM_CircleByCenterPoint would be misaligned on reading.
-            this.Curve_Segment = new();
+            // A circle segment is read as one, so its radius and angles are consumed too.
+            this.Curve_Segment = (interpolation & 0x80) != 0 ? new GM_CircleByCenterPoint() : new GM_Curve_Segment();
             this.Curve_Segment.Read(r);
         }
 
@@ -434,7 +436,7 @@ namespace Quamero.Data.S100
         {
             base.Write(w);
             w.Write((byte)this.Orientation);
-            w.Write((byte)this.Interpolation);
+            w.Write((byte)((byte)this.Interpolation | (this.Curve_Segment is GM_CircleByCenterPoint ? 0x80 : 0)));
             w.Write(this.Boundary.Count);
             float[] flat = new float[this.Boundary.Count * 2];
             for (int i = 0; i < this.Boundary.Count; i++)
