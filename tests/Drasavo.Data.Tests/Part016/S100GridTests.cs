@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using Quamero.Data.S100.S111;
 using Drasavo.Data.Contours;
 using PureHDF;
 using Quamero.Data.S102;
@@ -127,6 +129,36 @@ namespace Drasavo.Data.Tests.Part016
             S111Reading reading = grid.GetReadingAt(-0.75, 50.15, 1);
             Assert.Equal(2.5f, reading.surfaceCurrentSpeed);
             Assert.Equal(270f, reading.surfaceCurrentDirection);
+        }
+
+        // The portrayal XML carries a point as the decimal separator whatever the culture.
+        [Fact]
+        public void SurfaceCurrentDataSetWritesInvariantNumbers()
+        {
+            var attributes = Grid(1);
+            attributes["timeRecordInterval"] = (uint)1800;
+            var values = new Current[2, 3];
+            values[1, 2] = new Current { surfaceCurrentSpeed = 2.5f, surfaceCurrentDirection = 270 };
+            string path = Write("111XML.h5", new H5File
+            {
+                ["SurfaceCurrent"] = new H5Group
+                {
+                    ["SurfaceCurrent.01"] = new H5Group { Attributes = attributes, ["Group_001"] = new H5Group { ["values"] = values } }
+                },
+                ["Group_F"] = new H5Group { ["featureCode"] = new[] { "SurfaceCurrent" } }
+            });
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var dataSet = new S111DataSet(S111Decoder.LoadFromFile(path));
+
+                Assert.Single(dataSet.CreateXMLDoc().SelectNodes("//surfaceCurrentSpeed[.='2.5']"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         string WriteBathymetry(Depth[,] depths)

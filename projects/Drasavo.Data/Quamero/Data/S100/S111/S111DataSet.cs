@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using Drasavo;
@@ -58,11 +59,11 @@ namespace Quamero.Data.S100.S111
                 FeaturesElement.AppendChild(surfaceCurrentElement);
 
                 var surfaceCurrentDirectionElement = doc.CreateElement("surfaceCurrentDirection");
-                surfaceCurrentDirectionElement.InnerText = reading.surfaceCurrentDirection.ToString();
+                surfaceCurrentDirectionElement.InnerText = reading.surfaceCurrentDirection.ToString(CultureInfo.InvariantCulture);
                 surfaceCurrentElement.AppendChild(surfaceCurrentDirectionElement);
 
                 var surfaceCurrentSpeedElement = doc.CreateElement("surfaceCurrentSpeed");
-                surfaceCurrentSpeedElement.InnerText = reading.surfaceCurrentSpeed.ToString();
+                surfaceCurrentSpeedElement.InnerText = reading.surfaceCurrentSpeed.ToString(CultureInfo.InvariantCulture);
                 surfaceCurrentElement.AppendChild(surfaceCurrentSpeedElement);
             }
         }
