@@ -57,6 +57,20 @@ namespace Drasavo.Data.Tests.Part002
             Assert.True(tester.LineIsNearTo(1.0, 50.01, 1.01, 50.0));
         }
 
+        // --- A line query built from a list still reads the line's points after a collection
+        [Fact]
+        public void LineQueryPointsOutliveACollection()
+        {
+            var line = new List<GPoint> { new GPoint(1.0, 50.0), new GPoint(1.01, 50.01) };
+            var query = Drasavo.Data.API.InteropHelper.CreateLineTestQuery(line, GBounds.Empty, 0, 0, 0, 0);
+            var filler = new List<double[]>();
+            for (int i = 0; i < 1000; i++)
+                filler.Add(new double[] { -1, -1, -1, -1 });
+            System.GC.Collect(2, System.GCCollectionMode.Forced, true, true);
+
+            Assert.Equal(new GPoint(1.01, 50.01), System.Runtime.InteropServices.Marshal.PtrToStructure<GPoint>(query.pts + 16));
+        }
+
         // --- Empty bounds take the first extension as they are; latitudes given either way round
         [Fact]
         public void EmptyBoundsGrowFromFirstPoint()

@@ -12,6 +12,9 @@ namespace Drasavo.Data.API
     /// </summary>
     public static class InteropHelper
     {
+        [ThreadStatic]
+        private static GCHandle pinnedLine;
+
         /// <summary>
         /// Copies len point pairs out of native memory into a managed array, then releases the
         /// native buffer, so ptr must not be used after this returns.
@@ -51,8 +54,8 @@ namespace Drasavo.Data.API
         }
 
         /// <summary>
-        /// Builds a query whose pts field points straight into the managed array, so the array must
-        /// stay pinned and alive while native code reads it.
+        /// Builds a query whose pts field points straight into the managed array, which stays pinned
+        /// and alive until the next query is built on the same thread.
         /// </summary>
         public static LineTestQuery CreateLineTestQuery(IEnumerable<GPoint> line, GBounds bounds, double x0, double y0, double x1, double y1)
         {
@@ -68,6 +71,9 @@ namespace Drasavo.Data.API
                     // Any other sequence is copied into a new array before its address is taken.
                     _line = line.ToArray();
                 }
+                if (pinnedLine.IsAllocated)
+                    pinnedLine.Free();
+                pinnedLine = GCHandle.Alloc(_line, GCHandleType.Pinned);
                 var pta = new GPoint()
                 {
                     x = x0,
@@ -83,7 +89,7 @@ namespace Drasavo.Data.API
                     bounds = bounds,
                     pta = pta,
                     ptb = ptb,
-                    pts = Marshal.UnsafeAddrOfPinnedArrayElement(_line, 0),
+                    pts = pinnedLine.AddrOfPinnedObject(),
                     size = (UIntPtr)_line.Length
                 };
             }
