@@ -335,5 +335,14 @@ namespace Drasavo.Data.Tests.Part002
             Assert.False(reopened.TestCellContains(stored, new Drasavo.IO.Spatial.GPoint(-1.2, 50.8)));
             Assert.Single(reopened.FindUnPermittedCellByPoint(new Drasavo.IO.Spatial.GPoint(-1.8, 50.2)));
         }
+
+        [Fact]
+        public void SubsetFindsACellByBoundsWithItsDefaultUsageRange()
+        {
+            var enc = new Drasavo.Data.ENC.SQLDB.ENC(null, null, new ProductType(0, "AVCS")) { UsageBand = 5, TopLeft = new Drasavo.IO.Spatial.GPoint(-2, 51), BottomRight = new Drasavo.IO.Spatial.GPoint(-1, 50) };
+            var subset = new ENCSubset(new IS57ENC[] { enc }, new ENCPermit[0], new S57Cell[0]);
+
+            Assert.Equal(new[] { enc.ID }, subset.FindByBounds(new Drasavo.IO.Spatial.GBounds(-1.8, 50.2, -1.2, 50.8)));
+        }
     }
 }

@@ -19,13 +19,13 @@ namespace Drasavo.Data.ENC.SQLDB
 
         public ENCSubset()
         {
-            MinUsage = 6;
-            MaxUsage = 1;
+            MinUsage = 1;
+            MaxUsage = 6;
         }
         public ENCSubset(IEnumerable<IS57ENC> encs, IEnumerable<Drasavo.Data.ENC.ENCPermit> permits, IEnumerable<S57Cell> cells)
         {
-            MinUsage = 6;
-            MaxUsage = 1;
+            MinUsage = 1;
+            MaxUsage = 6;
             LoadSubset(encs, permits, cells);
         }
 
