@@ -344,5 +344,27 @@ namespace Drasavo.Data.Tests.Part002
 
             Assert.Equal(new[] { enc.ID }, subset.FindByBounds(new Drasavo.IO.Spatial.GBounds(-1.8, 50.2, -1.2, 50.8)));
         }
+
+        [Fact]
+        public void ForcedCatalogueImportBindsAnExistingReferenceToItsCell()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var folders = new TestFolders(root);
+            var db = new S57DBManager(folders);
+            var product = db.GetENCProduct(ProductTypeEnum.AVCS);
+            var update = new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\1\\GB5X01NE.001", Slat = 50, Wlon = -2, Nlat = 51, Elon = -1, CRC = "11223344", Comment = "EDTN=3,UPDN=1" };
+            db.AddEncFileReferenceFromCatalogueRecord(update, product);
+            db.AddedENCFromCatalogueRecord(new CatalogRecord { FilePath = "GB\\GB5X01NE\\3\\0\\GB5X01NE.000", Slat = 50, Wlon = -2, Nlat = 51, Elon = -1 }, product);
+            string catalog = Path.Combine(root, "CATALOG.031");
+            using (var stream = File.Create(catalog))
+                new S57CatalogWriter().WriteCatalogFile(stream, new[] { update }.ToList());
+            var reader = new S57CatalogReader();
+            reader.ReadCatalogFile(catalog);
+
+            new ENCDBLoader(db) { ProductType = ProductTypeEnum.AVCS }.ImportCatalog(reader, true);
+
+            var reopened = new S57DBManager(folders);
+            Assert.Equal(reopened.GetAVCSByName("GB5X01NE").ID, reopened.GetAllENCReferences(product, "GB5X01NE.001").Single().ENCID);
+        }
     }
 }

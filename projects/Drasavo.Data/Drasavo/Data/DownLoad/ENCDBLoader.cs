@@ -485,10 +485,10 @@ namespace Drasavo.Data.DownLoad
 
 
                     // With forceUpdate, an existing reference is rebound to the matched cell by
-                    // comparing its FileName with the record's path.
+                    // comparing its FilePath with the record's path.
                     if (forceUpdate)
                     {
-                        IENCFileReference reference = fileReferences.FirstOrDefault(r => r.FileName == mapping.CatalogRecord.FilePath);
+                        IENCFileReference reference = fileReferences.FirstOrDefault(r => r.FilePath == mapping.CatalogRecord.FilePath);
                         if(reference != null)
                         {
                             reference.ENC = mapping.ENC;
