@@ -65,5 +65,21 @@ namespace Drasavo.Data.Tests.Part002
 
             Assert.Equal(CompilerState.Idle, compiler.State);
         }
+
+        // Reset while the thread sleeps in its poll: the thread Reset starts keeps the compiler
+        // running when the dropped one wakes and ends.
+        [Fact]
+        public void ResetCompilerStaysRunningWhenTheDroppedThreadEnds()
+        {
+            var compiler = new SencCompiler(new S57DBManager(new TestFolders(Directory.CreateTempSubdirectory().FullName)));
+            compiler.Run(false);
+            Thread.Sleep(1000);
+
+            compiler.Reset();
+            Thread.Sleep(11000);
+
+            Assert.Equal(CompilerState.Running, compiler.State);
+            compiler.ShutDown();
+        }
     }
 }

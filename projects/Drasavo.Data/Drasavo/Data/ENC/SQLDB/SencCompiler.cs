@@ -241,7 +241,9 @@ namespace Drasavo.Data.ENC.SQLDB
                     this.ProcessQueue();
                 }
             }
-            this.State = CompilerState.Idle;
+            // A replaced thread leaves State to the thread that took its place.
+            if (this.t == null || this.t == Thread.CurrentThread)
+                this.State = CompilerState.Idle;
         }
         public void DoStartCycle()
         {
