@@ -109,18 +109,7 @@ namespace Drasavo.Data.Tests.Part016
         [Fact]
         public void SurfaceCurrentsReadSpeedAndDirectionPerGroup()
         {
-            var attributes = Grid(1);
-            attributes["timeRecordInterval"] = (uint)1800;
-            var values = new Current[2, 3];
-            values[1, 2] = new Current { surfaceCurrentSpeed = 2.5f, surfaceCurrentDirection = 270 };
-            string path = Write("111TEST.h5", new H5File
-            {
-                ["SurfaceCurrent"] = new H5Group
-                {
-                    ["SurfaceCurrent.01"] = new H5Group { Attributes = attributes, ["Group_001"] = new H5Group { ["values"] = values } }
-                },
-                ["Group_F"] = new H5Group { ["featureCode"] = new[] { "SurfaceCurrent" } }
-            });
+            string path = WriteSurfaceCurrents("111TEST.h5");
 
             SurfaceCurrentGrid grid = S111Decoder.LoadFromFile(path);
 
@@ -135,18 +124,7 @@ namespace Drasavo.Data.Tests.Part016
         [Fact]
         public void SurfaceCurrentDataSetWritesInvariantNumbers()
         {
-            var attributes = Grid(1);
-            attributes["timeRecordInterval"] = (uint)1800;
-            var values = new Current[2, 3];
-            values[1, 2] = new Current { surfaceCurrentSpeed = 2.5f, surfaceCurrentDirection = 270 };
-            string path = Write("111XML.h5", new H5File
-            {
-                ["SurfaceCurrent"] = new H5Group
-                {
-                    ["SurfaceCurrent.01"] = new H5Group { Attributes = attributes, ["Group_001"] = new H5Group { ["values"] = values } }
-                },
-                ["Group_F"] = new H5Group { ["featureCode"] = new[] { "SurfaceCurrent" } }
-            });
+            string path = WriteSurfaceCurrents("111XML.h5");
             CultureInfo culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
@@ -159,6 +137,23 @@ namespace Drasavo.Data.Tests.Part016
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        // One surface current of 2.5 at 270 degrees, in the second row and third column.
+        string WriteSurfaceCurrents(string name)
+        {
+            var attributes = Grid(1);
+            attributes["timeRecordInterval"] = (uint)1800;
+            var values = new Current[2, 3];
+            values[1, 2] = new Current { surfaceCurrentSpeed = 2.5f, surfaceCurrentDirection = 270 };
+            return Write(name, new H5File
+            {
+                ["SurfaceCurrent"] = new H5Group
+                {
+                    ["SurfaceCurrent.01"] = new H5Group { Attributes = attributes, ["Group_001"] = new H5Group { ["values"] = values } }
+                },
+                ["Group_F"] = new H5Group { ["featureCode"] = new[] { "SurfaceCurrent" } }
+            });
         }
 
         string WriteBathymetry(Depth[,] depths)
