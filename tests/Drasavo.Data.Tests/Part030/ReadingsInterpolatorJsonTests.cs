@@ -50,6 +50,29 @@ namespace Drasavo.Data.Tests.Part030
         }
 
         [Fact]
+        public void WindLayerOfTheAdornerDrawsItsColours()
+        {
+            // 3 m/s east and 4 m/s north everywhere on a 1° grid from 85° S 180° W to 85° N: 9.72 kn
+            var header = new GribJsonRecordHeader { Nx = 360, Ny = 171, Dx = 1, Dy = 1 };
+            var u = new GribJsonRecord { header = header, data = Enumerable.Repeat(3f, 360 * 171).ToArray() };
+            var v = new GribJsonRecord { header = header, data = Enumerable.Repeat(4f, 360 * 171).ToArray() };
+            var viewer = new TestGlobeViewer(400, 400);
+            viewer.GlobeController.SetView(new Bounds(-90f, 60f, 90f, -60f));
+            var adorner = new global::Quamero.GFS.SkiaUI.WeatherGeneratorAdornerJson(viewer.GlobeController.GlobePresenter)
+            {
+                WindRecordU = u,
+                WindRecordV = v,
+                DisplayWindLayer = true,
+            };
+
+            using var bitmap = new SKBitmap(400, 400);
+            using (var canvas = new SKCanvas(bitmap))
+                adorner.Render(canvas);
+
+            Assert.NotEqual(0, bitmap.GetPixel(200, 200).Alpha);
+        }
+
+        [Fact]
         public void ReadingsAreInterpolatedBetweenGridPoints()
         {
             // The value rises by one per degree of longitude, so bilinear interpolation gives

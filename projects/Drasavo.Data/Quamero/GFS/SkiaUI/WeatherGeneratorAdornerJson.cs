@@ -138,9 +138,8 @@ public class WeatherGeneratorAdornerJson : AdornerBase
                     var uWindForecast = forecastItem;
                     var vWindForecast = forecastItem2;
                     var windSpeed = ReadingsInterpolatorJson.GetWindSpeedData(uWindForecast, vWindForecast);
-                    // The wind layer attaches no GetColour handler, so GetImage colours no pixels
-                    // for it.
                     readingsInterpolator = new ReadingsInterpolatorJson(presenter, windSpeed, forecastItem.header.Nx, forecastItem.header.Ny, forecastItem.header.Dx, forecastItem.header.Dy);
+                    readingsInterpolator.GetColour += readingsPresenter.GetWindColour;
                     break;
                 }
         }
