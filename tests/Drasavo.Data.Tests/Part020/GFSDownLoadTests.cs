@@ -94,6 +94,20 @@ namespace Drasavo.Data.Tests.Part020
         }
 
         [Fact]
+        public void HycomDownload_RegionAcrossTheZeroMeridian_AsksForAnAscendingLongitudeRange()
+        {
+            using var server = new FilterServer(Encoding.ASCII.GetBytes("water_u, [1][1][1][1]\n"));
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var download = new Drasavo.Hycom.HycomDownload(root) { BaseAddress = server.BaseAddress };
+
+            string file = download.GetCDF_U("Channel", -10, 10, 60, 40);
+
+            Assert.True(File.Exists(file));
+            Assert.Equal("/thredds/dodsC/FMRC_ESPC-D-V02_u3z/FMRC_ESPC-D-V02_u3z_best.ncd.ascii?water_u%5B0:2:32%5D%5B0:1:0%5D"
+                + "%5B3000:25:3500%5D%5B0:25:4499%5D", server.LastRequest);
+        }
+
+        [Fact]
         public void OpenDapDataSet_GetReadings_GivesThePressureGrid_WithItsFillValueInExponentNotation()
         {
             // pressure first, then a wind grid; the server writes missing data as 9.999E20

@@ -89,6 +89,13 @@ namespace Drasavo.Hycom
             rowStart = rowStart / 2 * 25;
             int rowEnd = rightLong < 0 ? 360 + rightLong : rightLong;
             rowEnd = rowEnd / 2 * 25;
+            // A region across the zero meridian is no one range of the 0..360 axis, so the whole
+            // axis is asked for, as GetCDFWorld does.
+            if (rowStart > rowEnd)
+            {
+                rowStart = 0;
+                rowEnd = 4499;
+            }
 
             var sMaxLat = string.Format(BaseAddress + "/thredds/dodsC/FMRC_ESPC-D-V02_u3z/FMRC_ESPC-D-V02_u3z_best.ncd.ascii?water_u%5B0:{5}:{6}%5D%5B0:1:0%5D%5B{0}:{4}:{1}%5D%5B{2}:{4}:{3}%5D", columnStart, columnEnd, rowStart, rowEnd, columnIncrement, timeRange, depthRange);
 
@@ -119,6 +126,11 @@ namespace Drasavo.Hycom
             rowStart = rowStart / 2 * 25;
             int rowEnd = rightLong < 0 ? 360 + rightLong : rightLong;
             rowEnd = rowEnd / 2 * 25;
+            if (rowStart > rowEnd)
+            {
+                rowStart = 0;
+                rowEnd = 4499;
+            }
 
             var sMaxLat = string.Format(BaseAddress + "/thredds/dodsC/FMRC_ESPC-D-V02_v3z/FMRC_ESPC-D-V02_v3z_best.ncd.ascii?water_v%5B0:{5}:{6}%5D%5B0:1:0%5D%5B{0}:{4}:{1}%5D%5B{2}:{4}:{3}%5D", columnStart, columnEnd, rowStart, rowEnd, columnIncrement, timeRange, depthRange);
 
