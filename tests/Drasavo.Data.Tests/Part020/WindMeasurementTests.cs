@@ -21,5 +21,21 @@ namespace Drasavo.Data.Tests.Part020
             Assert.Equal(60 / 13.9296, northbound, 2);
             Assert.Equal(60 / 14.9304, southbound, 2);
         }
+
+        [Fact]
+        public void GribRecord_GetReadingsAgain_TakesTheDirectionOfTheNewWind()
+        {
+            float u = 10, v = 0;
+            var record = new WindMeasurementGribRecord(0, 0, new GeogPosition(50, 0, true), 0) { GetUWind = (x, y) => u, GetVWind = (x, y) => v };
+
+            record.GetReadings(0, 0);
+            Assert.Equal(90, record.Direction);
+
+            // the wind turns to blow towards the south
+            u = 0;
+            v = -10;
+            record.GetReadings(0, 0);
+            Assert.Equal(180, record.Direction);
+        }
     }
 }

@@ -9,8 +9,18 @@ namespace Drasavo.GFS
     public class WindMeasurement
     {
 
-        public double UWind { get; set; }
-        public double VWind { get; set; }
+        private double uWind;
+        private double vWind;
+        public double UWind
+        {
+            get { return uWind; }
+            set { uWind = value; direction = -1; }
+        }
+        public double VWind
+        {
+            get { return vWind; }
+            set { vWind = value; direction = -1; }
+        }
         private double direction = -1;
 
         public double WindSpeed
@@ -28,8 +38,8 @@ namespace Drasavo.GFS
         {
             get
             {
-                // -1 marks not yet computed; the value is cached, so later changes to UWind or
-                // VWind do not update it.
+                // -1 marks not yet computed; the value is cached until UWind or VWind is set
+                // again.
                 if (direction == -1)
                 {
                     // Radians to degrees of the direction the wind blows toward, measured
