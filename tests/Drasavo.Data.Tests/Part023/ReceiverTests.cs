@@ -103,6 +103,24 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal("84.4", fields[8]);
         }
 
+        // A GGA with a valid quality but no position is not taken as a fix: it raises the invalid
+        // reading caution and the receiver is not marked as receiving.
+        [Fact]
+        public void GGA_WithoutAPosition_IsRejectedAsAnInvalidReading()
+        {
+            panel.StartUpGPS();
+            // The other GPS tests' sockets on the same port close up to a second after their
+            // panels shut down.
+            Thread.Sleep(1500);
+            Send(NmeaSensor.GNSS, new NmeaHelper().AddChecksum("$GPGGA,123519,,,,,1,08,0.9,545.4,M,46.9,M,,").TrimEnd());
+            Assert.True(WaitFor(() => panel.GPSReceiver.AlarmDictionary.ContainsKey("FixQuality: GNSSGGA")));
+            Assert.False(panel.GPSReceiver.IsReceiving);
+            Assert.Null(panel.GPSReceiver.LastFix);
+            // The next GPS test binds the same port: this receiver's socket is let close first.
+            panel.ShutDownGPS();
+            Thread.Sleep(1500);
+        }
+
         // A UDP client set up again, as on a network change, still receives on its port.
         [Fact]
         public void UDPClient_InitialisedAgain_StillReceives()

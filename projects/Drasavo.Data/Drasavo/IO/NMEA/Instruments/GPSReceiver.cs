@@ -229,9 +229,9 @@ namespace Drasavo.IO.NMEA.Instruments
         }
 
         /// <summary>
-        /// Returns true only when errorCount is zero after this call. A position outside the
-        /// latitude and longitude limits leaves lastFix and errorCount unchanged, so it is accepted
-        /// or rejected according to the previous result.
+        /// Returns true only when errorCount is zero after this call. A missing position or one
+        /// outside the latitude and longitude limits leaves lastFix and errorCount unchanged and is
+        /// rejected.
         /// </summary>
         private bool AcceptFix(IFix fix, string sentenceID)
         {
@@ -281,6 +281,10 @@ namespace Drasavo.IO.NMEA.Instruments
                         }
                     }
                 }
+            }
+            else
+            {
+                return false;
             }
             // Only an accepted fix clears the timeout and the quality caution for this sentence
             // type.
