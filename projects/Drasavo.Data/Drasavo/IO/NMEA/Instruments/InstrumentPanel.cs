@@ -317,7 +317,9 @@ namespace Drasavo.IO.NMEA.Instruments
             Checkpoint("starting route monitoring", () => StartUpRouteMonitoringDevice());
             Checkpoint("starting anchor watch", () => StartupAnchorWatch());
 
-            // Sync is started here only if it was enabled and no sync instance has been assigned.
+            // An assigned sync instance is started when QuameroSyncEnabled is set, so this stage
+            // runs only if sync was enabled and no sync instance has been assigned; StartSnyc then
+            // has none to start.
             if (this.QuameroSyncEnabled && this.QuameroSync == null)
             {
                 Checkpoint("starting sync", () => StartSnyc());
@@ -1122,7 +1124,7 @@ namespace Drasavo.IO.NMEA.Instruments
         public void StartSnyc()
         {
             ShutDownSync();
-            QuameroSync.StartUp();
+            if (QuameroSync != null) QuameroSync.StartUp();
         }
 
         public void ShutDownSync()
