@@ -71,9 +71,9 @@ namespace Drasavo.Data.IHO
                 }
 
                 // hook up the references to the spatial
-                try
+                foreach (SpatialLink link in element.SpatialLinks)
                 {
-                    foreach (SpatialLink link in element.SpatialLinks)
+                    try
                     {
                         Spatial spatial = model.SpatialDictionary[link.spatialID];
                         element.AddSpatialReference(spatial, link.isForward, link.isMasked, link.usage);
@@ -90,10 +90,10 @@ namespace Drasavo.Data.IHO
                             edge.EndNode = (ConnectedNode)model.SpatialDictionary[edge.EndNodeID];
                         }
                     }
-                }
-                catch
-                {
-                    // occurs when a relationship record is refering to an internal spatial object that does not exist.
+                    catch
+                    {
+                        // occurs when a relationship record is refering to an internal spatial object that does not exist.
+                    }
                 }
             }
         }
