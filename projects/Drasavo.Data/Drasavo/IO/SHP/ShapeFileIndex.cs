@@ -165,7 +165,7 @@ namespace Drasavo.IO.SHP
             }
             catch
             {
-                //Ignore errors
+                throw;
             }
         }
 
