@@ -112,5 +112,17 @@ namespace Drasavo.Data.Tests.Part016
             await db.Reload();
             Assert.True(db.S100_SupportFilesDictionary["S-104"].ContainsKey("README.TXT"));
         }
+
+        // A compiled cell file cut short reads as no model, not as a partly read one.
+        [Fact]
+        public void TruncatedCellFileLoadsAsNoModel()
+        {
+            string file = Path.Combine(work, "101TEST.senc");
+            S100_DatabaseReadWriter.Save(new S101ENCDataModel(new S100FeatureCatalogue()) { DatasetTitle = "Test cell" }, file);
+            byte[] bytes = File.ReadAllBytes(file);
+            File.WriteAllBytes(file, bytes[..^4]);
+
+            Assert.Null(new S100_DatabaseReadWriter(Path.Combine(work, "S100", "S100.db")).Load(file, new S100FeatureCatalogue()));
+        }
     }
 }

@@ -215,8 +215,8 @@ namespace Quamero.Data.S100
         }
 
         /// <summary>
-        /// Returns null if the file is missing or opening fails; a read error after construction
-        /// still returns the partly read model.
+        /// Returns null if the file is missing or opening or reading it fails; a read error is
+        /// passed to ExceptionHandler as an opening failure is.
         /// </summary>
         public S101ENCDataModel Load(string filePath,  S100FeatureCatalogue fc)
         {
@@ -237,12 +237,14 @@ namespace Quamero.Data.S100
                             }
                             catch
                             {
+                                throw;
                             }
                         }
                     }
                 }
                 catch (Exception ex)
                 {
+                    model = null;
                     new ExceptionHandler(ex);
                 }
             }
