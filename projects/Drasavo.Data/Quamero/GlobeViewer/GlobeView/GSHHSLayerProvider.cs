@@ -795,10 +795,10 @@ namespace Quamero.GlobeViewer.GlobeView
                                                 layer.AddPolygon(poly, presenter);
                                             }
 
-                                            // For a shape of several parts, only the first two
-                                            // parts are added and the rest are dropped.
+                                            // Moves on to the next part, so every part of a
+                                            // shape of several parts is added.
                                             if (index == 1) {
-                                                break;
+                                                continue;
                                             }
                                         }
                                     }
