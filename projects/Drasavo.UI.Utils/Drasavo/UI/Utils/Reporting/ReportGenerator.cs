@@ -302,7 +302,7 @@ namespace Drasavo.UI.Utils.Reporting
 			if (target.Data is CommonNavigationalBlock)
 			{
 				var data = (CommonNavigationalBlock)target.Data;
-				string navStatusText = ValueConverter.EnumToDisplayNameConverter(data, typeof(NavigationStatus));
+				string navStatusText = ValueConverter.EnumToDisplayNameConverter(data.NavigationStatus, typeof(NavigationStatus));
 				if (string.IsNullOrEmpty(navStatusText))
 				{
 					stringBuilder.AppendLine($"<b>Navigation Status: </b>{MissingValueText}  <br/>");
