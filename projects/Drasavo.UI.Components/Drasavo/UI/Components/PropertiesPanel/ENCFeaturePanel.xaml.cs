@@ -387,7 +387,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
         private void uiAddLinePointButton_Click(object sender, RoutedEventArgs e)
         {
-            if (manualUpdate.Feature.Spatial is GM_Curve spatialCurve)
+            // A surface takes the point on its first exterior curve, the one UpdateNavLine shows.
+            var spatial = manualUpdate.Feature.Spatial is GM_Surface surface ? surface.Exterior.Curves.FirstOrDefault() : manualUpdate.Feature.Spatial;
+            if (spatial is GM_Curve spatialCurve)
             {
                 // A new point is appended at the current geographic centre of the globe view, so
                 // it appears on screen for the user to move. The coordinates are narrowed to
