@@ -330,9 +330,10 @@ namespace Drasavo.UI.Components.PropertiesPanel
                 if (uiUpdateAllSpeed.IsChecked == true)
                 {
                     var routePoints = RoutePoint.Route.RoutePoints.ToArray();
-                    // This writes every point whose index is below Number. That is every leg
-                    // before this waypoint when Number is 1-based and matches the array order.
-                    for (int i = 0; i < RoutePoint.Number; i++)
+                    // Number is 1-based, so the points below index Number - 1 are those before
+                    // this waypoint: each holds the speed of the leg after it, every leg before
+                    // this waypoint.
+                    for (int i = 0; i < RoutePoint.Number - 1; i++)
                     {
                         routePoints[i].ExpectedSpeed = adjustedSpeed;
                     }
