@@ -196,6 +196,8 @@ namespace Quamero.SkiaUI.Reporting
                                    ));
             }
             ReportHelper.FileName = pdfFileName;
+            // Each variant starts from no sections, so the second file does not repeat the first's.
+            ReportHelper.ReportSections.Clear();
 
             if (summary != null)
             {
@@ -293,6 +295,8 @@ namespace Quamero.SkiaUI.Reporting
                                    ));
             }
             ReportHelper.FileName = pdfFileName;
+            // Each variant starts from no sections, so the second file does not repeat the first's.
+            ReportHelper.ReportSections.Clear();
 
 
             BuildCoverPageReport(summary);
