@@ -13,6 +13,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
     public class GenericWindowAdorner : Adorner
     {
         private int xOffset;
+        private bool flushRight;
         static Pen pen;
 
          Brush brush = Brushes.Transparent;
@@ -58,11 +59,11 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
         public GenericWindowAdorner(UIElement adornedElement, int offset) : base(adornedElement)
         {
             this.xOffset = offset;
+            this.flushRight = true;
 
             this.ClipToBounds = true;
 
-            // Here the box starts flush right, but the size handler later moves it to the centre
-            // rule, so this placement only holds until the first resize.
+            // Here the box starts flush right, and the size handler keeps it flush right.
             this.windowsPoint = new Point(adornedElement.RenderSize.Width - width, 0);
 
             (adornedElement as FrameworkElement).SizeChanged += GenericWindowAdorner_SizeChanged;
@@ -91,9 +92,9 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
         {
             UIElement element = sender as UIElement;
 
-            // Same rule as the first constructor; xOffset is not applied here but subtracted when
-            // drawing the box.
-            WindowsPoint = new Point(element.RenderSize.Width/2 - width, 0);
+            // Same rule as the constructor that made the adorner; xOffset is not applied here but
+            // subtracted when drawing the box.
+            WindowsPoint = new Point(flushRight ? element.RenderSize.Width - width : element.RenderSize.Width/2 - width, 0);
         }
 
 
