@@ -93,7 +93,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
             UIElement element = sender as UIElement;
 
             // Same rule as the constructor that made the adorner; xOffset is not applied here but
-            // subtracted when drawing the box.
+            // subtracted when drawing the box and its text.
             WindowsPoint = new Point(flushRight ? element.RenderSize.Width - width : element.RenderSize.Width/2 - width, 0);
         }
 
@@ -151,8 +151,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
         {
             Int32 fontSize = 14;
 
-            // The box shifts left by xOffset, while the text below does not, so a non-zero offset
-            // moves the text relative to its box.
+            // The box shifts left by xOffset, and the text below with it.
             var myRect = new Rect(new Point(WindowsPoint.X - xOffset, WindowsPoint.Y), new Size(width, height));
 
             drawingContext.DrawRoundedRectangle(TransparentBackgroundBrush, pen, myRect, cornerRadius, cornerRadius);
@@ -170,7 +169,7 @@ namespace Drasavo.WPFComponents.GlobeView.Adorners
                 formattedText.MaxTextWidth = MaxTextWidth; 
                 formattedText.MaxTextHeight = MaxTextHight;
 
-                Point textPoint = new Point(WindowsPoint.X + textOffset, WindowsPoint.Y + 10);
+                Point textPoint = new Point(WindowsPoint.X - xOffset + textOffset, WindowsPoint.Y + 10);
 
                 drawingContext.DrawText(formattedText, textPoint);
             }
