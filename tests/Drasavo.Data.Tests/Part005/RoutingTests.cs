@@ -216,5 +216,17 @@ namespace Drasavo.Data.Tests.Part005
             // Half the first leg (from the zone edge at 0.5° E) and all of the second.
             Assert.Equal(90.0, calculator.TotalRLDistanceInsideECA, 0);
         }
+
+        // The parameterless calculator works over a route helper of its own.
+        [Fact]
+        public void DistanceWithTheParameterlessCalculator()
+        {
+            var calculator = new DistanceCalculator();
+
+            calculator.CalculateRoute(new List<GPoint> { new GPoint(0, 0), new GPoint(1, 0) });
+
+            Assert.Equal(60.0, calculator.TotalRLDistance, 0);
+            Assert.Equal(0.0, calculator.TotalRLDistanceInsideECA);
+        }
     }
 }

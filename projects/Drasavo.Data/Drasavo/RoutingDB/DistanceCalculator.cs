@@ -17,6 +17,7 @@ namespace Drasavo.RoutingDB
 
         public DistanceCalculator()
         {
+            this.routeHelper = new RouteHelper();
         }
 
         public DistanceCalculator(RouteHelper routeHelper)
