@@ -57,9 +57,8 @@ namespace Quamero.AWS.Core
             return valid;
         }
         /// <summary>
-        /// Returns false only when building or logging throws; an invalid or empty recipient skips
-        /// sending and still returns true, and failures inside InternalSendEmail are swallowed
-        /// there.
+        /// Returns false when building or sending throws; an invalid or empty recipient skips
+        /// sending and still returns true.
         /// </summary>
         public bool SendTrainingTestResults(CourseCompletionNotification notification)
         {
@@ -104,8 +103,8 @@ namespace Quamero.AWS.Core
                     m.Body = BodyBuilder.ToString();
                     Console.WriteLine("Sending Training mail to" + recipientEmail + " from " + trainingMailFrom);
                     this.InternalSendEmail(m);
-                    // Logged only after InternalSendEmail returns, which it does even when the
-                    // send failed.
+                    // Logged only after InternalSendEmail returns, which it does only when the
+                    // send succeeded.
                     Log(notification);
                 }
             }
@@ -121,8 +120,8 @@ namespace Quamero.AWS.Core
             return mailSent;
         }
         /// <summary>
-        /// Errors are written to the console and not rethrown, so callers cannot tell a failed send
-        /// from a sent one.
+        /// Errors are written to the console and rethrown, so callers can tell a failed send from a
+        /// sent one.
         /// </summary>
         private void InternalSendEmail(MailMessage msg)
         {
@@ -134,6 +133,7 @@ namespace Quamero.AWS.Core
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
 
