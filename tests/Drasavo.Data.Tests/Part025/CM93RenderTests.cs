@@ -133,6 +133,38 @@ namespace Drasavo.Data.Tests.Part025
             Assert.Single(cache.GetModel(new CM93CellInfo(ds)).Features);
         }
 
+        // A first zip import of a set whose coverage file is cut short: there is no earlier copy to
+        // put back, so the import reports false.
+        [Fact]
+        public void FailedFirstZipImportReturnsFalse()
+        {
+            var zip = Path.Combine(work, "set.zip");
+            Directory.CreateDirectory(work);
+            using (var archive = System.IO.Compression.ZipFile.Open(zip, System.IO.Compression.ZipArchiveMode.Create))
+            {
+                archive.CreateEntry("CM93ES/");
+                void Add(string name, byte[] content)
+                {
+                    using var stream = archive.CreateEntry("CM93ES/" + name).Open();
+                    stream.Write(content, 0, content.Length);
+                }
+                var cell = CM93DecodeTests.MakeCell(5050000, 1230000, 123);
+                Add("C01X01.DAT", new byte[16].Concat(cell).ToArray());
+                Add("CM93_3.CAT", CM93DecodeTests.MakeCatalogue(16, (uint)cell.Length));
+                Add("CM93_3.COV", new byte[1]);
+                Add("CM93_3.ARE", CM93LicenceTests.MakeAreas("Zone 0 North"));
+                Add("CM93_3.DCT", CM93DecodeTests.MakeDictionary());
+                Add("CM93_3._ID", Encoding.ASCII.GetBytes("[ID]\nBaseName=CM93ES\nIssueNumber=12\nVersion=3.1\n"));
+            }
+            var cm93Root = Path.Combine(work, "CM93");
+            var licenceManager = CM93Licences.FindLicences(cm93Root);
+            var db = new S100_DatabaseManager(work);
+            var config = OEMConfig.InitialiseFromKey(new MemoryStream(Encoding.ASCII.GetBytes("[User]\nSystemID=quamero test 0001\nUserKey=KEY\n")));
+            var importer = new CM93Importer(db, config, cm93Root, licenceManager, new CM93Cache(null, licenceManager, cm93Root));
+
+            Assert.False(importer.ImportFromZip(zip, db));
+        }
+
         // S100_DatasetDiscovery.Map names the cell after its file name without the extension.
         [Fact]
         public async Task EntryWithoutExtensionLoads()

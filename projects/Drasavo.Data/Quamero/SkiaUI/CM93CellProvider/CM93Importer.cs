@@ -308,7 +308,8 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
                     // Runs only once the target and backup paths are known, that is, after the
                     // product file was read. The partial extraction is kept beside it as
-                    // "-failed", and then the backup is copied over the target folder.
+                    // "-failed", and then the backup, if one was made, is copied over the target
+                    // folder.
                     if (targetDirBackup != null && targetDir != null)
                     {
                         // attempt to restore to the last 'known' working state
@@ -316,7 +317,10 @@ namespace Quamero.SkiaUI.CM93CellProvider
                         {
                             DirectoryCopy.Copy(targetDir, $"{targetDir}-failed");
                         }
-                        DirectoryCopy.Copy(targetDirBackup, targetDir);
+                        if (Directory.Exists(targetDirBackup))
+                        {
+                            DirectoryCopy.Copy(targetDirBackup, targetDir);
+                        }
                     }
 
                     return false;
