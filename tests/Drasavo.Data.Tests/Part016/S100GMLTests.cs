@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Quamero.Data.S100;
@@ -138,6 +139,24 @@ namespace Drasavo.Data.Tests.Part016
             S421Route route = new S421DataSetDecoder().Decode(Write("421NOSCHEDULE.gml", Route("")));
 
             Assert.Equal(new[] { "WP1", "WP2" }, route.WayPoints.Keys);
+        }
+
+        // The route's decimals are written with a point, and read so whatever the culture.
+        [Fact]
+        public void RouteDecimalsReadTheSameInACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                S421Route route = new S421DataSetDecoder().Decode(Write("421CULTURE.gml", Route(RouteSchedule)));
+
+                Assert.Equal(0.5, route.WayPoints["WP1"].TurnRadius);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Drasavo.Data.Navigation;
@@ -103,8 +104,8 @@ namespace Quamero.Data.S100.S421
             var subNode = node.SelectSingleNode("routeInfoEditionTime");
             // Fields whose text is absent or fails to parse keep their default value,
             // DateTime.MinValue or 0. A value of zero cannot be told apart from a missing field.
-            // The parse uses the current culture, so dates and decimals written in another
-            // culture's format may be rejected.
+            // Decimals are read in the invariant culture, as XML writes them; dates and whole
+            // numbers use the current culture.
             if (subNode != null && DateTime.TryParse(subNode.InnerText, out DateTime editionTime))
                 this.Route.Info.EditionTime = editionTime;
 
@@ -140,34 +141,34 @@ namespace Quamero.Data.S100.S421
             this.Route.Info.VesselVoyage = node.SelectSingleNode("routeInfoVesselVoyage")?.InnerText;
 
             subNode = node.SelectSingleNode("routeInfoVesselHeight");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double vesselHeight))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double vesselHeight))
                 this.Route.Info.VesselHeight = vesselHeight;
 
             subNode = node.SelectSingleNode("routeInfoVesselLength");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double vesselLenhgt))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double vesselLenhgt))
                 this.Route.Info.VesselLength = vesselLenhgt;
 
             subNode = node.SelectSingleNode("routeInfoVesselBeam");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double vesselBeam))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double vesselBeam))
                 this.Route.Info.VesselBeam = vesselBeam;
 
             // These four names start with an uppercase "RouteInfo", unlike the other children.
             // XPath matching is case-sensitive, so the element in the file must use exactly this
             // casing.
             subNode = node.SelectSingleNode("RouteInfoDraftMax");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double draftMax))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double draftMax))
                 this.Route.Info.DraftMax = draftMax;
 
             subNode = node.SelectSingleNode("RouteInfoAirDraftMax");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double airDraftMax))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double airDraftMax))
                 this.Route.Info.AirDraftMax = airDraftMax;
 
             subNode = node.SelectSingleNode("RouteInfoBeamMax");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double beamMax))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double beamMax))
                 this.Route.Info.BeamMax = beamMax;
 
             subNode = node.SelectSingleNode("RouteInfoLengthMax");
-            if (subNode != null && double.TryParse(subNode.InnerText, out double lenhgthMax))
+            if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double lenhgthMax))
                 this.Route.Info.LengthMax = lenhgthMax;
         }
 
@@ -196,7 +197,7 @@ namespace Quamero.Data.S100.S421
                 }
 
                 subNode = node.SelectSingleNode("routeWaypointTurnRadius");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double turnRadius))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double turnRadius))
                     routeWaypoint.TurnRadius = turnRadius;
 
                 subNode = node.SelectSingleNode("routeWaypointExternalReferenceID");
@@ -240,11 +241,11 @@ namespace Quamero.Data.S100.S421
                     routeWaypointLeg.PortCL = portCL;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSafetyContour");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double safetyContour))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double safetyContour))
                     routeWaypointLeg.SafetyContour = safetyContour;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSafetyDepth");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double safetyDepth))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double safetyDepth))
                     routeWaypointLeg.SafetyDepth = safetyDepth;
 
                 subNode = node.SelectSingleNode("routeWaypointLegGeometryType");
@@ -252,59 +253,59 @@ namespace Quamero.Data.S100.S421
                     routeWaypointLeg.GeometryType = geometryType;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSOGMin");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double sogMin))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double sogMin))
                     routeWaypointLeg.SOGMin = sogMin;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSOGMax");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double sogMax))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double sogMax))
                     routeWaypointLeg.SOGMax = sogMax;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSTWMin");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double stwMin))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double stwMin))
                     routeWaypointLeg.STWMin = stwMin;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSTWMax");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double stwMax))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double stwMax))
                     routeWaypointLeg.STWMax = stwMax;
 
                 subNode = node.SelectSingleNode("routeWaypointLegDraft");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double draft))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double draft))
                     routeWaypointLeg.Draft = draft;
 
                 subNode = node.SelectSingleNode("routeWaypointLegDraftForward");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double draftForward))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double draftForward))
                     routeWaypointLeg.DraftFwd = draftForward;
 
                 subNode = node.SelectSingleNode("routeWaypointLegDraftAft");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double draftAft))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double draftAft))
                     routeWaypointLeg.DraftAft = draftAft;
 
                 subNode = node.SelectSingleNode("routeWaypointLegDraftMax");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double draftMax))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double draftMax))
                     routeWaypointLeg.DraftMax = draftMax;
 
                 subNode = node.SelectSingleNode("routeWaypointLegAirDraftMax");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double airDraftMax))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double airDraftMax))
                     routeWaypointLeg.AirDraftMax = airDraftMax;
 
                 subNode = node.SelectSingleNode("routeWaypointLegBeamMax");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double beamMax))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double beamMax))
                     routeWaypointLeg.BeamMax = beamMax;
 
                 subNode = node.SelectSingleNode("routeWaypointLegLengthMax");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double lengthMax))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double lengthMax))
                     routeWaypointLeg.LengthMax = lengthMax;
 
                 subNode = node.SelectSingleNode("routeWaypointLegStaticUKC");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double staticUKC))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double staticUKC))
                     routeWaypointLeg.StaticUKC = staticUKC;
 
                 subNode = node.SelectSingleNode("routeWaypointLegDynamicUKC");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double dynamicUKC))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double dynamicUKC))
                     routeWaypointLeg.DynamicUKC = dynamicUKC;
 
                 subNode = node.SelectSingleNode("routeWaypointLegSafetyMargin");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double safetyMargin))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double safetyMargin))
                     routeWaypointLeg.SafetyMargin = safetyMargin;
 
                 routeWaypointLeg.Note = node.SelectSingleNode("routeWaypointLegNote")?.InnerText;
@@ -405,7 +406,7 @@ namespace Quamero.Data.S100.S421
                     routeScheduleElement.WayPointID = waypointId;
 
                 subNode= node.SelectSingleNode("routeScheduleElementPlanSOG");
-                if (subNode != null && double.TryParse(subNode.InnerText, out double planSOG))
+                if (subNode != null && double.TryParse(subNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out double planSOG))
                     routeScheduleElement.PlanSOG = planSOG;
 
                 subNode = node.SelectSingleNode("routeScheduleElementETA");
@@ -493,11 +494,11 @@ namespace Quamero.Data.S100.S421
                 }
 
                 idStr = node.SelectSingleNode("routeActionPointRadius")?.InnerText;
-                if (double.TryParse(idStr, out double actionPointRadius))
+                if (double.TryParse(idStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double actionPointRadius))
                     actionPoint.PointRadius = actionPointRadius;
 
                 idStr = node.SelectSingleNode("routeActionPointTimeToAct")?.InnerText;
-                if (double.TryParse(idStr, out double timeToAct))
+                if (double.TryParse(idStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double timeToAct))
                     actionPoint.TimeToAct = timeToAct;
 
                 idStr = node.SelectSingleNode("routeActionPointRequiredAction")?.InnerText;
