@@ -120,6 +120,18 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Equal(270f, reading.surfaceCurrentDirection);
         }
 
+        // Group 1, the first key of Values, is the first record: its time is the first record
+        // time, and that time finds group 1 again.
+        [Fact]
+        public void SurfaceCurrentGroupOneIsTheFirstRecordTime()
+        {
+            var grid = new SurfaceCurrentGrid { DateTimeOfFirstRecord = "20260101T000000Z", DateTimeOfLastRecord = "20260101T010000Z", TimeRecordIntervalSeconds = 1800 };
+            DateTime first = grid.GetTimestamp(1).Value;
+
+            Assert.Equal(new DateTime(2026, 1, 1, 0, 0, 0), first.ToUniversalTime());
+            Assert.Equal(1, grid.GetIndex(first));
+        }
+
         // The portrayal XML carries a point as the decimal separator whatever the culture.
         [Fact]
         public void SurfaceCurrentDataSetWritesInvariantNumbers()

@@ -39,9 +39,9 @@ namespace Quamero.Data.S111
 
 
         /// <summary>
-        /// Time of a group index is the first record time plus index × interval, e.g. interval 3600
-        /// and index 2 give start + 2 h. The last record time is checked for format only and does
-        /// not bound the index.
+        /// Time of a group number, keyed as Values, is the first record time plus (number - 1) ×
+        /// interval, e.g. interval 3600 and group 3 give start + 2 h. The last record time is
+        /// checked for format only and does not bound the number.
         /// </summary>
         public DateTime? GetTimestamp(int index)
         {
@@ -66,14 +66,14 @@ namespace Quamero.Data.S111
                 return null;
             }
 
-            DateTime? nextInterval = start?.AddSeconds(index * TimeRecordIntervalSeconds);
+            DateTime? nextInterval = start?.AddSeconds((index - 1) * TimeRecordIntervalSeconds);
 
             return nextInterval;
         }
 
         /// <summary>
-        /// The total difference is tested, and dates before the first record give -1. An interval
-        /// of 0 makes the division throw.
+        /// Gives the group number, keyed as Values. The total difference is tested, and dates
+        /// before the first record give -1. An interval of 0 makes the division throw.
         /// </summary>
         public int GetIndex(DateTime dateTime)
         {
@@ -91,8 +91,8 @@ namespace Quamero.Data.S111
                 if (duration.TotalSeconds >= 0)
                 {
                     // The cast applies to TotalSeconds before dividing, so the result rounds down,
-                    // e.g. 7 h 30 min = 27000 s with a 3600 s interval gives 7.
-                    return (int)duration.TotalSeconds / TimeRecordIntervalSeconds;
+                    // e.g. 7 h 30 min = 27000 s with a 3600 s interval gives 7, group 8.
+                    return (int)duration.TotalSeconds / TimeRecordIntervalSeconds + 1;
                 }
             }
 
