@@ -61,6 +61,23 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Null(new S124GMLDecoder().Decode(Path.Combine(folder, "absent.gml")));
         }
 
+        // Point and curve parts are written under the one S-124 name, as NavwarnAreaAffected is.
+        [Fact]
+        public void WarningPartsShareOneElementNameWhateverTheirGeometry()
+        {
+            var point = new NavWarningPart();
+            point.Geometries["G1"] = new GM_Point(-1.25, 50.5) { GMLID = "G1" };
+            var curve = new NavWarningPart();
+            curve.Geometries["G2"] = new GM_Curve { GMLID = "G2" };
+            var warning = new S124NavigationWarning { S100_DatasetIdentificationInformation = new S100_DatasetIdentificationInformation { DatasetTitle = "Wreck" } };
+            warning.NavWarningParts["P1"] = point;
+            warning.NavWarningParts["P2"] = curve;
+            var dataSet = new S124DataSet();
+            dataSet.AddNavigationWarning(warning);
+
+            Assert.Equal(2, dataSet.FeaturesElement.SelectNodes("Feature/NavwarnPart").Count);
+        }
+
         static string Area(string id, string exteriorId, string interior) =>
             "<S124:NAVWARNPart gml:id='P" + id + "'><S124:geometry><S100:surfaceProperty><S100:Surface gml:id='S" + id + "'><gml:patches><gml:PolygonPatch>" +
             "<gml:exterior gml:id='" + exteriorId + "'><gml:LinearRing><gml:posList>50.0 -1.0 50.0 -0.9 50.1 -0.9 50.0 -1.0</gml:posList></gml:LinearRing></gml:exterior>" + interior +

@@ -166,8 +166,6 @@ namespace Quamero.Data.S100.S124
             PointsElement.AppendChild(pointElement);
             XmlElement navWarnElement = DocElement.CreateElement("NavwarnPart");
             navWarnElement.SetAttribute("id", strFeatureID);
-            // This element is named "NavwarnPart", while the curve and surface builders name it
-            // "NavWarnPart". The name differs only in letter case.
             navWarnElement.SetAttribute("primitive", "Point");
             XmlElement ptRefElement = DocElement.CreateElement("Point");
             ptRefElement.SetAttribute("ref", pointElement.Attributes["id"].Value);
@@ -210,7 +208,7 @@ namespace Quamero.Data.S100.S124
         private XmlElement CreateFeatureNavwarningCurveElement(XmlElement curveElement, string strFeatureID, NavWarningPart navWarnPart)
         {
             CurvesElement.AppendChild(curveElement);
-            XmlElement navWarnElement = DocElement.CreateElement("NavWarnPart");
+            XmlElement navWarnElement = DocElement.CreateElement("NavwarnPart");
             navWarnElement.SetAttribute("id", strFeatureID);
             navWarnElement.SetAttribute("primitive", "Curve");
             XmlElement curveRefElement = DocElement.CreateElement("Curve");
@@ -225,7 +223,7 @@ namespace Quamero.Data.S100.S124
         private XmlElement CreateFeatureNavwarningSurfaceElement(XmlElement geomElement, string strFeatureID, NavWarningPart navWarnPart)
         {
             SurfacesElements.AppendChild(geomElement);
-            XmlElement navWarnElement = DocElement.CreateElement("NavWarnPart");
+            XmlElement navWarnElement = DocElement.CreateElement("NavwarnPart");
             navWarnElement.SetAttribute("id", strFeatureID);
             navWarnElement.SetAttribute("primitive", "Surface");
             XmlElement surfaceRefElement = DocElement.CreateElement("Surface");
