@@ -78,6 +78,20 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Equal(2, dataSet.FeaturesElement.SelectNodes("Feature/NavwarnPart").Count);
         }
 
+        // A feature made by CreateFeature, with the primitive on itself, resolves to its point.
+        [Fact]
+        public void CreatedPointFeatureResolvesToItsPoint()
+        {
+            var dataSet = new S100GMLDataSet();
+            var pointElement = dataSet.CreatePointElement("-1.25", "50.5");
+            dataSet.PointsElement.AppendChild(pointElement);
+
+            var feature = dataSet.CreateFeature("Point", pointElement.GetAttribute("id"));
+
+            GM_Point point = Assert.IsType<GM_Point>(dataSet.GetGeometry(feature));
+            Assert.Equal(-1.25f, point.X);
+        }
+
         static string Area(string id, string exteriorId, string interior) =>
             "<S124:NAVWARNPart gml:id='P" + id + "'><S124:geometry><S100:surfaceProperty><S100:Surface gml:id='S" + id + "'><gml:patches><gml:PolygonPatch>" +
             "<gml:exterior gml:id='" + exteriorId + "'><gml:LinearRing><gml:posList>50.0 -1.0 50.0 -0.9 50.1 -0.9 50.0 -1.0</gml:posList></gml:LinearRing></gml:exterior>" + interior +

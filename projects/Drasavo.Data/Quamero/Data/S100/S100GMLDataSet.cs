@@ -520,18 +520,18 @@ namespace Quamero.Data.S100
 
         }
         /// <summary>
-        /// Method to return the primitive attribute of the first child of a feature element.
+        /// Method to return the primitive attribute of a feature element, or else of its first child.
         /// </summary>
         /// <param name="f"></param>
         /// <returns></returns>
         public string GetPrimitive(XmlElement f)
         {
-            // The primitive is read from the feature's first child, not from the feature element
-            // itself. It returns null if that child lacks the attribute, and an empty string if
-            // there is no child.
+            // A feature built by CreateFeature carries the primitive itself; otherwise it is read
+            // from the feature's first child. It returns null if that child lacks the attribute,
+            // and an empty string if there is no child.
             string primitiveType = string.Empty;
 
-            XmlNode attChild = f.FirstChild;
+            XmlNode attChild = f.HasAttribute("primitive") ? f : f.FirstChild;
 
             if(attChild != null)
             {
@@ -574,11 +574,11 @@ namespace Quamero.Data.S100
         {
             string featureGeometryID = string.Empty;
 
-            // The value from the last child wins. A child without its own child throws on the
-            // FirstChild access.
+            // The value from the last child wins. It is read from the child's own child, or from
+            // the child itself when it has none, as the GeometryRef of CreateFeature.
             foreach (var child in featureElement.ChildNodes)
             {
-                featureGeometryID = ((XmlNode)child).FirstChild.Attributes["ref"]?.Value;
+                featureGeometryID = (((XmlNode)child).FirstChild ?? (XmlNode)child).Attributes["ref"]?.Value;
             }
 
             return featureGeometryID;
