@@ -69,6 +69,7 @@ namespace Quamero.Data.S101
         public const string csWreck = "Wreck";
         public const string csSounding = "Sounding";
         public const string csDepthNoBottomFound = "DepthNoBottomFound";
+        public const string csCanal = "Canal";
         public const string csCategoryOfCanal = "categoryOfCanal";
 
         /// <summary>
@@ -160,13 +161,12 @@ namespace Quamero.Data.S101
         }
 
         /// <summary>
-        /// Horizontal clearance width. The test compares the feature code with categoryOfCanal, the
-        /// lower-case constant, so only a feature whose catalogue code is exactly that string
-        /// matches.
+        /// Horizontal clearance width of a Canal. Any other feature type, or a missing attribute,
+        /// gives Sucess false and Value 0.
         /// </summary>
         public static S101AttributeLookupResult HorizontalClearance(S101Feature s101Feature)
         {
-            if (s101Feature.FeatureCatalogueCode == csCategoryOfCanal)
+            if (s101Feature.FeatureCatalogueCode == csCanal)
             {
                 Double value = 0;
                 if (s101Feature.TryGetDoubleAttribute(S101AttributeCodeLookups.csHorizontalClearanceWidth, ref value))
