@@ -7,7 +7,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -101,6 +103,48 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(50.75, received.RoutePoints[0].Latitude, 6);
             Assert.Equal(-0.5, received.RoutePoints[1].Longitude, 6);
             Assert.Equal(49.5, received.RoutePoints[2].Latitude, 6);
+        }
+
+        // The runtime raises NetworkAvailabilityChanged only on a real network change: the test
+        // hands the device's handler the arguments it raises when the network comes back.
+        static void NetworkComesBack(RouteTransferDevice device)
+        {
+            var available = (NetworkAvailabilityEventArgs)Activator.CreateInstance(typeof(NetworkAvailabilityEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { true }, null);
+            typeof(RouteTransferDevice).GetMethod("NetworkChange_NetworkAvailabilityChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(device, new object[] { null, available });
+        }
+
+        [Fact]
+        public void NetworkBackAfterOutage_EndsTheEarlierListenerThread()
+        {
+            Directory.CreateDirectory(folder);
+            Constants.SrcID = new RouterConfig() { Src = "EI" }.GetSrcID();
+            int port = FreePort();
+            var device = new RouteTransferDevice(folder, "224.0.0.1", port) { SimulateRRTResponse = SimulateRRTResponse.None };
+            Thread listener = null;
+            // A reply RRT (it carries a file status) only raises OnReceiveRRT, on the listener thread.
+            device.OnReceiveRRT = () => listener = Thread.CurrentThread;
+            device.StartUp();
+            try
+            {
+                using (var udp = new UdpClient())
+                {
+                    byte[] rrt = Encoding.UTF8.GetBytes(new TagBlockHelper().Encode("$ECRRT,A,Solent to Le Havre,13-Dec-2026 12:00:00,,A,A", true));
+                    udp.Send(rrt, rrt.Length, "127.0.0.1", port);
+                }
+                for (int i = 0; i < 50 && listener == null; i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.NotNull(listener);
+
+                NetworkComesBack(device);
+
+                Assert.True(listener.Join(3000));
+            }
+            finally
+            {
+                device.ShutDown();
+            }
         }
     }
 }

@@ -52,6 +52,7 @@ namespace Drasavo.IO.NMEA.Exec
         private int port;
         private IPAddress ipAdd;
         UdpClient udpc = null;
+        Thread threadRouteTransferDevice;
         #endregion Private Variables
 
         #region Constructor
@@ -314,7 +315,9 @@ namespace Drasavo.IO.NMEA.Exec
             // route and the connection is confirmed.
             SendRRT(transferType: "Q");  //New to V2.0 - on start up ask if anyone is there - gets current active route AND connection
 
-            while (isRunning)
+            // A reconnect starts a new thread, which sets the flag again: the earlier thread ends
+            // because it is no longer the listener thread.
+            while (isRunning && threadRouteTransferDevice == Thread.CurrentThread)
             {
                 try
                 {
@@ -353,6 +356,9 @@ namespace Drasavo.IO.NMEA.Exec
                 catch (Exception ex)
                 { new ExceptionHandler(ex); }
             }
+            // A replaced thread leaves the handler and the new client to the thread that took its
+            // place.
+            if (threadRouteTransferDevice != Thread.CurrentThread) { return; }
             // The handler is removed when the loop ends so no late binary message triggers an
             // unpack.
             binaryMessageBuilder.OnProcessCompleteMessage -= ProcessCompleteMessage;
@@ -635,7 +641,7 @@ namespace Drasavo.IO.NMEA.Exec
                 udpc.Client.Bind(localEp);
 
                 // Start Listener Thread
-                Thread threadRouteTransferDevice = new Thread(ThreadCycle);
+                threadRouteTransferDevice = new Thread(ThreadCycle);
                 threadRouteTransferDevice.Start();
 
                 if (InstrumentPanel.TheInstrumentPanel != null)
