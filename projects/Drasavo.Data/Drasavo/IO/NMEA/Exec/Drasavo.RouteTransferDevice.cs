@@ -606,6 +606,8 @@ namespace Drasavo.IO.NMEA.Exec
             if (e.IsAvailable)
             {
                 InitialiseConnection(ipAddress, port);
+                // Its Close removed this handler: it is added again for later outages.
+                NetworkChange.NetworkAvailabilityChanged += NetworkChange_NetworkAvailabilityChanged;
             }
             else if (InstrumentPanel.TheInstrumentPanel != null)
             {
