@@ -135,8 +135,8 @@ namespace Drasavo.IO.NMEA.Exec
         private DateTime timeStamp;
 
         /// <summary>
-        /// Returns null when no logbook delegate is set; the track point is consulted only when a
-        /// logbook entry exists.
+        /// Returns null when no logbook delegate is set; with no logbook entry the track point alone
+        /// is the start point.
         /// </summary>
         public IFix Initialise()
         {
@@ -153,30 +153,30 @@ namespace Drasavo.IO.NMEA.Exec
                         dSog = newFix.SoG;
                         timeStamp = newFix.DateTime.ToUniversalTime();
                         canCalcDR = true;
+                    }
 
-                        if (InstrumentPanel.TheInstrumentPanel.VesselTrackLogger != null)
+                    if (InstrumentPanel.TheInstrumentPanel.VesselTrackLogger != null)
+                    {
+                        var lastTrack = InstrumentPanel.TheInstrumentPanel.VesselTrackLogger.LastTrackPoint(VesselTrackLogger.csOwnShip);
+                        if (lastTrack != null && newFix == null)
                         {
-                            var lastTrack = InstrumentPanel.TheInstrumentPanel.VesselTrackLogger.LastTrackPoint(VesselTrackLogger.csOwnShip);
-                            if (lastTrack != null && newFix == null)
+                            pt = new GPoint(lastTrack.GeogPosition.Longitude, lastTrack.GeogPosition.Latitude);
+                            dCog = lastTrack.Cog;
+                            dSog = lastTrack.Sog;
+                            timeStamp = lastTrack.TimeStamp;
+                            canCalcDR = true;
+                        }
+                        else if (lastTrack != null && newFix != null)
+                        {
+                            // The track point replaces the logbook entry only when it is
+                            // strictly newer.
+                            if (lastTrack.TimeStamp > timeStamp)
                             {
                                 pt = new GPoint(lastTrack.GeogPosition.Longitude, lastTrack.GeogPosition.Latitude);
                                 dCog = lastTrack.Cog;
                                 dSog = lastTrack.Sog;
                                 timeStamp = lastTrack.TimeStamp;
                                 canCalcDR = true;
-                            }
-                            else if (lastTrack != null && newFix != null)
-                            {
-                                // The track point replaces the logbook entry only when it is
-                                // strictly newer.
-                                if (lastTrack.TimeStamp > timeStamp)
-                                {
-                                    pt = new GPoint(lastTrack.GeogPosition.Longitude, lastTrack.GeogPosition.Latitude);
-                                    dCog = lastTrack.Cog;
-                                    dSog = lastTrack.Sog;
-                                    timeStamp = lastTrack.TimeStamp;
-                                    canCalcDR = true;
-                                }
                             }
                         }
                     }
