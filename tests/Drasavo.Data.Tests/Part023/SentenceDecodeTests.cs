@@ -1,5 +1,7 @@
 using Drasavo.IO.NMEA.Instruments;
 using NMEA;
+using Quamero.Data.IHO;
+using System;
 using Xunit;
 
 namespace Drasavo.Data.Tests.Part023
@@ -60,6 +62,15 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal(-1.004167, tll.Longitude, 5);
             Assert.Equal("TGT2", tll.TargetID);
             Assert.Equal("Tracking", tll.TargetStatus);
+        }
+
+        // The RMC time field (hhmmss.ss) stamps the fix with the GPS time of day, not the clock's.
+        [Fact]
+        public void RMC_TimeField_GivesTheFixItsTimeOfDay()
+        {
+            var fix = new RMCFix(Parse("$GPRMC,123519.50,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W,A*00"), true, 0, 0, AlertPriority.Unassigned);
+
+            Assert.Equal(new TimeSpan(0, 12, 35, 19, 500), fix.TimeStamp.TimeOfDay);
         }
     }
 }

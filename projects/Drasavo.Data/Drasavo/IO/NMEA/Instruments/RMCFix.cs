@@ -32,9 +32,10 @@ namespace Drasavo.IO.NMEA.Instruments
                 {
                     // [0] -> Time of Fix (HHMMSSS.SSS) UTC
                     DateTime time;
-                    // If the time field does not parse, the fix is stamped with the local clock's
-                    // UTC time, so TimeStamp is never left at its default value.
-                    if (!DateTime.TryParse(Convert.ToString(sentence.parameters[0]), out time))
+                    // The time field (hhmmss.ss) gives the UTC time of day on today's UTC date. If it
+                    // does not parse, the fix is stamped with the local clock's UTC time, so
+                    // TimeStamp is never left at its default value.
+                    if (!DateTime.TryParseExact(Convert.ToString(sentence.parameters[0], CultureInfo.InvariantCulture), new[] { "HHmmss", "HHmmss.f", "HHmmss.ff", "HHmmss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out time))
                     {
                         time = DateTime.UtcNow;
                     }
@@ -84,8 +85,8 @@ namespace Drasavo.IO.NMEA.Instruments
                         COG = dblCog;
                     // Make it with E/W 
                     double dblVariantion;
-                    // Field 8, the date, is skipped here, so TimeStamp carries only what
-                    // DateTime.TryParse makes of the time field.
+                    // Field 8, the date, is skipped here, so TimeStamp carries only the time field's
+                    // time of day.
                     if (double.TryParse(Convert.ToString(sentence.parameters[9],
                         CultureInfo.InvariantCulture), NumberStyles.Number,
                         CultureInfo.InvariantCulture, out dblVariantion))
