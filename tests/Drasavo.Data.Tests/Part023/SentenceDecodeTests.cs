@@ -72,5 +72,16 @@ namespace Drasavo.Data.Tests.Part023
 
             Assert.Equal(new TimeSpan(0, 12, 35, 19, 500), fix.TimeStamp.TimeOfDay);
         }
+
+        // The GGA, GNS and GLL time fields stamp their fixes with the GPS time of day too (the GLL
+        // has no position, as its time is set after the position, which needs a panel).
+        [Fact]
+        public void GGA_GNS_GLL_TimeFields_GiveTheFixesTheirTimeOfDay()
+        {
+            var time = new TimeSpan(0, 12, 35, 19, 500);
+            Assert.Equal(time, new GGAFix(Parse("$GPGGA,123519.50,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*00"), true, 0, 0, null, AlertPriority.Unassigned).TimeStamp.TimeOfDay);
+            Assert.Equal(time, new GNSFix(Parse("$GPGNS,123519.50,4807.038,N,01131.000,E,AA,08,0.9,545.4,46.9,,,S*00"), true, 0, 0, null, AlertPriority.Unassigned).TimeStamp.TimeOfDay);
+            Assert.Equal(time, new GLLFix(Parse("$GPGLL,,,,,123519.50,A,A*00"), true, 0, 0, AlertPriority.Unassigned).TimeStamp.TimeOfDay);
+        }
     }
 }
