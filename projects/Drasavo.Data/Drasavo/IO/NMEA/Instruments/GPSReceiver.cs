@@ -231,13 +231,14 @@ namespace Drasavo.IO.NMEA.Instruments
         /// <summary>
         /// Returns true only when errorCount is zero after this call. A missing position or one
         /// outside the latitude and longitude limits leaves lastFix and errorCount unchanged and is
-        /// rejected.
+        /// rejected; a fix that the INS check rejects leaves lastFix unchanged.
         /// </summary>
         private bool AcceptFix(IFix fix, string sentenceID)
         {
             if (fix.GeogPosition != null && fix.GeogPosition.Latitude > -90 && fix.GeogPosition.Latitude < 90
                 && fix.GeogPosition.Longitude >= -180 && fix.GeogPosition.Longitude <= 180)
             {
+                IFix previousFix = lastFix;
                 double distance = 0;
                 // Identical positions skip the distance call and count as distance 0.
                 if (lastFix != null)
@@ -266,7 +267,8 @@ namespace Drasavo.IO.NMEA.Instruments
                     }
                 }
                 // When an active INS reports GNSS integrity or plausibility not passed, the count
-                // goes up so this fix is rejected even if it was stored above.
+                // goes up so this fix is rejected, and if it was stored above the previous fix is
+                // put back.
                 if (InstrumentPanel.TheInstrumentPanel.INSReceiver != null)
                 {
                     if (InstrumentPanel.TheInstrumentPanel.INSReceiver.IsActive)
@@ -280,6 +282,10 @@ namespace Drasavo.IO.NMEA.Instruments
                             errorCount++;
                         }
                     }
+                }
+                if (errorCount != 0 && lastFix == fix)
+                {
+                    lastFix = previousFix;
                 }
             }
             else
