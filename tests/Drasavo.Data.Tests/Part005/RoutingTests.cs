@@ -217,6 +217,22 @@ namespace Drasavo.Data.Tests.Part005
             Assert.Equal(90.0, calculator.TotalRLDistanceInsideECA, 0);
         }
 
+        [Fact]
+        public void AZoneCrossedOnALaterLegIsPassedRoundAndTheWaypointsBeforeItStay()
+        {
+            // A diamond zone across the second leg; the third waypoint is inside it.
+            var projection = new MercatorProjection();
+            var zones = new HashSet<List<GPoint>> { new[] { (0, 0.8), (1, 1.5), (0, 2.2), (-1, 1.5), (0, 0.8) }
+                .Select(p => projection.Project(new GPoint(p.Item2, p.Item1))).ToList() };
+            var path = new List<GeogPosition> { new GeogPosition(0.3, 0), new GeogPosition(0.2, 0.5), new GeogPosition(0, 1.5), new GeogPosition(-0.2, 3), new GeogPosition(-0.3, 3.5) };
+
+            path = new RouteHelper().AvoidZones(path, zones);
+
+            // The crossing leg is replaced by one round the zone's southern corner; the waypoints
+            // before it stay and the leg's end is there once.
+            Assert.Equal(new[] { (0.3, 0.0), (0.2, 0.5), (-1.0, 1.5), (-0.2, 3.0), (-0.3, 3.5) }, path.Select(LatLon).ToArray());
+        }
+
         // The parameterless calculator works over a route helper of its own.
         [Fact]
         public void DistanceWithTheParameterlessCalculator()

@@ -1255,10 +1255,8 @@ namespace Drasavo.RoutingDB {
         TrimNewSegment(passingRoute, CrossingZone);
         int ins = 0;
         if (routeIndex > 0) {
+          geogPositions.RemoveAt(routeIndex + 1);
           geogPositions.RemoveAt(routeIndex);
-          geogPositions.RemoveAt(routeIndex - 1);
-          // ins starts at -1 so insertion begins at routeIndex - 1, the first removed slot.
-          ins = -1;
         }
         else if (routeIndex == 0) {
           geogPositions.RemoveAt(routeIndex + 1);
