@@ -119,6 +119,20 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
+        public void ADeleteRequestFarFromEveryLegDeletesNone()
+        {
+            string lane = WriteRtz(folder, "lane", (0, 0), (0.5, 1.0), (0, 2));
+            var lookup = LookupFromRtz(lane);
+            int legs = lookup.Graph[new GeogPosition(0, 0)].Count;
+
+            // From the first waypoint to a point more than 300 nm from every leg's end.
+            lookup.OnDeleteRoutingDB = () => new HashSet<List<GeogPosition>> { new List<GeogPosition> { new GeogPosition(0, 0), new GeogPosition(5, 5) } };
+            lookup.ReadRtzFromUpdateFolder();
+
+            Assert.Equal(legs, lookup.Graph[new GeogPosition(0, 0)].Count);
+        }
+
+        [Fact]
         public void StartupBuildsTheGraphFromTheUpdateFolderAndKeepsTheLicenceGate()
         {
             string db = Path.Combine(folder, "db");

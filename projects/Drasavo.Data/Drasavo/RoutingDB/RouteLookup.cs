@@ -1278,7 +1278,7 @@ namespace Drasavo.RoutingDB
 						HashSet<IRouteGraphLeg> items = this.Graph[source];
 						GeogPosition closest = pt2.NearestNeighbour(items);
 						double dist = pt2.RLDistTo(closest);
-						if (closest != null || dist < .1)
+						if (closest != null && dist < .1)
 						{
 							// find the dstance to closest  point
 							IRouteGraphLeg close = items.Where(l => l.GeogPosition.Equals(closest)).FirstOrDefault();
