@@ -48,8 +48,9 @@ namespace Drasavo.GFS
 
         }
 
-        public RouteOptimizer(ReadingsInterpolator readingsInterpolatorUWind, ReadingsInterpolator readingsInterpolatorVWind, bool optimiseWind, bool optimiseTide)
+        public RouteOptimizer(ReadingsInterpolator readingsInterpolatorUWind, ReadingsInterpolator readingsInterpolatorVWind, bool optimiseWind, bool optimiseTide, IGribManager gribManager)
         {
+            this.gribManager = gribManager;
             this.readingsInterpolatorUWind = readingsInterpolatorUWind;
             this.readingsInterpolatorVWind = readingsInterpolatorVWind;
             this.WindOptimisationEnabled = optimiseWind;
