@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Numerics;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.Tests.Part035;
 using Drasavo.GFS;
@@ -53,6 +54,27 @@ namespace Drasavo.Data.Tests.Part021
 
             Assert.Equal(new[] { GribTestFiles.RefTime, GribTestFiles.RefTime.AddHours(6) }, manager.TimeDic.Keys);
             Assert.Equal(6, manager.GetNearest(GribTestFiles.RefTime.AddHours(5)).PDS.ForecastTime);
+        }
+
+        [Fact]
+        public void GetTemperatureReadings_AnotherForecastSelected_GivesItsReadings()
+        {
+            // temperature 1..6 at the analysis and 21..26 six hours on
+            string path = GribTestFiles.Write("temperature.grb2",
+                GribTestFiles.Grib2(0, 0, 0, 3, 2, 50, 0, 1, 0x40, Grid(1), 0),
+                GribTestFiles.Grib2(0, 0, 6, 3, 2, 50, 0, 1, 0x40, Grid(21), 0));
+            // 100 pixels a degree, y down the screen
+            var manager = new GribManager { GribFile = path, OnGetLatLong = v => v, OnGetPixelPoint = v => new Vector2(v.X * 100, -v.Y * 100) };
+            var forecasts = manager.ForecastTimes.ToList();
+            foreach (var forecast in forecasts)
+            {
+                manager.GetReadingsInterpolator(forecast).OnGetLatLongList = points => points.Select(p => new Vector2(p.X / 100, -p.Y / 100)).ToList();
+            }
+
+            Assert.InRange(manager.GetTemperatureReadings().Max(r => r.Value), 1, 6);
+            manager.SelectedForecast = forecasts[1];
+
+            Assert.InRange(manager.GetTemperatureReadings().Min(r => r.Value), 21, 26);
         }
 
         [Fact]

@@ -88,9 +88,15 @@ namespace Drasavo.GFS
             set
             {
                 // A null value is ignored, so once a selection exists it can never be cleared
-                // through this setter.
+                // through this setter. A new selection drops the readings loaded for the old one.
                 if (value != null && selectedForecast != value)
+                {
                     selectedForecast = value;
+                    temperatureReadings = new HashSet<WeatherReading>();
+                    rainReadings = new HashSet<WeatherReading>();
+                    swellDirReadings = new HashSet<WeatherReading>();
+                    significantHeightReadings = new HashSet<WeatherReading>();
+                }
             }
         }
 
