@@ -133,13 +133,9 @@ namespace Drasavo.Data.Tests.Part025
             Assert.Single(cache.GetModel(new CM93CellInfo(ds)).Features);
         }
 
-        // A first zip import of a set whose coverage file is cut short: there is no earlier copy to
-        // put back, so the import reports false.
-        [Fact]
-        public void FailedFirstZipImportReturnsFalse()
+        // A zip of the set whose coverage file is cut short, so its import fails.
+        static void WriteCutShortSet(string zip)
         {
-            var zip = Path.Combine(work, "set.zip");
-            Directory.CreateDirectory(work);
             using (var archive = System.IO.Compression.ZipFile.Open(zip, System.IO.Compression.ZipArchiveMode.Create))
             {
                 archive.CreateEntry("CM93ES/");
@@ -156,6 +152,16 @@ namespace Drasavo.Data.Tests.Part025
                 Add("CM93_3.DCT", CM93DecodeTests.MakeDictionary());
                 Add("CM93_3._ID", Encoding.ASCII.GetBytes("[ID]\nBaseName=CM93ES\nIssueNumber=12\nVersion=3.1\n"));
             }
+        }
+
+        // A first zip import of a set whose coverage file is cut short: there is no earlier copy to
+        // put back, so the import reports false.
+        [Fact]
+        public void FailedFirstZipImportReturnsFalse()
+        {
+            var zip = Path.Combine(work, "set.zip");
+            Directory.CreateDirectory(work);
+            WriteCutShortSet(zip);
             var cm93Root = Path.Combine(work, "CM93");
             var licenceManager = CM93Licences.FindLicences(cm93Root);
             var db = new S100_DatabaseManager(work);
@@ -163,6 +169,26 @@ namespace Drasavo.Data.Tests.Part025
             var importer = new CM93Importer(db, config, cm93Root, licenceManager, new CM93Cache(null, licenceManager, cm93Root));
 
             Assert.False(importer.ImportFromZip(zip, db));
+        }
+
+        // A zip import over an earlier copy of the set fails on its cut-short coverage file: the
+        // earlier copy is put back as it was, without the files of the failed import.
+        [Fact]
+        public void FailedZipImportPutsBackTheEarlierSetWithoutTheNewFiles()
+        {
+            var cm93Root = Path.Combine(work, "CM93");
+            var setDir = Path.Combine(cm93Root, CM93Paths.ExchangeSetsDir, "CM93ES");
+            Directory.CreateDirectory(setDir);
+            File.WriteAllText(Path.Combine(setDir, "OLD.TXT"), "old");
+            var zip = Path.Combine(work, "set.zip");
+            WriteCutShortSet(zip);
+            var licenceManager = CM93Licences.FindLicences(cm93Root);
+            var db = new S100_DatabaseManager(work);
+            var config = OEMConfig.InitialiseFromKey(new MemoryStream(Encoding.ASCII.GetBytes("[User]\nSystemID=quamero test 0001\nUserKey=KEY\n")));
+            var importer = new CM93Importer(db, config, cm93Root, licenceManager, new CM93Cache(null, licenceManager, cm93Root));
+
+            Assert.False(importer.ImportFromZip(zip, db));
+            Assert.Equal(new[] { "OLD.TXT" }, Directory.GetFiles(setDir).Select(Path.GetFileName));
         }
 
         // S100_DatasetDiscovery.Map names the cell after its file name without the extension.

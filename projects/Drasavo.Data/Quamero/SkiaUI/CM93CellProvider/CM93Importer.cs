@@ -308,18 +308,25 @@ namespace Quamero.SkiaUI.CM93CellProvider
 
                     // Runs only once the target and backup paths are known, that is, after the
                     // product file was read. The partial extraction is kept beside it as
-                    // "-failed", and then the backup, if one was made, is copied over the target
-                    // folder.
+                    // "-failed", and then the backup, if one was made, is moved back in place of
+                    // the target folder, so no partial file stays beside it. The finally block is
+                    // no longer given the backup, so it is kept if the restore fails.
                     if (targetDirBackup != null && targetDir != null)
                     {
                         // attempt to restore to the last 'known' working state
+                        string backupDir = targetDirBackup;
+                        targetDirBackup = null;
                         if (Directory.Exists(targetDir))
                         {
                             DirectoryCopy.Copy(targetDir, $"{targetDir}-failed");
                         }
-                        if (Directory.Exists(targetDirBackup))
+                        if (Directory.Exists(backupDir))
                         {
-                            DirectoryCopy.Copy(targetDirBackup, targetDir);
+                            if (Directory.Exists(targetDir))
+                            {
+                                Directory.Delete(targetDir, true);
+                            }
+                            Directory.Move(backupDir, targetDir);
                         }
                     }
 
