@@ -8,6 +8,7 @@ using Drasavo.Data.ENC.SQLDB;
 using Drasavo.Data.Navigation;
 using Drasavo.Data.S57;
 using Drasavo.Data.VoyagePlan;
+using Quamero.Data.S100;
 using Quamero.SkiaUI.Reporting;
 using Xunit;
 
@@ -164,6 +165,26 @@ namespace Drasavo.Data.Tests.Part006
                 Assert.Equal(Path.Combine(folder, "Reports", "ENC Update Status Report Day.pdf"), launched);
                 // Summary, NOAA, S-101, AVCS (S-63) and AIO sections each start a page.
                 Assert.Equal(5, PageCount(launched));
+            }
+            finally
+            {
+                ReportBuilderBase.OnLaunchReport = null;
+            }
+        }
+
+        // An S-100 database that holds no S-101 data yet: the report is still written.
+        [Fact]
+        public void ENCStatusReportIsWrittenWhenTheS100DatabaseHoldsNoS101Data()
+        {
+            string launched = null;
+            ReportBuilderBase.OnLaunchReport = path => launched = path;
+            try
+            {
+                var builder = new ENCStatusReportBuilder(new S57DBManager(new FolderLookUp(folder)), new S100_DatabaseManager(folder));
+                builder.RunReport();
+
+                Assert.Equal(string.Empty, builder.LastError);
+                Assert.True(File.Exists(launched));
             }
             finally
             {

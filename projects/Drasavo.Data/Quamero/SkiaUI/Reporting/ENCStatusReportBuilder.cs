@@ -200,10 +200,10 @@ namespace Quamero.SkiaUI.Reporting
 		{
 			List<StatusResult> result = new List<StatusResult>();
 
-			if (s100DB != null)
+			// A database that holds no S-101 data yet has no "S-101" key, and gives an empty
+			// table.
+			if (s100DB != null && s100DB.S100DataDictionary.ContainsKey("S-101"))
 			{
-				// Indexing by "S-101" throws when the key is absent, and no handler covers this
-				// loop header.
 				foreach (var e in s100DB.S100DataDictionary["S-101"].Values)
 				{
 					try
