@@ -59,6 +59,16 @@ namespace Drasavo.Data.Tests.Part027
             Assert.Equal(3, PageCount(file));
         }
 
+        // Writing to a given path whose folder does not exist fails, and the caller is told.
+        [Fact]
+        public void RunToAPathInAMissingFolderThrows()
+        {
+            var helper = new ReportHelper(TempPdf());
+            helper.AppendReportSection(Rows(3), "First");
+
+            Assert.Throws<DirectoryNotFoundException>(() => helper.Run(Path.Combine(Path.GetTempPath(), "drasavo027", Guid.NewGuid().ToString("N"), "none.pdf")));
+        }
+
         [Fact]
         public void AReportWrittenOverALongerFileKeepsNoneOfItsBytes()
         {

@@ -140,8 +140,8 @@ namespace Quamero.SkiaUI.Reporting
         }
 
         /// <summary>
-        /// Writes to the given path without creating its folder, and any failure is swallowed
-        /// without report.
+        /// Writes to the given path without creating its folder, and any failure is passed on to
+        /// the caller.
         /// </summary>
         public void Run(string fileName)
         {
@@ -160,6 +160,7 @@ namespace Quamero.SkiaUI.Reporting
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 
