@@ -232,6 +232,18 @@ namespace Drasavo.Data.Tests.Part006
             Assert.Equal(1, PageCount(report.Run()));
         }
 
+        // The coefficient chart, with its side caption written sideways, is saved for the page.
+        [Fact]
+        public void CoefficientChartImageIsSaved()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Images"));
+            var report = new WeatherOptimisationReport(folder);
+
+            report.BuildCbCoefficienChartReport(new[] { new SkiaSharp.SKPoint(0, 0.5f), new SkiaSharp.SKPoint(10, 0.8f) }, "Cb", 30);
+
+            Assert.True(File.Exists(Path.Combine(folder, "Images", "CoefficienChart.png")));
+        }
+
         [Fact]
         public void RadialPlotJoinsEveryDegreeIntoOneClosedCurve()
         {

@@ -464,10 +464,10 @@ namespace Quamero.SkiaUI.Reporting
                 y = (float)(chartBuilder.Image.Height - ((chartBuilder.Image.Height / 2) + chartBuilder.Margin));
 
 
-                // The vertical flag is set on the shared DefaultFormat after the first legend is
+                // The vertical flag is set on the chart builder after the first legend is
                 // drawn. Only the second legend is written sideways, so these two steps must keep
                 // their order.
-                chartBuilder.DefaultFormat.FormatFlags = StringFormatFlags.DirectionVertical;
+                chartBuilder.TextIsVertical = true;
                 chartBuilder.PlotLegend(xAxis, new SkiaSharp.SKPoint(x, y), null);
 
                 // This is the same file name for every coefficient chart, so each call overwrites
