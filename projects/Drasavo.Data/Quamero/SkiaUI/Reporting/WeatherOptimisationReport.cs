@@ -457,7 +457,7 @@ namespace Quamero.SkiaUI.Reporting
                 // edge of the image.
                 float x = (float)(chartBuilder.Image.Width / 2);
                 float y = (float)chartBuilder.Image.Height - (chartBuilder.Margin/2);
-                chartBuilder.PlotLegend(yAxis, new SkiaSharp.SKPoint(x, y), null);
+                chartBuilder.PlotLegend(xAxis, new SkiaSharp.SKPoint(x, y), null);
                 // The second legend sits near the left edge, 20 pixels inside half the margin, and
                 // about a margin above the vertical centre.
                 x = (float)(chartBuilder.Margin/2) - 20;
@@ -468,7 +468,7 @@ namespace Quamero.SkiaUI.Reporting
                 // drawn. Only the second legend is written sideways, so these two steps must keep
                 // their order.
                 chartBuilder.TextIsVertical = true;
-                chartBuilder.PlotLegend(xAxis, new SkiaSharp.SKPoint(x, y), null);
+                chartBuilder.PlotLegend(yAxis, new SkiaSharp.SKPoint(x, y), null);
 
                 // This is the same file name for every coefficient chart, so each call overwrites
                 // the last image.
