@@ -250,6 +250,16 @@ namespace Drasavo.Data.Tests.Part026
             Assert.True(((GlobeCanvas)viewer.Canvas).ToRenderCount >= 3);
         }
 
+        // A relative arc of radius 10 from (10,0) ends 20 along, at (30,0), and bulges 10 to one side.
+        [Fact]
+        public void RelativeArcCommandIsDrawnFromTheCurrentPoint()
+        {
+            SKPath path = new DrawCommandParser("M0,0 l10,0 a10,10 0 0 1 20,0").GetGeometries();
+
+            Assert.Equal(new SKPoint(30, 0), path.LastPoint);
+            Assert.Equal(10, path.TightBounds.Height, 2);
+        }
+
         [Fact]
         public void PixelToGeographicRoundTripHoldsWithRotation()
         {

@@ -307,8 +307,12 @@ namespace Quamero.SkiaUI.GlobeViewer
                             newSegment = true;
                         break;
                         case CommandType.a:
-                            geometries.AddPath(pathGeometry);
-                            newSegment = true;
+                            // rx, ry, x-axis rotation, large-arc and sweep flags, then the end
+                            // point relative to the current one, as for a relative line.
+                            float[] a = command.GetValues();
+                            pathGeometry.RArcTo(a[0], a[1], a[2], a[3] != 0 ? SKPathArcSize.Large : SKPathArcSize.Small,
+                                a[4] != 0 ? SKPathDirection.Clockwise : SKPathDirection.CounterClockwise, a[5], a[6]);
+                            pos = Vector2.Add(pos, new Vector2(a[5], a[6]));
                         break;
                         default:
                             // Commands with no case of their own add the current sub-path and end
