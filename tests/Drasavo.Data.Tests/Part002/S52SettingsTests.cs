@@ -42,5 +42,13 @@ namespace Drasavo.Data.Tests.Part002
             categories.Standard.IsVisible = false;
             Assert.False(categories.DryingLine.IsVisible);
         }
+
+        [Fact]
+        public void HidingTheInformationAreaHidesItsCategoryCode()
+        {
+            var categories = new ENCDisplayCategories();
+            categories.InformationArea.IsVisible = false;
+            Assert.False(categories.FindCheck("26240").IsVisible);
+        }
     }
 }

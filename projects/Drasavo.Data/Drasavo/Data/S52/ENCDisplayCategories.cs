@@ -191,15 +191,14 @@ namespace Drasavo.Data.S52
             VisibilityControl boundariesAndLimits220 = new VisibilityControl("26220", "Anchorage", true, true, false, BoundariesAndLimits);
             VisibilityControl boundariesAndLimits240 = new VisibilityControl("26240", "Dumping Ground", true, true, false, BoundariesAndLimits);
             VisibilityControl boundariesAndLimits250 = new VisibilityControl("26250", "CargoTransShipment", true, true, false, BoundariesAndLimits);
-            // This shares the Name "26240" with boundariesAndLimits240. That local is written to
-            // allCategories after this one, so a lookup of "26240" returns the "Dumping Ground"
-            // control. InformationArea is then reachable only through its property.
+            // This shares the Name "26240" with boundariesAndLimits240. It is written to
+            // allCategories after that local, so a lookup of "26240" returns InformationArea.
             InformationArea = new VisibilityControl("26240", "Information area and dumping ground", true, true, false, BoundariesAndLimits);
-            allCategories[InformationArea.Name] = InformationArea;
             allCategories[BoundariesAndLimits.Name] = BoundariesAndLimits;
             allCategories[boundariesAndLimits50.Name] = boundariesAndLimits50;
             allCategories[boundariesAndLimits220.Name] = boundariesAndLimits220;
             allCategories[boundariesAndLimits240.Name] = boundariesAndLimits240;
+            allCategories[InformationArea.Name] = InformationArea;
             allCategories[boundariesAndLimits250.Name] = boundariesAndLimits250;
 
             this.ProhibitedAndRestrictedAreas = new VisibilityControl("26000", "Restricted and Cautionary Areas", true, true, false, Standard);
