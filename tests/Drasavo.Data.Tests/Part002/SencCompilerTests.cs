@@ -81,5 +81,21 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(CompilerState.Running, compiler.State);
             compiler.ShutDown();
         }
+
+        // The chart downloaders queue their cells each from its own thread: every cell keeps its
+        // results.
+        [Fact]
+        public void CellsQueuedFromSeveralThreadsAllKeepTheirResults()
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var compiler = new SencCompiler(new S57DBManager(new TestFolders(folder)));
+            System.Threading.Tasks.Task.WaitAll(Enumerable.Range(0, 4).Select(t => System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < 20000; i++)
+                    compiler.AddENCToCompileQueue(new Drasavo.Data.ENC.SQLDB.ENC(folder, folder, null) { ID = t * 20000 + i }, new List<S63ImportResult>());
+            })).ToArray());
+
+            Assert.Equal(80000, compiler.ResultsDictionary.Count);
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace Drasavo.Data.ENC.SQLDB
             dbManger.SencCompiler = this;
             TheSencCompiler = this;
             CompileQueue = new ConcurrentQueue<long>();
-            ResultsDictionary = new Dictionary<long, List<S63ImportResult>>();
+            ResultsDictionary = new ConcurrentDictionary<long, List<S63ImportResult>>();
         }
 
         public static SencCompiler TheSencCompiler;
@@ -43,7 +43,7 @@ namespace Drasavo.Data.ENC.SQLDB
         public ManualResetEvent SyncEvent { get; private set; }
         public IENCSQLDBManager DBManager { get; set; }
         public ConcurrentQueue<long> CompileQueue { get; private set; }
-        public Dictionary<long, List<S63ImportResult>> ResultsDictionary { get; private set; }
+        public ConcurrentDictionary<long, List<S63ImportResult>> ResultsDictionary { get; private set; }
         public CompilerState State { get; private set; }
         public string CompileStage = "Verifying";
         public OnCompileENCCompleted OnCompileENCCompleted { get; set; }
