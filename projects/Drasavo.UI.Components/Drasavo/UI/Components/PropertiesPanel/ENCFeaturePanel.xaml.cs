@@ -181,7 +181,7 @@ namespace Drasavo.UI.Components.PropertiesPanel
                     {
                         // Only the first exterior curve is edited; any other curves of the surface
                         // are left as they are.
-                        nline = surface.Exterior.Curves.FirstOrDefault().AsLine;
+                        nline = surface.Exterior.Curves.FirstOrDefault()?.AsLine;
                         uiLinePointsProperties.DataContext = nline;
                     }
                     break;
