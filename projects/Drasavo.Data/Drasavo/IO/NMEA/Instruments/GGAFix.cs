@@ -21,7 +21,7 @@ namespace Drasavo.IO.NMEA.Instruments
                 if (sentence.SentenceID == SentenceIdentifiers.GGA)
                 {
                     DateTime st;
-                    if (!DateTime.TryParseExact(Convert.ToString(sentence.parameters[0], CultureInfo.InvariantCulture), new[] { "HHmmss", "HHmmss.f", "HHmmss.ff", "HHmmss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out st))
+                    if (!TryParseTime(sentence.parameters[0], out st))
                     {
                         st = DateTime.UtcNow;
                     }

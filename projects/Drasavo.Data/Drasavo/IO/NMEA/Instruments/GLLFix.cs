@@ -39,7 +39,7 @@ namespace Drasavo.IO.NMEA.Instruments
                         }
                     }
                     DateTime st;
-                    if (!DateTime.TryParseExact(Convert.ToString(sentence.parameters[4], CultureInfo.InvariantCulture), new[] { "HHmmss", "HHmmss.f", "HHmmss.ff", "HHmmss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out st))
+                    if (!TryParseTime(sentence.parameters[4], out st))
                     {
                         // An unreadable time falls back to the current UTC time.
                         st = DateTime.UtcNow;

@@ -1,6 +1,7 @@
 using Drasavo.Data.Navigation;
 using Drasavo.IO.NMEA.Exec;
 using System;
+using System.Globalization;
 
 namespace Drasavo.IO.NMEA.Instruments
 {
@@ -17,6 +18,15 @@ namespace Drasavo.IO.NMEA.Instruments
             IsPrimary = isPrimary;
             OffsetCentre = offsetCentre;
             OffsetFwdAft = offsetFwdAft;
+        }
+
+        /// <summary>
+        /// Reads a sentence's time field (hhmmss with up to three decimals) as the UTC time of day
+        /// on today's UTC date.
+        /// </summary>
+        protected static bool TryParseTime(object field, out DateTime time)
+        {
+            return DateTime.TryParseExact(Convert.ToString(field, CultureInfo.InvariantCulture), new[] { "HHmmss", "HHmmss.f", "HHmmss.ff", "HHmmss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out time);
         }
 
         public double OffsetCentre { get; private set; }

@@ -35,7 +35,7 @@ namespace Drasavo.IO.NMEA.Instruments
                     // The time field (hhmmss.ss) gives the UTC time of day on today's UTC date. If it
                     // does not parse, the fix is stamped with the local clock's UTC time, so
                     // TimeStamp is never left at its default value.
-                    if (!DateTime.TryParseExact(Convert.ToString(sentence.parameters[0], CultureInfo.InvariantCulture), new[] { "HHmmss", "HHmmss.f", "HHmmss.ff", "HHmmss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out time))
+                    if (!TryParseTime(sentence.parameters[0], out time))
                     {
                         time = DateTime.UtcNow;
                     }
