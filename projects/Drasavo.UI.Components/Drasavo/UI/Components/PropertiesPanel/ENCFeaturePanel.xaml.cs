@@ -126,6 +126,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
         {
             skiaLineView.PaintSurface -= skiaLineView_PaintSurface;
             skiaAreaView.PaintSurface -= skiaAreaView_PaintSurface;
+            // Loaded makes new previews each time, so these ones leave their panels.
+            uiView.Children.Remove(skiaLineView);
+            uiFillView.Children.Remove(skiaAreaView);
             this.ENCEditWindow.GlobeViewer.MouseToolMode = MouseToolMode.None;
             // The exterior ring is closed when the panel goes away, so a surface whose points were
             // edited or added here ends as a closed ring.
