@@ -348,8 +348,9 @@ namespace Drasavo.UI.Components.PropertiesPanel
 
         private void uiETAPicker_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            // Number 1 has no earlier leg to re-time, so any pending speed is cleared.
-            if(RoutePoint.Number == 1)
+            // Number 1 has no earlier leg to re-time, and a cleared picker gives no ETA, so any
+            // pending speed is cleared.
+            if(RoutePoint.Number == 1 || this.uiETAPicker.Value == null)
             {
                 this.uiAdjustedSpeed.Text = "---";
                 this.adjustedSpeed = -1;
