@@ -22,6 +22,13 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(120, west.RLDistTo(east), 6);
         }
 
+        // --- Rhumb line across the equator: 50N to 45S on one meridian is 95 degrees of latitude
+        [Fact]
+        public void RhumbLineDistanceAcrossTheEquator()
+        {
+            Assert.Equal(5700, new GeogPosition(50, 0).RLDistTo(new GeogPosition(-45, 0)), 6);
+        }
+
         // --- Great circle: distance in nautical miles, initial course, destination
         [Fact]
         public void GreatCircleCourseAndDistance()

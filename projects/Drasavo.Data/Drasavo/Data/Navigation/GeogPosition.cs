@@ -164,7 +164,7 @@ namespace Drasavo.Data.Navigation
 		}
 
 		/// <summary>
-		/// Maps by steps of 180 into [0, 180), so -30 becomes 150; DLat depends on this.
+		/// Maps by steps of 180 into [0, 180), so -30 becomes 150.
 		/// </summary>
 		public static double NormalizeAngle180(double angle)
 		{
@@ -178,19 +178,11 @@ namespace Drasavo.Data.Navigation
 		}
 
 		/// <summary>
-		/// Unsigned latitude difference in degrees: 30 and -30 normalize to 30 and 150 and give 60.
+		/// Unsigned latitude difference in degrees: 30 and -30 give 60, 50 and -45 give 95.
 		/// </summary>
 		public static double DLat(double latA, double latB)
 		{
-			double a = NormalizeAngle180(latA);
-			double b = NormalizeAngle180(latB);
-			double dLat = a - b;
-
-			if (dLat > 90)
-				dLat = 180 - dLat;
-
-			if (dLat < -90)
-				dLat = 180 + dLat;
+			double dLat = latA - latB;
 
 			return Math.Abs(dLat);
 		}
