@@ -29,6 +29,16 @@ namespace Drasavo.Data.Tests.Part002
             Assert.Equal(5700, new GeogPosition(50, 0).RLDistTo(new GeogPosition(-45, 0)), 6);
         }
 
+        // --- Rhumb line from 10E to 100W: the short way is west, for course and distance alike
+        [Fact]
+        public void RhumbLineCourseGoesTheShortWayWithoutCrossingTheDateLine()
+        {
+            var from = new GeogPosition(0, 10);
+            var to = new GeogPosition(0, -100);
+            Assert.Equal(270, from.RLCourseTo(to), 6);
+            Assert.Equal(6600, from.RLDistTo(to), 6);
+        }
+
         // --- Great circle: distance in nautical miles, initial course, destination
         [Fact]
         public void GreatCircleCourseAndDistance()

@@ -749,14 +749,14 @@ namespace Drasavo.Data.Navigation
 					courseTo = Math.Atan(deltaLong / deltaMerc) * GeogPosition.RADIANStoDEGREES;
 
 					// These are distances from the antimeridian. When the longitudes have opposite
-					// signs and either lies within 90° of it, the route is taken across 180° and
-					// the east/west sense of the quadrant rules is swapped.
+					// signs and together lie less than 180° from it, the route is taken across 180°
+					// and the east/west sense of the quadrant rules is swapped.
 					double a = DLong(180, Longitude);
 					double b = DLong(180, position.Longitude);
 
 					if (Longitude > 0 && position.Longitude < 0)
 					{
-						if ((a < 90 || b < 90))
+						if (a + b < 180)
 						{
 							gt180 = true;
 						}
@@ -764,7 +764,7 @@ namespace Drasavo.Data.Navigation
 
 					if (Longitude < 0 && position.Longitude > 0)
 					{
-						if ((a < 90 || b < 90))
+						if (a + b < 180)
 						{
 							gt180 = true;
 						}
