@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Drasavo.Data.Navigation;
 using Drasavo.IO.Spatial;
 using Xunit;
@@ -37,6 +38,20 @@ namespace Drasavo.Data.Tests.Part002
             var to = new GeogPosition(0, -100);
             Assert.Equal(270, from.RLCourseTo(to), 6);
             Assert.Equal(6600, from.RLDistTo(to), 6);
+        }
+
+        // --- Nearest neighbour: the parallel search over many positions gives the nearest one
+        [Fact]
+        public void NearestNeighbourOfManyPositionsIsTheNearest()
+        {
+            for (int run = 0; run < 20; run++)
+            {
+                var positions = new List<GeogPosition>();
+                for (int i = 0; i < 100000; i++)
+                    positions.Add(new GeogPosition(0, 10 - i * 0.00009));
+
+                Assert.Same(positions[positions.Count - 1], new GeogPosition(0, 0).NearestNeighbour(positions));
+            }
         }
 
         // --- Great circle: distance in nautical miles, initial course, destination

@@ -1220,16 +1220,20 @@ namespace Drasavo.Data.Navigation
 				GeogPosition start = geogPositions.FirstOrDefault();
 				GeogPosition nearest = start;
 				var dist = this.RLDistTo(start);
+				object sync = new object();
 
 				Parallel.ForEach(geogPositions, position =>
 			   {
 
 				   var pos = this.RLDistTo(position);
 
-				   if (pos < dist)
+				   lock (sync)
 				   {
-					   Interlocked.Exchange(ref nearest, position);
-					   Interlocked.Exchange(ref dist, pos);
+					   if (pos < dist)
+					   {
+						   Interlocked.Exchange(ref nearest, position);
+						   Interlocked.Exchange(ref dist, pos);
+					   }
 				   }
 			   });
 
