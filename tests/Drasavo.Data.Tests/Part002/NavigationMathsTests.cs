@@ -54,6 +54,20 @@ namespace Drasavo.Data.Tests.Part002
             }
         }
 
+        // --- Nearest neighbour: the parallel search over many legs gives the nearest leg's position
+        [Fact]
+        public void NearestNeighbourOfManyLegsIsTheNearest()
+        {
+            for (int run = 0; run < 20; run++)
+            {
+                var legs = new List<IRouteGraphLeg>();
+                for (int i = 0; i < 100000; i++)
+                    legs.Add(new RouteGraphLeg(new GeogPosition(0, 10 - i * 0.00009)));
+
+                Assert.Same(legs[legs.Count - 1].GeogPosition, new GeogPosition(0, 0).NearestNeighbour(legs));
+            }
+        }
+
         // --- Great circle: distance in nautical miles, initial course, destination
         [Fact]
         public void GreatCircleCourseAndDistance()

@@ -1253,15 +1253,19 @@ namespace Drasavo.Data.Navigation
 				GeogPosition start = legs.FirstOrDefault().GeogPosition;
 				GeogPosition nearest = start;
 				var dist = this.RLDistTo(start);
+				object sync = new object();
 
 				Parallel.ForEach(legs, leg =>
 				{
 					var pos = this.RLDistTo(leg.GeogPosition);
 
-					if (pos < dist)
+					lock (sync)
 					{
-						Interlocked.Exchange(ref nearest, leg.GeogPosition);
-						Interlocked.Exchange(ref dist, pos);
+						if (pos < dist)
+						{
+							Interlocked.Exchange(ref nearest, leg.GeogPosition);
+							Interlocked.Exchange(ref dist, pos);
+						}
 					}
 				});
 
