@@ -105,6 +105,18 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
+        public void AWaypointReachedPastBlockedLandIsKept()
+        {
+            // An island on the equator blocks waypoint 0 to waypoint 2; the destination is clear of it.
+            RouteHelper.LandTesters.Add(Square(-0.1, 0.4, 0.1, 0.6));
+            var path = new List<GeogPosition> { new GeogPosition(0, 0), new GeogPosition(0.5, 0.5), new GeogPosition(0, 1), new GeogPosition(0.5, 1.5) };
+
+            path = new RouteHelper().TrimAroundLand(path);
+
+            Assert.Equal(new[] { (0.0, 0.0), (0.5, 1.5) }, path.Select(LatLon).ToArray());
+        }
+
+        [Fact]
         public void ClosedPointsAreAvoided()
         {
             string north = WriteRtz(folder, "north", (0, 0), (0.5, 1.0), (0, 2));

@@ -107,15 +107,15 @@ namespace Drasavo.RoutingDB {
     {
       MercatorProjection projection = new MercatorProjection();
       // Looks from waypoint 3 onwards for the first waypoint reachable from waypoint 0 without
-      // meeting land. It then removes indices 1 through i, that waypoint included. Blocked stays
-      // true afterwards, so the caller returns without another pass.
+      // meeting land. It then removes indices 1 through i - 1, so that waypoint follows waypoint
+      // 0. Blocked stays true afterwards, so the caller returns without another pass.
       void TryAvoidObsticale()
       {
         for (int i = 3; i < geogPositions.Count; i++) {
           GPoint LastP = projection.Project(geogPositions[0].Point);
           GPoint EndP = projection.Project(geogPositions[i].Point);
           if (!TestLineIntersectsLand(LastP, EndP)) {
-            for (int x = i; x > 0; x--) {
+            for (int x = i - 1; x > 0; x--) {
               geogPositions.RemoveAt(x);
             }
             return;
