@@ -131,6 +131,20 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
+        public void TheShortestOptionSkipsANearerVertexWithNoWayToTheTarget()
+        {
+            string lane = WriteRtz(folder, "lane", (0, 0), (0, 1), (0, 2));
+            // A short route of its own, nearer the start than the lane and not joined to it.
+            WriteRtz(Path.Combine(folder, "updates"), "apart", (0.3, -0.2), (0.6, -0.2));
+            var lookup = LookupFromRtz(lane);
+
+            var path = lookup.FindShortestFromOptions(new GeogPosition(0.3, -0.3), new GeogPosition(0, 2), new RouteQuery(), 10);
+
+            // The path comes back target first, from a vertex of the lane.
+            Assert.Equal((0.0, 2.0), path.Select(LatLon).FirstOrDefault());
+        }
+
+        [Fact]
         public void ADeleteRequestFarFromEveryLegDeletesNone()
         {
             string lane = WriteRtz(folder, "lane", (0, 0), (0.5, 1.0), (0, 2));

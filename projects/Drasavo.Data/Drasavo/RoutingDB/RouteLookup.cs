@@ -277,7 +277,8 @@ namespace Drasavo.RoutingDB
 		public List<GeogPosition> FindShortestFromOptions(GeogPosition ptA, GeogPosition ptB, RouteQuery query, int closestCount = 5)
 		{
 			// Neighbours are ordered by their key, and at most closestCount of them are tried. The
-			// first result sets the distance that later candidates must beat.
+			// first result sets the distance that later candidates must beat. An empty result from a
+			// vertex other than the target found no path, so it counts as endless.
 			var options = ptA.NearestNeighbours(this.Graph.Keys).OrderBy(c => c.Key);
 
 			List<GeogPosition> bestOption = new List<GeogPosition>();
@@ -291,12 +292,12 @@ namespace Drasavo.RoutingDB
 				{
 					bestOption = this.AStar(geogPosition, ptB, query);
 					Drasavo.Data.Navigation.RouteHelper helper = new Drasavo.Data.Navigation.RouteHelper();
-					shortestDist = helper.CalculateTotalDistance(bestOption);
+					shortestDist = bestOption.Count == 0 && geogPosition != ptB ? double.MaxValue : helper.CalculateTotalDistance(bestOption);
 				}
 				else
 				{
 					List<GeogPosition> posItem = this.AStar(geogPosition, ptB, query);
-					double testdist = new Drasavo.Data.Navigation.RouteHelper().CalculateTotalDistance(posItem);
+					double testdist = posItem.Count == 0 && geogPosition != ptB ? double.MaxValue : new Drasavo.Data.Navigation.RouteHelper().CalculateTotalDistance(posItem);
 					if (testdist < shortestDist)
 					{
 						shortestDist = testdist;
