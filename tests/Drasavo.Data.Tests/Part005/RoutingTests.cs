@@ -138,10 +138,32 @@ namespace Drasavo.Data.Tests.Part005
             WriteRtz(Path.Combine(folder, "updates"), "apart", (0.3, -0.2), (0.6, -0.2));
             var lookup = LookupFromRtz(lane);
 
-            var path = lookup.FindShortestFromOptions(new GeogPosition(0.3, -0.3), new GeogPosition(0, 2), new RouteQuery(), 10);
+            var path = lookup.FindShortestFromOptions(new GeogPosition(0.3, -0.3), new GeogPosition(0, 2), new RouteQuery(), out _, 10);
 
             // The path comes back target first, from a vertex of the lane.
             Assert.Equal((0.0, 2.0), path.Select(LatLon).FirstOrDefault());
+        }
+
+        [Fact]
+        public void AnAutoRouteFromClosedWaterRunsThroughTheVertexItsSearchStartedFrom()
+        {
+            // A lies in closed water, nearest to a short route that is not joined to the lane.
+            var closedWater = Square(0.2, -0.4, 0.4, -0.25);
+            RouteHelper.InternationalWaterTesters = new HashSet<List<GPoint>> { closedWater };
+            RouteHelper.LookupDic[closedWater] = new Area();
+            string lane = WriteRtz(folder, "lane", (0, 0), (0, 2));
+            WriteRtz(Path.Combine(folder, "updates"), "apart", (0.3, -0.2), (0.6, -0.2));
+            var lookup = LookupFromRtz(lane);
+
+            var path = lookup.FindPath(new GeogPosition(0.3, -0.3), new GeogPosition(0, 2), new RouteQuery { ProcessingOption = RouteQueryProcessingOption.Auto });
+
+            RouteHelper.LookupDic.Remove(closedWater);
+            Assert.Equal(new[] { (0.3, -0.3), (0.0, 0.0), (0.0, 2.0) }, path.Select(LatLon).ToArray());
+        }
+
+        private class Area : ISelectable
+        {
+            public bool IsSelected { get; set; }
         }
 
         [Fact]

@@ -133,7 +133,8 @@ namespace Drasavo.RoutingDB
 			}
 
 			// Under Auto, when A is off the graph and in closed water, no fan is built. Instead,
-			// searches are run from the ten nearest vertices and the shortest result is kept.
+			// searches are run from the ten nearest vertices and the shortest result is kept, with
+			// its start vertex in place of the nearest.
 			bool isAutoAndApointIsOnLand = distToNearestPoint > isSameDist && query.ProcessingOption == RouteQueryProcessingOption.Auto &
 				isAPointInClosedWater;
 
@@ -142,7 +143,7 @@ namespace Drasavo.RoutingDB
 
 			if (isAutoAndApointIsOnLand)
 			{
-				path = this.FindShortestFromOptions(ptA, nearestB, query, 10);
+				path = this.FindShortestFromOptions(ptA, nearestB, query, out nearestA, 10);
 			}
 			else
 			{
@@ -274,14 +275,16 @@ namespace Drasavo.RoutingDB
 		/// <param name="ptB"></param>
 		/// <param name="query"></param>
 		/// <returns></returns>
-		public List<GeogPosition> FindShortestFromOptions(GeogPosition ptA, GeogPosition ptB, RouteQuery query, int closestCount = 5)
+		public List<GeogPosition> FindShortestFromOptions(GeogPosition ptA, GeogPosition ptB, RouteQuery query, out GeogPosition start, int closestCount = 5)
 		{
 			// Neighbours are ordered by their key, and at most closestCount of them are tried. The
 			// first result sets the distance that later candidates must beat. An empty result from a
-			// vertex other than the target found no path, so it counts as endless.
+			// vertex other than the target found no path, so it counts as endless. start is the
+			// vertex the kept result was searched from, which the result itself leaves out.
 			var options = ptA.NearestNeighbours(this.Graph.Keys).OrderBy(c => c.Key);
 
 			List<GeogPosition> bestOption = new List<GeogPosition>();
+			start = null;
 
 			double shortestDist = 0;
 			int count = 0;
@@ -291,6 +294,7 @@ namespace Drasavo.RoutingDB
 				if (count == 0)
 				{
 					bestOption = this.AStar(geogPosition, ptB, query);
+					start = geogPosition;
 					Drasavo.Data.Navigation.RouteHelper helper = new Drasavo.Data.Navigation.RouteHelper();
 					shortestDist = bestOption.Count == 0 && geogPosition != ptB ? double.MaxValue : helper.CalculateTotalDistance(bestOption);
 				}
@@ -302,6 +306,7 @@ namespace Drasavo.RoutingDB
 					{
 						shortestDist = testdist;
 						bestOption = posItem;
+						start = geogPosition;
 					}
 				}
 				count++;
