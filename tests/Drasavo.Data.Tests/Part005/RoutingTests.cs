@@ -117,6 +117,18 @@ namespace Drasavo.Data.Tests.Part005
         }
 
         [Fact]
+        public void AWaypointInALaneHeadingNearNorthIsKept()
+        {
+            // The lane runs 355 degrees; the leg from waypoint 1 runs 5 degrees.
+            RouteHelper.TSSZones.Add(new TSSZone { Orientation = 355, Points = new List<GPoint> { new GPoint(-0.1, -0.1), new GPoint(-0.1, 0.1), new GPoint(0.1, 0.1), new GPoint(0.1, -0.1), new GPoint(-0.1, -0.1) } });
+            var path = new List<GeogPosition> { new GeogPosition(-1, 0), new GeogPosition(0, 0), new GeogPosition(1, 0.0875) };
+
+            path = new RouteHelper().TrimTSS(path);
+
+            Assert.Equal(new[] { (-1.0, 0.0), (0.0, 0.0), (1.0, 0.088) }, path.Select(LatLon).ToArray());
+        }
+
+        [Fact]
         public void ClosedPointsAreAvoided()
         {
             string north = WriteRtz(folder, "north", (0, 0), (0.5, 1.0), (0, 2));

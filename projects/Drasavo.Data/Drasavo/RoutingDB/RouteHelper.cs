@@ -166,7 +166,8 @@ namespace Drasavo.RoutingDB {
     /// Works back from the last leg. A leg may start inside a traffic separation zone with a course
     /// more than 50 degrees from the zone orientation. If so, it loses its starting waypoint,
     /// provided the line joining the neighbours meets no land. Example: orientation 90 and course
-    /// 150 differ by 60, so the waypoint is a candidate.
+    /// 150 differ by 60, so the waypoint is a candidate; orientation 355 and course 5 differ by 10
+    /// across north, so it is not.
     /// </summary>
     public List<GeogPosition> TrimTSS(List<GeogPosition> geogPositions)
     {
@@ -181,7 +182,7 @@ namespace Drasavo.RoutingDB {
           var bearing = p2.RLCourseTo(p1);
           var zone = FindTSSZoneContaining(p2.Point);
           if (zone != null) {
-            if (Math.Abs(zone.Orientation - bearing) > 50) {
+            if (Math.Abs(Math.IEEERemainder(zone.Orientation - bearing, 360)) > 50) {
               // The leg from waypoint 0 is never changed, because waypoint 0 has no neighbour
               // before it.
               if (i - 2 >= 0) {
