@@ -76,6 +76,19 @@ namespace Drasavo.Data.Tests.Part016
             Assert.Empty(db.FindByIntersect(new[] { "S-104" }, new GPoint(-0.9, 50.3), new GPoint(-0.8, 50.3), 3704));
         }
 
+        // An entry made by GetOrCreate has no coverage yet: point and route searches pass over it.
+        [Fact]
+        public void SearchesSkipAnEntryWithoutCoverage()
+        {
+            var db = new S100_DatabaseManager(work);
+            S100_DatasetDiscovery ds = db.GetOrCreate("104TEST.h5", "S-104");
+            ds.DataCoverage = new S100_DataCoverage { Bounds = S100_Extent.Create(new GBounds(-1.0, 50.0, -0.7, 50.2)) };
+            db.GetOrCreate("104NONE.h5", "S-104");
+
+            Assert.Equal(new[] { ds }, db.FindByPoint(new[] { "S-104" }, new GPoint(-0.9, 50.1)));
+            Assert.Equal(new[] { ds }, db.FindByIntersect(new[] { "S-104" }, new GPoint(-0.9, 50.1), new GPoint(-0.8, 50.1)));
+        }
+
         // A circle segment reads back with its radius, and the next curve from the right place.
         [Fact]
         public void CurveWithACircleSegmentReadsBackAsWritten()

@@ -761,12 +761,12 @@ namespace Quamero.Data.S100
         {
             var dss = new HashSet<S100_DatasetDiscovery>();
             // Unknown product keys are filtered out before indexing into the dictionary. Unlike
-            // FindByBounds, this search includes datasets that are not on board, and a null
-            // DataCoverage throws here.
+            // FindByBounds, this search includes datasets that are not on board. Entries without
+            // coverage are skipped, as in FindByBounds.
             var q = from key in keys.Cast<string>().Where(key => S100DataDictionary.ContainsKey(key))
                     from ds in S100DataDictionary[key].Values.Cast<S100_DatasetDiscovery>()
                     select new { key, ds } into a
-                    where a.ds.DataCoverage.Bounds != null
+                    where a.ds.DataCoverage != null && a.ds.DataCoverage.Bounds != null
                     where a.ds.DataCoverage.Bounds.GBounds.Contains(searchPoint)
                     select a.ds;
             foreach (var ds in q)
@@ -787,9 +787,8 @@ namespace Quamero.Data.S100
                     foreach (var ds in S100DataDictionary[key].Values)
                     {
                         // Cells whose name starts with "GB8" are always left out of route
-                        // searches. A null DataCoverage would throw here, because only Bounds is
-                        // checked.
-                        if (ds.CellName.StartsWith("GB8") || ds.DataCoverage.Bounds == null)
+                        // searches, as are entries without coverage.
+                        if (ds.CellName.StartsWith("GB8") || ds.DataCoverage == null || ds.DataCoverage.Bounds == null)
                             continue;
                         // The proximity is divided by the number of metres in a nautical mile,
                         // so a value of 3704 becomes 2 nm.
