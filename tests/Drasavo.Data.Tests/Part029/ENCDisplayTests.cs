@@ -217,6 +217,19 @@ namespace Drasavo.Data.Tests.Part029
             }
         }
 
+        // A cell of a higher band whose outline is not in the database clips nothing away.
+        [Fact]
+        public void ClipPassesOverAnOverlappingCellWithoutOutline()
+        {
+            var viewer = new TestGlobeViewer(400, 400);
+            var coastal = new Drasavo.Data.ENC.SQLDB.ENC(null, null, null) { UsageBand = 3, NLat = 50.3f, SLat = 50.1f, WLong = -1.5f, ELong = -1.2f };
+            var harbour = new Drasavo.Data.ENC.SQLDB.ENC(null, null, null) { UsageBand = 5, NLat = 50.25f, SLat = 50.15f, WLong = -1.4f, ELong = -1.3f };
+            var cells = new List<IS57ENC> { coastal, harbour };
+            var lines = new List<GlobeData.Line>();
+
+            Assert.Same(lines, new CellClipperNew(viewer.GlobeController.GlobePresenter, cells).Clip(cells, coastal, lines));
+        }
+
         [Fact]
         public void RouteValidationHighlightsTheHazardNearTheRoute()
         {

@@ -85,8 +85,8 @@ namespace Quamero.SkiaUI.S57ENCProvider
 
 
         /// <summary>
-        /// Every cell passed here must have been in the constructor's list and must have had at
-        /// least one shape. Otherwise the indexer throws KeyNotFoundException.
+        /// A cell that was not in the constructor's list, or had no shape there, has no clip
+        /// region and clips nothing.
         /// </summary>
         public List<Line> Clip(List<IS57ENC> cells, IS57ENC cell, List<Line> lines)
         {
@@ -107,7 +107,7 @@ namespace Quamero.SkiaUI.S57ENCProvider
                     {
                         // This is the shared cached Clipper, not a copy. RecursivelyClip clears
                         // it and then restores the cell's clip path for later calls.
-                        clippers.Add(cellClipper[otherCell]);
+                        if (cellClipper.TryGetValue(otherCell, out Clipper found)) clippers.Add(found);
 
                     }
                 }
