@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Drasavo.Data.S57;
 using Quamero.Data.S100;
 using Quamero.Data.S101;
 using Xunit;
@@ -100,6 +102,28 @@ namespace Drasavo.Data.Tests.Part016
             GM_Point point = Assert.IsType<GM_Point>(buoy.SpatialAssoications.Single().Spatial);
             Assert.Equal(-1.25f, point.X, 4);
             Assert.Equal(50.5f, point.Y, 4);
+        }
+
+        // The buoy (record 3) names the depth area (record 6), which comes after it in the cell.
+        [Fact]
+        public void BuilderKeepsAnAssociationToALaterFeature()
+        {
+            var manager = new S101CatalogueManager(work);
+            manager.S101FeatureCatalouge.FeatureAssociations["StructureEquipment"] = new FC_FeatureAssociation { Code = "StructureEquipment" };
+            manager.S101FeatureCatalouge.Roles["theStructure"] = new FC_Role { Code = "theStructure" };
+            S101ENCDataSet ds = new S101Decoder().Decode(new MemoryStream(S101DecoderTests.EncodeCell(depthArea: true)));
+            ds.FeatureAssociationCodes = new Dictionary<int, string> { [1] = "StructureEquipment" };
+            ds.AssociationRoleCodes = new Dictionary<int, string> { [1] = "theStructure" };
+            using (var e = new FieldAreaEncoder())
+            {
+                e.AddB11((byte)RecordName.Feature); e.AddB14(6); e.AddB12(1); e.AddB12(1); e.AddB11(1);
+                ds.FeaturesRecords[0].FeatureAssoicationFields.Add(new S101FeatureAssociationField(new S101FieldArea(e.ToField("FASC"))));
+            }
+
+            S101ENCDataModel model = new S101ENCBuilder(ds, manager).CreateENC();
+
+            S101Feature buoy = model.Features.Values.Single(f => f.FeatureCatalogueCode == "BuoyLateral");
+            Assert.Equal("DepthArea", Assert.Single(buoy.AssociatedFeatures).S101Feature.FeatureCatalogueCode);
         }
     }
 }

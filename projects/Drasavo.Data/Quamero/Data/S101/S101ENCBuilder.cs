@@ -114,6 +114,7 @@ namespace Quamero.Data.S101
 			// geometry up in S101ENC.Spatials by record identifier string. Any information records
 			// loaded above are also needed by the feature loop below.
 			this.ProcessSpatials();
+			var loaded = new List<(S101FeatureTypeRecord, S101Feature)>();
 			for (int i = 0; i < this.S101ENCDataSet.FeaturesRecords.Count; i++)
 			{
 				S101FeatureTypeRecord s101Feature = this.S101ENCDataSet.FeaturesRecords[i];
@@ -223,31 +224,8 @@ namespace Quamero.Data.S101
 								}
 							}
 
-							// LOAD ASSOCIATIONS
-							for (int t = 0; t < s101Feature.FeatureAssoicationFields.Count; t++)
-							{
-								S101FeatureAssociationField feilds = s101Feature.FeatureAssoicationFields[t];
-								// Only features added earlier in this loop can be found. An
-								// association that points to a later record yields no match and is
-								// dropped.
-								S101Feature feat = this.s101ENC.Features.Values.Where(f => f.RCID == feilds.Identifier.IdentificationNumber).FirstOrDefault();
-								if (feat != null)
-								{
-									// The FeatureAssociationCodes, AssociationRoleCodes and Roles
-									// indexers throw on unknown keys. The catch then ends loading
-									// of the remaining fields for this feature.
-									string fa = this.S101ENCDataSet.FeatureAssociationCodes[feilds.AssociationCode];
-									FC_FeatureAssociation fAss = null;
-									if (this.S101CatalogueManager.S101FeatureCatalouge.FeatureAssociations.TryGetValue(fa, out fAss))
-									{
-										int rac = feilds.RoleCode;
-										string assoRoleCode = this.S101ENCDataSet.AssociationRoleCodes[rac];
-										FC_Role ro = this.S101CatalogueManager.S101FeatureCatalouge.Roles[assoRoleCode];
-										S101FeatureAssociation assoication = new S101FeatureAssociation(feat, fAss, ro);
-										s.AssociatedFeatures.Add(assoication);
-									}
-								}
-							}
+							// Its associations are loaded once every feature is in place.
+							loaded.Add((s101Feature, s));
 						}
 						catch (Exception ex)
 						{
@@ -263,6 +241,41 @@ namespace Quamero.Data.S101
 					{
 						this.s101ENC.FeaturesToExclude.Add(fCode);
 					}
+				}
+			}
+
+			// LOAD ASSOCIATIONS, once every feature is in place
+			foreach (var (s101Feature, s) in loaded)
+			{
+				try
+				{
+					for (int t = 0; t < s101Feature.FeatureAssoicationFields.Count; t++)
+					{
+						S101FeatureAssociationField feilds = s101Feature.FeatureAssoicationFields[t];
+						// Every feature is in place by now, so one that comes later in the
+						// dataset is found too.
+						S101Feature feat = this.s101ENC.Features.Values.Where(f => f.RCID == feilds.Identifier.IdentificationNumber).FirstOrDefault();
+						if (feat != null)
+						{
+							// The FeatureAssociationCodes, AssociationRoleCodes and Roles
+							// indexers throw on unknown keys. The catch then ends loading
+							// of the remaining associations for this feature.
+							string fa = this.S101ENCDataSet.FeatureAssociationCodes[feilds.AssociationCode];
+							FC_FeatureAssociation fAss = null;
+							if (this.S101CatalogueManager.S101FeatureCatalouge.FeatureAssociations.TryGetValue(fa, out fAss))
+							{
+								int rac = feilds.RoleCode;
+								string assoRoleCode = this.S101ENCDataSet.AssociationRoleCodes[rac];
+								FC_Role ro = this.S101CatalogueManager.S101FeatureCatalouge.Roles[assoRoleCode];
+								S101FeatureAssociation assoication = new S101FeatureAssociation(feat, fAss, ro);
+								s.AssociatedFeatures.Add(assoication);
+							}
+						}
+					}
+				}
+				catch (Exception ex)
+				{
+					new ExceptionHandler(ex);
 				}
 			}
 
