@@ -80,9 +80,9 @@ namespace Drasavo.IO.NMEA
                 EndPreviousCycle();
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
-                // The group is joined and address reuse enabled before Bind; ReuseAddress has
-                // effect only if set before binding, so several listeners can share the port.
-                udpc.JoinMulticastGroup(ipAdd);
+                // Address reuse is enabled before Bind; ReuseAddress has effect only if set before
+                // binding, so several listeners can share the port. The group is joined once the
+                // socket is bound.
                 udpc.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 udpc.ExclusiveAddressUse = false;
                 IPEndPoint endpoint = new IPEndPoint(IPAddress.Any, port);
@@ -91,6 +91,7 @@ namespace Drasavo.IO.NMEA
                 {
                     udpc.Client.Bind(endpoint);
                 }
+                udpc.JoinMulticastGroup(ipAdd);
                 // Set before the thread starts, so a Close straight after this still ends it.
                 isRunning = true;
                 t = new Thread(new ThreadStart(ThreadCycle));
@@ -98,6 +99,13 @@ namespace Drasavo.IO.NMEA
             }
             catch (Exception ex)
             {
+                // A client bound before a failed join is replaced by an unbound one, so no socket
+                // that nothing reads holds the port.
+                if (udpc != null)
+                {
+                    udpc.Close();
+                    udpc = new UdpClient();
+                }
                 new ExceptionHandler(ex);
             }
         }
