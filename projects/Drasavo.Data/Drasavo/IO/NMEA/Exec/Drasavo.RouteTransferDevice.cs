@@ -632,7 +632,6 @@ namespace Drasavo.IO.NMEA.Exec
                 this.port = port;
                 udpc = new UdpClient();
                 ipAdd = IPAddress.Parse(ipAddress);
-                udpc.JoinMulticastGroup(ipAdd); // Joins a multicast group.
                 // Address reuse must be set before Bind so other listeners on this host can share
                 // the port.
                 udpc.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
@@ -641,6 +640,7 @@ namespace Drasavo.IO.NMEA.Exec
                 // The socket receives on the same port that sends go out to.
                 IPEndPoint localEp = new IPEndPoint(IPAddress.Any, port);
                 udpc.Client.Bind(localEp);
+                udpc.JoinMulticastGroup(ipAdd); // Joins a multicast group, once the socket is bound.
 
                 // Start Listener Thread
                 threadRouteTransferDevice = new Thread(ThreadCycle);
