@@ -590,8 +590,8 @@ namespace Drasavo.IO.NMEA.Instruments
                                     break;
                                 case SentenceIdentifiers.VTG:
                                     VTG vtg = new VTG(sentence);
-                                    // AcceptVTG always stores COG and SOG and restarts the VTG
-                                    // timer, even when it then rejects the sentence.
+                                    // AcceptVTG always restarts the VTG timer, and stores COG and
+                                    // SOG only when it accepts the sentence.
                                     if (AcceptVTG(vtg))
                                     {
 
@@ -671,15 +671,14 @@ namespace Drasavo.IO.NMEA.Instruments
         }
 
         /// <summary>
-        /// Returns false when an active INS reports VTG integrity or plausibility not passed. This
-        /// local errorCount hides the field and does not affect fix acceptance.
+        /// Returns false when an active INS reports VTG integrity or plausibility not passed, and
+        /// then leaves COG and SOG unchanged. This local errorCount hides the field and does not
+        /// affect fix acceptance.
         /// </summary>
         private bool AcceptVTG(VTG vtg)
         {
             // Must run before VTGReset, which needs the timer that InitialiseVTG creates.
             InitialiseVTG();
-            COG = vtg.TrackMadeGood; COGType = "° (true)";
-            SOG = vtg.GroundSpeedKnots; SOGType = "kn";
             int errorCount = 0;
             if (InstrumentPanel.TheInstrumentPanel.INSReceiver != null)
             {
@@ -696,6 +695,11 @@ namespace Drasavo.IO.NMEA.Instruments
                 }
             }
             VTGReset();
+            if (errorCount == 0)
+            {
+                COG = vtg.TrackMadeGood; COGType = "° (true)";
+                SOG = vtg.GroundSpeedKnots; SOGType = "kn";
+            }
             return errorCount == 0;
         }
 
