@@ -103,6 +103,23 @@ namespace Drasavo.Data.Tests.Part023
             Assert.Equal("84.4", fields[8]);
         }
 
+        // A GNSS whose VTG has no course, with a gyro receiver that has no heading yet, still
+        // gives a vessel vector with its speed.
+        [Fact]
+        public void VesselVector_WithoutCOGAndNoHeadingYet_GivesTheSpeed()
+        {
+            panel.StartUpGPS();
+            panel.StartUpGyro();
+            Thread.Sleep(1500);
+            Send(NmeaSensor.GNSS, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47");
+            Send(NmeaSensor.GNSS, new NmeaHelper().AddChecksum("$GPVTG,,T,,M,5.5,N,10.2,K,A").TrimEnd());
+            // The VTG clears HasCOG before it sets the speed.
+            Assert.True(WaitFor(() => panel.GPSReceiver.LastFix != null && panel.GPSReceiver.SOG > 0));
+            Assert.False(panel.GPSReceiver.HasCOG);
+
+            Assert.Equal(5.5, panel.VesselVector.Speed, 1);
+        }
+
         // A GGA with a valid quality but no position is not taken as a fix: it raises the invalid
         // reading caution and the receiver is not marked as receiving.
         [Fact]

@@ -565,10 +565,10 @@ namespace Drasavo.IO.NMEA.Instruments
                 VesselVector v = new VesselVector();
                 if (this.GPSReceiver != null && this.GPSReceiver.IsReceiving && this.GPSReceiver.LastFix != null)
                 {
-                    // If the receiver has no COG, heading is used as course, but CourseType is
-                    // still taken from the receiver.
+                    // If the receiver has no COG, heading (once there is a reading) is used as
+                    // course, but CourseType is still taken from the receiver.
                     if (this.GPSReceiver.HasCOG) v.Course = this.GPSReceiver.COG;
-                    else if (this.HeadingReceiver != null)
+                    else if (this.HeadingReceiver != null && this.HeadingReceiver.Heading != null)
                     {
                         //Else use heading
                         v.Course = this.HeadingReceiver.Heading.Reading;
@@ -581,7 +581,7 @@ namespace Drasavo.IO.NMEA.Instruments
                 else if (GPSReceiver2 != null && GPSReceiver2.IsReceiving && GPSReceiver2.LastFix != null)
                 {
                     if (GPSReceiver2.HasCOG) v.Course = GPSReceiver2.COG;
-                    else if (this.HeadingReceiver != null)
+                    else if (this.HeadingReceiver != null && this.HeadingReceiver.Heading != null)
                     {
                         //Else use heading
                         v.Course = this.HeadingReceiver.Heading.Reading;
