@@ -472,18 +472,18 @@ namespace Drasavo.IO.NMEA.AlarmHandling
 
             udpc = new UdpClient();
             ipAdd = IPAddress.Parse(ipAddress);
-            udpc.JoinMulticastGroup(ipAdd);
             udpc.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
             ep = new IPEndPoint(IPAddress.Any, port);
             udpc.ExclusiveAddressUse = false;
             udpc.Client.Bind(ep);
+            udpc.JoinMulticastGroup(ipAdd);
 
             udpcOut = new UdpClient();
-            udpcOut.JoinMulticastGroup(ipAdd);
             udpcOut.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
             oep = new IPEndPoint(IPAddress.Any, port + 1);
             udpcOut.ExclusiveAddressUse = false;
             udpcOut.Client.Bind(oep);
+            udpcOut.JoinMulticastGroup(ipAdd);
             }
 
         ///

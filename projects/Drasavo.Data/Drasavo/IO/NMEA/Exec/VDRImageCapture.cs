@@ -268,8 +268,6 @@ namespace Drasavo.IO.NMEA.Exec
                 this.udpc = new UdpClient();
                 this.ipAdd = IPAddress.Parse(ipAddress);
 
-                this.udpc.JoinMulticastGroup(this.ipAdd);
-
                 // UDP Socket settings
                 this.udpc.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
                 // Must be set before the Bind below to take effect.
@@ -285,6 +283,7 @@ namespace Drasavo.IO.NMEA.Exec
                 // The socket listens on the same port it sends to, and that is where acks are read
                 // from.
                 this.udpc.Client.Bind(localEp);
+                this.udpc.JoinMulticastGroup(this.ipAdd);
             
                 // ThreadCycle builds and queues messages and runs the ack loop. SenderCycle alone
                 // writes queued datagrams to the socket.
