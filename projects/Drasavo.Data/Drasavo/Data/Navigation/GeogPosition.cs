@@ -1231,8 +1231,8 @@ namespace Drasavo.Data.Navigation
 				   {
 					   if (pos < dist)
 					   {
-						   Interlocked.Exchange(ref nearest, position);
-						   Interlocked.Exchange(ref dist, pos);
+						   nearest = position;
+						   dist = pos;
 					   }
 				   }
 			   });
@@ -1263,8 +1263,8 @@ namespace Drasavo.Data.Navigation
 					{
 						if (pos < dist)
 						{
-							Interlocked.Exchange(ref nearest, leg.GeogPosition);
-							Interlocked.Exchange(ref dist, pos);
+							nearest = leg.GeogPosition;
+							dist = pos;
 						}
 					}
 				});
