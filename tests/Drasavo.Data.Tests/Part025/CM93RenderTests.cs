@@ -16,6 +16,7 @@ using Xunit;
 
 namespace Drasavo.Data.Tests.Part025
 {
+    [Collection("ENCTheme")]
     public class CM93RenderTests : IDisposable
     {
         readonly string work = Path.Combine(Path.GetTempPath(), "cm93render-" + Guid.NewGuid().ToString("N"));

@@ -22,6 +22,7 @@ using TestFolders = Drasavo.Data.Tests.Part002.ENCDatabaseTests.TestFolders;
 
 namespace Drasavo.Data.Tests.Part029
 {
+    [Collection("ENCTheme")]
     public class ENCDisplayTests
     {
         const string Cell = "GB5X01NE";

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Drasavo.Data.Tests.Part029
 {
+    [Collection("ENCTheme")]
     public class S52ThemeTests
     {
         [Fact]
